@@ -1,0 +1,295 @@
+using System;
+using Jaldalin.Gfx;
+using Jaldalin.Gfx.Anims;
+using Rogue.Logic.Items;
+using UnityEngine;
+
+namespace Rogue.Gfx.Anims
+{
+    /// <summary>
+    /// Banner that drops in from above the screen, overshoots and settles at the given offset,
+    /// holds for five seconds, fades out over one second, then hides itself.
+    /// </summary>
+    public class InfoTextAnim : ImageAnim, AnimListener
+    {
+        private TextAnim titleText;
+        private TextAnim infoText;
+        private Mutator mover;
+        private Mutator blender;
+
+        /// <summary>
+        /// The base Y is fixed at -240 whatever offset is passed; the mover sets the real position
+        /// once it starts.
+        /// </summary>
+        public InfoTextAnim(int offset = -240) : base("InfoTextAnim", "rogue/images/interface/infoText", 0, -240, AnimObject.Align.Center)
+        {
+            setZOffset(0.6f);
+            titleText = new TextAnim("TitleText", 0, -26, null, FontDefines.DEFAULT_FONT, 32, AnimObject.Align.Center);
+            titleText.setTintColor(ColorDefines.WHITE);
+            addChild(titleText);
+            infoText = new TextAnim("InfoText", 0, 21, null, FontDefines.DEFAULT_FONT, 42, AnimObject.Align.Center);
+            infoText.setTintColor(ColorDefines.INFOTEXT);
+            addChild(infoText);
+            mover = new Mutator(this);
+            // The steps go top of screen, then 16 past the target, 8 short, 4 past, and finally
+            // exactly on it. With the default offset of -240 that is -224, -248, -236, -240, over
+            // 600 ms in all.
+            mover.addMutation(new Mutation(400L, new Position(0, -AnimObject.screenHeight / 2 - 120), new Position(0, offset + 16), Mutation.Movement.Linear));
+            mover.addMutation(new Mutation(100L, new Position(0, offset + 16), new Position(0, offset - 8), Mutation.Movement.Linear));
+            mover.addMutation(new Mutation(50L, new Position(0, offset - 8), new Position(0, offset + 4), Mutation.Movement.Linear));
+            mover.addMutation(new Mutation(50L, new Position(0, offset + 4), new Position(0, offset), Mutation.Movement.Linear));
+            blender = new Mutator(this);
+            blender.addMutation(new Mutation(5000L, 1f, 1f));
+            blender.addMutation(new Mutation(1000L, 1f, 0f));
+            addAnimListener(this);
+        }
+
+        public override void setOpacity(float opacity)
+        {
+            base.setOpacity(opacity);
+            titleText.setOpacity(opacity);
+            infoText.setOpacity(opacity);
+        }
+
+        public void showLevelUp(int level)
+        {
+            showText(Localization.getString(StrCat.GUIPops, "You have reached", Array.Empty<object>()), Localization.getString(StrCat.GUIPops, "Level %d", new object[]
+            {
+                level
+            }), (Sound)(level % 3 != 2 ? 170 : 0));
+        }
+
+        public void showText(string title, string info, Sound sound = Sound.Undefined)
+        {
+            SoundDefines.playSound(sound);
+            titleText.setText(title, 0);
+            infoText.setText(info, 0);
+            // Stopping before starting restarts both animations from the beginning, so a new
+            // message during a running one replaces it instead of being ignored.
+            mover.stop();
+            mover.start();
+            blender.stop();
+            blender.start();
+            setVisible(true);
+        }
+
+        public void handleAnimEvent(AnimEvent e)
+        {
+            // The hide waits for the fade animation to finish at zero opacity, so events from the
+            // mover or a banner restarted at full opacity leave it visible.
+            if (e.getID() == 4 && e.getMutator() == blender && getOpacity() == 0f)
+            {
+                setVisible(false);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Draws an item sprite, choosing the texture sheet, its grid of frames and a shared quad sized
+    /// to the item's width and height in cells.
+    /// </summary>
+    public class ItemAnim : ImageAnim
+    {
+        private Item item;
+        private bool world;
+        private static Mesh MESH_1X1;
+        private static Mesh MESH_1X2;
+        private static Mesh MESH_1X3;
+        private static Mesh MESH_2X1;
+        private static Mesh MESH_2X2;
+        private static Mesh MESH_2X3;
+
+        /// <summary>
+        /// The six meshes are static and built once, then shared by every instance until
+        /// destroyMeshes clears them; the next constructor call rebuilds them.
+        /// </summary>
+        public ItemAnim(string name, int x, int y, AnimObject.Align align) : base(name, ImageDefines.ITEM_TEXTURES[0], x, y, 32, 32, align)
+        {
+            if ((MESH_1X1 == null))
+            {
+                MESH_1X1 = Modeller.createMesh("ItemAnim", AnimObject.gfx.getUnits(64), AnimObject.gfx.getUnits(64), Jaldalin.Gfx.Axis.Y);
+            }
+            if ((MESH_1X2 == null))
+            {
+                MESH_1X2 = Modeller.createMesh("ItemAnim", AnimObject.gfx.getUnits(64), AnimObject.gfx.getUnits(128), Jaldalin.Gfx.Axis.Y);
+            }
+            if ((MESH_1X3 == null))
+            {
+                MESH_1X3 = Modeller.createMesh("ItemAnim", AnimObject.gfx.getUnits(64), AnimObject.gfx.getUnits(192), Jaldalin.Gfx.Axis.Y);
+            }
+            if ((MESH_2X1 == null))
+            {
+                MESH_2X1 = Modeller.createMesh("ItemAnim", AnimObject.gfx.getUnits(128), AnimObject.gfx.getUnits(64), Jaldalin.Gfx.Axis.Y);
+            }
+            if ((MESH_2X2 == null))
+            {
+                MESH_2X2 = Modeller.createMesh("ItemAnim", AnimObject.gfx.getUnits(128), AnimObject.gfx.getUnits(128), Jaldalin.Gfx.Axis.Y);
+            }
+            if ((MESH_2X3 == null))
+            {
+                MESH_2X3 = Modeller.createMesh("ItemAnim", AnimObject.gfx.getUnits(128), AnimObject.gfx.getUnits(192), Jaldalin.Gfx.Axis.Y);
+            }
+        }
+
+        public static void destroyMeshes()
+        {
+            if ((MESH_1X1 != null))
+            {
+                UnityEngine.Object.Destroy(MESH_1X1);
+                MESH_1X1 = null;
+            }
+            if ((MESH_1X2 != null))
+            {
+                UnityEngine.Object.Destroy(MESH_1X2);
+                MESH_1X2 = null;
+            }
+            if ((MESH_1X3 != null))
+            {
+                UnityEngine.Object.Destroy(MESH_1X3);
+                MESH_1X3 = null;
+            }
+            if ((MESH_2X1 != null))
+            {
+                UnityEngine.Object.Destroy(MESH_2X1);
+                MESH_2X1 = null;
+            }
+            if ((MESH_2X2 != null))
+            {
+                UnityEngine.Object.Destroy(MESH_2X2);
+                MESH_2X2 = null;
+            }
+            if ((MESH_2X3 != null))
+            {
+                UnityEngine.Object.Destroy(MESH_2X3);
+                MESH_2X3 = null;
+            }
+        }
+
+        public Item getItem()
+        {
+            return item;
+        }
+
+        public bool isWorld()
+        {
+            return world;
+        }
+
+        public void setItem(Item item)
+        {
+            this.item = item;
+            if (item != null)
+            {
+                Texture2D texture = ImageDefines.ITEM_TEXTURES[0];
+                Mesh sharedMesh = null;
+                if (item.getWidth() == 2)
+                {
+                    if (item.getHeight() == 3)
+                    {
+                        sharedMesh = MESH_2X3;
+                    }
+                    else if (item.getHeight() == 2)
+                    {
+                        sharedMesh = MESH_2X2;
+                    }
+                    else
+                    {
+                        sharedMesh = MESH_2X1;
+                    }
+                }
+                else if (item.getHeight() == 3)
+                {
+                    sharedMesh = MESH_1X3;
+                }
+                else if (item.getHeight() == 2)
+                {
+                    sharedMesh = MESH_1X2;
+                }
+                else
+                {
+                    sharedMesh = MESH_1X1;
+                }
+                int x = getX();
+                int y = getY();
+                AnimObject.Align align = getAlign();
+                // The frame grid of the sheet: 16 columns for double-wide items and 16 rows for
+                // double-tall ones, otherwise 32, unless overridden below.
+                int num = (item.getWidth() == 2) ? 16 : 32;
+                int num2 = (item.getHeight() == 2) ? 16 : 32;
+                if (item is Arrow)
+                {
+                    if (((Arrow)item).isBolt())
+                    {
+                        texture = ImageDefines.ITEM_TEXTURES[3];
+                        num = 10;
+                        num2 = 2;
+                    }
+                    else
+                    {
+                        texture = ImageDefines.ITEM_TEXTURES[2];
+                        num = 10;
+                        num2 = 3;
+                    }
+                }
+                else if (item is Coin)
+                {
+                    texture = ImageDefines.ITEM_TEXTURES[4];
+                    num = 10;
+                    num2 = 6;
+                }
+                else if (item.getHeight() == 3)
+                {
+                    texture = ImageDefines.ITEM_TEXTURES[1];
+                    num2 = 8;
+                }
+                // Bounds, texture and mesh are swapped only when the sheet or grid changes, so
+                // switching between items of the same kind keeps the current mesh.
+                if (this.texture != texture || hrzImages != num || vrtImages != num2)
+                {
+                    this.texture = texture;
+                    hrzImages = num;
+                    vrtImages = num2;
+                    setBounds(x, y, texture.width / num, texture.height / num2, align);
+                    meshRenderer.material.mainTexture = texture;
+                    // This destroys whatever mesh the filter holds, which after an earlier swap
+                    // can be one of the shared static meshes.
+                    if (meshFilter.mesh != null)
+                    {
+                        UnityEngine.Object.Destroy(meshFilter.mesh);
+                    }
+                    meshFilter.mesh = sharedMesh;
+                }
+                if (item is Stackable)
+                {
+                    int spriteOffset = item is Coin && world ? 50 : 0;
+                    int itemCount = ((Stackable)item).getItemCount();
+                    int imageCount = ((Stackable)item).getImageCount(world);
+                    // The frame is the item count minus one, capped at the last stack frame. For
+                    // example, 7 items with 4 frames gives frame 3; a count of 0 gives -1.
+                    int index = (itemCount >= imageCount) ? (imageCount - 1) : (itemCount - 1);
+                    // Each stackable item owns one row of num frames, and coins shown in the world
+                    // start 50 frames further on.
+                    setImageIndex(spriteOffset + item.getImageIndex() * num + index, 0, 0);
+                }
+                else if (item.isDamagable() && item.isDamaged())
+                {
+                    // A damaged item uses the frame after its normal one.
+                    setImageIndex(item.getImageIndex() + 1, 0, 0);
+                }
+                else
+                {
+                    setImageIndex(item.getImageIndex(), 0, 0);
+                }
+                setVisible(true);
+                return;
+            }
+            // With no item the sprite is hidden and its texture and mesh are left as they were.
+            setVisible(false);
+        }
+
+        public void setWorld(bool world)
+        {
+            this.world = world;
+        }
+    }
+}

@@ -1,0 +1,478 @@
+using UnityEngine.Assertions;
+
+using static SoundDefines;
+
+using Rogue;
+using Rogue.Logic.Combat;
+using Rogue.Logic.Artifacts;
+using Rogue.Logic.Monsters;
+using Rogue.Logic.Entities;
+using Rogue.Logic.Inventorys;
+using Rogue.Logic.Html;
+using Rogue.Logic.Dungeons;
+using Rogue.Logic.Backup;
+using Rogue.Logic.Server;
+
+using Coord = Rogue.Logic.Dungeons.Location;
+using Component = UnityEngine.Component;
+using Jaldalin.Utils;
+using Jaldalin.Gfx;
+
+
+namespace Rogue
+{
+    public static class ParticleEffects
+    {
+
+        /// <summary>
+        /// Depth passed to every instantiate call so that effects are placed at a fixed offset from
+        /// the spawner position.
+        /// </summary>
+        private const float Z_OFFSET = 0.27f;
+        
+        /// <summary>
+        /// Holds everything needed to replay one showPrefab call after a timer runs out. It
+        /// registers its own timer on construction, so creating one is enough to schedule it.
+        /// </summary>
+        private class DelayedEffect : TimerListener
+        {
+
+            private Timer       timer;
+            private int         x;
+            private int         y;
+            private PrefabColor color;
+            private PrefabEffect effect;
+            private Variation   variation;
+            private bool        muted;
+
+            public DelayedEffect(int x, int y, int delay,  PrefabColor color, PrefabEffect effect, Variation variation, bool muted)
+            {
+                // The timer is created before the fields are set but only added afterwards, so no
+                // event can arrive while the fields are still unset.
+                this.timer     = new Timer(this, delay, 1);
+                this.x         = x;
+                this.y         = y;
+                this.color     = color;
+                this.effect    = effect;
+                this.variation = variation;
+                this.muted     = muted;
+                AnimObject.gfx.addTimer(timer);
+            }
+
+            public void handleTimerEvent(TimerEvent e)
+            {
+                // Only event ID 2 from this object's own timer triggers the effect. Other events,
+                // or events from other timers passed to this listener, are ignored.
+                if (e.getID() == 2 && e.getSource() == timer)
+                {
+                    // The entry is removed from the list before the effect is shown, so the list
+                    // holds only effects that are still waiting.
+                    delayedEffects.Remove(this);
+                    // This replays the call with a delay of 0, so it cannot schedule itself again.
+                    // Visibility and hearing are checked again at this point, which means an
+                    // effect that has left the player's view by now is dropped.
+                    ParticleEffects.showPrefab(x, y, 0, color, effect, variation, muted);
+                }
+            }
+
+        }
+
+        /// <summary>
+        /// Holds a reference to every pending delayed effect until its timer fires.
+        /// </summary>
+        private static System.Collections.Generic.List<DelayedEffect> delayedEffects = new System.Collections.Generic.List<DelayedEffect>();
+
+
+
+        /// <summary>
+        /// Builds a resource path as "rogue/prefabs/" + effect folder + colour file + size suffix.
+        /// For example, Fire, Blast and Enlarged give "rogue/prefabs/blasts/06-Fire2", and Poison,
+        /// Dispel and Blasted give "rogue/prefabs/dispels/09-PoisonB". Default adds no suffix. An
+        /// effect or colour that is not listed adds nothing, which leaves an incomplete path.
+        /// </summary>
+        public static string getPrefab(PrefabColor color, PrefabEffect effect, Variation variation = Variation.Default)
+        {
+            string prefab = "rogue/prefabs/";
+
+            switch (effect)
+            {
+                case PrefabEffect.Missile: prefab += "missiles/"; break;
+                case PrefabEffect.Blast:   prefab += "blasts/";   break;
+                case PrefabEffect.Buff1:   prefab += "buffs1/";   break;
+                case PrefabEffect.Buff2:   prefab += "buffs2/";   break;
+                case PrefabEffect.Burst:   prefab += "bursts/";   break;
+                case PrefabEffect.Dispel:  prefab += "dispels/";  break;
+                case PrefabEffect.Effect1: prefab += "effects1/"; break;
+                case PrefabEffect.Effect2: prefab += "effects2/"; break;
+                case PrefabEffect.Swirl:   prefab += "swirls/";   break;
+            }
+            switch (color)
+            {
+                case PrefabColor.Arcane:   prefab += "00-Arcane";  break;
+                case PrefabColor.Blood:    prefab += "01-Blood";   break;
+                case PrefabColor.Death:    prefab += "02-Death";   break;
+                case PrefabColor.Divine:   prefab += "03-Divine";  break;
+                case PrefabColor.Health:   prefab += "04-Health";  break;
+                case PrefabColor.Magic:    prefab += "05-Magic";   break;             
+                case PrefabColor.Fire:     prefab += "06-Fire";    break;
+                case PrefabColor.Frost:    prefab += "07-Frost";   break;
+                case PrefabColor.Shock:    prefab += "08-Shock";   break;
+                case PrefabColor.Poison:   prefab += "09-Poison";  break;
+                case PrefabColor.Disease:  prefab += "10-Disease"; break;
+                case PrefabColor.Elemental:prefab += "11-Elem";    break;
+            }
+            switch (variation)
+            {
+                case Variation.Blasted:  prefab += "B"; break;
+                case Variation.Enlarged: prefab += "2"; break;
+            }
+
+            return prefab;
+        }
+
+
+        /// <summary>
+        /// Missile and any effect not listed return Sound.Undefined. Blast is the only effect whose
+        /// sound depends on size: Enlarged gives Blast2, and every other variation gives Blast1.
+        /// </summary>
+        public static Sound getPrefabSound(PrefabEffect effect, Variation variation)
+        {
+            switch (effect)
+            {
+                case PrefabEffect.Blast:   return (variation == Variation.Enlarged) ? Sound.SpellHitBlast2 : Sound.SpellHitBlast1;
+                case PrefabEffect.Buff1:   return Sound.SpellHitBuff1;
+                case PrefabEffect.Buff2:   return Sound.SpellHitBuff2;
+                case PrefabEffect.Burst:   return Sound.SpellHitBurst;
+                case PrefabEffect.Dispel:  return Sound.SpellHitDispel;
+                case PrefabEffect.Effect1: return Sound.SpellHitEffect;
+                case PrefabEffect.Effect2: return Sound.SpellHitEffect;
+                case PrefabEffect.Swirl:   return Sound.SpellHitSwirl;
+            }
+            return Sound.Undefined;
+        }
+
+
+        /// <summary>
+        /// Shows a prefab by its raw path with no delay, no sound and no exception for unseen
+        /// tiles. It is used for slashes and blood, which only appear where the player can see
+        /// them.
+        /// </summary>
+        private static void showPrefab(string prefab, int x, int y)
+        {
+            // Nothing is spawned while the game screen is hidden or the town window is open.
+            if (Singletons.gameScreen.isVisible() && !Singletons.townWindow.isShown())
+            {
+                // A tile counts as seen if it is in the player's line of sight from the player's
+                // position, or if it is a wall the player can see.
+                if (Singletons.area.canBeSeen(Singletons.player.getX(), Singletons.player.getY(), x, y) ||
+                    Singletons.area.wallCanBeSeen(Singletons.player, x, y))
+                {
+                    // The spawner is moved first because the instantiate call reads its world
+                    // position. Swapping these two lines would spawn the effect at the previous
+                    // target.
+                    Singletons.areaAnim.movePrefabSpawnerTo(x, y);
+                    Singletons.client.instantiate(prefab, Singletons.areaAnim.getPrefabSpawner().getGameObject().transform.position, Z_OFFSET);
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// Entry point for coloured effects. The same screen and sight checks are applied when the
+        /// call is made. A positive delay defers both the visuals and the sound; a delay of 0 or
+        /// less shows them at once.
+        /// </summary>
+        public static void showPrefab(int x, int y, int delay, PrefabColor color, PrefabEffect effect, Variation variation = Variation.Default, bool muted = false)
+        {
+            // Arcane Effect2 skips the line-of-sight check and shows even on tiles the player
+            // cannot see. It still needs the game screen to be visible and the town window to be
+            // closed.
+            bool always = (color == PrefabColor.Arcane && effect == PrefabEffect.Effect2);
+
+            if (Singletons.gameScreen.isVisible() && !Singletons.townWindow.isShown())
+            {
+                if (always || Singletons.area.canBeSeen(Singletons.player.getX(), Singletons.player.getY(), x, y) ||
+                    Singletons.area.wallCanBeSeen(Singletons.player, x, y))
+                {
+                    // The sight check above runs before the delay is queued, so a tile that is
+                    // unseen now is never scheduled, even if it would be visible when the timer
+                    // fires.
+                    if (delay > 0)
+                    {
+                        delayedEffects.Add(new DelayedEffect(x, y, delay, color, effect, variation, muted));
+                    }
+                    else
+                    {
+                        Singletons.areaAnim.movePrefabSpawnerTo(x, y);
+                        Singletons.client.instantiate(getPrefab(color, effect, variation), Singletons.areaAnim.getPrefabSpawner().getGameObject().transform.position, Z_OFFSET);
+
+                        // Sound plays only if the player is not deafened, the call is not muted,
+                        // and the tile is within hearing range. Muting affects the sound only,
+                        // never the visuals.
+                        if (!( Singletons.player.isDeafened() || muted || !isWithinHearRange(new Rogue.Logic.Dungeons.Location(x, y)) ) )
+                        {
+                            // For every effect except Blast, Blast1 plays first and the effect's
+                            // own sound follows. For Blast, Undefined is passed here, and the
+                            // second call plays Blast1 or Blast2 depending on size.
+                            playSound((effect != PrefabEffect.Blast) ? Sound.SpellHitBlast1 : Sound.Undefined);
+                            playSound(getPrefabSound(effect, variation));
+                        }
+                    }
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// Maps a spell ID to its effect, always with no delay. The enlarged flag matters only for
+        /// the cases that pass the variation variable; every other case uses a fixed size. A spell
+        /// that is not listed shows nothing.
+        /// </summary>
+        public static void showSpellEffect(long spell, int x, int y, bool enlarged = false)
+        {
+            Variation variation = (enlarged) ? Variation.Enlarged : Variation.Default;
+
+            switch (spell)
+            {
+                case Constants.SPELL_AMNESIA         : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Dispel,  Variation.Blasted,  false); break;
+                case Constants.SPELL_POISON          : showPrefab(x, y, 0, PrefabColor.Poison,    PrefabEffect.Dispel,  Variation.Blasted,  false); break;
+                case Constants.SPELL_CURE            : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Dispel,  Variation.Blasted,  false); break;
+                case Constants.SPELL_BLESS           : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Buff1,   Variation.Default,  false); break;
+                case Constants.SPELL_EMPOWER         : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Buff1,   Variation.Default,  false); break;
+                case Constants.SPELL_NATURE_HEALING  : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Buff1,   Variation.Default,  false); break;
+                case Constants.SPELL_DEATH_TOUCH     : showPrefab(x, y, 0, PrefabColor.Health,    PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Constants.SPELL_CLEAVE          : showPrefab(x, y, 0, PrefabColor.Health,    PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.SPELL_TT_LIST_MARK    : showPrefab(x, y, 0, PrefabColor.Health,    PrefabEffect.Buff1,   Variation.Blasted,  false); break;
+                case Constants.SPELL_SMITE_UNDEAD    : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Constants.SPELL_BLIZZARD        : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Constants.SPELL_SPARK           : showPrefab(x, y, 0, PrefabColor.Shock,     PrefabEffect.Blast,   variation,          false); break;
+                case Constants.SPELL_AQUA_BLAST      : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Constants.SPELL_FIREBALL        : showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Blast,   variation,          false); break;
+                case Constants.SPELL_FROST_RAY       : showPrefab(x, y, 0, PrefabColor.Frost,     PrefabEffect.Blast,   variation,          false); break;
+                case Constants.SPELL_OPPRESSION      : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Constants.SPELL_HELLFROST       : showPrefab(x, y, 0, PrefabColor.Frost,     PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Constants.SPELL_RAGE            : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Constants.SPELL_BANISHMENT      : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Dispel,  Variation.Blasted,  false); break;
+                case Constants.SPELL_OOZE_TOUCH      : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Constants.SPELL_BLOOD_RAY       : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Constants.SPELL_BLOOD_CURSE     : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Buff2,   Variation.Blasted,  false); break;
+                case Constants.SPELL_MIND_FOCUS      : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Buff2,   Variation.Blasted,  false); break;
+                case Constants.SPELL_VAMPIRIC_BLAST  : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Constants.SPELL_REVITALIZE      : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Buff2,   Variation.Default,  false); break;
+                case Constants.SPELL_ARCANE_RUNE     : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Constants.SPELL_FORCE_BLAST     : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Constants.SPELL_BEAM_OF_PAIN    : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;            
+                case Constants.SPELL_POISON_RAY      : showPrefab(x, y, 0, PrefabColor.Poison,    PrefabEffect.Blast,   variation,          false); break;
+                case Constants.SPELL_RAGING_DISEASE  : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Blast,   variation,          false); break;   
+                case Constants.SPELL_RESURRECT       : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Buff1,   Variation.Default,  false); break;
+                case Constants.SPELL_SEEPING_RAGE    : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Constants.SPELL_SMITE_DEMON     : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Constants.SPELL_LEECH_BLAST     : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Constants.SPELL_BLAST_OF_PURITY : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.SPELL_WEAK_VIEW       : showPrefab(x, y, 0, PrefabColor.Health,    PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Constants.SPELL_CALL_TO_ARMS    : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;    
+                case Constants.SPELL_FLAME_RAY       : showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Blast,   Variation.Default,  false); break;             
+                case Constants.SPELL_SERPENTS_TONGUE : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Blast,   Variation.Default,  false); break;            
+                case Constants.SPELL_SUCTION         : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Constants.SPELL_FUMES           : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                // These cases are matched on literal IDs instead of named constants. They must not
+                // share a value with any named constant above, or the switch will not compile.
+                case 2199023255552L                  : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect2, Variation.Default,  false); break;
+                case 4398046511104L                  : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Dispel,  Variation.Blasted,  false); break;
+                case 8796093022208L                  : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case 17592186044416L                 : showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Constants.SPELL_DARK_ORB        : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case 70368744177664L                 : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Blast,   Variation.Default,  false); break;
+                case 140737488355328L                : showPrefab(x, y, 0, PrefabColor.Poison,    PrefabEffect.Blast,   Variation.Default,  false); break;
+                case 281474976710656L                : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect1, Variation.Default,  false); break;
+                case 562949953421312L                : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case 1125899906842624L               : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case 2251799813685248L               : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Constants.SPELL_NIGHTFIRE       : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.SPELL_DARKNESS        : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Constants.SPELL_HELLFIRE        : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Blast,   variation,          false); break;
+                case Constants.SPELL_HOLY_ORB        : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Constants.SPELL_CALL_LIGHTNING  : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.SPELL_MASS_CONFUSION  : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Constants.SPELL_PURGE           : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.SPELL_MAGIC_PURGE     : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
+            }
+        }
+
+
+        /// <summary>
+        /// Amulet effects are always shown at once and are never muted. An ID that is not listed
+        /// shows nothing.
+        /// </summary>
+        public static void showAmuletEffect(long effect, int x, int y)
+        {
+            switch (effect)
+            {
+                case Constants.AMULET_REDIRECT_MK_1:       showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Buff1,  Variation.Default,  false); break;       
+                case Constants.AMULET_REDIRECT_MK_2:       showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Swirl,  Variation.Blasted,  false); break;
+                case Constants.AMULET_CONVERT_MK_1:        showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Effect1,Variation.Default,  false); break;
+                case Constants.AMULET_CONVERT_MK_2:        showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1,Variation.Default,  false); break;
+                case Constants.AMULET_HELLFIRE:            showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Blast,  Variation.Enlarged, false); break;
+                case Constants.AMULET_VITALITY_STEAL_MK_1: showPrefab(x, y, 0, PrefabColor.Health,    PrefabEffect.Swirl,  Variation.Blasted,  false); break;
+                case Constants.AMULET_VITALITY_STEAL_MK_2: showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,  Variation.Blasted,  false); break;
+                case Constants.AMULET_FIREBALL_EXPLOSION:  showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Blast,  Variation.Default,  false); break;
+                case Constants.AMULET_FLAME_RAIN:          showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Swirl,  Variation.Blasted,  false); break;
+                case Constants.AMULET_MEMORY:              showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Blast,  Variation.Default,  false); break;
+            }
+        }         
+
+
+        /// <summary>
+        /// The delay parameter is accepted here, but each case passes 0, so scroll effects are
+        /// always shown at once.
+        /// </summary>
+        public static void showScrollEffect(long effect, int x, int y, int delay = 0)
+        {
+           switch(effect)
+           {    
+                case Constants.SCROLL_BLOODY_EMBLEM  : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Constants.SCROLL_BLESS_ARMY     : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Constants.SCROLL_DEATH_LUST      : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Constants.SCROLL_TOWN_PORTAL     : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Burst,   Variation.Default,  false); break; 
+                case Constants.SCROLL_WEAKNESS       : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Constants.SCROLL_WARNING         : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Constants.SCROLL_MAGIC_MAP       : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Constants.SCROLL_SUMMON_DEMON    : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Effect1, Variation.Blasted,  false); break;       
+                case Constants.SCROLL_LEECH           : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Dispel,  Variation.Blasted,  false); break;      
+                case Constants.SCROLL_CALL_CREATURE   : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Constants.SCROLL_WARCLOAK        : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Effect1, Variation.Default,  false); break; 
+                case Constants.SCROLL_BLURRED_POSITION: showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Buff2,  Variation.Blasted,  false); break;   
+                case Constants.SCROLL_EMPOWERMENT     : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Buff1,  Variation.Default,  false); break; 
+                case Constants.SCROLL_TT_LIST        : showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Effect2, Variation.Default,  false); break; 
+                case Constants.SCROLL_FOG            : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Effect2, Variation.Default,  false); break;
+                // Matched on a literal ID. Like the named cases, it must not share a value with
+                // any other case label.
+                case 32768L                          : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Buff2,   Variation.Blasted,  false); break;
+                case Constants.SCROLL_DISEASE        : showPrefab(x, y, 0, PrefabColor.Shock,     PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Constants.SCROLL_EMPOWER        : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Constants.SCROLL_EXPLOSIVE_RUNE : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Constants.SCROLL_EMPOISON       : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Constants.SCROLL_POISON         : showPrefab(x, y, 0, PrefabColor.Poison,    PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.SCROLL_ENERVATION     : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.SCROLL_UNDEAD_ARMY    : showPrefab(x, y, 0, PrefabColor.Poison,    PrefabEffect.Buff1,   Variation.Blasted,  false); break;
+                case Constants.SCROLL_MANA_RUNE      : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Constants.SCROLL_CLARITY        : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect2, Variation.Blasted,  false); break;
+                case Constants.SCROLL_HEALTH_RUNE    : showPrefab(x, y, 0, PrefabColor.Health,    PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Constants.SCROLL_DISEASED_RUNE  : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Constants.SCROLL_ELEMENTAL_RUNE : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Constants.SCROLL_VITALITY       : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Constants.SCROLL_SUSTENANCE     : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Buff1,   Variation.Default,  false); break;
+            }
+
+        }
+
+
+
+        /// <summary>
+        /// As with scrolls, every case passes a delay of 0 whatever value is given for delay.
+        /// </summary>
+        public static void showWandEffect(long effect, int x, int y, int delay = 0)
+        {
+            switch (effect)
+            {
+                case Constants.WAND_FROST_BLAST        : showPrefab(x, y, 0, PrefabColor.Frost,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.WAND_FIRE_DART          : showPrefab(x, y, 0, PrefabColor.Fire,       PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Constants.WAND_FROST_DART         : showPrefab(x, y, 0, PrefabColor.Frost,      PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Constants.WAND_ARCANE_BLAST       : showPrefab(x, y, 0, PrefabColor.Death,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.WAND_PITFALL            : showPrefab(x, y, 0, PrefabColor.Poison,     PrefabEffect.Buff2,   Variation.Blasted,  false); break;            
+                case Constants.WAND_MAGIC_FIRE         : showPrefab(x, y, 0, PrefabColor.Elemental,  PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Constants.WAND_DESOLATION         : showPrefab(x, y, 0, PrefabColor.Health,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Constants.WAND_TELEPORT           : showPrefab(x, y, 0, PrefabColor.Elemental,  PrefabEffect.Blast,   Variation.Default,  false); break;                     
+                case Constants.WAND_CONFUSE            : showPrefab(x, y, 0, PrefabColor.Frost,      PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Constants.WAND_SLEEP              : showPrefab(x, y, 0, PrefabColor.Disease,    PrefabEffect.Blast,   Variation.Enlarged, false); break;            
+                case Constants.WAND_SUMMON_SKELETON    : showPrefab(x, y, 0, PrefabColor.Fire,       PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.WAND_SLOW               : showPrefab(x, y, 0, PrefabColor.Arcane,     PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Constants.WAND_MAGIC_SNARE        : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.WAND_CONCUSSION         : showPrefab(x, y, 0, PrefabColor.Fire,       PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Constants.WAND_NECROSIS           : showPrefab(x, y, 0, PrefabColor.Poison,     PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.WAND_ARCANE_DISRUPTION  : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Constants.WAND_BLACK_LIGHTNING    : showPrefab(x, y, 0, PrefabColor.Shock,      PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Constants.WAND_INTIMIDATE         : showPrefab(x, y, 0, PrefabColor.Shock,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.WAND_HOLY_RAY           : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Constants.WAND_DRAIN_MANA         : showPrefab(x, y, 0, PrefabColor.Divine,     PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Constants.WAND_MAGIC_DART         : showPrefab(x, y, 0, PrefabColor.Shock,      PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Constants.WAND_ARCANE_BOLT        : showPrefab(x, y, 0, PrefabColor.Divine,     PrefabEffect.Effect2, Variation.Blasted,  false); break;
+                case Constants.WAND_BLOOD_BLAST        : showPrefab(x, y, 0, PrefabColor.Blood,      PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Constants.WAND_RUNE               : showPrefab(x, y, 0, PrefabColor.Elemental,  PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Constants.WAND_ARCANE_PULSE       : showPrefab(x, y, 0, PrefabColor.Arcane,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Constants.WAND_MAGIC              : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Constants.WAND_VITALITY_DRAIN     : showPrefab(x, y, 0, PrefabColor.Blood,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Constants.WAND_HEALING            : showPrefab(x, y, 0, PrefabColor.Divine,     PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Constants.WAND_EMBALM             : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Blast,   Variation.Default,  false); break;                    
+            }
+        }
+
+
+
+        /// <summary>
+        /// Unlike the other effects, this one passes its delay through. The miscast sound is played
+        /// here directly, at once and outside the sight check, so it can be heard even when the
+        /// burst is not visible or is delayed. The burst can also add its own impact sounds when it
+        /// is finally shown.
+        /// </summary>
+        public static void showMiscastEffect(int x, int y, int delay = 0)
+        {
+            showPrefab(x, y, delay, PrefabColor.Elemental, PrefabEffect.Burst);
+            playSound(Sound.SpellMiscast, null, new Coord(x, y));
+        }
+
+
+
+        /// <summary>
+        /// The path suffix comes from RNG.random(2). Each value it can return needs a matching
+        /// meleeAttack prefab.
+        /// </summary>
+        public static void showMeleeAttack(int x, int y)
+        {
+            showPrefab($"rogue/prefabs/slashes/meleeAttack{RNG.random(2)}", x, y);
+        }
+
+
+
+        /// <summary>
+        /// The path suffix comes from RNG.random(8). Each value it can return needs a matching
+        /// bloodSpatter prefab.
+        /// </summary>
+        public static void showBloodSpatter(int x, int y)
+        {
+            showPrefab($"rogue/prefabs/spatters/bloodSpatter{RNG.random(8)}", x, y);
+        }
+
+
+        public static void showBloodSplash(int x, int y)
+        {
+            showPrefab("rogue/prefabs/spatters/bloodSplash", x, y);
+        }
+
+
+
+        /// <summary>
+        /// Passes its delay through, so a refill burst can be scheduled to appear later.
+        /// </summary>
+        public static void showRefillEffect(int x, int y, int delay = 0)
+        {
+            showPrefab(x, y, delay, PrefabColor.Divine, PrefabEffect.Burst);
+        }
+
+
+
+        /// <summary>
+        /// Talent effects pass their delay through. A talent that is not listed shows nothing.
+        /// </summary>
+        public static void showTalentEffect(long talent, int x, int y, int delay = 0)
+        {
+            switch (talent)
+            {
+                case Constants.TALENT_THAUMATURGY: showPrefab(x, y, delay, PrefabColor.Health,  PrefabEffect.Burst); break;
+                case Constants.TALENT_REJUVINATION:showPrefab(x, y, delay, PrefabColor.Divine, PrefabEffect.Burst); break;
+            }
+        }
+
+
+    }
+}

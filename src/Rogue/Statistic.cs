@@ -1,0 +1,373 @@
+namespace Rogue
+{
+    /// <summary>
+    /// Tracked statistics with fixed values so saved counters keep their meaning; never renumber.
+    /// </summary>
+    public enum Statistic
+    {
+        /// <summary>
+        /// UNDEFINED is 0, so real statistics start at 1.
+        /// </summary>
+        UNDEFINED = 0,
+
+        TURNS_PLAYED = 1,
+        TURNS_RESTED = 2,
+        TURNS_MISSED = 3,
+        TIMES_JUMPED = 4,
+        TIMES_SWAPPED = 5,
+        TIMES_TRAVELED = 6,
+
+        TIMES_ATTACKED = 7,
+        TIMES_SEARCHED = 8,
+        TIMES_HEALED = 9,
+        TIMES_BUFFED = 10,
+        TIMES_CURSED = 11,
+        TIMES_DISEASED = 12,
+        TIMES_POISONED = 13,
+
+        TIMES_OOGLED = 14,
+        TIMES_AFRAID = 15,
+        TIMES_ASLEEP = 16,
+        TIMES_BLINDED = 17,
+        TIMES_CHARMED = 18,
+        TIMES_CHILLED = 19,
+        TIMES_CONFUSED = 20,
+        TIMES_DEAFENED = 21,
+        TIMES_ENERGISED = 22,
+        TIMES_ENVIOUS = 23,
+        TIMES_FRENZIED = 24,
+        TIMES_GREEDY = 25,
+        TIMES_HASTENED = 26,
+        TIMES_INSIGHTFUL = 27,
+        TIMES_INVISIBLE = 28,
+        TIMES_LEVITATED = 29,
+        TIMES_LUSTFUL = 30,
+        TIMES_ON_FIRE = 31,
+        TIMES_PARALYSED = 32,
+        TIMES_POLYMORPHED = 33,
+        TIMES_RECKLESS = 34,
+        TIMES_SHOCKED = 35,
+        TIMES_SILENCED = 36,
+        TIMES_SLOWED = 37,
+        TIMES_STUNNED = 38,
+        TIMES_VITALISED = 39,
+        TIMES_REVITALISED = 40,
+        TIMES_LITERATE = 41,
+        TIMES_INFORMED = 42,
+        TIMES_FEARLESS = 43,
+
+        TIMES_BESTIAL = 44,
+
+        ITEMS_LOOTED = 45,
+        ITEMS_DROPPED = 46,
+        ITEMS_THROWN = 47,
+        ITEMS_EQUIPPED = 48,
+        ITEMS_UNEQUIPPED = 49,
+        ITEMS_IDENTIFIED = 50,
+        ITEMS_DAMAGED = 51,
+        ITEMS_BROKEN = 52,
+        ITEMS_BLESSED = 53,
+        ITEMS_ENCHANTED = 54,
+        ITEMS_POISONED = 55,
+
+        ITEMS_BOUGHT = 56,
+        ITEMS_SOLD = 57,
+        ITEMS_NAMED = 58,
+        ITEMS_CRAFTED = 59,
+
+        FRIENDS_GAINED = 60,
+        FRIENDS_LOST = 61,
+        FRIENDS_KILLED = 62,
+
+        ENEMIES_GAINED = 63,
+        ENEMIES_LOST = 64,
+        ENEMIES_KILLED = 65,
+
+        POTIONS_DRUNK = 66,
+        POTIONS_THROWN = 67,
+        POTIONS_REFILLED = 68,
+
+        SCROLLS_CAST = 69,
+        SCROLLS_MISCAST = 70,
+        SCROLLS_RESCRIBED = 71,
+
+        WANDS_ZAPPED = 72,
+        WANDS_MISCAST = 73,
+        WANDS_RECHARGED = 74,
+
+        MELEE_ATTACKS_HIT = 75,
+        MELEE_ATTACKS_CRIT = 76,
+        MELEE_ATTACKS_MISSED = 77,
+        MELEE_ATTACKS_FAILED = 78,
+        MELEE_ATTACKS_BLOCKED = 79,
+        MELEE_ATTACKS_DODGED = 80,
+        MELEE_ATTACKS_PARRIED = 81,
+
+        RANGED_ATTACKS_HIT = 82,
+        RANGED_ATTACKS_CRIT = 83,
+        RANGED_ATTACKS_MISSED = 84,
+        RANGED_ATTACKS_FAILED = 85,
+        RANGED_ATTACKS_EVADED = 86,
+
+        THROWN_ATTACKS_HIT = 87,
+        THROWN_ATTACKS_CRIT = 88,
+        THROWN_ATTACKS_MISSED = 89,
+        THROWN_ATTACKS_FAILED = 90,
+        THROWN_ATTACKS_EVADED = 91,
+
+        CAST_SPELLS_HIT = 92,
+        CAST_SPELLS_CRIT = 93,
+        CAST_SPELLS_MISSED = 94,
+        CAST_SPELLS_FAILED = 95,
+        CAST_SPELLS_EVADED = 96,
+
+        PHYSICAL_DAMAGE_CAUSED = 97,
+        FIRE_DAMAGE_CAUSED = 98,
+        FROST_DAMAGE_CAUSED = 99,
+        SHOCK_DAMAGE_CAUSED = 100,
+        POISON_DAMAGE_CAUSED = 101,
+        DISEASE_DAMAGE_CAUSED = 102,
+        MAGICAL_DAMAGE_CAUSED = 103,
+
+        PHYSICAL_DAMAGE_TAKEN = 104,
+        FIRE_DAMAGE_TAKEN = 105,
+        FROST_DAMAGE_TAKEN = 106,
+        SHOCK_DAMAGE_TAKEN = 107,
+        POISON_DAMAGE_TAKEN = 108,
+        DISEASE_DAMAGE_TAKEN = 109,
+        MAGICAL_DAMAGE_TAKEN = 110,
+
+        STRENGTH_DAMAGE_TAKEN = 111,
+        AGILITY_DAMAGE_TAKEN = 112,
+        STAMINA_DAMAGE_TAKEN = 113,
+        CHARISMA_DAMAGE_TAKEN = 114,
+
+        STRENGTH_BONUS_GAINED = 115,
+        AGILITY_BONUS_GAINED = 116,
+        STAMINA_BONUS_GAINED = 117,
+        CHARISMA_BONUS_GAINED = 118,
+
+        TRAPS_FOUND = 119,
+
+        /// <summary>
+        /// Trap families each have found, disarmed and triggered counters; only bear and magic
+        /// traps also count placements.
+        /// </summary>
+        BEAR_TRAPS_FOUND = 120,
+        BEAR_TRAPS_DISARMED = 121,
+        BEAR_TRAPS_TRIGGERED = 122,
+        BEAR_TRAPS_PLACED = 123,
+
+        SPIKE_TRAPS_FOUND = 124,
+        SPIKE_TRAPS_DISARMED = 125,
+        SPIKE_TRAPS_TRIGGERED = 126,
+
+        SPIDER_WEBS_FOUND = 127,
+        SPIDER_WEBS_DISARMED = 128,
+        SPIDER_WEBS_TRIGGERED = 129,
+
+        SPIKED_PITS_FOUND = 130,
+        SPIKED_PITS_DISARMED = 131,
+        SPIKED_PITS_TRIGGERED = 132,
+
+        WATER_PITS_FOUND = 133,
+        WATER_PITS_DISARMED = 134,
+        WATER_PITS_TRIGGERED = 135,
+
+        MAGIC_TRAPS_FOUND = 136,
+        MAGIC_TRAPS_DISARMED = 137,
+        MAGIC_TRAPS_TRIGGERED = 138,
+        MAGIC_TRAPS_PLACED = 139,
+
+        CRUSH_TRIGGERS_FOUND = 140,
+        CRUSH_TRIGGERS_DISARMED = 141,
+        CRUSH_TRIGGERS_TRIGGERED = 142,
+
+        GATE_TRIGGERS_FOUND = 143,
+        GATE_TRIGGERS_DISARMED = 144,
+        GATE_TRIGGERS_TRIGGERED = 145,
+
+        ALARM_TRIGGERS_FOUND = 146,
+        ALARM_TRIGGERS_DISARMED = 147,
+        ALARM_TRIGGERS_TRIGGERED = 148,
+
+        TRAINING_DUMMIES_USED = 149,
+        ARCHERY_TARGETS_USED = 150,
+        MAGICAL_ALTARS_USED = 151,
+        DARK_WELLS_USED = 152,
+        CAMP_FIRES_USED = 153,
+        SPIRIT_TOTEMS_USED = 154,
+
+        BOULDERS_PUSHED = 155,
+        BOULDERS_MOVED = 156,
+        BOULDERS_DODGED = 157,
+
+        MUSHROOMS_SPAWNED = 158,
+        MUSHROOMS_HARVESTED = 159,
+        MUSHROOMS_INHALED = 160,
+
+        TREEMEN_SPAWNED = 161,
+
+        BARRELS_BROKEN = 162,
+        BARRELS_LOOTED = 163,
+        CASKS_BROKEN = 164,
+        CASKS_LOOTED = 165,
+        CRATES_BROKEN = 166,
+        CRATES_LOOTED = 167,
+        CHESTS_BROKEN = 168,
+        CHESTS_LOOTED = 169,
+        BOOKCASES_BROKEN = 170,
+        BOOKCASES_LOOTED = 171,
+        CUPBOARDS_BROKEN = 172,
+        CUPBOARDS_LOOTED = 173,
+        TABLES_BROKEN = 174,
+        TABLES_LOOTED = 175,
+
+        DOORS_OPENED = 176,
+        DOORS_CLOSED = 177,
+        DOORS_KICKED = 178,
+        DOORS_BROKEN = 179,
+
+        LOCKS_PICKED = 180,
+        LOCKS_OPENED = 181,
+        TRAPS_SPRUNG = 182,
+
+        TORCHES_LIT = 183,
+        TORCHES_DOUSED = 184,
+
+        SIGNS_READ = 185,
+        SIGNS_BROKEN = 186,
+
+        LEVERS_TURNED = 187,
+        LEVERS_BROKEN = 188,
+
+        GRAVES_VISITED = 189,
+        GRAVES_DEFILED = 190,
+
+        GATES_OPENED = 191,
+        GATES_CLOSED = 192,
+        GATES_DODGED = 193,
+
+        STAIRS_ASCENDED = 194,
+        STAIRS_DESCENDED = 195,
+        STAIRS_SEALED = 196,
+
+        LEVELS_CLEARED = 197,
+        DUNGEONS_ENTERED = 198,
+        DUNGEONS_EXITED = 199,
+        DUNGEONS_CLEARED = 200,
+        DUNGEONS_RESET = 201,
+
+        FEASTED_AND_RESTED = 202,
+
+        TITHRIL_STORED = 203,
+        BEARSKIN_STORED = 204,
+        FLEXWEAVE_STORED = 205,
+        HARDWOOD_STORED = 206,
+        SCRAP_STORED = 207,
+        SOULS_STORED = 208,
+        GOLD_STORED = 209,
+        ITEMS_DONATED = 210,
+
+        /// <summary>
+        /// One crafted counter per crafting recipe, in a fixed order.
+        /// </summary>
+        DAGGERS_CRAFTED = 211,
+        TALONS_CRAFTED = 212,
+        SWORDS_CRAFTED = 213,
+        CLAWS_CRAFTED = 214,
+        AXES_CRAFTED = 215,
+        FLAILS_CRAFTED = 216,
+        MACES_CRAFTED = 217,
+        HAMMERS_CRAFTED = 218,
+        FINE_STAFFS_CRAFTED = 219,
+        WIZARD_STAFFS_CRAFTED = 220,
+        MANGLERS_CRAFTED = 221,
+        CHOPPERS_CRAFTED = 222,
+        CRUSHERS_CRAFTED = 223,
+        DIGGERS_CRAFTED = 224,
+        SPEARS_CRAFTED = 225,
+        HATCHETS_CRAFTED = 226,
+        THROWING_KNIFES_CRAFTED = 227,
+        THROWING_STARS_CRAFTED = 228,
+        BOWS_CRAFTED = 229,
+        RECURVES_CRAFTED = 230,
+        CROSSBOWS_CRAFTED = 231,
+        REPEATERS_CRAFTED = 232,
+        BUCKLERS_CRAFTED = 233,
+        TARGETS_CRAFTED = 234,
+        SHIELDS_CRAFTED = 235,
+        BARRIERS_CRAFTED = 236,
+        PADDED_CAPS_CRAFTED = 237,
+        LEATHER_CAPS_CRAFTED = 238,
+        STUDDED_CAPS_CRAFTED = 239,
+        PLATE_CAPS_CRAFTED = 240,
+        LEATHER_HELMS_CRAFTED = 241,
+        STUDDED_HELMS_CRAFTED = 242,
+        CHAIN_HELMS_CRAFTED = 243,
+        PLATE_HELMS_CRAFTED = 244,
+        PADDED_ARMOURS_CRAFTED = 245,
+        LEATHER_ARMOURS_CRAFTED = 246,
+        STUDDED_ARMOURS_CRAFTED = 247,
+        CHAIN_ARMOURS_CRAFTED = 248,
+        PLATE_ARMOURS_CRAFTED = 249,
+        PADDED_SPAULDERS_CRAFTED = 250,
+        LEATHER_SPAULDERS_CRAFTED = 251,
+        STUDDED_SPAULDERS_CRAFTED = 252,
+        CHAIN_SPAULDERS_CRAFTED = 253,
+        PLATE_SPAULDERS_CRAFTED = 254,
+        PADDED_VAMBRACES_CRAFTED = 255,
+        LEATHER_VAMBRACES_CRAFTED = 256,
+        STUDDED_VAMBRACES_CRAFTED = 257,
+        CHAIN_VAMBRACES_CRAFTED = 258,
+        PLATE_VAMBRACES_CRAFTED = 259,
+        PADDED_GLOVES_CRAFTED = 260,
+        LEATHER_GLOVES_CRAFTED = 261,
+        STUDDED_GLOVES_CRAFTED = 262,
+        CHAIN_GLOVES_CRAFTED = 263,
+        PLATE_GAUNTLETS_CRAFTED = 264,
+        PADDED_BOOTS_CRAFTED = 265,
+        LEATHER_BOOTS_CRAFTED = 266,
+        STUDDED_BOOTS_CRAFTED = 267,
+        CHAIN_BOOTS_CRAFTED = 268,
+        PLATE_SABATONS_CRAFTED = 269,
+
+        REFLEX_SAVES = 270,
+        GOLD_SPENT = 271,
+        GRAVES_CREATED = 272,
+        TIMES_DIED = 273,
+
+        SPIRIT_GUIDES = 274,
+        BESTIAL_REGEN = 275,
+        MONSTERS_EATEN = 276,
+        LAVA_BATHS_TAKEN = 277,
+        TENTACLES_HUGGED = 278,
+        UNTOUCHABLE_KILLS = 279,
+        VAMPIRE_DRAINS = 280,
+
+        TRUMP_GOALS = 281,
+
+        MUNCHKIN_BEARS = 282,
+        MUNCHKIN_DRAKES = 283,
+        MUNCHKIN_FLOATERS = 284,
+        MUNCHKIN_GLUTOPODS = 285,
+        MUNCHKIN_INFERNALS = 286,
+        MUNCHKIN_MAMALOBS = 287,
+
+        SAINTS_SPAWNED = 288,
+        SAINTS_KILLED = 289,
+        TROLLS_SPAWNED = 290,
+        TROLLS_KILLED = 291,
+
+        KILLS_REMAINING = 292,
+        LURKERS_KILLED  = 293,
+
+        LUCKY_SPIDERS = 294,
+
+        /// <summary>
+        /// STATISTICS is the number of values (0 to 294), fit for sizing an array; it must stay
+        /// last and be raised when entries are added.
+        /// </summary>
+        STATISTICS = 295
+    }
+}

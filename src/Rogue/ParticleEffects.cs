@@ -1,17 +1,9 @@
 using UnityEngine.Assertions;
 
-using static SoundDefines;
+using static Rogue.SoundDefines;
 
 using Rogue;
-using Rogue.Logic.Combat;
-using Rogue.Logic.Artifacts;
-using Rogue.Logic.Monsters;
-using Rogue.Logic.Entities;
-using Rogue.Logic.Inventorys;
-using Rogue.Logic.Html;
 using Rogue.Logic.Dungeons;
-using Rogue.Logic.Backup;
-using Rogue.Logic.Server;
 
 using Coord = Rogue.Logic.Dungeons.Location;
 using Component = UnityEngine.Component;

@@ -11,9 +11,6 @@ using Rogue.Gfx.Windows;
 using Rogue.Logic;
 using Rogue.Logic.Creatures;
 using Rogue.Logic.Dungeons;
-using Rogue.Logic.Dungeons.Encounters;
-using Rogue.Logic.Dungeons.Quests;
-using Rogue.Logic.Dungeons.Traps;
 using Rogue.Logic.Items;
 using Rogue.Logic.Knowledge;
 

@@ -14,7 +14,7 @@ namespace Rogue.Logic
 	/// Creature death handling; game-wide state is reached through Singletons (area, player, combat
 	/// log, game screen).
 	/// </summary>
-	public static class Actions
+	public static partial class Actions
 	{
 		// Kill this creature
 		public static void die(Creature creature)

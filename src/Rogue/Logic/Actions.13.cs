@@ -1,14 +1,8 @@
 using System.Linq;
-using Rogue.Logic.Actions;
 using Rogue.Logic.Creatures;
-using Rogue.Logic.Creatures.Player;
+using static Rogue.Logic.Creatures.Player;
 using Rogue.Logic.Dungeons;
-using Rogue.Logic.Factories;
 using Rogue.Logic.Items;
-using Rogue.Logic.Items.Usables;
-using Rogue.Map.Locators;
-using Rogue.Misc;
-using Rogue.Utility;
 using UnityEngine;
 
 namespace Rogue.Logic

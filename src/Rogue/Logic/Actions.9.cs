@@ -4,7 +4,6 @@ using Rogue.Logic.Creatures;
 using Rogue.Logic.Dungeons;
 using Rogue.Logic.Items;
 using Rogue.Logic.Knowledge;
-using Rogue.Logic.Artifacts;
 using Rogue.Gfx.Windows;
 
 namespace Rogue.Logic {

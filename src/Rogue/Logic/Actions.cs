@@ -2,13 +2,12 @@ using System;
 using Rogue.Logic;
 using Rogue.Logic.Creatures;
 using Rogue.Logic.Dungeons;
-using Rogue.Logic.Effects;
 using Rogue.Logic.Items;
 using Rogue.Logic.Knowledge;
 
 namespace Rogue.Logic
 {
-	public static class Actions
+	public static partial class Actions
 	{
         public const int MAX_ATTACK_RADIUS	= 2;
         public const int MAX_SHOOT_RADIUS	= 8;

@@ -1,11 +1,7 @@
 using System;
 using Jaldalin.XML;
-using Rogue.Logic.Actions.Movements;
-using Rogue.Logic.Actions.Miscellaneous;
 using Rogue.Logic.Items;
 using Rogue.Logic.Knowledge;
-using Rogue.Logic.Randomness;
-using StrCat = Rogue.Localization.StringCategory;
 using Rogue.Logic;
 
 namespace Rogue.Logic.Creatures {

@@ -5,7 +5,6 @@ using Jaldalin.XML;
 
 using Rogue.Logic.Items;
 using Rogue.Logic.Knowledge;
-using Rogue.Logic.World;
 
 namespace Rogue.Logic.Creatures
 {

@@ -1,9 +1,7 @@
 using Jaldalin.Utils;
 using Jaldalin.XML;
-using Rogue.Logic.Animations;
 using Rogue.Logic.Dungeons;
 using Rogue.Logic.Items;
-using Rogue.Logic.Quests;
 
 namespace Rogue.Logic.Creatures
 {

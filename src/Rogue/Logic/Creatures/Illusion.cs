@@ -1,11 +1,8 @@
 using System;
 using Jaldalin.Utils;
 using Jaldalin.XML;
-using Rogue.Logic.Animations;
 using Rogue.Logic.Items;
-using Rogue.Logic.Items.Weapons;
 using Rogue.Logic.Knowledge;
-using Rogue.Logic.Player;
 
 namespace Rogue.Logic.Creatures
 {

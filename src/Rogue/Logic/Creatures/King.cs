@@ -1,13 +1,8 @@
 using Jaldalin.Utils;
 using Jaldalin.XML;
-using Rogue.Logic.Animations;
-using Rogue.Logic.Creatures.Personality;
 using Rogue.Logic.Dungeons;
 using Rogue.Logic.Items;
-using Rogue.Logic.Items.Weapons;
 using Rogue.Logic.Knowledge;
-using Rogue.Logic.Player;
-using Rogue.Logic.Quests;
 
 namespace Rogue.Logic.Creatures
 {

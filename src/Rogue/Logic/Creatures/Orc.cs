@@ -1,15 +1,9 @@
 using Rogue.Logic;
 using System;
-using Jaldalin.Graphics;
-using Jaldalin.Input;
 using Jaldalin.Utils;
 using Jaldalin.XML;
-using Rogue.Logic.Enums;
-using Rogue.Logic.Generators;
 using Rogue.Logic.Items;
 using Rogue.Logic.Knowledge;
-using Rogue.Logic.Maps.Terrains;
-using Rogue.Logic.Signalization;
 using Debug = UnityEngine.Debug;
 
 namespace Rogue.Logic.Creatures{

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Jaldalin.Utils;
-using Jaldalin.Utils.Paths;
 using Jaldalin.XML;
 using Rogue.Logic.Dungeons;
 using Rogue.Logic.Items;

@@ -8,8 +8,6 @@ using Jaldalin.Utils;
 
 using Rogue.Logic.Knowledge;
 using Rogue.Logic.Items;
-using Rogue.Logic.Stores;
-using Rogue.Logic.Tiles;
 
 namespace Rogue.Logic.Creatures
 {

@@ -1,6 +1,5 @@
 using System;
 using Jaldalin.Utils;
-using Jaldalin.DirectX;
 using Jaldalin.XML;
 using Rogue.Logic.Creatures;
 

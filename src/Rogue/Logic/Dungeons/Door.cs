@@ -2,9 +2,7 @@ using System;
 using Jaldalin.XML;
 using Jaldalin.Utils;
 using Rogue.Logic.Creatures;
-using Jaldalin.DirectX;
 using Rogue.Logic.Items;
-using Rogue.Logic.Effects;
 
 namespace Rogue.Logic.Dungeons
 {

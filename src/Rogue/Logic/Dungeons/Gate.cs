@@ -2,7 +2,6 @@ using System;
 using Jaldalin.XML;
 using Jaldalin.Utils;
 using Rogue.Logic.Creatures;
-using Jaldalin.DirectX;
 
 namespace Rogue.Logic.Dungeons
 {

@@ -5,8 +5,6 @@ using Rogue.Logic.Items;
 using Jaldalin;
 using Jaldalin.Utils;
 using Jaldalin.XML;
-using Jaldalin.Math;
-using Jaldalin.Graphics;
 
 namespace Rogue.Logic.Dungeons
 {

@@ -1,13 +1,12 @@
 using System;
 
 using Jaldalin.XML;
-using Jaldalin.MATH;
 
 using Rogue.Logic.Knowledge;
 
 namespace Rogue.Logic.Items
 {
-    public class Addon : Item, Logic.Enchantable
+    public class Addon : Item, Enchantable
     {
         /// <summary>
         /// Slot flags live in the item's property word, at bits 48 to 51. For example, BOOTS is 1L

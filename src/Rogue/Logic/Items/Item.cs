@@ -3,7 +3,6 @@ using Jaldalin.XML;
 using Jaldalin.Utils;
 using Rogue.Logic.Dungeons;
 using Rogue.Logic.Knowledge;
-using Rogue.Logic.Exceptions;
 
 namespace Rogue.Logic.Items
 {

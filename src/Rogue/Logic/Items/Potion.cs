@@ -1,6 +1,5 @@
 using Jaldalin.Utils;
 using Jaldalin.XML;
-using MB.Utils;
 
 using Rogue.Logic.Creatures;
 using Rogue.Logic.Knowledge;

@@ -1,5 +1,4 @@
 using System;
-using Jaldalin.Math;
 using Jaldalin.XML;
 using Rogue.Logic.Knowledge;
 

@@ -3,10 +3,10 @@ using Jaldalin.XML;
 
 using Rogue.Logic.Creatures;
 using Rogue.Logic.Knowledge;
-using static Rogue.Logic.AudioVisuals.SoundDefines;
-using static Rogue.Logic.AudioVisuals.ParticleEffects;
-using static Rogue.Logic.Heritages.Achievements;
-using static Rogue.Logic.Heritages.Heritage;
+using static Rogue.SoundDefines;
+using static Rogue.ParticleEffects;
+using static Rogue.Achievements;
+using static Rogue.Heritage;
 
 namespace Rogue.Logic.Items
 {

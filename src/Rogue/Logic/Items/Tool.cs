@@ -1,7 +1,6 @@
 using Jaldalin.Utils;
 using Jaldalin.XML;
-using static Rogue.Logic.Heritages.Heritage;
-using static Rogue.Logic.Knowledge.Introduction;
+using static Rogue.Heritage;
 
 namespace Rogue.Logic.Items
 {

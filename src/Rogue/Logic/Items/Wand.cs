@@ -2,7 +2,7 @@ using Jaldalin.Utils;
 using Jaldalin.XML;
 
 using Rogue.Logic.Knowledge;
-using static Rogue.Logic.AudioVisuals.ParticleEffects;
+using static Rogue.ParticleEffects;
 
 namespace Rogue.Logic.Items
 {

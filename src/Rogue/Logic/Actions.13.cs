@@ -33,16 +33,16 @@ namespace Rogue.Logic
 						// the same pronoun argument.
 						if (Singletons.king.isFemale() == true)
 						{
-							Singletons.combatLog.println("[#FF]" + Localization.getString(Localization.StrCat.Encounters, "Master Gifin-Gif yells: Find the intruder and bring %s head to the Queen!", new object[]
+							Singletons.combatLog.println("[#FF]" + Localization.getString(StrCat.Encounters, "Master Gifin-Gif yells: Find the intruder and bring %s head to the Queen!", new object[]
 							{
-								Localization.getPronounString(Localization.Pronoun.his)
+								Localization.getPronounString(Pronoun.his)
 							}), false);
 						}
 						else
 						{
-							Singletons.combatLog.println("[#FF]" + Localization.getString(Localization.StrCat.Encounters, "Master Gifin-Gif yells: Find the intruder and bring %s head to the King!", new object[]
+							Singletons.combatLog.println("[#FF]" + Localization.getString(StrCat.Encounters, "Master Gifin-Gif yells: Find the intruder and bring %s head to the King!", new object[]
 							{
-								Localization.getPronounString(Localization.Pronoun.his)
+								Localization.getPronounString(Pronoun.his)
 							}), false);
 						}
 						for (int i = 0; i < 4; i++)
@@ -80,11 +80,11 @@ namespace Rogue.Logic
 						Singletons.player.setCompleted(GameEvent.PRINCE_SPAWNED, true);
 						if (Singletons.king.isFemale() == true)
 						{
-							Singletons.combatLog.println("[#FF]" + Localization.getString(Localization.StrCat.Encounters, "Prince Altren yells: Don't worry mother, I will take care of this."), false);
+							Singletons.combatLog.println("[#FF]" + Localization.getString(StrCat.Encounters, "Prince Altren yells: Don't worry mother, I will take care of this."), false);
 						}
 						else
 						{
-							Singletons.combatLog.println("[#FF]" + Localization.getString(Localization.StrCat.Encounters, "Prince Altren yells: Don't worry father, I will take care of this."), false);
+							Singletons.combatLog.println("[#FF]" + Localization.getString(StrCat.Encounters, "Prince Altren yells: Don't worry father, I will take care of this."), false);
 						}
 						for (int j = 0; j < 4; j++)
 						{

@@ -619,7 +619,7 @@ namespace Rogue.Logic
 								// Closed body armour halves this, and the floor of 1 keeps a
 								// halved roll of 1 from becoming 0.
 								int duration = Dice.roll("2D3");
-								Item armour = dst.getEquippedItem(Equipment.TORSO);
+								Item armour = dst.getEquippedItem(Equipment.ARMOUR);
 
 								if (armour != null && armour is Armour) {
 									if (((Armour) armour).isClosed()) {
@@ -658,7 +658,7 @@ namespace Rogue.Logic
 						if (dst.getHealth() > 0) {
 							if (!dst.isImmuneToStun()) {
 								int duration = Dice.roll("D3");
-								Item armour = dst.getEquippedItem(Equipment.TORSO);
+								Item armour = dst.getEquippedItem(Equipment.ARMOUR);
 
 								if (armour != null && armour is Armour) {
 									if (((Armour) armour).isClosed()) {

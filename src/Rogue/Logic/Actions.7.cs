@@ -134,7 +134,7 @@ namespace Rogue.Logic
                         }
                     }
                     ((Weapon)weapon).setSlowed(false);
-                    creature.processCreatureEvent(new CreatureEvent(18, creature));
+                    creature.processCreatureEvent(new CreatureEvent(18, creature, 0L));
                     return ActionState.FinishAction;
                 }
                 Tile tile = Singletons.area.getTile(creature.getX(), creature.getY());

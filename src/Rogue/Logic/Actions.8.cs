@@ -33,7 +33,7 @@ namespace Rogue.Logic
 							{
 								Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "%s picks up and equips %s.", new object[2] { creature.getLocalizedName(), item.getPrefixedName(false) }), false);
 							}
-							creature.processCreatureEvent(new CreatureEvent(CreatureEventType.CHANGE_EQUIPMENT, creature, 0L));
+							creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0L));
 							Singletons.areaAnim.repaint();
 							return true;
 						}
@@ -59,7 +59,7 @@ namespace Rogue.Logic
 							}
 							stackable2.setItemCount(stackable2.getItemCount() + stackable.getItemCount());
 							stackable.setItemCount(0);
-							creature.processCreatureEvent(new CreatureEvent(CreatureEventType.CHANGE_EQUIPMENT, creature, 0L));
+							creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0L));
 							if (source != null)
 							{
 								Tile visibleTile = Singletons.area.getVisibleTile(source.x, source.y);
@@ -103,7 +103,7 @@ namespace Rogue.Logic
 								// looted item itself is not removed from the area because part of
 								// it remains.
 								stackable2.setItemCount(stackable2.getStackSize());
-								creature.processCreatureEvent(new CreatureEvent(CreatureEventType.CHANGE_EQUIPMENT, creature, 0L));
+								creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0L));
 							}
 						}
 					}
@@ -425,7 +425,7 @@ namespace Rogue.Logic
 							stackable.setItemCount(num3);
 							stackable2.setItemCount(stackable2.getStackSize());
 						}
-						creature.processCreatureEvent(new CreatureEvent(CreatureEventType.CHANGE_EQUIPMENT, creature, 0L));
+						creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0L));
 						return true;
 					}
 				}

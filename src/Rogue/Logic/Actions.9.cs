@@ -436,7 +436,7 @@ namespace Rogue.Logic {
                 if (creature == Singletons.player) {
                     // A worn-item event is raised after the shift, so listeners that depend on
                     // worn items re-evaluate for the new form.
-                    Singletons.player.processCreatureEvent (new CreatureEvent (CreatureEvent.WORN_ITEM, Singletons.player));
+                    Singletons.player.processCreatureEvent (new CreatureEvent (CreatureEvent.EQUIPMENT_CHANGED, Singletons.player, 0L));
                 }
             }
         }

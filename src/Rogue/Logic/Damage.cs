@@ -519,7 +519,7 @@ namespace Rogue.Logic
 							if ((Dice.roll("2D6") + diseaseDamage) >= 10 || dst.isVulnerableToDisease())
 							{
 								dst.getEffects().addDiseaseEffect(
-									Effects.DISEASE,
+									Effects.DUNGEON_FEVER,
 									Dice.roll(diseaseDamage + "D6") * 10,
 									Dice.roll("D2") - 1,
 									casterID);
@@ -538,7 +538,7 @@ namespace Rogue.Logic
 								Int32 durationBonus = Dice.roll(poisonDamage + "D6") * 10;
 								Int32 potency   = Dice.roll("D3") - 1;
 								dst.getEffects().addPoisonEffect(
-									Effects.POISON_JOLT,
+									Effects.DEADLY_POISON,
 									durationBonus,
 									potency,
 									casterID);
@@ -547,7 +547,7 @@ namespace Rogue.Logic
 								if (effect >= 11)
 								{
 									dst.getEffects().addPoisonEffect(
-										Effects.POISON_WEAK,
+										Effects.BLINDING_POISON,
 										durationBonus,
 										potency,
 										casterID);
@@ -555,7 +555,7 @@ namespace Rogue.Logic
 								else if (effect == 10)
 								{
 									dst.getEffects().addPoisonEffect(
-										Effects.POISON_CONFUSION,
+										Effects.SLOWING_POISON,
 										durationBonus,
 										potency,
 										casterID);
@@ -563,7 +563,7 @@ namespace Rogue.Logic
 								else if (effect == 9)
 								{
 									dst.getEffects().addPoisonEffect(
-										Effects.POISON_NAUSEA,
+										Effects.SILENCING_POISON,
 										durationBonus,
 										potency,
 										casterID);
@@ -571,7 +571,7 @@ namespace Rogue.Logic
 								else if (effect == 5)
 								{
 									dst.getEffects().addPoisonEffect(
-										Effects.POISON_PALSY,
+										Effects.DEAFENING_POISON,
 										durationBonus,
 										potency,
 										casterID);
@@ -579,7 +579,7 @@ namespace Rogue.Logic
 								else if (effect == 4)
 								{
 									dst.getEffects().addPoisonEffect(
-										Effects.POISON_EXHAUSTION,
+										Effects.CONFUSING_POISON,
 										durationBonus,
 										potency,
 										casterID);
@@ -587,7 +587,7 @@ namespace Rogue.Logic
 								else if (effect <= 3)
 								{
 									dst.getEffects().addPoisonEffect(
-										Effects.POISON_FEAR,
+										Effects.PARALYTIC_POISON,
 										durationBonus,
 										potency,
 										casterID);
@@ -600,7 +600,7 @@ namespace Rogue.Logic
 							if ((Dice.roll("2D6") + fireDamage) >= 10 || dst.isVulnerableToFire())
 							{
 								dst.getEffects().addStatusEffect(
-									Effects.BURNING,
+									Effects.ON_FIRE,
 									Dice.roll("D6"),
 									fireDamage,
 									casterID);
@@ -612,7 +612,7 @@ namespace Rogue.Logic
 							if ((Dice.roll("2D6") + frostDamage) >= 10 || dst.isVulnerableToFrost())
 							{
 								dst.getEffects().addStatusEffect(
-									Effects.FROZEN,
+									Effects.CHILLED,
 									Dice.roll("D6"),
 									frostDamage,
 									casterID);
@@ -732,7 +732,7 @@ namespace Rogue.Logic
 										if (combinedDamage == 0)
 											combinedDamage = 1;
 
-										Item armour = dst.getEquippedItem(Equipment.BODY);
+										Item armour = dst.getEquippedItem(Equipment.ARMOUR);
 										if (armour != null && armour is Armour && ((Armour)armour).isClosed())
 											effectBonus = (Int32)(effectBonus / 2);
 
@@ -762,7 +762,7 @@ namespace Rogue.Logic
 										// 5. At 30 damage the potency is 0.
 										Int32 durationBonus = Dice.roll(((Int32)(combinedDamage / 10) + 1) + "D6");
 										dst.getEffects().addStatusEffect(
-											Effects.BLEEDING,
+											Effects.WOUNDED,
 											durationBonus,
 											(Int32)(combinedDamage / 5) % 6,
 											src.getID());
@@ -780,7 +780,7 @@ namespace Rogue.Logic
 								// Each on-hit enchant triggers independently on a D6 roll of 5 or
 								// more, and lasts D6.
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToBlind())
-									dst.getEffects().addStatusEffect(Effects.BLIND, Dice.roll("D6"), 0, src.getID());
+									dst.getEffects().addStatusEffect(Effects.BLINDED, Dice.roll("D6"), 0, src.getID());
 							}
 
 							if ((enchant & Enchants.CHARM) > 0)
@@ -804,13 +804,13 @@ namespace Rogue.Logic
 							if ((enchant & Enchants.POLYMORPH) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToPolymorph())
-									dst.getEffects().addStatusEffect(Effects.DEFORMITY, Dice.roll("D6"), 0, src.getID());
+									dst.getEffects().addStatusEffect(Effects.POLYMORPHED, Dice.roll("D6"), 0, src.getID());
 							}
 
 							if ((enchant & Enchants.PARALYZE) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToParalysis())
-									dst.getEffects().addStatusEffect(Effects.PARALYZED, Dice.roll("D6"), 0, src.getID());
+									dst.getEffects().addStatusEffect(Effects.PARALYSED, Dice.roll("D6"), 0, src.getID());
 							}
 
 							if ((enchant & Enchants.SILENCE) > 0)
@@ -835,7 +835,7 @@ namespace Rogue.Logic
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToCurse())
 									dst.getEffects().addCurseEffect(
-										Effects.WEAKNESS,
+										Effects.CURSE_OF_SLOTH,
 										Dice.roll("2D6") * 10, Dice.roll("D3") - 1,
 										src.getID());
 							}
@@ -851,7 +851,7 @@ namespace Rogue.Logic
 							if ((enchant & Enchants.TERROR) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToFear())
-									dst.getEffects().addStatusEffect(Effects.SCARED, Dice.roll("D6"), 0, src.getID());
+									dst.getEffects().addStatusEffect(Effects.AFRAID, Dice.roll("D6"), 0, src.getID());
 							}
 						}
 					}
@@ -877,7 +877,7 @@ namespace Rogue.Logic
 								Singletons.combatLog.println(Effects.getRemoveString(dst, Effects.INVISIBLE), false);
 						}
 
-						effect = dstEffects.findEffect(Effects.RESISTANCE);
+						effect = dstEffects.findEffect(Effects.MAGE_ARMOUR);
 						if (effect != null)
 							dstEffects.adjustDuration(effect, -Dice.roll(combinedDamage + "D6"));
 
@@ -885,7 +885,7 @@ namespace Rogue.Logic
 						if (weapon != null)
 						{
 							Int64 poison = weapon.getPoison();
-							if ((poison & Poisons.MASK) > 0)
+							if ((poison & Poisons.EFFECT_MASK) > 0)
 							{
 								Int32 potency   = Poisons.getPotency(poison);
 								// Duration is D6 times 10, plus (potency - 1) D6 times 10 above
@@ -896,38 +896,38 @@ namespace Rogue.Logic
 
 								if (!dst.isImmuneToPoison())
 								{
-									if ((poison & Poisons.INTELLIGENCE) > 0)
-										dst.getEffects().addPoisonEffect(Effects.POISON_WEAK, duration, potency, src.getID());
+									if ((poison & Poisons.BLINDING_POISON) > 0)
+										dst.getEffects().addPoisonEffect(Effects.BLINDING_POISON, duration, potency, src.getID());
 
-									if ((poison & Poisons.WILLPOWER) > 0)
-										dst.getEffects().addPoisonEffect(Effects.POISON_POINTLESS, duration, potency, src.getID());
+									if ((poison & Poisons.CHARMING_POISON) > 0)
+										dst.getEffects().addPoisonEffect(Effects.CHARMING_POISON, duration, potency, src.getID());
 
-									if ((poison & Poisons.STRENGTH) > 0)
-										dst.getEffects().addPoisonEffect(Effects.POISON_EXHAUSTION, duration, potency, src.getID());
+									if ((poison & Poisons.CONFUSING_POISON) > 0)
+										dst.getEffects().addPoisonEffect(Effects.CONFUSING_POISON, duration, potency, src.getID());
 
-									if ((poison & Poisons.AGILITY) > 0)
-										dst.getEffects().addPoisonEffect(Effects.POISON_JOLT, duration, potency, src.getID());
+									if ((poison & Poisons.DEADLY_POISON) > 0)
+										dst.getEffects().addPoisonEffect(Effects.DEADLY_POISON, duration, potency, src.getID());
 
-									if ((poison & Poisons.ENDURANCE) > 0)
-										dst.getEffects().addPoisonEffect(Effects.POISON_PALSY, duration, potency, src.getID());
+									if ((poison & Poisons.DEAFENING_POISON) > 0)
+										dst.getEffects().addPoisonEffect(Effects.DEAFENING_POISON, duration, potency, src.getID());
 
-									if ((poison & Poisons.CHARM) > 0)
-										dst.getEffects().addPoisonEffect(Effects.POISON_SICKNESS, duration, potency, src.getID());
+									if ((poison & Poisons.DRAINING_POISON) > 0)
+										dst.getEffects().addPoisonEffect(Effects.DRAINING_POISON, duration, potency, src.getID());
 
-									if ((poison & Poisons.VITALITY) > 0)
-										dst.getEffects().addPoisonEffect(Effects.POISON_FRAGILITY, duration, potency, src.getID());
+									if ((poison & Poisons.LEECHING_POISON) > 0)
+										dst.getEffects().addPoisonEffect(Effects.LEECHING_POISON, duration, potency, src.getID());
 
-									if ((poison & Poisons.FEAR) > 0)
-										dst.getEffects().addPoisonEffect(Effects.POISON_FEAR, duration, potency, src.getID());
+									if ((poison & Poisons.PARALYTIC_POISON) > 0)
+										dst.getEffects().addPoisonEffect(Effects.PARALYTIC_POISON, duration, potency, src.getID());
 
-									if ((poison & Poisons.NAUSEA) > 0)
-										dst.getEffects().addPoisonEffect(Effects.POISON_NAUSEA, duration, potency, src.getID());
+									if ((poison & Poisons.SILENCING_POISON) > 0)
+										dst.getEffects().addPoisonEffect(Effects.SILENCING_POISON, duration, potency, src.getID());
 
 									if ((poison & 512L) > 0)
 										dst.getEffects().addPoisonEffect(33, duration, potency, src.getID());
 
-									if ((poison & Poisons.CONFUSION) > 0)
-										dst.getEffects().addPoisonEffect(Effects.POISON_CONFUSION, duration, potency, src.getID());
+									if ((poison & Poisons.SLOWING_POISON) > 0)
+										dst.getEffects().addPoisonEffect(Effects.SLOWING_POISON, duration, potency, src.getID());
 								}
 
 								if (potency > 0)
@@ -942,7 +942,7 @@ namespace Rogue.Logic
 								{
 									weapon.setPoison(0, 0);
 									src.processCreatureEvent(new CreatureEvent(
-										CreatureEvent.WEAPON_POISON_EXHAUSTED, src));
+										CreatureEvent.EQUIPMENT_CHANGED, src, 0L));
 								}
 							}
 
@@ -1016,7 +1016,7 @@ namespace Rogue.Logic
 								{
 									Int32 durationBonus = Dice.roll(((Int32)(combinedDamage / 10) + 1) + "D6");
 									dst.getEffects().addStatusEffect(
-										Effects.BLEEDING,
+										Effects.WOUNDED,
 										durationBonus,
 										(Int32)(combinedDamage / 5) % 6,
 										src.getID());

@@ -228,7 +228,7 @@ namespace Rogue.Logic.Creatures {
 			cl1.addAttribute("type", "Melee,Small,Beast,Fast");
 			cl1.addAttribute("rolls", "5,6");
 			cl1.addAttribute("killexp", "5");
-			cl1.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE1 + "");
+			cl1.addAttribute("movesnd", (int) Sound.DogMove + "");
 			cl1.addAttribute("texture", "0");
 			cl1.addAttribute("level1", "5,7,6,6,0,0,0,0,0,0");
 			cl1.addAttribute("level2", "5,7,7,6,0,0,0,0,0,0");
@@ -248,7 +248,7 @@ namespace Rogue.Logic.Creatures {
 			cl2.addAttribute("type", "Melee,Small,Beast,Fast,Hostile");
 			cl2.addAttribute("rolls", "3,4,5,6");
 			cl2.addAttribute("killexp", "8");
-			cl2.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE2 + "");
+			cl2.addAttribute("movesnd", (int) Sound.WolfMove + "");
 			cl2.addAttribute("texture", "2");
 			cl2.addAttribute("level1", "6,7,7,6,0,0,0,0,0,0");
 			cl2.addAttribute("level2", "6,7,8,6,0,0,0,0,0,0");
@@ -268,7 +268,7 @@ namespace Rogue.Logic.Creatures {
 			cl3.addAttribute("type", "Melee,Small,Beast,Fast,Winged,Hostile");
 			cl3.addAttribute("rolls", "1,2,3,4,5,6");
 			cl3.addAttribute("killexp", "5");
-			cl3.addAttribute("movesnd", (int) Sound.Creature.BEAST_WING1 + "");
+			cl3.addAttribute("movesnd", (int) Sound.BatMove + "");
 			cl3.addAttribute("texture", "4");
 			cl3.addAttribute("level1", "5,7,6,6,0,0,0,0,0,1");
 			cl3.addAttribute("level2", "5,7,7,6,0,0,0,0,0,1");
@@ -286,7 +286,7 @@ namespace Rogue.Logic.Creatures {
 			// Dread wolf and Spirit wolf have no "rolls" attribute, unlike every other class here.
 			cl4.addAttribute("type", "Melee,Beast,Fast,Hostile");
 			cl4.addAttribute("killexp", "12");
-			cl4.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE2 + "");
+			cl4.addAttribute("movesnd", (int) Sound.WolfMove + "");
 			cl4.addAttribute("texture", "6");
 			cl4.addAttribute("level1", "6,8,8,6,0,0,0,0,0,0");
 			cl4.addAttribute("level2", "6,8,9,6,0,0,0,0,0,0");
@@ -307,7 +307,7 @@ namespace Rogue.Logic.Creatures {
 			cl10.addAttribute("type", "Melee,Small,Beast,Hostile");
 			cl10.addAttribute("rolls", "1,2,3,4,5,6");
 			cl10.addAttribute("killexp", "5");
-			cl10.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE3 + "");
+			cl10.addAttribute("movesnd", (int) Sound.RatMove + "");
 			cl10.addAttribute("texture", "8");
 			cl10.addAttribute("level1", "7,5,6,6,0,0,0,0,1,3");
 			cl10.addAttribute("level2", "7,5,7,6,0,0,0,0,1,3");
@@ -325,7 +325,7 @@ namespace Rogue.Logic.Creatures {
 			cl11.addAttribute("type", "Melee,Small,Beast,Slow");
 			cl11.addAttribute("rolls", "1,2,3,4,5,6");
 			cl11.addAttribute("killexp", "3");
-			cl11.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE4 + "");
+			cl11.addAttribute("movesnd", (int) Sound.SnailMove + "");
 			cl11.addAttribute("texture", "10");
 			cl11.addAttribute("level1", "6,6,7,5,1,1,1,1,1,1");
 			cl11.addAttribute("level2", "6,6,8,5,1,1,1,1,1,1");
@@ -345,7 +345,7 @@ namespace Rogue.Logic.Creatures {
 			cl13.addAttribute("type", "Melee,Small,Beast,Hostile");
 			cl13.addAttribute("rolls", "1,2,3,4,5,6");
 			cl13.addAttribute("killexp", "5");
-			cl13.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE5 + "");
+			cl13.addAttribute("movesnd", (int) Sound.SnakeMove + "");
 			cl13.addAttribute("texture", "12");
 			cl13.addAttribute("level1", "5,7,6,6,0,0,0,0,1,0");
 			cl13.addAttribute("level2", "5,7,7,6,0,0,0,0,1,0");
@@ -363,7 +363,7 @@ namespace Rogue.Logic.Creatures {
 			cl14.addAttribute("type", "Melee,Small,Beast,Strider,Hostile");
 			cl14.addAttribute("rolls", "1,2,3,4,5,6");
 			cl14.addAttribute("killexp", "5");
-			cl14.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE6 + "");
+			cl14.addAttribute("movesnd", (int) Sound.SpiderMove + "");
 			cl14.addAttribute("texture", "14");
 			cl14.addAttribute("level1", "7,5,6,6,0,0,0,0,1,0");
 			cl14.addAttribute("level2", "7,5,7,6,0,0,0,0,1,0");
@@ -384,7 +384,7 @@ namespace Rogue.Logic.Creatures {
 			cl20.addAttribute("type", "Melee,Medium,Beast,Swarm,Winged,Hostile");
 			cl20.addAttribute("rolls", "1,2,3");
 			cl20.addAttribute("killexp", "10");
-			cl20.addAttribute("movesnd", (int) Sound.Creature.BEAST_WING1 + "");
+			cl20.addAttribute("movesnd", (int) Sound.BatMove + "");
 			cl20.addAttribute("texture", "0");
 			cl20.addAttribute("level1", "7,7,8,6,0,0,0,0,0,1");
 			cl20.addAttribute("level2", "7,7,9,6,0,0,0,0,0,1");
@@ -404,7 +404,7 @@ namespace Rogue.Logic.Creatures {
 			cl21.addAttribute("type", "Melee,Medium,Beast,Swarm,Hostile");
 			cl21.addAttribute("rolls", "1,2,3");
 			cl21.addAttribute("killexp", "10");
-			cl21.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE3 + "");
+			cl21.addAttribute("movesnd", (int) Sound.RatMove + "");
 			cl21.addAttribute("texture", "4");
 			cl21.addAttribute("level1", "7,7,8,6,0,0,0,0,1,3");
 			cl21.addAttribute("level2", "7,7,9,6,0,0,0,0,1,3");
@@ -424,7 +424,7 @@ namespace Rogue.Logic.Creatures {
 			cl22.addAttribute("type", "Melee,Medium,Beast,Swarm,Hostile");
 			cl22.addAttribute("rolls", "1,2,3");
 			cl22.addAttribute("killexp", "10");
-			cl22.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE5 + "");
+			cl22.addAttribute("movesnd", (int) Sound.SnakeMove + "");
 			cl22.addAttribute("texture", "8");
 			cl22.addAttribute("level1", "7,7,8,6,0,0,0,0,1,0");
 			cl22.addAttribute("level2", "7,7,9,6,0,0,0,0,1,0");
@@ -444,7 +444,7 @@ namespace Rogue.Logic.Creatures {
 			cl23.addAttribute("type", "Melee,Medium,Beast,Strider,Swarm,Hostile");
 			cl23.addAttribute("rolls", "1,2,3");
 			cl23.addAttribute("killexp", "10");
-			cl23.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE6 + "");
+			cl23.addAttribute("movesnd", (int) Sound.SpiderMove + "");
 			cl23.addAttribute("texture", "12");
 			cl23.addAttribute("level1", "7,7,8,6,0,0,0,0,1,3");
 			cl23.addAttribute("level2", "7,7,9,6,0,0,0,0,1,3");
@@ -465,7 +465,7 @@ namespace Rogue.Logic.Creatures {
 			cl24.addAttribute("type", "Melee,Medium,Beast,Slow,Swarm");
 			cl24.addAttribute("rolls", "1,2,3");
 			cl24.addAttribute("killexp", "6");
-			cl24.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE4 + "");
+			cl24.addAttribute("movesnd", (int) Sound.SnailMove + "");
 			cl24.addAttribute("texture", "16");
 			cl24.addAttribute("level1", "7,7,8,6,1,1,1,1,1,1");
 			cl24.addAttribute("level2", "7,7,9,6,1,1,1,1,1,1");
@@ -484,7 +484,7 @@ namespace Rogue.Logic.Creatures {
 			cl30.addAttribute("name", "Spirit wolf");
 			cl30.addAttribute("type", "Melee,Small,Beast,Fast,Hostile");
 			cl30.addAttribute("killexp", "10");
-			cl30.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE2 + "");
+			cl30.addAttribute("movesnd", (int) Sound.WolfMove + "");
 			cl30.addAttribute("texture", "30");
 			cl30.addAttribute("level1", "6,7,7,6,0,0,0,0,0,0");
 			cl30.addAttribute("level2", "6,7,8,6,0,0,0,0,0,0");
@@ -506,7 +506,7 @@ namespace Rogue.Logic.Creatures {
 				cl40.addAttribute("type", "Melee,Small,Beast,Hostile");
 				cl40.addAttribute("rolls", "1,2,3,4,5,6");
 				cl40.addAttribute("killexp", "5");
-				cl40.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE7 + "");
+				cl40.addAttribute("movesnd", (int) Sound.FireWurmMove + "");
 				cl40.addAttribute("texture", "32");
 				cl40.addAttribute("level1", "5,7,6,6,0,0,0,0,1,0");
 				cl40.addAttribute("level2", "5,7,7,6,0,0,0,0,1,0");
@@ -525,7 +525,7 @@ namespace Rogue.Logic.Creatures {
 				cl41.addAttribute("type", "Melee,Small,Beast,Hostile");
 				cl41.addAttribute("rolls", "1,2,3,4,5,6");
 				cl41.addAttribute("killexp", "5");
-				cl41.addAttribute("movesnd", (int) Sound.Creature.BEAST_MOVE_SLIMY + "");
+				cl41.addAttribute("movesnd", (int) Sound.CaveCrabMove + "");
 				cl41.addAttribute("texture", "36");
 				cl41.addAttribute("level1", "7,5,6,6,3,1,1,1,1,1");
 				cl41.addAttribute("level2", "7,5,7,6,3,1,1,1,1,1");

@@ -401,23 +401,23 @@ namespace Rogue.Logic.Creatures
 					#endregion Poisons
 
 					#region Diseases
-				case Effects.ACHING_MUSCLE_DISEASE:
+				case Effects.ACHING_MUSCLE:
 					handleAchingMuscleDisease ();
 					break;
 
-				case Effects.BLOODY_FLUX_DISEASE:
+				case Effects.BLOODY_FLUX:
 					handleBloodyFluxDisease ();
 					break;
 
-				case Effects.BONE_PLAGUE_DISEASE:
+				case Effects.BONE_PLAGUE:
 					handleBonePlagueDisease ();
 					break;
 
-				case Effects.BURNING_LUNG_DISEASE:
+				case Effects.BURNING_LUNG:
 					handleBurningLungDisease ();
 					break;
 
-				case Effects.RANDOM_DISEASE:
+				case Effects.DUNGEON_FEVER:
 					// Picks a new disease every turn, each of the eight cases with equal chance,
 					// instead of keeping one.
 					switch (RNG.random(8)) {
@@ -455,19 +455,19 @@ namespace Rogue.Logic.Creatures
 					}
 					break;
 
-				case Effects.ITCHING_GROIN_DISEASE:
+				case Effects.ITCHING_GROIN:
 					handleItchingGroinDisease ();
 					break;
 
-				case Effects.PUTRID_BREATH_DISEASE:
+				case Effects.PUTRID_BREATH:
 					handlePutridBreathDisease ();
 					break;
 
-				case Effects.SWOLLEN_JOINT_DISEASE:
+				case Effects.SWOLLEN_JOINT:
 					handleSwollenJointDisease ();
 					break;
 
-				case Effects.ROTTING_FLESH_DISEASE:
+				case Effects.ROTTING_FLESH:
 					handleRottingFleshDisease ();
 					break;
 					#endregion Diseases
@@ -659,7 +659,7 @@ namespace Rogue.Logic.Creatures
 			// the threshold is 1, below the lowest possible 2D6 roll, so it cannot trigger without
 			// a positive modifier.
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier () - 1)
-				creature.getEffects ().addStatusEffect (Effects.ENVY, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.ENVIOUS, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		private void handleCurseOfGluttony ()
@@ -687,14 +687,14 @@ namespace Rogue.Logic.Creatures
 						return;
 					}
 				}
-				creature.getEffects ().addStatusEffect (Effects.GLUTTONY, Dice.roll ("D6"), powerLevel, source,false);
+				creature.getEffects ().addStatusEffect (Effects.GREEDY, Dice.roll ("D6"), powerLevel, source,false);
 			}
 		}
 
 		private void handleCurseOfGreed ()
 		{
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier () - 1)
-				creature.getEffects ().addStatusEffect (Effects.GREED, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.GREEDY, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		private void handleCurseOfHunger ()
@@ -718,13 +718,13 @@ namespace Rogue.Logic.Creatures
 		private void handleCurseOfLust ()
 		{
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier () - 1)
-				creature.getEffects ().addStatusEffect (Effects.LUST, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.LUSTFUL, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		private void handleCurseOfPride ()
 		{
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier () - 1)
-				creature.getEffects ().addStatusEffect (Effects.PRIDE, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.RECKLESS, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		private void handleCurseOfSloth ()
@@ -758,7 +758,7 @@ namespace Rogue.Logic.Creatures
 		private void handleCurseOfWrath ()
 		{
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier () - 1)
-				creature.getEffects ().addStatusEffect (Effects.GLUTTONY, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.FRENZIED, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		#endregion Curses
@@ -769,19 +769,19 @@ namespace Rogue.Logic.Creatures
 			// Poisons use the plain threshold with no -1, so they trigger more often than the
 			// curses at the same power.
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier ())
-				creature.getEffects ().addStatusEffect (Effects.DAZZLE, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.BLINDED, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		private void handleCharmingPoison ()
 		{
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier ())
-				creature.getEffects ().addStatusEffect (Effects.CHARM, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.CHARMED, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		private void handleConfusingPoison ()
 		{
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier ())
-				creature.getEffects ().addStatusEffect (Effects.CONFUSE, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.CONFUSED, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		private void handleDeadlyPoison ()
@@ -815,7 +815,7 @@ namespace Rogue.Logic.Creatures
 		private void handleDeafeningPoison ()
 		{
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier ())
-				creature.getEffects ().addStatusEffect (Effects.DEAFEN, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.DEAFENED, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		private void handleDrainingPoison ()
@@ -859,19 +859,19 @@ namespace Rogue.Logic.Creatures
 		private void handleParalyticPoison ()
 		{
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier ())
-				creature.getEffects ().addStatusEffect (Effects.PARALYZED, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.PARALYSED, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		private void handleSilencingPoison ()
 		{
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier ())
-				creature.getEffects ().addStatusEffect (Effects.SILENCE, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.SILENCED, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		private void handleSleepingPoison ()
 		{
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier ())
-				creature.getEffects ().addStatusEffect (Effects.SLEEP, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.ASLEEP, Dice.roll ("D6"), powerLevel, source, false);
 		}
 
 		private void handleSlowingPoison ()
@@ -891,7 +891,7 @@ namespace Rogue.Logic.Creatures
 
 				// The damage effect is added with duration 0. How long it lasts is decided in
 				// addDamageEffect.
-				creature.getEffects ().addDamageEffect (Effects.DIS_ACHING_MUSCLE, 0, powerLevel, source);
+				creature.getEffects ().addDamageEffect (Effects.STRENGTH_DAMAGE, 0, powerLevel, source);
 			}
 
 			// The two parts roll separately, so in one tick a creature can get neither, either or
@@ -900,7 +900,7 @@ namespace Rogue.Logic.Creatures
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your muscles ache badly."), false);
 
-				creature.getEffects ().addStatusEffect (Effects.SLOW, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.SLOWED, Dice.roll ("D6"), powerLevel, source, false);
 			}
 		}
 
@@ -910,7 +910,7 @@ namespace Rogue.Logic.Creatures
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "You bleed from every orifice."), false);
 
-				creature.getEffects ().addDamageEffect (Effects.DIS_BLOODY_FLUX, 0, powerLevel, source);
+				creature.getEffects ().addDamageEffect (Effects.STAMINA_DAMAGE, 0, powerLevel, source);
 			}
 
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier () && !creature.isImmuneToDisease ()) {
@@ -942,14 +942,14 @@ namespace Rogue.Logic.Creatures
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your bones feel plagued."), false);
 
-				creature.getEffects ().addDamageEffect (Effects.DIS_ACHING_MUSCLE, 0, powerLevel, source);
+				creature.getEffects ().addDamageEffect (Effects.STRENGTH_DAMAGE, 0, powerLevel, source);
 			}
 
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier () && !creature.isImmuneToDisease ()) {
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your bones feel plagued."), false);
 
-				creature.getEffects ().addStatusEffect (Effects.PARALYZED, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.PARALYSED, Dice.roll ("D6"), powerLevel, source, false);
 			}
 		}
 
@@ -959,7 +959,7 @@ namespace Rogue.Logic.Creatures
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your lungs feel like burning."), false);
 
-				creature.getEffects ().addDamageEffect (Effects.DIS_BLOODY_FLUX, 0, powerLevel, source);
+				creature.getEffects ().addDamageEffect (Effects.STAMINA_DAMAGE, 0, powerLevel, source);
 			}
 
 			// This second part is also blocked by poison immunity, not only disease immunity.
@@ -978,14 +978,14 @@ namespace Rogue.Logic.Creatures
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your groin feels itchy."), false);
 
-				creature.getEffects ().addDamageEffect (Effects.DIS_ROTTING_FLESH, 0, powerLevel, source);
+				creature.getEffects ().addDamageEffect (Effects.AGILITY_DAMAGE, 0, powerLevel, source);
 			}
 
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier () && !creature.isImmuneToDisease ()) {
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your groin feels itchy."), false);
 
-				creature.getEffects ().addStatusEffect (Effects.DAZZLE, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.BLINDED, Dice.roll ("D6"), powerLevel, source, false);
 			}
 		}
 
@@ -995,14 +995,14 @@ namespace Rogue.Logic.Creatures
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your breath smells putrid."), false);
 
-				creature.getEffects ().addDamageEffect (Effects.DIS_WOUNDED, 0, powerLevel, source);
+				creature.getEffects ().addDamageEffect (Effects.CHARISMA_DAMAGE, 0, powerLevel, source);
 			}
 
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier () && !creature.isImmuneToDisease ()) {
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your breath smells putrid."), false);
 
-				creature.getEffects ().addStatusEffect (Effects.SILENCE, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.SILENCED, Dice.roll ("D6"), powerLevel, source, false);
 			}
 		}
 
@@ -1012,14 +1012,14 @@ namespace Rogue.Logic.Creatures
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your joints feel swollen."), false);
 
-				creature.getEffects ().addDamageEffect (Effects.DIS_ROTTING_FLESH, 0, powerLevel, source);
+				creature.getEffects ().addDamageEffect (Effects.AGILITY_DAMAGE, 0, powerLevel, source);
 			}
 
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier () && !creature.isImmuneToDisease ()) {
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your joints feel swollen."), false);
 
-				creature.getEffects ().addStatusEffect (Effects.CONFUSE, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.CONFUSED, Dice.roll ("D6"), powerLevel, source, false);
 			}
 		}
 
@@ -1029,14 +1029,14 @@ namespace Rogue.Logic.Creatures
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your flesh feels rotten."), false);
 
-				creature.getEffects ().addDamageEffect (Effects.DIS_WOUNDED, 0, powerLevel, source);
+				creature.getEffects ().addDamageEffect (Effects.CHARISMA_DAMAGE, 0, powerLevel, source);
 			}
 
 			if (Dice.roll ("2D6") <= 2 + powerLevel + creature.getCriticalFailureModifier () && !creature.isImmuneToDisease ()) {
 				if (creature == Singletons.player)
 					Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "Your flesh feels rotten."), false);
 
-				creature.getEffects ().addStatusEffect (Effects.SLEEP, Dice.roll ("D6"), powerLevel, source, false);
+				creature.getEffects ().addStatusEffect (Effects.ASLEEP, Dice.roll ("D6"), powerLevel, source, false);
 			}
 		}
 

@@ -2124,7 +2124,7 @@ namespace Rogue.Logic.Creatures
 						if ( spell > 0 && !creature.isSpellKnown( spell ) )
 						{
 							creature.processCreatureEvent(
-								new CreatureEvent( CreatureEvent.IMBUED_SPELL_LEARNED,
+								new CreatureEvent( CreatureEvent.SPELL_LEARNED,
 								creature, spell ) );
 						}
 					}
@@ -2141,7 +2141,7 @@ namespace Rogue.Logic.Creatures
 						if ( spell > 0 && !creature.isSpellKnown( spell ) )
 						{
 							creature.processCreatureEvent(
-								new CreatureEvent( CreatureEvent.IMBUED_SPELL_FORGOTTEN,
+								new CreatureEvent( CreatureEvent.SPELL_FORGOTTEN,
 								creature, spell ) );
 						}
 					}

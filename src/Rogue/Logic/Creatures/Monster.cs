@@ -760,7 +760,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Beast,Monster,Fast,Hostile");
 			node.addAttribute("rolls", "1,2,3,4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Vamoose);
+			node.addAttribute("movesnd", "" + (int)Sound.BearMove);
 			node.addAttribute("texture", "0");
 			//						Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
 			node.addAttribute("level1", "8,8,10,6,2,0,0,0,0,0");
@@ -791,7 +791,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Caster,Large,Beast,Monster,Fast,Hostile");
 			node.addAttribute("rolls", "3,4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Whispers);
+			node.addAttribute("movesnd", "" + (int)Sound.DrakeMove);
 			node.addAttribute("texture", "2");
 			node.addAttribute("lightrd", "2");
 			//					   			 Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -822,7 +822,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Caster,Large,Beast,Monster,Charming,Fast,Hostile");
 			node.addAttribute("rolls", "3,4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Dog);
+			node.addAttribute("movesnd", "" + (int)Sound.FloaterMove);
 			node.addAttribute("texture", "4");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -851,7 +851,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("name", "Floaty");
 			node.addAttribute("type", "Caster,Large,Monster,Charming,Fast,Hostile,Sentry");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Dog);
+			node.addAttribute("movesnd", "" + (int)Sound.FloaterMove);
 			node.addAttribute("texture", "4");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -881,7 +881,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Beast,Monster,Fast,Hostile");
 			node.addAttribute("rolls", "3,4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Slurp);
+			node.addAttribute("movesnd", "" + (int)Sound.GlutopodMove);
 			node.addAttribute("texture", "6");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
 			node.addAttribute("level1", 	 "8,8,10,6,3,1,1,1,3,3");
@@ -908,7 +908,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Beast,Monster,Fast,Strider,Hostile");
 			node.addAttribute("rolls", "3,4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Lurk);
+			node.addAttribute("movesnd", "" + (int)Sound.MamalobMove);
 			node.addAttribute("texture", "8");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
 			node.addAttribute("level1", 	 "8,8,10,6,2,1,1,1,3,1");
@@ -936,7 +936,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("name", "Papalob");
 			node.addAttribute("type", "Melee,Large,Beast,Monster,Fast,Strider,Hostile");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Lurk);
+			node.addAttribute("movesnd", "" + (int)Sound.MamalobMove);
 			node.addAttribute("texture", "10");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
 			node.addAttribute("level1", 	 "8,8,10,6,3,1,1,1,3,1");
@@ -964,7 +964,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Daemon,Monster,Fast,Hostile");
 			node.addAttribute("rolls", "3,4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Bubbles);
+			node.addAttribute("movesnd", "" + (int)Sound.InfernalMove);
 			node.addAttribute("texture", "12");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -996,7 +996,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("alias", "Prince Altren");
 			node.addAttribute("type", "Melee,Large,Daemon,Winged,Monster,Fast,Hostile,QuestBoss");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Bubbles);
+			node.addAttribute("movesnd", "" + (int)Sound.InfernalMove);
 			node.addAttribute("texture", "14");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1026,7 +1026,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Monster,Hostile");
 			node.addAttribute("rolls", "1,2,3,4");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Rustle);
+			node.addAttribute("movesnd", "" + (int)Sound.TrollMove);
 			node.addAttribute("texture", "16");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1059,7 +1059,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("name", "Treeman");
 			node.addAttribute("type", "Melee,Large,Elemental,PoisonAura,Monster,Hostile");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Waves);
+			node.addAttribute("movesnd", "" + (int)Sound.TreemanMove);
 			node.addAttribute("texture", "18");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen			
@@ -1086,7 +1086,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Undead,Monster,Fast,Ethereal,Hostile");
 			node.addAttribute("rolls", "4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Chain);
+			node.addAttribute("movesnd", "" + (int)Sound.WraithMove);
 			node.addAttribute("texture", "20");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1115,7 +1115,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Undead,Monster,Fast,Ethereal,Hostile");
 			node.addAttribute("rolls", "4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Chain);
+			node.addAttribute("movesnd", "" + (int)Sound.WraithMove);
 			node.addAttribute("texture", "22");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1143,7 +1143,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("name", "Lasher");
 			node.addAttribute("type", "Melee,Large,Beast,Monster,Immobile,Hostile");
 			node.addAttribute("killexp", "10");
-			node.addAttribute("movesnd", "" + (int)Sound.Creak);
+			node.addAttribute("movesnd", "" + (int)Sound.LasherMove);
 			node.addAttribute("texture", "24");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1166,7 +1166,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("name", "Slicer");
 			node.addAttribute("type", "Melee,Large,Beast,Monster,Immobile,Hostile");
 			node.addAttribute("killexp", "10");
-			node.addAttribute("movesnd", "" + (int)Sound.Creak);
+			node.addAttribute("movesnd", "" + (int)Sound.LasherMove);
 			node.addAttribute("texture", "26");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1189,7 +1189,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("name", "Dweller");
 			node.addAttribute("type", "Melee,Large,Beast,Monster,Immobile,Strider,Hostile");
 			node.addAttribute("killexp", "10");
-			node.addAttribute("movesnd", "" + (int)Sound.Creak);
+			node.addAttribute("movesnd", "" + (int)Sound.LasherMove);
 			node.addAttribute("texture", "28");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1212,7 +1212,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("name", "Lurker");
 			node.addAttribute("type", "Melee,Large,Beast,Monster,Immobile,Strider,Hostile");
 			node.addAttribute("killexp", "10");
-			node.addAttribute("movesnd", "" + (int)Sound.Creak);
+			node.addAttribute("movesnd", "" + (int)Sound.LasherMove);
 			node.addAttribute("texture", "30");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1236,7 +1236,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Elemental,ShockAura,Monster,Strider,Hostile");
 			node.addAttribute("rolls", "3,4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Wind);
+			node.addAttribute("movesnd", "" + (int)Sound.AirMove);
 			node.addAttribute("texture", "32");
 			node.addAttribute("lightrd", "2");
 			//						Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen			
@@ -1263,7 +1263,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Elemental,DiseaseAura,Monster,Hostile");
 			node.addAttribute("rolls", "3,4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Ogre);
+			node.addAttribute("movesnd", "" + (int)Sound.EarthMove);
 			node.addAttribute("texture", "34");
 			node.addAttribute("lightrd", "2");
 			//						Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen			
@@ -1290,7 +1290,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Elemental,FireAura,Monster,Strider,Hostile");
 			node.addAttribute("rolls", "3,4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Conflagrate);
+			node.addAttribute("movesnd", "" + (int)Sound.FireMove);
 			node.addAttribute("texture", "36");
 			node.addAttribute("lightrd", "2");
 			//						Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1317,7 +1317,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Elemental,FrostAura,Monster,Hostile");
 			node.addAttribute("rolls", "3,4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Freeze);
+			node.addAttribute("movesnd", "" + (int)Sound.WaterMove);
 			node.addAttribute("texture", "38");
 			node.addAttribute("lightrd", "2");
 			//						Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1344,7 +1344,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("type", "Melee,Large,Beast,Monster,Fast,Hostile");
 			node.addAttribute("rolls", "3,4,5,6");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Scratch2);
+			node.addAttribute("movesnd", "" + (int)Sound.DemonratMove);
 			node.addAttribute("texture", "40");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1380,7 +1380,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("dialogue", "sideQuestDreadLord");
 			node.addAttribute("type", "Caster,Large,Undead,Monster,Fast,Chatty,Sentry,Ethereal,Hostile,QuestBoss");
 			node.addAttribute("killexp", "100");
-			node.addAttribute("movesnd", "" + (int)Sound.Chain);
+			node.addAttribute("movesnd", "" + (int)Sound.WraithMove);
 			node.addAttribute("texture", "44");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1420,7 +1420,7 @@ namespace Rogue.Logic.Creatures
             node.addAttribute("name", "Triggered Demonrat");            
             node.addAttribute("type", "Melee,Large,Beast,Monster,Fast,Hostile,QuestBoss");
             node.addAttribute("killexp", "100");
-            node.addAttribute("movesnd", "" + (int)Sound.Scratch2);
+            node.addAttribute("movesnd", "" + (int)Sound.DemonratMove);
             node.addAttribute("texture", "42");
             node.addAttribute("lightrd", "2");
             // Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1450,7 +1450,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("name", "Abyssal claw");
 			node.addAttribute("type", "Caster,Large,Undead,Monster,Immobile,Hostile");
 			node.addAttribute("killexp", "10");
-			node.addAttribute("movesnd", "" + (int)Sound.Whisper);
+			node.addAttribute("movesnd", "" + (int)Sound.AbyssalClawMove);
 			node.addAttribute("texture", "46");
 			node.addAttribute("lightrd", "2");//						Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
 			node.addAttribute("level1", 	 "8,8,8,6,1,1,1,1,1,1");
@@ -1478,7 +1478,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("name", "Dancing weapon");
 			node.addAttribute("type", "Melee,Large,Monster,Fast,Hostile");
 			node.addAttribute("killexp", "20");
-			node.addAttribute("movesnd", "" + (int)Sound.Ogre2);
+			node.addAttribute("movesnd", "" + (int)Sound.DancingWeaponMove);
 			node.addAttribute("texture", "48");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen
@@ -1511,7 +1511,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("dialogue", "sideQuestSkaldir");
 			node.addAttribute("type", "Melee,Large,Undead,Monster,Fast,Chatty,Sentry,Hostile,QuestBoss");
 			node.addAttribute("killexp", "100");
-			node.addAttribute("movesnd", "" + (int)Sound.Chest);
+			node.addAttribute("movesnd", "" + (int)Sound.SkaldirMove);
 			node.addAttribute("texture", "50");
 			node.addAttribute("lightrd", "2");
 			// Str  Wil, Wis, Agi, Acu, fDmg, fAcu, fPen, lPen, hPen

@@ -1534,9 +1534,9 @@ namespace Rogue.Logic.Creatures {
                     Achievements.setCompleted(Challenge.IDLE_BOOKWORM, true, true);
                 }
             } if (!known && state) {
-                processCreatureEvent(new CreatureEvent(CreatureEventType.SpellLearned, this, spell));
+                processCreatureEvent(new CreatureEvent(CreatureEvent.SPELL_LEARNED, this, spell));
             } else if (known && !state) {
-                processCreatureEvent(new CreatureEvent(CreatureEventType.SpellFogotten, this, spell));
+                processCreatureEvent(new CreatureEvent(CreatureEvent.SPELL_FORGOTTEN, this, spell));
             }
         }
         
@@ -1565,13 +1565,13 @@ namespace Rogue.Logic.Creatures {
                     Achievements.setCompleted(Heritage.SPIRITUAL_GUIDANCE, true, true);
                 }
             } if (!known && state) {
-                processCreatureEvent(new CreatureEvent(CreatureEventType.TalentLearned, this, talent));
+                processCreatureEvent(new CreatureEvent(CreatureEvent.TALENT_LEARNED, this, talent));
                 // Learning any druid talent resets the spirit guide counter.
                 if ((talent & Achievements.DRUID_MASK) > 0) {
                     Statistics.set(Statistic.SPIRIT_GUIDES, 0);
                 }
             } else if (known && !state) {
-                processCreatureEvent(new CreatureEvent(CreatureEventType.TalentFogotten, this, talent));
+                processCreatureEvent(new CreatureEvent(CreatureEvent.TALENT_FORGOTTEN, this, talent));
             }
         }
 
@@ -1592,12 +1592,12 @@ namespace Rogue.Logic.Creatures {
                     } if ((gameEvents[(int)GameEvent.UNDEFINED] & UNIQUE_KILL_MASK) == UNIQUE_KILL_MASK) {
                         Achievements.setCompleted(Challenge.METICULOUS_ONE, true, true);
                     } if (gameEvent == GameEvent.IS_IN_TOWN) {
-                        processCreatureEvent(new CreatureEvent(CreatureEventType.Ascended, this, 0));
+                        processCreatureEvent(new CreatureEvent(CreatureEvent.TOWN_ENTERED, this, 0));
                     }
                 } else {
                     gameEvents[(int)gameEvent / 60] &= ~bit;
                     if (gameEvent == GameEvent.IS_IN_TOWN) {
-                        processCreatureEvent(new CreatureEvent(CreatureEventType.Descended, this, 0));
+                        processCreatureEvent(new CreatureEvent(CreatureEvent.TOWN_EXITED, this, 0));
                     }
                 }
             }
@@ -1840,7 +1840,7 @@ namespace Rogue.Logic.Creatures {
                 Singletons.client.handleGUIEvent(GUIEvent.SaveHero);
             } Achievements.checkAchievements();
 
-            processCreatureEvent(new CreatureEvent(CreatureEventType.DuringPlayerTurn, this, 0));
+            processCreatureEvent(new CreatureEvent(CreatureEvent.TURN_FINISHED, this, 0));
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace Rogue.Logic.Dungeons
 		/// </summary>
 		public override String? onLook()
 		{
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, "You see %s.", this.getPrefixedName(false));
 		}
 
@@ -91,20 +91,20 @@ namespace Rogue.Logic.Dungeons
 		public String? onPushSuccess()
 		{
 			SoundDefines.playSound(
-				SoundDefines.Sound.MoveBoulder
+				Sound.MoveBoulder
 				, null, null
 			);
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, "You push %s.", this.getPrefixedName(false));
 		}
 		public String? onPushFailure()
 		{
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, "You fail to push %s.", this.getPrefixedName(false));
 		}
 		public String? onPushCriticalFailure()
 		{
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, "You fail to push %s.", this.getPrefixedName(false));
 		}
 		public String? onPushCauseOfDeath()
@@ -120,7 +120,7 @@ namespace Rogue.Logic.Dungeons
 		public static void dropBoulder(int x, int y)
 		{
 			SoundDefines.playSound(
-				SoundDefines.Sound.DropBoulder
+				Sound.DropBoulder
 				, null, null
 			);
 			
@@ -152,7 +152,7 @@ namespace Rogue.Logic.Dungeons
 						Singletons.player.getX(), Singletons.player.getY(), x, y
 					)) {
 						Singletons.combatLog.println(
-							Rogue.Logic.Localization.getString(StrCat.TileLogs
+							Rogue.Localization.getString(StrCat.TileLogs
 								, Localization.BOULDER_FALLS_BUT_IS_CAUGHT
 								, theCreature.getPrefixedName(false)
 							)
@@ -165,9 +165,9 @@ namespace Rogue.Logic.Dungeons
 				{
 					if (theCreature == Singletons.player) {
 						Singletons.combatLog.println(
-							Rogue.Logic.Localization.getString(StrCat.TileLogs
+							Rogue.Localization.getString(StrCat.TileLogs
 								, Localization.BOULDER_FALLS_PASS_THROUGH
-								, Rogue.Logic.Localization.getString(StrCat.Grammar, "you")
+								, Rogue.Localization.getString(StrCat.Grammar, "you")
 							)
 						, false);
 
@@ -175,7 +175,7 @@ namespace Rogue.Logic.Dungeons
 						Singletons.player.getX(), Singletons.player.getY(), x, y
 					)) {
 						Singletons.combatLog.println(
-							Rogue.Logic.Localization.getString(StrCat.TileLogs
+							Rogue.Localization.getString(StrCat.TileLogs
 								, Localization.BOULDER_FALLS_PASS_THROUGH
 								, theCreature.getPrefixedName(false)
 							)
@@ -217,12 +217,12 @@ namespace Rogue.Logic.Dungeons
 					) {
 						if (theCreature == Singletons.player) {
 							Singletons.combatLog.println(
-								Rogue.Logic.Localization.getString(StrCat.TileLogs
+								Rogue.Localization.getString(StrCat.TileLogs
 									, Localization.BOULDER_FALLS_STEP_ASIDE)
 							, false);
 							Statistics.inc(Statistic.REFLEX_SAVES);
 							Singletons.gameScreen.showCombatText(
-								Rogue.Logic.Localization.getString(StrCat.CombatTexts
+								Rogue.Localization.getString(StrCat.CombatTexts
 									, "Reflex Save")
 								, ColorDefines.ORANGE, x, y
 							);
@@ -230,7 +230,7 @@ namespace Rogue.Logic.Dungeons
 							Singletons.player.getX(), Singletons.player.getY(), x, y
 						)) {
 							Singletons.combatLog.println(
-								Rogue.Logic.Localization.getString(StrCat.TileLogs
+								Rogue.Localization.getString(StrCat.TileLogs
 									, Localization.BOULDER_FALLS_STEPS_ASIDE
 									, theCreature.getPrefixedName(false)
 								)
@@ -251,16 +251,16 @@ namespace Rogue.Logic.Dungeons
 					{
 						if (theCreature == Singletons.player) {
 							Singletons.combatLog.println(
-								Rogue.Logic.Localization.getString(StrCat.TileLogs
+								Rogue.Localization.getString(StrCat.TileLogs
 									, Localization.BOULDER_FALLS_AND_FLATTENS
-									, Rogue.Logic.Localization.getString(StrCat.Grammar, "you")
+									, Rogue.Localization.getString(StrCat.Grammar, "you")
 								)
 							, false);
 							// The cause of death is set only for the player. Other creatures are
 							// passed to Actions.die instead.
 							Singletons.player.setCauseOfDeath(
-								Rogue.Logic.Localization.getString(StrCat.CauseOfDeath
-									, Localization.COD_BOULDER, Localization.getPronounString(Localization.Pronoun.He))
+								Rogue.Localization.getString(StrCat.CauseOfDeath
+									, Localization.COD_BOULDER, Localization.getPronounString(Pronoun.He))
 							);
 
 							// achievement check
@@ -274,7 +274,7 @@ namespace Rogue.Logic.Dungeons
 							Singletons.player.getX(), Singletons.player.getY(), x, y
 						)) {
 							Singletons.combatLog.println(
-								Rogue.Logic.Localization.getString(StrCat.TileLogs
+								Rogue.Localization.getString(StrCat.TileLogs
 									, Localization.BOULDER_FALLS_AND_FLATTENS
 									, theCreature.getPrefixedName(false)
 								)
@@ -390,13 +390,13 @@ namespace Rogue.Logic.Dungeons
 				) {
 					if (isLava || isWater) {
 						Singletons.combatLog.println(
-							Rogue.Logic.Localization.getString(StrCat.TileLogs
+							Rogue.Localization.getString(StrCat.TileLogs
 								, Localization.BOULDER_FALLS_AND_SINKS)
 						, false);
 					}
 					else {
 						Singletons.combatLog.println(
-							Rogue.Logic.Localization.getString(StrCat.TileLogs
+							Rogue.Localization.getString(StrCat.TileLogs
 								, Localization.BOULDER_FALLS_DOWN)
 						, false);
 					}
@@ -416,14 +416,14 @@ namespace Rogue.Logic.Dungeons
 			if (isLava)
 			{
 				SoundDefines.playSound(
-					SoundDefines.Sound.OnFire
+					Sound.OnFire
 					, Singletons.player, null
 				);
 			}
 			else if (isWater)
 			{
 				SoundDefines.playSound(
-					SoundDefines.Sound.EnterWaterPit
+					Sound.EnterWaterPit
 					, Singletons.player, null
 				);
 			}

@@ -99,17 +99,17 @@ namespace Rogue.Logic.Dungeons
 		{			
 			if (Singletons.player.isBlinded())
 			{
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
+				return Rogue.Localization.getString(StrCat.TileLogs
 					, "You step on something that feels like %s.", this.getPrefixedName(false));
 			}
 			
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, "You step on %s.", this.getPrefixedName(false));
 		}
 
 		public override String? onLook()
 		{
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, "You see %s.", this.getPrefixedName(false));
 		}
 		
@@ -121,10 +121,10 @@ namespace Rogue.Logic.Dungeons
 		{
 			if (thePrefix)
 			{
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
+				return Rogue.Localization.getString(StrCat.TileLogs
 					, Localization.THE_BOULDER_SINKS_TILE, this.getPrefixedName(false));
 			}
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, Localization.A_BOULDER_SINKS_TILE, this.getPrefixedName(false));
 		}
 		

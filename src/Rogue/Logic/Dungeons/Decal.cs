@@ -193,7 +193,7 @@ namespace Rogue.Logic.Dungeons
 		/// </summary>
 		public override String? onLook()
 		{
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, "You see %s.", this.getPrefixedName(false));
 		}
 	}

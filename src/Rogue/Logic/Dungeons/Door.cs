@@ -103,7 +103,7 @@ namespace Rogue.Logic.Dungeons
 		{
 			if (!Singletons.player.isBlinded() && isBroken())
 			{
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
+				return Rogue.Localization.getString(StrCat.TileLogs
 					, "You see a broken %s here.", this.getLocalizedName().ToLower());
 			}
 			return null;
@@ -116,15 +116,15 @@ namespace Rogue.Logic.Dungeons
 		{
 			if (isBroken())
 			{
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
+				return Rogue.Localization.getString(StrCat.TileLogs
 					, "You see a broken %s.", this.getLocalizedName().ToLower());
 			}
 			else if (isClosed())
 			{
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
+				return Rogue.Localization.getString(StrCat.TileLogs
 					, "You see a closed %s.", this.getLocalizedName().ToLower());
 			}
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, "You see %s.", this.getPrefixedName(false));
 		}
 
@@ -187,34 +187,34 @@ namespace Rogue.Logic.Dungeons
 					this.setTriggered(true);
 					
 					SoundDefines.playSound(
-						SoundDefines.Sound.PickLockSuccess
+						Sound.PickLockSuccess
 						, null, null
 					);
-					return Rogue.Logic.Localization.getString(StrCat.TileLogs
+					return Rogue.Localization.getString(StrCat.TileLogs
 						, Localization.PICK_LOCK_SUCCESS);
 
 				}
 
 				SoundDefines.playSound(
-					SoundDefines.Sound.OpenDoor
+					Sound.OpenDoor
 					, null, null
 				);
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
+				return Rogue.Localization.getString(StrCat.TileLogs
 					, "You open %s.", this.getTheName(false));
 			}
 
 			SoundDefines.playSound(
-				SoundDefines.Sound.CloseDoor
+				Sound.CloseDoor
 				, null, null
 			);
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, "You close %s.", this.getTheName(false));
 		}
 		public String? onUseFailure()
 		{
 			if (this.isBroken())
 			{
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
+				return Rogue.Localization.getString(StrCat.TileLogs
 					, Localization.BROKEN_DOOR_WONT_CLOSE);
 			}
 			// The first failure on a locked door only reveals the lock and makes it pickable,
@@ -224,10 +224,10 @@ namespace Rogue.Logic.Dungeons
 				setTriggerable(true);
 				
 				SoundDefines.playSound(
-					SoundDefines.Sound.TryOpen
+					Sound.TryOpen
 					, null, null
 				);
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
+				return Rogue.Localization.getString(StrCat.TileLogs
 					, Localization.CANT_OPEN_LOCKED_TILE, this.getTheName(false));
 			}
 			
@@ -236,10 +236,10 @@ namespace Rogue.Logic.Dungeons
 			this.setSubData(this.getSubData() - 1);
 			
 			SoundDefines.playSound(
-				SoundDefines.Sound.PickLockFailure
+				Sound.PickLockFailure
 				, null, null
 			);
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, Localization.PICK_LOCK_FAILURE, this.getTheName(false));
 		}
 		public String? onUseCriticalFailure()
@@ -248,10 +248,10 @@ namespace Rogue.Logic.Dungeons
 			this.setSubData(10);
 			
 			SoundDefines.playSound(
-				SoundDefines.Sound.PickLockFailure
+				Sound.PickLockFailure
 				, null, null
 			);
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, Localization.PICK_LOCK_CRIT_FAILURE, this.getTheName(false));
 		}
 		public String? onUseCauseOfDeath()
@@ -295,26 +295,26 @@ namespace Rogue.Logic.Dungeons
 		public String? onBreakSuccess()
 		{
 			SoundDefines.playSound(
-				SoundDefines.Sound.BreakSolid
+				Sound.BreakSolid
 				, null, null
 			);
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, Localization.KICK_CRACKS_WIDE_OPEN, this.getTheName(false));
 		}
 		public String? onBreakFailure()
 		{
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, Localization.KICK_DOESNT_BUDGE, this.getTheName(false));
 		}
 		public String? onBreakCriticalFailure()
 		{
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, Localization.KICK_TRIP_OVER, this.getTheName(false));
 		}
 		public String? onBreakCauseOfDeath()
 		{
-			return Rogue.Logic.Localization.getString(StrCat.CauseOfDeath
-				, Localization.COD_BREAK_DOOR, Localization.getPronounString(Localization.Pronoun.He));
+			return Rogue.Localization.getString(StrCat.CauseOfDeath
+				, Localization.COD_BREAK_DOOR, Localization.getPronounString(Pronoun.He));
 		}
 	}
 }

@@ -63,29 +63,29 @@ namespace Rogue.Logic.Dungeons
 			if (Singletons.player.isBlinded()) {
 				if (this.isStairs())
 				{
-					return Rogue.Logic.Localization.getString(StrCat.TileLogs
-						, "You bump into something that feels like %s.", Rogue.Logic.Localization.getString(StrCat.TileNames, "stairs"));
+					return Rogue.Localization.getString(StrCat.TileLogs
+						, "You bump into something that feels like %s.", Rogue.Localization.getString(StrCat.TileNames, "stairs"));
 				}
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
-					, "You bump into something that feels like %s.", Rogue.Logic.Localization.getString(StrCat.TileNames, "a ladder"));
+				return Rogue.Localization.getString(StrCat.TileLogs
+					, "You bump into something that feels like %s.", Rogue.Localization.getString(StrCat.TileNames, "a ladder"));
 			}
 			if (this.isStairs())
 			{
 				if (this.goingUp())
 				{
-					return Rogue.Logic.Localization.getString(StrCat.TileLogs
-						, "You see %s leading up here.", Rogue.Logic.Localization.getString(StrCat.TileNames, "stairs"));
+					return Rogue.Localization.getString(StrCat.TileLogs
+						, "You see %s leading up here.", Rogue.Localization.getString(StrCat.TileNames, "stairs"));
 				}
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
-					, "You see %s leading down here.", Rogue.Logic.Localization.getString(StrCat.TileNames, "stairs"));
+				return Rogue.Localization.getString(StrCat.TileLogs
+					, "You see %s leading down here.", Rogue.Localization.getString(StrCat.TileNames, "stairs"));
 			}
 			if (this.goingUp())
 			{
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
-					, "You see %s leading up here.", Rogue.Logic.Localization.getString(StrCat.TileNames, "a ladder"));
+				return Rogue.Localization.getString(StrCat.TileLogs
+					, "You see %s leading up here.", Rogue.Localization.getString(StrCat.TileNames, "a ladder"));
 			}
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
-				, "You see %s leading down here.", Rogue.Logic.Localization.getString(StrCat.TileNames, "a ladder"));
+			return Rogue.Localization.getString(StrCat.TileLogs
+				, "You see %s leading down here.", Rogue.Localization.getString(StrCat.TileNames, "a ladder"));
 		}
 
 		/// <summary>
@@ -97,19 +97,19 @@ namespace Rogue.Logic.Dungeons
 			{
 				if (this.goingUp())
 				{
-					return Rogue.Logic.Localization.getString(StrCat.TileLogs
-						, "You see %s leading up.", Rogue.Logic.Localization.getString(StrCat.TileNames, "stairs"));
+					return Rogue.Localization.getString(StrCat.TileLogs
+						, "You see %s leading up.", Rogue.Localization.getString(StrCat.TileNames, "stairs"));
 				}
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
-					, "You see %s leading down.", Rogue.Logic.Localization.getString(StrCat.TileNames, "stairs"));
+				return Rogue.Localization.getString(StrCat.TileLogs
+					, "You see %s leading down.", Rogue.Localization.getString(StrCat.TileNames, "stairs"));
 			}
 			if (this.goingUp())
 			{
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
-					, "You see %s leading up.", Rogue.Logic.Localization.getString(StrCat.TileNames, "a ladder"));
+				return Rogue.Localization.getString(StrCat.TileLogs
+					, "You see %s leading up.", Rogue.Localization.getString(StrCat.TileNames, "a ladder"));
 			}
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
-				, "You see %s leading down.", Rogue.Logic.Localization.getString(StrCat.TileNames, "a ladder"));
+			return Rogue.Localization.getString(StrCat.TileLogs
+				, "You see %s leading down.", Rogue.Localization.getString(StrCat.TileNames, "a ladder"));
 		}
 		
 		public bool goingUp()
@@ -161,10 +161,10 @@ namespace Rogue.Logic.Dungeons
 			{
 				if (thePrefix)
 				{
-					return Rogue.Logic.Localization.getString(StrCat.TileLogs
+					return Rogue.Localization.getString(StrCat.TileLogs
 						, Localization.THE_BOULDER_SEALS_TILE, this.getPrefixedName(false));
 				}
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
+				return Rogue.Localization.getString(StrCat.TileLogs
 					, Localization.A_BOULDER_SEALS_TILE, this.getPrefixedName(false));
 			}
 

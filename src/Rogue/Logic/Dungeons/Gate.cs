@@ -56,7 +56,7 @@ namespace Rogue.Logic.Dungeons
 		{
 			if (isClosed() && Singletons.player.isBlinded())
 			{
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
+				return Rogue.Localization.getString(StrCat.TileLogs
 					, "You bump into something that feels like %s.", this.getPrefixedName(false));
 			}
 			return null;
@@ -69,10 +69,10 @@ namespace Rogue.Logic.Dungeons
 		{
 			if (isClosed())
 			{
-				return Rogue.Logic.Localization.getString(StrCat.TileLogs
+				return Rogue.Localization.getString(StrCat.TileLogs
 					, "You see a closed %s.", this.getLocalizedName().ToLower());
 			}
-			return Rogue.Logic.Localization.getString(StrCat.TileLogs
+			return Rogue.Localization.getString(StrCat.TileLogs
 				, "You see %s.", this.getPrefixedName(false));
 		}
 
@@ -91,14 +91,14 @@ namespace Rogue.Logic.Dungeons
 			if (state)
 			{
 				SoundDefines.playSound(
-					SoundDefines.Sound.CloseGate
+					Sound.CloseGate
 					, null, null
 				);
 			}
 			else
 			{
 				SoundDefines.playSound(
-					SoundDefines.Sound.OpenGate
+					Sound.OpenGate
 					, null, null
 				);
 			}
@@ -122,16 +122,16 @@ namespace Rogue.Logic.Dungeons
 						{
 							if (theCreature == Singletons.player) {
 								Singletons.combatLog.println(
-									Rogue.Logic.Localization.getString(StrCat.TileLogs
+									Rogue.Localization.getString(StrCat.TileLogs
 										, Localization.GATE_FALLS_PASS_THROUGH
-										, Rogue.Logic.Localization.getString(StrCat.Grammar, "you"))
+										, Rogue.Localization.getString(StrCat.Grammar, "you"))
 								, false);
 
 							} else if (Singletons.area.canBeSeen(
 								Singletons.player.getX(), Singletons.player.getY(), x, y
 							)) {
 								Singletons.combatLog.println(
-									Rogue.Logic.Localization.getString(StrCat.TileLogs
+									Rogue.Localization.getString(StrCat.TileLogs
 										, Localization.GATE_FALLS_PASS_THROUGH
 										, theCreature.getPrefixedName(false)
 									)
@@ -158,12 +158,12 @@ namespace Rogue.Logic.Dungeons
 							) {
 								if (theCreature == Singletons.player) {
 									Singletons.combatLog.println(
-										Rogue.Logic.Localization.getString(StrCat.TileLogs
+										Rogue.Localization.getString(StrCat.TileLogs
 											, Localization.GATE_FALLS_STEP_ASIDE)
 									, false);
 									Statistics.inc(Statistic.REFLEX_SAVES);
 									Singletons.gameScreen.showCombatText(
-										Rogue.Logic.Localization.getString(StrCat.CombatTexts
+										Rogue.Localization.getString(StrCat.CombatTexts
 											, "Reflex Save")
 										, ColorDefines.ORANGE, x, y
 									);
@@ -171,7 +171,7 @@ namespace Rogue.Logic.Dungeons
 									Singletons.player.getX(), Singletons.player.getY(), x, y
 								)) {
 									Singletons.combatLog.println(
-										Rogue.Logic.Localization.getString(StrCat.TileLogs
+										Rogue.Localization.getString(StrCat.TileLogs
 											, Localization.GATE_FALLS_STEPS_ASIDE
 											, theCreature.getPrefixedName(false)
 										)
@@ -190,13 +190,13 @@ namespace Rogue.Logic.Dungeons
 							{
 								if (theCreature == Singletons.player) {
 									Singletons.combatLog.println(
-										Rogue.Logic.Localization.getString(StrCat.TileLogs
+										Rogue.Localization.getString(StrCat.TileLogs
 											, Localization.GATE_FALLS_AND_MANGLES
-											, Rogue.Logic.Localization.getString(StrCat.Grammar, "you"))
+											, Rogue.Localization.getString(StrCat.Grammar, "you"))
 									, false);
 									Singletons.player.setCauseOfDeath(
-										Rogue.Logic.Localization.getString(StrCat.CauseOfDeath
-											, Localization.COD_FALLING_GATE, Localization.getPronounString(Localization.Pronoun.He))
+										Rogue.Localization.getString(StrCat.CauseOfDeath
+											, Localization.COD_FALLING_GATE, Localization.getPronounString(Pronoun.He))
 									);
 
 									// achievement check
@@ -210,7 +210,7 @@ namespace Rogue.Logic.Dungeons
 									Singletons.player.getX(), Singletons.player.getY(), x, y
 								)) {
 									Singletons.combatLog.println(
-										Rogue.Logic.Localization.getString(StrCat.TileLogs
+										Rogue.Localization.getString(StrCat.TileLogs
 											, Localization.GATE_FALLS_AND_MANGLES
 											, theCreature.getPrefixedName(false)
 										)

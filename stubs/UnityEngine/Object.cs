@@ -65,7 +65,9 @@ namespace UnityEngine {
       if (ReferenceEquals(original, null) || original.destroyed) {
         throw new ArgumentException("The Object you want to instantiate is null.");
       }
-      return original.cloneObject();
+      Object copy = original.cloneObject();
+      copy.name = original.name + "(Clone)";
+      return copy;
     }
 
     public static T Instantiate<T>(T original) where T : Object {
@@ -237,6 +239,13 @@ namespace UnityEngine {
   public class MonoBehaviour : Behaviour {
     internal bool awoken;
     internal bool started;
+
+    internal override Object cloneObject() {
+      MonoBehaviour copy = (MonoBehaviour) base.cloneObject();
+      copy.awoken = false;
+      copy.started = false;
+      return copy;
+    }
   }
 
   /// <summary>Position, rotation and scale, relative to the parent; the world position follows the parents.</summary>

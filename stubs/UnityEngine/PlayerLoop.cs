@@ -17,6 +17,9 @@ namespace UnityEngine {
     /// <summary>Set by Application.Quit once every wantsToQuit handler agreed.</summary>
     internal static bool quitRequested;
 
+    /// <summary>The last exception a script threw (logged, as the engine does); tests look at it.</summary>
+    internal static Exception lastException;
+
     /// <summary>Set by SceneManager.LoadScene: the name of the scene to build again.</summary>
     internal static string sceneRequested;
 
@@ -106,10 +109,12 @@ namespace UnityEngine {
         methods[key] = method;
       }
       if (method != null) {
+        // As in the engine, an exception in a script is logged and the frame goes on.
         try {
           method.Invoke(behaviour, null);
         } catch (TargetInvocationException e) when (e.InnerException != null) {
-          System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+          lastException = e.InnerException;
+          Console.Error.WriteLine(e.InnerException);
         }
       }
     }

@@ -63,13 +63,13 @@ namespace Jaldalin.Gfx.Anims {
     public override void destroy() {
       // destroy our created mesh (must kill this manually since it is created
       // at runtime, not from Resources)
-      Destroy(meshRenderer.material);
+      UnityEngine.Object.Destroy(meshRenderer.material);
       if (meshFilter.sharedMesh != null) {
-        Destroy(meshFilter.sharedMesh);
+        UnityEngine.Object.Destroy(meshFilter.sharedMesh);
       }
 
-      Destroy(meshRenderer);
-      Destroy(meshFilter);
+      UnityEngine.Object.Destroy(meshRenderer);
+      UnityEngine.Object.Destroy(meshFilter);
 
       base.destroy();
     }
@@ -90,7 +90,7 @@ namespace Jaldalin.Gfx.Anims {
         if (mesh != null) {
           // Clear the filter before destroying, so it never holds a reference to a destroyed mesh.
           meshFilter.mesh = null;
-          Destroy(mesh);
+          UnityEngine.Object.Destroy(mesh);
         }
       }
     }
@@ -110,7 +110,7 @@ namespace Jaldalin.Gfx.Anims {
       Mesh oldMesh = meshFilter.sharedMesh;
       meshFilter.mesh = m.createMesh ("ColorAnim", Axis.Y);
       if (oldMesh != null) {
-        Destroy(oldMesh);
+        UnityEngine.Object.Destroy(oldMesh);
       }
     }
   }

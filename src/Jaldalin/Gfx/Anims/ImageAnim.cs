@@ -50,11 +50,11 @@ public class ImageAnim : AnimObject
     meshCollider.sharedMesh = null;
 
     // destroy our assets
-    Destroy(meshRenderer.material);
-    Destroy(meshFilter.sharedMesh);
-    Destroy(meshCollider);
-    Destroy(meshRenderer);
-    Destroy(meshFilter);
+    UnityEngine.Object.Destroy(meshRenderer.material);
+    UnityEngine.Object.Destroy(meshFilter.sharedMesh);
+    UnityEngine.Object.Destroy(meshCollider);
+    UnityEngine.Object.Destroy(meshRenderer);
+    UnityEngine.Object.Destroy(meshFilter);
 
     // destroy the rest of our data
     base.destroy();

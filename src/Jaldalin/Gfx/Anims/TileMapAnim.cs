@@ -199,11 +199,11 @@ namespace Jaldalin.Gfx.Anims
     {
       // The collider's mesh reference is cleared before the shared mesh is destroyed.
       meshCollider.sharedMesh = null;
-      Destroy(meshRenderer.material);
-      Destroy(meshFilter.sharedMesh);
-      Destroy(meshCollider);
-      Destroy(meshRenderer);
-      Destroy(meshFilter);
+      UnityEngine.Object.Destroy(meshRenderer.material);
+      UnityEngine.Object.Destroy(meshFilter.sharedMesh);
+      UnityEngine.Object.Destroy(meshCollider);
+      UnityEngine.Object.Destroy(meshRenderer);
+      UnityEngine.Object.Destroy(meshFilter);
       base.destroy();
     } // destroy
 

@@ -324,7 +324,7 @@ namespace Rogue.Logic.Creatures
 
 				if (oldItem != null)
 				{
-					processEquipmentEvent(new EquipmentEvent(EquipmentEvent.UNEQUIPPED, 
+					processEquipmentEvent(new EquipmentEvent(EquipmentEvent.ITEM_UNEQUIPPED, 
 					                                         getEquipmentSlot(slot), oldItem, creature));
 				}
 				return oldItem;
@@ -1063,104 +1063,104 @@ namespace Rogue.Logic.Creatures
 		{
 			return isEquipped( Rings.getName( Rings.SENSATION ) ) ||
 				creature.hasThirdLegEffect( Rings.SENSATION ) ||
-				countEnchants( Armour.VISION, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_BLINDING, true ) > 0;
 		}
 	
 		public bool isImmuneToCharm(  )
 		{
 			return isEquipped( Rings.getName( Rings.MIND ) ) ||
 				creature.hasThirdLegEffect( Rings.MIND ) ||
-				countEnchants( Armour.FOCUS, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_CHARMING, true ) > 0;
 		}
 	
 		public bool isImmuneToConfusion(  )
 		{
 			return isEquipped( Rings.getName( Rings.MIND ) ) ||
 				creature.hasThirdLegEffect( Rings.MIND ) ||
-				countEnchants( Armour.WITS, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_CONFUSION, true ) > 0;
 		}
 	
 		public bool isImmuneToDeafen(  )
 		{
 			return isEquipped( Rings.getName( Rings.SENSATION ) ) ||
 				creature.hasThirdLegEffect( Rings.SENSATION ) ||
-				countEnchants( Armour.HEARING, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_DEAFENING, true ) > 0;
 		}
 	
 		public bool isImmuneToEnergyDrain(  )
 		{
 			return isEquipped( Rings.getName( Rings.RESILIENCE ) ) ||
 				creature.hasThirdLegEffect( Rings.RESILIENCE ) ||
-				countEnchants( Armour.ENERGY, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_DRAINING, true ) > 0;
 		}
 	
 		public bool isImmuneToFear(  )
 		{
 			return isEquipped( Rings.getName( Rings.ASPECT ) ) ||
 				creature.hasThirdLegEffect( Rings.ASPECT ) ||
-				countEnchants( Armour.STRENGTH, true ) > 0;
+				countEnchants( Enchants.SYMBOL_OF_FEAR, true ) > 0;
 		}
 	
 		public bool isImmuneToHealthDrain(  )
 		{
 			return isEquipped( Rings.getName( Rings.RESILIENCE ) ) ||
 				creature.hasThirdLegEffect( Rings.RESILIENCE ) ||
-				countEnchants( Armour.STAMINA, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_LEECHING, true ) > 0;
 		}
 	
 		public bool isImmuneToInstantDeath(  )
 		{
 			return isEquipped( Rings.getName( Rings.RESILIENCE ) ) ||
 				creature.hasThirdLegEffect( Rings.RESILIENCE ) ||
-				countEnchants( Armour.LIFE, true ) > 0;
+				countEnchants( Enchants.SYMBOL_OF_DEATH, true ) > 0;
 		}
 	
 		public bool isImmuneToKnockBack(  )
 		{
 			return isEquipped( Rings.getName( Rings.STATURE ) ) ||
 				creature.hasThirdLegEffect( Rings.STATURE ) ||
-				countEnchants( Armour.STANCE, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_KNOCKING, true ) > 0;
 		}
 	
 		public bool isImmuneToParalysis(  )
 		{
 			return isEquipped( Rings.getName( Rings.MIND ) ) ||
 				creature.hasThirdLegEffect( Rings.MIND ) ||
-				countEnchants( Armour.MOVEMENT, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_PARALYSIS, true ) > 0;
 		}
 	
 		public bool isImmuneToPolymorph(  )
 		{
 			return isEquipped( Rings.getName( Rings.STATURE ) ) ||
 				creature.hasThirdLegEffect( Rings.STATURE ) ||
-				countEnchants( Armour.FORM, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_MORPHING, true ) > 0;
 		}
 	
 		public bool isImmuneToSilence(  )
 		{
 			return isEquipped( Rings.getName( Rings.SENSATION ) ) ||
 				creature.hasThirdLegEffect( Rings.SENSATION ) ||
-				countEnchants( Armour.MAGIC, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_SILENCING, true ) > 0;
 		}
 	
 		public bool isImmuneToSleep(  )
 		{
 			return isEquipped( Rings.getName( Rings.ASPECT ) ) ||
 				creature.hasThirdLegEffect( Rings.ASPECT ) ||
-				countEnchants( Armour.REST, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_SLEEPING, true ) > 0;
 		}
 	
 		public bool isImmuneToSlow(  )
 		{
 			return isEquipped( Rings.getName( Rings.STATURE ) ) ||
-				isEquipped( Amulets.getName( Amulet.GIANT ) ) ||
+				isEquipped( Amulets.getName( Amulets.FREE_ACTION ) ) ||
 				creature.hasThirdLegEffect( Rings.STATURE ) ||
-				countEnchants( Armour.SPEED, true ) > 0;
+				countEnchants( Enchants.SEAL_OF_SLOWING, true ) > 0;
 		}
 
 		public bool isImmuneToStun( )
 		{
-			return isEquipped( Amulets.getName( Amulet.EMPEROR ) );
+			return isEquipped( Amulets.getName( Amulets.DOMINATION ) );
 		}
 
 		//WINTER SET v
@@ -1184,7 +1184,7 @@ namespace Rogue.Logic.Creatures
 	
 		public bool isEthereal(  )
 		{
-			return isEquipped( Amulets.getName( Amulet.ETHEREALITY ) );
+			return isEquipped( Amulets.getName( Amulets.GHOST_FORM ) );
 		}
 	
 		public bool isInvisible(  )
@@ -1232,32 +1232,32 @@ namespace Rogue.Logic.Creatures
 		{
 			// hasAmuletEffect already confirms the amulet exists, so the subtype read cannot hit
 			// null.
-			return hasAmuletEffect(Amulet.AURA, false) &&
-				equipment [ AMULET ].getSubType (  ) == Amulet.FIRE;
+			return hasAmuletEffect(Amulets.RADIANCE, false) &&
+				equipment [ AMULET ].getSubType (  ) == Amulets.FIRE_AURA;
 		}
 	
 		public bool hasFrostAura(  )
 		{
-			return hasAmuletEffect(Amulet.AURA, false) &&
-				equipment [ AMULET ].getSubType (  ) == Amulet.FROST;
+			return hasAmuletEffect(Amulets.RADIANCE, false) &&
+				equipment [ AMULET ].getSubType (  ) == Amulets.FROST_AURA;
 		}
 	
 		public bool hasShockAura(  )
 		{
-			return hasAmuletEffect(Amulet.AURA, false) &&
-				equipment [ AMULET ].getSubType (  ) == Amulet.SHOCK;
+			return hasAmuletEffect(Amulets.RADIANCE, false) &&
+				equipment [ AMULET ].getSubType (  ) == Amulets.SHOCK_AURA;
 		}
 	
 		public bool hasPoisonAura(  )
 		{
-			return hasAmuletEffect(Amulet.AURA, false) &&
-				equipment [ AMULET ].getSubType (  ) == Amulet.POISON;
+			return hasAmuletEffect(Amulets.RADIANCE, false) &&
+				equipment [ AMULET ].getSubType (  ) == Amulets.POISON_AURA;
 		}
 
 		public bool hasDiseaseAura(  )
 		{
-			return hasAmuletEffect(Amulet.AURA, false) &&
-				equipment [ AMULET ].getSubType (  ) == Amulet.DISEASE;
+			return hasAmuletEffect(Amulets.RADIANCE, false) &&
+				equipment [ AMULET ].getSubType (  ) == Amulets.DISEASE_AURA;
 		}
 
 		public bool isVulnerableToPhysical(  )
@@ -1416,7 +1416,7 @@ namespace Rogue.Logic.Creatures
 			// EARTH amulet skips the armour limits.
 			int ret = 5;
 			
-			if ( !hasAmuletEffect( Amulet.EARTH, true ) )
+			if ( !hasAmuletEffect( Amulets.BATTLEMAGE, true ) )
 			{
 				// Casts assume only Armour sits in helmet and armour slots, as setItem enforces.
 				if ( equipment [ HELMET ] != null &&
@@ -1502,7 +1502,7 @@ namespace Rogue.Logic.Creatures
 			int ret = 5;
 			
 			// Unlike the dodge limit, any EARTH amulet lifts the cast limit, blessed or not.
-			if ( !hasAmuletEffect( Amulet.EARTH, false ) )
+			if ( !hasAmuletEffect( Amulets.BATTLEMAGE, false ) )
 			{
 				if ( equipment [ HELMET ] != null &&
 					( ( Armour ) equipment [ HELMET ] ).getMaxCastModifier(  ) < ret )
@@ -1579,7 +1579,7 @@ namespace Rogue.Logic.Creatures
 									if (item != null)
 									{
 										processEquipmentEvent(new EquipmentEvent(
-											EquipmentEvent.EQUIPPED,
+											EquipmentEvent.ITEM_EQUIPPED,
 											EquipmentSlot.MainHand, item, creature));
 									}
 									
@@ -1603,12 +1603,12 @@ namespace Rogue.Logic.Creatures
 									if (oldItem != null)
 									{
 										processEquipmentEvent(new EquipmentEvent(
-											EquipmentEvent.UNEQUIPPED,
+											EquipmentEvent.ITEM_UNEQUIPPED,
 											EquipmentSlot.Offhand, oldItem, creature));
 									}
 									
 									processEquipmentEvent(new EquipmentEvent(
-										EquipmentEvent.EQUIPPED,
+										EquipmentEvent.ITEM_EQUIPPED,
 										EquipmentSlot.MainHand, item, creature));
 									
 									// The displaced offhand item goes back to the caller, who is
@@ -1684,12 +1684,12 @@ namespace Rogue.Logic.Creatures
 								if (oldItem != null)
 								{
 									processEquipmentEvent(new EquipmentEvent(
-										EquipmentEvent.UNEQUIPPED,
+										EquipmentEvent.ITEM_UNEQUIPPED,
 										EquipmentSlot.MainHand, oldItem, creature));
 								}
 								
 								processEquipmentEvent(new EquipmentEvent(
-									EquipmentEvent.EQUIPPED,
+									EquipmentEvent.ITEM_EQUIPPED,
 									EquipmentSlot.Offhand, item, creature));
 								return oldItem;
 							}
@@ -1726,12 +1726,12 @@ namespace Rogue.Logic.Creatures
 								if (oldItem != null)
 								{
 									processEquipmentEvent(new EquipmentEvent(
-										EquipmentEvent.UNEQUIPPED,
+										EquipmentEvent.ITEM_UNEQUIPPED,
 										EquipmentSlot.MainHand, oldItem, creature));
 								}
 								
 								processEquipmentEvent(new EquipmentEvent(
-									EquipmentEvent.EQUIPPED,
+									EquipmentEvent.ITEM_EQUIPPED,
 									EquipmentSlot.Offhand, item, creature));
 								return oldItem;
 							}
@@ -1781,13 +1781,13 @@ namespace Rogue.Logic.Creatures
 								if (toReturn != null)
 								{
 									processEquipmentEvent(new EquipmentEvent(
-										EquipmentEvent.UNEQUIPPED,
+										EquipmentEvent.ITEM_UNEQUIPPED,
 										EquipmentSlot.MainHand,
 										toReturn, creature));
 								}
 								
 								processEquipmentEvent(new EquipmentEvent(
-									EquipmentEvent.EQUIPPED,
+									EquipmentEvent.ITEM_EQUIPPED,
 									EquipmentSlot.Offhand, item, creature));
 								return toReturn;
 							}
@@ -1805,7 +1805,7 @@ namespace Rogue.Logic.Creatures
 				case HELMET:
 					// Helmet and armour slots are distinguished by Item property flags; the flag
 					// checked must match the slot or the item is refused and handed back.
-					if (item is Armour && ((Armour)item).getProperty(Item.HELMET))
+					if (item is Armour && ((Armour)item).getProperty(Armour.HELMET))
 					{
 						return swapItem(slot, item);
 					}
@@ -1814,7 +1814,7 @@ namespace Rogue.Logic.Creatures
 						return item;
 					}
 				case ARMOUR:
-					if (item is Armour && ((Armour)item).getProperty(Item.SHIRT))
+					if (item is Armour && ((Armour)item).getProperty(Armour.ARMOUR))
 					{
 						return swapItem(slot, item);
 					}
@@ -1824,7 +1824,7 @@ namespace Rogue.Logic.Creatures
 					}
 	            //NEW EQUIPMENT SLOTS v
 				case SPAULDERS:
-					if (item is Addon && ((Addon)item).getProperty(Item.SHIRT))
+					if (item is Addon && ((Addon)item).getProperty(Addon.SPAULDERS))
 					{
 						return swapItem(slot, item);
 					}
@@ -1833,7 +1833,7 @@ namespace Rogue.Logic.Creatures
 						return item;
 					}
 				case VAMBRACES:
-					if (item is Addon && ((Addon)item).getProperty(Item.HELMET))
+					if (item is Addon && ((Addon)item).getProperty(Addon.VAMBRACES))
 					{
 						return swapItem(slot, item);
 					}
@@ -1842,7 +1842,7 @@ namespace Rogue.Logic.Creatures
 						return item;
 					}
 				case GLOVES:
-					if (item is Addon && ((Addon)item).getProperty(Item.PANTS))
+					if (item is Addon && ((Addon)item).getProperty(Addon.GLOVES))
 					{
 						return swapItem(slot, item);
 					}
@@ -1851,7 +1851,7 @@ namespace Rogue.Logic.Creatures
 						return item;
 					}
 				case BOOTS:
-					if (item is Addon && ((Addon)item).getProperty(Item.BOOTS))
+					if (item is Addon && ((Addon)item).getProperty(Addon.BOOTS))
 					{
 						return swapItem(slot, item);
 					}
@@ -1919,7 +1919,7 @@ namespace Rogue.Logic.Creatures
 		{
 			secondary = false;
 
-			processEquipmentEvent( new EquipmentEvent( EquipmentEvent.WEAPON_SETS_SWAPPED,
+			processEquipmentEvent( new EquipmentEvent( EquipmentEvent.ITEM_SET_SWAPPED,
 				EquipmentSlot.Undefined, null, creature ) );
 		}
 
@@ -1927,7 +1927,7 @@ namespace Rogue.Logic.Creatures
 		{
 			secondary = true;
 
-			processEquipmentEvent( new EquipmentEvent( EquipmentEvent.WEAPON_SETS_SWAPPED,
+			processEquipmentEvent( new EquipmentEvent( EquipmentEvent.ITEM_SET_SWAPPED,
 				EquipmentSlot.Undefined, null, creature ) );
 		}
 
@@ -1947,7 +1947,7 @@ namespace Rogue.Logic.Creatures
 			// Only the flag flips; no item moves between slots.
 			secondary = !secondary;
 
-			processEquipmentEvent( new EquipmentEvent( EquipmentEvent.WEAPON_SETS_SWAPPED,
+			processEquipmentEvent( new EquipmentEvent( EquipmentEvent.ITEM_SET_SWAPPED,
 				EquipmentSlot.Undefined, null, creature ) );
 		}
 	
@@ -1992,13 +1992,13 @@ namespace Rogue.Logic.Creatures
 			
 			if (oldItem != null)
 			{
-				processEquipmentEvent(new EquipmentEvent(EquipmentEvent.UNEQUIPPED, 
+				processEquipmentEvent(new EquipmentEvent(EquipmentEvent.ITEM_UNEQUIPPED, 
 				                                         getEquipmentSlot(slot), oldItem, creature));
 			}
 			
 			if (item != null)
 			{
-				processEquipmentEvent(new EquipmentEvent(EquipmentEvent.EQUIPPED, 
+				processEquipmentEvent(new EquipmentEvent(EquipmentEvent.ITEM_EQUIPPED, 
 				                                         getEquipmentSlot(slot), item, creature));
 			}
 			
@@ -2028,7 +2028,7 @@ namespace Rogue.Logic.Creatures
 					equipment [ offhandSlot ] = temp;
 
 					processEquipmentEvent( new EquipmentEvent(
-						EquipmentEvent.HAND_ITEMS_SWAPPED,
+						EquipmentEvent.WEAPONS_SWAPPED,
 						EquipmentSlot.Undefined, null, creature ) );
 				
 					return true;
@@ -2065,7 +2065,7 @@ namespace Rogue.Logic.Creatures
 			equipment [ RING_2 ] = temp;
 			
 			processEquipmentEvent( new EquipmentEvent(
-				EquipmentEvent.RING_ITEMS_SWAPPED,
+				EquipmentEvent.RINGS_SWAPPED,
 				EquipmentSlot.Undefined, null, creature ) );
 				
 			return true;
@@ -2100,8 +2100,8 @@ namespace Rogue.Logic.Creatures
 			{
 				// Silver spoon is only ever granted here, and against-the-odds only ever cleared,
 				// never set.
-				if ( e.getID(  ) == EquipmentEvent.WEAPON_SETS_SWAPPED ||
-					e.getID(  ) == EquipmentEvent.EQUIPPED )
+				if ( e.getID(  ) == EquipmentEvent.ITEM_SET_SWAPPED ||
+					e.getID(  ) == EquipmentEvent.ITEM_EQUIPPED )
 				{
 					checkSilverSpoonHeritage(  );
 
@@ -2111,7 +2111,7 @@ namespace Rogue.Logic.Creatures
 					}
 				}
 
-				if ( e.getID(  ) == EquipmentEvent.EQUIPPED )
+				if ( e.getID(  ) == EquipmentEvent.ITEM_EQUIPPED )
 				{
 					Item i = e.getItem(  );
 
@@ -2130,7 +2130,7 @@ namespace Rogue.Logic.Creatures
 					}
 				}
 
-				if ( e.getID(  ) == EquipmentEvent.UNEQUIPPED )
+				if ( e.getID(  ) == EquipmentEvent.ITEM_UNEQUIPPED )
 				{
 					Item i = e.getItem(  );
 

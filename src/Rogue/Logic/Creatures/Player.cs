@@ -1007,12 +1007,12 @@ namespace Rogue.Logic.Creatures {
             return getName();
         }
 
-        public Item getShirt() {
-            return shirt;
+        public Armour getShirt() {
+            return (Armour)shirt;
         }
 
-        public Item getHood() {
-            return hood;
+        public Armour getHood() {
+            return (Armour)hood;
         }
         
         public string getTitle() {

@@ -1,0 +1,244 @@
+// The host driver: it plays the engine's part for the game and no more. It builds the scene
+// "Rogue" as the engine would from its scene file, runs frames through the engine stand-in's
+// player loop, feeds Input from commands, and prints what the screen shows in place of a renderer.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using Jaldalin.Gfx;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace UnityPlayer {
+
+  public class Player {
+    /// <summary>Seconds a frame takes (60 frames a second).</summary>
+    public float frameStep = 1f / 60f;
+
+    private Sequencer sequencer;
+    private Main.Rogue rogue;
+    private long frameCount;
+    private bool ended;
+
+    /// <summary>True once the game quit (Application.Quit granted) or the player was closed.</summary>
+    public bool hasEnded() {
+      return ended;
+    }
+
+    public Sequencer getSequencer() {
+      return sequencer;
+    }
+
+    public Main.Rogue getRogue() {
+      return rogue;
+    }
+
+    /// <summary>
+    /// Builds the scene "Rogue": one GameObject holding the Sequencer and the game's Main.Rogue,
+    /// with its two orthographic cameras as children (the render camera starts inactive; RenderAnim
+    /// turns it on). The fields the scene file sets are set before any Awake, then Awake runs.
+    /// </summary>
+    public void loadScene() {
+      PlayerLoop.loadingScene = true;
+      GameObject root = new GameObject("Rogue");
+      GameObject mainCameraObject = new GameObject("Main Camera");
+      mainCameraObject.transform.parent = root.transform;
+      mainCameraObject.transform.localPosition = new Vector3(0f, 0f, -10f);
+      Camera mainCamera = mainCameraObject.AddComponent<Camera>();
+      // Half the view height in units, at 100 pixels a unit on the default 1080 lines.
+      mainCamera.orthographicSize = 5.4f;
+      GameObject renderCameraObject = new GameObject("Render Camera");
+      renderCameraObject.transform.parent = root.transform;
+      renderCameraObject.transform.localPosition = new Vector3(0f, 0f, -10f);
+      Camera renderCamera = renderCameraObject.AddComponent<Camera>();
+      renderCamera.orthographicSize = 5.4f;
+      renderCameraObject.SetActive(false);
+      sequencer = root.AddComponent<Sequencer>();
+      sequencer.mainCamera = mainCamera;
+      sequencer.renderCamera = renderCamera;
+      rogue = root.AddComponent<Main.Rogue>();
+      rogue.sequencer = sequencer;
+      PlayerLoop.awakeScene();
+    }
+
+    /// <summary>One frame; then the engine's end-of-frame work: a granted quit, or a scene to load again.</summary>
+    public void frame() {
+      if (ended) {
+        return;
+      }
+      PlayerLoop.frame(frameStep);
+      frameCount++;
+      if (PlayerLoop.quitRequested) {
+        close();
+      } else if (PlayerLoop.sceneRequested != null) {
+        PlayerLoop.unloadScene();
+        loadScene();
+      }
+    }
+
+    public void frames(int n) {
+      for (int i = 0; i < n && !ended; i++) {
+        frame();
+      }
+    }
+
+    /// <summary>The application ends: every script gets OnApplicationQuit.</summary>
+    public void close() {
+      if (!ended) {
+        ended = true;
+        PlayerLoop.applicationQuit();
+      }
+    }
+
+    /// <summary>The window's close button: the game is asked through Application.Quit.</summary>
+    public bool quit() {
+      Application.Quit();
+      if (PlayerLoop.quitRequested) {
+        close();
+      }
+      return ended;
+    }
+
+    /// <summary>Presses a key (a KeyCode name) for one frame and releases it the next.</summary>
+    public void key(string name) {
+      KeyCode code = (KeyCode) Enum.Parse(typeof(KeyCode), name, true);
+      Input.press(code);
+      frame();
+      Input.release(code);
+      frame();
+    }
+
+    /// <summary>Types the text, one character a frame.</summary>
+    public void type(string text) {
+      foreach (char c in text) {
+        Input.type(c.ToString());
+        frame();
+      }
+    }
+
+    /// <summary>Moves the pointer to x, y (screen pixels from the top left), then presses and releases the left button.</summary>
+    public void click(int x, int y) {
+      Input.setMouse(x, Screen.height - y);
+      frame();
+      Input.press(KeyCode.Mouse0);
+      frame();
+      Input.release(KeyCode.Mouse0);
+      frame();
+    }
+
+    /// <summary>
+    /// What the screen shows: each visible anim from the Sequencer's root, depth first, indented by
+    /// depth, with its name, rectangle (x,y wxh from the top left), the text its TextMesh shows and
+    /// the image its material shows.
+    /// </summary>
+    public string screen() {
+      StringBuilder sb = new StringBuilder();
+      sb.Append("screen ").Append(Screen.width).Append('x').Append(Screen.height)
+        .Append(" frame ").Append(frameCount).Append('\n');
+      AnimObject root = sequencer != null ? sequencer.getRoot() : null;
+      if (root != null) {
+        list(root, 0, sb);
+      }
+      return sb.ToString();
+    }
+
+    /// <summary>The ring of siblings that starts at first, each one followed by its visible children.</summary>
+    private void list(AnimObject first, int depth, StringBuilder sb) {
+      AnimObject anim = first;
+      do {
+        if (anim.isVisible()) {
+          describe(anim, depth, sb);
+          if (anim.getChild() != null) {
+            list(anim.getChild(), depth + 1, sb);
+          }
+        }
+        anim = anim.getNext();
+      } while (anim != null && anim != first);
+    }
+
+    private static void describe(AnimObject anim, int depth, StringBuilder sb) {
+      sb.Append(' ', depth * 2).Append(anim.getName() ?? "?")
+        .Append(" [").Append(anim.getScreenX()).Append(',').Append(anim.getScreenY())
+        .Append(' ').Append(anim.getWidth()).Append('x').Append(anim.getHeight()).Append(']');
+      GameObject go = anim.getGameObject();
+      if (go != null) {
+        TextMesh textMesh = go.GetComponent<TextMesh>();
+        if (textMesh != null && !string.IsNullOrEmpty(textMesh.text)) {
+          string text = textMesh.richText ? Regex.Replace(textMesh.text, "</?color[^>]*>", "") : textMesh.text;
+          sb.Append(" text=\"").Append(text.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\"", "\\\"")).Append('"');
+        }
+        MeshRenderer renderer = go.GetComponent<MeshRenderer>();
+        if (renderer != null && textMesh == null && renderer.material.mainTexture != null) {
+          Texture texture = renderer.material.mainTexture;
+          sb.Append(" image=").Append(string.IsNullOrEmpty(texture.name) ? "(made)" : texture.name)
+            .Append(' ').Append(texture.width).Append('x').Append(texture.height);
+        }
+      }
+      sb.Append('\n');
+    }
+
+    /// <summary>Runs one command line; false for an unknown one.</summary>
+    public bool command(string line, TextWriter output) {
+      string[] words = line.Trim().Split((char[]) null, 2, StringSplitOptions.RemoveEmptyEntries);
+      if (words.Length == 0 || words[0].StartsWith("#")) {
+        return true;
+      }
+      string arg = words.Length > 1 ? words[1] : "";
+      switch (words[0]) {
+        case "frames":
+          frames(int.Parse(arg, CultureInfo.InvariantCulture));
+          return true;
+        case "key":
+          key(arg.Trim());
+          return true;
+        case "type":
+          type(arg);
+          return true;
+        case "click":
+          string[] xy = arg.Split((char[]) null, StringSplitOptions.RemoveEmptyEntries);
+          click(int.Parse(xy[0], CultureInfo.InvariantCulture), int.Parse(xy[1], CultureInfo.InvariantCulture));
+          return true;
+        case "screen":
+          output.Write(screen());
+          return true;
+        case "quit":
+          if (!quit()) {
+            output.WriteLine("quit refused");
+          }
+          return true;
+      }
+      return false;
+    }
+  }
+
+  public static class Program {
+    /// <summary>
+    /// Builds the scene, runs one frame, then one command a line from standard input until the
+    /// game quits or the input ends (then the application closes as a window would).
+    /// </summary>
+    public static int Main(string[] args) {
+      Player player = new Player();
+      player.loadScene();
+      player.frame();
+      TextWriter output = Console.Out;
+      string line;
+      while (!player.hasEnded() && (line = Console.In.ReadLine()) != null) {
+        try {
+          if (!player.command(line, output)) {
+            output.WriteLine("unknown command: " + line.Trim());
+          }
+        } catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException) {
+          output.WriteLine("bad command: " + line.Trim() + " (" + e.Message + ")");
+        }
+        output.Flush();
+      }
+      if (player.hasEnded()) {
+        output.WriteLine("the game quit");
+      }
+      player.close();
+      return 0;
+    }
+  }
+}

@@ -151,7 +151,7 @@ namespace Rogue.Gfx.Anims
             // The final Y tells which slide ended. Focus is taken only after the show slide
             // completes, and the console is hidden only after the hide slide completes. A slide
             // that was interrupted ends at neither position and does nothing.
-            if (e.getID() == AnimEvent.ID.AnimFinished && e.getMutator() == mover)
+            if (e.getID() == AnimEvent.ANIM_ENDED && e.getMutator() == mover)
             {
                 if (getY() == SHOW_Y)
                 {

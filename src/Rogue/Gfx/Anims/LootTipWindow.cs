@@ -1,6 +1,5 @@
 namespace Rogue.Gfx.Anims {
 	using System;
-	using Rogue.Logic.Characters;
 	using Rogue.Logic.Items;
 	using Rogue.Logic.Knowledge;
 	using Rogue.Gfx.Windows;

@@ -176,7 +176,7 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
     /// </summary>
     public void handleAnimEvent( AnimEvent e )
     {
-        if( (e.getID() == AnimEvent.FINISHED) && (e.getMutator() == blender) &&
+        if( (e.getID() == AnimEvent.ANIM_ENDED) && (e.getMutator() == blender) &&
             (getOpacity() == 0.0f) )
         {
             setVisible( false );

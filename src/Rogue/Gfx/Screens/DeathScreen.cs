@@ -26,30 +26,30 @@ namespace Rogue.Gfx.Screens
 		// Construction
 		//-----------------------------------------------------------------------------------------
 
-		public DeathScreen() : base( id: "DeathScreen",
+		public DeathScreen() : base( name: "DeathScreen",
 			                         x: 0,
 			                         y: 0,
-			                         width: Jaldalin.Gfx.AnimObject.screenWidth,
-			                         height: Jaldalin.Gfx.AnimObject.screenHeight,
+			                         w: Jaldalin.Gfx.AnimObject.screenWidth,
+			                         h: Jaldalin.Gfx.AnimObject.screenHeight,
 			                         align: Jaldalin.Gfx.AnimObject.Align.TopLeft )
 		{
 			setVisible( false );
-			screenTitle = new Jaldalin.Gfx.Anims.ImageAnim(id: "TitleImage",
-				                                      imageFrame: ImageDefines.getScreenTitles(),
+			screenTitle = new Jaldalin.Gfx.Anims.ImageAnim(name: "TitleImage",
+				                                      texture: ImageDefines.getScreenTitles(),
 				                                  	  x: 400,
 			                                          y: -360,
-			                                          tileColumns: 1,
-			                                          tileRows: 10,
+			                                          hrzImages: 1,
+			                                          vrtImages: 10,
 			                                          align: Jaldalin.Gfx.AnimObject.Align.Center );
 			screenTitle.setImageIndex( 9, 0, 0 );
 			addChild( screenTitle );
-			summaryArea = new Jaldalin.Gfx.Anims.TextAreaAnim( id: "SummaryArea",
-				                                            fileName: null,
+			summaryArea = new Jaldalin.Gfx.Anims.TextAreaAnim( name: "SummaryArea",
+				                                            file: null,
 				                                            x: 400,
 			                                                y: 0,
-			                                                width: 800,
-			                                                height: 20,
-			                                                layout: FontDefines.DEFAULT_FONT,
+			                                                w: 800,
+			                                                lines: 20,
+			                                                font: FontDefines.DEFAULT_FONT,
 			                                                fontSize: 26, 
 				                                            align: Jaldalin.Gfx.AnimObject.Align.Center );
 			summaryArea.setTintColor( ColorDefines.ORANGE );
@@ -61,36 +61,36 @@ namespace Rogue.Gfx.Screens
 			highscores.addInputListener( this );
 			addChild( highscores );
 
-			logoutButton = new Jaldalin.Gfx.Anims.ButtonAnim( id: "LogoutButton",
-			                                               fileName: null,
+			logoutButton = new Jaldalin.Gfx.Anims.ButtonAnim( name: "LogoutButton",
+			                                               file: null,
 			                                               x: 10,
 			                                               y: 12,
-			                                               width: 300,
-			                                               layout: FontDefines.DEFAULT_FONT,
+			                                               w: 300,
+			                                               font: FontDefines.DEFAULT_FONT,
 			                                               fontSize: 26,
 			                                               align: Jaldalin.Gfx.AnimObject.Align.BottomLeft );
 			logoutButton.addInputListener( this );
 			logoutButton.setText( Localization.getString( StrCat.Buttons, "Logout" ) );
 			addChild( logoutButton );
 
-			deleteButton = new Jaldalin.Gfx.Anims.ButtonAnim( id: "DeleteButton",
-			                                               fileName: null,
+			deleteButton = new Jaldalin.Gfx.Anims.ButtonAnim( name: "DeleteButton",
+			                                               file: null,
 			                                               x: 10,
 			                                               y: 12,
-			                                               width: 300,
-			                                               layout: FontDefines.DEFAULT_FONT,
+			                                               w: 300,
+			                                               font: FontDefines.DEFAULT_FONT,
 			                                               fontSize: 26,
 			                                               align: Jaldalin.Gfx.AnimObject.Align.BottomRight );
 			deleteButton.addInputListener( this );
 			deleteButton.setText( Localization.getString( StrCat.Buttons, "Rest in peace" ) );
 			addChild( deleteButton );
 
-			onwardButton = new Jaldalin.Gfx.Anims.ButtonAnim( id: "OnwardButton",
-			                                               fileName: null,
+			onwardButton = new Jaldalin.Gfx.Anims.ButtonAnim( name: "OnwardButton",
+			                                               file: null,
 			                                               x: 10,
 			                                               y: 12,
-			                                               width: 300,
-			                                               layout: FontDefines.DEFAULT_FONT,
+			                                               w: 300,
+			                                               font: FontDefines.DEFAULT_FONT,
 			                                               fontSize: 26,
 			                                               align: Jaldalin.Gfx.AnimObject.Align.BottomRight );
 			onwardButton.addInputListener( this );

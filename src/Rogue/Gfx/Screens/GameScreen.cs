@@ -1,6 +1,5 @@
 using Jaldalin.Gfx.Anims;
 using Jaldalin.Gfx;
-using Jaldalin.Res;
 using Rogue.Gfx.Anims;
 using Rogue.Gfx.Windows;
 using Rogue.Logic.Creatures;
@@ -8,7 +7,7 @@ using Rogue.Logic.Dungeons;
 using Rogue.Logic.Items;
 using Rogue.Logic.Knowledge;
 using Rogue.Logic;
-using Rogue.Sound;
+using static Rogue.Sound;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -444,15 +443,15 @@ namespace Rogue.Gfx.Screens
 		/// </summary>
 		private void handleEscapeButton()
 		{
-			if (Singletons.cursorAnim.isVisible() || GameLogic.getTalent() != Talent.NONE)
+			if (Singletons.cursorAnim.isVisible() || GameLogic.getTalent() != 0)
 			{
-				GameLogic.setTalent(Talent.NONE);
+				GameLogic.setTalent(0);
 				Singletons.player.setChanneler(null);
 				Singletons.player.setQuickMoving(false);
 				Singletons.player.setQuickShooting(false);
 				// Ending a quick-shot sequence with Escape costs the turn. Cancelling any other
 				// action does not.
-				if (Singletons.cursorAnim.getTalent() == Talent.RANGED_ATTACK)
+				if (Singletons.cursorAnim.getTalent() == Talents.QUICK_SHOT)
 				{
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "Quick shot finished."));
 					GameLogic.skipTurn();
@@ -614,7 +613,7 @@ namespace Rogue.Gfx.Screens
 						}
 						else
 						{
-							Singletons.lootWindow.show();
+							Singletons.lootWindow.show(null);
 						}
 					}
 				}
@@ -664,7 +663,7 @@ namespace Rogue.Gfx.Screens
 			}
 			else if (Singletons.lootWindow.isShown() && Singletons.lootWindow.getOpacity() == 1)
 			{
-				Singletons.lootWindow.handleEnterButton();
+				Singletons.lootWindow.handleEnterButton(false);
 			}
 			else if (Singletons.inventoryWindow.isShown() && Singletons.inventoryWindow.getOpacity() == 1)
 			{
@@ -763,7 +762,7 @@ namespace Rogue.Gfx.Screens
 		{
 			if (!Singletons.spellbookWindow.isShown())
 			{
-				Singletons.spellbookWindow.handleHotkeyButton(hotkey);
+				Singletons.spellbookWindow.handleHotkeyButton(hotkey, false);
 			}
 			else
 			{
@@ -1160,7 +1159,7 @@ namespace Rogue.Gfx.Screens
 				{
 					// Focus and look cursors start at the player with the value 8 and no talent,
 					// spell or item.
-					Singletons.cursorAnim.setData(CursorType.Focus, 0, 0, 8, Talent.NONE, Spell.NONE, (Item)null);
+					Singletons.cursorAnim.setData(CursorType.Focus, 0, 0, 8, 0, 0, (Item)null);
 					
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "Select a target to send your friends at and press %s:", "$7[Enter]$0"));
 					SoundDefines.playDefaultClickSound();
@@ -1182,7 +1181,7 @@ namespace Rogue.Gfx.Screens
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't cast spells or use talents while confused."));
 					SoundDefines.playSound(Sound.CantUse);
 				}
-				else if (Singletons.player.isPolymorphed() && !Singletons.player.isTalentKnown(Talent.MAINTAIN_MIND))
+				else if (Singletons.player.isPolymorphed() && !Singletons.player.isTalentKnown(Talents.ARCANE_PINNACLE))
 				{
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't cast spells or use talents while polymorphed."));
 					SoundDefines.playSound(Sound.CantUse);
@@ -1192,7 +1191,7 @@ namespace Rogue.Gfx.Screens
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't cast spells or use talents while shapeshifted."));
 					SoundDefines.playSound(Sound.CantUse);
 				}
-				else if (Singletons.player.isSilenced() && !Singletons.player.isTalentKnown(Talent.MAINTAIN_MIND))
+				else if (Singletons.player.isSilenced() && !Singletons.player.isTalentKnown(Talents.ARCANE_PINNACLE))
 				{
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't cast spells or change hotkeys while silenced."));
 					SoundDefines.playSound(Sound.CantUse);
@@ -1224,7 +1223,7 @@ namespace Rogue.Gfx.Screens
 				}
 				else
 				{
-					Singletons.cursorAnim.setData(CursorType.Look, 0, 0, 8, Talent.NONE, Spell.NONE, (Item)null);
+					Singletons.cursorAnim.setData(CursorType.Look, 0, 0, 8, 0, 0, (Item)null);
 					
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "Select a target to look at and press %s:", "$7[Enter]$0"));
 					SoundDefines.playDefaultClickSound();
@@ -1240,7 +1239,7 @@ namespace Rogue.Gfx.Screens
 			}
 			else if (!Singletons.console.isVisible())
 			{
-				if (Singletons.player.isSilenced() && !Singletons.player.isTalentKnown(Talent.MAINTAIN_MIND))
+				if (Singletons.player.isSilenced() && !Singletons.player.isTalentKnown(Talents.ARCANE_PINNACLE))
 				{
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't chat while silenced, duh!"));
 					SoundDefines.playSound(Sound.CantUse);
@@ -1360,7 +1359,7 @@ namespace Rogue.Gfx.Screens
 										}
 										else
 										{
-											Singletons.spellbookWindow.handleHotkeyButton(Singletons.triggerBarAnim.getHotkey());
+											Singletons.spellbookWindow.handleHotkeyButton(Singletons.triggerBarAnim.getHotkey(), false);
 										}
 									}
 									else
@@ -2102,9 +2101,9 @@ namespace Rogue.Gfx.Screens
 					}
 				}
 				
-				// Relies on GameState ordering: every state from WaitForPlayerLogic upward is one
+				// Relies on GameState ordering: every state from WaitForAnim upward is one
 				// in which logic or animation is running.
-				if (gameState >= GameState.WaitForPlayerLogic)
+				if (gameState >= GameState.WaitForAnim)
 				{
 					if (e.getID() == KeyInputEvent.KEY_PRESSED || e.getID() == KeyInputEvent.KEY_RELEASED)
 					{
@@ -2321,9 +2320,9 @@ namespace Rogue.Gfx.Screens
 
 					case CreatureEvent.CHANGE_ABILITY_SCORE:
 					{
-						if (GameLogic.getTalent() == Talent.RANGED_ATTACK)
+						if (GameLogic.getTalent() == Talents.QUICK_SHOT)
 						{
-							Singletons.cursorAnim.showAttackCursor(Talent.RANGED_ATTACK);
+							Singletons.cursorAnim.showAttackCursor(Talents.QUICK_SHOT);
 						}
 						
 						if (Singletons.player.getAbilityChoices() > Singletons.player.getAbilityScore() - 28)

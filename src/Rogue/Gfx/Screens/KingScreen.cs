@@ -203,7 +203,7 @@ private void showButtons() {
 public void handleAnimEvent(AnimEvent e) {
   
   // check whether the fade out is effect animation
-  if(e.getID() == AnimEvent.EFFECT_FINISHED &&
+  if(e.getID() == AnimEvent.ANIM_ENDED &&
      e.getMutator() == summaryBlender) {
     
     // check whether the player has reached completion

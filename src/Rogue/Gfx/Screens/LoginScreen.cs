@@ -564,7 +564,7 @@ namespace Rogue.Gfx.Screens
         {
             // Only a finished move that ended at x = -320, the hidden position used by
             // hideEditors, hides a button; a finished slide-in to x = 10 leaves it visible.
-            if (e.getID() == AnimEvent.MUTATION_FINISHED && e.getSource().getX() == -320)
+            if (e.getID() == AnimEvent.ANIM_ENDED && e.getSource().getX() == -320)
             {
                 if (e.getMutator() == localeMover)
                     localeEditorButton.setVisible(false);

@@ -106,7 +106,7 @@ public class ManualWindow: WindowAnim, AnimListener, InputListener
     public void handleAnimEvent( AnimEvent e )
     {
         // Visibility is dropped only after the fade fully reaches zero.
-        if( (e.getID() == AnimEvent.FINISHED) && (e.getMutator() == blender) &&
+        if( (e.getID() == AnimEvent.ANIM_ENDED) && (e.getMutator() == blender) &&
             (getOpacity() == 0.0f) )
         {
             setVisible( false );

@@ -29,28 +29,28 @@ namespace Rogue.Gfx.Windows
             addChild(item);
             strengthRange = new RangeAnim("StrengthField", null, 40, 120, 200, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.TopLeft);
             strengthRange.addInputListener(this);
-            strengthRange.setEnabled(canTakeInput: true);
+            strengthRange.setEnabled(enabled: true);
             addChild(strengthRange);
             TextAnim child = new TextAnim("StrengthLabel", 0, -30, Localization.getString(StrCat.Abilities, "Strength"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
             child.setTintColor(ColorDefines.ORANGE);
             strengthRange.addChild(child);
             agilityRange = new RangeAnim("AgilityField", null, 40, 120, 200, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.TopRight);
             agilityRange.addInputListener(this);
-            agilityRange.setEnabled(canTakeInput: true);
+            agilityRange.setEnabled(enabled: true);
             addChild(agilityRange);
             TextAnim child2 = new TextAnim("AgilityLabel", 0, -30, Localization.getString(StrCat.Abilities, "Agility"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
             child2.setTintColor(ColorDefines.ORANGE);
             agilityRange.addChild(child2);
             staminaRange = new RangeAnim("StaminaField", null, 40, 230, 200, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.TopLeft);
             staminaRange.addInputListener(this);
-            staminaRange.setEnabled(canTakeInput: true);
+            staminaRange.setEnabled(enabled: true);
             addChild(staminaRange);
             TextAnim child3 = new TextAnim("StaminaLabel", 0, -30, Localization.getString(StrCat.Abilities, "Stamina"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
             child3.setTintColor(ColorDefines.ORANGE);
             staminaRange.addChild(child3);
             charismaRange = new RangeAnim("CharismaField", null, 40, 230, 200, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.TopRight);
             charismaRange.addInputListener(this);
-            charismaRange.setEnabled(canTakeInput: true);
+            charismaRange.setEnabled(enabled: true);
             addChild(charismaRange);
             TextAnim child4 = new TextAnim("CharismaLabel", 0, -30, Localization.getString(StrCat.Abilities, "Charisma"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
             child4.setTintColor(ColorDefines.ORANGE);
@@ -181,7 +181,7 @@ namespace Rogue.Gfx.Windows
                 agilityRange.setValue(agility);
                 staminaRange.setValue(stamina);
                 charismaRange.setValue(charisma);
-                acceptButton.setEnabled(canTakeInput: false);
+                acceptButton.setEnabled(enabled: false);
                 mover.stop();
                 mover.start();
                 blender.stop();
@@ -507,7 +507,7 @@ namespace Rogue.Gfx.Windows
                     // are locked at their minimum so no second score can change.
                     if (countRemaining() == 0)
                     {
-                        acceptButton.setEnabled(canTakeInput: true);
+                        acceptButton.setEnabled(enabled: true);
                         if (strengthRange.getValue() > strengthRange.getMinValue())
                         {
                             agilityRange.setRange(agilityRange.getMinValue(), agilityRange.getMinValue());
@@ -541,7 +541,7 @@ namespace Rogue.Gfx.Windows
                     }
                     else
                     {
-                        acceptButton.setEnabled(canTakeInput: false);
+                        acceptButton.setEnabled(enabled: false);
                         // Lowest score is taken from the minimums, which hold the scores before
                         // this level-up.
                         int a = strengthRange.getMinValue();

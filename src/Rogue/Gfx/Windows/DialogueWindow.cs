@@ -1556,7 +1556,7 @@ namespace Rogue.Gfx.Windows
 		
 		public void handleAnimEvent(AnimEvent e)
 		{
-			if(e.getID() == AnimEvent.ID_FINISHED)
+			if(e.getID() == AnimEvent.ANIM_ENDED)
 			{
 				// Hides only when the slide-out ends above the screen, not after the slide-in.
 				if(e.getMutator() == this.mover && this.getY() == -this.getHeight())

@@ -5,7 +5,6 @@ using Jaldalin.Gfx.Anims;
 using Jaldalin.Utils;
 using Rogue.Gfx.Anims;
 using Rogue.Logic;
-using Rogue.Logic.Actors;
 using Rogue.Logic.Items;
 using Rogue.Logic.Knowledge;
 

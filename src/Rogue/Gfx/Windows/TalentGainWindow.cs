@@ -391,7 +391,7 @@ namespace Rogue.Gfx.Windows
 		
 		public void handleAnimEvent(AnimEvent e)
 		{
-			if (e.getID() == AnimEvent.MUTATION_FINISHED) {
+			if (e.getID() == AnimEvent.ANIM_ENDED) {
 				if (e.getMutator() == mover) {
 					SoundDefines.playSound(Sound.StopGainTalent, null, null);
 				} else if (

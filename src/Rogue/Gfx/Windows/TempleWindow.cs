@@ -6,7 +6,6 @@ using Jaldalin.Gfx.Anims;
 using Rogue.Logic;
 using Rogue.Logic.Creatures;
 using Rogue.Logic.Items;
-using Rogue.Logic.Map;
 
 using Rogue.Gfx.Anims;
 

@@ -143,7 +143,7 @@ namespace Rogue.Gfx.Windows
 		public void handleAnimEvent(AnimEvent e)
 		{
 			if (
-				e.getID() == AnimEvent.MUTATION_FINISHED &&
+				e.getID() == AnimEvent.ANIM_ENDED &&
 				getScaleX() == 0
 			) {
 				setVisible(false);

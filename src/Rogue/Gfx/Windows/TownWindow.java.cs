@@ -394,7 +394,7 @@ namespace Rogue.Gfx.Windows
                     {
                         // Inventory modes strictly between None and Sell are closed before
                         // descending. Their order in InventoryMode is relied on here.
-                        if (Singletons.inventoryWindow.getMode() > InventoryMode.None && Singletons.inventoryWindow.getMode() < InventoryMode.Sell)
+                        if (Singletons.inventoryWindow.getMode() > InventoryMode.Undefined && Singletons.inventoryWindow.getMode() < InventoryMode.Sell)
                         {
                             Singletons.inventoryWindow.hide();
                         }
@@ -784,7 +784,7 @@ namespace Rogue.Gfx.Windows
             {
                 // A left release inside the 240 by 40 bounds of a button opens that service, but
                 // only while the inventory is in a mode between None and Sell.
-                if (e.getButton() == 1 && e.getSource() is ButtonAnim && Singletons.inventoryWindow.getMode() > InventoryMode.None && Singletons.inventoryWindow.getMode() < InventoryMode.Sell)
+                if (e.getButton() == 1 && e.getSource() is ButtonAnim && Singletons.inventoryWindow.getMode() > InventoryMode.Undefined && Singletons.inventoryWindow.getMode() < InventoryMode.Sell)
                 {
                     if (e.getX() >= 0 && e.getX() < 240 && e.getY() >= 0 && e.getY() < 40)
                     {

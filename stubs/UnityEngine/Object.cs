@@ -181,7 +181,7 @@ namespace UnityEngine {
       copy.active = active;
       copy.ownTransform.localPosition = ownTransform.localPosition;
       copy.ownTransform.localScale = ownTransform.localScale;
-      copy.ownTransform.rotation = ownTransform.rotation;
+      copy.ownTransform.localRotation = ownTransform.localRotation;
       foreach (Component c in components) {
         if (c is Transform || c.destroyed) {
           continue;
@@ -254,15 +254,21 @@ namespace UnityEngine {
     private Transform parentTransform;
     private Vector3 local = Vector3.zero;
     private Vector3 scale = new Vector3(1f, 1f, 1f);
-    private Quaternion localRotation = Quaternion.identity;
+    internal Quaternion localRotation = Quaternion.identity;
 
     public Transform parent {
       get { return parentTransform; }
       set {
-        // The world position stays where it was, as the engine keeps it when reparenting.
+        // Position, rotation and scale stay as they were in the world, as the engine keeps them
+        // when reparenting.
         Vector3 world = position;
+        Quaternion worldRotation = rotation;
+        Vector3 worldScale = lossyScale;
         setParentLocal(value);
         position = world;
+        rotation = worldRotation;
+        Vector3 parentScale = value == null ? new Vector3(1f, 1f, 1f) : value.lossyScale;
+        scale = new Vector3(divide(worldScale.x, parentScale.x), divide(worldScale.y, parentScale.y), divide(worldScale.z, parentScale.z));
       }
     }
 
@@ -286,9 +292,25 @@ namespace UnityEngine {
       set { scale = value; }
     }
 
+    /// <summary>The rotation in the world: the parents' rotations, then this one's own.</summary>
     public Quaternion rotation {
-      get { return localRotation; }
-      set { localRotation = value; }
+      get { return parentTransform == null ? localRotation : parentTransform.rotation * localRotation; }
+      set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+    }
+
+    private static float divide(float a, float b) {
+      return b == 0f ? 0f : a / b;
+    }
+
+    /// <summary>The scale in the world: this one's times the parents'.</summary>
+    internal Vector3 lossyScale {
+      get {
+        Vector3 s = scale;
+        for (Transform t = parentTransform; t != null; t = t.parentTransform) {
+          s = new Vector3(s.x * t.scale.x, s.y * t.scale.y, s.z * t.scale.z);
+        }
+        return s;
+      }
     }
 
     public Vector3 position {

@@ -15,6 +15,11 @@ namespace UnityEngine {
     }
 
     public string text { get; }
+
+    /// <summary>A text asset reads as its text.</summary>
+    public override string ToString() {
+      return text;
+    }
   }
 
   /// <summary>A sound file; nothing is played here.</summary>

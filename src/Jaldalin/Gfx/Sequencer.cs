@@ -294,7 +294,7 @@ namespace Jaldalin.Gfx {
       if(timer != null && !timers.Contains(timer)) {
         timers.Add(timer);
         timer.setStartTime(currentTime);
-        timer.processTimerEvent(Timer.STARTED);
+        timer.processTimerEvent(TimerEvent.TIMER_STARTED);
       }
     }
 
@@ -304,7 +304,7 @@ namespace Jaldalin.Gfx {
     public void removeTimer(Timer timer) {
       if(timer != null && timers.Contains(timer)) {
         timers.Remove(timer);
-        timer.processTimerEvent(Timer.STOPPED);
+        timer.processTimerEvent(TimerEvent.TIMER_STOPPED);
       }
     }
 
@@ -635,10 +635,10 @@ namespace Jaldalin.Gfx {
             current.setTicks(current.getTicks() - 1);
             if(current.getTicks() == 0) {
               timers.RemoveAt(i);
-              current.processTimerEvent(Timer.STOPPED);
+              current.processTimerEvent(TimerEvent.TIMER_STOPPED);
             } else {
               current.setStartTime(currentTime);
-              current.processTimerEvent(Timer.RESTARTED);
+              current.processTimerEvent(TimerEvent.TIMER_TICKED);
             }
           }
         }
@@ -744,12 +744,12 @@ namespace Jaldalin.Gfx {
                 } else if(typeDelay > 30) {
                   typeDelay /= 2;
                 }
-                target.processInputEvent(InputEvent.MOUSE_TYPED, button, mouseX, mouseY);
+                target.processInputEvent(InputEvent.MOUSE_HELD_DOWN, button, mouseX, mouseY);
               } else if(focusOwner != null) {
                 if(typeDelay > 30) {
                   typeDelay /= 2;
                 }
-                focusOwner.processInputEvent(InputEvent.KEY_TYPED, pressed[i]);
+                focusOwner.processInputEvent(InputEvent.KEY_HELD_DOWN, pressed[i]);
               }
             }
           }
@@ -778,9 +778,9 @@ namespace Jaldalin.Gfx {
         }
         float delta = Input.GetAxis("MouseWheel");
         if(delta > 0) {
-          target.processInputEvent(InputEvent.MOUSE_PRESSED, GamepadButton.WHEEL_UP, mouseX, mouseY);
+          target.processInputEvent(InputEvent.MOUSE_PRESSED, InputEvent.WHEEL_UP, mouseX, mouseY);
         } else if(delta < 0) {
-          target.processInputEvent(InputEvent.MOUSE_PRESSED, GamepadButton.WHEEL_DOWN, mouseX, mouseY);
+          target.processInputEvent(InputEvent.MOUSE_PRESSED, InputEvent.WHEEL_DOWN, mouseX, mouseY);
         }
         // Calibrate mode sends all gamepad input to the calibrator instead of the target.
         if(gamepadType == GamepadType.Calibrate) {
@@ -791,17 +791,17 @@ namespace Jaldalin.Gfx {
             if(!leftTriggerPressed) {
               triggerTime = currentTime;
               leftTriggerPressed = true;
-              target.processInputEvent(InputEvent.GAMEPAD_PRESSED, GamepadButton.TriggerL, mouseX, mouseY);
+              target.processInputEvent(InputEvent.TRIGGER_PRESSED, InputEvent.LEFT_TRIGGER, mouseX, mouseY);
             } else if(currentTime > triggerTime + STICK_DELAY) {
               triggerTime = currentTime;
-              target.processInputEvent(InputEvent.GAMEPAD_REPEATED, GamepadButton.TriggerL, mouseX, mouseY);
+              target.processInputEvent(InputEvent.TRIGGER_HELD_DOWN, InputEvent.LEFT_TRIGGER, mouseX, mouseY);
             }
             // Axis values go out as ints scaled by 100, in the x slot; for example, 0.75 becomes
             // 75.
-            target.processInputEvent(InputEvent.GAMEPAD_AXIS, GamepadButton.TriggerL, (int) (axis * 100), 0);
+            target.processInputEvent(InputEvent.GAMEPAD_INPUT, InputEvent.LEFT_TRIGGER, (int) (axis * 100), 0);
           } else if(leftTriggerPressed) {
             leftTriggerPressed = false;
-            target.processInputEvent(InputEvent.GAMEPAD_RELEASED, GamepadButton.TriggerL, mouseX, mouseY);
+            target.processInputEvent(InputEvent.TRIGGER_RELEASED, InputEvent.LEFT_TRIGGER, mouseX, mouseY);
           }
           // Both triggers share triggerTime, so their repeat timing interacts.
           axis = Gamepad.getAxis((int) GamepadAxis.TriggerR);
@@ -809,15 +809,15 @@ namespace Jaldalin.Gfx {
             if(!rightTriggerPressed) {
               triggerTime = currentTime;
               rightTriggerPressed = true;
-              target.processInputEvent(InputEvent.GAMEPAD_PRESSED, GamepadButton.TriggerR, mouseX, mouseY);
+              target.processInputEvent(InputEvent.TRIGGER_PRESSED, InputEvent.RIGHT_TRIGGER, mouseX, mouseY);
             } else if(currentTime > triggerTime + STICK_DELAY) {
               triggerTime = currentTime;
-              target.processInputEvent(InputEvent.GAMEPAD_REPEATED, GamepadButton.TriggerR, mouseX, mouseY);
+              target.processInputEvent(InputEvent.TRIGGER_HELD_DOWN, InputEvent.RIGHT_TRIGGER, mouseX, mouseY);
             }
-            target.processInputEvent(InputEvent.GAMEPAD_AXIS, GamepadButton.TriggerR, (int) (axis * 100), 0);
+            target.processInputEvent(InputEvent.GAMEPAD_INPUT, InputEvent.RIGHT_TRIGGER, (int) (axis * 100), 0);
           } else if(rightTriggerPressed) {
             rightTriggerPressed = false;
-            target.processInputEvent(InputEvent.GAMEPAD_RELEASED, GamepadButton.TriggerR, mouseX, mouseY);
+            target.processInputEvent(InputEvent.TRIGGER_RELEASED, InputEvent.RIGHT_TRIGGER, mouseX, mouseY);
           }
           axis = Gamepad.getAxis((int) GamepadAxis.ArrowX);
           // Negative X means left and positive X means right. When it returns to 0, a release is
@@ -826,28 +826,28 @@ namespace Jaldalin.Gfx {
             if(!leftArrowPressed) {
               arrowTime = currentTime;
               leftArrowPressed = true;
-              target.processInputEvent(InputEvent.ARROW_PRESSED, GamepadButton.ArrowL, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_PRESSED, InputEvent.ARROW_LEFT, mouseX, mouseY);
             } else if(currentTime > arrowTime + ARROW_DELAY) {
               arrowTime = currentTime;
-              target.processInputEvent(InputEvent.ARROW_REPEATED, GamepadButton.ArrowL, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_HELD_DOWN, InputEvent.ARROW_LEFT, mouseX, mouseY);
             }
           } else if(axis > 0) {
             if(!rightArrowPressed) {
               arrowTime = currentTime;
               rightArrowPressed = true;
-              target.processInputEvent(InputEvent.ARROW_PRESSED, GamepadButton.ArrowR, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_PRESSED, InputEvent.ARROW_RIGHT, mouseX, mouseY);
             } else if(currentTime > arrowTime + ARROW_DELAY) {
               arrowTime = currentTime;
-              target.processInputEvent(InputEvent.ARROW_REPEATED, GamepadButton.ArrowR, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_HELD_DOWN, InputEvent.ARROW_RIGHT, mouseX, mouseY);
             }
           } else {
             if(leftArrowPressed) {
               leftArrowPressed = false;
-              target.processInputEvent(InputEvent.ARROW_RELEASED, GamepadButton.ArrowL, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_RELEASED, InputEvent.ARROW_LEFT, mouseX, mouseY);
             }
             if(rightArrowPressed) {
               rightArrowPressed = false;
-              target.processInputEvent(InputEvent.ARROW_RELEASED, GamepadButton.ArrowR, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_RELEASED, InputEvent.ARROW_RIGHT, mouseX, mouseY);
             }
           }
           axis = Gamepad.getAxis((int) GamepadAxis.ArrowY);
@@ -856,28 +856,28 @@ namespace Jaldalin.Gfx {
             if(!upArrowPressed) {
               arrowTime = currentTime;
               upArrowPressed = true;
-              target.processInputEvent(InputEvent.ARROW_PRESSED, GamepadButton.ArrowU, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_PRESSED, InputEvent.ARROW_UP, mouseX, mouseY);
             } else if(currentTime > arrowTime + ARROW_DELAY) {
               arrowTime = currentTime;
-              target.processInputEvent(InputEvent.ARROW_REPEATED, GamepadButton.ArrowU, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_HELD_DOWN, InputEvent.ARROW_UP, mouseX, mouseY);
             }
           } else if(axis > 0) {
             if(!downArrowPressed) {
               arrowTime = currentTime;
               downArrowPressed = true;
-              target.processInputEvent(InputEvent.ARROW_PRESSED, GamepadButton.ArrowD, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_PRESSED, InputEvent.ARROW_DOWN, mouseX, mouseY);
             } else if(currentTime > arrowTime + ARROW_DELAY) {
               arrowTime = currentTime;
-              target.processInputEvent(InputEvent.ARROW_REPEATED, GamepadButton.ArrowD, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_HELD_DOWN, InputEvent.ARROW_DOWN, mouseX, mouseY);
             }
           } else {
             if(upArrowPressed) {
               upArrowPressed = false;
-              target.processInputEvent(InputEvent.ARROW_RELEASED, GamepadButton.ArrowU, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_RELEASED, InputEvent.ARROW_UP, mouseX, mouseY);
             }
             if(downArrowPressed) {
               downArrowPressed = false;
-              target.processInputEvent(InputEvent.ARROW_RELEASED, GamepadButton.ArrowD, mouseX, mouseY);
+              target.processInputEvent(InputEvent.ARROW_RELEASED, InputEvent.ARROW_DOWN, mouseX, mouseY);
             }
           }
           // Both sticks share stickTime, so together they send at most one axis event per
@@ -887,7 +887,7 @@ namespace Jaldalin.Gfx {
           if(axisX != 0 || axisY != 0) {
             if(currentTime > stickTime + STICK_DELAY) {
               stickTime = currentTime;
-              target.processInputEvent(InputEvent.GAMEPAD_AXIS, GamepadButton.LeftStick, (int) (axisX * 100), (int) (axisY * 100));
+              target.processInputEvent(InputEvent.GAMEPAD_INPUT, InputEvent.LEFT_STICK, (int) (axisX * 100), (int) (axisY * 100));
             }
           }
           axisX = Gamepad.getAxis((int) GamepadAxis.RightStickX);
@@ -895,7 +895,7 @@ namespace Jaldalin.Gfx {
           if(axisX != 0 || axisY != 0) {
             if(currentTime > stickTime + STICK_DELAY) {
               stickTime = currentTime;
-              target.processInputEvent(InputEvent.GAMEPAD_AXIS, GamepadButton.RightStick, (int) (axisX * 100), (int) (axisY * 100));
+              target.processInputEvent(InputEvent.GAMEPAD_INPUT, InputEvent.RIGHT_STICK, (int) (axisX * 100), (int) (axisY * 100));
             }
           }
         }

@@ -88,7 +88,7 @@ public abstract class AsyncSocket {
         if (status == CONNECTED) {
             msgQueue.enqueue(data);
         } else {
-            eventQueue.enqueue(new SocketEvent(SocketEventType.SEND_DATA_FAILED, this, data));
+            eventQueue.enqueue(new SocketEvent(SocketEvent.SEND_FAILED, this, data));
         }
     }
 

@@ -45,7 +45,7 @@ public class ClientSocket : AsyncSocket {
                             socket.BeginSend(buffer, 0, buffer.Length, 0, dataSent, socket);
                         } catch (Exception e) {
                             Debugger.error(e.ToString());
-                            eventQueue.enqueue(new SocketEvent(SocketEventType.SEND_DATA_FAILED, this, null));
+                            eventQueue.enqueue(new SocketEvent(SocketEvent.SEND_FAILED, this, null));
                             disconnect();
                         }
                     }
@@ -56,7 +56,7 @@ public class ClientSocket : AsyncSocket {
                         socket.BeginReceive(recvBuffer, 0, recvBuffer.Length, 0, dataReceived, socket);
                     } catch (Exception e) {
                         Debugger.error(e.ToString());
-                        eventQueue.enqueue(new SocketEvent(SocketEventType.RECV_DATA_FAILED, this, null));
+                        eventQueue.enqueue(new SocketEvent(SocketEvent.RECEIVE_FAILED, this, null));
                         disconnect();
                     }
                 }
@@ -82,11 +82,11 @@ public class ClientSocket : AsyncSocket {
     public void connect(string host, int port) {
         if (status == DISCONNECTED) {
             if (host == null) {
-                eventQueue.enqueue(new SocketEvent(SocketEventType.INVALID_HOST, this, null));
+                eventQueue.enqueue(new SocketEvent(SocketEvent.UNDEFINED_HOST, this, null));
                 return;
             }
             if (port < 0 || port > 65535) {
-                eventQueue.enqueue(new SocketEvent(SocketEventType.INVALID_PORT, this, null));
+                eventQueue.enqueue(new SocketEvent(SocketEvent.INVALID_PORT, this, null));
                 return;
             }
             try {
@@ -119,7 +119,7 @@ public class ClientSocket : AsyncSocket {
                 socket.BeginConnect(endpoint, connected, socket);
             } catch (Exception e) {
                 Debugger.error(e.ToString());
-                eventQueue.enqueue(new SocketEvent(SocketEventType.CONNECTING_FAILED, this, null));
+                eventQueue.enqueue(new SocketEvent(SocketEvent.CONNECT_FAILED, this, null));
                 disconnect();
             }
         }
@@ -133,12 +133,12 @@ public class ClientSocket : AsyncSocket {
         try {
             ((Socket)ar.AsyncState).EndConnect(ar);
             status = CONNECTED;
-            eventQueue.enqueue(new SocketEvent(SocketEventType.CONNECTING_SUCCEEDED, this, null));
+            eventQueue.enqueue(new SocketEvent(SocketEvent.CONNECTED, this, null));
             this.thread = new Thread(new ThreadStart(run));
             this.thread.Start();
         } catch (Exception e) {
             Debugger.error(e.ToString());
-            eventQueue.enqueue(new SocketEvent(SocketEventType.CONNECTING_FAILED, this, null));
+            eventQueue.enqueue(new SocketEvent(SocketEvent.CONNECT_FAILED, this, null));
             disconnect();
         }
     }
@@ -150,7 +150,7 @@ public class ClientSocket : AsyncSocket {
                 ((Socket)ar.AsyncState).EndSend(ar);
                 // sendString is cleared only after the event is built, so the next dequeue waits
                 // for this completion.
-                eventQueue.enqueue(new SocketEvent(SocketEventType.SEND_DATA, this, sendString));
+                eventQueue.enqueue(new SocketEvent(SocketEvent.DATA_SENT, this, sendString));
                 sendString = null;
             } catch (Exception e) {
                 Debugger.error(e.ToString());
@@ -177,7 +177,7 @@ public class ClientSocket : AsyncSocket {
                     List<string> rdata = protocol.decode(data);
                     if (rdata != null) {
                         for (int i = 0; i < rdata.Count; i++) {
-                            eventQueue.enqueue(new SocketEvent(SocketEventType.RECV_DATA, this, rdata[i]));
+                            eventQueue.enqueue(new SocketEvent(SocketEvent.DATA_RECEIVED, this, rdata[i]));
                         }
                     }
                 }
@@ -209,7 +209,7 @@ public class ClientSocket : AsyncSocket {
                 socket = null;
                 sendString = null;
                 receiving = false;
-                eventQueue.enqueue(new SocketEvent(SocketEventType.DISCONNECTING_SUCCEEDED, this, null));
+                eventQueue.enqueue(new SocketEvent(SocketEvent.DISCONNECTED, this, null));
             }
         }
     }

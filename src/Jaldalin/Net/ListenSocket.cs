@@ -47,7 +47,7 @@ public class ListenSocket : AsyncSocket {
                         socket.BeginSend(buffer, 0, buffer.Length, 0, dataSent, socket);
                     } catch (Exception e) {
                         Debugger.error(e.ToString());
-                        eventQueue.enqueue(new SocketEvent(SocketEventType.SEND_DATA_FAILED, this, null));
+                        eventQueue.enqueue(new SocketEvent(SocketEvent.SEND_FAILED, this, null));
                         disconnect();
                         return true;
                     }
@@ -59,7 +59,7 @@ public class ListenSocket : AsyncSocket {
                     socket.BeginReceive(recvBuffer, 0, recvBuffer.Length, 0, dataReceived, socket);
                 } catch (Exception e) {
                     Debugger.error(e.ToString());
-                    eventQueue.enqueue(new SocketEvent(SocketEventType.RECV_DATA_FAILED, this, null));
+                    eventQueue.enqueue(new SocketEvent(SocketEvent.RECEIVE_FAILED, this, null));
                     disconnect();
                     return true;
                 }
@@ -84,7 +84,7 @@ public class ListenSocket : AsyncSocket {
         if (status == CONNECTED) {
             try {
                 ((Socket)ar.AsyncState).EndSend(ar);
-                eventQueue.enqueue(new SocketEvent(SocketEventType.SEND_DATA, this, sendString));
+                eventQueue.enqueue(new SocketEvent(SocketEvent.DATA_SENT, this, sendString));
                 sendString = null;
             } catch (Exception e) {
                 Debugger.error(e.ToString());
@@ -106,7 +106,7 @@ public class ListenSocket : AsyncSocket {
                     List<string> rdata = protocol.decode(data);
                     if (rdata != null) {
                         for (int i = 0; i < rdata.Count; i++) {
-                            eventQueue.enqueue(new SocketEvent(SocketEventType.RECV_DATA, this, rdata[i]));
+                            eventQueue.enqueue(new SocketEvent(SocketEvent.DATA_RECEIVED, this, rdata[i]));
                         }
                     }
                 }
@@ -134,7 +134,7 @@ public class ListenSocket : AsyncSocket {
             socket = null;
             sendString = null;
             receiving = false;
-            eventQueue.enqueue(new SocketEvent(SocketEventType.DISCONNECTING_SUCCEEDED, this, null));
+            eventQueue.enqueue(new SocketEvent(SocketEvent.DISCONNECTED, this, null));
             Debugger.debug("ListenSocket thread stopped.");
         }
     }

@@ -35,7 +35,7 @@ public static class Debugger {
     /// </summary>
     private static void print(DebugLevel debugLevel, string format, params System.Object[] args) {
         // OFF disables all output; a higher level filters out the lower, chattier calls.
-        if(Debugger.debugLevel > DebugLevel.OFF && Debugger.debugLevel <= debugLevel) {
+        if(Debugger.debugLevel > DebugLevel.SILENT && Debugger.debugLevel <= debugLevel) {
             StringBuilder sb = new StringBuilder();
             bool foundFormat = false;
             int argIndex = 0;

@@ -146,76 +146,76 @@ namespace Jaldalin.Gfx.Anims
                         
                         if (keyCode == KeyCode.Space || keyCode == KeyCode.Return || keyCode == KeyCode.KeypadEnter)
                         {
-                            processInputEvent(InputEvent.ACTION_PERFORMED, action);
+                            processInputEvent(InputEvent.ACTION_EVENT, action);
                         }
                         else if (keyCode == KeyCode.Escape)
                         {
-                            processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_ESCAPE);
+                            processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_ESCAPE);
                         }
                         else if (keyCode == KeyCode.Tab)
                         {
                             if (gfx.shiftPressed())
                             {
-                                processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_BACKWARD);
+                                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
                             }
                             else
                             {
-                                processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_FORWARD);
+                                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
                             }
                         }
                         else if (gfx.getGamepadType() == GamepadType.Custom)
                         {
                             if (keyCode == Gamepad.getKeyCode(Gamepad.A))
                             {
-                                processInputEvent(InputEvent.ACTION_PERFORMED, action);
+                                processInputEvent(InputEvent.ACTION_EVENT, action);
                             }
                             else if (keyCode == Gamepad.getKeyCode(Gamepad.B))
                             {
-                                processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_ESCAPE);
+                                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_ESCAPE);
                             }
                             else if (keyCode == Gamepad.getKeyCode(Gamepad.DPAD_LEFT))
                             {
-                                processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_BACKWARD);
+                                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
                             }
                             else if (keyCode == Gamepad.getKeyCode(Gamepad.DPAD_RIGHT))
                             {
-                                processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_FORWARD);
+                                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
                             }
                         }
                     }
                     break;
                 case InputEvent.MOUSE_PRESSED:
                     // A press is recorded even while disabled; the action fires only on release.
-                    if (e.getButton() == InputEvent.BUTTON1 && bounds.isInside(e.getX(), e.getY()))
+                    if (e.getButton() == InputEvent.LEFT_BUTTON && bounds.isInside(e.getX(), e.getY()))
                         {
                             mousePressed = true;
                         }
                     break;
                 case InputEvent.MOUSE_RELEASED:
-                    if (e.getButton() == InputEvent.BUTTON1)
+                    if (e.getButton() == InputEvent.LEFT_BUTTON)
                     {
                         // The action fires only when the release happens inside the bounds, so
                         // dragging off the button cancels it.
                         if (isEnabled() && bounds.isInside(e.getX(), e.getY()))
                         {
-                            processInputEvent(InputEvent.ACTION_PERFORMED, action);
+                            processInputEvent(InputEvent.ACTION_EVENT, action);
                         }
 
                         // Cleared on every left release, so the pressed frame never sticks.
                         mousePressed = false;
                     }
                     break;
-                case InputEvent.GAMEPAD_RELEASED:
-                case InputEvent.GAMEPAD_HELD:
+                case InputEvent.ARROW_RELEASED:
+                case InputEvent.ARROW_HELD_DOWN:
                     // BUTTON12 moves focus backward and BUTTON13 moves it forward, on release or
                     // while held.
-                    if (e.getButton() == InputEvent.BUTTON12)
+                    if (e.getButton() == InputEvent.ARROW_UP)
                     {
-                        processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_BACKWARD);
+                        processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
                     }
-                    else if (e.getButton() == InputEvent.BUTTON13)
+                    else if (e.getButton() == InputEvent.ARROW_DOWN)
                     {
-                        processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_FORWARD);
+                        processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
                     }
                     break;
                 case InputEvent.MOUSE_ENTERED:

@@ -218,26 +218,26 @@ namespace Jaldalin.Gfx.Anims
                             if (togglable)
                             {
                                 state = !state;
-                                processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_CHECK);
+                                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_CHECK);
                             }
                         }
                         else if (keyCode == KeyCode.Return || keyCode == KeyCode.KeypadEnter)
                         {
-                            processInputEvent(InputEvent.ACTION_PERFORMED, action);
+                            processInputEvent(InputEvent.ACTION_EVENT, action);
                         }
                         else if (keyCode == KeyCode.Escape)
                         {
-                            processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_ESCAPE);
+                            processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_ESCAPE);
                         }
                         else if (keyCode == KeyCode.Tab)
                         {
                             if (gfx.shiftPressed())
                             {
-                                processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_BACKWARD);
+                                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
                             }
                             else
                             {
-                                processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_FORWARD);
+                                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
                             }
                         }
                         else if (gfx.getGamepadType() == GamepadType.Custom)
@@ -247,54 +247,54 @@ namespace Jaldalin.Gfx.Anims
                                 if (togglable)
                                 {
                                     state = !state;
-                                    processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_CHECK);
+                                    processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_CHECK);
                                 }
                             }
                             else if (keyCode == Gamepad.getKeyCode(Gamepad.B))
                             {
-                                processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_ESCAPE);
+                                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_ESCAPE);
                             }
                             else if (keyCode == Gamepad.getKeyCode(Gamepad.DPAD_LEFT))
                             {
-                                processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_BACKWARD);
+                                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
                             }
                             else if (keyCode == Gamepad.getKeyCode(Gamepad.DPAD_RIGHT))
                             {
-                                processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_FORWARD);
+                                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
                             }
                         }
                     }
                     break;
                 case InputEvent.MOUSE_PRESSED:
-                    if (e.getButton() == InputEvent.BUTTON1 && bounds.isInside(e.getX(), e.getY()))
+                    if (e.getButton() == InputEvent.LEFT_BUTTON && bounds.isInside(e.getX(), e.getY()))
                     {
                         mousePressed = true;
                     }
                     break;
                 case InputEvent.MOUSE_RELEASED:
-                    if (e.getButton() == InputEvent.BUTTON1)
+                    if (e.getButton() == InputEvent.LEFT_BUTTON)
                     {
                         // A left release inside the bounds toggles, but only when the box is
                         // enabled and togglable.
                         if (isEnabled() && bounds.isInside(e.getX(), e.getY()) && togglable)
                         {
                             state = !state;
-                            processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_CHECK);
+                            processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_CHECK);
                         }
 
                         // Cleared on every left release, so the pressed frame never sticks.
                         mousePressed = false;
                     }
                     break;
-                case InputEvent.GAMEPAD_RELEASED:
-                case InputEvent.GAMEPAD_HELD:
-                    if (e.getButton() == InputEvent.BUTTON12)
+                case InputEvent.ARROW_RELEASED:
+                case InputEvent.ARROW_HELD_DOWN:
+                    if (e.getButton() == InputEvent.ARROW_UP)
                     {
-                        processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_BACKWARD);
+                        processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
                     }
-                    else if (e.getButton() == InputEvent.BUTTON13)
+                    else if (e.getButton() == InputEvent.ARROW_DOWN)
                     {
-                        processInputEvent(InputEvent.ACTION_PERFORMED, FOCUS_TRAVERSE_FORWARD);
+                        processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
                     }
                     break;
                 case InputEvent.MOUSE_ENTERED:

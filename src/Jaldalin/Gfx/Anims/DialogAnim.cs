@@ -108,8 +108,8 @@ public class DialogAnim : WindowAnim, InputListener
     // Only clicks from our own button are forwarded, carrying the event's text, and they appear to
     // come from the dialog.
     if (e.getSource() == buttonAnim) {
-      if (e.getID() == InputEvent.POINTER_CLICK) {
-        processInputEvent(InputEvent.POINTER_CLICK, e.getText());
+      if (e.getID() == InputEvent.ACTION_EVENT) {
+        processInputEvent(InputEvent.ACTION_EVENT, e.getText());
       }
     }
   }

@@ -32,19 +32,19 @@ public class IconAnim : ImageAnim, InputListener
   public void handleInputEvent (InputEvent e)
   {
     switch (e.getID ()) {
-    case InputEvent.POINTER_DOWN:
+    case InputEvent.MOUSE_PRESSED:
       if (e.getButton () == 1 && bounds.isInside (e.getX (), e.getY ())) {
         mousePressed = true;
         setScale (0.95f);
       }
       break;
 
-    case InputEvent.POINTER_UP:
+    case InputEvent.MOUSE_RELEASED:
       if (e.getButton () == 1) {
         // A click needs the press to start inside as well, so pressing outside and releasing
         // inside does nothing.
         if (mousePressed && isEnabled () && bounds.isInside (e.getX (), e.getY ())) {
-          processInputEvent (InputEvent.POINTER_CLICK, action);
+          processInputEvent (InputEvent.ACTION_EVENT, action);
         }
         mousePressed = false;
         setScale (1f);
@@ -52,7 +52,7 @@ public class IconAnim : ImageAnim, InputListener
       break;
 
     // Leaving cancels a pending press, so coming back and releasing does not click.
-    case InputEvent.POINTER_EXIT:
+    case InputEvent.MOUSE_EXITED:
       mousePressed = false;
       setScale (1f);
       break;

@@ -207,7 +207,7 @@ namespace Jaldalin.Gfx.Anims
 			this.text = text;
 			selectionIndex = -1;
 			updateCaretPosition();
-			processInputEvent(InputEvent.INPUT_CHANGED);
+			processInputEvent(InputEvent.TEXT_CHANGED);
 		}
 		
 		public void setAction(String action)
@@ -385,21 +385,21 @@ namespace Jaldalin.Gfx.Anims
 					}
 					KeyCode key = e.getKey().keyCode;
 					if (key == KeyCode.Return || key == KeyCode.KeypadEnter) {
-						processInputEvent(InputEvent.INPUT_ACTION, action);
+						processInputEvent(InputEvent.ACTION_EVENT, action);
 						break;
 					}
 					if (key == KeyCode.Escape) {
 						selectionIndex = -1;
 						updateCaretPosition();
-						processInputEvent(InputEvent.INPUT_ACTION, FOCUS_TRAVERSE_ESCAPE);
+						processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_ESCAPE);
 						break;
 					}
 					if (key == KeyCode.Tab) {
 						if (gfx.shiftPressed()) {
-							processInputEvent(InputEvent.INPUT_ACTION, FOCUS_TRAVERSE_BACKWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
 						}
 						else{
-							processInputEvent(InputEvent.INPUT_ACTION, FOCUS_TRAVERSE_FORWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
 						}
 						break;
 					}
@@ -410,22 +410,22 @@ namespace Jaldalin.Gfx.Anims
 							break;
 						}
 						if (key == Gamepad.getKeyCode(20)) {
-							processInputEvent(InputEvent.INPUT_ACTION, action);
+							processInputEvent(InputEvent.ACTION_EVENT, action);
 							break;
 						}
 						if (key == Gamepad.getKeyCode(19)) {
-							processInputEvent(InputEvent.INPUT_ACTION, FOCUS_TRAVERSE_ESCAPE);
+							processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_ESCAPE);
 							break;
 						}
 						if (key == Gamepad.getKeyCode(18)) {
 							break;
 						}
 						else if (key == Gamepad.getKeyCode(2)) {
-							processInputEvent(InputEvent.INPUT_ACTION, FOCUS_TRAVERSE_BACKWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
 							break;
 						}
 						else if (key == Gamepad.getKeyCode(3)) {
-							processInputEvent(InputEvent.INPUT_ACTION, FOCUS_TRAVERSE_FORWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
 							break;
 						}
 						else{
@@ -652,7 +652,7 @@ namespace Jaldalin.Gfx.Anims
 					}
 					mousePressed = false;
 					break;
-				case InputEvent.MOUSE_DRAGGED:
+				case InputEvent.MOUSE_MOVED:
 				{
 					if (!mousePressed || !bounds.isInside(e.getX(), e.getY())) {
 						break;
@@ -687,7 +687,7 @@ namespace Jaldalin.Gfx.Anims
 					updateCaretPosition();
 					break;
 				}
-				case InputEvent.KEY_TYPED:
+				case InputEvent.TEXT_TYPED:
 				{
 					String str = Input.inputString;
 					// Input.inputString with several characters, from IME commit or fast typing,
@@ -713,17 +713,17 @@ namespace Jaldalin.Gfx.Anims
 					}
 					break;
 				}
-				case InputEvent.JCP_POV_CHANGED:
-				case InputEvent.JCP_BUTTON_RELEASED:
+				case InputEvent.ARROW_PRESSED:
+				case InputEvent.ARROW_RELEASED:
 					// Buttons 12 and 13 move focus backward and forward.
 					if (e.getButton() == 12) {
-						processInputEvent(InputEvent.INPUT_ACTION, FOCUS_TRAVERSE_BACKWARD);
+						processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
 						break;
 					}
 					if (e.getButton() != 13) {
 						break;
 					}
-					processInputEvent(InputEvent.INPUT_ACTION, FOCUS_TRAVERSE_FORWARD);
+					processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
 					break;
 				case InputEvent.FOCUS_GAINED:
 					// IME composition is on only while the field has focus.

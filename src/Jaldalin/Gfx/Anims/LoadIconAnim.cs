@@ -37,7 +37,7 @@ namespace Jaldalin.Gfx.Anims
 			int id = e.getID();
 			switch (id) {
 				// Hides the icon once the fade sequence ends.
-				case AnimEvent.BLENDER_STOPPED:
+				case AnimEvent.TRIGGERED:
 					setVisible(false);
 					break;
 			}

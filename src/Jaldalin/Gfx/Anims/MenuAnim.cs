@@ -112,8 +112,8 @@ namespace Jaldalin.Gfx.Anims
 		public override void handleInputEvent(InputEvent e)
 		{
 			// An item's action is forwarded under the menu's name and the menu closes.
-			if (e.getID() == InputEvent.INPUT_ACTION && e.getSource() != this) {
-				processInputEvent(InputEvent.INPUT_ACTION, e.getText());
+			if (e.getID() == InputEvent.ACTION_EVENT && e.getSource() != this) {
+				processInputEvent(InputEvent.ACTION_EVENT, e.getText());
 				setVisible(false);
 				return;
 			}
@@ -225,7 +225,7 @@ namespace Jaldalin.Gfx.Anims
 						// The action fires only if the release is still inside the item, so
 						// dragging off cancels it.
 						if (isEnabled() && bounds.isInside(e.getX(), e.getY())) {
-							processInputEvent(InputEvent.INPUT_ACTION, action);
+							processInputEvent(InputEvent.ACTION_EVENT, action);
 						}
 						mousePressed = false;
 						break;

@@ -227,7 +227,7 @@ namespace Jaldalin.Gfx.Anims
 		{
 			switch (e.getID ()) {
 			case InputEvent.KEY_PRESSED:
-			case InputEvent.KEY_REPEATED:
+			case InputEvent.KEY_HELD_DOWN:
 				if (isEnabled () && isVisible ()) {
 					KeyCode keyCode = e.getKey ().keyCode;
 
@@ -236,22 +236,22 @@ namespace Jaldalin.Gfx.Anims
 					if (keyCode == KeyCode.Keypad8 || keyCode == KeyCode.UpArrow) {
 						if (firstLine > 0) {
 							setFirstLine (firstLine - 1);
-							processInputEvent (InputEvent.STATE_CHANGED);
+							processInputEvent (InputEvent.BAR_SCROLLED);
 						}
 					} else if (keyCode == KeyCode.Keypad2 || keyCode == KeyCode.DownArrow) {
 						if (firstLine < lineCount - viewRange) {
 							setFirstLine (firstLine + 1);
-							processInputEvent (InputEvent.STATE_CHANGED);
+							processInputEvent (InputEvent.BAR_SCROLLED);
 						}
 					} else if (keyCode == KeyCode.PageUp) {
 						if (firstLine > 0) {
 							setFirstLine (firstLine - viewRange);
-							processInputEvent (InputEvent.STATE_CHANGED);
+							processInputEvent (InputEvent.BAR_SCROLLED);
 						}
 					} else if (keyCode == KeyCode.PageDown) {
 						if (firstLine < lineCount - viewRange) {
 							setFirstLine (firstLine + viewRange);
-							processInputEvent (InputEvent.STATE_CHANGED);
+							processInputEvent (InputEvent.BAR_SCROLLED);
 						}
 					}
 				}
@@ -261,7 +261,7 @@ namespace Jaldalin.Gfx.Anims
 			// comes up over the same zone. Zones are tested in order: arrows, then track before
 			// the thumb, track after it, then the thumb.
 			case InputEvent.MOUSE_PRESSED:
-				if (e.getButton () == InputManager.MOUSE_BUTTON_1) {
+				if (e.getButton () == InputEvent.LEFT_BUTTON) {
 					int x = e.getX ();
 					int y = e.getY ();
 
@@ -315,21 +315,21 @@ namespace Jaldalin.Gfx.Anims
 						}
 					}
 
-				} else if (e.getButton () == InputManager.MOUSE_WHEEL_BACK) {
+				} else if (e.getButton () == InputEvent.WHEEL_UP) {
 					if (firstLine > 0) {
 						setFirstLine (firstLine - 1);
-						processInputEvent (InputEvent.STATE_CHANGED);
+						processInputEvent (InputEvent.BAR_SCROLLED);
 					}
-				} else if (e.getButton () == InputManager.MOUSE_WHEEL_FORWARD) {
+				} else if (e.getButton () == InputEvent.WHEEL_DOWN) {
 					if (firstLine < lineCount - viewRange) {
 						setFirstLine (firstLine + 1);
-						processInputEvent (InputEvent.STATE_CHANGED);
+						processInputEvent (InputEvent.BAR_SCROLLED);
 					}
 				}
 				break;
 
 			case InputEvent.MOUSE_RELEASED:
-				if (e.getButton () == InputManager.MOUSE_BUTTON_1) {
+				if (e.getButton () == InputEvent.LEFT_BUTTON) {
 					handleMouseRelease (e.getX (), e.getY ());
 
 					// Flags are cleared only after the release action has read them.
@@ -342,8 +342,8 @@ namespace Jaldalin.Gfx.Anims
 				}
 				break;
 
-			case InputEvent.MOUSE_CLICKED:
-				if (e.getButton () == InputManager.MOUSE_BUTTON_1) {
+			case InputEvent.MOUSE_HELD_DOWN:
+				if (e.getButton () == InputEvent.LEFT_BUTTON) {
 					handleMouseRelease (e.getX (), e.getY ());
 
 					// A click applies the release action but keeps the flags armed, so the pressed
@@ -390,7 +390,7 @@ namespace Jaldalin.Gfx.Anims
 					if (dxy != 0) {
 						mpxy = (axis == Axis.Horizontal) ? e.getX () - dpxy : e.getY () - dpxy;
 						setFirstLine (firstLine + dxy);
-						processInputEvent (InputEvent.STATE_CHANGED);
+						processInputEvent (InputEvent.BAR_SCROLLED);
 					}
 				}
 				break;
@@ -398,57 +398,57 @@ namespace Jaldalin.Gfx.Anims
 			// Only the ANALOG_DOWN and ANALOG_RIGHT ids are handled, and a visible thumb sees the
 			// event first. Horizontal force past 95 either way pages and is tested before vertical
 			// force, which steps one line.
-			case InputEvent.STICK_MOVED:
-				if (e.getButton () == GamePadManager.BUTTON_ANALOG_DOWN || e.getButton () == GamePadManager.BUTTON_ANALOG_RIGHT) {
+			case InputEvent.GAMEPAD_INPUT:
+				if (e.getButton () == InputEvent.LEFT_STICK || e.getButton () == InputEvent.RIGHT_STICK) {
 					if (scrollBar.isVisible ())
 						scrollBar.handleInputEvent (e);
 
 					if (e.getStickForceX () <= -95) {
 						if (firstLine > 0) {
 							setFirstLine (firstLine - viewRange);
-							processInputEvent (InputEvent.STATE_CHANGED);
+							processInputEvent (InputEvent.BAR_SCROLLED);
 						}
 					} else if (e.getStickForceX () >= 95) {
 						if (firstLine < lineCount - viewRange) {
 							setFirstLine (firstLine + viewRange);
-							processInputEvent (InputEvent.STATE_CHANGED);
+							processInputEvent (InputEvent.BAR_SCROLLED);
 						}
 					} else if (e.getStickForceY () <= -95) {
 						if (firstLine > 0) {
 							setFirstLine (firstLine - 1);
-							processInputEvent (InputEvent.STATE_CHANGED);
+							processInputEvent (InputEvent.BAR_SCROLLED);
 						}
 					} else if (e.getStickForceY () >= 95) {
 						if (firstLine < lineCount - viewRange) {
 							setFirstLine (firstLine + 1);
-							processInputEvent (InputEvent.STATE_CHANGED);
+							processInputEvent (InputEvent.BAR_SCROLLED);
 						}
 					}
 				}
 				break;
 
 			// The D-pad steps one line and the bumpers page, whatever the bar's axis.
-			case InputEvent.BUTTON_PRESSED:
-			case InputEvent.BUTTON_REPEATED:
-				if (e.getButton () == GamePadManager.BUTTON_DPAD_UP) {
+			case InputEvent.ARROW_PRESSED:
+			case InputEvent.ARROW_HELD_DOWN:
+				if (e.getButton () == InputEvent.ARROW_UP) {
 					if (firstLine > 0) {
 						setFirstLine (firstLine - 1);
-						processInputEvent (InputEvent.STATE_CHANGED);
+						processInputEvent (InputEvent.BAR_SCROLLED);
 					}
-				} else if (e.getButton () == GamePadManager.BUTTON_DPAD_DOWN) {
+				} else if (e.getButton () == InputEvent.ARROW_DOWN) {
 					if (firstLine < lineCount - viewRange) {
 						setFirstLine (firstLine + 1);
-						processInputEvent (InputEvent.STATE_CHANGED);
+						processInputEvent (InputEvent.BAR_SCROLLED);
 					}
-				} else if (e.getButton () == GamePadManager.BUTTON_L_BUMPER) {
+				} else if (e.getButton () == InputEvent.ARROW_LEFT) {
 					if (firstLine > 0) {
 						setFirstLine (firstLine - viewRange);
-						processInputEvent (InputEvent.STATE_CHANGED);
+						processInputEvent (InputEvent.BAR_SCROLLED);
 					}
-				} else if (e.getButton () == GamePadManager.BUTTON_R_BUMPER) {
+				} else if (e.getButton () == InputEvent.ARROW_RIGHT) {
 					if (firstLine < lineCount - viewRange) {
 						setFirstLine (firstLine + viewRange);
-						processInputEvent (InputEvent.STATE_CHANGED);
+						processInputEvent (InputEvent.BAR_SCROLLED);
 					}
 				}
 				break;
@@ -483,25 +483,25 @@ namespace Jaldalin.Gfx.Anims
 						if (x >= 0 && x < length) {
 							if (upPressed && firstLine > 0) {
 								setFirstLine (firstLine - 1);
-								processInputEvent (InputEvent.STATE_CHANGED);
+								processInputEvent (InputEvent.BAR_SCROLLED);
 							}
 
 						} else if (x >= bounds.w - length && x < bounds.w) {
 							if (downPressed && firstLine < lineCount - viewRange) {
 								setFirstLine (firstLine + 1);
-								processInputEvent (InputEvent.STATE_CHANGED);
+								processInputEvent (InputEvent.BAR_SCROLLED);
 							}
 
 						} else if (x < scrollBar.getX ()) {
 							if (pageUpPressed && firstLine > 0) {
 								setFirstLine (firstLine - viewRange);
-								processInputEvent (InputEvent.STATE_CHANGED);
+								processInputEvent (InputEvent.BAR_SCROLLED);
 							}
 
 						} else if (x > scrollBar.getX () + scrollBar.getWidth ()) {
 							if (pageDownPressed && firstLine < lineCount - viewRange) {
 								setFirstLine (firstLine + viewRange);
-								processInputEvent (InputEvent.STATE_CHANGED);
+								processInputEvent (InputEvent.BAR_SCROLLED);
 							}
 						}
 					}
@@ -511,25 +511,25 @@ namespace Jaldalin.Gfx.Anims
 						if (y >= 0 && y < length) {
 							if (upPressed && firstLine > 0) {
 								setFirstLine (firstLine - 1);
-								processInputEvent (InputEvent.STATE_CHANGED);
+								processInputEvent (InputEvent.BAR_SCROLLED);
 							}
 
 						} else if (y >= bounds.h - length && y < bounds.h) {
 							if (downPressed && firstLine < lineCount - viewRange) {
 								setFirstLine (firstLine + 1);
-								processInputEvent (InputEvent.STATE_CHANGED);
+								processInputEvent (InputEvent.BAR_SCROLLED);
 							}
 
 						} else if (y < scrollBar.getY ()) {
 							if (pageUpPressed && firstLine > 0) {
 								setFirstLine (firstLine - viewRange);
-								processInputEvent (InputEvent.STATE_CHANGED);
+								processInputEvent (InputEvent.BAR_SCROLLED);
 							}
 
 						} else if (y > scrollBar.getY () + scrollBar.getHeight ()) {
 							if (pageDownPressed && firstLine < lineCount - viewRange) {
 								setFirstLine (firstLine + viewRange);
-								processInputEvent (InputEvent.STATE_CHANGED);
+								processInputEvent (InputEvent.BAR_SCROLLED);
 							}
 						}
 					}

@@ -158,11 +158,11 @@ namespace Jaldalin.Gfx.Anims {
 							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_FORWARD);
 						}
 					} else if (AnimObject.gfx.getGamepadType() == GamepadType.Custom) {
-						if (code == Gamepad.getKeyCode(GamepadKey.B)) {
+						if (code == Gamepad.getKeyCode(Gamepad.B)) {
 							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_ESCAPE);
-						} else if (code == Gamepad.getKeyCode(GamepadKey.Y)) {
+						} else if (code == Gamepad.getKeyCode(Gamepad.Y)) {
 							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_BACKWARD);
-						} else if (code == Gamepad.getKeyCode(GamepadKey.LB)) {
+						} else if (code == Gamepad.getKeyCode(Gamepad.LEFT_BUMPER)) {
 							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_FORWARD);
 						}
 					}

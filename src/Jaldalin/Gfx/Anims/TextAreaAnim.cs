@@ -349,11 +349,11 @@ namespace Jaldalin.Gfx.Anims
       {
         // Mouse button up events are handled here together with key up, and the key code is read
         // from the event either way.
-        case InputEvent.MOUSE_BUTTON_UP:
-        case InputEvent.KEY_UP:
+        case InputEvent.KEY_HELD_DOWN:
+        case InputEvent.KEY_PRESSED:
           if (isEnabled())
           {
-            Event ev = e.getKey();
+            InputKey ev = e.getKey();
             KeyCode key = ev.keyCode;
             // Scroll keys are consumed even while the bar is hidden, so they never reach the focus
             // handling below.
@@ -367,44 +367,44 @@ namespace Jaldalin.Gfx.Anims
             }
             if (key == KeyCode.Escape)
             {
-              processInputEvent(InputEvent.FOCUS_TRAVERSE, FOCUS_TRAVERSE_ESCAPE);
+              processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_ESCAPE);
               break;
             }
             if (key == KeyCode.Tab)
             {
               if (gfx.shiftPressed())
               {
-                processInputEvent(InputEvent.FOCUS_TRAVERSE, FOCUS_TRAVERSE_BACKWARD);
+                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
               }
               else
               {
-                processInputEvent(InputEvent.FOCUS_TRAVERSE, FOCUS_TRAVERSE_FORWARD);
+                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
               }
               break;
             }
             // The gamepad focus mappings apply only to the Custom gamepad type.
             if (gfx.getGamepadType() == GamepadType.Custom)
             {
-              if (key == Gamepad.getKeyCode(Gamepad.BUTTON_BACK))
+              if (key == Gamepad.getKeyCode(Gamepad.B))
               {
-                processInputEvent(InputEvent.FOCUS_TRAVERSE, FOCUS_TRAVERSE_ESCAPE);
+                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_ESCAPE);
                 break;
               }
-              if (key == Gamepad.getKeyCode(Gamepad.BUTTON_LEFT_BUMPER))
+              if (key == Gamepad.getKeyCode(Gamepad.LEFT_BUMPER))
               {
-                processInputEvent(InputEvent.FOCUS_TRAVERSE, FOCUS_TRAVERSE_BACKWARD);
+                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
                 break;
               }
-              if (key == Gamepad.getKeyCode(Gamepad.BUTTON_RIGHT_BUMPER))
+              if (key == Gamepad.getKeyCode(Gamepad.RIGHT_BUMPER))
               {
-                processInputEvent(InputEvent.FOCUS_TRAVERSE, FOCUS_TRAVERSE_FORWARD);
+                processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
                 break;
               }
             }
           }
           break;
-        case InputEvent.MOUSE_WHEEL:
-          if (e.getButton() == InputEvent.MOUSE_WHEEL_UP || e.getButton() == InputEvent.MOUSE_WHEEL_DOWN)
+        case InputEvent.MOUSE_PRESSED:
+          if (e.getButton() == InputEvent.WHEEL_UP || e.getButton() == InputEvent.WHEEL_DOWN)
           {
             if (scrollBar.isVisible())
             {
@@ -413,8 +413,8 @@ namespace Jaldalin.Gfx.Anims
             }
           }
           break;
-        case InputEvent.SCROLL_MOVE:
-          if (e.getButton() == InputEvent.SCROLL_MOVE_UP || e.getButton() == InputEvent.SCROLL_MOVE_DOWN)
+        case InputEvent.GAMEPAD_INPUT:
+          if (e.getButton() == InputEvent.LEFT_STICK || e.getButton() == InputEvent.RIGHT_STICK)
           {
             if (scrollBar.isVisible())
             {
@@ -423,8 +423,8 @@ namespace Jaldalin.Gfx.Anims
             }
           }
           break;
-        case InputEvent.MOUSE_DRAG:
-        case InputEvent.TOUCH_DRAG:
+        case InputEvent.ARROW_PRESSED:
+        case InputEvent.ARROW_HELD_DOWN:
           if (scrollBar.isVisible())
           {
             scrollBar.handleInputEvent(e);
@@ -433,7 +433,7 @@ namespace Jaldalin.Gfx.Anims
           break;
         // The scroll bar reports a click after it changes position, and this widget lays its lines
         // out again to match.
-        case InputEvent.POINTER_CLICK:
+        case InputEvent.BAR_SCROLLED:
           if (e.getSource() == scrollBar)
           {
             updateLines();

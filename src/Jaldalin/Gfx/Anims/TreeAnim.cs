@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Jaldalin.XML;
-using Jaldalin.Game;
 
 namespace Jaldalin.Gfx.Anims
 {
@@ -476,24 +475,24 @@ namespace Jaldalin.Gfx.Anims
 			 				scrollBar.handleInputEvent(e);
 			 			}
 					} else if (key == KeyCode.Escape) {
-		 				processInputEvent(InputEvent.FOCUS_TRAVERSE, AnimObject.FOCUS_TRAVERSE_ESCAPE);
+		 				processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_ESCAPE);
 					} else if (key == KeyCode.Tab) {
 		 				if (AnimObject.gfx.shiftPressed()) {
-			 				processInputEvent(InputEvent.FOCUS_TRAVERSE,
+			 				processInputEvent(InputEvent.ACTION_EVENT,
 							      AnimObject.FOCUS_TRAVERSE_BACKWARD);
 		 				} else {
-			 				processInputEvent(InputEvent.FOCUS_TRAVERSE,
+			 				processInputEvent(InputEvent.ACTION_EVENT,
 							      AnimObject.FOCUS_TRAVERSE_FORWARD);
 		 				}
 					} else if (AnimObject.gfx.getGamepadType() == GamepadType.Custom) {
-						if (key == Gamepad.getKeyCode(Gamepad.Action.BackCode)) {
-			 				processInputEvent(InputEvent.FOCUS_TRAVERSE,
+						if (key == Gamepad.getKeyCode(Gamepad.B)) {
+			 				processInputEvent(InputEvent.ACTION_EVENT,
 								  AnimObject.FOCUS_TRAVERSE_ESCAPE);
-						} else if (key == Gamepad.getKeyCode(Gamepad.Action.LeftCode)) {
-			 				processInputEvent(InputEvent.FOCUS_TRAVERSE,
+						} else if (key == Gamepad.getKeyCode(Gamepad.LEFT_BUMPER)) {
+			 				processInputEvent(InputEvent.ACTION_EVENT,
 								  AnimObject.FOCUS_TRAVERSE_BACKWARD);
-						} else if (key == Gamepad.getKeyCode(Gamepad.Action.RightCode)) {
-			 				processInputEvent(InputEvent.FOCUS_TRAVERSE,
+						} else if (key == Gamepad.getKeyCode(Gamepad.RIGHT_BUMPER)) {
+			 				processInputEvent(InputEvent.ACTION_EVENT,
 								  AnimObject.FOCUS_TRAVERSE_FORWARD);
 						}
 					}
@@ -516,7 +515,7 @@ namespace Jaldalin.Gfx.Anims
 						System.Collections.Generic.List<XMLNode> nodes = tree.getNodeList("expanded");
 						if ((nodes != null) && (line < nodes.Count)) {
 							trigger = nodes[line];
-							if (e.getButton() == InputEvent.LEFT_MOUSE) {
+							if (e.getButton() == InputEvent.LEFT_BUTTON) {
 								// Check the row is a folder an toggle if so.
 								if (col == nodes[line].getDepth()-1) {
 							    	toggleExpanded(nodes[line], true);
@@ -540,10 +539,10 @@ namespace Jaldalin.Gfx.Anims
 								// A double click also raises an action after the selection change.
 								// Its position is converted to screen coordinates.
 								if (AnimObject.gfx.clickCount() == 2) {
-									processInputEvent(InputEvent.ACTION_PERFORMED, 0, mx+getScreenX(),
+									processInputEvent(InputEvent.TREE_ACCESSED, 0, mx+getScreenX(),
 											my+getScreenY(), true);
 								}
-							} else if (e.getButton() == InputEvent.RIGHT_MOUSE) {
+							} else if (e.getButton() == InputEvent.RIGHT_BUTTON) {
 								// Always select if not selected on a right click.
 								// Needed for right drag-and-drop.
 								if (!nodes[line].getBooleanAttribute("selected")) {
@@ -551,7 +550,7 @@ namespace Jaldalin.Gfx.Anims
 						    	    toggleSelected(nodes[line], true);
 						    	    selectedRow = line;
 								}
-								processInputEvent(InputEvent.CONTEXT_MENU, 0, mx+getScreenX(),
+								processInputEvent(InputEvent.MENU_TRIGGERED, 0, mx+getScreenX(),
 										my+getScreenY(), true);
 							}
 						}
@@ -565,21 +564,21 @@ namespace Jaldalin.Gfx.Anims
 					}
 				}
 				break;
- 			case InputEvent.MOUSE_SWIPE:
-				if ((e.getButton() == InputEvent.SWIPE_UP) ||
-					 (e.getButton() == InputEvent.SWIPE_DOWN)) {
+ 			case InputEvent.GAMEPAD_INPUT:
+				if ((e.getButton() == InputEvent.LEFT_STICK) ||
+					 (e.getButton() == InputEvent.RIGHT_STICK)) {
 					if (scrollBar.isVisible()) {
 						scrollBar.handleInputEvent(e);
 					}
 				}
 				break;
-			case InputEvent.DND_ENTER:
-			case InputEvent.DND_LEAVE:
+			case InputEvent.ARROW_PRESSED:
+			case InputEvent.ARROW_HELD_DOWN:
 				if (scrollBar.isVisible()) {
 					scrollBar.handleInputEvent(e);
 				}
 				break;
-			case InputEvent.SCROLL_CHANGED:
+			case InputEvent.BAR_SCROLLED:
 				if (e.getSource() == scrollBar) {
 					updateAnimations();
 				}

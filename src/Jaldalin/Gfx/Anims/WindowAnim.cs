@@ -176,7 +176,7 @@ namespace Jaldalin.Gfx.Anims
 			switch (e.getID()) {
 			case InputEvent.MOUSE_PRESSED:
 				// Test the button.
-				if ((e.getButton() == InputEvent.LEFT_MOUSE) &&
+				if ((e.getButton() == InputEvent.LEFT_BUTTON) &&
 				    focusable && bounds.isInside(e.getX(), e.getY())) {
 					mousePressed = true;
 					mpx = e.getX();
@@ -186,11 +186,11 @@ namespace Jaldalin.Gfx.Anims
 				break;
 			case InputEvent.MOUSE_RELEASED:
 				// Test the button.
-				if (e.getButton() == InputEvent.LEFT_MOUSE) {
+				if (e.getButton() == InputEvent.LEFT_BUTTON) {
 					mousePressed = false;
 				}
 				break;
-			case InputEvent.MOUSE_DRAG:
+			case InputEvent.MOUSE_MOVED:
 				if (focusable && mousePressed) {
 					int dx = e.getX()-mpx;
 					int dy = e.getY()-mpy;

@@ -80,18 +80,57 @@ namespace UnityEngine {
         return asset;
       }
       asset = null;
-      string basePath = Path.Combine(root, path.Replace('\\', '/'));
-      foreach (string ext in EXTENSIONS) {
-        string file = basePath + ext;
-        if (File.Exists(file)) {
-          asset = make(file, ext, Path.GetFileName(path));
-          break;
-        }
+      string file = find(path.Replace('\\', '/'), out string ext);
+      if (file != null) {
+        asset = make(file, ext, Path.GetFileName(path));
       }
       if (asset != null) {
         loaded[path] = asset;
       }
       return asset;
+    }
+
+    /// <summary>
+    /// The file for path with the first extension found; names match without regard to case, as
+    /// the engine's asset names do.
+    /// </summary>
+    private static string find(string path, out string found) {
+      string dir = root;
+      string[] parts = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
+      found = null;
+      if (parts.Length == 0 || !Directory.Exists(dir)) {
+        return null;
+      }
+      for (int i = 0; i < parts.Length - 1; i++) {
+        dir = match(Directory.GetDirectories(dir), parts[i]);
+        if (dir == null) {
+          return null;
+        }
+      }
+      string[] files = Directory.GetFiles(dir);
+      foreach (string ext in EXTENSIONS) {
+        string file = match(files, parts[parts.Length - 1] + ext);
+        if (file != null) {
+          found = ext;
+          return file;
+        }
+      }
+      return null;
+    }
+
+    /// <summary>The entry named name exactly, else the one named so in another case.</summary>
+    private static string match(string[] entries, string name) {
+      string other = null;
+      foreach (string entry in entries) {
+        string entryName = Path.GetFileName(entry);
+        if (entryName == name) {
+          return entry;
+        }
+        if (other == null && string.Equals(entryName, name, StringComparison.OrdinalIgnoreCase)) {
+          other = entry;
+        }
+      }
+      return other;
     }
 
     /// <summary>Null also where the asset at path is of another type.</summary>

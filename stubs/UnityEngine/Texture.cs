@@ -31,7 +31,9 @@ namespace UnityEngine {
   }
 
   public class Texture2D : Texture {
-    private Color[] pixels;
+    private Color[] store;
+    /// <summary>The PNG file a loaded texture came from, decoded when its pixels are first asked for.</summary>
+    private byte[] png;
 
     public Texture2D(int width, int height) {
       if (width <= 0 || height <= 0) {
@@ -39,7 +41,28 @@ namespace UnityEngine {
       }
       texWidth = width;
       texHeight = height;
-      pixels = new Color[width * height];
+      store = new Color[width * height];
+    }
+
+    private Texture2D(int width, int height, byte[] png) {
+      texWidth = width;
+      texHeight = height;
+      this.png = png;
+    }
+
+    private Color[] pixels {
+      get {
+        if (store == null) {
+          try {
+            store = Png.decode(png, texWidth, texHeight);
+          } catch (Exception) {
+            // A file the decoder does not follow keeps its size and clear pixels.
+          }
+          store = store ?? new Color[texWidth * texHeight];
+          png = null;
+        }
+        return store;
+      }
     }
 
     public Color GetPixel(int x, int y) {
@@ -67,10 +90,10 @@ namespace UnityEngine {
     }
 
     public void SetPixels(Color[] colors) {
-      if (colors == null || colors.Length != pixels.Length) {
+      if (colors == null || colors.Length != texWidth * texHeight) {
         throw new ArgumentException("Texture2D.SetPixels: array size must be width * height");
       }
-      Array.Copy(colors, pixels, pixels.Length);
+      Array.Copy(colors, pixels, colors.Length);
     }
 
     /// <summary>Uploads to the graphics card in the engine; nothing to do here.</summary>
@@ -81,6 +104,7 @@ namespace UnityEngine {
     public byte[] EncodeToPNG() {
       byte[] raw = new byte[texHeight * (texWidth * 4 + 1)];
       int o = 0;
+      Color[] pixels = this.pixels;
       for (int y = texHeight - 1; y >= 0; y--) {
         raw[o++] = 0;
         for (int x = 0; x < texWidth; x++) {
@@ -108,23 +132,17 @@ namespace UnityEngine {
       return png.ToArray();
     }
 
-    /// <summary>Reads a PNG file: its size always, its pixels where the format is plain
-    /// (not interlaced, 1 to 16 bits); otherwise the pixels stay clear.</summary>
+    /// <summary>Reads a PNG file: its size at once, its pixels when first asked for, where the
+    /// format is plain (not interlaced, 1 to 16 bits); otherwise the pixels stay clear.</summary>
     internal static Texture2D fromPng(byte[] file) {
       if (file.Length < 24 || !Png.hasSignature(file)) {
         return null;
       }
       int width = Png.getInt(file, 16), height = Png.getInt(file, 20);
-      Texture2D texture = new Texture2D(width, height);
-      try {
-        Color[] decoded = Png.decode(file, width, height);
-        if (decoded != null) {
-          texture.pixels = decoded;
-        }
-      } catch (Exception) {
-        // A file the decoder does not follow keeps its size and clear pixels.
+      if (width <= 0 || height <= 0) {
+        return null;
       }
-      return texture;
+      return new Texture2D(width, height, file);
     }
   }
 
@@ -262,8 +280,8 @@ namespace UnityEngine {
           line[i] = (byte) (line[i] + add);
         }
         int row = (height - 1 - y) * width;
+        int[] s = new int[channels];
         for (int x = 0; x < width; x++) {
-          int[] s = new int[channels];
           for (int ch = 0; ch < channels; ch++) {
             s[ch] = sample(line, (x * channels + ch), depth);
           }

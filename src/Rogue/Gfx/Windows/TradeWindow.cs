@@ -13,7 +13,7 @@ namespace Rogue.Gfx.Windows
 		private SelectAnim selectAnim;
 		private ServiceType type;
 		private Merchant merchant;
-		private Rogue.Logic.Craftable craftable;
+		private Craftable craftable;
 		private StashBox stashBox;
 
 		/// <summary>
@@ -272,7 +272,7 @@ namespace Rogue.Gfx.Windows
 						/* Leo's workshop. */
 						else if (type == ServiceType.LeosWorkshop)
 						{
-							craftable = (Rogue.Logic.Craftable)selectAnim.getIndex();
+							craftable = (Craftable)selectAnim.getIndex();
 							Singletons.lootWindow.setItemArray(Achievements.getCraftables(craftable));
 							// Only the workshop refreshes the materials summary when the selection
 							// changes.

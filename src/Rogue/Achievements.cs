@@ -494,7 +494,12 @@ namespace Rogue
                         string name = getHeritageName(heritage, true);
                         Singletons.combatLog.println("$6" + Localization.getString(StrCat.Achievements, "You have gained the heritage %s.", name), false);
                         Singletons.infoTextAnim.showText(Localization.getString(StrCat.Achievements, "Heritage gained"), name, Sound.HeritageGained);
-                        Singletons.dialogueWindow.showTutorial(Tutorial.GAIN_HERITAGE);
+                        // A dialogue in progress is not replaced; the tutorial then waits for
+                        // the dog's next round.
+                        if (!Singletons.dialogueWindow.isVisible())
+                        {
+                            Singletons.dialogueWindow.showTutorial(Tutorial.GAIN_HERITAGE);
+                        }
                     }
                     Singletons.client.handleGUIEvent(GUIEvent.SaveAchievements);
                 }

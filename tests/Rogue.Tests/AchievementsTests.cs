@@ -20,7 +20,7 @@ namespace Rogue.Tests
         {
             string old = FileManager.BASE_PATH;
             FileManager.BASE_PATH = Path.Combine(Path.GetTempPath(), "rogue-ach-" + Guid.NewGuid().ToString("N")) + "/";
-            Directory.CreateDirectory(FileManager.BASE_PATH);
+            Directory.CreateDirectory(FileManager.BASE_PATH + "users");
             try
             {
                 Singletons.client = new Main.Rogue();

@@ -300,16 +300,16 @@ namespace Rogue
         {
             switch (effect)
             {
-                case Constants.AMULET_REDIRECT_MK_1:       showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Buff1,  Variation.Default,  false); break;       
-                case Constants.AMULET_REDIRECT_MK_2:       showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Swirl,  Variation.Blasted,  false); break;
-                case Constants.AMULET_CONVERT_MK_1:        showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Effect1,Variation.Default,  false); break;
-                case Constants.AMULET_CONVERT_MK_2:        showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1,Variation.Default,  false); break;
-                case Constants.AMULET_HELLFIRE:            showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Blast,  Variation.Enlarged, false); break;
-                case Constants.AMULET_VITALITY_STEAL_MK_1: showPrefab(x, y, 0, PrefabColor.Health,    PrefabEffect.Swirl,  Variation.Blasted,  false); break;
-                case Constants.AMULET_VITALITY_STEAL_MK_2: showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,  Variation.Blasted,  false); break;
-                case Constants.AMULET_FIREBALL_EXPLOSION:  showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Blast,  Variation.Default,  false); break;
-                case Constants.AMULET_FLAME_RAIN:          showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Swirl,  Variation.Blasted,  false); break;
-                case Constants.AMULET_MEMORY:              showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Blast,  Variation.Default,  false); break;
+                case Logic.Knowledge.Amulets.ABJURATION:       showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Buff1,  Variation.Default,  false); break;       
+                case Logic.Knowledge.Amulets.CONJURATION:       showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Swirl,  Variation.Blasted,  false); break;
+                case Logic.Knowledge.Amulets.DIVINATION:        showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Effect1,Variation.Default,  false); break;
+                case Logic.Knowledge.Amulets.ENCHANTMENT:        showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1,Variation.Default,  false); break;
+                case Logic.Knowledge.Amulets.EVOCATION:            showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Blast,  Variation.Enlarged, false); break;
+                case Logic.Knowledge.Amulets.ILLUSION: showPrefab(x, y, 0, PrefabColor.Health,    PrefabEffect.Swirl,  Variation.Blasted,  false); break;
+                case Logic.Knowledge.Amulets.NECROMANCY: showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,  Variation.Blasted,  false); break;
+                case Logic.Knowledge.Amulets.TRANSMUTATION:  showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Blast,  Variation.Default,  false); break;
+                case Logic.Knowledge.Amulets.GEOMANCY:          showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Swirl,  Variation.Blasted,  false); break;
+                case Logic.Knowledge.Amulets.WIZARDRY:              showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Blast,  Variation.Default,  false); break;
             }
         }         
 
@@ -322,38 +322,38 @@ namespace Rogue
         {
            switch(effect)
            {    
-                case Constants.SCROLL_BLOODY_EMBLEM  : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect1, Variation.Default,  false); break;
-                case Constants.SCROLL_BLESS_ARMY     : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Burst,   Variation.Default,  false); break;
-                case Constants.SCROLL_DEATH_LUST      : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
-                case Constants.SCROLL_TOWN_PORTAL     : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Burst,   Variation.Default,  false); break; 
-                case Constants.SCROLL_WEAKNESS       : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Effect1, Variation.Default,  false); break;
-                case Constants.SCROLL_WARNING         : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Burst,   Variation.Default,  false); break;
-                case Constants.SCROLL_MAGIC_MAP       : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Burst,   Variation.Default,  false); break;
-                case Constants.SCROLL_SUMMON_DEMON    : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Effect1, Variation.Blasted,  false); break;       
-                case Constants.SCROLL_LEECH           : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Dispel,  Variation.Blasted,  false); break;      
-                case Constants.SCROLL_CALL_CREATURE   : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1, Variation.Default,  false); break;
-                case Constants.SCROLL_WARCLOAK        : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Effect1, Variation.Default,  false); break; 
-                case Constants.SCROLL_BLURRED_POSITION: showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Buff2,  Variation.Blasted,  false); break;   
-                case Constants.SCROLL_EMPOWERMENT     : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Buff1,  Variation.Default,  false); break; 
-                case Constants.SCROLL_TT_LIST        : showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Effect2, Variation.Default,  false); break; 
-                case Constants.SCROLL_FOG            : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.AGGRAVATION  : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.AMNESIA     : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.ANIMATION      : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Logic.Knowledge.Scrolls.BANISHMENT     : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Burst,   Variation.Default,  false); break; 
+                case Logic.Knowledge.Scrolls.BLESSING       : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.DARKNESS         : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.DETECTION       : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.DISLOCATION    : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Effect1, Variation.Blasted,  false); break;       
+                case Logic.Knowledge.Scrolls.DISPEL           : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Dispel,  Variation.Blasted,  false); break;      
+                case Logic.Knowledge.Scrolls.ENCHANTING   : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.IDENTIFY        : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Effect1, Variation.Default,  false); break; 
+                case Logic.Knowledge.Scrolls.INVISIBILITY: showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Buff2,  Variation.Blasted,  false); break;   
+                case Logic.Knowledge.Scrolls.KNOWLEDGE     : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Buff1,  Variation.Default,  false); break; 
+                case Logic.Knowledge.Scrolls.LEVITATION        : showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Effect2, Variation.Default,  false); break; 
+                case Logic.Knowledge.Scrolls.LIGHT            : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Effect2, Variation.Default,  false); break;
                 // Matched on a literal ID. Like the named cases, it must not share a value with
                 // any other case label.
                 case 32768L                          : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Buff2,   Variation.Blasted,  false); break;
-                case Constants.SCROLL_DISEASE        : showPrefab(x, y, 0, PrefabColor.Shock,     PrefabEffect.Effect2, Variation.Default,  false); break;
-                case Constants.SCROLL_EMPOWER        : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
-                case Constants.SCROLL_EXPLOSIVE_RUNE : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
-                case Constants.SCROLL_EMPOISON       : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Burst,   Variation.Default,  false); break;
-                case Constants.SCROLL_POISON         : showPrefab(x, y, 0, PrefabColor.Poison,    PrefabEffect.Blast,   Variation.Enlarged, false); break;
-                case Constants.SCROLL_ENERVATION     : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Blast,   Variation.Enlarged, false); break;
-                case Constants.SCROLL_UNDEAD_ARMY    : showPrefab(x, y, 0, PrefabColor.Poison,    PrefabEffect.Buff1,   Variation.Blasted,  false); break;
-                case Constants.SCROLL_MANA_RUNE      : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Swirl,   Variation.Blasted,  false); break;
-                case Constants.SCROLL_CLARITY        : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect2, Variation.Blasted,  false); break;
-                case Constants.SCROLL_HEALTH_RUNE    : showPrefab(x, y, 0, PrefabColor.Health,    PrefabEffect.Effect1, Variation.Default,  false); break;
-                case Constants.SCROLL_DISEASED_RUNE  : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Swirl,   Variation.Blasted,  false); break;
-                case Constants.SCROLL_ELEMENTAL_RUNE : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Effect1, Variation.Blasted,  false); break;
-                case Constants.SCROLL_VITALITY       : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect1, Variation.Default,  false); break;
-                case Constants.SCROLL_SUSTENANCE     : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Buff1,   Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.RECHARGING        : showPrefab(x, y, 0, PrefabColor.Shock,     PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.SUMMONING        : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Logic.Knowledge.Scrolls.TELEPORT : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Logic.Knowledge.Scrolls.TURNING       : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.BOOMSHROOM         : showPrefab(x, y, 0, PrefabColor.Poison,    PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Logic.Knowledge.Scrolls.CULTIVATION     : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Logic.Knowledge.Scrolls.DISORDER    : showPrefab(x, y, 0, PrefabColor.Poison,    PrefabEffect.Buff1,   Variation.Blasted,  false); break;
+                case Logic.Knowledge.Scrolls.DISTRACTION      : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Logic.Knowledge.Scrolls.ENTANGLING        : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect2, Variation.Blasted,  false); break;
+                case Logic.Knowledge.Scrolls.FIRST_AID    : showPrefab(x, y, 0, PrefabColor.Health,    PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.FORESTATION  : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Logic.Knowledge.Scrolls.GIMMIEDAT : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Logic.Knowledge.Scrolls.SOOTHING       : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Logic.Knowledge.Scrolls.TIME_WARP     : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Buff1,   Variation.Default,  false); break;
             }
 
         }
@@ -367,35 +367,35 @@ namespace Rogue
         {
             switch (effect)
             {
-                case Constants.WAND_FROST_BLAST        : showPrefab(x, y, 0, PrefabColor.Frost,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
-                case Constants.WAND_FIRE_DART          : showPrefab(x, y, 0, PrefabColor.Fire,       PrefabEffect.Burst,   Variation.Default,  false); break;
-                case Constants.WAND_FROST_DART         : showPrefab(x, y, 0, PrefabColor.Frost,      PrefabEffect.Burst,   Variation.Default,  false); break;
-                case Constants.WAND_ARCANE_BLAST       : showPrefab(x, y, 0, PrefabColor.Death,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
-                case Constants.WAND_PITFALL            : showPrefab(x, y, 0, PrefabColor.Poison,     PrefabEffect.Buff2,   Variation.Blasted,  false); break;            
-                case Constants.WAND_MAGIC_FIRE         : showPrefab(x, y, 0, PrefabColor.Elemental,  PrefabEffect.Blast,   Variation.Default,  false); break;
-                case Constants.WAND_DESOLATION         : showPrefab(x, y, 0, PrefabColor.Health,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
-                case Constants.WAND_TELEPORT           : showPrefab(x, y, 0, PrefabColor.Elemental,  PrefabEffect.Blast,   Variation.Default,  false); break;                     
-                case Constants.WAND_CONFUSE            : showPrefab(x, y, 0, PrefabColor.Frost,      PrefabEffect.Blast,   Variation.Default,  false); break;
-                case Constants.WAND_SLEEP              : showPrefab(x, y, 0, PrefabColor.Disease,    PrefabEffect.Blast,   Variation.Enlarged, false); break;            
-                case Constants.WAND_SUMMON_SKELETON    : showPrefab(x, y, 0, PrefabColor.Fire,       PrefabEffect.Blast,   Variation.Enlarged, false); break;
-                case Constants.WAND_SLOW               : showPrefab(x, y, 0, PrefabColor.Arcane,     PrefabEffect.Burst,   Variation.Default,  false); break;
-                case Constants.WAND_MAGIC_SNARE        : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
-                case Constants.WAND_CONCUSSION         : showPrefab(x, y, 0, PrefabColor.Fire,       PrefabEffect.Blast,   Variation.Default,  false); break;
-                case Constants.WAND_NECROSIS           : showPrefab(x, y, 0, PrefabColor.Poison,     PrefabEffect.Blast,   Variation.Enlarged, false); break;
-                case Constants.WAND_ARCANE_DISRUPTION  : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Effect1, Variation.Blasted,  false); break;
-                case Constants.WAND_BLACK_LIGHTNING    : showPrefab(x, y, 0, PrefabColor.Shock,      PrefabEffect.Burst,   Variation.Default,  false); break;
-                case Constants.WAND_INTIMIDATE         : showPrefab(x, y, 0, PrefabColor.Shock,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
-                case Constants.WAND_HOLY_RAY           : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Burst,   Variation.Default,  false); break;
-                case Constants.WAND_DRAIN_MANA         : showPrefab(x, y, 0, PrefabColor.Divine,     PrefabEffect.Burst,   Variation.Default,  false); break;
-                case Constants.WAND_MAGIC_DART         : showPrefab(x, y, 0, PrefabColor.Shock,      PrefabEffect.Blast,   Variation.Default,  false); break;
-                case Constants.WAND_ARCANE_BOLT        : showPrefab(x, y, 0, PrefabColor.Divine,     PrefabEffect.Effect2, Variation.Blasted,  false); break;
-                case Constants.WAND_BLOOD_BLAST        : showPrefab(x, y, 0, PrefabColor.Blood,      PrefabEffect.Blast,   Variation.Default,  false); break;
-                case Constants.WAND_RUNE               : showPrefab(x, y, 0, PrefabColor.Elemental,  PrefabEffect.Effect1, Variation.Blasted,  false); break;
-                case Constants.WAND_ARCANE_PULSE       : showPrefab(x, y, 0, PrefabColor.Arcane,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
-                case Constants.WAND_MAGIC              : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Effect1, Variation.Blasted,  false); break;
-                case Constants.WAND_VITALITY_DRAIN     : showPrefab(x, y, 0, PrefabColor.Blood,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
-                case Constants.WAND_HEALING            : showPrefab(x, y, 0, PrefabColor.Divine,     PrefabEffect.Effect2, Variation.Default,  false); break;
-                case Constants.WAND_EMBALM             : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Blast,   Variation.Default,  false); break;                    
+                case Logic.Knowledge.Wands.BLIZZARD        : showPrefab(x, y, 0, PrefabColor.Frost,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Logic.Knowledge.Wands.BURNING          : showPrefab(x, y, 0, PrefabColor.Fire,       PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.CHILLING         : showPrefab(x, y, 0, PrefabColor.Frost,      PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.CORRUPTION       : showPrefab(x, y, 0, PrefabColor.Death,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Logic.Knowledge.Wands.CRIPPLING            : showPrefab(x, y, 0, PrefabColor.Poison,     PrefabEffect.Buff2,   Variation.Blasted,  false); break;            
+                case Logic.Knowledge.Wands.CRUSHING         : showPrefab(x, y, 0, PrefabColor.Elemental,  PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.ENTRAPMENT         : showPrefab(x, y, 0, PrefabColor.Health,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Logic.Knowledge.Wands.EXCAVATION           : showPrefab(x, y, 0, PrefabColor.Elemental,  PrefabEffect.Blast,   Variation.Default,  false); break;                     
+                case Logic.Knowledge.Wands.FREEZING            : showPrefab(x, y, 0, PrefabColor.Frost,      PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.INFECTION              : showPrefab(x, y, 0, PrefabColor.Disease,    PrefabEffect.Blast,   Variation.Enlarged, false); break;            
+                case Logic.Knowledge.Wands.INFERNO    : showPrefab(x, y, 0, PrefabColor.Fire,       PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Logic.Knowledge.Wands.KNOCKING               : showPrefab(x, y, 0, PrefabColor.Arcane,     PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.MAELSTROM        : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Logic.Knowledge.Wands.MELTING         : showPrefab(x, y, 0, PrefabColor.Fire,       PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.POLLUTION           : showPrefab(x, y, 0, PrefabColor.Poison,     PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Logic.Knowledge.Wands.SHIFTING  : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Logic.Knowledge.Wands.SHOCKING    : showPrefab(x, y, 0, PrefabColor.Shock,      PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.TEMPEST         : showPrefab(x, y, 0, PrefabColor.Shock,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Logic.Knowledge.Wands.WISHING           : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.WONDERS         : showPrefab(x, y, 0, PrefabColor.Divine,     PrefabEffect.Burst,   Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.ZAPPING         : showPrefab(x, y, 0, PrefabColor.Shock,      PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.BAFFLING        : showPrefab(x, y, 0, PrefabColor.Divine,     PrefabEffect.Effect2, Variation.Blasted,  false); break;
+                case Logic.Knowledge.Wands.BLOODLETTING        : showPrefab(x, y, 0, PrefabColor.Blood,      PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.DISARMING               : showPrefab(x, y, 0, PrefabColor.Elemental,  PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Logic.Knowledge.Wands.ENSNARING       : showPrefab(x, y, 0, PrefabColor.Arcane,     PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Logic.Knowledge.Wands.GOBSMACKING              : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Effect1, Variation.Blasted,  false); break;
+                case Logic.Knowledge.Wands.RITUALS     : showPrefab(x, y, 0, PrefabColor.Blood,      PrefabEffect.Blast,   Variation.Enlarged, false); break;
+                case Logic.Knowledge.Wands.SCRIPTING            : showPrefab(x, y, 0, PrefabColor.Divine,     PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Logic.Knowledge.Wands.TORTURE             : showPrefab(x, y, 0, PrefabColor.Magic,      PrefabEffect.Blast,   Variation.Default,  false); break;                    
             }
         }
 
@@ -460,8 +460,8 @@ namespace Rogue
         {
             switch (talent)
             {
-                case Constants.TALENT_THAUMATURGY: showPrefab(x, y, delay, PrefabColor.Health,  PrefabEffect.Burst); break;
-                case Constants.TALENT_REJUVINATION:showPrefab(x, y, delay, PrefabColor.Divine, PrefabEffect.Burst); break;
+                case Logic.Knowledge.Talents.SHAPESHIFT_WOLF: showPrefab(x, y, delay, PrefabColor.Health,  PrefabEffect.Burst); break;
+                case Logic.Knowledge.Talents.SHAPESHIFT_BEAR:showPrefab(x, y, delay, PrefabColor.Divine, PrefabEffect.Burst); break;
             }
         }
 

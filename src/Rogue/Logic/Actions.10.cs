@@ -172,7 +172,7 @@ namespace Rogue.Logic
 						ghost.addEnemy(Singletons.player);
 						Singletons.area.addCreature(ghost, creatureWasX, creatureWasY);
 						ParticleEffects.showSpellEffect(512L, creatureWasX, creatureWasY, false);
-						ghost.getEffects().addStatusEffect(67, 1);
+						ghost.getEffects().addStatusEffect(67, 1, 0, null);
 					}
 
 					// Find the nearest grave to respawn the immortal
@@ -213,8 +213,8 @@ namespace Rogue.Logic
 
 						// These effects are added after the creature has been removed from the
 						// area.
-						creature.getEffects().addMagicEffect(6, 1, 5);
-						creature.getEffects().addMagicEffect(7, 1, 5);
+						creature.getEffects().addMagicEffect(6, 1, 5, null);
+						creature.getEffects().addMagicEffect(7, 1, 5, null);
 
 						ParticleEffects.showBloodSplash(creatureWasX, creatureWasY);
 						ParticleEffects.showBloodSpatter(creatureWasX, creatureWasY);

@@ -107,10 +107,10 @@ namespace Rogue.Logic
                         // combine actions from several groups. Within each group only the first
                         // matching flag applies, in the order close, open, invert. A trigger with
                         // both CloseDoor and OpenDoor therefore closes.
-                        if ((action & Dungeons.Trigger.CloseDoor) > 0)
+                        if ((action & Dungeons.Trigger.SET_CLOSED) > 0)
                         {
                             terrain.setClosed(true);
-                            if ((action & Dungeons.Trigger.TrapLoop) > 0)
+                            if ((action & Dungeons.Trigger.ALARM_ON_ENTRY) > 0)
                             {
                                 Dungeons.Location entrance = Singletons.area.getEntranceUp();
                                 int ex = Singletons.player.getX(), ey = Singletons.player.getY();
@@ -141,47 +141,47 @@ namespace Rogue.Logic
                                             if (creature2 != null)
                                             {
                                                 Singletons.area.addCreature(creature2, loc2.x, loc2.y);
-                                                ParticleEffects.showSpellEffect(SpelltargetInfo.Destination, loc2.x, loc2.y);
+                                                ParticleEffects.showSpellEffect(134217728L, loc2.x, loc2.y);
                                             }
                                         }
                                     }
                                     // The shout is logged even if no defender could be placed.
-                                    Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Orc miner says: Wrok wrok..."), false);
+                                    Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Orc miner says: Wrok wrok..."), false);
                                 }
                             }
                         }
-                        else if ((action & Dungeons.Trigger.OpenDoor) > 0)
+                        else if ((action & Dungeons.Trigger.UNSET_CLOSED) > 0)
                             terrain.setClosed(false);
-                        else if ((action & Dungeons.Trigger.InvertDoor) > 0)
+                        else if ((action & Dungeons.Trigger.TOGGLE_CLOSED) > 0)
                             terrain.setClosed(!terrain.isClosed());
 
                         // The lock group is checked independently of the open/close group, so a
                         // trigger can close and lock in one step. Lock wins over unlock, which
                         // wins over invert.
-                        if ((action & Dungeons.Trigger.LockDoor) > 0)
+                        if ((action & Dungeons.Trigger.SET_LOCKED) > 0)
                             terrain.setLocked(true);
-                        else if ((action & Dungeons.Trigger.UnlockDoor) > 0)
+                        else if ((action & Dungeons.Trigger.UNSET_LOCKED) > 0)
                             terrain.setLocked(false);
-                        else if ((action & Dungeons.Trigger.InvertDoorLock) > 0)
+                        else if ((action & Dungeons.Trigger.TOGGLE_LOCKED) > 0)
                             terrain.setLocked(!terrain.isLocked());
 
                         // The trap group is independent of the door and lock groups. TrapDoor
                         // takes priority over UntrapDoor and InvertTrap.
-                        if ((action & Dungeons.Trigger.TrapDoor) > 0)
+                        if ((action & Dungeons.Trigger.SET_TRAPPED) > 0)
                             terrain.setTrapped(true);
-                        else if ((action & Dungeons.Trigger.UntrapDoor) > 0)
+                        else if ((action & Dungeons.Trigger.UNSET_TRAPPED) > 0)
                             terrain.setTrapped(false);
-                        else if ((action & Dungeons.Trigger.InvertTrap) > 0)
+                        else if ((action & Dungeons.Trigger.TOGGLE_TRAPPED) > 0)
                             terrain.setTrapped(!terrain.isTrapped());
 
                         // The hidden group is independent as well. HideDoor wins over
                         // RevealOrCreateDoor, which wins over InvertDoorHide. RevealOrCreateDoor
                         // here only clears the hidden flag on the existing tile.
-                        if ((action & Dungeons.Trigger.HideDoor) > 0)
+                        if ((action & Dungeons.Trigger.SET_HIDDEN) > 0)
                             terrain.setHidden(true);
-                        else if ((action & Dungeons.Trigger.RevealOrCreateDoor) > 0)
+                        else if ((action & Dungeons.Trigger.UNSET_HIDDEN) > 0)
                             terrain.setHidden(false);
-                        else if ((action & Dungeons.Trigger.InvertDoorHide) > 0)
+                        else if ((action & Dungeons.Trigger.TOGGLE_HIDDEN) > 0)
                             terrain.setHidden(!terrain.isHidden());
                     }
                 }
@@ -206,8 +206,8 @@ namespace Rogue.Logic
                             Creatures.Creature red = Creatures.Creature.createNamedCreature("Cave bear");
                             red.getEffects().addStatusEffect(Effect.MightyLeap);
                             Singletons.area.addCreature(red, target.x, target.y);
-                            Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Cave bear roars: Rrraaarrgghhrr!!!"), false);
-                            ParticleEffects.showSpellEffect(SpelltargetInfo.Destination, target.x, target.y);
+                            Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Cave bear roars: Rrraaarrgghhrr!!!"), false);
+                            ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
                         }
                         break;
                     case Creatures.ShirtColor.Green:
@@ -219,8 +219,8 @@ namespace Rogue.Logic
                             {
                                 green.getEffects().addStatusEffect(Effect.MightyLeap);
                                 Singletons.area.addCreature(green, target.x, target.y);
-                                Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Orc boss yells: Wraaagh kek Hulk!"), false);
-                                ParticleEffects.showSpellEffect(SpelltargetInfo.Destination, target.x, target.y);
+                                Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Orc boss yells: Wraaagh kek Hulk!"), false);
+                                ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
 
                                 // Each of the four escorts looks for its own spot within 3 tiles
                                 // of the leader. The target variable is reused, so later
@@ -239,7 +239,7 @@ namespace Rogue.Logic
                                             // Escorts are registered as the leader's friends so
                                             // the group fights together.
                                             green.addFriend(orc);
-                                            ParticleEffects.showSpellEffect(SpelltargetInfo.Destination, target.x, target.y);
+                                            ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
                                         }
                                     }
                                 }
@@ -266,8 +266,8 @@ namespace Rogue.Logic
                             {
                                 orange.getEffects().addStatusEffect(Effect.MightyLeap);
                                 Singletons.area.addCreature(orange, target.x, target.y);
-                                Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Knight yells: Kill the Wanderer!!!"), false);
-                                ParticleEffects.showSpellEffect(SpelltargetInfo.Destination, target.x, target.y);
+                                Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Knight yells: Kill the Wanderer!!!"), false);
+                                ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
 
                                 for (int i = 0; i < 4; ++i)
                                 {
@@ -280,7 +280,7 @@ namespace Rogue.Logic
                                             guard.getEffects().addStatusEffect(Effect.MightyLeap);
                                             Singletons.area.addCreature(guard, target.x, target.y);
                                             orange.addFriend(guard);
-                                            ParticleEffects.showSpellEffect(SpelltargetInfo.Destination, target.x, target.y);
+                                            ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
                                         }
                                     }
                                 }
@@ -294,8 +294,8 @@ namespace Rogue.Logic
                             Creatures.Creature yellow = Creatures.Creature.createNamedCreature("Drake");
                             yellow.getEffects().addStatusEffect(Effect.MightyLeap);
                             Singletons.area.addCreature(yellow, target.x, target.y);
-                            Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Drake roars: Rrraaarrgghhrr nom nom!!!"), false);
-                            ParticleEffects.showSpellEffect(SpelltargetInfo.Destination, target.x, target.y);
+                            Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Drake roars: Rrraaarrgghhrr nom nom!!!"), false);
+                            ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
                         }
                         break;
                     case Creatures.ShirtColor.Pink:
@@ -309,16 +309,16 @@ namespace Rogue.Logic
                                 // The torso and hands slots are emptied so that the pink shirt set
                                 // below is visible. The same outfit is repeated for each follower
                                 // wizard.
-                                pink.setEquippedItem((int)Item.Slot.TORSO, null);
-                                pink.setEquippedItem((int)Item.Slot.HANDS, null);
+                                pink.setEquippedItem(Creatures.Equipment.ARMOUR, null);
+                                pink.setEquippedItem(Creatures.Equipment.GLOVES, null);
                                 pink.setShirtColor(Creatures.ShirtColor.Pink);
                                 pink.setFaceCover(false);
                                 pink.setCloakColor(Creatures.CloakColor.Purple);
                                 pink.setHostile(true);
                                 pink.setTalentKnown(TalentType.SummonIllusion, true);
                                 Singletons.area.addCreature(pink, target.x, target.y);
-                                Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Wizard yells: Who dares to insult the Sacred Order of the Pink?!?"), false);
-                                ParticleEffects.showSpellEffect(SpelltargetInfo.Destination, target.x, target.y);
+                                Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Wizard yells: Who dares to insult the Sacred Order of the Pink?!?"), false);
+                                ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
                                 for (int i = 0; i < 4; ++i)
                                 {
                                     target = Singletons.area.getRandomLocationWithin(pink.getX(), pink.getY(), 3, true, false);
@@ -328,8 +328,8 @@ namespace Rogue.Logic
                                         if (wiz != null)
                                         {
                                             wiz.getEffects().addStatusEffect(Effect.MightyLeap);
-                                            wiz.setEquippedItem((int)Item.Slot.TORSO, null);
-                                            wiz.setEquippedItem((int)Item.Slot.HANDS, null);
+                                            wiz.setEquippedItem(Creatures.Equipment.ARMOUR, null);
+                                            wiz.setEquippedItem(Creatures.Equipment.GLOVES, null);
                                             wiz.setShirtColor(Creatures.ShirtColor.Pink);
                                             wiz.setFaceCover(false);
                                             wiz.setCloakColor(Creatures.CloakColor.Purple);
@@ -337,7 +337,7 @@ namespace Rogue.Logic
                                             wiz.setTalentKnown(TalentType.SummonIllusion, true);
                                             Singletons.area.addCreature(wiz, target.x, target.y);
                                             pink.addFriend(wiz);
-                                            ParticleEffects.showSpellEffect(SpelltargetInfo.Destination, target.x, target.y);
+                                            ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
                                         }
                                     }
                                 }
@@ -353,15 +353,15 @@ namespace Rogue.Logic
                             // knight-move offsets such as (x-2, y-1) and (x+1, y+2). Together they
                             // form a ring about two tiles out. This is visual only; the killing is
                             // done by the loop below.
-                            ParticleEffects.showSpellEffect(SpelltargetInfo.SelfExcludedRadius1, x, y, true);
-                            ParticleEffects.showSpellEffect(SpelltargetInfo.SelfExcludedRadius1, x - 2, y - 1, true);
-                            ParticleEffects.showSpellEffect(SpelltargetInfo.SelfExcludedRadius1, x - 2, y + 1, true);
-                            ParticleEffects.showSpellEffect(SpelltargetInfo.SelfExcludedRadius1, x - 1, y - 2, true);
-                            ParticleEffects.showSpellEffect(SpelltargetInfo.SelfExcludedRadius1, x + 1, y - 2, true);
-                            ParticleEffects.showSpellEffect(SpelltargetInfo.SelfExcludedRadius1, x + 2, y - 1, true);
-                            ParticleEffects.showSpellEffect(SpelltargetInfo.SelfExcludedRadius1, x + 2, y + 1, true);
-                            ParticleEffects.showSpellEffect(SpelltargetInfo.SelfExcludedRadius1, x - 1, y + 2, true);
-                            ParticleEffects.showSpellEffect(SpelltargetInfo.SelfExcludedRadius1, x + 1, y + 2, true);
+                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x, y, true);
+                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x - 2, y - 1, true);
+                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x - 2, y + 1, true);
+                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x - 1, y - 2, true);
+                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x + 1, y - 2, true);
+                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x + 2, y - 1, true);
+                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x + 2, y + 1, true);
+                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x - 1, y + 2, true);
+                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x + 1, y + 2, true);
                             // The loop walks the creature list from the end, because dead
                             // creatures are removed during the loop. Iterating forwards would skip
                             // the entry that slides into the removed slot.
@@ -386,7 +386,7 @@ namespace Rogue.Logic
                                     // also reaches those the player could not see.
                                     revealHiddenCreature(creature);
                                     creature.killInstantly(null);
-                                    ParticleEffects.showSpellEffect(SpelltargetInfo.SelfExcludedRadius1, x, y, true);
+                                    ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x, y, true);
                                 }
                             }
                         }
@@ -427,7 +427,7 @@ namespace Rogue.Logic
                             // itself was created. A null creation leaves the event unset and falls
                             // through to the failure message.
                             Singletons.player.setCompleted(Creatures.Player.GameEvent.PRINCE_SPAWNED, true);
-                            Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Prince Altren yells: Find %s and bring me %s head!",
+                            Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Prince Altren yells: Find %s and bring me %s head!",
                                 Localization.getPronounString(Pronoun.him), Localization.getPronounString(Pronoun.his)), false);
                             for (int i = 0; i < 4; ++i)
                             {
@@ -460,7 +460,7 @@ namespace Rogue.Logic
                         {
                             Singletons.area.addCreature(gifin, start.x, start.y);
                             Singletons.player.setCompleted(Creatures.Player.GameEvent.ASSASSIN_SPAWNED, true);
-                            Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Master Gifin-Gif yells: Find %s and bring me %s head!",
+                            Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Master Gifin-Gif yells: Find %s and bring me %s head!",
                                 Localization.getPronounString(Pronoun.him), Localization.getPronounString(Pronoun.his)), false);
                             for (int i = 0; i < 4; ++i)
                             {
@@ -481,7 +481,7 @@ namespace Rogue.Logic
                         {
                             Singletons.area.addCreature(beartamer, start.x, start.y);
                             Singletons.player.setCompleted(Creatures.Player.GameEvent.BEARTAMER_SPAWNED, true);
-                            Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Beartamer Gareth yells: There's something for you to chew here!"), false);
+                            Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Beartamer Gareth yells: There's something for you to chew here!"), false);
                             for (int i = 0; i < 2; ++i)
                             {
                                 start = Singletons.area.getRandomLocationWithin(beartamer.getX(), beartamer.getY(), 3, true, false);
@@ -501,7 +501,7 @@ namespace Rogue.Logic
                         {
                             Singletons.area.addCreature(altara, start.x, start.y);
                             Singletons.player.setCompleted(Creatures.Player.GameEvent.ICE_QUEEN_SPAWNED, true);
-                            Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Ice Queen Altara yells: Come and face your doom!"), false);
+                            Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Ice Queen Altara yells: Come and face your doom!"), false);
                             for (int i = 0; i < 2; ++i)
                             {
                                 start = Singletons.area.getRandomLocationWithin(altara.getX(), altara.getY(), 3, true, false);
@@ -521,7 +521,7 @@ namespace Rogue.Logic
                         {
                             Singletons.area.addCreature(gyffendal, start.x, start.y);
                             Singletons.player.setCompleted(Creatures.Player.GameEvent.ARCHMAGE_SPAWNED, true);
-                            Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Archmage Gyffendal yells: Come out, come out wherever you are!"), false);
+                            Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Archmage Gyffendal yells: Come out, come out wherever you are!"), false);
                             spawned = true;
                         }
                         break;
@@ -532,7 +532,7 @@ namespace Rogue.Logic
                         {
                             Singletons.area.addCreature(ryan, start.x, start.y);
                             Singletons.player.setCompleted(Creatures.Player.GameEvent.TRICKSTER_SPAWNED, true);
-                            Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Ryan the Trickster yells: Squeeeeeeeeeeeeeeeeeeck!"), false);
+                            Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Ryan the Trickster yells: Squeeeeeeeeeeeeeeeeeeck!"), false);
                             spawned = true;
                         }
                         break;
@@ -542,7 +542,7 @@ namespace Rogue.Logic
                         {
                             Singletons.area.addCreature(swordmaster, start.x, start.y);
                             Singletons.player.setCompleted(Creatures.Player.GameEvent.SWORDMASTER_SPAWNED, true);
-                            Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Swordmaster Logar yells: Come here, I need some practice!"), false);
+                            Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Swordmaster Logar yells: Come here, I need some practice!"), false);
                             spawned = true;
                         }
                         break;
@@ -552,7 +552,7 @@ namespace Rogue.Logic
                         {
                             Singletons.area.addCreature(ranger, start.x, start.y);
                             Singletons.player.setCompleted(Creatures.Player.GameEvent.RANGER_SPAWNED, true);
-                            Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Ranger Satyr'Dae yells: Haha, there is no escape for you!"), false);
+                            Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Ranger Satyr'Dae yells: Haha, there is no escape for you!"), false);
                             spawned = true;
                         }
                         break;
@@ -562,7 +562,7 @@ namespace Rogue.Logic
                         {
                             Singletons.area.addCreature(paladin, start.x, start.y);
                             Singletons.player.setCompleted(Creatures.Player.GameEvent.PALADIN_SPAWNED, true);
-                            Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Dawid the Paladin yells: Feel the divine wrath of my hammer!"), false);
+                            Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Dawid the Paladin yells: Feel the divine wrath of my hammer!"), false);
                             spawned = true;
                         }
                         break;
@@ -588,7 +588,7 @@ namespace Rogue.Logic
                                     special.setQuestBoss(true);
                                     Singletons.area.addCreature(special, start.x, start.y);
                                     Singletons.player.setCompleted(Creatures.Player.GameEvent.RANDOM_SPAWNED, true);
-                                    Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Dread wolf howls: OOOOooooouuuuuu!"), false);
+                                    Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Dread wolf howls: OOOOooooouuuuuu!"), false);
                                     // Pack size is the base plus the dice. 4 + 2D3 gives 6 to 10
                                     // wolves, while 4 + D3 gives 5 to 7. Minions that find no spot
                                     // are skipped rather than retried.
@@ -617,7 +617,7 @@ namespace Rogue.Logic
                                     special.setQuestBoss(true);
                                     Singletons.area.addCreature(special, start.x, start.y);
                                     Singletons.player.setCompleted(Creatures.Player.GameEvent.RANDOM_SPAWNED, true);
-                                    Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Bandit leader yells: Here kitty, kitty!"), false);
+                                    Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Bandit leader yells: Here kitty, kitty!"), false);
                                     int size = 4 + Dice.roll("D3");
                                     for (int i = 0; i < size; ++i)
                                     {
@@ -645,7 +645,7 @@ namespace Rogue.Logic
                                     special.setQuestBoss(true);
                                     Singletons.area.addCreature(special, start.x, start.y);
                                     Singletons.player.setCompleted(Creatures.Player.GameEvent.RANDOM_SPAWNED, true);
-                                    Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Orc boss yells: Wraaagh kek rega!"), false);
+                                    Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Orc boss yells: Wraaagh kek rega!"), false);
                                     int size = 4 + Dice.roll("D3");
                                     for (int i = 0; i < size; ++i)
                                     {
@@ -671,7 +671,7 @@ namespace Rogue.Logic
                                     special.setQuestBoss(true);
                                     Singletons.area.addCreature(special, start.x, start.y);
                                     Singletons.player.setCompleted(Creatures.Player.GameEvent.RANDOM_SPAWNED, true);
-                                    Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Undead captain rattles its bones!"), false);
+                                    Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Undead captain rattles its bones!"), false);
                                     int size = 4 + Dice.roll("D3");
                                     for (int i = 0; i < size; ++i)
                                     {
@@ -697,7 +697,7 @@ namespace Rogue.Logic
                                     special.setQuestBoss(true);
                                     Singletons.area.addCreature(special, start.x, start.y);
                                     Singletons.player.setCompleted(Creatures.Player.GameEvent.RANDOM_SPAWNED, true);
-                                    Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Papalob shrieks: Tsihihi-tsi-hih!"), false);
+                                    Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Papalob shrieks: Tsihihi-tsi-hih!"), false);
                                     int size = 4 + Dice.roll("2D3");
                                     for (int i = 0; i < size; ++i)
                                     {
@@ -724,7 +724,7 @@ namespace Rogue.Logic
                                     special.setQuestBoss(true);
                                     Singletons.area.addCreature(special, start.x, start.y);
                                     Singletons.player.setCompleted(Creatures.Player.GameEvent.RANDOM_SPAWNED, true);
-                                    Singletons.combatLog.println("$" + Attributes.NEUTRAL + Localization.getString(StrCat.Encounters, "Infernal shouts: Kar eth ihm'nen!"), false);
+                                    Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Infernal shouts: Kar eth ihm'nen!"), false);
                                     // The demon pack uses a base of 3, giving 4 to 6 minions, one
                                     // fewer than the other D3 packs.
                                     int size = 3 + Dice.roll("D3");
@@ -753,7 +753,7 @@ namespace Rogue.Logic
             if (!spawned)
             {
                 Singletons.gameScreen.finishAction();
-                Singletons.combatLog.println("$" + Attributes.EXTRA3 + Localization.getString(StrCat.Encounters, "That feeling quickly dissipates in the wind."), false);
+                Singletons.combatLog.println("$3" + Localization.getString(StrCat.Encounters, "That feeling quickly dissipates in the wind."), false);
             }
         }
     }

@@ -431,7 +431,7 @@ namespace Rogue.Logic
 				if (hitRoll - src.getCriticalFailureModifier() <= 2) {
 					SoundDefines.playSound(Sound.MeleeMiss, dst, null);
 					printMeleeMiss(src, dst, weapon);
-					handleDamageToWeapon(src, weapon);
+					handleDamageToWeapon(src, weapon, false);
 				} else if (hitRoll + src.getCriticalSuccessModifier() >= 12) {
 					SoundDefines.playSound(Sound.MeleeHit, dst, null);
 					Damage.Result criticalDamage = Damage.getWeaponDamage(src, dst, weapon, null, talent, damageModifier, true, false, hitRoll1 == hitRoll2);
@@ -477,7 +477,7 @@ namespace Rogue.Logic
 				} else if (hitRoll + hitModifier >= result - blockModifier) { // Target blocked the attack.
 					SoundDefines.playSound(Sound.MeleeBlock, dst, null);
 					printIsBlockedBy(src, dst, weapon);
-					handleDamageToWeapon(src, weapon);
+					handleDamageToWeapon(src, weapon, false);
 
 					// preventing the shield not receiving damage (for consistency, weapons are not exempt in the same case)
 					if (!handleRingOfGrease(dst, dst.getOffhandItem())) {
@@ -492,7 +492,7 @@ namespace Rogue.Logic
 				} else if (hitRoll + hitModifier >= result - blockModifier - dodgeModifier - parryModifier) { // Target parried the attack.
 					SoundDefines.playSound(Sound.MeleeParry, dst, null);
 					printIsParriedBy(src, dst, weapon);
-					handleDamageToWeapon(src, weapon);
+					handleDamageToWeapon(src, weapon, false);
 
 					// preventing the shield not receiving damage (for consistency, weapons are not exempt in the same case)
 					if (!handleRingOfGrease(dst, dst.getOffhandItem())) {
@@ -977,8 +977,8 @@ namespace Rogue.Logic
 			dst.setHostile(false);
 
 			// A tamed creature starts fully fed and watered.
-			dst.setHungerLevel(Constants.HUNGER_FULL);
-			dst.setThirstLevel(Constants.HUNGER_FULL);
+			dst.setHungerLevel(Hunger.SATIATED);
+			dst.setThirstLevel(Thirst.SATIATED);
 
 			src.copyFriendsToFriend(dst);
 			src.copyEnemiesToFriend(dst);

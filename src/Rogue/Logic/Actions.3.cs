@@ -120,8 +120,8 @@ namespace Rogue.Logic
                     // reference is not lost.
                     if (dst.isHumanoid() && item is Amulet && ((Amulet) item).isDispellable() && result == (int) Dice.RollResult.CRITICAL_SUCCESS) // reattach dispellable amulet onto target
                     {
-                        dst.getItemArray().addItem(dst.getEquippedItem(Slot.N_AMULET));
-                        dst.setEquippedItem(Slot.N_AMULET, item);
+                        dst.getItemArray().addItem(dst.getEquippedItem(Equipment.AMULET));
+                        dst.setEquippedItem(Equipment.AMULET, item);
                         if (src == Singletons.player)
                         {
                             Singletons.combatLog.println(Localization.getString(StrCat.AttackLogs, "%s folds around %s's neck and it is equipped.", item.getTheName(true), dst.getTheName(false)), false);
@@ -203,7 +203,7 @@ namespace Rogue.Logic
 
                     if (item is Weapon && item.isThrowable())
                     {
-                        damage = Damage.getWeaponDamage(src, dst, (Weapon) item, null, talent, dexterity, critical_hit, true);
+                        damage = Damage.getWeaponDamage(src, dst, (Weapon) item, null, talent, dexterity, critical_hit, true, false);
                     }
                     else
                     {
@@ -569,11 +569,11 @@ namespace Rogue.Logic
                 // lookup instead.
                 if (critical)
                 {
-                    armour = dst.getEquipment().getItem(Slot.A_BODY);
+                    armour = dst.getEquipment().getItem(Equipment.ARMOUR);
                 }
                 else
                 {
-                    armour = dst.getEquipment().getItem(Slot.A_ALL);
+                    armour = dst.getEquipment().getItem(Equipment.HELMET);
                 }
                 if (armour != null && !armour.isStatic() && !armour.isUnbreakable())
                 {
@@ -637,7 +637,7 @@ namespace Rogue.Logic
                 bool added_to_backpack = false;
                 // The slipped item goes into the backpack only when the first ring slot is
                 // occupied and there is room. Otherwise it drops at the owner's position.
-                if (src.getEquippedItem(Slot.N_RING1) != null && src.getItemArray().addItem(item))
+                if (src.getEquippedItem(Equipment.RING_1) != null && src.getItemArray().addItem(item))
                 {
                     if (src == Singletons.player)
                     {

@@ -512,7 +512,7 @@ namespace Rogue.Logic
 												Creature spawn = s.getSpawn();
 												if (spawn != null)
 												{
-													spawn.getEffects().addStatusEffect(67, 1);
+													spawn.getEffects().addStatusEffect(67, 1, 0, null);
 													Singletons.area.addCreature(spawn, newX, newY);
 													spawn.addEnemy(creature);
 												}
@@ -771,7 +771,7 @@ namespace Rogue.Logic
 													}
 													else if ( push is Entrance )
 													{
-														Singletons.player.setCompleted(Player.GameEvent.AGAINST_THE_ODDS);
+														Singletons.player.setCompleted(Player.GameEvent.AGAINST_THE_ODDS, true);
 														SoundDefines.playSound(Sound.DropBoulder);
 														if ( creature == Singletons.player )
 															Singletons.combatLog.println(Localization.getString(StrCat.MoveLogs, "%s rolls on an entrance and seals it shut.", tile.getTheName(true)));

@@ -344,16 +344,16 @@ namespace Rogue.Logic
                                     // Kenni
                                     if (target.getName() != null && target.getName().CompareTo("Ken'nih") == 0)
                                     {
-                                        creature.getEffects().addCurseEffect(14, 180, 1);
-                                        creature.getEffects().addCurseEffect(15, 180);
-                                        creature.getEffects().addCurseEffect(16, 180);
-                                        creature.getEffects().addCurseEffect(17, 180);
-                                        creature.getEffects().addCurseEffect(18, 180);
-                                        creature.getEffects().addCurseEffect(19, 180);
-                                        creature.getEffects().addCurseEffect(20, 180);
-                                        creature.getEffects().addCurseEffect(21, 180);
-                                        creature.getEffects().addCurseEffect(22, 180);
-                                        creature.getEffects().addCurseEffect(23, 180);
+                                        creature.getEffects().addCurseEffect(14, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(15, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(16, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(17, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(18, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(19, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(20, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(21, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(22, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(23, 180, 1, null);
                                     }
                                     if (target is Monster)
                                     {
@@ -526,7 +526,7 @@ namespace Rogue.Logic
                                             Singletons.combatLog.println(Localization.getString(StrCat.UseLogs,
                                                 "You seem to have awoken a slumbering treeman."), false);
                                             Creature monster = new Monster("Treeman");
-                                            monster.getEffects().addStatusEffect(67, 1, 0);
+                                            monster.getEffects().addStatusEffect(67, 1, 0, null);
                                             SoundDefines.playSound(Sound.SpawnTreeman);
                                             Singletons.area.addCreature(monster, x, y);
                                             monster.addEnemy(creature);
@@ -683,7 +683,7 @@ namespace Rogue.Logic
                                                 checkWaterAndAddItem(Item.createItem("Tithril Ore", true), x, y);
                                             }
                                         }
-                                        handleDamageToWeapon(creature, (Weapon)weapon);
+                                        handleDamageToWeapon(creature, (Weapon)weapon, false);
                                         SoundDefines.playSound(Sound.MoveBoulder);
                                     }
                                     else if (creature == Singletons.player)
@@ -691,7 +691,7 @@ namespace Rogue.Logic
                                         Singletons.combatLog.println(Localization.getString(
                                             StrCat.UseLogs, "You dig %s for a while but it stays intact.", tile.getPrefixedName(false)), false);
                                     }
-                                    handleDamageToWeapon(creature, (Weapon)weapon);
+                                    handleDamageToWeapon(creature, (Weapon)weapon, false);
                                     SoundDefines.playSound(Sound.DigWall, creature);
                                 }
                                 else if (creature == Singletons.player)
@@ -766,7 +766,7 @@ namespace Rogue.Logic
                                     Singletons.combatLog.println(Localization.getString(
                                         StrCat.UseLogs, "You dig a wall for a while but it stays intact."), false);
                                 }
-                                handleDamageToWeapon(creature, (Weapon)weapon2);
+                                handleDamageToWeapon(creature, (Weapon)weapon2, false);
                                 SoundDefines.playSound(Sound.DigWall, creature);
                             }
                             else if (creature == Singletons.player)
@@ -811,7 +811,7 @@ namespace Rogue.Logic
                                 Singletons.combatLog.println(Localization.getString(
                                     StrCat.UseLogs, "You dig a wall until it crumbles and reveals a hidden passage."), false);
                             }
-                            handleDamageToWeapon(creature, (Weapon)weapon3);
+                            handleDamageToWeapon(creature, (Weapon)weapon3, false);
                             SoundDefines.playSound(Sound.Identify, creature);
                             SoundDefines.playSound(Sound.DigWall, creature);
                         }

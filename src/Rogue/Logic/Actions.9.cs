@@ -142,7 +142,7 @@ namespace Rogue.Logic {
                                         amt *= 2;
                                     if (creature.isEthereal () && !creature.isBlessedGhostForm ())
                                         amt *= 2;
-                                    creature.adjustHealth (-amt);
+                                    creature.adjustHealth (-amt, null);
 
                                     if (creature == Singletons.player) {
                                         Singletons.combatLog.println (Localization.getString (StrCat.UseLogs, "The soul gem starts to vibrate and suddenly explodes in your hand."));
@@ -151,7 +151,7 @@ namespace Rogue.Logic {
                                         // the shirt encounter.
                                         if (creature.getHealth () <= 0) {
                                             Singletons.player.setCauseOfDeath (Localization.getString (StrCat.CauseOfDeath, Localization.COD_SOUL_GEM, new object[] { Localization.getPronounString (Pronoun.He) }));
-                                        } else if (!Achievements.isCompleted (Heritage.BIG_BADA_BOOM, false) && Singletons.player.isWhiteShirt () && Singletons.player.getEquippedItem ((int) Artifact.SHIRT) == null)
+                                        } else if (!Achievements.isCompleted (Heritage.BIG_BADA_BOOM, false) && Singletons.player.isWhiteShirt () && Singletons.player.getEquippedItem (Equipment.ARMOUR) == null)
                                             handleShirtEncounter (ShirtColor.White);
                                     }
                                     revealHiddenCreature (creature);
@@ -177,7 +177,7 @@ namespace Rogue.Logic {
                                     if (creature.isEthereal () && !creature.isBlessedGhostForm ()) {
                                         amt *= 2;
                                     }
-                                    creature.adjustHealth (-amt);
+                                    creature.adjustHealth (-amt, null);
                                     if (creature == Singletons.player) {
                                         Singletons.combatLog.println (Localization.getString (StrCat.UseLogs, "The soul gem starts to vibrate and suddenly explodes in your hand."));
                                         if (creature.getHealth () <= 0) {

@@ -287,9 +287,9 @@ namespace Rogue.Gfx.Anims
                                 }
                                 blit(BODIES[index + (int)tmp.getShirtColor()], null);
                             }
-                            if (tmp.getEquippedItem(Item.Slot.Body) != null)
+                            if (tmp.getEquippedItem(Equipment.ARMOUR) != null)
                             {
-                                blit(ARMOURS[((Armour)tmp.getEquippedItem(Item.Slot.Body)).getEquipImage()], null);
+                                blit(ARMOURS[((Armour)tmp.getEquippedItem(Equipment.ARMOUR)).getEquipImage()], null);
                             }
                             // HEAD IMAGE
                             index = getHeadImageIndex(tmp);
@@ -314,9 +314,9 @@ namespace Rogue.Gfx.Anims
                                 blit(ARMOURS[FACE_COVER_IMAGE], colorMaterial);
                             }
                             // HAT IMAGE?
-                            if (tmp.getEquippedItem(Item.Slot.Head) != null)
+                            if (tmp.getEquippedItem(Equipment.HELMET) != null)
                             {
-                                blit(ARMOURS[((Armour)tmp.getEquippedItem(Item.Slot.Head)).getEquipImage()], null);
+                                blit(ARMOURS[((Armour)tmp.getEquippedItem(Equipment.HELMET)).getEquipImage()], null);
                             }
                             // EXTRA IMAGES
                             if (tmp.isRightCloak())

@@ -795,7 +795,7 @@ namespace Rogue.Gfx.Windows
 				// instead.
 				if (Spells.getSchool(spell) == SpellSchool.Arcane && !Singletons.player.getKnownSpells().contains(spell))
 				{
-					Item amulet = Singletons.player.getEquippedItem(EquipType.Amulet);
+					Item amulet = Singletons.player.getEquippedItem(Rogue.Logic.Creatures.Equipment.AMULET);
 					if (amulet is Amulet)
 					{
 						if (Spells.getTargetType(spell) == TargetType.Cursor || Spells.getTargetType(spell) == TargetType.Select)
@@ -967,7 +967,7 @@ namespace Rogue.Gfx.Windows
 			{
 				if (Spells.getSchool(spell) == SpellSchool.Arcane && !Singletons.player.getKnownSpells().contains(spell))
 				{
-					Item amulet = Singletons.player.getEquippedItem(EquipType.Amulet);
+					Item amulet = Singletons.player.getEquippedItem(Rogue.Logic.Creatures.Equipment.AMULET);
 					if (amulet is Amulet)
 					{
 						ActionState state = Actions.selfCastAmulet(Singletons.player, (Amulet)amulet);
@@ -995,7 +995,7 @@ namespace Rogue.Gfx.Windows
 		{
 			if (Spells.getSchool(spell) == SpellSchool.Arcane)
 			{
-				Amulet amulet = Singletons.player.getEquippedItem(EquipType.Amulet) as Amulet;
+				Amulet amulet = Singletons.player.getEquippedItem(Rogue.Logic.Creatures.Equipment.AMULET) as Amulet;
 				if (amulet != null)
 				{
 					if (amulet.getCooldown() > 0)

@@ -116,31 +116,31 @@ namespace Rogue.Logic.Creatures {
 				// 4 dog falls through to the Winter coat if that is also unlocked, otherwise to
 				// Hardened Skin. Hardened Skin has no level gate.
 				if (Achievements.isCompleted(Heritage.ARCTIC_FUR_COAT, false) && this.getLevel() >= 6) {
-					this.setEquippedItem(EquipSlot.Body, ARCTIC_FUR_COAT);
+					this.setEquippedItem(Equipment.ARMOUR, ARCTIC_FUR_COAT);
 				} else if (Achievements.isCompleted(Heritage.WINTER_FUR_COAT, false) && this.getLevel() >= 3) {
-					this.setEquippedItem(EquipSlot.Body, WINTER_FUR_COAT);
+					this.setEquippedItem(Equipment.ARMOUR, WINTER_FUR_COAT);
 				} else if (Achievements.isCompleted(Heritage.HARDENED_SKIN, false)) {
-					this.setEquippedItem(EquipSlot.Body, HARDENED_SKIN);
+					this.setEquippedItem(Equipment.ARMOUR, HARDENED_SKIN);
 				}
 				// Bite weapons follow the same best-first rule. Sharpened Fangs need level 12 and
 				// Ferocious Bite needs level 9, so a dog below level 9 keeps whatever weapon
 				// initEverything("Dog") gave it.
 				if (Achievements.isCompleted(Heritage.SHARPENED_FANGS, false) && this.getLevel() >= 12) {
-					this.setEquippedItem(EquipSlot.RightHand, SHARPENED_FANGS);
+					this.setEquippedItem(Equipment.PRI_MH, SHARPENED_FANGS);
 				} else if (Achievements.isCompleted(Heritage.FEROCIOUS_BITE, false) && this.getLevel() >= 9) {
-					this.setEquippedItem(EquipSlot.RightHand, Items.Weapon.FEROCIOUS_BITE);
+					this.setEquippedItem(Equipment.PRI_MH, Items.Weapon.FEROCIOUS_BITE);
 				}
 				// The two breed rings go in different slots, so both can be worn at once. Each
 				// ring's talent has its own level gate: 3 for the Rare ring and 6 for the Epic
 				// one. The ring itself is given at any level.
 				if (Achievements.isCompleted(Heritage.RARE_BREED, false)) {
-					this.setEquippedItem(EquipSlot.RightRing, RARE_BREED_RING);
+					this.setEquippedItem(Equipment.RING_1, RARE_BREED_RING);
 					if (this.getLevel() >= 3) {
 						this.setTalentKnown(64L, true);
 					}
 				}
 				if (Achievements.isCompleted(Heritage.EPIC_BREED, false)) {
-					this.setEquippedItem(EquipSlot.LeftRing, EPIC_BREED_RING);
+					this.setEquippedItem(Equipment.RING_2, EPIC_BREED_RING);
 					if (this.getLevel() >= 6) {
 						this.setTalentKnown(MISS_TURN, true);
 					}

@@ -121,7 +121,7 @@ namespace Rogue.Logic.Creatures
 				}
 				// The bosses' max health and energy may have changed after gear and the health
 				// multiplier, so both are refilled here. Other named daemons are refilled too.
-				setHealth( getMaxHealth() );
+				setHealth( getMaxHealth(), null );
 				setEnergy( getMaxEnergy() );
 			}
 		}

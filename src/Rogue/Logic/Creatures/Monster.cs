@@ -525,11 +525,11 @@ namespace Rogue.Logic.Creatures
 							// The summoned rat gets the same status effect as the other spawn
 							// routines before it is placed. It is made a friend of the demonrat,
 							// but it is not marked as summoned.
-							rat.getEffects ().addStatusEffect (67, 1);
+							rat.getEffects ().addStatusEffect (67, 1, 0, null);
 							ParticleEffects.showSpellEffect(Spells.RIGHT_CLOAK, location.x, location.y);
 							this.addFriend(rat);
 							Singletons.area.addCreature(rat, location.x, location.y);
-							Singletons.combatLog.println(Localization.getString(StrCat.CreatureLogs, "%s summons %s.", new string[]{this.getLocalizedName(), rat.getPrefixedName()}));
+							Singletons.combatLog.println(Localization.getString(StrCat.CreatureLogs, "%s summons %s.", new string[]{this.getLocalizedName(), rat.getPrefixedName(false)}));
 						}
 					}						
 				}
@@ -554,10 +554,10 @@ namespace Rogue.Logic.Creatures
 								// triggered form is placed on the same coordinates, so the two
 								// never share a tile.
 								Singletons.area.removeCreature (this);
-								this.getEffects ().addStatusEffect (67, 1);	
+								this.getEffects ().addStatusEffect (67, 1, 0, null);	
 								Singletons.gameScreen.showCombatText (Localization.getString(StrCat.CombatTexts, "Triggered"), ColorDefines.RED, this.getX (), this.getY ());
 								Singletons.combatLog.println(Localization.getString(StrCat.CreatureLogs, "%s seems somewhat triggered by your deplorable presence.", new string[]{this.getLocalizedName()}));
-								triggered.getEffects ().addStatusEffect (67, 1);
+								triggered.getEffects ().addStatusEffect (67, 1, 0, null);
 								ParticleEffects.showSpellEffect(Spells.RIGHT_CLOAK, this.getX (), this.getY ());
 								Singletons.area.addCreature (triggered, this.getX (), this.getY ());
 								SoundDefines.playSound (Sound.TriggerDemonrat);
@@ -600,7 +600,7 @@ namespace Rogue.Logic.Creatures
 									dwarf.addEnemy(Singletons.player);
 									Singletons.area.addCreature(dwarf, x, y);
 									ParticleEffects.showSpellEffect(Spells.RIGHT_CLOAK, x, y);
-									dwarf.getEffects().addStatusEffect(67, 1);
+									dwarf.getEffects().addStatusEffect(67, 1, 0, null);
 									decalsFound = true;
 								}
 							}
@@ -645,7 +645,7 @@ namespace Rogue.Logic.Creatures
 			if (creature != null) {
 				creature.setSummoned (true);
 				Singletons.area.addCreature (creature, x, y);
-				creature.getEffects ().addStatusEffect (67, 1);
+				creature.getEffects ().addStatusEffect (67, 1, 0, null);
 
 				// The message and move sound appear only when the player can see the spawn tile.
 				// The spawn and any push or kill still happen when it is out of view.
@@ -686,7 +686,7 @@ namespace Rogue.Logic.Creatures
 							Singletons.player.setCauseOfDeath (Localization.getString(
 								StrCat.CauseOfDeath, Localization.COD_PENETRATION, new string[] { Localization.getPronounString(Pronoun.He) }));
 						}
-						victim.killInstantly ();
+						victim.killInstantly (creature.getID ());
 					}
 				}
 			}
@@ -711,7 +711,7 @@ namespace Rogue.Logic.Creatures
 
 			if (creature != null) {
 				Singletons.area.addCreature (creature, x, y);
-				creature.getEffects().addStatusEffect (67, 1);
+				creature.getEffects().addStatusEffect (67, 1, 0, null);
 
 				if (Singletons.area.canBeSeen (Singletons.player.getX (), Singletons.player.getY (), x, y)) {					
 					SoundDefines.playMoveSound (creature);
@@ -736,7 +736,7 @@ namespace Rogue.Logic.Creatures
 							Singletons.player.setCauseOfDeath (Localization.getString(
 								StrCat.CauseOfDeath, Localization.COD_PENETRATION, new string[] { Localization.getPronounString(Pronoun.He) }));
 						}
-						victim.killInstantly();
+						victim.killInstantly(creature.getID());
 					}
 				}
 			}

@@ -282,7 +282,7 @@ namespace Rogue.Logic.Dungeons
 						}
 
 						// clear out extras such as an hp bar
-						theCreature.killInstantly();
+						theCreature.killInstantly(null);
 
 						if (theCreature != Singletons.player)
 						{

@@ -258,27 +258,27 @@ namespace Rogue.Logic.Items
 			Item item = null;
 			if (text.CompareTo("Meat") == 0)
 			{
-				item = Item.createItem("Fried Meat", unique: true);
+				item = Item.createItem("Fried Meat", averageQuality: true);
 			}
 			else if (text.CompareTo("Ribs") == 0)
 			{
-				item = Item.createItem("Fried Ribs", unique: true);
+				item = Item.createItem("Fried Ribs", averageQuality: true);
 			}
 			else if (text.CompareTo("Fish") == 0)
 			{
-				item = Item.createItem("Fried Fish", unique: true);
+				item = Item.createItem("Fried Fish", averageQuality: true);
 			}
 			else if (text.CompareTo("Chicken") == 0)
 			{
-				item = Item.createItem("Fried Chicken", unique: true);
+				item = Item.createItem("Fried Chicken", averageQuality: true);
 			}
 			else if (text.CompareTo("Blood Cap") == 0)
 			{
-				item = Item.createItem("Fried Cap", unique: true);
+				item = Item.createItem("Fried Cap", averageQuality: true);
 			}
 			else if (text.CompareTo("Egg") == 0)
 			{
-				item = Item.createItem("Fried Egg", unique: true);
+				item = Item.createItem("Fried Egg", averageQuality: true);
 			}
 			if (item != null)
 			{
@@ -405,38 +405,38 @@ namespace Rogue.Logic.Items
 						{
 							if (isInfected())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a bite from %s and it tastes strange.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a bite from %s and it tastes strange.", getPrefixedName(false)));
 							}
 							else if (isBlessed())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a bite from %s and it tastes fresh.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a bite from %s and it tastes fresh.", getPrefixedName(false)));
 							}
 							else if (isCursed())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a bite from %s and it tastes rotten.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a bite from %s and it tastes rotten.", getPrefixedName(false)));
 							}
 							else
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a bite from %s.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a bite from %s.", getPrefixedName(false)));
 							}
 						}
 						else
 						{
 							if (isInfected())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You eat %s and it tastes strange.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You eat %s and it tastes strange.", getPrefixedName(false)));
 							}
 							else if (isBlessed())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You eat %s and it tastes fresh.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You eat %s and it tastes fresh.", getPrefixedName(false)));
 							}
 							else if (isCursed())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You eat %s and it tastes rotten.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You eat %s and it tastes rotten.", getPrefixedName(false)));
 							}
 							else
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You eat %s.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You eat %s.", getPrefixedName(false)));
 							}
 							// Raw Meat eaten by a red-shirt player, while HEALTHY_DIET is
 							// incomplete and slot 5 is empty, starts the red shirt encounter.
@@ -448,17 +448,17 @@ namespace Rogue.Logic.Items
 							{
 								// Death Cap applies poison effects 24 through 34, each with the
 								// same duration and strength.
-								creature.getEffects().addPoisonEffect(24, 360, 5);
-								creature.getEffects().addPoisonEffect(25, 360, 5);
-								creature.getEffects().addPoisonEffect(26, 360, 5);
-								creature.getEffects().addPoisonEffect(27, 360, 5);
-								creature.getEffects().addPoisonEffect(28, 360, 5);
-								creature.getEffects().addPoisonEffect(29, 360, 5);
-								creature.getEffects().addPoisonEffect(30, 360, 5);
-								creature.getEffects().addPoisonEffect(31, 360, 5);
-								creature.getEffects().addPoisonEffect(32, 360, 5);
-								creature.getEffects().addPoisonEffect(33, 360, 5);
-								creature.getEffects().addPoisonEffect(34, 360, 5);
+								creature.getEffects().addPoisonEffect(24, 360, 5, null);
+								creature.getEffects().addPoisonEffect(25, 360, 5, null);
+								creature.getEffects().addPoisonEffect(26, 360, 5, null);
+								creature.getEffects().addPoisonEffect(27, 360, 5, null);
+								creature.getEffects().addPoisonEffect(28, 360, 5, null);
+								creature.getEffects().addPoisonEffect(29, 360, 5, null);
+								creature.getEffects().addPoisonEffect(30, 360, 5, null);
+								creature.getEffects().addPoisonEffect(31, 360, 5, null);
+								creature.getEffects().addPoisonEffect(32, 360, 5, null);
+								creature.getEffects().addPoisonEffect(33, 360, 5, null);
+								creature.getEffects().addPoisonEffect(34, 360, 5, null);
 								creature.hasThirdLegEffect(Food.INSPECTED);
 							}
 						}
@@ -505,19 +505,19 @@ namespace Rogue.Logic.Items
 							SoundDefines.playSound(Sound.Drink, creature);
 							if (isInfected())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a sip from %s and it tastes strange.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a sip from %s and it tastes strange.", getPrefixedName(false)));
 							}
 							else if (isBlessed())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a sip from %s and it tastes fresh.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a sip from %s and it tastes fresh.", getPrefixedName(false)));
 							}
 							else if (isCursed())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a sip from %s and it tastes rotten.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a sip from %s and it tastes rotten.", getPrefixedName(false)));
 							}
 							else
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a sip from %s.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You take a sip from %s.", getPrefixedName(false)));
 							}
 						}
 						else
@@ -525,19 +525,19 @@ namespace Rogue.Logic.Items
 							SoundDefines.playSound(Sound.Drink, creature);
 							if (isInfected())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You drink %s and it tastes strange.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You drink %s and it tastes strange.", getPrefixedName(false)));
 							}
 							else if (isBlessed())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You drink %s and it tastes fresh.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You drink %s and it tastes fresh.", getPrefixedName(false)));
 							}
 							else if (isCursed())
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You drink %s and it tastes rotten.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You drink %s and it tastes rotten.", getPrefixedName(false)));
 							}
 							else
 							{
-								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You drink %s.", getPrefixedName()));
+								Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You drink %s.", getPrefixedName(false)));
 							}
 						}
 					}
@@ -590,24 +590,24 @@ namespace Rogue.Logic.Items
 							switch (Dice.roll("D6"))
 							{
 							case 1:
-								creature.getEffects().addStatusEffect(61, Dice.roll("4D6"), 0);
+								creature.getEffects().addStatusEffect(61, Dice.roll("4D6"), 0, null);
 								break;
 							case 2:
-								creature.getEffects().addStatusEffect(45, Dice.roll("4D6"), 0);
+								creature.getEffects().addStatusEffect(45, Dice.roll("4D6"), 0, null);
 								break;
 							case 3:
-								creature.getEffects().addStatusEffect(46, Dice.roll("4D6"), 0);
+								creature.getEffects().addStatusEffect(46, Dice.roll("4D6"), 0, null);
 								break;
 							case 4:
 							case 5:
-								creature.getEffects().addStatusEffect(49, Dice.roll("4D6"), 0);
+								creature.getEffects().addStatusEffect(49, Dice.roll("4D6"), 0, null);
 								break;
 							}
 						}
 					}
 					else if (isInfected())
 					{
-						creature.getEffects().addDiseaseEffect(36, Dice.roll("6D6"), 0);
+						creature.getEffects().addDiseaseEffect(36, Dice.roll("6D6"), 0, null);
 						if (creature == Singletons.player)
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You feel a burning stomach ache and your bowel hurts."));
@@ -675,7 +675,7 @@ namespace Rogue.Logic.Items
 					// both hunger and thirst get it once, in the hunger pass.
 					if (isInfected() && !flag)
 					{
-						creature.getEffects().addDiseaseEffect(36, Dice.roll("6D6"), 0);
+						creature.getEffects().addDiseaseEffect(36, Dice.roll("6D6"), 0, null);
 						if (creature == Singletons.player)
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You feel a burning stomach ache and your bowel hurts."));

@@ -334,7 +334,7 @@ namespace Rogue.Logic.Items
 
                                 if (creature == Singletons.player)
                                 {
-                                    Singletons.combatLog.println(Localization.getString(StrCat.WandLogs, "%s shimmers brightly for a second.", getTheName()), false);
+                                    Singletons.combatLog.println(Localization.getString(StrCat.WandLogs, "%s shimmers brightly for a second.", getTheName(true)), false);
                                     showRefillEffect(creature.getX(), creature.getY());
                                 }
                             }
@@ -344,7 +344,7 @@ namespace Rogue.Logic.Items
 
                                 if (creature == Singletons.player)
                                 {
-                                    Singletons.combatLog.println(Localization.getString(StrCat.WandLogs, "%s has lost its blessing.", getTheName()), false);
+                                    Singletons.combatLog.println(Localization.getString(StrCat.WandLogs, "%s has lost its blessing.", getTheName(true)), false);
                                 }
                                 setBlessed(false);
                             }
@@ -378,7 +378,7 @@ namespace Rogue.Logic.Items
 
                         if (creature == Singletons.player)
                         {
-                            Singletons.combatLog.println(Localization.getString(StrCat.WandLogs, "%s shimmers brightly for a second.", getTheName()), false);
+                            Singletons.combatLog.println(Localization.getString(StrCat.WandLogs, "%s shimmers brightly for a second.", getTheName(true)), false);
                         }
 
                         return true;
@@ -388,7 +388,7 @@ namespace Rogue.Logic.Items
 
             if (creature == Singletons.player)
             {
-                Singletons.combatLog.println(Localization.getString(StrCat.WandLogs, "%s has reached its maximum charges.", getTheName()), false);
+                Singletons.combatLog.println(Localization.getString(StrCat.WandLogs, "%s has reached its maximum charges.", getTheName(true)), false);
             }
             return false;
         }

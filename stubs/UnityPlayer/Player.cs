@@ -216,10 +216,19 @@ namespace UnityPlayer {
   public static class Program {
     /// <summary>
     /// Builds the scene, runs one frame, then one command a line from standard input until the
-    /// game quits or the input ends (then the application closes as a window would).
+    /// game quits or the input ends (then the application closes as a window would). Options:
+    /// --screen WxH (the window's size, 1920x1080 by default), --step MS (a frame's length).
     /// </summary>
     public static int Main(string[] args) {
       Player player = new Player();
+      for (int i = 0; i + 1 < args.Length; i += 2) {
+        if (args[i] == "--screen") {
+          string[] wh = args[i + 1].Split('x');
+          Screen.setSize(int.Parse(wh[0], CultureInfo.InvariantCulture), int.Parse(wh[1], CultureInfo.InvariantCulture));
+        } else if (args[i] == "--step") {
+          player.frameStep = float.Parse(args[i + 1], CultureInfo.InvariantCulture) / 1000f;
+        }
+      }
       player.loadScene();
       player.frame();
       TextWriter output = Console.Out;

@@ -1,5 +1,3 @@
-using Jaldalin.Serializer;
-
 namespace Rogue.Logic.Knowledge
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using Jaldalin.Serializer;
 using Jaldalin.Utils;
 using Rogue.Logic.Creatures;
 using Rogue.Logic.Items;

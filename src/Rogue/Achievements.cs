@@ -348,6 +348,15 @@ namespace Rogue
         //==========================
 
         /// <summary>
+        /// The store starts cleared, so item lists and creatures may ask for completions before
+        /// Main.Rogue first loads the profile.
+        /// </summary>
+        static Achievements()
+        {
+            Achievements.initialize();
+        }
+
+        /// <summary>
         /// Clears every entry. checksum(0) is 0, so the fresh words pass the tamper check.
         /// </summary>
         public static void initialize()

@@ -239,7 +239,7 @@ namespace Main
             {
                 case MainState.Initialize :
                     // Full debug output is used only in the editor. Builds log errors only.
-                    Debugger.debugLevel = UnityEngine.Application.isEditor ? DebugLevel.INFO : DebugLevel.ERROR;
+                    Debugger.debugLevel = UnityEngine.Application.isEditor ? DebugLevel.DEBUG : DebugLevel.ERROR;
 
                     // Save data lives under the user's document path in a per-platform folder.
                     // Every "users/profile..." path below is relative to BASE_PATH.
@@ -1045,7 +1045,7 @@ namespace Main
 
         public void handleInputEvent(InputEvent e)
         {
-            if (e.getID() == InputEvent.ACTION_PERFORMED && e.getText() != null)
+            if (e.getID() == InputEvent.ACTION_EVENT && e.getText() != null)
             {
                 if (e.getText().CompareTo("CONNECT_FAILED") == 0)
                 {
@@ -1122,7 +1122,7 @@ namespace Main
         {
             // Only ticks of the ping timer count. It is checked again so that a timer firing after
             // disconnect does nothing.
-            if (e.getSource() == pingTimer && e.getID() == Jaldalin.Gfx.TimerEvent.TIMER)
+            if (e.getSource() == pingTimer && e.getID() == Jaldalin.Gfx.TimerEvent.TIMER_TICKED)
             {
                 if (socket != null)
                 {
@@ -1179,17 +1179,17 @@ namespace Main
             
             switch (e.getID())
             {
-                case SocketEvent.SOCKET_CONNECT_FAILED :
+                case SocketEvent.CONNECT_FAILED :
                     showErrorDialog(Localization.getString(StrCat.ErrorStrings, "Unable to connect to the server."), "CONNECT_FAILED");
                     break;
 
-                case SocketEvent.SOCKET_CONNECT_SUCCEEDED :
+                case SocketEvent.CONNECTED :
                     // After connecting, the client first asks for a session. Its reply decides
                     // between account creation and login.
                     socket.sendMessage("sesinit");
                     break;
 
-                case SocketEvent.SOCKET_DISCONNECT :
+                case SocketEvent.DISCONNECTED :
                     // The disconnect clears the ping timer and the socket, so the next Login can
                     // open a fresh connection.
                     sequencer.removeTimer(pingTimer);
@@ -1244,7 +1244,7 @@ namespace Main
                     }
                     break;
 
-                case SocketEvent.SOCKET_DATA_RCVD :
+                case SocketEvent.DATA_RECEIVED :
                     // Any incoming data, not only ping replies, counts as a sign of life for the
                     // 60 s timeout.
                     dataRcvdTime = Sequencer.getCurrentTime();

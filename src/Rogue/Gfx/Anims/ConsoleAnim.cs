@@ -168,7 +168,7 @@ namespace Rogue.Gfx.Anims
         public void handleInputEvent(InputEvent e)
         {
             int id = e.getID();
-            if (id == InputEvent.ID.KeyPressed || id == InputEvent.ID.KeyHold)
+            if (id == InputEvent.KEY_PRESSED || id == InputEvent.KEY_HELD_DOWN)
             {
                 if (isEnabled())
                 {
@@ -235,7 +235,7 @@ namespace Rogue.Gfx.Anims
             // The event ID is read again after the base handling. Forward, backward or escape
             // traversal closes the console. Any other traversal without text is passed to the
             // client as a broadcast.
-            if (id == InputEvent.ID.FocusTraversal)
+            if (id == InputEvent.ACTION_EVENT)
             {
                 String s = e.getText();
                 if (s != null)
@@ -251,7 +251,7 @@ namespace Rogue.Gfx.Anims
                     Singletons.client.handleGUIEvent(GUIEvent.Broadcast);
                 }
             }
-            else if (id == InputEvent.ID.FocusLost)
+            else if (id == InputEvent.FOCUS_LOST)
             {
                 // Losing focus in any way also slides the console away.
                 hide();

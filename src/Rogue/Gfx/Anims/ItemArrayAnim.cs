@@ -1388,7 +1388,7 @@ namespace Rogue.Gfx.Anims
         setCursorLocation((x - 1) / TILE_WIDTH, (y - 1) / TILE_HEIGHT);
       }
 
-      if (e.getID() == InputEvent.Type.MOUSE_PRESS)
+      if (e.getID() == InputEvent.MOUSE_PRESSED)
       {
         if (((Singletons.inventoryWindow.isEquippableMode() || (getParent() == Singletons.lootWindow)) && e.getButton() == 1))
         {
@@ -1404,7 +1404,7 @@ namespace Rogue.Gfx.Anims
           }
         }
       }
-      else if (e.getID() == InputEvent.Type.MOUSE_RELEASE)
+      else if (e.getID() == InputEvent.MOUSE_RELEASED)
       {
         if (getParent() == Singletons.inventoryWindow)
         {

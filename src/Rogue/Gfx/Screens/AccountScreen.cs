@@ -116,7 +116,7 @@ namespace Rogue.Gfx.Screens
 		 */
 		public void handleInputEvent(InputEvent e)
 		{
-			if(e.getID() == InputEvent.BUTTON_RELEASED)
+			if(e.getID() == InputEvent.ACTION_EVENT)
 			{
 				string cmd = e.getText();
 				
@@ -189,7 +189,7 @@ namespace Rogue.Gfx.Screens
 					Singletons.client.handleGUIEvent(GUIEvent.Return);
 				}
 			}
-            else if(e.getID() == InputEvent.INPUT_CHANGED)
+            else if(e.getID() == InputEvent.TEXT_CHANGED)
             {
 				if(e.getSource() == confirmInput)
 				{
@@ -206,18 +206,18 @@ namespace Rogue.Gfx.Screens
 					}
 				}
             }
-			else if(e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_HELD)
+			else if(e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_HELD_DOWN)
 			{
 				// Up and down movement keys are turned into traversal events from the same source
 				// and sent through this method again.
 				switch(KeyConfig.getKey(e.getKey().keyCode))
 				{
 					case KeyConfig.Key.Move_N:
-						handleInputEvent(new InputEvent(InputEvent.BUTTON_RELEASED, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
+						handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
 						break;
 
 					case KeyConfig.Key.Move_S:
-						handleInputEvent(new InputEvent(InputEvent.BUTTON_RELEASED, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
+						handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
 						break;							
 				}
 	        }

@@ -228,12 +228,12 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
         switch( e.getID() )
         {
 
-        case InputEvent.TEXT:
+        case InputEvent.ACTION_EVENT:
             // Text events are muted so checkbox activation makes no click sound.
             e.setSoundMuted( true );
             break;
 
-        case InputEvent.RELEASED:
+        case InputEvent.MOUSE_RELEASED:
             if( (e.getSource() is CheckBoxAnim) && (e.getButton() == 1) )
             {
                 // Toggling by click is allowed only in the editor or for a player with this exact
@@ -252,7 +252,7 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
             }
             break;
 
-        case InputEvent.ENTERED:
+        case InputEvent.MOUSE_ENTERED:
             // Hovering a checkbox focuses it, so the mouse and the keys share the same description
             // update path.
             for( int i = 0; i < CHECK_BOXES; i++ )
@@ -265,7 +265,7 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
             }
             break;
 
-        case InputEvent.GAINED_FOCUS:
+        case InputEvent.FOCUS_GAINED:
             for( int i = 0; i < CHECK_BOXES; i++ )
             {
                 if( e.getSource() == checkBoxes[i] )
@@ -288,7 +288,7 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
 
         // A scroll bar change moves the visible entries under the rows, so labels refresh and the
         // description is redone for the focused row.
-        case InputEvent.ANIM_PROPERTY_CHANGED:
+        case InputEvent.BAR_SCROLLED:
             updateAnims();
             CheckBoxAnim anim;
             if( (anim = gfx.getFocusOwner() as CheckBoxAnim) != null )
@@ -307,8 +307,8 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
             }
             break;
 
-        case InputEvent.PRESSED:
-        case InputEvent.REPEATED:
+        case InputEvent.KEY_PRESSED:
+        case InputEvent.KEY_HELD_DOWN:
             KeyCode keyCode = e.getKey().keyCode;
             // Page keys are mapped to left and right, which jump to the first or last row before
             // scrolling.
@@ -338,7 +338,7 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
             }
             break;
 
-        case InputEvent.PRESSED_GAMEPAD_BUTTONS:
+        case InputEvent.GAMEPAD_INPUT:
             // D-pad input counts only near full stick deflection (±95), and vertical wins over
             // horizontal.
             if( (e.getButton() == 10) || (e.getButton() == 11) )
@@ -355,8 +355,8 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
             }
             break;
 
-        case InputEvent.GAMEPAD_BUTTON_PRESSED:
-        case InputEvent.GAMEPAD_BUTTON_REPEATED:
+        case InputEvent.ARROW_PRESSED:
+        case InputEvent.ARROW_HELD_DOWN:
             // plus
             if( e.getButton() == 12 )
                 handleArrowKey( e, KeyCode.UpArrow );

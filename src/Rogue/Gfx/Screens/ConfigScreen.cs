@@ -230,7 +230,7 @@ namespace Rogue.Gfx.Screens
 
                 // Key buttons can be focused only when no gamepad is connected. With a gamepad,
                 // focus moves only between the options and the return button.
-                if (gfx.getGamepadType() == Jaldalin.Gfx.Graphics.GamepadType.NONE)
+                if (gfx.getGamepadType() == GamepadType.Undefined)
                 {
                     for (int a = 0; a < KEYS.Length; a++)
                     {
@@ -393,7 +393,7 @@ namespace Rogue.Gfx.Screens
         {
             // A COMMAND with no text is a click or activation. A COMMAND with text is a
             // focus-traversal request from the framework.
-            if (e.getID() == InputEvent.COMMAND)
+            if (e.getID() == InputEvent.ACTION_EVENT)
             {
                 string ev = e.getText();
                 if (ev == null)
@@ -449,7 +449,7 @@ namespace Rogue.Gfx.Screens
                         {
                             // With a gamepad the key buttons are disabled, so the cycle skips them
                             // and goes straight back to the return button.
-                            if (gfx.getGamepadType() == Jaldalin.Gfx.Graphics.GamepadType.NONE)
+                            if (gfx.getGamepadType() == GamepadType.Undefined)
                             {
                                 gfx.requestFocus(keyButtons[0]);
                             }
@@ -489,7 +489,7 @@ namespace Rogue.Gfx.Screens
                         // Backward traversal is the mirror of the forward cycle above.
                         if (e.getSource() == returnButton)
                         {
-                            if (gfx.getGamepadType() == Jaldalin.Gfx.Graphics.GamepadType.NONE)
+                            if (gfx.getGamepadType() == GamepadType.Undefined)
                             {
                                 gfx.requestFocus(keyButtons[KEYS.Length - 1]);
                             }
@@ -590,12 +590,12 @@ namespace Rogue.Gfx.Screens
                     }
                 }
             }
-            else if (e.getID() == InputEvent.ANIM_ENTER)
+            else if (e.getID() == InputEvent.MOUSE_ENTERED)
             {
                 // Hovering a key button moves focus to it and shows its tooltip. This is ignored
                 // with a gamepad, and during the first 500 ms after showing so the cursor's
                 // resting position does not take focus.
-                if (gfx.getGamepadType() == Jaldalin.Gfx.Graphics.GamepadType.NONE &&
+                if (gfx.getGamepadType() == GamepadType.Undefined &&
                     Sequencer.getCurrentTime() > showTime + 500)
                 {
                     int a = getKeyButton(e.getSource());
@@ -612,7 +612,7 @@ namespace Rogue.Gfx.Screens
                     }
                 }
             }
-            else if (e.getID() == InputEvent.ANIM_EXIT)
+            else if (e.getID() == InputEvent.MOUSE_EXITED)
             {
                 int a = getKeyButton(e.getSource());
                 if (a >= 0 && a < KEYS.Length)
@@ -642,16 +642,16 @@ namespace Rogue.Gfx.Screens
                     switch (KeyConfig.getKey(e.getKey().keyCode))
                     {
                         case KeyConfig.Key.Move_N:
-                            handleInputEvent(new InputEvent(InputEvent.COMMAND, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
+                            handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
                             this.focusTraveled = true;
                             break;
                         case KeyConfig.Key.Move_S:
-                            handleInputEvent(new InputEvent(InputEvent.COMMAND, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
+                            handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
                             this.focusTraveled = true;
                             break;
                     }
                 }
-                else if (e.getID() == InputEvent.KEY_TYPED)
+                else if (e.getID() == InputEvent.KEY_HELD_DOWN)
                 {
                     // A typed key becomes the new primary binding only when it is not a navigation
                     // or reserved key, and the focused item is a key button.
@@ -679,7 +679,7 @@ namespace Rogue.Gfx.Screens
                         }
                     }
                 }
-                else if (e.getID() == InputEvent.GFX_REQUEST_LOST)
+                else if (e.getID() == InputEvent.FOCUS_LOST)
                 {
                     // If focus was lost and nothing else has requested it, the pending request is
                     // cancelled so focus is not left stuck.

@@ -76,7 +76,7 @@ namespace Rogue.Gfx.Screens
          */
         public void handleInputEvent(InputEvent e)
         {
-            if (e.getID() == InputEvent.COMMAND)
+            if (e.getID() == InputEvent.ACTION_EVENT)
             {
                 String ev = e.getText();
                 if (ev == null)
@@ -126,16 +126,16 @@ namespace Rogue.Gfx.Screens
                     textArea.handleInputEvent(e);
                 }
             }
-            else if (e.getID() == InputEvent.MOUSE_WHEEL)
+            else if (e.getID() == InputEvent.MOUSE_PRESSED)
             {
                 // Only wheel up and wheel down are forwarded, and only while a button has focus.
-                if ((e.getButton() == MouseEvent.WHEEL_DOWN || e.getButton() == MouseEvent.WHEEL_UP) &&
+                if ((e.getButton() == InputEvent.WHEEL_DOWN || e.getButton() == InputEvent.WHEEL_UP) &&
                     gfx.getFocusOwner() is ButtonAnim)
                 {
                     textArea.handleInputEvent(e);
                 }
             }
-            else if (e.getID() == InputEvent.GFX_REQUEST_LOST)
+            else if (e.getID() == InputEvent.FOCUS_LOST)
             {
                 // Same rule as the config screen: cancel the pending request when nothing else has
                 // requested focus.

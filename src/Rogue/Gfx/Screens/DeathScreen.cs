@@ -163,7 +163,7 @@ namespace Rogue.Gfx.Screens
 
 		public void handleInputEvent( Jaldalin.Gfx.InputEvent e )
 		{
-			if( e.getID() == Jaldalin.Gfx.InputEvent.SELECT ) {
+			if( e.getID() == Jaldalin.Gfx.InputEvent.ACTION_EVENT ) {
 				// A select event with no text is a button press; with text it is a focus traversal
 				// request named by that text.
 				if( e.getText() == null ) {
@@ -214,7 +214,7 @@ namespace Rogue.Gfx.Screens
 					}
 				}
 			} else if( e.getID() == Jaldalin.Gfx.InputEvent.KEY_PRESSED ||
-					   e.getID() == Jaldalin.Gfx.InputEvent.KEY_REPEATED ) {
+					   e.getID() == Jaldalin.Gfx.InputEvent.KEY_HELD_DOWN ) {
 				// Scroll keys only reach a list while a button holds focus; when the summary area
 				// or high-score list holds focus, it receives the keys itself, and forwarding them
 				// here would scroll it twice.
@@ -229,7 +229,7 @@ namespace Rogue.Gfx.Screens
 						highscores.handleInputEvent( e );
 					}
 				}
-			} else if( e.getID() == Jaldalin.Gfx.InputEvent.MOUSE_WHEEEL_MOVED ) {
+			} else if( e.getID() == Jaldalin.Gfx.InputEvent.MOUSE_PRESSED ) {
 				if( gfx.getFocusOwner() is Jaldalin.Gfx.Anims.ButtonAnim ) {
 					if( summaryArea.isScrollBarVisible() ) {
 						summaryArea.handleInputEvent( e );
@@ -237,7 +237,7 @@ namespace Rogue.Gfx.Screens
 						highscores.handleInputEvent( e );
 					}
 				}
-			} else if( e.getID() == Jaldalin.Gfx.InputEvent.FOCUS_REQUEST_CANCELED ) {
+			} else if( e.getID() == Jaldalin.Gfx.InputEvent.FOCUS_LOST ) {
 				// A canceled request is only cleared when no requester is pending, so a request
 				// that is still under way is kept.
 				if( gfx.getFocusRequester() == null ) {

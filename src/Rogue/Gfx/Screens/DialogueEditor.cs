@@ -1122,7 +1122,7 @@ namespace Rogue.Gfx.Screens
 
         public void handleInputEvent(InputEvent e)
         {
-            if (e.getID() == InputEvent.MENU)
+            if (e.getID() == InputEvent.ACTION_EVENT)
             {
                 string actionCommand = e.getText();
 
@@ -1370,7 +1370,7 @@ namespace Rogue.Gfx.Screens
                     clearValue();
                 }
             }
-            else if (e.getID() == KeyboardEvent.KEY_PRESSED)
+            else if (e.getID() == InputEvent.KEY_PRESSED)
             {
                 // Shortcuts only work while a dialogue is open. Inside the Unity editor Shift also
                 // counts, alongside Ctrl.
@@ -1402,7 +1402,7 @@ namespace Rogue.Gfx.Screens
                     }
                 }
             }
-            else if (e.getID() == MouseEvent.MOUSE_RELEASED)
+            else if (e.getID() == InputEvent.MOUSE_RELEASED)
             {
                 // Selection confirmed
                 if (e.getSource() == this.selectAnim && e.getButton() == 2)
@@ -1410,7 +1410,7 @@ namespace Rogue.Gfx.Screens
                     handleSelectInput();
                 }
             }
-            else if (e.getID() == GUIEvent.SHOW_WINDOW)
+            else if (e.getID() == InputEvent.TREE_ACCESSED)
             {
                 // A shown window opens the event node as a dialogue, unless one is already open.
                 if (this.dialogue == null)
@@ -1418,7 +1418,7 @@ namespace Rogue.Gfx.Screens
                     loadDialogue();
                 }
             }
-            else if (e.getID() == GUIEvent.SHOW_POPUP_MENU)
+            else if (e.getID() == InputEvent.MENU_TRIGGERED)
             {
                 XMLNode node = treeAnim.getEventNode();
                 
@@ -1502,7 +1502,7 @@ namespace Rogue.Gfx.Screens
                     }
                 }
             }
-            else if (e.getID() == WindowEvent.CLOSE_WINDOW)
+            else if (e.getID() == InputEvent.FOCUS_LOST)
             {
                 // Input has closed
                 if (e.getSource() == this.inputAnim)

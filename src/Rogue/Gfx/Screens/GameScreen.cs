@@ -1277,8 +1277,8 @@ namespace Rogue.Gfx.Screens
 				{
 					switch (e.getID())
 					{
-						case KeyInputEvent.KEY_PRESSED:
-						case KeyInputEvent.KEY_REPEATED:
+						case InputEvent.KEY_PRESSED:
+						case InputEvent.KEY_HELD_DOWN:
 						{
 							switch (keyCode)
 							{
@@ -1451,7 +1451,7 @@ namespace Rogue.Gfx.Screens
 										Singletons.triggerBarAnim.show(true);
 									}
 								}
-								else if (keyCode == Gamepad.getKeyCode(Gamepad.BACK))
+								else if (keyCode == Gamepad.getKeyCode(Gamepad.START))
 								{
 									handleEscapeButton();
 								}
@@ -1477,7 +1477,7 @@ namespace Rogue.Gfx.Screens
 										handleTravelButton();
 									}
 								}
-								else if (keyCode == Gamepad.getKeyCode(Gamepad.DESCRIPTION))
+								else if (keyCode == Gamepad.getKeyCode(Gamepad.SELECT))
 								{
 									Singletons.gamepadInfo.setVisible(!Singletons.gamepadInfo.isVisible());
 								}
@@ -1522,7 +1522,7 @@ namespace Rogue.Gfx.Screens
 							break;
 						}
 						
-						case KeyInputEvent.KEY_RELEASED:
+						case InputEvent.KEY_RELEASED:
 						{
 							// Gamepad
 							if (gfx.getGamepadType() == GamepadType.Custom)
@@ -1550,7 +1550,7 @@ namespace Rogue.Gfx.Screens
 							break;
 						}
 						
-						case PointInputEvent.POINT_MOVED:
+						case InputEvent.MOUSE_MOVED:
 						{
 							if (Singletons.cursorAnim.isVisible())
 							{
@@ -1571,13 +1571,13 @@ namespace Rogue.Gfx.Screens
 							break;
 						}
 						
-						case PointInputEvent.POINT_CLICKED:
-						case PointInputEvent.POINT_DOUBLECLICKED:
+						case InputEvent.MOUSE_PRESSED:
+						case InputEvent.MOUSE_HELD_DOWN:
 						{
 							// windowHidden is reset only on a single click. The double-click that
 							// follows keeps the flag, so a double-click that first closed a window
 							// does not also move the player.
-							if (e.getID() == PointInputEvent.POINT_CLICKED)
+							if (e.getID() == InputEvent.MOUSE_PRESSED)
 							{
 								windowHidden = false;
 							}
@@ -1617,7 +1617,7 @@ namespace Rogue.Gfx.Screens
 							// checked further down, is skipped through the same flag.
 							if (!windowHidden)
 							{
-								if (e.getButton() == PointInputEvent.POINT_1)
+								if (e.getButton() == InputEvent.LEFT_BUTTON)
 								{
 									// Only the central band 720 px either side of the screen
 									// centre counts as map area for left-click moves. Releases
@@ -1637,7 +1637,7 @@ namespace Rogue.Gfx.Screens
 										}
 									}
 								}
-								else if (e.getButton() == PointInputEvent.POINT_2)
+								else if (e.getButton() == InputEvent.RIGHT_BUTTON)
 								{
 									if (Singletons.cursorAnim.isVisible())
 									{
@@ -1658,14 +1658,14 @@ namespace Rogue.Gfx.Screens
 										}
 									}
 								}
-								else if (e.getButton() == PointInputEvent.POINT_5)
+								else if (e.getButton() == InputEvent.X_BUTTON_2)
 								{
 									if (!KeyConfig.isLimitedMouse())
 									{
 										handleSearchButton();
 									}
 								}
-								else if (e.getButton() == PointInputEvent.POINT_7 || e.getButton() == PointInputEvent.POINT_6)
+								else if (e.getButton() == InputEvent.WHEEL_UP || e.getButton() == InputEvent.WHEEL_DOWN)
 								{
 									// Side mouse buttons open loot only when the inventory is
 									// closed, then toggle the equip inventory.
@@ -1676,7 +1676,7 @@ namespace Rogue.Gfx.Screens
 							break;
 						}
 						
-						case PointInputEvent.POINT_RELEASED:
+						case InputEvent.MOUSE_RELEASED:
 						{
 							if (!windowHidden)
 							{	
@@ -1684,14 +1684,14 @@ namespace Rogue.Gfx.Screens
 								{
 									Singletons.cursorAnim.finishCursorAction();
 								}
-								else if (e.getButton() == PointInputEvent.POINT_4)
+								else if (e.getButton() == InputEvent.X_BUTTON_1)
 								{
 									if (!KeyConfig.isLimitedMouse())
 									{
 										handleAttackButton();
 									}
 								}
-								else if (e.getButton() == PointInputEvent.POINT_1)
+								else if (e.getButton() == InputEvent.LEFT_BUTTON)
 								{
 									// A left release left of the map band opens the spellbook.
 									if (e.getX() < screenWidth/2-720)
@@ -1712,7 +1712,7 @@ namespace Rogue.Gfx.Screens
 							break;
 						}
 						
-						case GamepadInputEvent.AXIS_STARTED:
+						case InputEvent.MOUSE_ENTERED:
 						{
 							// A stick only takes focus back to the map when none of these overlays
 							// is open, so their own navigation is not stolen.
@@ -1731,13 +1731,13 @@ namespace Rogue.Gfx.Screens
 							break;
 						}
 
-						case GamepadInputEvent.AXIS_MOVED:
+						case InputEvent.GAMEPAD_INPUT:
 						{
-							if (e.getButton() == GamepadInputEvent.LEFT_STICK || e.getButton() == GamepadInputEvent.RIGHT_STICK)
+							if (e.getButton() == InputEvent.LEFT_STICK || e.getButton() == InputEvent.RIGHT_STICK)
 							{
 								// The right stick passes forceUse, so it uses or interacts in a
 								// direction instead of walking there. The left stick moves.
-								bool gamepad = (e.getButton() == GamepadInputEvent.RIGHT_STICK);
+								bool gamepad = (e.getButton() == InputEvent.RIGHT_STICK);
 								// A cardinal direction needs at least 95 on one axis while the
 								// other axis stays strictly inside ±45. Any other push needs a
 								// combined force of 120 or more before it counts as a diagonal.
@@ -1839,10 +1839,10 @@ namespace Rogue.Gfx.Screens
 							break;
 						}
 						
-						case GamepadInputEvent.BUTTON_PRESSED:
-						case GamepadInputEvent.BUTTON_REPEATED:
+						case InputEvent.TRIGGER_PRESSED:
+						case InputEvent.TRIGGER_HELD_DOWN:
 						{
-							if (e.getButton() == GamepadInputEvent.LEFT_TRIGGER)
+							if (e.getButton() == InputEvent.LEFT_TRIGGER)
 							{
 								if (!Singletons.inventoryWindow.isShown())
 								{
@@ -1853,7 +1853,7 @@ namespace Rogue.Gfx.Screens
 									Singletons.triggerBarAnim.show(false);
 								}
 							}
-							else if (e.getButton() == GamepadInputEvent.RIGHT_TRIGGER)
+							else if (e.getButton() == InputEvent.RIGHT_TRIGGER)
 							{
 								if (Singletons.inventoryWindow.isShown())
 								{
@@ -1871,13 +1871,13 @@ namespace Rogue.Gfx.Screens
 							break;
 						}
 						
-						case GamepadInputEvent.BUTTON_RELEASED:
+						case InputEvent.TRIGGER_RELEASED:
 						{
-							if (e.getButton() == GamepadInputEvent.LEFT_TRIGGER)
+							if (e.getButton() == InputEvent.LEFT_TRIGGER)
 							{
 								Singletons.triggerBarAnim.hide(false);
 							}
-							else if (e.getButton() == GamepadInputEvent.RIGHT_TRIGGER)
+							else if (e.getButton() == InputEvent.RIGHT_TRIGGER)
 							{
 								ToolTipAnim.defaultToolTip.setVisible(false);
 								Singletons.triggerBarAnim.hide(true);
@@ -1885,12 +1885,12 @@ namespace Rogue.Gfx.Screens
 							break;
 						}
 						
-						case GamepadInputEvent.HAT_PRESSED:
-						case GamepadInputEvent.HAT_REPEATED:
+						case InputEvent.ARROW_PRESSED:
+						case InputEvent.ARROW_HELD_DOWN:
 						{
 							switch (e.getButton())
 							{
-								case GamepadInputEvent.HAT_UP: 
+								case InputEvent.ARROW_UP: 
 								{
 									// With both the spellbook and the trigger bar open, the hat
 									// moves the spellbook cursor. While the gamepad help image is
@@ -1911,7 +1911,7 @@ namespace Rogue.Gfx.Screens
 									break;
 								}
 								
-								case GamepadInputEvent.HAT_DOWN: 
+								case InputEvent.ARROW_DOWN: 
 								{
 									if (Singletons.spellbookWindow.isShown() && Singletons.triggerBarAnim.isShown())
 									{
@@ -1931,7 +1931,7 @@ namespace Rogue.Gfx.Screens
 									break;
 								}
 								
-								case GamepadInputEvent.HAT_LEFT: 
+								case InputEvent.ARROW_LEFT: 
 								{
 									if (Singletons.spellbookWindow.isShown() && Singletons.triggerBarAnim.isShown())
 									{
@@ -1949,7 +1949,7 @@ namespace Rogue.Gfx.Screens
 									break;
 								}
 								
-								case GamepadInputEvent.HAT_RIGHT: 
+								case InputEvent.ARROW_RIGHT: 
 								{
 									if (Singletons.spellbookWindow.isShown() && Singletons.triggerBarAnim.isShown())
 									{
@@ -1973,7 +1973,7 @@ namespace Rogue.Gfx.Screens
 				}
 				else if (gameState == GameState.WaitForJump)
 				{
-					if (e.getID() == KeyInputEvent.KEY_PRESSED)
+					if (e.getID() == InputEvent.KEY_PRESSED)
 					{
 						// The gamepad X button is rewritten to Escape, so it cancels the jump like
 						// the keyboard key.
@@ -1997,9 +1997,9 @@ namespace Rogue.Gfx.Screens
 							GameLogic.jumpAt((Direction)(keyConfig-KeyConfig.Key.Move_N));
 						}
 					}
-					else if (e.getID() == PointInputEvent.POINT_CLICKED)
+					else if (e.getID() == InputEvent.MOUSE_PRESSED)
 					{
-						if (e.getButton() == PointInputEvent.POINT_1)
+						if (e.getButton() == InputEvent.LEFT_BUTTON)
 						{
 							Location location = getMouseMoveLocation(e.getX()-screenWidth/2, e.getY()-screenHeight/2);
 							// Only clicks that resolve to the four orthogonal neighbours jump.
@@ -2022,15 +2022,15 @@ namespace Rogue.Gfx.Screens
 								GameLogic.jumpAt(Direction.West);
 							}
 						}
-						else if (e.getButton() == PointInputEvent.POINT_2)
+						else if (e.getButton() == InputEvent.RIGHT_BUTTON)
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "Action cancelled."));
 							GameLogic.setGameState(GameState.WaitForInput);
 						}
 					}
-					else if (e.getID() == GamepadInputEvent.AXIS_MOVED)
+					else if (e.getID() == InputEvent.GAMEPAD_INPUT)
 					{
-						if (e.getButton() == GamepadInputEvent.LEFT_STICK || e.getButton() == GamepadInputEvent.RIGHT_STICK)
+						if (e.getButton() == InputEvent.LEFT_STICK || e.getButton() == InputEvent.RIGHT_STICK)
 						{
 							// No cross-axis check is made here. The vertical axis is tested first,
 							// so a strong diagonal push jumps north or south.
@@ -2052,20 +2052,20 @@ namespace Rogue.Gfx.Screens
 							}
 						}
 					}
-					else if (e.getID() == GamepadInputEvent.HAT_PRESSED)
+					else if (e.getID() == InputEvent.ARROW_PRESSED)
 					{
 						switch (e.getButton())
 						{
-							case GamepadInputEvent.HAT_UP:    GameLogic.jumpAt(Direction.North);  break;
-							case GamepadInputEvent.HAT_DOWN:  GameLogic.jumpAt(Direction.South);  break;
-							case GamepadInputEvent.HAT_LEFT:  GameLogic.jumpAt(Direction.West);   break;
-							case GamepadInputEvent.HAT_RIGHT: GameLogic.jumpAt(Direction.East);   break;
+							case InputEvent.ARROW_UP:    GameLogic.jumpAt(Direction.North);  break;
+							case InputEvent.ARROW_DOWN:  GameLogic.jumpAt(Direction.South);  break;
+							case InputEvent.ARROW_LEFT:  GameLogic.jumpAt(Direction.West);   break;
+							case InputEvent.ARROW_RIGHT: GameLogic.jumpAt(Direction.East);   break;
 						}
 					}
 				}
 				else if (gameState == GameState.WaitForTravel)
 				{
-					if (e.getID() == KeyInputEvent.KEY_PRESSED)
+					if (e.getID() == InputEvent.KEY_PRESSED)
 					{
 						if (gfx.getGamepadType() == GamepadType.Custom)
 						{
@@ -2091,9 +2091,9 @@ namespace Rogue.Gfx.Screens
 							GameLogic.finishTravel();
 						}
 					}
-					else if (e.getID() == PointInputEvent.POINT_CLICKED)
+					else if (e.getID() == InputEvent.MOUSE_PRESSED)
 					{
-						if (e.getButton() == PointInputEvent.POINT_2)
+						if (e.getButton() == InputEvent.RIGHT_BUTTON)
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "Action cancelled."));
 							GameLogic.setGameState(GameState.WaitForInput);
@@ -2105,7 +2105,7 @@ namespace Rogue.Gfx.Screens
 				// in which logic or animation is running.
 				if (gameState >= GameState.WaitForAnim)
 				{
-					if (e.getID() == KeyInputEvent.KEY_PRESSED || e.getID() == KeyInputEvent.KEY_RELEASED)
+					if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_RELEASED)
 					{
 						// Any key press or release, other than the primary-use and rest keys,
 						// stops an ongoing full rest.
@@ -2115,7 +2115,7 @@ namespace Rogue.Gfx.Screens
 						}
 					}
 					
-					if (e.getID() == KeyInputEvent.KEY_PRESSED)
+					if (e.getID() == InputEvent.KEY_PRESSED)
 					{
 						// A key press while logic runs asks the game to skip the current
 						// animation.
@@ -2126,7 +2126,7 @@ namespace Rogue.Gfx.Screens
 				// A Loot key released outside WaitForInput still closes the loot window. Without
 				// this, a hold-to-loot window would stay open if the state changed while the key
 				// was held.
-				if (gameState != GameState.WaitForInput && e.getID() == KeyInputEvent.KEY_RELEASED && keyConfig == KeyConfig.Key.Loot)
+				if (gameState != GameState.WaitForInput && e.getID() == InputEvent.KEY_RELEASED && keyConfig == KeyConfig.Key.Loot)
 				{
 					handleLootButton(false);
 				}
@@ -2134,7 +2134,7 @@ namespace Rogue.Gfx.Screens
 			
 			// When a gamepad starts sending input, focus is moved back to whichever overlay owns
 			// it.
-			if (e.getID() == GamepadInputEvent.INPUT_STARTED)
+			if (e.getID() == InputEvent.FOCUS_GAINED)
 			{
 				if (Singletons.townWindow.isVisible())
 				{

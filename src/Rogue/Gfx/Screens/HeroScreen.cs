@@ -1155,7 +1155,7 @@ namespace Rogue.Gfx.Screens
 
 		public void handleInputEvent(InputEvent e)
 		{
-			if(e.getID() == InputEvent.COMMAND)
+			if(e.getID() == InputEvent.ACTION_EVENT)
 			{
 				string command = e.getText();
 				if(command == null)
@@ -1601,7 +1601,7 @@ namespace Rogue.Gfx.Screens
 					}
 				}
 			}
-			else if(e.getID() == InputEvent.KEY_TYPED)
+			else if(e.getID() == InputEvent.TEXT_TYPED)
 			{
 				if(e.getSource() == heroNameInput)
 				{
@@ -1633,14 +1633,14 @@ namespace Rogue.Gfx.Screens
 				switch(key)
 				{
 				case KeyConfig.Key.Move_N:
-					handleInputEvent(new InputEvent(InputEvent.COMMAND, e.getSource(), FOCUS_TRAVERSE_BACKWARD));
+					handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), FOCUS_TRAVERSE_BACKWARD));
 					break;
 				case KeyConfig.Key.Move_S:
-					handleInputEvent(new InputEvent(InputEvent.COMMAND, e.getSource(), FOCUS_TRAVERSE_FORWARD));
+					handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), FOCUS_TRAVERSE_FORWARD));
 					break;
 				}
 			}
-			else if(e.getID() == InputEvent.COMMAND_APPLET_FOCUS_RELEASED)
+			else if(e.getID() == InputEvent.FOCUS_LOST)
 			{
 				if(gfx.getFocusRequester() == null)
 					gfx.cancelFocusRequest();

@@ -227,7 +227,7 @@ public void handleAnimEvent(AnimEvent e) {
 public void handleInputEvent(InputEvent e) {
   
   // check if the user selected a dialogue option
-  if(e.getID() == InputEvent.OPTION_SELECTED) {
+  if(e.getID() == InputEvent.ACTION_EVENT) {
     string id = e.getText();
     if(id != null) {
       // Tab order cycles through logout, new game and the summary area; from the summary area only
@@ -272,7 +272,7 @@ public void handleInputEvent(InputEvent e) {
   
   // check if we need to scroll
   if(e.getID() == InputEvent.KEY_PRESSED ||
-     e.getID() == InputEvent.KEY_TYPED) {
+     e.getID() == InputEvent.KEY_HELD_DOWN) {
     // While a button has focus, scroll keys go to the summary area, but only when its scroll bar
     // is shown; otherwise the event falls through.
     if(AnimObject.gfx.getFocusOwner() is ButtonAnim && ScrollBarAnim.isScrollKey(e.getKey().keyCode)) {
@@ -286,7 +286,7 @@ public void handleInputEvent(InputEvent e) {
   // switch the focus back to the current focus owner if possible.
   //   (A hacky fix for not being able to type "w" while walking with
   //   the left mouse button pressed)
-  if(e.getID() == InputEvent.FOCUS_REQUEST) {
+  if(e.getID() == InputEvent.FOCUS_LOST) {
     // A focus request with no requester is cancelled, so focus stays with its current owner.
     if(AnimObject.gfx.getFocusRequester() == null) {
       AnimObject.gfx.cancelFocusRequest();

@@ -582,7 +582,7 @@ namespace Rogue.Gfx.Screens
         public void handleInputEvent(InputEvent e)
         {
             KeyCode keyCode = e.getKey().keyCode;
-            if (e.getID() == InputEvent.ACTION_PERFORMED)
+            if (e.getID() == InputEvent.ACTION_EVENT)
             {
                 string command = e.getText();
                 if (command == null)
@@ -786,7 +786,7 @@ namespace Rogue.Gfx.Screens
                     }
                 }
             }
-            else if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_REPEATED)
+            else if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_HELD_DOWN)
             {
                 // Holding Left Alt slides the hidden editor buttons in, and releasing it slides
                 // them out again. Only the first press counts, so key repeats do not restart the
@@ -805,12 +805,12 @@ namespace Rogue.Gfx.Screens
                     {
                         // Up and down movement keys are turned into the same focus-traversal
                         // actions that Tab sends, so both follow one focus order.
-                        handleInputEvent(new InputEvent(InputEvent.ACTION_PERFORMED, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
+                        handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
                     }
                     break;
                     case KeyConfig.Key.Move_S:
                     {
-                        handleInputEvent(new InputEvent(InputEvent.ACTION_PERFORMED, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
+                        handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
                     }
                     break;
                 }

@@ -118,8 +118,8 @@ public class ManualWindow: WindowAnim, AnimListener, InputListener
         switch( e.getID() )
         {
 
-        case InputEvent.PRESSED:
-        case InputEvent.REPEATED:
+        case InputEvent.KEY_PRESSED:
+        case InputEvent.KEY_HELD_DOWN:
             {
                 KeyCode keyCode = e.getKey().keyCode;
                 if( keyCode == KeyCode.Escape )
@@ -136,7 +136,7 @@ public class ManualWindow: WindowAnim, AnimListener, InputListener
             }
             break;
 
-        case InputEvent.GAINED_FOCUS:
+        case InputEvent.FOCUS_GAINED:
             // Focus that lands on the window itself is passed to the scroll bar, so paging keys
             // keep working.
             if( e.getSource() == this )
@@ -145,7 +145,7 @@ public class ManualWindow: WindowAnim, AnimListener, InputListener
             }
             break;
 
-        case InputEvent.ANIM_PROPERTY_CHANGED:
+        case InputEvent.BAR_SCROLLED:
             {
                 // The texture path is built from the page number, for example line 12 loads page12
                 // from the folder for the current language.

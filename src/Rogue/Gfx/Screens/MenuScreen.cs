@@ -123,7 +123,7 @@ namespace Rogue.Gfx.Screens
 		/// </summary>
 		public void handleInputEvent(InputEvent e)
 		{
-			if (e.getID() == InputEvent.BUTTON_ACTION)
+			if (e.getID() == InputEvent.ACTION_EVENT)
 			{
 				String actionCommand = e.getText();
 				if (actionCommand == null)
@@ -273,7 +273,7 @@ namespace Rogue.Gfx.Screens
 				}
 			}
 			else if (e.getID() == InputEvent.KEY_PRESSED
-					|| e.getID() == InputEvent.KEY_REPEATED)
+					|| e.getID() == InputEvent.KEY_HELD_DOWN)
 			{
 				// The north and south movement keys are turned into backward and forward traversal
 				// and then handled again as button actions. This keeps the arrow-key order the
@@ -281,10 +281,10 @@ namespace Rogue.Gfx.Screens
 				switch (KeyConfig.getKey(e.getKey().keyCode))
 				{
 					case KeyConfig.Key.Move_N:
-						handleInputEvent(new InputEvent(InputEvent.BUTTON_ACTION, e.getSource(), FOCUS_TRAVERSE_BACKWARD));
+						handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), FOCUS_TRAVERSE_BACKWARD));
 						break;
 					case KeyConfig.Key.Move_S:
-						handleInputEvent(new InputEvent(InputEvent.BUTTON_ACTION, e.getSource(), FOCUS_TRAVERSE_FORWARD));
+						handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), FOCUS_TRAVERSE_FORWARD));
 						break;
 				}
 			}

@@ -83,7 +83,7 @@ namespace Rogue.Gfx.Screens
 
 		public void handleInputEvent(InputEvent e)
 		{
-			if (e.getID() == InputEvent.BUTTON_ACTION)
+			if (e.getID() == InputEvent.ACTION_EVENT)
 			{
 				String actionCommand = e.getText();
 				if (actionCommand == null)
@@ -163,7 +163,7 @@ namespace Rogue.Gfx.Screens
 					return;
 				}
 			}
-			else if (e.getID() == InputEvent.TEXT_UPDATED)
+			else if (e.getID() == InputEvent.TEXT_CHANGED)
 			{
 				// The button follows the current text after every edit, so deleting a character
 				// disables it again.
@@ -182,16 +182,16 @@ namespace Rogue.Gfx.Screens
 				}
 			}
 			else if (e.getID() == InputEvent.KEY_PRESSED
-					|| e.getID() == InputEvent.KEY_REPEATED)
+					|| e.getID() == InputEvent.KEY_HELD_DOWN)
 			{
 				// Arrow keys reuse the same focus commands as the traversal branches above.
 				switch (KeyConfig.getKey(e.getKey().keyCode))
 				{
 					case KeyConfig.Key.Move_N:
-						handleInputEvent(new InputEvent(InputEvent.BUTTON_ACTION, e.getSource(), FOCUS_TRAVERSE_BACKWARD));
+						handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), FOCUS_TRAVERSE_BACKWARD));
 						break;
 					case KeyConfig.Key.Move_S:
-						handleInputEvent(new InputEvent(InputEvent.BUTTON_ACTION, e.getSource(), FOCUS_TRAVERSE_FORWARD));
+						handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), FOCUS_TRAVERSE_FORWARD));
 						break;
 				}
 			}

@@ -275,7 +275,7 @@ namespace Rogue.Gfx.Screens {
 			// becomes 0.5.
 			gfx.setSoundVolume(soundVolume * 0.1f);
 			gfx.setMusicVolume(musicVolume * 0.1f);
-			gfx.setGamepadType(gamepad ? GamepadType.PS4 : GamepadType.None);
+			gfx.setGamepadType(gamepad ? GamepadType.Custom : GamepadType.Undefined);
 			// windowed == Screen.fullScreen means the current mode differs from the requested one.
 			// Meshes are destroyed before the resolution change.
 			if(Screen.width != screenWidth || Screen.height != screenHeight || windowed == Screen.fullScreen) {
@@ -332,7 +332,7 @@ namespace Rogue.Gfx.Screens {
 			if(restartGame) {
 				Singletons.client.restartGame();
 			} else {
-				gfx.setGamepadType(gamepadBox.isChecked() ? GamepadType.PS4 : GamepadType.None);
+				gfx.setGamepadType(gamepadBox.isChecked() ? GamepadType.Custom : GamepadType.Undefined);
 				setVisible(true);
 			}
 		}

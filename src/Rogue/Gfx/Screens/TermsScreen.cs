@@ -77,8 +77,8 @@ public void handleInputEvent( InputEvent e )
     switch( e.getID() )
     {
 
-    case InputEvent.PRESSED:
-    case InputEvent.REPEATED:
+    case InputEvent.KEY_PRESSED:
+    case InputEvent.KEY_HELD_DOWN:
         // The focused button would otherwise swallow scroll keys, so they are passed to the text
         // area's scroll bar.
         if( (gfx.getFocusOwner() is ButtonAnim) &&
@@ -88,7 +88,7 @@ public void handleInputEvent( InputEvent e )
         }
         break;
 
-    case InputEvent.RELEASED:
+    case InputEvent.MOUSE_RELEASED:
         // Releases of buttons 6 and 7 are handed to the text area's scroll bar only while a button
         // has focus; otherwise the text area receives them directly.
         if( ((e.getButton() == 7) || (e.getButton() == 6)) &&
@@ -98,13 +98,13 @@ public void handleInputEvent( InputEvent e )
         }
         break;
 
-    case InputEvent.LOST_FOCUS:
+    case InputEvent.FOCUS_LOST:
         // If focus is lost and nothing else has asked for it, the pending request is cancelled.
         if( gfx.getFocusRequester() == null )
             gfx.cancelFocusRequest();
         break;
 
-    case InputEvent.TEXT:
+    case InputEvent.ACTION_EVENT:
         string action = e.getText();
         // A text event without an action string comes from activating a control; only the return
         // button reacts to it.

@@ -1471,22 +1471,22 @@ namespace Rogue.Gfx.Windows
 								Singletons.player.setCompleted(Player.GameEvent.CRUEL, true);
 								// These results forward their key as an action event so listeners
 								// can react.
-								this.processInputEvent(InputEvent.ID_ACTION_PERFORMED, "SET_CRUEL");
+								this.processInputEvent(InputEvent.ACTION_EVENT, "SET_CRUEL");
 							}
 							else if(result.CompareTo("SET_FAIR") == 0)
 							{
 								Singletons.player.setCompleted(Player.GameEvent.FAIR, true);
-								this.processInputEvent(InputEvent.ID_ACTION_PERFORMED, "SET_FAIR");
+								this.processInputEvent(InputEvent.ACTION_EVENT, "SET_FAIR");
 							}
 							else if(result.CompareTo("SET_GENTLE") == 0)
 							{
 								Singletons.player.setCompleted(Player.GameEvent.GENTLE, true);
-								this.processInputEvent(InputEvent.ID_ACTION_PERFORMED, "SET_GENTLE");
+								this.processInputEvent(InputEvent.ACTION_EVENT, "SET_GENTLE");
 							}
 							else if(result.CompareTo("SET_VERDICT") == 0)
 							{
 								Singletons.player.setCompleted(Player.GameEvent.VERDICT, true);
-								this.processInputEvent(InputEvent.ID_ACTION_PERFORMED, "SET_VERDICT");
+								this.processInputEvent(InputEvent.ACTION_EVENT, "SET_VERDICT");
 							}
 							else if(result.CompareTo("STEAL_RING_1") == 0)
 							{
@@ -1571,7 +1571,7 @@ namespace Rogue.Gfx.Windows
 			if(e.getSource() == this.closeButton)
 			{
 				// keep the focus on the close button while the dialogue is shown
-				if(e.getID() == InputEvent.ID_FOCUS_LOST)
+				if(e.getID() == InputEvent.FOCUS_LOST)
 				{
 					// Tutorial and death windows keep focus on the close button.
 					if(this.shown && this.closeButton.isVisible() && (this.mode == DialogueMode.Tutorial || this.mode == DialogueMode.Death))
@@ -1587,7 +1587,7 @@ namespace Rogue.Gfx.Windows
 					}
 				}
 				
-				if(e.getID() == InputEvent.ID_ACTION_PERFORMED)
+				if(e.getID() == InputEvent.ACTION_EVENT)
 				{
 					// A null text or the escape traversal counts as pressing the close button.
 					if(e.getText() == null || e.getText().CompareTo(AnimObject.FOCUS_TRAVERSE_ESCAPE) == 0)
@@ -1595,14 +1595,14 @@ namespace Rogue.Gfx.Windows
 						this.handleEscapeButton();
 					}
 				}
-				else if(e.getID() == InputEvent.ID_KEY_PRESSED || e.getID() == InputEvent.ID_KEY_RELEASED)
+				else if(e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_RELEASED)
 				{
 					KeyConfig.Key key = KeyConfig.getKey(e.getKey().keyCode);
 					
 					if(key == KeyConfig.Key.Sec_Use)
 					{
 						// don't release
-						if(e.getID() == InputEvent.ID_KEY_PRESSED)
+						if(e.getID() == InputEvent.KEY_PRESSED)
 						{
 							if(Singletons.combatLog.isHistoryShown())
 							{
@@ -1667,8 +1667,8 @@ namespace Rogue.Gfx.Windows
 
 				switch(e.getID())
 				{
-					case InputEvent.ID_KEY_PRESSED:
-					case InputEvent.ID_KEY_RELEASED:
+					case InputEvent.KEY_PRESSED:
+					case InputEvent.KEY_RELEASED:
 					{
 						KeyCode keyCode = e.getKey().keyCode;
 						KeyConfig.Key key = KeyConfig.getKey(keyCode);
@@ -1686,11 +1686,11 @@ namespace Rogue.Gfx.Windows
 						
 						if(gfx.getGamepadType() == GamepadType.Custom)
 						{
-							if(keyCode == Gamepad.getKeyCode(Gamepad.BUTTON_Y))
+							if(keyCode == Gamepad.getKeyCode(Gamepad.Y))
 							{
 								this.handleEnterButton();
 							}
-							else if(keyCode == Gamepad.getKeyCode(Gamepad.BUTTON_X))
+							else if(keyCode == Gamepad.getKeyCode(Gamepad.X))
 							{
 								this.handleEscapeButton();
 							}
@@ -1712,9 +1712,9 @@ namespace Rogue.Gfx.Windows
 						break;
 					}
 					
-					case InputEvent.ID_MOUSE_PRESSED:
+					case InputEvent.MOUSE_PRESSED:
 					{
-						if(e.getButton() == InputEvent.BUTTON1_DOWN_MASK && hoverChoice > 0)
+						if(e.getButton() == InputEvent.LEFT_BUTTON && hoverChoice > 0)
 						{
 							// press down pointer
 							if(this.pointer.getImageIndex() < this.pointer.getHrzImageCount())
@@ -1729,9 +1729,9 @@ namespace Rogue.Gfx.Windows
 						break;
 					}
 					
-					case InputEvent.ID_MOUSE_RELEASED:
+					case InputEvent.MOUSE_RELEASED:
 					{
-						if(e.getButton() == InputEvent.BUTTON1_DOWN_MASK)
+						if(e.getButton() == InputEvent.LEFT_BUTTON)
 						{
 							// actuate choice only if released over the chosen line
 							if(hoverChoice == this.choice)
@@ -1751,7 +1751,7 @@ namespace Rogue.Gfx.Windows
 						break;
 					}
 					
-					case InputEvent.ID_MOUSE_MOVED:
+					case InputEvent.MOUSE_MOVED:
 					{
 						// While held, moving the mouse does not change the selection, only cancels
 						// the press when leaving the line.
@@ -1777,8 +1777,8 @@ namespace Rogue.Gfx.Windows
 						break;
 					}
 					
-					case InputEvent.ID_MOUSE_WHEEL:
-					case InputEvent.ID_AXIS_MOVED:
+					case InputEvent.MOUSE_HELD_DOWN:
+					case InputEvent.GAMEPAD_INPUT:
 					{
 						if(e.getButton() == InputEvent.WHEEL_UP)
 						{
@@ -1792,7 +1792,7 @@ namespace Rogue.Gfx.Windows
 						break;
 					}
 
-					case InputEvent.ID_FOCUS_LOST:
+					case InputEvent.FOCUS_LOST:
 					{
 						// unset pointer when close button is focused
 						if(gfx.getFocusRequester() == this.closeButton)

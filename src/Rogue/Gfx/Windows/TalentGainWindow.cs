@@ -405,7 +405,7 @@ namespace Rogue.Gfx.Windows
 		
 		public override void handleInputEvent(InputEvent e)
 		{
-			if (e.getID() == InputEvent.FOCUS_TRAVERSAL) {
+			if (e.getID() == InputEvent.ACTION_EVENT) {
 				string key = e.getText();
 				if (key != null) {
 					if (key.CompareTo(
@@ -566,18 +566,18 @@ namespace Rogue.Gfx.Windows
 				switch (KeyConfig.getKey(e.getKey().keyCode)) {
 					case KeyConfig.Key.Move_N: {
 						handleInputEvent(new InputEvent(
-							InputEvent.FOCUS_TRAVERSAL,
+							InputEvent.ACTION_EVENT,
 							e.getSource(),
 							AnimObject.FOCUS_TRAVERSE_BACKWARD));
 					} break;
 					case KeyConfig.Key.Move_S: {
 						handleInputEvent(new InputEvent(
-							InputEvent.FOCUS_TRAVERSAL,
+							InputEvent.ACTION_EVENT,
 							e.getSource(),
 							AnimObject.FOCUS_TRAVERSE_FORWARD));
 					} break;
 				}
-			} else if (e.getID() == InputEvent.FOCUS_GAIN) {
+			} else if (e.getID() == InputEvent.FOCUS_GAINED) {
 				for (int a = 0; a < checkBoxes.Length; ++a) {
 					if (checkBoxes[a] == e.getSource()) {
 						updateDescription(a);

@@ -299,7 +299,7 @@ namespace Rogue.Gfx.Windows
                     }
                 }
             }
-            else if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_RELEASE) {
+            else if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_RELEASED) {
                 if (Singletons.player != null) {
                     switch (KeyConfig.getKey(e.getKey().keyCode)) {
                         case KeyConfig.Key.Move_N:
@@ -317,7 +317,7 @@ namespace Rogue.Gfx.Windows
                     }
                 }
             }
-            else if (e.getID() == InputEvent.MOUSE_RELEASE && e.getButton() == InputEvent.BUTTON1) {
+            else if (e.getID() == InputEvent.MOUSE_RELEASED && e.getButton() == InputEvent.LEFT_BUTTON) {
                 /* Close button. */
                 if (e.getX() >= 370 && e.getY() >= -620 && e.getY() < 60) {
                     Singletons.townWindow.hideCurrentWindow();

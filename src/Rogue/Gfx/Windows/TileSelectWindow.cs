@@ -159,8 +159,8 @@ namespace Rogue.Gfx.Windows
 			if (
 				x >= 26 && x < 554 &&
 				y >= 57 && y < 255 &&
-				e.getID() == InputEvent.BUTTON_PRESSED &&
-				e.getButton() == InputEvent.BUTTON1
+				e.getID() == InputEvent.MOUSE_PRESSED &&
+				e.getButton() == InputEvent.LEFT_BUTTON
 			) {
 				int i = (x - 26)/66;
 				int j = (y - 57)/66;

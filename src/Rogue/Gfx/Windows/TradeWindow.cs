@@ -285,12 +285,12 @@ namespace Rogue.Gfx.Windows
 			{
 				// Key and mouse-move events are passed up to the town window instead of being
 				// handled here.
-				if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_RELEASE ||
-					e.getID() == InputEvent.KEY_TYPED || e.getID() == InputEvent.MOUSE_MOVE)
+				if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_RELEASED ||
+					e.getID() == InputEvent.KEY_HELD_DOWN || e.getID() == InputEvent.MOUSE_MOVED)
 				{
 					((TownWindow)getParent()).handleInputEvent(e);
 				}
-				else if (e.getID() == InputEvent.MOUSE_RELEASE && e.getButton() == InputEvent.BUTTON1)
+				else if (e.getID() == InputEvent.MOUSE_RELEASED && e.getButton() == InputEvent.LEFT_BUTTON)
 				{
 					/* Close button. */
 					if (e.getX() >= 400 && e.getX() < 890 && e.getY() >= -440 && e.getY() < 60)

@@ -13,7 +13,7 @@ namespace Rogue.Logic
         {
             // Only a real, non-illusion creature caught in a spider web trap triggers a spawn.
             // Other trap subtypes, other snareables and illusions are ignored.
-            if (creature != null && !creature.isIllusion() && snare != null && snare is Dungeons.Trap && ((Dungeons.Trap)snare).getSubType() == Dungeons.SpecialTile.SpiderWeb)
+            if (creature != null && !creature.isIllusion() && snare != null && snare is Dungeons.Trap && ((Dungeons.Trap)snare).getSubType() == Dungeons.Trap.SPIDER_WEB)
             {
                 // The spider is placed next to the victim if possible, and anywhere on the map
                 // otherwise. If both lookups fail, nothing happens, not even the sound.

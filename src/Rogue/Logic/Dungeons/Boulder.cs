@@ -15,7 +15,7 @@ namespace Rogue.Logic.Dungeons
 		//	Constructors
 		//-----------------------------------------------------------------
 		
-		public Boulder() : base(Tile.TileType.Boulder)
+		public Boulder() : base(TileType.Boulder)
 		{
 			this.setName("boulder");
 			// A boulder blocks movement until it is pushed or dropped away.
@@ -26,7 +26,7 @@ namespace Rogue.Logic.Dungeons
 		{
 		}
 		
-		public Boulder(XMLNode node) : base(Tile.TileType.Boulder)
+		public Boulder(XMLNode node) : base(TileType.Boulder)
 		{
 			this.fromXMLNode(node);
 		}
@@ -130,13 +130,13 @@ namespace Rogue.Logic.Dungeons
 			// no boulder tile.
 			bool willDestroyChasm = 
 				!Singletons.area.isChasm(x, y) ||
-				Singletons.area.getChasmType() == Area.ChasmType.None; 
+				Singletons.area.getChasmType() == ChasmType.None; 
 			bool isLava = 
 				Singletons.area.isChasm(x, y) &&
-				Singletons.area.getChasmType() == Area.ChasmType.Lava;
+				Singletons.area.getChasmType() == ChasmType.Lava;
 			bool isWater = 
 				Singletons.area.isChasm(x, y) &&
-				Singletons.area.getChasmType() == Area.ChasmType.Water;
+				Singletons.area.getChasmType() == ChasmType.Water;
 
 			// Any creature on the square sets isSealed, whether it catches the boulder, lets it
 			// pass through, dodges or dies. That flag picks the "the boulder" or "a boulder" log

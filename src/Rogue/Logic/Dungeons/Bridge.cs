@@ -15,7 +15,7 @@ namespace Rogue.Logic.Dungeons
 		//	Constructors
 		//-----------------------------------------------------------------
 		
-		public Bridge(int subType) : base(Tile.TileType.Bridge)
+		public Bridge(int subType) : base(TileType.Bridge)
 		{
 			this.setName("bridge");
 			this.setTriggerTarget(null);
@@ -26,7 +26,7 @@ namespace Rogue.Logic.Dungeons
 		{
 		}
 		
-		public Bridge(XMLNode node) : base(Tile.TileType.Bridge)
+		public Bridge(XMLNode node) : base(TileType.Bridge)
 		{
 			this.fromXMLNode(node);
 		}
@@ -47,14 +47,14 @@ namespace Rogue.Logic.Dungeons
 		public override int getImageIndex()
 		{
 			// get the relevant tile graphics offset
-			int tileOffset = (Singletons.area.getChasmType() == Area.ChasmType.Water ? 8 : 0);
+			int tileOffset = (Singletons.area.getChasmType() == ChasmType.Water ? 8 : 0);
 			
 			//final changes for vertical
 			if (this.getSubType() == VERTICAL)
 			{
 				// Any edge mask not listed, or an area with no chasm type, falls back to the plain
 				// graphic: 208 vertical, 160 horizontal.
-				if (Singletons.area.getChasmType() != Area.ChasmType.None)
+				if (Singletons.area.getChasmType() != ChasmType.None)
 				{
 					int edgeMask = Singletons.area.getChasmTile(this.getX(), this.getY());
 					switch (edgeMask)
@@ -75,7 +75,7 @@ namespace Rogue.Logic.Dungeons
 			//final changes for horizontal
 			else
 			{
-				if (Singletons.area.getChasmType() != Area.ChasmType.None)
+				if (Singletons.area.getChasmType() != ChasmType.None)
 				{
 					int edgeMask = Singletons.area.getChasmTile(this.getX(), this.getY());
 	

@@ -31,7 +31,7 @@ namespace Rogue.Logic.Dungeons
 		public const int SPAWN_2   = SYMBOLS + 6;
 		public const int SPAWN_3   = SYMBOLS + 7;
 
-		public Decal(int subType) : base(Tile.TileType.Decal)
+		public Decal(int subType) : base(TileType.Decal)
 		{
 			this.setName("magical symbol");
 			this.setSubType(subType);
@@ -41,7 +41,7 @@ namespace Rogue.Logic.Dungeons
 		{
 		}
 		
-		public Decal(XMLNode node) : base(Tile.TileType.Decal)
+		public Decal(XMLNode node) : base(TileType.Decal)
 		{
 			this.fromXMLNode(node);
 		}

@@ -21,7 +21,7 @@ namespace Rogue.Logic.Dungeons
 		//	Constructors
 		//-----------------------------------------------------------------
 
-		public Door() : base(Tile.TileType.Door)
+		public Door() : base(TileType.Door)
 		{
 			this.setName("door");
 			this.setBurnable(true);
@@ -43,7 +43,7 @@ namespace Rogue.Logic.Dungeons
 			}
 		}
 
-		public Door(int subType) : base(Tile.TileType.Door)
+		public Door(int subType) : base(TileType.Door)
 		{
 			this.setName("door");
 			this.setBurnable(true);
@@ -59,7 +59,7 @@ namespace Rogue.Logic.Dungeons
 		{
 		}
 
-		public Door(XMLNode node) : base(Tile.TileType.Door)
+		public Door(XMLNode node) : base(TileType.Door)
 		{
 			this.fromXMLNode(node);
 		}

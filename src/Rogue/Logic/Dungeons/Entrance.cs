@@ -18,7 +18,7 @@ namespace Rogue.Logic.Dungeons
 		//	Constructors
 		//-----------------------------------------------------------------
 	
-		public Entrance(int subtype) : base(Tile.TileType.Entrance)
+		public Entrance(int subtype) : base(TileType.Entrance)
 		{
 			this.setName("entrance");
 			this.setSubType(subtype);
@@ -28,7 +28,7 @@ namespace Rogue.Logic.Dungeons
 		{
 		}
 		
-		public Entrance(XMLNode node) : base(Tile.TileType.Entrance)
+		public Entrance(XMLNode node) : base(TileType.Entrance)
 		{
 			this.fromXMLNode(node);
 		}

@@ -20,7 +20,7 @@ namespace Rogue.Logic.Dungeons
 		public const int RANDOM_EXIT_DN = 7;
 		public const int RANDOM_GATE = 8;
 
-		public Extra(int subType) : base(Tile.TileType.Extra)
+		public Extra(int subType) : base(TileType.Extra)
 		{
 			this.setName("extra");
 			this.setSubType(subType);
@@ -30,7 +30,7 @@ namespace Rogue.Logic.Dungeons
 		{
 		}
 		
-		public Extra(XMLNode node) : base(Tile.TileType.Extra)
+		public Extra(XMLNode node) : base(TileType.Extra)
 		{
 			this.fromXMLNode(node);
 		}

@@ -11,12 +11,12 @@ namespace Rogue.Logic.Dungeons
 	/// </summary>
 	public class Gate : Tile
 	{
-		public Gate() : base(Tile.TileType.Gate)
+		public Gate() : base(TileType.Gate)
 		{
 			this.setName("gate");
 			this.setClosable(true);
 		}
-		public Gate(bool closed) : base(Tile.TileType.Gate)
+		public Gate(bool closed) : base(TileType.Gate)
 		{
 			this.setName("gate");
 			this.setClosable(true);
@@ -29,7 +29,7 @@ namespace Rogue.Logic.Dungeons
 		{
 		}
 
-		public Gate(XMLNode node) : base(Tile.TileType.Gate)
+		public Gate(XMLNode node) : base(TileType.Gate)
 		{
 			this.fromXMLNode(node);
 		}

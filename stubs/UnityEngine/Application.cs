@@ -43,6 +43,10 @@ namespace UnityEngine {
       }
       PlayerLoop.quitRequested = true;
     }
+
+    internal static void reset() {
+      wantsToQuit = null;
+    }
   }
 
   public static class Time {

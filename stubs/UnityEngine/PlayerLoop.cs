@@ -95,6 +95,16 @@ namespace UnityEngine {
       sceneRequested = null;
     }
 
+    /// <summary>A fresh start of the application in the same process (tests make one per player).</summary>
+    internal static void reset() {
+      unloadScene();
+      quitRequested = false;
+      loadingScene = false;
+      lastException = null;
+      Input.reset();
+      Application.reset();
+    }
+
     private static void call(MonoBehaviour behaviour, string name) {
       Type type = behaviour.GetType();
       string key = type.FullName + "." + name;

@@ -22,6 +22,11 @@ namespace UnityPlayer {
     private long frameCount;
     private bool ended;
 
+    /// <summary>Each player is a fresh start of the application: no scene, no input, no quit asked.</summary>
+    public Player() {
+      PlayerLoop.reset();
+    }
+
     /// <summary>True once the game quit (Application.Quit granted) or the player was closed.</summary>
     public bool hasEnded() {
       return ended;

@@ -70,10 +70,6 @@ namespace UnityEngine {
       return copy;
     }
 
-    public static T Instantiate<T>(T original) where T : Object {
-      return (T) Instantiate((Object) original);
-    }
-
     internal virtual void onDestroy() {
       destroyed = true;
     }
@@ -110,7 +106,7 @@ namespace UnityEngine {
       get { return active; }
     }
 
-    public bool activeInHierarchy {
+    internal bool activeInHierarchy {
       get {
         for (Transform t = ownTransform; t != null; t = t.parent) {
           if (!t.gameObject.active) {
@@ -135,7 +131,7 @@ namespace UnityEngine {
       return (T) AddComponent(typeof(T));
     }
 
-    public Component AddComponent(Type type) {
+    internal Component AddComponent(Type type) {
       Component component = (Component) Activator.CreateInstance(type, true);
       // Components that need another component get it first, as the engine does.
       if (component is TextMesh && GetComponent<MeshRenderer>() == null) {

@@ -40,7 +40,7 @@ namespace UnityEngine {
       name = shader.name;
     }
 
-    public Shader shader { get; }
+    internal Shader shader { get; }
 
     public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
 

@@ -30,9 +30,6 @@ namespace UnityEngine {
   }
 
   public class AsyncOperation {
-    public bool isDone {
-      get { return true; }
-    }
   }
 
   public static class Resources {

@@ -1539,14 +1539,14 @@ namespace Rogue.Logic
 
 							if (src.isMelee () && t != null)
 							{
-								List <Location> path = getShortestPath (src, x, y, t.getX (), t.getY());
+								List <Location> trapPath = getShortestPath (src, x, y, t.getX (), t.getY());
 
-								if (path != null)
+								if (trapPath != null)
 								{
 									// path[1] is taken as the next step, which assumes path[0] is
 									// the creature's own tile. The same assumption is made
 									// wherever path[1] is used.
-									runAwayFromTrapLocation = path [1];
+									runAwayFromTrapLocation = trapPath [1];
 								}
 							}
 
@@ -1584,12 +1584,12 @@ namespace Rogue.Logic
 
 						// While swimming, the path ignores doors, traps and hazards and is capped
 						// at radius 8, so the creature swims straight toward its target.
-						List <Location> path = Singletons.area.getShortestPath (src.getX (), src.getY (), target.getX (), target.getY (), 8, true, true, false, true);
+						List <Location> swimPath = Singletons.area.getShortestPath (src.getX (), src.getY (), target.getX (), target.getY (), 8, true, true, false, true);
 
-						if (path != null)
+						if (swimPath != null)
 						{
 							Debugger.debug ("  " + src + " chooses to swim towards the enemy.");
-							Location location = path [1];
+							Location location = swimPath [1];
 							decisions.Add (new Decision (Action.MOVE, 100, location.x - x, location.y - y));
 
 							return decisions;
@@ -1892,12 +1892,12 @@ namespace Rogue.Logic
 					{
 						if (canMoveSilently (src))
 						{
-							List <Location> path = getShortestPath (src, x, y, target.getX (), target.getY (), true);
+							List <Location> sneakPath = getShortestPath (src, x, y, target.getX (), target.getY (), true);
 
-							if (path != null)
+							if (sneakPath != null)
 							{
 								Debugger.debug ("  " + src + " finishes silent move by moving towards the enemy.");
-								Location location = path [1];
+								Location location = sneakPath [1];
 								decisions.Add (new Decision (Action.SNEAK, 100, location.x - x, location.y - y));
 
 								return decisions;
@@ -2148,13 +2148,13 @@ namespace Rogue.Logic
 
 											// Use the tile on which the human stands as a template for the explosion.
 
-											Tile tile = Singletons.area.getTile (x, y);
+											Tile floorTile = Singletons.area.getTile (x, y);
 
-											if (tile != null)
+											if (floorTile != null)
 											{
 												Singletons.combatLog.println ("$1" + Localization.getString (StrCat.Encounters, "%s yells: Enjoy your tomb, coward!", src.getName ()));
 												Singletons.area.removeAllTiles (x, y);
-												Singletons.areaAnim.explodeOverlayTile (x, y, tile.getImageIndex ());
+												Singletons.areaAnim.explodeOverlayTile (x, y, floorTile.getImageIndex ());
 
 												// Remove the return elevator as well.
 

@@ -204,7 +204,7 @@ namespace Rogue.Logic
                         {
                             Achievements.setCompleted(Heritage.HEALTHY_DIET, true);
                             Creatures.Creature red = Creatures.Creature.createNamedCreature("Cave bear");
-                            red.getEffects().addStatusEffect(Effect.MightyLeap);
+                            red.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                             Singletons.area.addCreature(red, target.x, target.y);
                             Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Cave bear roars: Rrraaarrgghhrr!!!"), false);
                             ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
@@ -217,7 +217,7 @@ namespace Rogue.Logic
                             Creatures.Creature green = Creatures.Creature.createNamedCreature("Orc boss");
                             if (green != null)
                             {
-                                green.getEffects().addStatusEffect(Effect.MightyLeap);
+                                green.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                                 Singletons.area.addCreature(green, target.x, target.y);
                                 Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Orc boss yells: Wraaagh kek Hulk!"), false);
                                 ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
@@ -234,7 +234,7 @@ namespace Rogue.Logic
                                         Creatures.Creature orc = Creatures.Creature.createSubClass(Creatures.CreatureType.Orc);
                                         if (orc != null)
                                         {
-                                            orc.getEffects().addStatusEffect(Effect.MightyLeap);
+                                            orc.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                                             Singletons.area.addCreature(orc, target.x, target.y);
                                             // Escorts are registered as the leader's friends so
                                             // the group fights together.
@@ -264,7 +264,7 @@ namespace Rogue.Logic
                             Creatures.Creature orange = Creatures.Creature.createNamedCreature("Knight");
                             if (orange != null)
                             {
-                                orange.getEffects().addStatusEffect(Effect.MightyLeap);
+                                orange.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                                 Singletons.area.addCreature(orange, target.x, target.y);
                                 Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Knight yells: Kill the Wanderer!!!"), false);
                                 ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
@@ -277,7 +277,7 @@ namespace Rogue.Logic
                                         Creatures.Creature guard = Creatures.Creature.createNamedCreature("Guard");
                                         if (guard != null)
                                         {
-                                            guard.getEffects().addStatusEffect(Effect.MightyLeap);
+                                            guard.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                                             Singletons.area.addCreature(guard, target.x, target.y);
                                             orange.addFriend(guard);
                                             ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
@@ -292,7 +292,7 @@ namespace Rogue.Logic
                         {
                             Achievements.setCompleted(Heritage.THREE_TAILS, true);
                             Creatures.Creature yellow = Creatures.Creature.createNamedCreature("Drake");
-                            yellow.getEffects().addStatusEffect(Effect.MightyLeap);
+                            yellow.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                             Singletons.area.addCreature(yellow, target.x, target.y);
                             Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Drake roars: Rrraaarrgghhrr nom nom!!!"), false);
                             ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
@@ -305,7 +305,7 @@ namespace Rogue.Logic
                             Creatures.Creature pink = Creatures.Creature.createNamedCreature("Wizard");
                             if (pink != null)
                             {
-                                pink.getEffects().addStatusEffect(Effect.MightyLeap);
+                                pink.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                                 // The torso and hands slots are emptied so that the pink shirt set
                                 // below is visible. The same outfit is repeated for each follower
                                 // wizard.
@@ -327,7 +327,7 @@ namespace Rogue.Logic
                                         Creatures.Creature wiz = Creatures.Creature.createNamedCreature("Wizard");
                                         if (wiz != null)
                                         {
-                                            wiz.getEffects().addStatusEffect(Effect.MightyLeap);
+                                            wiz.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                                             wiz.setEquippedItem(Creatures.Equipment.ARMOUR, null);
                                             wiz.setEquippedItem(Creatures.Equipment.GLOVES, null);
                                             wiz.setShirtColor(Creatures.ShirtColor.Pink);

@@ -20,7 +20,7 @@ namespace Rogue.Logic
 
 				if (target != null) {
 					if (AI.canSee(creature, target, true)) {
-						Effect stimulation = creature.getEffects().findEffect(StatusEffects.PHRENIC_STIMULATION);
+						Effect stimulation = creature.getEffects().findEffect(Effects.INSIGHTFUL);
 
 						// Any attack halves a phrenic stimulation lasting more than one turn, e.g.
 						// 7 becomes 3.
@@ -631,7 +631,7 @@ namespace Rogue.Logic
 									duration = 1;
 								}
 
-								dst.getEffects().addStatusEffect(StatusEffects.STUN, duration, 0, src.getID(), false);
+								dst.getEffects().addStatusEffect(Effects.STUNNED, duration, 0, src.getID(), false);
 							}
 						} else {
 							if (dst == Singletons.player) {
@@ -670,7 +670,7 @@ namespace Rogue.Logic
 									duration = 1;
 								}
 
-								dst.getEffects().addStatusEffect(StatusEffects.STUN, duration, 0, src.getID(), false);
+								dst.getEffects().addStatusEffect(Effects.STUNNED, duration, 0, src.getID(), false);
 							}
 						} else {
 							if (dst == Singletons.player) {
@@ -877,7 +877,7 @@ namespace Rogue.Logic
 				if (dst != null) {
 					// Both critical fail and critical success are passed to the damage roll as
 					// critical.
-					bool critical = (result == Dice.Result.CRITICAL_FAIL || result == Dice.Result.CRITICAL_SUCCESS);
+					bool critical = (result == Dice.CRITICAL_FAILURE || result == Dice.CRITICAL_SUCCESS);
 
 					// An arrow that hits a creature deals damage only when the shooter holds a
 					// weapon in the main hand; the creature is still revealed.

@@ -40,8 +40,8 @@ namespace Rogue.Logic
                             }
                             if (item.getName().CompareTo("Meat") == 0)
                             {
-                                dst.getEffects().addMagicEffect(MagicEffect.HEALING, Dice.roll("D3+2"), 0, null);
-                                dst.getEffects().addStatusEffect(StatusEffect.HEREDITARY_DISCIPLINE, 60, 2, null);
+                                dst.getEffects().addMagicEffect(Effects.RENEWING_TOUCH, Dice.roll("D3+2"), 0, null);
+                                dst.getEffects().addStatusEffect(Effects.BESTIAL, 60, 2, null);
                             }
                             if (src == Singletons.player)
                             {
@@ -118,7 +118,7 @@ namespace Rogue.Logic
                     // as the target's amulet. The amulet it was wearing goes into the target's
                     // inventory, and this happens before the new one is equipped so the old
                     // reference is not lost.
-                    if (dst.isHumanoid() && item is Amulet && ((Amulet) item).isDispellable() && result == (int) Dice.RollResult.CRITICAL_SUCCESS) // reattach dispellable amulet onto target
+                    if (dst.isHumanoid() && item is Amulet && ((Amulet) item).isDispellable() && result == (int) Dice.CRITICAL_SUCCESS) // reattach dispellable amulet onto target
                     {
                         dst.getItemArray().addItem(dst.getEquippedItem(Equipment.AMULET));
                         dst.setEquippedItem(Equipment.AMULET, item);
@@ -186,7 +186,7 @@ namespace Rogue.Logic
 
                     // A fumble is also treated as critical for damage, so a FUMBLE both doubles as
                     // a critical hit here and can damage a thrown weapon further down.
-                    bool critical_hit = result == (int) Dice.RollResult.CRITICAL_SUCCESS || result == (int) Dice.RollResult.FUMBLE;
+                    bool critical_hit = result == (int) Dice.CRITICAL_SUCCESS || result == (int) Dice.CRITICAL_FAILURE;
                     // The base is the strength modifier. With the DEXTERITY talent, the higher of
                     // strength and agility is used. Example: strength 3 and agility 5 give 5,
                     // while strength 4 and agility 2 keep 4.
@@ -263,7 +263,7 @@ namespace Rogue.Logic
                         Damage.applyDamageEffects(src, dst, damage);
                     }
 
-                    if (result == (int) Dice.RollResult.FUMBLE && item is Weapon)
+                    if (result == (int) Dice.CRITICAL_FAILURE && item is Weapon)
                     {
                         handleDamageToWeapon(src, (Weapon) item, true);
                     }
@@ -294,7 +294,7 @@ namespace Rogue.Logic
                     // Cooking needs an adjacent, untriggered smithing trainer tile, a successful
                     // roll, and an item that is cookable right now. The cooked result goes
                     // straight into the thrower's inventory and the thrown item is used up.
-                    if (max_dist == 1 && Dice.isSuccess(result) && t != null && t is Trainer && t.getSubType() == (int) Trainer.SubType.SMITHING && !t.isTriggered() && item is Cookable && ((Cookable) item).isCookable())
+                    if (max_dist == 1 && Dice.isSuccess(result) && t != null && t is Trainer && t.getSubType() == Trainer.CAMP_FIRE && !t.isTriggered() && item is Cookable && ((Cookable) item).isCookable())
                     {
                         Item i = ((Cookable) item).getCookedItem();
                         src.getItemArray().addItem(i);
@@ -311,7 +311,7 @@ namespace Rogue.Logic
                             printThrownLands(src, item, result, x, y);
                             // A fumbled weapon that misses every creature can still be damaged on
                             // landing.
-                            if (result == (int) Dice.RollResult.FUMBLE && item is Weapon)
+                            if (result == (int) Dice.CRITICAL_FAILURE && item is Weapon)
                             {
                                 handleDamageToWeapon(src, (Weapon) item, true);
                             }
@@ -632,7 +632,7 @@ namespace Rogue.Logic
             // The removal from the equipment is the last condition, so it only happens once the
             // ring, the immunity check and the 1-in-6 roll have all passed. Returning true means
             // the item is no longer equipped.
-            if (src != null && src.getEquipment().isEquipped(Rings.getName((long) Ring.GREASE)) && !src.isImmuneToDisarm() && Dice.roll("D6") == 1 && item != null && src.getEquipment().removeItem(item))
+            if (src != null && src.getEquipment().isEquipped(Rings.getName(Rings.GREASE)) && !src.isImmuneToDisarm() && Dice.roll("D6") == 1 && item != null && src.getEquipment().removeItem(item))
             {
                 bool added_to_backpack = false;
                 // The slipped item goes into the backpack only when the first ring slot is

@@ -223,7 +223,7 @@ namespace Rogue.Logic {
                                                             Singletons.combatLog.println (Localization.getString (StrCat.UseLogs, "You throw a smoke bomb on the ground."));
                                                             SoundDefines.playLootSound (item);
                                                         }
-                                                        ParticleEffects.showPrefab (creature.getX (), creature.getY (), (int) Element.DEATH, PrefabColor.Death,
+                                                        ParticleEffects.showPrefab (creature.getX (), creature.getY (), 0, PrefabColor.Death,
                                                             PrefabEffect.Burst, Variation.Default);
                                                         // Chameleon is set together with hidden; the later
                                                         // shapeshift clears only hidden.
@@ -247,7 +247,7 @@ namespace Rogue.Logic {
                                                         Singletons.combatLog.println (Localization.getString (StrCat.UseLogs, "You set a bear trap at your feet."));
                                                         SoundDefines.playLootSound (item);
                                                     }
-                                                    Singletons.area.addTile (new Trap ((int) Element.NONMAGICAL), x, y, true);
+                                                    Singletons.area.addTile (new Trap (Trap.BEAR_TRAP), x, y, true);
                                                     return creature.getItemArray ().removeItem (item);
                                                 } else if (creature == Singletons.player) {
                                                     Singletons.combatLog.println (Localization.getString (StrCat.UseLogs, "You can't set a bear trap here."));
@@ -262,7 +262,7 @@ namespace Rogue.Logic {
                                                         Singletons.combatLog.println (Localization.getString (StrCat.UseLogs, "You set a magic trap at your feet."));
                                                         SoundDefines.playLootSound (item);
                                                     }
-                                                    Trap newTrap = new Trap ((int) Element.MAGICAL);
+                                                    Trap newTrap = new Trap (Trap.MAGIC_TRAP);
                                                     // The magic trap gets snare difficulty 4; the bear
                                                     // trap keeps the Trap default.
                                                     newTrap.setSnareDifficulty (4);

@@ -253,7 +253,7 @@ namespace Rogue.Logic
                                     health += Localization.getString(StrCat.LookLogs, "%s looks injured.", target.getTheName(true));
                                 }
                                 // Looking at a living creature gives it a Look effect lasting 5D6.
-                                target.getEffects().addMiscEffect(MiscEffect.Instance.Look, Dice.roll("5D6"), 0);
+                                target.getEffects().addMiscEffect(Effects.OOGLED, Dice.roll("5D6"), 0, null);
                             }
                             // The achievement fires only when the player's dog is seen in the two
                             // lowest health bands.
@@ -644,8 +644,8 @@ namespace Rogue.Logic
                 {
                     // Charm lasts D3 and is tied to dst's ID. The drake leaves its old side and
                     // joins dst.
-                    src.getEffects().addStatusEffect(StatusEffect.Instance.Charm, Dice.roll("D3"), 0, dst.getID());
-                    ParticleEffects.showPrefab(src.getX(), src.getY(), PrefabLayer.Background, PrefabColor.Divine, PrefabEffect.Blast, Variation.Default, false);
+                    src.getEffects().addStatusEffect(Effects.CHARMED, Dice.roll("D3"), 0, dst.getID());
+                    ParticleEffects.showPrefab(src.getX(), src.getY(), 0, PrefabColor.Divine, PrefabEffect.Blast, Variation.Default, false);
                     src.removeAllFriends(Singletons.area);
                     src.removeAllEnemies(Singletons.area);
                     src.setHostile(false);
@@ -670,8 +670,8 @@ namespace Rogue.Logic
                 else if(src is Monster && ((Monster) src).isInstanceOf("bear") &&
                         dst.hasLegendaryEffect(Weapon.CHEESY_MUSK))
                 {
-                    src.getEffects().addStatusEffect(StatusEffect.Instance.Charm, Dice.roll("D3"), 0, dst.getID());
-                    ParticleEffects.showPrefab(src.getX(), src.getY(), PrefabLayer.Background, PrefabColor.Fire, PrefabEffect.Blast, Variation.Default, false);
+                    src.getEffects().addStatusEffect(Effects.CHARMED, Dice.roll("D3"), 0, dst.getID());
+                    ParticleEffects.showPrefab(src.getX(), src.getY(), 0, PrefabColor.Fire, PrefabEffect.Blast, Variation.Default, false);
                     src.removeAllFriends(Singletons.area);
                     src.removeAllEnemies(Singletons.area);
                     src.setHostile(false);
@@ -685,8 +685,8 @@ namespace Rogue.Logic
                     // otherwise. Failing means it is charmed and cannot attack.
                     if (Dice.isFailure(Dice.mentalCheck(src, src.isMonster() ? 6 : 8)))
                     {
-                        src.getEffects().addStatusEffect(StatusEffect.Instance.Charm, Dice.roll("D3"), 0, dst.getID());
-                        ParticleEffects.showPrefab(src.getX(), src.getY(), PrefabLayer.Background, PrefabColor.Divine, PrefabEffect.Blast, Variation.Default, false);
+                        src.getEffects().addStatusEffect(Effects.CHARMED, Dice.roll("D3"), 0, dst.getID());
+                        ParticleEffects.showPrefab(src.getX(), src.getY(), 0, PrefabColor.Divine, PrefabEffect.Blast, Variation.Default, false);
                         if (dst.getItemArray().contains("Glove of Liberalism"))
                         {
                             // Conversion also needs the Glove, and dst must have fewer than 8
@@ -707,7 +707,7 @@ namespace Rogue.Logic
                     else
                         return true;
                 }
-                else if ((effect = src.getEffects().findEffect(StatusEffect.Instance.Unnerved)) != null && effect.getSource() != null && effect.getSource().CompareTo(dst.getID()) == 0)
+                else if ((effect = src.getEffects().findEffect(Effects.LUSTFUL)) != null && effect.getSource() != null && effect.getSource().CompareTo(dst.getID()) == 0)
                 {
                     if (src == Singletons.player)
                     {
@@ -718,7 +718,7 @@ namespace Rogue.Logic
                     }
                     return false;
                 }
-                else if ((effect = src.getEffects().findEffect(StatusEffect.Instance.Charmed)) != null && effect.getSource() != null && effect.getSource().CompareTo(dst.getID()) == 0)
+                else if ((effect = src.getEffects().findEffect(Effects.CHARMED)) != null && effect.getSource() != null && effect.getSource().CompareTo(dst.getID()) == 0)
                 {
                     // Being charmed by dst blocks the attack only on a failed check. A stronger
                     // charm makes the check harder: with power 2 the difficulty is 9.
@@ -742,7 +742,7 @@ namespace Rogue.Logic
                     int sizeModifier = dst.getSizeModifier();
                     if (Dice.isFailure(Dice.mentalCheck(src, 7 + sizeModifier)))
                     {
-                        src.getEffects().addStatusEffect(StatusEffect.Instance.Unnerved, Dice.roll("D3"), 0, dst.getID());
+                        src.getEffects().addStatusEffect(Effects.LUSTFUL, Dice.roll("D3"), 0, dst.getID());
                         return false;
                     }
                     else
@@ -750,7 +750,7 @@ namespace Rogue.Logic
                 }
                 else if (!src.isImmuneToFear())
                 {
-                    effect = dst.getEffects().findEffect(StatusEffect.Instance.Scare);
+                    effect = dst.getEffects().findEffect(Effects.FRENZIED);
                     // Fear applies to undead, daemon or monster targets, or any target carrying
                     // Scare. A Scare effect's power replaces the size modifier in the difficulty.
                     if (dst.isUndead() || dst.isDaemon() || dst.isMonster() || effect != null)
@@ -761,7 +761,7 @@ namespace Rogue.Logic
 
                         if (Dice.isFailure(Dice.mentalCheck(src, 7 + powerLevel)))
                         {
-                            src.getEffects().addStatusEffect(StatusEffect.Instance.Fear, Dice.roll("D3"), 0, dst.getID());
+                            src.getEffects().addStatusEffect(Effects.AFRAID, Dice.roll("D3"), 0, dst.getID());
                             return false;
                         }
                         else

@@ -1125,7 +1125,7 @@ namespace Rogue.Logic
 								Achievements.setCompleted(Challenge.ITCH_BE_SLAPPED, true, true);
 							}
 
-							if (result.getChallenge() == Challenge.ONE_BLOW)
+							if (result.getChallenge() == Challenge.BOTTLED_RAGE)
 							{
 								Achievements.setCompleted(Challenge.BOTTLED_RAGE, true, true);
 							}

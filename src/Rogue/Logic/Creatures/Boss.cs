@@ -12,7 +12,7 @@ namespace Rogue.Logic.Creatures {
 		private int centerY;
 		private int [,] hitbox;
 
-		public Boss () : base (Creature.CreatureType.Boss) {
+		public Boss () : base (CreatureType.Boss) {
 			setName ("Boss");
 			width = height = 1;
 			setLevel (20);
@@ -20,7 +20,7 @@ namespace Rogue.Logic.Creatures {
 			initVariables (getName ());
 		}
 
-		public Boss (string name) : base (Creature.CreatureType.Boss) {
+		public Boss (string name) : base (CreatureType.Boss) {
 			setName ("Boss");
 			width = height = 1;
 			setLevel (20);
@@ -58,7 +58,7 @@ namespace Rogue.Logic.Creatures {
 			initVariables (getName ());
 		}
 
-		public Boss (XMLNode node) : base (Creature.CreatureType.Boss) {
+		public Boss (XMLNode node) : base (CreatureType.Boss) {
 			fromXMLNode (node);
 		}
 

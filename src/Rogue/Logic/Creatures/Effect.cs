@@ -526,7 +526,7 @@ namespace Rogue.Logic.Creatures
 		private void handleDivineShield ()
 		{
 			if (duration == 5 && creature == Singletons.player)
-				Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "%s is wearing off.", Spells.getUpperCaseName (Spells.DIVINE_SHIELD)), false);
+				Singletons.combatLog.println (Localization.getString (StrCat.EffectLogs, "%s is wearing off.", Spells.getUpperCaseName (Spells.ABJURATION)), false);
 		}
 
 		private void handleRenewingTouch ()

@@ -528,7 +528,7 @@ namespace Rogue.Logic.Creatures
 				bonus += Singletons.player.getHood(  ).getStamina(  );
 			}
 
-			if ( creature.hasThirdLegEffect( Rings.SENSATION ) )
+			if ( creature.hasThirdLegEffect( Rings.CLARITY ) )
 			{
 				bonus += 1;
 			}
@@ -562,7 +562,7 @@ namespace Rogue.Logic.Creatures
 				bonus += Singletons.player.getHood(  ).getCharisma(  );
 			}
 
-			if ( creature.hasThirdLegEffect( Rings.MIND ) )
+			if ( creature.hasThirdLegEffect( Rings.CONTROL ) )
 			{
 				bonus += 1;
 			}
@@ -636,7 +636,7 @@ namespace Rogue.Logic.Creatures
 			}
 			
 			//THIRD LEG ARTIFACT v
-			if ( creature.hasThirdLegEffect( Rings.SANCTITY ) )
+			if ( creature.hasThirdLegEffect( Rings.FORTITUDE ) )
 			{
 				bonus += 2;
 			}
@@ -683,7 +683,7 @@ namespace Rogue.Logic.Creatures
 			}
 
 			//THIRD LEG ARTIFACT v
-			if ( creature.hasThirdLegEffect( Rings.SANCTITY ) )
+			if ( creature.hasThirdLegEffect( Rings.FORTITUDE ) )
 			{
 				bonus += 2;
 			}
@@ -735,7 +735,7 @@ namespace Rogue.Logic.Creatures
 				bonus += 2;
 			}
 			
-			if ( creature.hasThirdLegEffect( Rings.STATURE ) )
+			if ( creature.hasThirdLegEffect( Rings.FREEDOM ) )
 			{
 				bonus += 1;
 			}
@@ -782,7 +782,7 @@ namespace Rogue.Logic.Creatures
 				bonus += 2;
 			}
 			
-			if ( creature.hasThirdLegEffect( Rings.STATURE ) )
+			if ( creature.hasThirdLegEffect( Rings.FREEDOM ) )
 			{
 				bonus += 1;
 			}
@@ -829,7 +829,7 @@ namespace Rogue.Logic.Creatures
 				bonus += 2;
 			}
 			
-			if ( creature.hasThirdLegEffect( Rings.STATURE ) )
+			if ( creature.hasThirdLegEffect( Rings.FREEDOM ) )
 			{
 				bonus += 1;
 			}
@@ -869,7 +869,7 @@ namespace Rogue.Logic.Creatures
 			}
 			
 			//THIRD LEG ARTIFACT v
-			if ( creature.hasThirdLegEffect( Rings.ASPECT ) )
+			if ( creature.hasThirdLegEffect( Rings.ELEMENTS ) )
 			{
 				bonus += 2;
 			}
@@ -1042,48 +1042,48 @@ namespace Rogue.Logic.Creatures
 	
 		public bool isImmuneToCurse(  )
 		{
-			return isEquipped( Rings.getName( Rings.SANCTITY ) ) ||
-				creature.hasThirdLegEffect( Rings.SANCTITY ) ||
+			return isEquipped( Rings.getName( Rings.FORTITUDE ) ) ||
+				creature.hasThirdLegEffect( Rings.FORTITUDE ) ||
 				countEnchants( Armour.BLESSED, true ) > 0;
 		}
 	
 		public bool isImmuneToPoison(  )
 		{
-			return isEquipped( Rings.getName( Rings.SANCTITY ) ) ||
-				creature.hasThirdLegEffect( Rings.SANCTITY );
+			return isEquipped( Rings.getName( Rings.FORTITUDE ) ) ||
+				creature.hasThirdLegEffect( Rings.FORTITUDE );
 		}
 
 		public bool isImmuneToDisease(  )
 		{
-			return isEquipped( Rings.getName( Rings.SANCTITY ) ) ||
-				creature.hasThirdLegEffect( Rings.SANCTITY );
+			return isEquipped( Rings.getName( Rings.FORTITUDE ) ) ||
+				creature.hasThirdLegEffect( Rings.FORTITUDE );
 		}
 	
 		public bool isImmuneToBlind(  )
 		{
-			return isEquipped( Rings.getName( Rings.SENSATION ) ) ||
-				creature.hasThirdLegEffect( Rings.SENSATION ) ||
+			return isEquipped( Rings.getName( Rings.CLARITY ) ) ||
+				creature.hasThirdLegEffect( Rings.CLARITY ) ||
 				countEnchants( Enchants.SEAL_OF_BLINDING, true ) > 0;
 		}
 	
 		public bool isImmuneToCharm(  )
 		{
-			return isEquipped( Rings.getName( Rings.MIND ) ) ||
-				creature.hasThirdLegEffect( Rings.MIND ) ||
+			return isEquipped( Rings.getName( Rings.CONTROL ) ) ||
+				creature.hasThirdLegEffect( Rings.CONTROL ) ||
 				countEnchants( Enchants.SEAL_OF_CHARMING, true ) > 0;
 		}
 	
 		public bool isImmuneToConfusion(  )
 		{
-			return isEquipped( Rings.getName( Rings.MIND ) ) ||
-				creature.hasThirdLegEffect( Rings.MIND ) ||
+			return isEquipped( Rings.getName( Rings.CONTROL ) ) ||
+				creature.hasThirdLegEffect( Rings.CONTROL ) ||
 				countEnchants( Enchants.SEAL_OF_CONFUSION, true ) > 0;
 		}
 	
 		public bool isImmuneToDeafen(  )
 		{
-			return isEquipped( Rings.getName( Rings.SENSATION ) ) ||
-				creature.hasThirdLegEffect( Rings.SENSATION ) ||
+			return isEquipped( Rings.getName( Rings.CLARITY ) ) ||
+				creature.hasThirdLegEffect( Rings.CLARITY ) ||
 				countEnchants( Enchants.SEAL_OF_DEAFENING, true ) > 0;
 		}
 	
@@ -1096,8 +1096,8 @@ namespace Rogue.Logic.Creatures
 	
 		public bool isImmuneToFear(  )
 		{
-			return isEquipped( Rings.getName( Rings.ASPECT ) ) ||
-				creature.hasThirdLegEffect( Rings.ASPECT ) ||
+			return isEquipped( Rings.getName( Rings.ELEMENTS ) ) ||
+				creature.hasThirdLegEffect( Rings.ELEMENTS ) ||
 				countEnchants( Enchants.SYMBOL_OF_FEAR, true ) > 0;
 		}
 	
@@ -1117,44 +1117,44 @@ namespace Rogue.Logic.Creatures
 	
 		public bool isImmuneToKnockBack(  )
 		{
-			return isEquipped( Rings.getName( Rings.STATURE ) ) ||
-				creature.hasThirdLegEffect( Rings.STATURE ) ||
+			return isEquipped( Rings.getName( Rings.FREEDOM ) ) ||
+				creature.hasThirdLegEffect( Rings.FREEDOM ) ||
 				countEnchants( Enchants.SEAL_OF_KNOCKING, true ) > 0;
 		}
 	
 		public bool isImmuneToParalysis(  )
 		{
-			return isEquipped( Rings.getName( Rings.MIND ) ) ||
-				creature.hasThirdLegEffect( Rings.MIND ) ||
+			return isEquipped( Rings.getName( Rings.CONTROL ) ) ||
+				creature.hasThirdLegEffect( Rings.CONTROL ) ||
 				countEnchants( Enchants.SEAL_OF_PARALYSIS, true ) > 0;
 		}
 	
 		public bool isImmuneToPolymorph(  )
 		{
-			return isEquipped( Rings.getName( Rings.STATURE ) ) ||
-				creature.hasThirdLegEffect( Rings.STATURE ) ||
+			return isEquipped( Rings.getName( Rings.FREEDOM ) ) ||
+				creature.hasThirdLegEffect( Rings.FREEDOM ) ||
 				countEnchants( Enchants.SEAL_OF_MORPHING, true ) > 0;
 		}
 	
 		public bool isImmuneToSilence(  )
 		{
-			return isEquipped( Rings.getName( Rings.SENSATION ) ) ||
-				creature.hasThirdLegEffect( Rings.SENSATION ) ||
+			return isEquipped( Rings.getName( Rings.CLARITY ) ) ||
+				creature.hasThirdLegEffect( Rings.CLARITY ) ||
 				countEnchants( Enchants.SEAL_OF_SILENCING, true ) > 0;
 		}
 	
 		public bool isImmuneToSleep(  )
 		{
-			return isEquipped( Rings.getName( Rings.ASPECT ) ) ||
-				creature.hasThirdLegEffect( Rings.ASPECT ) ||
+			return isEquipped( Rings.getName( Rings.ELEMENTS ) ) ||
+				creature.hasThirdLegEffect( Rings.ELEMENTS ) ||
 				countEnchants( Enchants.SEAL_OF_SLEEPING, true ) > 0;
 		}
 	
 		public bool isImmuneToSlow(  )
 		{
-			return isEquipped( Rings.getName( Rings.STATURE ) ) ||
+			return isEquipped( Rings.getName( Rings.FREEDOM ) ) ||
 				isEquipped( Amulets.getName( Amulets.FREE_ACTION ) ) ||
-				creature.hasThirdLegEffect( Rings.STATURE ) ||
+				creature.hasThirdLegEffect( Rings.FREEDOM ) ||
 				countEnchants( Enchants.SEAL_OF_SLOWING, true ) > 0;
 		}
 
@@ -1263,45 +1263,45 @@ namespace Rogue.Logic.Creatures
 		public bool isVulnerableToPhysical(  )
 		{
 			return !( creature is Boss ) &&
-				isEquipped( Rings.getName( Rings.VULNERABILITY ) );
+				isEquipped( Rings.getName( Rings.ANXIETY ) );
 		}
 
 		public bool isVulnerableToFire(  )
 		{
 			return !( creature is Boss ) &&
-				( isEquipped( Rings.getName( Rings.FRAGILITY ) ) ||
-				  creature.hasThirdLegEffect( Rings.FRAGILITY ) ||
-				  isEquipped( Rings.getName( Rings.VULNERABILITY ) ) );
+				( isEquipped( Rings.getName( Rings.GREASE ) ) ||
+				  creature.hasThirdLegEffect( Rings.GREASE ) ||
+				  isEquipped( Rings.getName( Rings.ANXIETY ) ) );
 		}
 	
 		public bool isVulnerableToFrost(  )
 		{
 			return !( creature is Boss ) &&
-				isEquipped( Rings.getName( Rings.VULNERABILITY ) );
+				isEquipped( Rings.getName( Rings.ANXIETY ) );
 		}
 	
 		public bool isVulnerableToShock(  )
 		{
 			return !( creature is Boss ) &&
-				isEquipped( Rings.getName( Rings.VULNERABILITY ) );
+				isEquipped( Rings.getName( Rings.ANXIETY ) );
 		}
 	
 		public bool isVulnerableToPoison(  )
 		{
 			return !( creature is Boss ) &&
-				isEquipped( Rings.getName( Rings.VULNERABILITY ) );
+				isEquipped( Rings.getName( Rings.ANXIETY ) );
 		}
 	
 		public bool isVulnerableToDisease(  )
 		{
 			return !( creature is Boss ) &&
-				isEquipped( Rings.getName( Rings.VULNERABILITY ) );
+				isEquipped( Rings.getName( Rings.ANXIETY ) );
 		}
 	
 		public bool isVulnerableToMagical(  )
 		{
 			return !( creature is Boss ) &&
-				isEquipped( Rings.getName( Rings.VULNERABILITY ) );
+				isEquipped( Rings.getName( Rings.ANXIETY ) );
 		}
 
 		public int getCriticalFailureModifier( )
@@ -1332,7 +1332,7 @@ namespace Rogue.Logic.Creatures
 				{
 					ret = ( ( Shield ) equipment[ SEC_OH ] ).getMinBlockModifier(  );
 				}
-				else if ( creature.isTalentKnown( Talents.GREATSHIELD ) &&
+				else if ( creature.isTalentKnown( Talents.SLOW_AND_STEADY ) &&
 					equipment[ SEC_MH ] != null &&
 					equipment[ SEC_MH ] is Weapon &&
 					( ( Weapon ) equipment[ SEC_MH ] ).isLarge(  ) )
@@ -1347,7 +1347,7 @@ namespace Rogue.Logic.Creatures
 				{
 					ret = ( ( Shield ) equipment[ PRI_OH ] ).getMinBlockModifier(  );
 				}
-				else if ( creature.isTalentKnown( Talents.GREATSHIELD ) &&
+				else if ( creature.isTalentKnown( Talents.SLOW_AND_STEADY ) &&
 					equipment[ PRI_MH ] != null &&
 					equipment[ PRI_MH ] is Weapon &&
 					( ( Weapon ) equipment[ PRI_MH ] ).isLarge(  ) )
@@ -1376,7 +1376,7 @@ namespace Rogue.Logic.Creatures
 				{
 					ret = ( ( Shield ) equipment[ SEC_OH ] ).getMaxBlockModifier(  );
 				}
-				else if ( creature.isTalentKnown( Talents.GREATSHIELD ) &&
+				else if ( creature.isTalentKnown( Talents.SLOW_AND_STEADY ) &&
 					equipment[ SEC_MH ] != null &&
 					equipment[ SEC_MH ] is Weapon &&
 					( ( Weapon ) equipment[ SEC_MH ] ).isLarge(  ) )
@@ -1391,7 +1391,7 @@ namespace Rogue.Logic.Creatures
 				{
 					ret = ( ( Shield ) equipment[ PRI_OH ] ).getMaxBlockModifier(  );
 				}
-				else if ( creature.isTalentKnown( Talents.GREATSHIELD ) &&
+				else if ( creature.isTalentKnown( Talents.SLOW_AND_STEADY ) &&
 					equipment[ PRI_MH ] != null &&
 					equipment[ PRI_MH ] is Weapon &&
 					( ( Weapon ) equipment[ PRI_MH ] ).isLarge(  ) )
@@ -1459,7 +1459,7 @@ namespace Rogue.Logic.Creatures
 				{
 					ret = ( ( Weapon ) equipment [ SEC_MH ] ).getMaxParryModifier(  );
 				}
-				else if ( creature.isTalentKnown( Talents.GREATSHIELD ) &&
+				else if ( creature.isTalentKnown( Talents.SLOW_AND_STEADY ) &&
 					equipment[ SEC_MH ] != null &&
 					equipment[ SEC_MH ] is Weapon &&
 					( ( Weapon ) equipment[ SEC_MH ] ).isLarge(  ) )
@@ -1482,7 +1482,7 @@ namespace Rogue.Logic.Creatures
 				{
 					ret = ( ( Weapon ) equipment [ PRI_MH ] ).getMaxParryModifier(  );
 				}
-				else if ( creature.isTalentKnown( Talents.GREATSHIELD ) &&
+				else if ( creature.isTalentKnown( Talents.SLOW_AND_STEADY ) &&
 					equipment[ PRI_MH ] != null &&
 					equipment[ PRI_MH ] is Weapon &&
 					( ( Weapon ) equipment[ PRI_MH ] ).isLarge(  ) )

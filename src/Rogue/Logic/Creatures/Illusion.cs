@@ -50,7 +50,7 @@ namespace Rogue.Logic.Creatures
 			
 			// Only the player's illusion gains the caster and ranged flags, and only when the
 			// player knows the ranged talent.
-			if (parent == Singletons.player && isTalentKnown(Talents.RANGED))
+			if (parent == Singletons.player && isTalentKnown(Talents.FOCUSED_CAST))
 			{
 				setCaster(true);
 				setRanged(true);
@@ -168,7 +168,7 @@ namespace Rogue.Logic.Creatures
 		public override bool isSpellKnown(long spell)
 		{
 			// Illusions never report the CASTER spell, whatever the parent knew.
-			if (Spells.CASTER == spell)
+			if (Spells.MIRROR_IMAGE == spell)
 			{
 				return false;
 			}

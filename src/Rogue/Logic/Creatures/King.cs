@@ -280,20 +280,20 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", "7,10,11,7,1,1,1,1,1,1");
 
 			{ // Talents
-				node.addAttribute("talent0", Talents.getName(Talents.RANGED));
-				node.addAttribute("talent1", Talents.getName(Talents.UNDEAD));
-				node.addAttribute("talent2", Talents.getName(Talents.CASTER));
-				node.addAttribute("talent3", Talents.getName(Talents.MISS_TURN));
-				node.addAttribute("talent4", Talents.getName(Talents.FREE_TURN));
-				node.addAttribute("talent5", Talents.getName(Talents.KNOWN));
+				node.addAttribute("talent0", Talents.getName(Talents.FOCUSED_CAST));
+				node.addAttribute("talent1", Talents.getName(Talents.LITERACY_COMMON));
+				node.addAttribute("talent2", Talents.getName(Talents.SILENT_CAST));
+				node.addAttribute("talent3", Talents.getName(Talents.STRONG_WILL));
+				node.addAttribute("talent4", Talents.getName(Talents.SIXTH_SENSE));
+				node.addAttribute("talent5", Talents.getName(Talents.KEEN_EYE));
 			}
 			
 			{ // Spells
-				node.addAttribute("spell0", Spells.getName(Spells.MONSTER));
-				node.addAttribute("spell1", Spells.getName(Spells.ILLUSION));
-				node.addAttribute("spell2", Spells.getName(Spells.HOSTILE));
-				node.addAttribute("spell3", Spells.getName(Spells.CLOAKED));
-				node.addAttribute("spell4", Spells.getName(Spells.FACE_COVER));
+				node.addAttribute("spell0", Spells.getName(Spells.ELECTRIC_ORB));
+				node.addAttribute("spell1", Spells.getName(Spells.FLAMING_ORB));
+				node.addAttribute("spell2", Spells.getName(Spells.FROZEN_ORB));
+				node.addAttribute("spell3", Spells.getName(Spells.VENOMOUS_ORB));
+				node.addAttribute("spell4", Spells.getName(Spells.VIRULENT_ORB));
 			}
 			
 			{ // Effects

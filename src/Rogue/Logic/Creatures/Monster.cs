@@ -107,13 +107,13 @@ namespace Rogue.Logic.Creatures
                     var ring = (Ring)Item.createItem("Ring of Bloodlust", true);
                     ring.setBlessed(true);
                     ring.setStatic(true);
-                    ring.setEnchant(Enchantment.CAN_DODGE);
+                    ring.setEnchant(CAN_DODGE);
                     this.getEquipment().setItem(7, ring);
 
                     var ring2 = (Ring)Item.createItem("Ring of Underdog", true);
                     ring2.setBlessed(true);
                     ring2.setStatic(true);
-                    ring2.setEnchant(Enchantment.CAN_DODGE);
+                    ring2.setEnchant(CAN_DODGE);
                     this.getEquipment().setItem(8, ring2);
                 }
             }
@@ -473,7 +473,7 @@ namespace Rogue.Logic.Creatures
                             {
                                 immortal.addEnemy(Singletons.player);
                                 Singletons.area.addCreature(immortal, location.x, location.y);
-                                ParticleEffects.showSpellEffect(Spells.DAEMON, location.x, location.y);
+                                ParticleEffects.showSpellEffect(Spells.TURN_UNDEAD, location.x, location.y);
                                 SoundDefines.playSound(Sound.SpawnUndead);
                             }
                         }
@@ -526,7 +526,7 @@ namespace Rogue.Logic.Creatures
 							// routines before it is placed. It is made a friend of the demonrat,
 							// but it is not marked as summoned.
 							rat.getEffects ().addStatusEffect (67, 1, 0, null);
-							ParticleEffects.showSpellEffect(Spells.RIGHT_CLOAK, location.x, location.y);
+							ParticleEffects.showSpellEffect(Spells.SUMMON_DAEMON, location.x, location.y);
 							this.addFriend(rat);
 							Singletons.area.addCreature(rat, location.x, location.y);
 							Singletons.combatLog.println(Localization.getString(StrCat.CreatureLogs, "%s summons %s.", new string[]{this.getLocalizedName(), rat.getPrefixedName(false)}));
@@ -558,7 +558,7 @@ namespace Rogue.Logic.Creatures
 								Singletons.gameScreen.showCombatText (Localization.getString(StrCat.CombatTexts, "Triggered"), ColorDefines.RED, this.getX (), this.getY ());
 								Singletons.combatLog.println(Localization.getString(StrCat.CreatureLogs, "%s seems somewhat triggered by your deplorable presence.", new string[]{this.getLocalizedName()}));
 								triggered.getEffects ().addStatusEffect (67, 1, 0, null);
-								ParticleEffects.showSpellEffect(Spells.RIGHT_CLOAK, this.getX (), this.getY ());
+								ParticleEffects.showSpellEffect(Spells.SUMMON_DAEMON, this.getX (), this.getY ());
 								Singletons.area.addCreature (triggered, this.getX (), this.getY ());
 								SoundDefines.playSound (Sound.TriggerDemonrat);
 							}
@@ -571,7 +571,7 @@ namespace Rogue.Logic.Creatures
 				// The phase change fires once, when health first drops below half of max health.
 				// The POWER_UP_1 property is set at the end, so later turns skip this block. With
 				// max health 101, integer division gives 50, so it fires at 49 and below.
-				if (this.getHealth() < this.getMaxHealth() / 2 && !this.getProperty(PowerTalents.POWER_UP_1))
+				if (this.getHealth() < this.getMaxHealth() / 2 && !this.getProperty(POWER_UP_1))
 				{
 					Singletons.combatLog.println("$6" + Localization.getString(StrCat.ActionLogs, "%s casts an unknown spell.", new string[]{this.getLocalizedName()}));
 
@@ -599,7 +599,7 @@ namespace Rogue.Logic.Creatures
 									dwarf.setSummoned(true);
 									dwarf.addEnemy(Singletons.player);
 									Singletons.area.addCreature(dwarf, x, y);
-									ParticleEffects.showSpellEffect(Spells.RIGHT_CLOAK, x, y);
+									ParticleEffects.showSpellEffect(Spells.SUMMON_DAEMON, x, y);
 									dwarf.getEffects().addStatusEffect(67, 1, 0, null);
 									decalsFound = true;
 								}
@@ -614,7 +614,7 @@ namespace Rogue.Logic.Creatures
 						SoundDefines.playSound(Sound.SpawnUndead);
 					}
 
-					this.setProperty(PowerTalents.POWER_UP_1, true);
+					this.setProperty(POWER_UP_1, true);
 				}
 
 				// This check runs every turn Skaldir acts, not only during the phase change.
@@ -771,8 +771,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", "11,8,12,6,4,2,2,2,2,2");
 			node.addAttribute("level17", "12,8,12,6,4,2,2,2,2,2");
 			node.addAttribute("level20", "12,9,12,6,4,2,2,2,2,2");		
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent1", Talents.getName(Talents.FREE_TURN));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent1", Talents.getName(Talents.SIXTH_SENSE));
 			// Talent slots are not contiguous; slot 2 is skipped here, and several classes leave
 			// gaps.
 			node.addAttribute("talent3", Talents.getName(64L));			
@@ -803,10 +803,10 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14",	"11,8,11,7,4,3,8,3,3,3");
 			node.addAttribute("level17",	"11,8,12,7,4,3,8,3,3,3");
 			node.addAttribute("level20",	"12,8,12,7,4,3,8,3,3,3");
-			node.addAttribute("talent0", Talents.getName(Talents.RANGED));
-			node.addAttribute("talent1", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent2", Talents.getName(Talents.MISS_TURN));
-			node.addAttribute("spell0", Spells.getName(Spells.HOSTILE));
+			node.addAttribute("talent0", Talents.getName(Talents.FOCUSED_CAST));
+			node.addAttribute("talent1", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent2", Talents.getName(Talents.STRONG_WILL));
+			node.addAttribute("spell0", Spells.getName(Spells.FROZEN_ORB));
 			node.addAttribute("pri_mh*", Weapon.FROST_BREATH.getName());
 			node.addAttribute("pri_oh*", Weapon.FEROCIOUS_BITE.getName());			
 			node.addAttribute("coins", "5D6");
@@ -834,10 +834,10 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,11,7,4,3,3,3,3,3");
 			node.addAttribute("level17", 	 "11,8,12,7,4,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,8,12,7,4,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(Talents.RANGED));
-			node.addAttribute("talent1", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent2", Talents.getName(Talents.MISS_TURN));
-			node.addAttribute("spell0", Spells.getName(Spells.MONSTER));
+			node.addAttribute("talent0", Talents.getName(Talents.FOCUSED_CAST));
+			node.addAttribute("talent1", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent2", Talents.getName(Talents.STRONG_WILL));
+			node.addAttribute("spell0", Spells.getName(Spells.ELECTRIC_ORB));
 			node.addAttribute("pri_mh*", Weapon.FEROCIOUS_BITE.getName());
 			node.addAttribute("pri_oh*", Weapon.FEROCIOUS_BITE.getName());
 			node.addAttribute("coins", "5D6");
@@ -863,10 +863,10 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,11,7,4,3,3,3,3,3");
 			node.addAttribute("level17", 	 "11,8,12,7,4,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,8,12,7,4,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(Talents.RANGED));
-			node.addAttribute("talent1", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent2", Talents.getName(Talents.MISS_TURN));
-			node.addAttribute("spell0", Spells.getName(Spells.MONSTER));
+			node.addAttribute("talent0", Talents.getName(Talents.FOCUSED_CAST));
+			node.addAttribute("talent1", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent2", Talents.getName(Talents.STRONG_WILL));
+			node.addAttribute("spell0", Spells.getName(Spells.ELECTRIC_ORB));
 			node.addAttribute("pri_mh*", Weapon.FEROCIOUS_BITE.getName());
 			node.addAttribute("pri_oh*", Weapon.FEROCIOUS_BITE.getName());
 			node.addAttribute("coins", "5D6");
@@ -892,9 +892,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "9,8,12,8,5,3,3,3,5,5");
 			node.addAttribute("level17", 	 "10,8,12,8,5,3,3,3,5,5");
 			node.addAttribute("level20", 	 "11,8,12,8,5,3,3,3,5,5");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent1", Talents.getName(Talents.MISS_TURN));
-			node.addAttribute("talent3", Talents.getName(Talents.KNOWN));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent1", Talents.getName(Talents.STRONG_WILL));
+			node.addAttribute("talent3", Talents.getName(Talents.KEEN_EYE));
 			node.addAttribute("talent4", Talents.getName(128L));			
 			node.addAttribute("pri_mh*", Weapon.CORROSIVE_BITE.getName());
 			node.addAttribute("jaldalin", "D2");
@@ -919,9 +919,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,12,6,4,3,3,3,8,3");
 			node.addAttribute("level17", 	 "12,8,12,6,4,3,3,3,8,3");
 			node.addAttribute("level20", 	 "12,9,12,6,4,3,3,3,8,3");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent1", Talents.getName(Talents.MONSTER));
-			node.addAttribute("talent2", Talents.getName(Talents.KNOWN));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent1", Talents.getName(Talents.SILENT_MOVE));
+			node.addAttribute("talent2", Talents.getName(Talents.KEEN_EYE));
 			node.addAttribute("talent3", Talents.getName(64L));			
 			node.addAttribute("talent4", Talents.getName(128L));			
 			node.addAttribute("pri_mh*", Weapon.VENOMOUS_BITE.getName());
@@ -947,11 +947,11 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,12,6,5,3,3,3,8,3");
 			node.addAttribute("level17", 	 "12,8,12,6,5,3,3,3,8,3");
 			node.addAttribute("level20", 	 "12,8,13,6,5,3,3,3,8,3");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent1", Talents.getName(Talents.FREE_TURN));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent1", Talents.getName(Talents.SIXTH_SENSE));
 			node.addAttribute("talent2", Talents.getName(128L));
 			node.addAttribute("talent3", Talents.getName(64L));
-			node.addAttribute("talent4", Talents.getName(Talents.BEAST));
+			node.addAttribute("talent4", Talents.getName(Talents.KILLING_BLOW));
 			node.addAttribute("pri_mh*", Weapon.VENOMOUS_BITE.getName());
 			node.addAttribute("jaldalin", "D3");
 			node.addAttribute("flexes", "D2");
@@ -976,11 +976,11 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "12,7,12,6,4,8,3,3,8,8");
 			node.addAttribute("level17", 	 "12,8,12,6,4,8,3,3,8,8");
 			node.addAttribute("level20", 	 "12,9,12,6,4,8,3,3,8,8");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent1", Talents.getName(Talents.MISS_TURN));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent1", Talents.getName(Talents.STRONG_WILL));
 			node.addAttribute("talent3", Talents.getName(64L));
 			node.addAttribute("talent4", Talents.getName(128L));			
-			node.addAttribute("talent5", Talents.getName(Talents.BEAST));			
+			node.addAttribute("talent5", Talents.getName(Talents.KILLING_BLOW));			
 			node.addAttribute("pri_mh*", Weapon.MASSIVE_CLAW.getName());
 			node.addAttribute("pri_oh*", Weapon.MASSIVE_CLAW.getName());
 			node.addAttribute("coins", "5D6");
@@ -1008,12 +1008,12 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "12,7,12,6,4,8,3,3,8,8");
 			node.addAttribute("level17", 	 "12,8,12,6,4,8,3,3,8,8");
 			node.addAttribute("level20", 	 "12,9,12,6,4,8,3,3,8,8");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent1", Talents.getName(Talents.MISS_TURN));
-			node.addAttribute("talent2", Talents.getName(Talents.FREE_TURN));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent1", Talents.getName(Talents.STRONG_WILL));
+			node.addAttribute("talent2", Talents.getName(Talents.SIXTH_SENSE));
 			node.addAttribute("talent3", Talents.getName(64L));			
 			node.addAttribute("talent4", Talents.getName(128L));
-			node.addAttribute("talent5", Talents.getName(Talents.BEAST));			
+			node.addAttribute("talent5", Talents.getName(Talents.KILLING_BLOW));			
 			node.addAttribute("pri_mh*", Weapon.MASSIVE_CLAW.getName());
 			node.addAttribute("pri_oh*", Weapon.MASSIVE_CLAW.getName());
 			node.addAttribute("coins", "5D6");
@@ -1038,10 +1038,10 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "12,7,12,6,5,0,8,8,8,8");
 			node.addAttribute("level17", 	 "12,8,12,6,5,0,8,8,8,8");
 			node.addAttribute("level20", 	 "12,9,12,6,5,0,8,8,8,8");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent1", Talents.getName(32L));
 			node.addAttribute("talent3", Talents.getName(128L));
-			node.addAttribute("talent5", Talents.getName(Talents.BEAST));
+			node.addAttribute("talent5", Talents.getName(Talents.KILLING_BLOW));
 			// Effect entries are a name followed by two numbers separated by commas.
 			node.addAttribute("effect0", Effects.getName(69) + ",6000,5");
 			node.addAttribute("pri_mh*", Weapon.STONE.getName());
@@ -1071,7 +1071,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent2", Talents.getName(128L));			
 			node.addAttribute("pri_mh*", Weapon.VENOMOUS_BRANCH.getName());
 			node.addAttribute("pri_oh*", Weapon.VENOMOUS_BRANCH.getName());
@@ -1098,11 +1098,11 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(Talents.RANGED));		
-			node.addAttribute("talent1", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent2", Talents.getName(Talents.CASTER));
+			node.addAttribute("talent0", Talents.getName(Talents.FOCUSED_CAST));		
+			node.addAttribute("talent1", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent2", Talents.getName(Talents.SILENT_CAST));
 			node.addAttribute("talent3", Talents.getName(64L));
-			node.addAttribute("spell0", Spells.getName(Spells.CAN_PARRY));
+			node.addAttribute("spell0", Spells.getName(Spells.PLANE_SHIFT));
 			node.addAttribute("pri_mh*", Weapon.GHOSTLY_TOUCH.getName());
 			node.addAttribute("jaldalin", "D3");
 			node.addAttribute("charms", "D6,5");
@@ -1127,11 +1127,11 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(Talents.RANGED));
-			node.addAttribute("talent1", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent2", Talents.getName(Talents.CASTER));
+			node.addAttribute("talent0", Talents.getName(Talents.FOCUSED_CAST));
+			node.addAttribute("talent1", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent2", Talents.getName(Talents.SILENT_CAST));
 			node.addAttribute("talent3", Talents.getName(64L));
-			node.addAttribute("spell0", Spells.getName(Spells.CAN_PARRY));
+			node.addAttribute("spell0", Spells.getName(Spells.PLANE_SHIFT));
 			node.addAttribute("pri_mh*", Weapon.GHOSTLY_TOUCH.getName());
 			node.addAttribute("jaldalin", "D3");
 			node.addAttribute("charms", "D6,5");
@@ -1248,7 +1248,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent2", Talents.getName(128L));
 			node.addAttribute("pri_mh*", Weapon.ELECTRIC_FIST.getName());
 			node.addAttribute("pri_oh*", Weapon.ELECTRIC_FIST.getName());
@@ -1275,7 +1275,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent2", Talents.getName(128L));
 			node.addAttribute("pri_mh*", Weapon.VIRULENT_FIST.getName());
 			node.addAttribute("pri_oh*", Weapon.VIRULENT_FIST.getName());
@@ -1302,7 +1302,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent2", Talents.getName(128L));
 			node.addAttribute("pri_mh*", Weapon.FLAMING_FIST.getName());
 			node.addAttribute("pri_oh*", Weapon.FLAMING_FIST.getName());
@@ -1329,7 +1329,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent2", Talents.getName(128L));
 			node.addAttribute("pri_mh*", Weapon.FROZEN_FIST.getName());
 			node.addAttribute("pri_oh*", Weapon.FROZEN_FIST.getName());
@@ -1356,11 +1356,11 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "12,7,12,6,4,3,3,3,8,8");
 			node.addAttribute("level17", 	 "12,8,12,6,4,3,3,3,8,8");
 			node.addAttribute("level20", 	 "12,9,12,6,4,3,3,3,8,8");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent1", Talents.getName(Talents.MISS_TURN));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent1", Talents.getName(Talents.STRONG_WILL));
 			node.addAttribute("talent3", Talents.getName(64L));
 			node.addAttribute("talent4", Talents.getName(128L));
-			node.addAttribute("talent5", Talents.getName(Talents.BEAST));						
+			node.addAttribute("talent5", Talents.getName(Talents.KILLING_BLOW));						
 			node.addAttribute("pri_mh*", Weapon.MASSIVE_CLAW.getName());
 			node.addAttribute("pri_oh*", Weapon.MASSIVE_CLAW.getName());
 			node.addAttribute("coins", "5D6");
@@ -1392,15 +1392,15 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,12,8,8,8,8,8,8,8");
 			node.addAttribute("level17", 	 "12,8,12,8,8,8,8,8,8,8");
 			node.addAttribute("level20", 	 "12,9,12,8,8,8,8,8,8,8");
-			node.addAttribute("talent0", Talents.getName(Talents.RANGED));
-			node.addAttribute("talent1", Talents.getName(Talents.CASTER));
-			node.addAttribute("talent2", Talents.getName(Talents.CHATTY));
-			node.addAttribute("talent3", Talents.getName(Talents.MISS_TURN));
-			node.addAttribute("spell0", Spells.getName(Spells.MONSTER));			
-			node.addAttribute("spell1", Spells.getName(Spells.ILLUSION));
-			node.addAttribute("spell2", Spells.getName(Spells.HOSTILE));
-			node.addAttribute("spell3", Spells.getName(Spells.LEFT_CLOAK));
-			node.addAttribute("spell4", Spells.getName(Spells.FREE_TURN));
+			node.addAttribute("talent0", Talents.getName(Talents.FOCUSED_CAST));
+			node.addAttribute("talent1", Talents.getName(Talents.SILENT_CAST));
+			node.addAttribute("talent2", Talents.getName(Talents.DUAL_WIELD));
+			node.addAttribute("talent3", Talents.getName(Talents.STRONG_WILL));
+			node.addAttribute("spell0", Spells.getName(Spells.ELECTRIC_ORB));			
+			node.addAttribute("spell1", Spells.getName(Spells.FLAMING_ORB));
+			node.addAttribute("spell2", Spells.getName(Spells.FROZEN_ORB));
+			node.addAttribute("spell3", Spells.getName(Spells.RELEASE_SOUL));
+			node.addAttribute("spell4", Spells.getName(Spells.BLINK));
 			node.addAttribute("effect0", Effects.getName(1) + ",6000,5");
 			node.addAttribute("effect1", Effects.getName(2) + ",6000,5");
 			node.addAttribute("effect2", Effects.getName(9) + ",6000,5");
@@ -1432,11 +1432,11 @@ namespace Rogue.Logic.Creatures
             node.addAttribute("level14",    "12,7,12,6,5,5,5,5,8,8");
             node.addAttribute("level17",    "12,8,12,6,5,5,5,5,8,8");
             node.addAttribute("level20",    "12,9,12,6,5,5,5,5,8,8");
-            node.addAttribute("talent0", Talents.getName(Talents.CHATTY));           
-            node.addAttribute("talent1", Talents.getName(Talents.MISS_TURN));
+            node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));           
+            node.addAttribute("talent1", Talents.getName(Talents.STRONG_WILL));
             node.addAttribute("talent3", Talents.getName(64L));
             node.addAttribute("talent4", Talents.getName(128L));
-            node.addAttribute("talent5", Talents.getName(Talents.BEAST));
+            node.addAttribute("talent5", Talents.getName(Talents.KILLING_BLOW));
             node.addAttribute("pri_mh*", Weapon.MASSIVE_CLAW.getName());
             node.addAttribute("pri_oh*", Weapon.MASSIVE_CLAW.getName());
             node.addAttribute("coins", "9D6");
@@ -1462,12 +1462,12 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", 	 "11,8,11,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "11,9,11,6,3,3,3,3,3,3");
 			node.addAttribute("talent0", Talents.getName(128L));
-			node.addAttribute("talent1", Talents.getName(Talents.RANGED));
-			node.addAttribute("talent2", Talents.getName(Talents.CASTER));
-			node.addAttribute("talent3", Talents.getName(Talents.MISS_TURN));
+			node.addAttribute("talent1", Talents.getName(Talents.FOCUSED_CAST));
+			node.addAttribute("talent2", Talents.getName(Talents.SILENT_CAST));
+			node.addAttribute("talent3", Talents.getName(Talents.STRONG_WILL));
 			node.addAttribute("pri_mh*", Weapon.SERRATED_ARM.getName());
-			node.addAttribute("spell0", Spells.getName(Spells.HOSTILE));
-			node.addAttribute("spell1", Spells.getName(Spells.LEFT_CLOAK));
+			node.addAttribute("spell0", Spells.getName(Spells.FROZEN_ORB));
+			node.addAttribute("spell1", Spells.getName(Spells.RELEASE_SOUL));
 			node.addAttribute("souls", "2D3");
 			
 			
@@ -1490,11 +1490,11 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "12,12,7,6,5,8,8,8,8,8");
 			node.addAttribute("level17", 	 "12,12,8,6,5,8,8,8,8,8");
 			node.addAttribute("level20", 	 "12,12,9,6,5,8,8,8,8,8");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent1", Talents.getName(64L));
 			node.addAttribute("talent2", Talents.getName(128L));
-			node.addAttribute("talent3", Talents.getName(Talents.DAEMON));
-			node.addAttribute("talent4", Talents.getName(Talents.BEAST));
+			node.addAttribute("talent3", Talents.getName(Talents.SWEEPING_BLOW));
+			node.addAttribute("talent4", Talents.getName(Talents.KILLING_BLOW));
 			// Weapon names are given as plain strings here instead of Weapon constants.
 			node.addAttribute("pri_mh*", "Sword");
 			node.addAttribute("pri_oh*", "Axe");			
@@ -1523,10 +1523,10 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,12,8,8,8,8,8,8,8");
 			node.addAttribute("level17", 	 "12,8,12,8,8,8,8,8,8,8");
 			node.addAttribute("level20", 	 "12,9,12,8,8,8,8,8,8,8");
-			node.addAttribute("talent0", Talents.getName(Talents.CHATTY));
+			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent1", Talents.getName(64L));
 			node.addAttribute("talent2", Talents.getName(128L));
-			node.addAttribute("talent3", Talents.getName(Talents.BEAST));
+			node.addAttribute("talent3", Talents.getName(Talents.KILLING_BLOW));
 			node.addAttribute("effect0", Effects.getName(1) + ",6000,5");
 			node.addAttribute("effect1", Effects.getName(2) + ",6000,5");
 			node.addAttribute("effect2", Effects.getName(9) + ",6000,5");

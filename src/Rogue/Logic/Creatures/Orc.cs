@@ -83,12 +83,12 @@ namespace Rogue.Logic.Creatures{
                 // an even chance. So a boss may end up with none, one or both hands enchanted. An
                 // empty hand is skipped.
                 if(mhi != null && Dice.roll("D6") >= 4){
-                    Enchants.applyRandomEnchant(mhi, false);
+                    Enchants.applyRandomEnchant((Enchantable) mhi, false);
                     // Enchanted gear is also marked undamaged.
                     mhi.setDamaged(false);
                 }
                 if(ohi != null && Dice.roll("D6") >= 4){
-                    Enchants.applyRandomEnchant(ohi, false);
+                    Enchants.applyRandomEnchant((Enchantable) ohi, false);
                     ohi.setDamaged(false);
                 }
             }

@@ -363,7 +363,7 @@ namespace Rogue.Logic.Creatures {
                     // a set kit, plus 50 gold.
                     setTalentKnown(64L, true);
                     setTalentKnown(128L, true);
-                    setTalentKnown(BitDefines.UNDEAD, true);
+                    setTalentKnown(UNDEAD, true);
                     KeyConfig.setHotkey(0, 64L, 0, true);
                     KeyConfig.setHotkey(1, 128L, 0, true);
                     setRingKnown(4L, true);
@@ -392,8 +392,8 @@ namespace Rogue.Logic.Creatures {
 
                 case HeroType.CasualArcher:
                     setTalentKnown(1L, true);
-                    setTalentKnown(BitDefines.HIDDEN, true);
-                    setTalentKnown(BitDefines.UNDEAD, true);
+                    setTalentKnown(HIDDEN, true);
+                    setTalentKnown(UNDEAD, true);
                     KeyConfig.setHotkey(0, 1L, 0, true);
                     setRingKnown(1L, true);
                     item = Item.createItem("Ring of Accuracy", true);
@@ -421,11 +421,11 @@ namespace Rogue.Logic.Creatures {
 
                 case HeroType.CasualAssassin:
                     setTalentKnown(16L, true);
-                    setTalentKnown(BitDefines.MONSTER, true);
-                    setTalentKnown(BitDefines.UNDEAD, true);
-                    KeyConfig.setHotkey(0, BitDefines.MONSTER, 0, true);
+                    setTalentKnown(MONSTER, true);
+                    setTalentKnown(UNDEAD, true);
+                    KeyConfig.setHotkey(0, MONSTER, 0, true);
                     KeyConfig.setHotkey(1, 16L, 0, true);
-                    setAmuletKnown(BitDefines.CASTER, true);
+                    setAmuletKnown(CASTER, true);
                     item = Item.createItem("Amulet of Seven Keys", true);
                     getEquipment().setItem(6, item);
                     item.setIdentified(true);
@@ -450,9 +450,9 @@ namespace Rogue.Logic.Creatures {
                 break;
 
                 case HeroType.CasualPaladin:
-                    setTalentKnown(BitDefines.MISS_TURN, true);
-                    setTalentKnown(BitDefines.UNDEAD, true);
-                    setTalentKnown(BitDefines.ILLUSION, true);
+                    setTalentKnown(MISS_TURN, true);
+                    setTalentKnown(UNDEAD, true);
+                    setTalentKnown(ILLUSION, true);
                     setSpellKnown(16L, true);
                     setTomeKnown(16L, true);
                     setSpellKnown(64L, true);
@@ -463,7 +463,7 @@ namespace Rogue.Logic.Creatures {
                     item.setIdentified(true);
                     KeyConfig.setHotkey(0, 0, 16L, true);
                     KeyConfig.setHotkey(1, 0, 64L, true);
-                    KeyConfig.setHotkey(6, 0, BitDefines.QUEST_BOSS, true);
+                    KeyConfig.setHotkey(6, 0, QUEST_BOSS, true);
                     item = Item.createItem("Chain Helm", true);
                     getEquipment().setItem(4, item);
                     item.setIdentified(true);
@@ -485,16 +485,16 @@ namespace Rogue.Logic.Creatures {
                 break;
 
                 case HeroType.CasualWizard:
-                    setTalentKnown(BitDefines.RANGED, true);
-                    setTalentKnown(BitDefines.UNDEAD, true);
-                    setTalentKnown(BitDefines.HOSTILE, true);
-                    setSpellKnown(BitDefines.FRIENDLY, true);
-                    setTomeKnown(BitDefines.FRIENDLY, true);
-                    setSpellKnown(BitDefines.ILLUSION, true);
-                    setTomeKnown(BitDefines.ILLUSION, true);
-                    KeyConfig.setHotkey(0, 0, BitDefines.FRIENDLY, true);
-                    KeyConfig.setHotkey(1, 0, BitDefines.ILLUSION, true);
-                    setRingKnown(BitDefines.HIDDEN, true);
+                    setTalentKnown(RANGED, true);
+                    setTalentKnown(UNDEAD, true);
+                    setTalentKnown(HOSTILE, true);
+                    setSpellKnown(FRIENDLY, true);
+                    setTomeKnown(FRIENDLY, true);
+                    setSpellKnown(ILLUSION, true);
+                    setTomeKnown(ILLUSION, true);
+                    KeyConfig.setHotkey(0, 0, FRIENDLY, true);
+                    KeyConfig.setHotkey(1, 0, ILLUSION, true);
+                    setRingKnown(HIDDEN, true);
                     item = Item.createItem("Ring of Scholars", true);
                     getEquipment().setItem(7, item);
                     item.setIdentified(true);
@@ -516,21 +516,21 @@ namespace Rogue.Logic.Creatures {
                 break;
                 
                 case HeroType.CasualWarlock:
-                    setTalentKnown(BitDefines.RANGED, true);
-                    setTalentKnown(BitDefines.UNDEAD, true);
-                    setTalentKnown(BitDefines.FRIENDLY, true);
-                    setSpellKnown(BitDefines.CAN_BLOCK, true);
-                    setTomeKnown(BitDefines.CAN_BLOCK, true);
-                    setSpellKnown(BitDefines.CLOAKED, true);
-                    setTomeKnown(BitDefines.CLOAKED, true);
+                    setTalentKnown(RANGED, true);
+                    setTalentKnown(UNDEAD, true);
+                    setTalentKnown(FRIENDLY, true);
+                    setSpellKnown(CAN_BLOCK, true);
+                    setTomeKnown(CAN_BLOCK, true);
+                    setSpellKnown(CLOAKED, true);
+                    setTomeKnown(CLOAKED, true);
                     setAmuletKnown(4L, true);
                     // Cast to Amulet so a wrong item name fails here during creation.
                     item = (Amulet)Item.createItem("Amulet of Conjuration", true);
                     getEquipment().setItem(6, item);
                     item.setIdentified(true);
-                    KeyConfig.setHotkey(0, 0, BitDefines.CAN_BLOCK, true);
-                    KeyConfig.setHotkey(1, 0, BitDefines.CLOAKED, true);
-                    KeyConfig.setHotkey(6, 0, BitDefines.QUEST_BOSS, true);
+                    KeyConfig.setHotkey(0, 0, CAN_BLOCK, true);
+                    KeyConfig.setHotkey(1, 0, CLOAKED, true);
+                    KeyConfig.setHotkey(6, 0, QUEST_BOSS, true);
                     item = Item.createItem("Studded Cap", true);
                     getEquipment().setItem(4, item);
                     item.setIdentified(true);
@@ -578,7 +578,7 @@ namespace Rogue.Logic.Creatures {
                 getItemArray().addItem(potion);
                 potion.setPotency(3);
                 potion.setIdentified(true);
-                setPotionKnown(BitDefines.HUMANOID, true);
+                setPotionKnown(HUMANOID, true);
             }
             
             // Every non-heroic type gets this food and water on top of anything added above, so a
@@ -593,8 +593,8 @@ namespace Rogue.Logic.Creatures {
             item.setIdentified(true);
 
             if (itemRewards.Contains(Heritage.COMMON_LITERACY)) {
-                setTalentKnown(BitDefines.QUEST_BOSS, true);
-                setTalentKnown(BitDefines.UNDEAD, true);
+                setTalentKnown(QUEST_BOSS, true);
+                setTalentKnown(UNDEAD, true);
             } if (Achievements.isCompleted(Heritage.THE_INTERFACE_DOG) && getMainHandItem() != null) {
                 getMainHandItem().setBlessed(true);
             } if (Achievements.isCompleted(Heritage.CELESTIAL_MASTERY)) {
@@ -1547,10 +1547,10 @@ namespace Rogue.Logic.Creatures {
         public override void setTalentKnown(long talent, bool state) {
             bool known = isTalentKnown(talent);
             base.setTalentKnown(talent, state);
-            if (state && talent == BitDefines.QUEST_BOSS) {
+            if (state && talent == QUEST_BOSS) {
                 Achievements.setCompleted(Heritage.COMMON_LITERACY, true, true);
             } else {
-                if (getKnownTalents().getBitCount() >= 6 && !isTalentKnown(BitDefines.UNDEAD)) {
+                if (getKnownTalents().getBitCount() >= 6 && !isTalentKnown(UNDEAD)) {
                     Achievements.setCompleted(Heritage.BLISSFUL_IGNORANCE, true, true);
                 } long talents = getKnownTalents().getValue();
                 if ((talents & 1728L) == 1728L) {
@@ -1760,7 +1760,7 @@ namespace Rogue.Logic.Creatures {
                     offhndHitBonus = baseAgility;
                     offhndDamageBonus = baseAgility;
                 } offhndHitBonus += getMeleeHitModifier();
-            } if (!isTalentKnown(BitDefines.CHATTY)) {
+            } if (!isTalentKnown(CHATTY)) {
                 offhndHitBonus -= 2;
                 if (offhndDamageBonus >= 0) {
                     offhndDamageBonus = -1;
@@ -1785,7 +1785,7 @@ namespace Rogue.Logic.Creatures {
             } int shBashHitBonus = baseStrength;
             int shBashDamageBonus = baseStrength + getMeleeHitModifier();
             // Shield bash uses the same penalty as offhand attacks without CHATTY.
-            if (!isTalentKnown(BitDefines.CHATTY)) {
+            if (!isTalentKnown(CHATTY)) {
                 shBashHitBonus -= 2;
                 if (shBashDamageBonus >= 0) {
                     shBashDamageBonus = -1;

@@ -17,9 +17,9 @@ namespace Rogue.Logic.Creatures
 			
 			// All three casts use the same bound of 8. C# turns an int outside an enum's defined
 			// values into an unnamed value without error, so the bound has to fit each enum.
-			setShirtColor((Rogue.Logic.ShirtColor)Jaldalin.Utils.RNG.random(8));
-			setHairStyle((Rogue.Logic.HairStyle)Jaldalin.Utils.RNG.random(8));
-			setHairColor((Rogue.Logic.HairColor)Jaldalin.Utils.RNG.random(8));
+			setShirtColor((ShirtColor)Jaldalin.Utils.RNG.random(8));
+			setHairStyle((HairStyle)Jaldalin.Utils.RNG.random(8));
+			setHairColor((HairColor)Jaldalin.Utils.RNG.random(8));
 			#endregion
 			
 			initEverything();
@@ -35,9 +35,9 @@ namespace Rogue.Logic.Creatures
 			setName("Verman");
 			setRandomLevel();
 			
-			setShirtColor((Rogue.Logic.ShirtColor)Jaldalin.Utils.RNG.random(8));
-			setHairStyle((Rogue.Logic.HairStyle)Jaldalin.Utils.RNG.random(8));
-			setHairColor((Rogue.Logic.HairColor)Jaldalin.Utils.RNG.random(8));
+			setShirtColor((ShirtColor)Jaldalin.Utils.RNG.random(8));
+			setHairStyle((HairStyle)Jaldalin.Utils.RNG.random(8));
+			setHairColor((HairColor)Jaldalin.Utils.RNG.random(8));
 			#endregion
 			
 			initEverything(name);
@@ -261,9 +261,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", Jaldalin.Utils.ArrayUtils.arrayToString(RANGED_ABILITIES[6].values, ','));
 			node.addAttribute("level20", Jaldalin.Utils.ArrayUtils.arrayToString(RANGED_ABILITIES[7].values, ','));
 
-			node.addAttribute("talent1", Knowledge.Talents.getName(Knowledge.Talents.CHATTY));
+			node.addAttribute("talent1", Knowledge.Talents.getName(Knowledge.Talents.DUAL_WIELD));
 			node.addAttribute("talent2", Knowledge.Talents.getName(32L));
-			node.addAttribute("talent3", Knowledge.Talents.getName(Knowledge.Talents.MONSTER));
+			node.addAttribute("talent3", Knowledge.Talents.getName(Knowledge.Talents.SILENT_MOVE));
 			node.addAttribute("talent4", Knowledge.Talents.getName(16L));
 			
 			node.addAttribute("pri_mh*", "Dagger");
@@ -311,13 +311,13 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", Jaldalin.Utils.ArrayUtils.arrayToString(CASTER_ABILITIES[6].values, ','));
 			node.addAttribute("level20", Jaldalin.Utils.ArrayUtils.arrayToString(CASTER_ABILITIES[7].values, ','));
 
-			node.addAttribute("talent1", Knowledge.Talents.getName(Knowledge.Talents.RANGED));
-			node.addAttribute("talent2", Knowledge.Talents.getName(Knowledge.Talents.CASTER));
-			node.addAttribute("talent3", Knowledge.Talents.getName(Knowledge.Talents.FREE_TURN));
+			node.addAttribute("talent1", Knowledge.Talents.getName(Knowledge.Talents.FOCUSED_CAST));
+			node.addAttribute("talent2", Knowledge.Talents.getName(Knowledge.Talents.SILENT_CAST));
+			node.addAttribute("talent3", Knowledge.Talents.getName(Knowledge.Talents.SIXTH_SENSE));
 			
-			node.addAttribute("spell0", Knowledge.Spells.getName(Knowledge.Spells.CLOAKED));
-			node.addAttribute("spell1", Knowledge.Spells.getName(Knowledge.Spells.CAN_BLOCK));
-			node.addAttribute("spell2", Knowledge.Spells.getName(Knowledge.Spells.BEAST));
+			node.addAttribute("spell0", Knowledge.Spells.getName(Knowledge.Spells.VENOMOUS_ORB));
+			node.addAttribute("spell1", Knowledge.Spells.getName(Knowledge.Spells.DEMONIC_VISAGE));
+			node.addAttribute("spell2", Knowledge.Spells.getName(Knowledge.Spells.RENEWING_TOUCH));
 			
 			node.addAttribute("pri_mh*", "Staff");
 			

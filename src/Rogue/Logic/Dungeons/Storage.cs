@@ -279,7 +279,7 @@ namespace Rogue.Logic.Dungeons
                         if (RNG.random(100) < 33)
                         {
                             setTrapped(true);
-                            damage = new Damage("D6", DamageType.Primary);
+                            damage = new Damage("D6", Damage.PHYSICAL);
                         } // if (RNG.random(100) < 33)
                     } // if (RNG.random(100) < 90)
                     setName("chest");
@@ -298,7 +298,7 @@ namespace Rogue.Logic.Dungeons
                         if (RNG.random(100) < 10)
                         {
                             setTrapped(true);
-                            damage = new Damage("D3", DamageType.Primary);
+                            damage = new Damage("D3", Damage.PHYSICAL);
                         } // if (RNG.random(100) < 10)
                     } // if (RNG.random(100) < 50)
                     setName("cupboard");

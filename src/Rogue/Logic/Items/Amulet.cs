@@ -17,7 +17,7 @@ namespace Rogue.Logic.Items {
         /// other parameters must be set manually.
         /// </summary>
         public Amulet() : 
-                base(Rogue.Logic.Items.Item.ItemType.Amulet) {
+                base(ItemType.Amulet) {
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Rogue.Logic.Items {
         /// </summary>
         /// <param name="node">The XMLNode with the Amulet's data.</param>
         public Amulet(XMLNode node) :
-                base(Rogue.Logic.Items.Item.ItemType.Amulet) {
+                base(ItemType.Amulet) {
             // The item type is set by the base constructor before the node is read.
             fromXMLNode(node);
         }

@@ -2629,49 +2629,49 @@ namespace Main
                                             // silence are checked separately after that.
                                             if (!Singletons.player.isImmuneToBlind())
                                             {
-                                                Singletons.player.getEffects().addStatusEffect(Conditions.BLIND, 12, 5, null, false);
+                                                Singletons.player.getEffects().addStatusEffect(Effects.BLINDED, 12, 5, null, false);
                                             }
                                             else if (!Singletons.player.isImmuneToConfusion())
                                             {
-                                                Singletons.player.getEffects().addStatusEffect(Conditions.CONFUSE, 12, 5, null, false);
+                                                Singletons.player.getEffects().addStatusEffect(Effects.CONFUSED, 12, 5, null, false);
                                             }
                                             else if (!Singletons.player.isImmuneToPolymorph())
                                             {
-                                                Singletons.player.getEffects().addStatusEffect(Conditions.POLYMORPH, 12, 5, null, false);
+                                                Singletons.player.getEffects().addStatusEffect(Effects.POLYMORPHED, 12, 5, null, false);
                                             }
                                             else if (!Singletons.player.isImmuneToFear())
                                             {
-                                                Singletons.player.getEffects().addStatusEffect(Conditions.FEAR, 12, 5, null, false);
+                                                Singletons.player.getEffects().addStatusEffect(Effects.AFRAID, 12, 5, null, false);
                                             }
                                             else if (!Singletons.player.isImmuneToCharm())
                                             {
-                                                Singletons.player.getEffects().addStatusEffect(Conditions.CHARM, 12, 5, null, false);
+                                                Singletons.player.getEffects().addStatusEffect(Effects.CHARMED, 12, 5, null, false);
                                             }
                                             else if (!Singletons.player.isImmuneToFrost())
                                             {
-                                                Singletons.player.getEffects().addStatusEffect(Conditions.CHILL, 12, 5, null, false);
+                                                Singletons.player.getEffects().addStatusEffect(Effects.CHILLED, 12, 5, null, false);
                                             }
                                             else if (!Singletons.player.isImmuneToShock())
                                             {
-                                                Singletons.player.getEffects().addStatusEffect(Conditions.SHOCK, 12, 5, null, false);
+                                                Singletons.player.getEffects().addStatusEffect(Effects.SHOCKED, 12, 5, null, false);
                                             }
                                             else if (!Singletons.player.isImmuneToParalysis())
                                             {
-                                                Singletons.player.getEffects().addStatusEffect(Conditions.PARALYZE, 12, 5, null, false);
+                                                Singletons.player.getEffects().addStatusEffect(Effects.PARALYSED, 12, 5, null, false);
                                             }
                                             else if (!Singletons.player.isImmuneToStun())
                                             {
-                                                Singletons.player.getEffects().addStatusEffect(Conditions.STUN, 12, 5, null, false);
+                                                Singletons.player.getEffects().addStatusEffect(Effects.STUNNED, 12, 5, null, false);
                                             }
 
                                             if (!Singletons.player.isImmuneToDeafen())
                                             {
-                                                Singletons.player.getEffects().addStatusEffect(Conditions.DEAFEN, 12, 5, null, false);
+                                                Singletons.player.getEffects().addStatusEffect(Effects.DEAFENED, 12, 5, null, false);
                                             }
 
                                             if (!Singletons.player.isImmuneToSilence())
                                             {
-                                                Singletons.player.getEffects().addStatusEffect(Conditions.STATIC, 12, 5, null, false);
+                                                Singletons.player.getEffects().addStatusEffect(Effects.SILENCED, 12, 5, null, false);
                                             }
 
                                             Statistics.set(global::Rogue.Statistic.TROLLS_KILLED, 0);

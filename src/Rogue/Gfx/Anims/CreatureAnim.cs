@@ -488,7 +488,7 @@ namespace Rogue.Gfx.Anims
                             if (tmp.isPolymorphed())
                             {
                                 // remove polymorph effect
-                                tmp.getEffects().removeEffect(tmp.getEffects().findEffect(EffectID.Polymorph));
+                                tmp.getEffects().removeEffect(tmp.getEffects().findEffect(Effects.POLYMORPHED));
                                 update();
                                 return;
                             }
@@ -790,7 +790,7 @@ namespace Rogue.Gfx.Anims
         {
             switch (e.getID())
             {
-                case CreatureEvent.ID.SwitchArea:
+                case CreatureEvent.LOCATION_CHANGED:
                     // After an area change the position is recomputed at once, without a full
                     // redraw. It uses the offset from the last redraw.
                     if (animScale == 0f && !(getParent() is MovementAnim))
@@ -800,13 +800,12 @@ namespace Rogue.Gfx.Anims
                         setPosition(ax, ay);
                     }
                     break;
-                case CreatureEvent.ID.AttributeChanged:
-                case CreatureEvent.ID.Transform:
-                case CreatureEvent.ID.Polymorph:
-                case CreatureEvent.ID.Appearance:
+                case CreatureEvent.EQUIPMENT_CHANGED:
+                case CreatureEvent.SHAPE_CHANGED:
+                case CreatureEvent.EFFECTS_CHANGED:
                     redraw = true;
                     break;
-                case CreatureEvent.ID.Invisibility:
+                case CreatureEvent.VISIBILITY_CHANGED:
                     // Mirrors the opacity rule in update: both invisible and ethereal gives 0.2,
                     // either one alone gives 0.5.
                     if (creature is Player)

@@ -2205,16 +2205,13 @@ namespace Rogue.Gfx.Screens
 			{
 				switch (e.getID())
 				{
-					case CreatureEvent.UPDATE_EFFECTS:
-					case CreatureEvent.ADD_EFFECT:
-					case CreatureEvent.REMOVE_EFFECT:
-					case CreatureEvent.CHANGE_EFFECT:
+					case CreatureEvent.EFFECTS_CHANGED:
 					{
 						statusEffects.updateEffects();
 						break;
 					}
 
-					case CreatureEvent.IS_IMPAIRED:
+					case CreatureEvent.SHAPE_CHANGED:
 					{
 						statusEffects.updateEffects();
 						// Impairments that remove control also close the inventory and loot
@@ -2227,7 +2224,7 @@ namespace Rogue.Gfx.Screens
 						break;
 					}
 
-					case CreatureEvent.CHANGE_HEALTH:
+					case CreatureEvent.HEALTH_MODIFIED:
 					{
 						// An unchanged health value still shows "+0". Damage values are already
 						// negative, so no sign is added.
@@ -2257,7 +2254,7 @@ namespace Rogue.Gfx.Screens
 						break;
 					}
 
-					case CreatureEvent.CHANGE_ENERGY:
+					case CreatureEvent.ENERGY_MODIFIED:
 					{
 						// Only energy gains are shown. Losses pass silently.
 						if (Singletons.player.getEnergy() > e.getOldValue())
@@ -2268,7 +2265,7 @@ namespace Rogue.Gfx.Screens
 						break;
 					}
 
-					case CreatureEvent.CHANGE_EXPERIENCE:
+					case CreatureEvent.EXPERIENCE_GAINED:
 					{
 						int normValue = Singletons.player.getExperience().getValue()-(int)e.getOldValue();
 						if (normValue > 0)
@@ -2278,7 +2275,7 @@ namespace Rogue.Gfx.Screens
 						break;
 					}
 
-					case CreatureEvent.CHANGE_LEVEL:
+					case CreatureEvent.LEVEL_GAINED:
 					{
 						statusEffects.updateEffects();
 						Singletons.infoTextAnim.showLevelUp(Singletons.player.getLevel());
@@ -2313,12 +2310,12 @@ namespace Rogue.Gfx.Screens
 						}
 						if (Singletons.player.isShapeshifted())
 						{
-							Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.QUEST_DEMON_SHIFT, Singletons.player, 0L));
+							Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.SHAPE_CHANGED, Singletons.player, 0L));
 						}
 						break;
 					}
 
-					case CreatureEvent.CHANGE_ABILITY_SCORE:
+					case CreatureEvent.ABILITY_GAINED:
 					{
 						if (GameLogic.getTalent() == Talents.QUICK_SHOT)
 						{
@@ -2332,7 +2329,7 @@ namespace Rogue.Gfx.Screens
 						break;
 					}
 					
-					case CreatureEvent.ADD_FRIEND:
+					case CreatureEvent.FRIEND_GAINED:
 					{
 						showCombatText(Localization.getString(StrCat.CombatTexts, "Friend Gained"), ColorDefines.GREEN, Singletons.player.getX(), Singletons.player.getY(), 2500);
 						if (!Achievements.isCompleted(Tutorial.ORDER_BUTTON))
@@ -2342,13 +2339,13 @@ namespace Rogue.Gfx.Screens
 						break;
 					}
 					
-					case CreatureEvent.REMOVE_FRIEND:
+					case CreatureEvent.FRIEND_LOST:
 					{
 						showCombatText(Localization.getString(StrCat.CombatTexts, "Friend Lost"), ColorDefines.RED, Singletons.player.getX(), Singletons.player.getY(), 2500);
 						break;
 					}
 					
-					case CreatureEvent.HUNGER_LEVEL:
+					case CreatureEvent.STATUS_CHANGED:
 					{
 						// The old value selects the meter: 0 means hunger and 1 means thirst. Only
 						// the levels listed below show text; the others stay silent.

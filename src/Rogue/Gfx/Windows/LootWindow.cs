@@ -103,7 +103,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         this.updateItemAnims();
         this.setVisible(true);
         this.itemArrayAnim.setCursorLocation(0, 0);
-        SoundDefines.playSound(Sound.ShowWindow, (Location) null, (Location) null);
+        SoundDefines.playSound(Sound.ShowWindow, (Creature) null, (Location) null);
         // A tip window that is already showing is left alone rather than shown again.
         if (Singletons.lootTipWindow.isShown())
             return;
@@ -121,7 +121,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         // Stays visible during the shrink. handleAnimEvent hides the window once its scale reaches
         // 0.
         this.setVisible(true);
-        SoundDefines.playSound(Sound.HideWindow, (Location) null, (Location) null);
+        SoundDefines.playSound(Sound.HideWindow, (Creature) null, (Location) null);
         // While the inventory is still open, the tip window switches to the inventory's selected
         // item instead of closing.
         if (Singletons.inventoryWindow.isShown())
@@ -325,7 +325,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         if (vacantLocation != null) {
             if (playerInventory.removeGoldCoins(tradeCost)) {
                 Statistics.inc(Statistic.GOLD_SPENT, tradeCost);
-                SoundDefines.playSound(Sound.UseCoins, (Location) null, (Location) null);
+                SoundDefines.playSound(Sound.UseCoins, (Creature) null, (Location) null);
                 itemArray1.removeItem(item);
                 // A bought item loses its tradable flag and is identified before it goes into the
                 // inventory.

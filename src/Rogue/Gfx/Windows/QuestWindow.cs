@@ -185,11 +185,11 @@ public class QuestWindow : WindowAnim, InputListener {
                         if (Singletons.player.getItemArray().removeGoldCoins(this.quests[this.quest].acceptCost)) {
                             Statistics.inc(Statistic.GOLD_SPENT, this.quests[this.quest].acceptCost);
                             ((TownWindow) this.getParent()).updateStatusTexts();
-                            SoundDefines.playSound(Sound.UseCoins, (Location) null, (Location) null);
+                            SoundDefines.playSound(Sound.UseCoins, (Rogue.Logic.Creatures.Creature) null, (Location) null);
                         }
                         else {
                             Singletons.combatLog.println(Localization.getString(StrCat.GUILogs, Localization.CANT_AFFORD_FEE), false);
-                            SoundDefines.playSound(Sound.CantUse, (Location) null, (Location) null);
+                            SoundDefines.playSound(Sound.CantUse, (Rogue.Logic.Creatures.Creature) null, (Location) null);
                             return;
                         }
                     }

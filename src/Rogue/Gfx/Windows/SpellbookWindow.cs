@@ -540,8 +540,8 @@ namespace Rogue.Gfx.Windows
 				int eid = e.getID();
 				switch (eid)
 				{
-					case EVENT_MOUSE_PRESSED:
-						if (e.getButton() == BUTTON_LEFT)
+					case InputEvent.MOUSE_PRESSED:
+						if (e.getButton() == InputEvent.LEFT_BUTTON)
 						{
 							for (int i = 0; i < 7; i++)
 							{
@@ -561,8 +561,8 @@ namespace Rogue.Gfx.Windows
 							}
 						}
 						break;
-					case EVENT_MOUSE_RELEASED:
-						if (e.getButton() == BUTTON_LEFT)
+					case InputEvent.MOUSE_RELEASED:
+						if (e.getButton() == InputEvent.LEFT_BUTTON)
 						{
 							if (mx >= 26 && mx <= 406)
 							{
@@ -585,7 +585,7 @@ namespace Rogue.Gfx.Windows
 							break;
 						}
 						break;
-					case EVENT_MOUSE_MOVED:
+					case InputEvent.MOUSE_MOVED:
 						if (mx >= 26 && mx <= 406)
 						{
 							for (int i = 0; i < ENTRIES; i++)
@@ -599,7 +599,7 @@ namespace Rogue.Gfx.Windows
 							}
 						}
 						break;
-					case EVENT_ACTION_PERFORMED:
+					case InputEvent.ACTION_EVENT:
 						for (int i = 0; i < hotkeyIcons.Length; i++)
 						{
 							if (e.getSource() == hotkeyIcons[i])
@@ -621,12 +621,12 @@ namespace Rogue.Gfx.Windows
 			int eid = e.getID();
 			switch (eid)
 			{
-				case Events.TALENT_LEARNED:
-				case Events.TALENT_UNLEARNED:
-				case Events.LEVEL_CHANGED:
-				case Events.CURRENT_EP_CHANGED:
-				case Events.SPELL_LEARNED:
-				case Events.SPELL_UNLEARNED:
+				case CreatureEvent.TALENT_LEARNED:
+				case CreatureEvent.TALENT_FORGOTTEN:
+				case CreatureEvent.LEVEL_GAINED:
+				case CreatureEvent.ENERGY_MODIFIED:
+				case CreatureEvent.SPELL_LEARNED:
+				case CreatureEvent.SPELL_FORGOTTEN:
 					updateEntries();
 					break;
 			}
@@ -643,7 +643,7 @@ namespace Rogue.Gfx.Windows
 			if (shown) hide();
 			if (talent > 0L)
 			{
-				Actor player = Singletons.player;
+				Rogue.Logic.Creatures.Creature player = Singletons.player;
 				if (player.isBlinded() || player.isConfused() || player.isPolymorphed() || Actions.isSwimming(player))
 				{
 					if (player.isBlinded())
@@ -984,7 +984,7 @@ namespace Rogue.Gfx.Windows
 		
 		bool canCastSpells(SpellSchool school)
 		{
-			Actor player = Singletons.player;
+			Rogue.Logic.Creatures.Creature player = Singletons.player;
 			// Shapeshifted players can cast only bestial spells. Polymorphed players can cast only
 			// with ARCANE_PINNACLE.
 			return !player.isBlinded() && !player.isConfused() && (!player.isShapeshifted() || school == SpellSchool.Bestial) 

@@ -185,7 +185,7 @@ namespace Rogue.Gfx.Windows
 				Singletons.player.setEncounterModifier(Singletons.player.getEncounterModifier() + 1);
 				Singletons.player.setHunger(1799);
 				Singletons.player.setThirst(1799);
-				Singletons.player.adjustHealth(Singletons.player.getMaxHealth() - Singletons.player.getHealth());
+				Singletons.player.adjustHealth(Singletons.player.getMaxHealth() - Singletons.player.getHealth(), null);
 				Singletons.player.adjustEnergy(Singletons.player.getMaxEnergy() - Singletons.player.getEnergy());
 				
 				// Picks one of 14 travelers. That count must match the row count of TRAVELERS, and

@@ -441,13 +441,14 @@ namespace Rogue.Logic.Dungeons
 		{
 			Player player = Singletons.player;
 			bool seeing = player != null && creatures.Contains(player) && !player.isBlinded();
+			List<int[]> sources = getLightSources();
 			bool[,] lit = new bool[width, height];
 
 			for (int y = 0; y < height; ++y)
 			{
 				for (int x = 0; x < width; ++x)
 				{
-					lit[x, y] = isLit(x, y);
+					lit[x, y] = isLitBy(sources, x, y);
 					if (lit[x, y] && seeing && canBeSeen(player.getX(), player.getY(), x, y))
 					{
 						setKnown(x, y, true);
@@ -485,32 +486,49 @@ namespace Rogue.Logic.Dungeons
 		/// </summary>
 		public bool isLit(int x, int y)
 		{
+			return isLitBy(getLightSources(), x, y);
+		}
+
+		/// <summary>
+		/// the lights of the area as x, y and radius
+		/// </summary>
+		private List<int[]> getLightSources()
+		{
+			List<int[]> sources = new List<int[]>();
 			for (int i = 0; i < creatures.Count; ++i)
 			{
 				Creature creature = creatures[i];
 				int radius = creature.getLightRadius();
-				if ((radius > 0 || creature == Singletons.player) && isLitBy(creature.getX(), creature.getY(), radius, x, y))
+				if (radius > 0 || creature == Singletons.player)
 				{
-					return true;
+					sources.Add(new int[] { creature.getX(), creature.getY(), radius });
 				}
 			}
 			for (int i = 0; i < tiles.Count; ++i)
 			{
 				Tile tile = tiles[i] is Torch ? ((Torch)tiles[i]).getLamp() : tiles[i];
 				int radius = tile.getLightRadius();
-				if (radius > 0 && isLitBy(tile.getX(), tile.getY(), radius, x, y))
+				if (radius > 0)
+				{
+					sources.Add(new int[] { tile.getX(), tile.getY(), radius });
+				}
+			}
+			return sources;
+		}
+
+		private bool isLitBy(List<int[]> sources, int x, int y)
+		{
+			for (int i = 0; i < sources.Count; ++i)
+			{
+				int[] source = sources[i];
+				int dx = x - source[0];
+				int dy = y - source[1];
+				if (dx * dx + dy * dy <= source[2] * source[2] + source[2] && canBeSeen(source[0], source[1], x, y))
 				{
 					return true;
 				}
 			}
 			return false;
-		}
-
-		private bool isLitBy(int sx, int sy, int radius, int x, int y)
-		{
-			int dx = x - sx;
-			int dy = y - sy;
-			return dx * dx + dy * dy <= radius * radius + radius && canBeSeen(sx, sy, x, y);
 		}
 
 		private bool isWallShape(int x, int y)

@@ -340,7 +340,7 @@ namespace Rogue.Logic.Knowledge {
 						
 						// Update arcane spells.
 						if (src == Singletons.player) {
-							src.processCreatureEvent(new CreatureEvent(CreatureEvent.ARCANE_SPELLS_REMOVED, src, 3L));
+							src.processCreatureEvent(new CreatureEvent(CreatureEvent.SPELL_FORGOTTEN, src, 3L));
 						}
 						
 						// Check the amulet of necromancy.
@@ -379,7 +379,7 @@ namespace Rogue.Logic.Knowledge {
 
 					// A false return is treated as refreshing an effect already present, so the
 					// log says "refreshed" instead of "gained".
-					if (src.getEffects().addMagicEffect(Effects.MAGIC_SHIELD, 720, BuffIterations.Infinity, src.getID())) {
+					if (src.getEffects().addMagicEffect(Effects.DIVINE_MIGHT, 720, 5, src.getID())) {
 						if (src == Singletons.player) {
 							Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "You have gained %s.", Spells.getLowerCaseName(16L)));
 						}
@@ -388,7 +388,7 @@ namespace Rogue.Logic.Knowledge {
 						Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "Your %s is refreshed.", Spells.getLowerCaseName(16L)));
 					}
 
-					if (src.getEffects().addMagicEffect(Effects.FORCE_SHIELD, 720, BuffIterations.Infinity, src.getID())) {
+					if (src.getEffects().addMagicEffect(Effects.DIVINE_GRACE, 720, 5, src.getID())) {
 						if (src == Singletons.player) {
 							Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "You have gained %s.", Spells.getLowerCaseName(8L)));
 						}
@@ -399,7 +399,7 @@ namespace Rogue.Logic.Knowledge {
 				}
 
 				// Grant the amulet's effect.
-				if (src.getEffects().addMagicEffect(Effects.ETHEREALNESS, duration, BuffIterations.Infinity, src.getID())) {
+				if (src.getEffects().addMagicEffect(Effects.DIVINE_SHIELD, duration, 5, src.getID())) {
 					if (src == Singletons.player) {
 						Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "You have gained %s.", Spells.getLowerCaseName(Spells.ABJURATION)));
 					}
@@ -449,7 +449,7 @@ namespace Rogue.Logic.Knowledge {
 
 					// Grant ether walk.
 					int duration = Dice.roll("5D6") * 10;
-					if (src.getEffects().addMagicEffect(Effects.ETHEREALNESS, duration, BuffIterations.Infinity, src.getID())) {
+					if (src.getEffects().addMagicEffect(Effects.DIVINE_SHIELD, duration, 5, src.getID())) {
 						if (src == Singletons.player) {
 							Singletons.combatLog.println("$4" + Localization.getString(StrCat.SpellLogs, "You have gained %s.", Spells.getLowerCaseName(Spells.ABJURATION)));
 						}
@@ -696,7 +696,7 @@ namespace Rogue.Logic.Knowledge {
 						src.copyFriendsToFriend(illusion);
 						src.copyEnemiesToFriend(illusion);
 						src.addFriend(illusion);
-						illusion.getEffects().addMagicEffect(Effects.ILLUSION, Dice.roll("5D6") * 10, BuffIterations.Infinity, null);
+						illusion.getEffects().addMagicEffect(Effects.MIRROR_IMAGE, Dice.roll("5D6") * 10, 5, null);
 						Singletons.area.addCreature(illusion, dest.x, dest.y);
 						ParticleEffects.showAmuletEffect(Amulets.ILLUSION, dest.x, dest.y);
 						Localization.printConjureCreature(src, illusion);
@@ -714,7 +714,7 @@ namespace Rogue.Logic.Knowledge {
 								src.copyFriendsToFriend(illusion);
 								src.copyEnemiesToFriend(illusion);
 								src.addFriend(illusion);
-								illusion.getEffects().addMagicEffect(Effects.ILLUSION, Dice.roll("5D6") * 10, BuffIterations.Infinity, null);
+								illusion.getEffects().addMagicEffect(Effects.MIRROR_IMAGE, Dice.roll("5D6") * 10, 5, null);
 								Singletons.area.addCreature(illusion, dest.x, dest.y);
 								ParticleEffects.showAmuletEffect(Amulets.ILLUSION, dest.x, dest.y);
 								Localization.printConjureCreature(src, illusion);
@@ -1108,7 +1108,7 @@ namespace Rogue.Logic.Knowledge {
 						Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "You forget how to cast %s.", Spells.getLowerCaseName(oldSpell)));
 
 						// Update arcane spells.
-						creature.processCreatureEvent(new CreatureEvent(CreatureEvent.ARCANE_SPELLS_REMOVED, creature, 3L));
+						creature.processCreatureEvent(new CreatureEvent(CreatureEvent.SPELL_FORGOTTEN, creature, 3L));
 					}
 				}
 			
@@ -1120,7 +1120,7 @@ namespace Rogue.Logic.Knowledge {
 						Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "You learn how to cast %s.", Spells.getLowerCaseName(newSpell)));
 
 						// Update arcane spells.
-						creature.processCreatureEvent(new CreatureEvent(CreatureEvent.ARCANE_SPELLS_ADDED, creature, 3L));
+						creature.processCreatureEvent(new CreatureEvent(CreatureEvent.SPELL_LEARNED, creature, 3L));
 					}
 				}
 			}

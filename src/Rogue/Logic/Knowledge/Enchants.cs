@@ -459,7 +459,7 @@ namespace Rogue.Logic.Knowledge
                     if (creature == Singletons.player)
                     {
                         Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "%s glows blue for a moment.", item.getTheName(true)));
-                        Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvents.PLAYER_TURN, Singletons.player, 0));
+                        Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.TURN_FINISHED, Singletons.player, 0));
                     }
                 }
                 else if (masterEnchant && applyRandomEnchant(enchantable, creature == Singletons.player))
@@ -467,7 +467,7 @@ namespace Rogue.Logic.Knowledge
                     if (creature == Singletons.player)
                     {
                         Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "%s glows blue for a moment.", item.getTheName(true)));
-                        Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvents.PLAYER_TURN, Singletons.player, 0));
+                        Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.TURN_FINISHED, Singletons.player, 0));
                     }
                 }
                 else if (creature.removeItem(item))
@@ -475,7 +475,7 @@ namespace Rogue.Logic.Knowledge
                     if (creature == Singletons.player)
                     {
                         Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "%s glows blue for a moment before shattering to pieces.", item.getTheName(true)));
-                        Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvents.PLAYER_TURN, Singletons.player, 0));
+                        Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.TURN_FINISHED, Singletons.player, 0));
                     }
                 }
             }
@@ -732,7 +732,7 @@ namespace Rogue.Logic.Knowledge
                     Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "You use the %s on %s.", 
                                                  rune.getLowerCaseName(), item.getPrefixedName(false)));
                 }
-                ParticleEffects.showPrefab(creature.getX(), creature.getY(), ItemClass.ANY, PrefabColor.Death, PrefabEffect.Blast);
+                ParticleEffects.showPrefab(creature.getX(), creature.getY(), 0, PrefabColor.Death, PrefabEffect.Blast);
                 SoundDefines.playSound(Sound.SpellCastEffect, creature);
                 // A cursed rune destroys the item and adds nothing. Either way the rune use counts
                 // as handled and returns true.
@@ -743,7 +743,7 @@ namespace Rogue.Logic.Knowledge
                         if (creature == Singletons.player)
                         {
                             Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "%s glows blue for a moment before shattering to pieces.", item.getTheName(true)));
-                            Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvents.PLAYER_TURN, Singletons.player, 0));
+                            Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.TURN_FINISHED, Singletons.player, 0));
                         }
                     }
                 }
@@ -757,7 +757,7 @@ namespace Rogue.Logic.Knowledge
                     Singletons.player.setEnchantKnown(runeEffect, true);
                     Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "%s glows blue for a moment.", 
                                                  item.getTheName(true)));
-                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvents.PLAYER_TURN, Singletons.player, 0));
+                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.TURN_FINISHED, Singletons.player, 0));
                     // Addition acts as OR here, because the guard above ensures the rune bit is
                     // not yet set.
                     itemEnchant += runeEffect;
@@ -784,7 +784,7 @@ namespace Rogue.Logic.Knowledge
                 {
                     Singletons.player.getItemArray().removeItem(rune);
                 }
-                ParticleEffects.showPrefab(Singletons.player.getX(), Singletons.player.getY(), ItemClass.ANY, PrefabColor.Fire, PrefabEffect.Blast);
+                ParticleEffects.showPrefab(Singletons.player.getX(), Singletons.player.getY(), 0, PrefabColor.Fire, PrefabEffect.Blast);
                 SoundDefines.playSound(Sound.SpellCastEffect, Singletons.player);
 
                 // This is true for a unique weapon that is not yet unbreakable. Only such a weapon
@@ -820,7 +820,7 @@ namespace Rogue.Logic.Knowledge
                     Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "You reset the legendary effect on your %s.", weapon.getLowerCaseName()));
                     weapon.setLegendaryEffect(null);
                 }
-                Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvents.PLAYER_TURN, Singletons.player, 0));
+                Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.TURN_FINISHED, Singletons.player, 0));
                 GameLogic.skipTurn();
             }
         }

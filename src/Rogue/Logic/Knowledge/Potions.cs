@@ -284,7 +284,7 @@ namespace Rogue.Logic.Knowledge
                             // Apply the poison.
                             mainHandPoisonable.addPoison(poisonEffect, poisonPotency);
                             {
-                                creature.processCreatureEvent(new CreatureEvent(CreatureEventType.WeaponPoisoned, creature));
+                                creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0L));
 
                                 // Print a message.
                                 if(creature == Singletons.player)
@@ -379,32 +379,32 @@ namespace Rogue.Logic.Knowledge
                 // teaches SWIFTNESS, Literacy teaches INSIGHT and Wolf Form teaches STRENGTH.
                 // handleTalentEffect turns these into effects.
                 case AWARENESS:     handleTalentEffect(creature, potion, SWIFTNESS, target); break;
-                case BLINDNESS:     handlePoisonEffect(creature, potion, Effects.BLINDNESS, target); break;
+                case BLINDNESS:     handlePoisonEffect(creature, potion, Effects.BLINDING_POISON, target); break;
                 case BURNING:       handleBurning(creature, potion, target); break;
-                case CHARMING:      handlePoisonEffect(creature, potion, Effects.CHARMING, target); break;
-                case CONFUSION:     handlePoisonEffect(creature, potion, Effects.CONFUSION, target); break;
-                case DEAFNESS:      handlePoisonEffect(creature, potion, Effects.DEAFNESS, target); break;
-                case DEATH:         handlePoisonEffect(creature, potion, Effects.DEATH, target); break;
-                case DRAINING:      handlePoisonEffect(creature, potion, Effects.DRAINING, target); break;
+                case CHARMING:      handlePoisonEffect(creature, potion, Effects.CHARMING_POISON, target); break;
+                case CONFUSION:     handlePoisonEffect(creature, potion, Effects.CONFUSING_POISON, target); break;
+                case DEAFNESS:      handlePoisonEffect(creature, potion, Effects.DEAFENING_POISON, target); break;
+                case DEATH:         handlePoisonEffect(creature, potion, Effects.DEADLY_POISON, target); break;
+                case DRAINING:      handlePoisonEffect(creature, potion, Effects.DRAINING_POISON, target); break;
                 case ENERGY:        handleEnergy(creature, potion, target); break;
                 case HEALING:       handleHealing(creature, potion, target); break;
                 case HOLY_WATER:    handleHolyWater(creature, potion, target); break;
                 case INSIGHT:       handleInsight(creature, potion, target); break;
-                case LEECHING:      handlePoisonEffect(creature, potion, Effects.LEECHING, target); break;
+                case LEECHING:      handlePoisonEffect(creature, potion, Effects.LEECHING_POISON, target); break;
                 case LITERACY:      handleTalentEffect(creature, potion, INSIGHT, target); break;
-                case PARALYSIS:     handlePoisonEffect(creature, potion, Effects.PARALYSIS, target); break;
+                case PARALYSIS:     handlePoisonEffect(creature, potion, Effects.PARALYTIC_POISON, target); break;
                 case SICKNESS:      handleSickness(creature, potion, target); break;
-                case SILENCING:     handlePoisonEffect(creature, potion, Effects.SILENCING, target); break;
-                case SLEEPING:      handlePoisonEffect(creature, potion, Effects.SLEEPING, target); break;
-                case SLOWNESS:      handlePoisonEffect(creature, potion, Effects.SLOWNESS, target); break;
+                case SILENCING:     handlePoisonEffect(creature, potion, Effects.SILENCING_POISON, target); break;
+                case SLEEPING:      handlePoisonEffect(creature, potion, Effects.SLEEPING_POISON, target); break;
+                case SLOWNESS:      handlePoisonEffect(creature, potion, Effects.SLOWING_POISON, target); break;
                 case SWIFTNESS:     handleSwiftness(creature, potion, target); break;
                 case TROLL_BLOOD:   handleTrollBlood(creature, potion, target); break;
                 case WILLPOWER:     handleTalentEffect(creature, potion, WILLPOWER, target); break;
                 case WOLF_FORM:     handleTalentEffect(creature, potion, STRENGTH, target); break;
-                case STRENGTH:      handleAbilityEffect(creature, potion, Effects.STRENGTH_BONUS, Effects.STRENGTH_TAX, target); break;
-                case AGILITY:       handleAbilityEffect(creature, potion, Effects.AGILITY_BONUS, Effects.AGILITY_TAX, target); break;
-                case STAMINA:       handleAbilityEffect(creature, potion, Effects.STAMINA_BONUS, Effects.STAMINA_TAX, target); break;
-                case CHARISMA:      handleAbilityEffect(creature, potion, Effects.CHARISMA_BONUS, Effects.CHARISMA_TAX, target); break;
+                case STRENGTH:      handleAbilityEffect(creature, potion, Effects.STRENGTH_BONUS, Effects.STRENGTH_DAMAGE, target); break;
+                case AGILITY:       handleAbilityEffect(creature, potion, Effects.AGILITY_BONUS, Effects.AGILITY_DAMAGE, target); break;
+                case STAMINA:       handleAbilityEffect(creature, potion, Effects.STAMINA_BONUS, Effects.STAMINA_DAMAGE, target); break;
+                case CHARISMA:      handleAbilityEffect(creature, potion, Effects.CHARISMA_BONUS, Effects.CHARISMA_DAMAGE, target); break;
                 case CLOTTING:      handleClotting(creature, potion, target); break;
                 case FLOATING:      handleFloating(creature, potion, target); break;
             }
@@ -482,7 +482,7 @@ namespace Rogue.Logic.Knowledge
                         Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "You feel that you have forgotten something."), false);
                         // The event is only sent for the player, which matches where the message
                         // is printed.
-                        Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEventType.TalentUnregistered, target));
+                        Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.TALENT_FORGOTTEN, target, 0L));
                     }
                 }
                 else
@@ -493,10 +493,10 @@ namespace Rogue.Logic.Knowledge
                 int talentEffect = -1;
                 switch(talent)
                 {
-                    case INSIGHT:       talentEffect = Effects.SAGACITY; break;
-                    case SWIFTNESS:     talentEffect = Effects.SPEED; break;
-                    case WILLPOWER:     talentEffect = Effects.FOCUS; break;
-                    case STRENGTH:      talentEffect = Effects.STRENGTH; break;
+                    case INSIGHT:       talentEffect = Effects.LITERATE; break;
+                    case SWIFTNESS:     talentEffect = Effects.INFORMED; break;
+                    case WILLPOWER:     talentEffect = Effects.FEARLESS; break;
+                    case STRENGTH:      talentEffect = Effects.BESTIAL; break;
                 }
 
                 // A talent that is already known, or a talent value with no mapping, gives no
@@ -507,7 +507,7 @@ namespace Rogue.Logic.Knowledge
                     if(target.getEffects().addStatusEffect(talentEffect, multiplier * 1000, potion.getPotency(), creature.getID(), false))
                     {
                         if(target == Singletons.player)
-                            Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEventType.TalentRegistered, Singletons.player));
+                            Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.TALENT_LEARNED, Singletons.player, 0L));
                     }
                     else
                         Localization.printRefreshedByPotion(target, potion, Effects.getLowerCaseName(talentEffect));
@@ -550,11 +550,11 @@ namespace Rogue.Logic.Knowledge
                 }
                 else
                 {
-                    String effectName = Effects.getLowerCaseName(Effects.DEATH);
+                    String effectName = Effects.getLowerCaseName(Effects.DEADLY_POISON);
 
                     int multiplier = (potion.getPotency() > 0) ? potion.getPotency() : 1;
                     // Cursed antidote poisons the target with DEATH for potency times 20 turns.
-                    if(target.getEffects().addPoisonEffect(Effects.DEATH, multiplier * 20, potion.getPotency(), creature.getID(), false))
+                    if(target.getEffects().addPoisonEffect(Effects.DEADLY_POISON, multiplier * 20, potion.getPotency(), creature.getID(), false))
                         Localization.printAffectedByPotion(target, potion, effectName);
                     else
                         Localization.printRefreshedByPotion(target, potion, effectName);
@@ -611,7 +611,7 @@ namespace Rogue.Logic.Knowledge
             // Only fire immunity prevents it. It lasts 1D6 plus potency turns.
             if(!target.isImmuneToFire())
             {
-                target.getEffects().addStatusEffect(Effects.BURNING, Dice.roll("D6") + potion.getPotency(), potion.getPotency(), creature.getID(), false);
+                target.getEffects().addStatusEffect(Effects.ON_FIRE, Dice.roll("D6") + potion.getPotency(), potion.getPotency(), creature.getID(), false);
                 SoundDefines.playSound(Sound.OnFire, target, null);
             }
         }
@@ -631,10 +631,10 @@ namespace Rogue.Logic.Knowledge
                     // Only a newly added effect is reported; a refresh prints nothing.
                     target.adjustEnergy(-target.getEnergy());
 
-                    String effectName = Effects.getLowerCaseName(Effects.DRAINING);
+                    String effectName = Effects.getLowerCaseName(Effects.DRAINING_POISON);
 
                     int multiplier = (potion.getPotency() > 0) ? potion.getPotency() : 1;
-                    if(target.getEffects().addPoisonEffect(Effects.DRAINING, multiplier * 20, potion.getPotency(), creature.getID(), false))
+                    if(target.getEffects().addPoisonEffect(Effects.DRAINING_POISON, multiplier * 20, potion.getPotency(), creature.getID(), false))
                         Localization.printAffectedByPotion(target, potion, effectName);
                 }
             }
@@ -719,10 +719,10 @@ namespace Rogue.Logic.Knowledge
                 }
                 else
                 {
-                    String effectName = Effects.getLowerCaseName(Effects.BLINDNESS);
+                    String effectName = Effects.getLowerCaseName(Effects.BLINDING_POISON);
 
                     int multiplier = (potion.getPotency() > 0) ? potion.getPotency() : 1;
-                    if(target.getEffects().addPoisonEffect(Effects.BLINDNESS, multiplier * 20, potion.getPotency(), creature.getID(), false))
+                    if(target.getEffects().addPoisonEffect(Effects.BLINDING_POISON, multiplier * 20, potion.getPotency(), creature.getID(), false))
                         Localization.printAffectedByPotion(target, potion, effectName);
                 }
             }
@@ -749,10 +749,10 @@ namespace Rogue.Logic.Knowledge
             {
                 // This list is indexed by the disease bit from getRandomZeroBit, so its order must
                 // match the bit order in Diseases.
-                int[] effectTypes = { Effects.PLAGUED, Effects.PUSTULED, Effects.BRITTLE, Effects.JAUNDICED, Effects.GAUNT, Effects.FEVERED, Effects.NAUSEATED, Effects.AILING, Effects.ACHING };
-                String effectName = Effects.getLowerCaseName(Effects.GAUNT);
+                int[] effectTypes = { Effects.BONE_PLAGUE, Effects.ITCHING_GROIN, Effects.SWOLLEN_JOINT, Effects.BLOODY_FLUX, Effects.ROTTING_FLESH, Effects.DUNGEON_FEVER, Effects.PUTRID_BREATH, Effects.BURNING_LUNG, Effects.ACHING_MUSCLE };
+                String effectName = Effects.getLowerCaseName(Effects.ROTTING_FLESH);
                 // Disease potency is half the potion potency, rounded down.
-                if(target.getEffects().addDiseaseEffect(Effects.GAUNT, getDefaultDuration(potion), potion.getPotency() / 2, creature.getID(), false))
+                if(target.getEffects().addDiseaseEffect(Effects.ROTTING_FLESH, getDefaultDuration(potion), potion.getPotency() / 2, creature.getID(), false))
                     Localization.printAffectedByPotion(target, potion, effectName);
                 else
                     Localization.printRefreshedByPotion(target, potion, effectName);
@@ -792,10 +792,10 @@ namespace Rogue.Logic.Knowledge
                 }
                 else
                 {
-                    String effectName = Effects.getLowerCaseName(Effects.SLOWNESS);
+                    String effectName = Effects.getLowerCaseName(Effects.SLOWING_POISON);
 
                     int multiplier = (potion.getPotency() > 0) ? potion.getPotency() : 1;
-                    if(target.getEffects().addPoisonEffect(Effects.SLOWNESS, multiplier * 20, potion.getPotency(), creature.getID(), false))
+                    if(target.getEffects().addPoisonEffect(Effects.SLOWING_POISON, multiplier * 20, potion.getPotency(), creature.getID(), false))
                         Localization.printAffectedByPotion(target, potion, effectName);
                     else
                         Localization.printRefreshedByPotion(target, potion, effectName);
@@ -803,7 +803,7 @@ namespace Rogue.Logic.Knowledge
             }
             else
             {
-                if(!target.getEffects().addStatusEffect(Effects.QUICKENED, getDefaultDuration(potion), potion.getPotency(), creature.getID(), false))
+                if(!target.getEffects().addStatusEffect(Effects.HASTENED, getDefaultDuration(potion), potion.getPotency(), creature.getID(), false))
                 {
                     Localization.printRefreshedByPotion(target, potion, Localization.getString(StrCat.PotionLogs, "hastened effect"));
                 }
@@ -821,10 +821,10 @@ namespace Rogue.Logic.Knowledge
                 }
                 else
                 {
-                    String effectName = Effects.getLowerCaseName(Effects.DEATH);
+                    String effectName = Effects.getLowerCaseName(Effects.DEADLY_POISON);
 
                     int multiplier = (potion.getPotency() > 0) ? potion.getPotency() : 1;
-                    if(target.getEffects().addPoisonEffect(Effects.DEATH, multiplier * 20, potion.getPotency(), creature.getID(), false))
+                    if(target.getEffects().addPoisonEffect(Effects.DEADLY_POISON, multiplier * 20, potion.getPotency(), creature.getID(), false))
                         Localization.printAffectedByPotion(target, potion, effectName);
                     else
                         Localization.printRefreshedByPotion(target, potion, effectName);
@@ -832,7 +832,7 @@ namespace Rogue.Logic.Knowledge
             }
             else
             {
-                if(!target.getEffects().addStatusEffect(Effects.REGENERATING, getDefaultDuration(potion), potion.getPotency(), creature.getID(), false))
+                if(!target.getEffects().addStatusEffect(Effects.VITALISED, getDefaultDuration(potion), potion.getPotency(), creature.getID(), false))
                 {
                     Localization.printRefreshedByPotion(target, potion, Localization.getString(StrCat.PotionLogs, "regeneration effect"));
                 }
@@ -851,7 +851,7 @@ namespace Rogue.Logic.Knowledge
                 else
                 {
                     int multiplier = (potion.getPotency() > 0) ? potion.getPotency() : 1;
-                    if(!target.getEffects().addStatusEffect(Effects.BLEEDING, multiplier * 10, potion.getPotency(), creature.getID(), false))
+                    if(!target.getEffects().addStatusEffect(Effects.WOUNDED, multiplier * 10, potion.getPotency(), creature.getID(), false))
                         Localization.printRefreshedByPotion(target, potion, Localization.getString(StrCat.PotionLogs, "bleed effect"));
                 }
             }
@@ -865,7 +865,7 @@ namespace Rogue.Logic.Knowledge
                 Creatures.Effects effects = target.getEffects();
                 int curesMade = 0;
 
-                Creatures.Effect bleedEffect = effects.findEffect(Effects.BLEEDING);
+                Creatures.Effect bleedEffect = effects.findEffect(Effects.WOUNDED);
                 if(bleedEffect != null)
                 {
                     Singletons.combatLog.println(Creatures.Effects.getRemoveString(target, bleedEffect.getType()), false);
@@ -876,8 +876,8 @@ namespace Rogue.Logic.Knowledge
                 // The blood clotting serum drains the drinker unless it is blessed
                 if(!target.isImmuneToPoison() && !potion.isBlessed())
                 {
-                    String effectName = Effects.getLowerCaseName(Effects.DRAINING);
-                    if(target.getEffects().addPoisonEffect(Effects.DRAINING, getInverseDuration(potion), inversePotency, creature.getID(), false))
+                    String effectName = Effects.getLowerCaseName(Effects.DRAINING_POISON);
+                    if(target.getEffects().addPoisonEffect(Effects.DRAINING_POISON, getInverseDuration(potion), inversePotency, creature.getID(), false))
                         Localization.printAffectedByPotion(target, potion, effectName);
                     else
                         Localization.printRefreshedByPotion(target, potion, effectName);
@@ -900,12 +900,12 @@ namespace Rogue.Logic.Knowledge
                 {
                     // Cursed floating applies LEAKING for a fixed 12 turns at strength 5, whatever
                     // the potency. Stun immunity is what blocks it.
-                    target.getEffects().addStatusEffect(Effects.LEAKING, 12, 5, creature.getID(), false);
+                    target.getEffects().addStatusEffect(Effects.STUNNED, 12, 5, creature.getID(), false);
                 }
             }
             else
             {
-                if(!target.getEffects().addStatusEffect(Effects.FLOATING, getDefaultDuration(potion), potion.getPotency(), creature.getID(), false))
+                if(!target.getEffects().addStatusEffect(Effects.LEVITATED, getDefaultDuration(potion), potion.getPotency(), creature.getID(), false))
                 {
                     Localization.printRefreshedByPotion(target, potion, Localization.getString(StrCat.PotionLogs, "levitation effect"));
                 }

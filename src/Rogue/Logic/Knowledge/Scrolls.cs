@@ -430,7 +430,7 @@ namespace Rogue.Logic.Knowledge
                 if (Singletons.player.getKnownTalents().toggleRandomBit() > 0)
                 {
                     Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "You feel that you have forgotten something."));
-                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.Type.LostTalent, Singletons.player, 0L));
+                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.TALENT_FORGOTTEN, Singletons.player, 0L));
                 }
                 else
                     Localization.printScrollHasNoEffect(src, scroll);
@@ -441,7 +441,7 @@ namespace Rogue.Logic.Knowledge
                 if (Singletons.player.getKnownSpells().toggleRandomBit() > 0)
                 {
                     Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "You feel that you have forgotten something."));
-                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.Type.Forgetful, Singletons.player, 0L));
+                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.SPELL_FORGOTTEN, Singletons.player, 0L));
                 }
                 else
                     Localization.printScrollHasNoEffect(src, scroll);
@@ -528,7 +528,7 @@ namespace Rogue.Logic.Knowledge
                                 if (resurrectedCreature.getName().CompareTo("Ryan the Trickster") == 0)
                                 {
                                     // remove golden shield (unobtainable)
-                                    resurrectedCreature.setEquippedItem(Equipment.OFFHAND, null);
+                                    resurrectedCreature.setEquippedItem(Equipment.PRI_OH, null);
                                 }
                             }
                             else
@@ -778,13 +778,13 @@ namespace Rogue.Logic.Knowledge
             // CURSED: confusion
             if (scroll.isCursed() && !src.isImmuneToConfusion())
             {
-                src.getEffects().addStatusEffect(Effect.Type.Confusion, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
+                src.getEffects().addStatusEffect(Effects.CONFUSED, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
                 hasKnowledge = true;
             }
             // blindness
             if (!src.isImmuneToBlind())
             {
-                src.getEffects().addStatusEffect(Effect.Type.Blindness, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
+                src.getEffects().addStatusEffect(Effects.BLINDED, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
                 hasKnowledge = true;
             }
             
@@ -807,7 +807,7 @@ namespace Rogue.Logic.Knowledge
                     int mastery = scroll.getMastery();
                     if (mastery == 0)
                         mastery = 1; // else time is zero
-                    src.getEffects().addStatusEffect(Effect.Type.Polymorph, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
+                    src.getEffects().addStatusEffect(Effects.POLYMORPHED, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
                     
                     for (int i = 0; i < 12; i++)
                     {
@@ -871,7 +871,7 @@ namespace Rogue.Logic.Knowledge
                             {
                                 creature.setHidden(false);
                                 Effects effects = creature.getEffects();
-                                Effect effect = effects.findEffect(Effect.Type.Invisibility);
+                                Effect effect = effects.findEffect(Effects.INVISIBLE);
                                 if (effect != null)
                                     effects.removeEffect(effect);
                                 ParticleEffects.showScrollEffect(DETECTION, creature.getX(), creature.getY());
@@ -1104,11 +1104,11 @@ namespace Rogue.Logic.Knowledge
                     // the caster, depending on which immunities the caster has.
                     if (!src.isImmuneToBlind())
                     {
-                        src.getEffects().addStatusEffect(Effect.Type.Blindness, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
+                        src.getEffects().addStatusEffect(Effects.BLINDED, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
                     }
                     else if (!src.isImmuneToPolymorph())
                     {
-                        src.getEffects().addStatusEffect(Effect.Type.Polymorph, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
+                        src.getEffects().addStatusEffect(Effects.POLYMORPHED, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
                     }
                     else
                     {
@@ -1130,12 +1130,12 @@ namespace Rogue.Logic.Knowledge
 
                     // BLESSED: blur as well
                     if (scroll.isBlessed())
-                        creature.getEffects().addMagicEffect(Effect.Type.Blur, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
+                        creature.getEffects().addMagicEffect(Effects.MIRROR_IMAGE, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
 
                     string name = creature.getTheName(true);
                     // A message is printed only when the effect was actually added and the player
                     // can see the target. When the target is the player, nothing is logged.
-                    if (creature.getEffects().addStatusEffect(Effect.Type.Invisibility, Dice.roll(mastery + "D6") * 10, mastery, src.getID()))
+                    if (creature.getEffects().addStatusEffect(Effects.INVISIBLE, Dice.roll(mastery + "D6") * 10, mastery, src.getID()))
                     {
                         if (creature != Singletons.player && Singletons.area.canBeSeen(Singletons.player.getX(), Singletons.player.getY(), creature.getX(), creature.getY()))
                         {
@@ -1209,7 +1209,7 @@ namespace Rogue.Logic.Knowledge
                 if (Singletons.player.getKnownTalents().toggleRandomBit() > 0)
                 {
                     Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "You feel that you have forgotten something."));
-                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.Type.LostTalent, Singletons.player, 0L));
+                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.TALENT_FORGOTTEN, Singletons.player, 0L));
                 }
                 else
                     Localization.printScrollHasNoEffect(src, scroll);
@@ -1328,7 +1328,7 @@ namespace Rogue.Logic.Knowledge
                         }
                     }
                     
-                    if (creature.getEffects().addStatusEffect(Effect.Type.Levitation, Dice.roll(mastery + "D6") * 10, mastery, src.getID()))
+                    if (creature.getEffects().addStatusEffect(Effects.LEVITATED, Dice.roll(mastery + "D6") * 10, mastery, src.getID()))
                     {
                         if (creature != Singletons.player && Singletons.area.canBeSeen(Singletons.player.getX(), Singletons.player.getY(), creature.getX(), creature.getY()))
                         {
@@ -1379,7 +1379,7 @@ namespace Rogue.Logic.Knowledge
 
                 // This duration is a flat 5D6 (5 to 30) and is not multiplied by 10. It is also
                 // not scaled by the mastery clamp used in the other branch.
-                src.getEffects().addStatusEffect(Effect.Type.Confusion, Dice.roll("5D6"), scroll.getMastery(), src.getID());
+                src.getEffects().addStatusEffect(Effects.CONFUSED, Dice.roll("5D6"), scroll.getMastery(), src.getID());
             }
             else
             {
@@ -1395,7 +1395,7 @@ namespace Rogue.Logic.Knowledge
                         if (creature != null && !creature.isDead())
                         {
                             // For example, mastery 2 with a D6 roll of 4 gives (4 + 2) × 10 = 60.
-                            creature.getEffects().addMagicEffect(Effect.Type.Illuminated, (Dice.roll("D6") + mastery) * 10, mastery, src.getID());
+                            creature.getEffects().addMagicEffect(Effects.ILLUMINATION, (Dice.roll("D6") + mastery) * 10, mastery, src.getID());
                             ParticleEffects.showScrollEffect(LIGHT, creature.getX(), creature.getY());
                         }
                     }
@@ -1460,11 +1460,11 @@ namespace Rogue.Logic.Knowledge
                 {
                     if (!src.isImmuneToPolymorph())
                     {
-                        src.getEffects().addStatusEffect(Effect.Type.Polymorph, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
+                        src.getEffects().addStatusEffect(Effects.POLYMORPHED, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
                     }
                     else if (!src.isImmuneToBlind())
                     {
-                        src.getEffects().addStatusEffect(Effect.Type.Blindness, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
+                        src.getEffects().addStatusEffect(Effects.BLINDED, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
                     }
                     else
                     {
@@ -1475,13 +1475,13 @@ namespace Rogue.Logic.Knowledge
                 // BLESSED: illuminate the target as well
                 else if (scroll.isBlessed())
                 {
-                    creature.getEffects().addMagicEffect(Effect.Type.Illuminated, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
+                    creature.getEffects().addMagicEffect(Effects.ILLUMINATION, Dice.roll(mastery + "D6") * 10, mastery, src.getID());
                 }
 
                 // The immunity check comes first, so no polymorph roll is made for an immune
                 // target.
                 if (creature.isImmuneToPolymorph() == false && 
-                    creature.getEffects().addStatusEffect(Effect.Type.Polymorph, Dice.roll(mastery + "D6") * 10, mastery, src.getID()))
+                    creature.getEffects().addStatusEffect(Effects.POLYMORPHED, Dice.roll(mastery + "D6") * 10, mastery, src.getID()))
                 {
                     if (creature != Singletons.player && Singletons.area.canBeSeen(Singletons.player.getX(), Singletons.player.getY(), creature.getX(), creature.getY()))
                     {
@@ -1726,9 +1726,9 @@ namespace Rogue.Logic.Knowledge
                     // The poison time is mastery, with a minimum of 1, and three poisons each last
                     // time × 60. For example, mastery 2 gives 120 for each poison.
                     int time = (scroll.getMastery() > 0) ? scroll.getMastery() : 1;
-                    src.getEffects().addPoisonEffect(Effect.Type.Curare, time * 60, time, src.getID());
-                    src.getEffects().addPoisonEffect(Effect.Type.PoisonAmanita, time * 60, time, src.getID());
-                    src.getEffects().addPoisonEffect(Effect.Type.PoisonIvyOil, time * 60, time, src.getID());
+                    src.getEffects().addPoisonEffect(Effects.PARALYTIC_POISON, time * 60, time, src.getID());
+                    src.getEffects().addPoisonEffect(Effects.DEADLY_POISON, time * 60, time, src.getID());
+                    src.getEffects().addPoisonEffect(Effects.BLINDING_POISON, time * 60, time, src.getID());
                 }
                 else
                 {
@@ -1907,7 +1907,7 @@ namespace Rogue.Logic.Knowledge
                         if (creature != null)
                         {
                             creature.setSummoned(true);
-                            creature.getEffects().addStatusEffect(Effect.Type.PhaseEffect, 1, 0, null, false);
+                            creature.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null, false);
                             Singletons.area.addCreature(creature, location.x, location.y);
                             ParticleEffects.showScrollEffect(DISORDER, location.x, location.y);
                         }
@@ -1937,7 +1937,7 @@ namespace Rogue.Logic.Knowledge
                         if (creature2 != null)
                         {
                             creature2.setSummoned(true);
-                            creature2.getEffects().addStatusEffect(Effect.Type.PhaseEffect, 1, 0, null, false);
+                            creature2.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null, false);
                             if (scroll.isBlessed() && src == Singletons.player)
                             {
                                 creature2.setHostile(false);
@@ -1977,7 +1977,7 @@ namespace Rogue.Logic.Knowledge
                 if (!src.isImmuneToConfusion())
                 {
                     // The duration is a flat 5D6 and is not multiplied by 10.
-                    src.getEffects().addStatusEffect(Effect.Type.Confusion, Dice.roll("5D6"), scroll.getMastery(), src.getID());
+                    src.getEffects().addStatusEffect(Effects.CONFUSED, Dice.roll("5D6"), scroll.getMastery(), src.getID());
                 }
                 else
                 {
@@ -2000,7 +2000,7 @@ namespace Rogue.Logic.Knowledge
                         // lasts D6 + 5 (6 to 11).
                         if (src.isEnemy(creature) && creature.isImmuneToBlind() == false)
                         {
-                            creature.getEffects().addStatusEffect(Effect.Type.Blindness, Dice.roll("D6") + 5, scroll.getMastery(), src.getID());
+                            creature.getEffects().addStatusEffect(Effects.BLINDED, Dice.roll("D6") + 5, scroll.getMastery(), src.getID());
                             src.removeEnemy(creature);
                         }
                     }
@@ -2070,7 +2070,7 @@ namespace Rogue.Logic.Knowledge
                         if (creature != null)
                         {
                             creature.setSummoned(true);
-                            creature.getEffects().addStatusEffect(Effect.Type.PhaseEffect, 1, 0, null, false);
+                            creature.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null, false);
                             Singletons.area.addCreature(creature, location.x, location.y);
                             ParticleEffects.showScrollEffect(ENTANGLING, location.x, location.y);
                         }
@@ -2092,7 +2092,7 @@ namespace Rogue.Logic.Knowledge
                     // The duration is mastery × 10, with mastery at least 1 (10 for mastery 0).
                     // The raw mastery is passed as the strength.
                     int time = (scroll.getMastery() > 0) ? scroll.getMastery() : 1;
-                    src.getEffects().addStatusEffect(Effect.Type.Hemophilia, time * 10, scroll.getMastery(), src.getID());
+                    src.getEffects().addStatusEffect(Effects.WOUNDED, time * 10, scroll.getMastery(), src.getID());
                 }
                 else
                 {
@@ -2105,7 +2105,7 @@ namespace Rogue.Logic.Knowledge
             if (creature != null)
             {
                 // Hemophilia is removed first, before healing, for any scroll that is not cursed.
-                Effect? effect = creature.getEffects().findEffect(Effect.Type.Hemophilia);
+                Effect? effect = creature.getEffects().findEffect(Effects.WOUNDED);
                 if (effect != null)
                 {
                     if (src == Singletons.player)
@@ -2152,7 +2152,7 @@ namespace Rogue.Logic.Knowledge
                         {
                             creature.setSummoned(true);
                             creature.setAllItemsStatic();
-                            creature.getEffects().addStatusEffect(Effect.Type.PhaseEffect, 1, 0, null, false);
+                            creature.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null, false);
                             Singletons.area.addCreature(creature, location.x, location.y);
                             ParticleEffects.showScrollEffect(FORESTATION, location.x, location.y);
                         }
@@ -2186,7 +2186,7 @@ namespace Rogue.Logic.Knowledge
 			    {
 				    Creature? creature = new Monster("Treeman");
 				    Singletons.area.addCreature(creature, x, y);
-					creature.getEffects().addStatusEffect(Effect.Type.PhaseEffect, 1, 0, null, false);
+					creature.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null, false);
 					if (printLog)
 						SoundDefines.playSound(Sound.SpawnTreeman, null, null);
 				}
@@ -2340,7 +2340,7 @@ namespace Rogue.Logic.Knowledge
                 src.getKnownTalents().setValue(0);
                 if (src == Singletons.player)
                 {
-                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.Type.LostTalent, Singletons.player, 0L));
+                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.TALENT_FORGOTTEN, Singletons.player, 0L));
                     Singletons.combatLog.println("$6" + Localization.getString(StrCat.ItemLogs, "You feel that you have forgotten something."));
                 }
             }

@@ -555,12 +555,12 @@ namespace Rogue.Logic.Knowledge
                         {
                             // The duration is (2D6 + mastery) × 10 turns, about 70–120 at mastery
                             // 0. It uses integer mastery as strength and src as the source.
-                            creature.getEffects().addCurseEffect(CurseEffect.Decay, (Dice.roll("2D6") + wand.getMastery()) * 10, wand.getMastery(), src.getID(), false);
+                            creature.getEffects().addCurseEffect(Effects.CURSE_OF_AGONY, (Dice.roll("2D6") + wand.getMastery()) * 10, wand.getMastery(), src.getID(), false);
 
                             if (wand.isBlessed())
                             {
-                                creature.getEffects().addCurseEffect(CurseEffect.Vegetate, (Dice.roll("2D6") + wand.getMastery()) * 10, wand.getMastery(), src.getID(), false);
-                                creature.getEffects().addCurseEffect(CurseEffect.Mummify, (Dice.roll("2D6") + wand.getMastery()) * 10, wand.getMastery(), src.getID(), false);
+                                creature.getEffects().addCurseEffect(Effects.CURSE_OF_SLOTH, (Dice.roll("2D6") + wand.getMastery()) * 10, wand.getMastery(), src.getID(), false);
+                                creature.getEffects().addCurseEffect(Effects.CURSE_OF_THIRST, (Dice.roll("2D6") + wand.getMastery()) * 10, wand.getMastery(), src.getID(), false);
                             }
                         }
 
@@ -610,27 +610,27 @@ namespace Rogue.Logic.Knowledge
                                     {
                                         case 1:
                                             if (!creature.isImmuneToBlind())
-                                                creature.getEffects().addStatusEffect(StatusEffect.Blind, Dice.roll("2D6"), wand.getMastery(), src.getID(), false);
+                                                creature.getEffects().addStatusEffect(Effects.BLINDED, Dice.roll("2D6"), wand.getMastery(), src.getID(), false);
                                             break;
                                         case 2:
                                             if (!creature.isImmuneToConfusion())
-                                                creature.getEffects().addStatusEffect(StatusEffect.Confusion, Dice.roll("2D6") + wand.getMastery(), wand.getMastery(), src.getID(), false);
+                                                creature.getEffects().addStatusEffect(Effects.CONFUSED, Dice.roll("2D6") + wand.getMastery(), wand.getMastery(), src.getID(), false);
                                             break;
                                         case 3:
                                             if (!creature.isImmuneToDeafen())
-                                                creature.getEffects().addStatusEffect(StatusEffect.Deafness, Dice.roll("2D6") + wand.getMastery(), wand.getMastery(), src.getID(), false);
+                                                creature.getEffects().addStatusEffect(Effects.DEAFENED, Dice.roll("2D6") + wand.getMastery(), wand.getMastery(), src.getID(), false);
                                             break;
                                         case 4:
                                             if (!creature.isImmuneToParalysis())
-                                                creature.getEffects().addStatusEffect(StatusEffect.Paralysis, Dice.roll("2D6") + wand.getMastery(), wand.getMastery(), src.getID(), false);
+                                                creature.getEffects().addStatusEffect(Effects.PARALYSED, Dice.roll("2D6") + wand.getMastery(), wand.getMastery(), src.getID(), false);
                                             break;
                                         case 5:
                                             if (!creature.isImmuneToSilence())
-                                                creature.getEffects().addStatusEffect(StatusEffect.Silence, Dice.roll("2D6") + wand.getMastery(), wand.getMastery(), src.getID(), false);
+                                                creature.getEffects().addStatusEffect(Effects.SILENCED, Dice.roll("2D6") + wand.getMastery(), wand.getMastery(), src.getID(), false);
                                             break;
                                         case 6:
                                             if (!creature.isImmuneToSleep())
-                                                creature.getEffects().addStatusEffect(StatusEffect.Sleep, Dice.roll("2D6") + wand.getMastery(), wand.getMastery(), src.getID(), false);
+                                                creature.getEffects().addStatusEffect(Effects.ASLEEP, Dice.roll("2D6") + wand.getMastery(), wand.getMastery(), src.getID(), false);
                                             break;
                                     }
                                 }
@@ -1416,7 +1416,7 @@ namespace Rogue.Logic.Knowledge
                 {
                     Actions.handleTileEntry(creatures[i], locs[i].x, locs[i].y);
 
-                    creatures[i].getEffects().addStatusEffect(StatusEffect.Confusion, Dice.roll("D3") + wand.getMastery(), wand.getMastery());
+                    creatures[i].getEffects().addStatusEffect(Effects.CONFUSED, Dice.roll("D3") + wand.getMastery(), wand.getMastery(), src.getID());
 
                     ParticleEffects.showWandEffect(BAFFLING, locs[i].x, locs[i].y, 0);
                 }
@@ -1451,7 +1451,7 @@ namespace Rogue.Logic.Knowledge
 
                         // Mastery 0 still bleeds for 30 turns; each mastery level adds 30.
                         int turns = wand.getMastery() > 0 ? wand.getMastery() : 1;
-                        dst.getEffects().addStatusEffect(StatusEffect.Bleed, turns * 30, wand.getMastery(), src.getID(), false);
+                        dst.getEffects().addStatusEffect(Effects.WOUNDED, turns * 30, wand.getMastery(), src.getID(), false);
                     }
                     else
                         Localization.printWandHasNoEffect(src, wand, dst);
@@ -1519,7 +1519,7 @@ namespace Rogue.Logic.Knowledge
                         if (creature != null)
                         {
                             creature.setSummoned(true);
-                            creature.getEffects().addStatusEffect(StatusEffect.Hold, 1);
+                            creature.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null);
 
                             Singletons.area.addCreature(creature, loc.x, loc.y);
 
@@ -1542,11 +1542,11 @@ namespace Rogue.Logic.Knowledge
                     // The order matters: a friend gets 6000 turns, a blessed wand on a foe gets
                     // 60, and yourself gets 12 only if you are not your own friend.
                     if (wand.isBlessed() && !src.isFriend(dst))
-                        dst.getEffects().addStatusEffect(StatusEffect.Hold, 60, wand.getMastery(), src.getID(), false);
+                        dst.getEffects().addStatusEffect(Effects.STUNNED, 60, wand.getMastery(), src.getID(), false);
                     else if (src.isFriend(dst))
-                        dst.getEffects().addStatusEffect(StatusEffect.Hold, 6000, wand.getMastery(), src.getID(), false);
+                        dst.getEffects().addStatusEffect(Effects.STUNNED, 6000, wand.getMastery(), src.getID(), false);
                     else if (src == dst)
-                        dst.getEffects().addStatusEffect(StatusEffect.Hold, 12, wand.getMastery(), src.getID(), false);
+                        dst.getEffects().addStatusEffect(Effects.STUNNED, 12, wand.getMastery(), src.getID(), false);
                     else
                         Localization.printWandHasNoEffect(src, wand, dst);
                 }

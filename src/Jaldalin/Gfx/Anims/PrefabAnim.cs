@@ -18,10 +18,6 @@ namespace Jaldalin.Gfx.Anims {
 			}
 		}
 
-		public GameObject getPrefab() {
-			return prefab;
-		}
-
 		public bool isAvailable() {
 			return prefab == null;
 		}

@@ -51,11 +51,6 @@ namespace Rogue.Gfx.Anims
             setVisible(false);
         }
 
-        public ProjectileType getType()
-        {
-            return type;
-        }
-
         public ActionState shootArrowAt(Creature source, Arrow arrow, int x, int y, int result, long talent)
         {
             this.item = arrow;

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.IO;
 using Jaldalin.Gfx;
 using Jaldalin.Gfx.Anims;
+using Jaldalin.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -74,6 +76,79 @@ namespace Jaldalin.Tests {
       Assert.NotNull(action);
       Assert.Equal("ok", action.getText());
       Assert.Same(button, action.getSource());
+    }
+
+    [Fact]
+    public void EllipticMoveBendsOffTheLineAndEndsOnTarget() {
+      LayerAnim root = Stage.root();
+      LayerAnim box = new LayerAnim("Box", 0, 0, 10, 10);
+      root.addChild(box);
+      Mutator mover = new Mutator(box);
+      // A jump up and to the right turns clockwise: it leaves upward and arrives level.
+      mover.addMutation(new Mutation(100, new Position(0, 0), new Position(40, -20), Mutation.Movement.Elliptic));
+      mover.start();
+      // After 40 ms the straight line would be at (16, -8).
+      Stage.frames(2);
+      Assert.True(box.getX() < 16 && box.getY() < -8, "left of and above the straight line: " + box.getX() + "," + box.getY());
+      Stage.frames(4);
+      Assert.Equal(new Position(40, -20), box.getPosition());
+    }
+
+    [Fact]
+    public void CalibratedStickReachesTheFocusOwnerAsGamepadInput() {
+      string dir = Path.Combine(Path.GetTempPath(), "jaldalin-tests-pad-" + System.Environment.ProcessId) + "/";
+      Directory.CreateDirectory(dir);
+      // The file as the Calibrator writes it: 24 inputs; the left stick's north and south on
+      // Axis2 (north seen at -1), button A on joystick button 0.
+      string xml = "<gamepad type=\"Custom\">";
+      for (int i = 0; i < 24; i++) {
+        string axis = (i == 8 || i == 10) ? " axis=\"Axis2\" inv=\"False\"" : "";
+        int key = i == Gamepad.A ? (int) KeyCode.Joystick1Button0 : 0;
+        xml += "<input" + axis + " key=\"" + key + "\"/>";
+      }
+      File.WriteAllText(dir + "gamepad.xml", xml + "</gamepad>");
+      string basePath = FileManager.BASE_PATH;
+      FileManager.BASE_PATH = dir;
+      try {
+        Gamepad.initialize();
+        Assert.Equal(KeyCode.Joystick1Button0, Gamepad.getKeyCode(Gamepad.A));
+        LayerAnim root = Stage.root();
+        LayerAnim box = new LayerAnim("Box", 0, 0, 10, 10);
+        root.addChild(box);
+        box.setFocusable(true);
+        box.addInputListener(this);
+        Stage.get().requestFocus(box);
+        Stage.get().setGamepadType(GamepadType.Custom);
+        Input.setAxis("Axis2", -1f);
+        Stage.frames(10);
+        InputEvent stick = inputEvents.Find(e => e.getID() == InputEvent.GAMEPAD_INPUT);
+        Assert.NotNull(stick);
+        Assert.Equal(InputEvent.LEFT_STICK, stick.getButton());
+        Assert.Equal(0, stick.getStickForceX());
+        Assert.Equal(-100, stick.getStickForceY());
+      } finally {
+        Stage.get().setGamepadType(GamepadType.Undefined);
+        FileManager.BASE_PATH = basePath;
+        Gamepad.initialize();
+      }
+    }
+
+    [Fact]
+    public void MultiRectAnimSpansAllItsRectsAndKeepsOneImageEach() {
+      LayerAnim root = Stage.root();
+      List<AnimRect> rects = new List<AnimRect>();
+      // Two rows of two 60 px cells, given by their top-left corners with y growing upward.
+      for (int i = 0; i < 4; i++) {
+        rects.Add(new AnimRect((i % 2) * 60, 60 - (i / 2) * 60, 60, 60));
+      }
+      MultiRectAnim icons = new MultiRectAnim("Icons", "jaldalin/images/interface/defaultButton", 0, 0, rects, 1, 4);
+      root.addChild(icons);
+      Assert.Equal(120, icons.getWidth());
+      Assert.Equal(120, icons.getHeight());
+      icons.setImageIndexes(new int[] { 3, 2, 1, 0 }, true);
+      icons.setImageIndex(1, 9, true);
+      Assert.Equal(2, icons.getImageIndex(1));
+      Assert.Equal(0, icons.getImageIndex(3));
     }
   }
 }

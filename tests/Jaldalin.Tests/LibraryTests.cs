@@ -32,6 +32,15 @@ namespace Jaldalin.Tests {
     }
 
     [Fact]
+    public void ProtocolKeepsAPartMessageUntilTheNextRead() {
+      string message = "<msg id=\"chat\" text=\"" + new string('y', 300) + "\"/>";
+      byte[] bytes = Encoding.ASCII.GetBytes(new Protocol().encode(message));
+      Protocol protocol = new Protocol();
+      Assert.Null(protocol.decode(bytes[..200]));
+      Assert.Equal(new List<string> { message }, protocol.decode(bytes[200..]));
+    }
+
+    [Fact]
     public void SecureHashInterleavesTheSaltAndKeepsTheLongerTail() {
       // SHA-1 of "p1a2s3s4word".
       Assert.Equal("67d79316fd51a87383a69af14071cd91a28bdeaf", SecureHash.createHash("password", "1234"));

@@ -38,7 +38,10 @@ namespace Jaldalin.Tests {
 
     /// <summary>A fresh full-screen root for one test.</summary>
     public static LayerAnim root() {
-      get();
+      if (get().getRoot() != null) {
+        get().getRoot().destroy();
+      }
+      Input.reset();
       LayerAnim root = new LayerAnim("Root", 0, 0, AnimObject.screenWidth, AnimObject.screenHeight);
       get().setRoot(root);
       return root;

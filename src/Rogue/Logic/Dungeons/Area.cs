@@ -62,7 +62,6 @@ namespace Rogue.Logic.Dungeons
 				{
 					chasmType = (ChasmType)node.getIntAttribute("chasmtype");
 				}
-				revealed = node.getBooleanAttribute("revealed");
 				if (node.getAttribute("spawnx") != null && node.getAttribute("spawny") != null)
 				{
 					playerSpawn = new Location(node.getIntAttribute("spawnx"), node.getIntAttribute("spawny"));
@@ -111,8 +110,8 @@ namespace Rogue.Logic.Dungeons
 
 		/// <summary>
 		/// creates an XMLTree of this Area: the room element renamed to area, with the chasm
-		/// type, revealed flag and player spawn as attributes and tiles, creatures and items as
-		/// children. The player is saved on its own and is left out.
+		/// type and player spawn as attributes and tiles, creatures and items as children. The
+		/// player is saved on its own and is left out; revealed is a view flag, as in Room.
 		/// </summary>
 		/// <returns>XMLTree containing this Area</returns>
 		public new XMLTree toXMLTree()
@@ -121,7 +120,6 @@ namespace Rogue.Logic.Dungeons
 			XMLNode root = tree.getRoot();
 			root.setName("area");
 			root.addAttribute("chasmtype", "" + (int)chasmType);
-			root.addAttribute("revealed", revealed.ToString());
 			if (playerSpawn != null)
 			{
 				root.addAttribute("spawnx", "" + playerSpawn.x);

@@ -66,7 +66,7 @@ namespace Rogue.Logic.Dungeons {
         /// checksum must hold, or null is returned). The file's root is an area element as
         /// Area.toXMLTree writes it. Unless editable, the Extra placeholders are resolved into
         /// real tiles and creatures, and the player spawn is taken from its marker. Revealed
-        /// makes the whole map known and its hidden rooms shown.
+        /// shows the hidden rooms as floor.
         /// </summary>
         public static Area loadCustomArea(string file, bool editable, bool revealed) {
             XMLTree tree = Singletons.readModableData(file, "dungeons");
@@ -80,14 +80,9 @@ namespace Rogue.Logic.Dungeons {
                 resolveExtras(area);
             }
 
-            if (revealed) {
-                area.revealed = true;
-                for (int y = 0; y < area.getHeight(); y++) {
-                    for (int x = 0; x < area.getWidth(); x++) {
-                        area.setKnown(x, y, true);
-                    }
-                }
-            }
+            // Revealed is a view flag that is not saved, so an editor can show hidden rooms as
+            // floor without writing them back revealed.
+            area.revealed = revealed;
 
             area.rebuild();
             return area;

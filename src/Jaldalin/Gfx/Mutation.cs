@@ -99,10 +99,6 @@ namespace Jaldalin.Gfx {
 				anim.setOpacity(fromOpacity + (toOpacity - fromOpacity) * t);
 			}
 		}
-
-		public override string ToString() {
-			return "Mutation (type=" + type + ", time=" + time + ")";
-		}
 	}
 
 }

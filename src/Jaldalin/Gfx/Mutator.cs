@@ -38,10 +38,6 @@ namespace Jaldalin.Gfx {
 			return "Mutator (anim=" + anim.getName() + ", mutations=" + mutations.Count + ", running=" + running + ")";
 		}
 
-		public AnimObject getAnim() {
-			return anim;
-		}
-
 		public bool isRunning() {
 			return running;
 		}

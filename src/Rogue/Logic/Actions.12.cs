@@ -315,7 +315,7 @@ namespace Rogue.Logic
                                 pink.setFaceCover(false);
                                 pink.setCloakColor(Creatures.CloakColor.Purple);
                                 pink.setHostile(true);
-                                pink.setTalentKnown(TalentType.SummonIllusion, true);
+                                pink.setTalentKnown(Knowledge.Talents.FOCUSED_CAST, true);
                                 Singletons.area.addCreature(pink, target.x, target.y);
                                 Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Wizard yells: Who dares to insult the Sacred Order of the Pink?!?"), false);
                                 ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
@@ -334,7 +334,7 @@ namespace Rogue.Logic
                                             wiz.setFaceCover(false);
                                             wiz.setCloakColor(Creatures.CloakColor.Purple);
                                             wiz.setHostile(true);
-                                            wiz.setTalentKnown(TalentType.SummonIllusion, true);
+                                            wiz.setTalentKnown(Knowledge.Talents.FOCUSED_CAST, true);
                                             Singletons.area.addCreature(wiz, target.x, target.y);
                                             pink.addFriend(wiz);
                                             ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
@@ -353,15 +353,15 @@ namespace Rogue.Logic
                             // knight-move offsets such as (x-2, y-1) and (x+1, y+2). Together they
                             // form a ring about two tiles out. This is visual only; the killing is
                             // done by the loop below.
-                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x, y, true);
-                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x - 2, y - 1, true);
-                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x - 2, y + 1, true);
-                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x - 1, y - 2, true);
-                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x + 1, y - 2, true);
-                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x + 2, y - 1, true);
-                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x + 2, y + 1, true);
-                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x - 1, y + 2, true);
-                            ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x + 1, y + 2, true);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.FLAMING_ORB, x, y, true);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.FLAMING_ORB, x - 2, y - 1, true);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.FLAMING_ORB, x - 2, y + 1, true);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.FLAMING_ORB, x - 1, y - 2, true);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.FLAMING_ORB, x + 1, y - 2, true);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.FLAMING_ORB, x + 2, y - 1, true);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.FLAMING_ORB, x + 2, y + 1, true);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.FLAMING_ORB, x - 1, y + 2, true);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.FLAMING_ORB, x + 1, y + 2, true);
                             // The loop walks the creature list from the end, because dead
                             // creatures are removed during the loop. Iterating forwards would skip
                             // the entry that slides into the removed slot.
@@ -386,7 +386,7 @@ namespace Rogue.Logic
                                     // also reaches those the player could not see.
                                     revealHiddenCreature(creature);
                                     creature.killInstantly(null);
-                                    ParticleEffects.showSpellEffect(Constants.SPELL_FIREBALL, x, y, true);
+                                    ParticleEffects.showSpellEffect(Knowledge.Spells.FLAMING_ORB, x, y, true);
                                 }
                             }
                         }

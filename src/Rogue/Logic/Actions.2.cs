@@ -48,7 +48,7 @@ namespace Rogue.Logic
 							// A failed attack check still costs energy for talents, except for
 							// stab, whose energy is taken at line 65 when it is granted
 							// automatically.
-							if (talent > 0 && talent != Talent.STAB) {
+							if (talent > 0 && talent != Talents.SILENT_MOVE) {
 								creature.adjustEnergy(-1);
 							}
 
@@ -70,13 +70,13 @@ namespace Rogue.Logic
 							// the matching amulet becomes a stab. The energy is spent here, so the
 							// stab case below takes none.
 							if (talent == 0 && creature.getEnergy() > 0 && creature.isHidden() && creature.getEquipment().isEquipped(Amulets.getName(131072L))) {
-								talent = Talent.STAB;
+								talent = Talents.SILENT_MOVE;
 
 								creature.adjustEnergy(-1);
 							}
 
 							switch (talent) {
-								case Talent.HURRY: {
+								case Talents.BLADE_FLURRY: {
 										Item right = getOffhandItem(creature, talent);
 
 										if (right != null && right is Weapon) {
@@ -122,7 +122,7 @@ namespace Rogue.Logic
 										return Singletons.areaAnim.getMovementAnim(creature).attackAt(creature, target);
 									}
 
-								case Talent.BALANCE: {
+								case Talents.CRUSHING_BLOW: {
 										handleMeleeAttack(creature, target, (Weapon) left, talent, false);
 
 										if (!((Weapon) left).isTwoHanded() && !target.isDead()) {
@@ -140,7 +140,7 @@ namespace Rogue.Logic
 										return Singletons.areaAnim.getMovementAnim(creature).attackAt(creature, target);
 									}
 
-								case Talent.FEINT: {
+								case Talents.KILLING_BLOW: {
 										handleMeleeAttack(creature, target, (Weapon) left, talent, false);
 
 										if (!((Weapon) left).isTwoHanded() && !target.isDead()) {
@@ -158,7 +158,7 @@ namespace Rogue.Logic
 										return Singletons.areaAnim.getMovementAnim(creature).attackAt(creature, target);
 									}
 
-								case Talent.SWEEP: {
+								case Talents.SWEEPING_BLOW: {
 										// The strength modifier decides how many neighbouring
 										// creatures the sweep reaches.
 										List<Creature> tmpCreatures = getSweepingBlowCreatures(creature, x, y, creature.getStrengthModifier());
@@ -204,7 +204,7 @@ namespace Rogue.Logic
 										return Singletons.areaAnim.getMovementAnim(creature).attackAt(creature, target);
 									}
 
-								case Talent.BLOCK: {
+								case Talents.SHIELD_BASH: {
 										// Block only adds a main-hand strike when six pieces of
 										// the set are worn; the shield bash itself needs a shield
 										// in the off hand.
@@ -227,7 +227,7 @@ namespace Rogue.Logic
 
 								// Stab spends no energy here, since it was paid either when the
 								// talent was chosen or at line 65.
-								case Talent.STAB: {
+								case Talents.SILENT_MOVE: {
 										handleMeleeAttack(creature, target, (Weapon) left, talent, false);
 
 										if (!((Weapon) left).isTwoHanded() && !target.isDead()) {
@@ -325,12 +325,12 @@ namespace Rogue.Logic
 				// Weapon Special Bonus
 				hitModifier += src.getMeleeHitModifier();
 
-				if (talent == Talent.ADJUST) {
+				if (talent == Talents.HEROIC_CHARGE) {
 					damageModifier += 1;
 				}
 
 				// Off-hand penalty
-				if (offhand && !src.isTalentKnown(Talent.LEFT_HAND_UNDERSTANDING)) {
+				if (offhand && !src.isTalentKnown(Talents.DUAL_WIELD)) {
 					hitModifier -= 2;
 
 					// Off-hand penalty - remove gains from high strength
@@ -383,7 +383,7 @@ namespace Rogue.Logic
 
 				// Invisible attackers and stabs strip all defences; this runs after the flail and
 				// ring adjustments, so those have no effect here.
-				if (src.isInvisible() || talent == Talent.STAB) {
+				if (src.isInvisible() || talent == Talents.SILENT_MOVE) {
 					blockModifier = 0;
 					dodgeModifier = 0;
 					parryModifier = 0;
@@ -450,7 +450,7 @@ namespace Rogue.Logic
 									tmpCharismaMod = 0;
 								}
 
-								Spells.handleSpellHit(src, SpellTrigger.BLINK, 1, tmpCharismaMod, src.getX(), src.getY(), true);
+								Spells.handleSpellHit(src, Spells.BLINK, 1, tmpCharismaMod, src.getX(), src.getY(), true);
 							} else if (dst is Human && ((Human) dst).isUniqueCharacter()) {
 								Achievements.setCompleted(Heritage.BLOOD_FRENZY);
 							}
@@ -463,7 +463,7 @@ namespace Rogue.Logic
 								tmpCharismaMod = 0;
 							}
 
-							Spells.handleSpellHit(src, SpellTrigger.BLINK, 1, tmpCharismaMod, src.getX(), src.getY(), true);
+							Spells.handleSpellHit(src, Spells.BLINK, 1, tmpCharismaMod, src.getX(), src.getY(), true);
 						}
 					}
 				} else if (hitRoll + hitModifier >= result || hitRollEffect) {
@@ -559,7 +559,7 @@ namespace Rogue.Logic
 
 				// Shields are always held in the off hand, so the off-hand penalty applies unless
 				// the talent is known.
-				if (!src.isTalentKnown(Talent.LEFT_HAND_UNDERSTANDING)) {
+				if (!src.isTalentKnown(Talents.DUAL_WIELD)) {
 					hitModifier -= 2;
 
 					if (damageModifier >= 0) {
@@ -789,7 +789,7 @@ namespace Rogue.Logic
 				if (!isSnared(creature)) {
 					// Charges attack with adjust, which adds +1 to damage. The off-hand strike
 					// passes no talent and so does not get the bonus.
-					long talent = Talent.ADJUST;
+					long talent = Talents.HEROIC_CHARGE;
 					Item left = creature.getMainHandItem();
 
 					if (left != null && left is Weapon) {
@@ -823,7 +823,7 @@ namespace Rogue.Logic
 		{
 			if (src != null && weapon != null) {
 				// The talent halves the range penalty using integer division, e.g. 5 becomes 2.
-				if (src.isTalentKnown(Talent.EXACT_SHOP)) {
+				if (src.isTalentKnown(Talents.KEEN_EYE)) {
 					rangeModifier /= 2;
 				}
 
@@ -832,8 +832,8 @@ namespace Rogue.Logic
 
 				// Heart gutter on a slow weapon replaces the talent passed in and lets strength
 				// stand in for agility. It also grants a reroll of failures below.
-				if (weapon.isSlow() && src.isTalentKnown(Talent.HEART_GUTTER)) {
-					talent = Talent.HEART_GUTTER;
+				if (weapon.isSlow() && src.isTalentKnown(Talents.SLOW_AND_STEADY)) {
+					talent = Talents.SLOW_AND_STEADY;
 
 					if (strengthMod > agilityMod) {
 						agilityMod = strengthMod;
@@ -845,7 +845,7 @@ namespace Rogue.Logic
 				bool reroll1 = Dice.rerollFailedRangedToHitRolls(src);
 				bool reroll2 = Dice.rerollSuccessfulRangedToHitRolls(src);
 
-				if (talent == Talent.AIM || talent == Talent.HEART_GUTTER) {
+				if (talent == Talents.AIMED_SHOT || talent == Talents.SLOW_AND_STEADY) {
 					reroll1 = true;
 				}
 
@@ -887,7 +887,7 @@ namespace Rogue.Logic
 						int agilityMod = src.getAgilityModifier();
 						int strengthMod = src.getStrengthModifier();
 
-						if (weapon.isSlow() && src.isTalentKnown(Talent.HEART_GUTTER) && (strengthMod > agilityMod)) {
+						if (weapon.isSlow() && src.isTalentKnown(Talents.SLOW_AND_STEADY) && (strengthMod > agilityMod)) {
 							agilityMod = strengthMod;
 						}
 
@@ -928,7 +928,7 @@ namespace Rogue.Logic
 		public static int thrownToHitCheck(Creature src, int rangeModifier)
 		{
 			if (src != null) {
-				if (src.isTalentKnown(Talent.EXACT_SHOP)) {
+				if (src.isTalentKnown(Talents.KEEN_EYE)) {
 					rangeModifier /= 2;
 				}
 
@@ -939,7 +939,7 @@ namespace Rogue.Logic
 
 				// Eye of Horus lets strength replace agility for throws when it is higher, keeping
 				// the ranged bonus.
-				if (src.isTalentKnown(Talent.EYE_OF_HORUS)) {
+				if (src.isTalentKnown(Talents.DEADLY_THROW)) {
 					int strengthMod = src.getStrengthModifier();
 
 					if (strengthMod > agilityMod) {

@@ -71,7 +71,7 @@ namespace Rogue.Logic
                             tameCreature(src, dst, item);
                             return true;
                         }
-                        else if (dst.getName().CompareTo("Giant snail") == 0 && item is Potion && (((Potion) item).getEffect() & (long) PotionEffect.SPEED) > 0)
+                        else if (dst.getName().CompareTo("Giant snail") == 0 && item is Potion && (((Potion) item).getEffect() & Potions.SWIFTNESS) > 0)
                         {
                             tameCreature(src, dst, item);
                             dst.setSlow(false);
@@ -191,7 +191,7 @@ namespace Rogue.Logic
                     // strength and agility is used. Example: strength 3 and agility 5 give 5,
                     // while strength 4 and agility 2 keep 4.
                     int dexterity = src.getStrengthModifier();
-                    if (src.isTalentKnown(Talent.DEXTERITY))
+                    if (src.isTalentKnown(Talents.DEADLY_THROW))
                     {
                         int aMod = src.getAgilityModifier();
                         if (aMod > dexterity)
@@ -238,20 +238,20 @@ namespace Rogue.Logic
                         if (item is Potion)
                         {
                             Potion p = (Potion) item;
-                            bottled_rage = (p.getEffect() & (long) PotionEffect.RAGE) > 0;
+                            bottled_rage = (p.getEffect() & Potions.STRENGTH) > 0;
                             // The hit is printed before the potion is used, so the log shows the
                             // hit ahead of any effect messages.
                             printThrownHits(src, dst, item, damage, result, bottled_rage);
                             // The potion's effect is applied to the target only if the hit dealt
                             // damage, or the potion carries rage or a spell or power effect. A
                             // zero-damage splash of any other potion is therefore wasted.
-                            if (damage.getCombinedDamage() > 0 || bottled_rage || (p.getEffect() & (long) Magic.SPELL_AND_POWER_EFFECTS) > 0)
+                            if (damage.getCombinedDamage() > 0 || bottled_rage || (p.getEffect() & Potions.POISON_MASK) > 0)
                             {
                                 Knowledge.Potions.usePotion(src, p, dst);
                             }
                             // The challenge is attached to the damage result before
                             // applyDamageEffects runs, so it is evaluated together with this hit.
-                            if ((p.getEffect() & (long) PotionEffect.BERSERK_STRENGTH) > 0)
+                            if ((p.getEffect() & Potions.STRENGTH) > 0)
                             {
                                 damage.setChallenge(Challenge.BOTTLED_RAGE);
                             }

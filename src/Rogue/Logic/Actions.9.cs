@@ -155,7 +155,7 @@ namespace Rogue.Logic {
                                             handleShirtEncounter (ShirtColor.White);
                                     }
                                     revealHiddenCreature (creature);
-                                    ParticleEffects.showSpellEffect (Talent.DIRECT_HIT, creature.getX (), creature.getY ());
+                                    ParticleEffects.showSpellEffect (Spells.RELEASE_SOUL, creature.getX (), creature.getY ());
                                     return creature.getItemArray ().removeItem (item);
                                 }
                                 // A roll that does not explode leaves the gem in the inventory and
@@ -185,7 +185,7 @@ namespace Rogue.Logic {
                                         }
                                     }
                                     revealHiddenCreature (creature);
-                                    ParticleEffects.showSpellEffect (Talent.DIRECT_HIT, creature.getX (), creature.getY ());
+                                    ParticleEffects.showSpellEffect (Spells.RELEASE_SOUL, creature.getX (), creature.getY ());
                                     return creature.getItemArray ().removeItem (item);
                                 } else {
                                     ((Tool) item).setRandomSoulType ();
@@ -207,7 +207,7 @@ namespace Rogue.Logic {
                                         if (creature == Singletons.player) {
                                             Singletons.combatLog.println (Localization.getString (StrCat.UseLogs, "The soul gem starts to vibrate and suddenly explodes in your hand."));
                                         }
-                                        Spells.handleSpellHit (creature, Talent.CAPTURE_SOUL, 1, 5, creature.getX (), creature.getY (), true);
+                                        Spells.handleSpellHit (creature, Spells.CAPTURE_SOUL, 1, 5, creature.getX (), creature.getY (), true);
                                         revealHiddenCreature (creature);
                                         return creature.getItemArray ().removeItem (item);
                                     }
@@ -341,7 +341,7 @@ namespace Rogue.Logic {
                                 }
                             case 7: {
                                     Singletons.combatLog.println (Localization.getString (StrCat.UseLogs, "You try to read the grimoire but it seems to have a head ache and it closes."));
-                                    creature.getEffects ().addCurseEffect (Talent.DAZE,
+                                    creature.getEffects ().addCurseEffect (Effects.CURSE_OF_SLOTH,
                                         Dice.roll ("2D6") * 10, Dice.roll ("D3") - 1, creature.getID ());
                                     t.setSubType (0);
                                     break;
@@ -366,7 +366,7 @@ namespace Rogue.Logic {
                 if (creature == Singletons.player && !Achievements.isCompleted (Heritage.LEADER_OF_THE_PACK, false) && creature.getBeastFriendCount () >= 6) {
                     Achievements.setCompleted (Heritage.LEADER_OF_THE_PACK, true, true);
                 }
-                if (talent == Talent.SHAPESHIFT_WOLF) {
+                if (talent == Talents.SHAPESHIFT_WOLF) {
                     // Shifting costs one energy in both directions.
                     creature.adjustEnergy (-1);
 
@@ -387,7 +387,7 @@ namespace Rogue.Logic {
                                 int modifier = creature.getCharismaModifier ();
                                 if (modifier < 0)
                                     modifier = 0;
-                                Spells.handleSpellHit (creature, Talent.IRON_SKIN, 1, modifier, creature.getX (), creature.getY (), true);
+                                Spells.handleSpellHit (creature, Spells.IRON_SKIN, 1, modifier, creature.getX (), creature.getY (), true);
                             }
                             Singletons.combatLog.println (Localization.getString (StrCat.ActionLogs, "You shapeshift into a wolf."));
                             SoundDefines.playSound (Sound.WolfMove);
@@ -399,7 +399,7 @@ namespace Rogue.Logic {
                             Statistics.set (Statistic.MONSTERS_EATEN, 0);
                         }
                     }
-                } else if (talent == Talent.SHAPESHIFT_BEAR) {
+                } else if (talent == Talents.SHAPESHIFT_BEAR) {
                     creature.adjustEnergy (-1);
                     if (creature.isBearForm ()) {
                         creature.setBearForm (false);
@@ -415,7 +415,7 @@ namespace Rogue.Logic {
                                 int modifier = creature.getCharismaModifier ();
                                 if (modifier < 0)
                                     modifier = 0;
-                                Spells.handleSpellHit (creature, Talent.IRON_SKIN, 1, modifier, creature.getX (), creature.getY (), true);
+                                Spells.handleSpellHit (creature, Spells.IRON_SKIN, 1, modifier, creature.getX (), creature.getY (), true);
                             }
                             Singletons.combatLog.println (Localization.getString (StrCat.ActionLogs, "You shapeshift into a bear."));
                             SoundDefines.playSound (Sound.BearMove);

@@ -775,7 +775,7 @@ namespace Rogue.Logic
 						{
 							var enchant = weapon.getEnchant();
 
-							if ((enchant & Enchants.BLIND) > 0)
+							if ((enchant & Enchants.SEAL_OF_BLINDING) > 0)
 							{
 								// Each on-hit enchant triggers independently on a D6 roll of 5 or
 								// more, and lasts D6.
@@ -783,55 +783,55 @@ namespace Rogue.Logic
 									dst.getEffects().addStatusEffect(Effects.BLINDED, Dice.roll("D6"), 0, src.getID());
 							}
 
-							if ((enchant & Enchants.CHARM) > 0)
+							if ((enchant & Enchants.SEAL_OF_CHARMING) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToCharm())
 									dst.getEffects().addStatusEffect(Effects.CHARMED, Dice.roll("D6"), 0, src.getID());
 							}
 
-							if ((enchant & Enchants.CONFUSE) > 0)
+							if ((enchant & Enchants.SEAL_OF_CONFUSION) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToConfusion())
 									dst.getEffects().addStatusEffect(Effects.CONFUSED, Dice.roll("D6"), 0, src.getID());
 							}
 
-							if ((enchant & Enchants.DEAFEN) > 0)
+							if ((enchant & Enchants.SEAL_OF_DEAFENING) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToDeafen())
 									dst.getEffects().addStatusEffect(Effects.DEAFENED, Dice.roll("D6"), 0, src.getID());
 							}
 
-							if ((enchant & Enchants.POLYMORPH) > 0)
+							if ((enchant & Enchants.SEAL_OF_MORPHING) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToPolymorph())
 									dst.getEffects().addStatusEffect(Effects.POLYMORPHED, Dice.roll("D6"), 0, src.getID());
 							}
 
-							if ((enchant & Enchants.PARALYZE) > 0)
+							if ((enchant & Enchants.SEAL_OF_PARALYSIS) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToParalysis())
 									dst.getEffects().addStatusEffect(Effects.PARALYSED, Dice.roll("D6"), 0, src.getID());
 							}
 
-							if ((enchant & Enchants.SILENCE) > 0)
+							if ((enchant & Enchants.SEAL_OF_SILENCING) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToSilence())
 									dst.getEffects().addStatusEffect(Effects.SILENCED, Dice.roll("D6"), 0, src.getID());
 							}
 
-							if ((enchant & Enchants.SLEEP) > 0)
+							if ((enchant & Enchants.SEAL_OF_SLEEPING) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToSleep())
 									dst.getEffects().addStatusEffect(Effects.ASLEEP, Dice.roll("D6"), 0, src.getID());
 							}
 
-							if ((enchant & Enchants.SLOW) > 0)
+							if ((enchant & Enchants.SEAL_OF_SLOWING) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToSlow())
 									dst.getEffects().addStatusEffect(Effects.SLOWED, Dice.roll("D6"), 0, src.getID());
 							}
 
-							if ((enchant & Enchants.WEAKEN) > 0)
+							if ((enchant & Enchants.SIGIL_OF_CURSE) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToCurse())
 									dst.getEffects().addCurseEffect(
@@ -840,7 +840,7 @@ namespace Rogue.Logic
 										src.getID());
 							}
 
-							if ((enchant & Enchants.ASSASSINATE) > 0)
+							if ((enchant & Enchants.SYMBOL_OF_DEATH) > 0)
 							{
 								// Assassinate needs a 6, half the chance of the other enchants,
 								// and kills outright.
@@ -848,7 +848,7 @@ namespace Rogue.Logic
 									dst.killInstantly(src.getID());
 							}
 
-							if ((enchant & Enchants.TERROR) > 0)
+							if ((enchant & Enchants.SYMBOL_OF_FEAR) > 0)
 							{
 								if (Dice.roll("D6") >= 5 && !dst.isImmuneToFear())
 									dst.getEffects().addStatusEffect(Effects.AFRAID, Dice.roll("D6"), 0, src.getID());
@@ -1027,7 +1027,7 @@ namespace Rogue.Logic
 						if (src != null && src.getEquippedItem(Equipment.AMULET) != null)
 						{
 							Amulet amulet = (Amulet)src.getEquippedItem(Equipment.AMULET);
-							if (amulet.getEffect() == Amulets.CHARM)
+							if (amulet.getEffect() == Amulets.DOMINATION)
 							{
 								Int32 roll = 0;
 								// Each point of damage gets its own D6. A 6 adds a charm turn, or
@@ -1131,7 +1131,7 @@ namespace Rogue.Logic
 							}
 
 							if (dst is Human && dst.getName().CompareTo("Boarstone") == 0
-								&& src.isTalentKnown(Talents.I_AM_TORQUEMADA_BITCH)
+								&& src.isTalentKnown(Talents.SLOW_AND_STEADY)
 								&& weapon.getName() != null && weapon.getName().CompareTo("Torquemada") == 0)
 							{
 								Achievements.setCompleted(Challenge.FITTING_JUST_US, true, true);
@@ -1475,7 +1475,7 @@ namespace Rogue.Logic
 				Boolean partially    = false;
 				// On a D6 roll of 6 the hit is reflected back, and on a 5 it is partially
 				// reflected.
-				if (src != null && dst.getEquipment().isEquipped(Amulets.getName(Amulets.POWER)))
+				if (src != null && dst.getEquipment().isEquipped(Amulets.getName(Amulets.REFLECTION)))
 				{
 					Int32 roll = Dice.roll("D6");
 					if (roll == 6)
@@ -1525,23 +1525,23 @@ namespace Rogue.Logic
 				Int32 corrosionDamage   = 0;
 				Int32 elementalDamage   = 0;
 
-				if (talent == Talents.NONE && src.isTalentKnown(Talents.I_AM_TORQUEMADA_BITCH) && weapon.isSlow())
-					talent = Talents.QUICK_STRIKE;
+				if (talent == 0L && src.isTalentKnown(Talents.SLOW_AND_STEADY) && weapon.isSlow())
+					talent = Talents.STEADY_SHOT;
 
 				// A killing blow is only flagged here. Whether the target dies is decided later in
 				// applyDamageEffects.
-				if ((talent == Talents.SLAY) & pairThrown && !dst.isImmuneToInstantDeath())
+				if ((talent == Talents.KILLING_BLOW) & pairThrown && !dst.isImmuneToInstantDeath())
 					killingBlow = true;
 
 				if (modifier > 0)
 				{
 					// These talents replace the flat modifier with modifier D3. For example, a
 					// modifier of 4 rolls 4D3, giving 4 to 12.
-					if (talent == Talents.SINGLE_ATTACK || talent == Talents.QUICK_STRIKE || talent == Talents.I_AM_TORQUEMADA_BITCH)
+					if (talent == Talents.AIMED_SHOT || talent == Talents.STEADY_SHOT || talent == Talents.SLOW_AND_STEADY)
 					{
 						physicalDamage = Dice.roll(modifier + "D3");
 					}
-					else if (talent == Talents.CLEAVE)
+					else if (talent == Talents.SWEEPING_BLOW)
 					{
 						// Cleave rolls on the higher of strength and agility. If they are equal,
 						// or neither is positive, physical damage keeps the flat modifier.
@@ -1583,11 +1583,11 @@ namespace Rogue.Logic
 						// These talents multiply both the flat modifier part and the weapon roll.
 						// A blessed amulet with the blessed effect, or a full Dragonhide set,
 						// makes the factor 3 instead of 2.
-						if (talent == Talents.STRIKE || talent == Talents.I_AM_TORQUEMADA_BITCH)
+						if (talent == Talents.CRUSHING_BLOW || talent == Talents.SLOW_AND_STEADY)
 						{
 							Item amulet = src.getEquippedItem(Equipment.AMULET);
 							if (amulet != null && amulet.isBlessed()
-								&& (((Amulet)amulet).getEffect() & Amulets.BLESSED) > 0
+								&& (((Amulet)amulet).getEffect() & Amulets.BATTLEMAGE) > 0
 								|| src.getSetItemCount("Dragonhide") >= 6)
 							{
 								physicalDamage *= 3;
@@ -1844,7 +1844,7 @@ namespace Rogue.Logic
 
 				var enchant = weapon.getEnchant();
 
-				if ((enchant & Enchants.MODIFY_DAMAGE_MASK) > 0)
+				if ((enchant & Enchants.DAMAGE_MASK) > 0)
 				{
 					// Walks every enchant bit individually, so a weapon carrying several
 					// damage-modifying enchants gets each bonus once.
@@ -1855,12 +1855,12 @@ namespace Rogue.Logic
 						{
 							switch (enchantMask)
 							{
-								case Enchants.PENETRATING:
+								case Enchants.SEAL_OF_DRAINING:
 									if (!dst.isImmuneToEnergyDrain())
 										energyDrainDamage++;
 									break;
 
-								case Enchants.VAMPIRIC:
+								case Enchants.SEAL_OF_LEECHING:
 									if (!dst.isImmuneToHealthDrain())
 										healthDrainDamage += Dice.roll("D2");
 									break;
@@ -1869,15 +1869,15 @@ namespace Rogue.Logic
 									physicalDamage += Dice.roll("D3");
 									break;
 								
-								case Enchants.POISONING:
+								case Enchants.SIGIL_OF_POISON:
 									poisonDamage += Dice.roll("D6");
 									break;
 								
-								case Enchants.DISEASED:
+								case Enchants.SIGIL_OF_DISEASE:
 									diseaseDamage += Dice.roll("D6");
 									break;
 								
-								case Enchants.VOLCANIC:
+								case Enchants.SIGN_OF_FIRE:
 									Int32 temperature = Dice.roll("D6");
 									if (src.getItemArray().contains("Fragment of Volcanus"))
 										temperature += Dice.roll("D6");
@@ -1887,7 +1887,7 @@ namespace Rogue.Logic
 									fireDamage += temperature;
 									break;
 
-								case Enchants.VIRENT:
+								case Enchants.SIGN_OF_FROST:
 									Int32 age = Dice.roll("D6");
 									if (src.getItemArray().contains("Fragment of Aquarius"))
 										age += Dice.roll("D6");
@@ -1895,7 +1895,7 @@ namespace Rogue.Logic
 									frostDamage += age;
 									break;
 
-								case Enchants.FERAL:
+								case Enchants.SIGN_OF_SHOCK:
 									Int32 cycles = Dice.roll("D6");
 									if (src.getItemArray().contains("Fragment of Aetherus"))
 										cycles += Dice.roll("D6");
@@ -1903,7 +1903,7 @@ namespace Rogue.Logic
 									shockDamage += cycles;
 									break;
 
-								case Enchants.CONCUSSING:
+								case Enchants.SEAL_OF_KNOCKING:
 									if (!dst.isImmuneToKnockBack())
 										knockBackDamage++;
 									break;

@@ -1181,7 +1181,7 @@ namespace Rogue.Gfx.Screens
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't cast spells or use talents while confused."));
 					SoundDefines.playSound(Sound.CantUse);
 				}
-				else if (Singletons.player.isPolymorphed() && !Singletons.player.isTalentKnown(Talents.ARCANE_PINNACLE))
+				else if (Singletons.player.isPolymorphed() && !Singletons.player.isTalentKnown(Talents.SILENT_CAST))
 				{
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't cast spells or use talents while polymorphed."));
 					SoundDefines.playSound(Sound.CantUse);
@@ -1191,7 +1191,7 @@ namespace Rogue.Gfx.Screens
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't cast spells or use talents while shapeshifted."));
 					SoundDefines.playSound(Sound.CantUse);
 				}
-				else if (Singletons.player.isSilenced() && !Singletons.player.isTalentKnown(Talents.ARCANE_PINNACLE))
+				else if (Singletons.player.isSilenced() && !Singletons.player.isTalentKnown(Talents.SILENT_CAST))
 				{
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't cast spells or change hotkeys while silenced."));
 					SoundDefines.playSound(Sound.CantUse);
@@ -1239,7 +1239,7 @@ namespace Rogue.Gfx.Screens
 			}
 			else if (!Singletons.console.isVisible())
 			{
-				if (Singletons.player.isSilenced() && !Singletons.player.isTalentKnown(Talents.ARCANE_PINNACLE))
+				if (Singletons.player.isSilenced() && !Singletons.player.isTalentKnown(Talents.SILENT_CAST))
 				{
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't chat while silenced, duh!"));
 					SoundDefines.playSound(Sound.CantUse);

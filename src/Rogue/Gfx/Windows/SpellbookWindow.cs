@@ -474,7 +474,7 @@ namespace Rogue.Gfx.Windows
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't cast spells or use talents while confused."));
 					SoundDefines.playSound(Sound.CantUse);
 				}
-				else if (Singletons.player.isPolymorphed() && Singletons.player.isTalentKnown(Talents.ARCANE_PINNACLE) == false)
+				else if (Singletons.player.isPolymorphed() && Singletons.player.isTalentKnown(Talents.SILENT_CAST) == false)
 				{
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't cast spells or use talents while polymorphed."));
 					SoundDefines.playSound(Sound.CantUse);
@@ -503,7 +503,7 @@ namespace Rogue.Gfx.Windows
 					}
 					else if (hotkeySpell > 0L)
 					{
-						if (Singletons.player.isSilenced() && Singletons.player.isTalentKnown(Talents.ARCANE_PINNACLE) == false)
+						if (Singletons.player.isSilenced() && Singletons.player.isTalentKnown(Talents.SILENT_CAST) == false)
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "You can't cast spells while silenced."));
 							SoundDefines.playSound(Sound.CantUse);
@@ -667,7 +667,7 @@ namespace Rogue.Gfx.Windows
 						SoundDefines.playSound(Sound.CantUse);
 					}
 				}
-				else if (Actions.isSnared(player) && (talent == Talents.TIGER_FORM || talent == Talents.BEAR_FORM))
+				else if (Actions.isSnared(player) && (talent == Talents.SHAPESHIFT_WOLF || talent == Talents.SHAPESHIFT_BEAR))
 				{
 					Singletons.combatLog.println(Localization.getString(StrCat.SpellbookWindow, "You can't shapeshift while snared."));
 					SoundDefines.playSound(Sound.CantUse);
@@ -703,7 +703,7 @@ namespace Rogue.Gfx.Windows
 							GameLogic.setTalent(talent);
 							success = true;
 						}
-						else if (talent == Talents.CHARGE)
+						else if (talent == Talents.HEROIC_CHARGE)
 						{
 							if (Actions.isSnared(player))
 							{
@@ -730,14 +730,14 @@ namespace Rogue.Gfx.Windows
 						GameLogic.setTalent(talent);
 						success = true;
 					}
-					else if (talent == Talents.QUICK_MOTION)
+					else if (talent == Talents.SILENT_MOVE)
 					{
 						SoundDefines.playDefaultClickSound();
 						Singletons.combatLog.println(Localization.getString(StrCat.SpellbookWindow, "Select a direction to move silently at:"));
 						GameLogic.setTalent(talent);
 						success = true;
 					}
-					else if (talent == Talents.TIGER_FORM || talent == Talents.BEAR_FORM)
+					else if (talent == Talents.SHAPESHIFT_WOLF || talent == Talents.SHAPESHIFT_BEAR)
 					{
 						Actions.shapeshift(player, talent);
 						GameLogic.skipTurn();
@@ -748,17 +748,17 @@ namespace Rogue.Gfx.Windows
 						Singletons.combatLog.println(Localization.getString(StrCat.SpellbookWindow, "You can't use that talent at the moment."));
 						switch (talent)
 						{
-							case Talents.PARRY:
+							case Talents.BLADE_FLURRY:
 								Singletons.combatLog.println(Localization.getString(StrCat.SpellbookWindow, "Requires AGI 8+ and either two small weapons or a single medium weapon."));
 								break;
-							case Talents.POLEARM_DEFENSE:
+							case Talents.CRUSHING_BLOW:
 								Singletons.combatLog.println(Localization.getString(StrCat.SpellbookWindow, "Requires STR 8+ and either a medium or large weapon."));
 								break;
-							case Talents.POUNCE:
-							case Talents.CLEAVE:
+							case Talents.KILLING_BLOW:
+							case Talents.SWEEPING_BLOW:
 								Singletons.combatLog.println(Localization.getString(StrCat.SpellbookWindow, "Requires a medium or large weapon."));
 								break;
-							case Talents.SHIELD_TOSS:
+							case Talents.SHIELD_BASH:
 								Singletons.combatLog.println(Localization.getString(StrCat.SpellbookWindow, "Requires a melee weapon and a shield."));
 								break;
 						}
@@ -894,7 +894,7 @@ namespace Rogue.Gfx.Windows
 				else if (storedItem is Rune)
 				{
 					Rune rune = (Rune)storedItem;
-					if (rune.getEffect() == Enchants.BIT_IMP)
+					if (rune.getEffect() == Rune.RUNE_OF_THE_IMP)
 					{
 						Weapon weapon = item is Weapon ? (Weapon)item : null;
 						if (weapon != null && (weapon.isMelee() || weapon.isRanged()))
@@ -988,7 +988,7 @@ namespace Rogue.Gfx.Windows
 			// Shapeshifted players can cast only bestial spells. Polymorphed players can cast only
 			// with ARCANE_PINNACLE.
 			return !player.isBlinded() && !player.isConfused() && (!player.isShapeshifted() || school == SpellSchool.Bestial) 
-				&& (!player.isPolymorphed() || Singletons.player.isTalentKnown(Talents.ARCANE_PINNACLE));
+				&& (!player.isPolymorphed() || Singletons.player.isTalentKnown(Talents.SILENT_CAST));
 		}
 		
 		bool canCastSpell(long spell)

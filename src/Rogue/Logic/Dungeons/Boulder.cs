@@ -265,7 +265,7 @@ namespace Rogue.Logic.Dungeons
 
 							// achievement check
 							if (Achievements.isCompleted(Heritage.LIGHTNING_REFLEXES) &&
-								Singletons.player.isTalentKnown(Talent.TalentID.CLOSED)
+								Singletons.player.isTalentKnown(Knowledge.Talents.TRAP_MASTER)
 							) {
 								Achievements.setCompleted(Challenge.THE_EPIC_SPLAT);
 							}

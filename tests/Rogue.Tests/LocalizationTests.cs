@@ -27,6 +27,7 @@ namespace Rogue.Tests
         {
             FileManager.deleteFile("locale.xml");
             Localization.initialize("test");
+            Directory.Delete(FileManager.BASE_PATH, true);
             FileManager.BASE_PATH = old;
         }
 
@@ -46,7 +47,7 @@ namespace Rogue.Tests
                 Assert.Equal("Return", Localization.getString(StrCat.Buttons, "Return"));
                 Assert.Equal("Save slot 3", Localization.getString(StrCat.Labels, "Save slot %d", 3));
                 Assert.Equal("3 coins buy a sword.", Localization.getString(StrCat.ItemLogs, "You buy %s for %d gold coins.", "a sword", 3));
-                Human woman = new Human();
+                Human woman = new Human(new XMLTree("<human name=\"Human\"/>").getRoot());
                 woman.setProperties(Creature.FEMALE | Creature.HUMANOID);
                 Assert.Equal("herself", Localization.getPronounString(Pronoun.himself, woman));
                 Assert.True(Localization.isCustomLocale());

@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using Jaldalin.Gfx;
+using Rogue.Logic;
+using Rogue.Logic.Creatures;
+using Rogue.Logic.Dungeons;
+using Rogue.Logic.Items;
+using Rogue.Logic.Knowledge;
+using UnityEngine;
+using Xunit;
+
+namespace Rogue.Tests
+{
+    /// <summary>
+    /// The spell table and the spell effects: spells kept in a creature's Spells through saving,
+    /// a damage spell cast at a monster, and a miscast. Casting prints to the game's screens, so
+    /// those tests start the game once (unless another test class already has).
+    /// </summary>
+    [Collection("BASE_PATH")]
+    public class SpellsTests
+    {
+        public SpellsTests()
+        {
+            Localization.initialize("test");
+            Item.createItemLists();
+        }
+
+        private static void startGame()
+        {
+            if (Singletons.combatLog == null)
+            {
+                string home = Path.Combine(Path.GetTempPath(), "rogue-spells-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(home);
+                Environment.SetEnvironmentVariable("HOME", home);
+                SteamManager.Initialized = true;
+                PlayerLoop.loadingScene = true;
+                GameObject root = new GameObject("Rogue");
+                Camera main = new GameObject("Main Camera").AddComponent<Camera>();
+                Camera render = new GameObject("Render Camera").AddComponent<Camera>();
+                main.transform.parent = root.transform;
+                render.transform.parent = root.transform;
+                render.gameObject.SetActive(false);
+                Sequencer sequencer = root.AddComponent<Sequencer>();
+                sequencer.mainCamera = main;
+                sequencer.renderCamera = render;
+                root.AddComponent<Main.Rogue>().sequencer = sequencer;
+                PlayerLoop.awakeScene();
+                for (int i = 0; i < 120; i++)
+                {
+                    PlayerLoop.frame(1f / 60f);
+                }
+                if (PlayerLoop.lastException != null) throw new Exception(PlayerLoop.lastException.ToString());
+            }
+            Singletons.area = new Area(MapSize.Small);
+            for (int y = 1; y <= 5; y++)
+            {
+                for (int x = 1; x <= 5; x++)
+                {
+                    Singletons.area.setFloor(x, y, true);
+                }
+            }
+            Singletons.area.rebuild();
+            Singletons.player = new Player("Tester", new System.Collections.Generic.List<Heritage>(), Player.HeroType.CasualWarrior);
+            Singletons.area.addCreature(Singletons.player, 1, 1);
+            GameLogic.skipAnim = true;
+        }
+
+        [Fact]
+        public void SpellsOfACreatureOutliveSavingAndLoading()
+        {
+            // The undead mage's definition names its spells, which are read back by name.
+            Singletons.initialize();
+            Creature mage = Creature.createNamedCreature("Undead mage");
+            Assert.True(mage.isSpellKnown(Spells.FROZEN_ORB));
+            mage.setSpellKnown(Spells.HEALING_TOUCH, true);
+
+            Creature loaded = Creature.createSubClass(mage.toXMLTree().getRoot());
+
+            Assert.True(loaded.isSpellKnown(Spells.FROZEN_ORB));
+            Assert.True(loaded.isSpellKnown(Spells.HEALING_TOUCH));
+            Assert.False(loaded.isSpellKnown(Spells.FLAMING_ORB));
+            Assert.Equal(mage.getKnownSpells().getValue(), loaded.getKnownSpells().getValue());
+        }
+
+        [Fact]
+        public void AnOrbCastAtAMonsterTakesHealthWithinItsDice()
+        {
+            startGame();
+            Creature orc = Creature.createNamedCreature("Orc grunt");
+            Singletons.area.addCreature(orc, 2, 1);
+
+            int power = Math.Max(0, Actions.getSpellHitModifier(Singletons.player, Spells.FLAMING_ORB));
+            // 2D6 + power, rolled twice on a critical success, doubled on vulnerable or ethereal
+            // targets.
+            int most = 2 * (12 + power) * (orc.isVulnerableToFire() ? 2 : 1) * (orc.isEthereal() ? 2 : 1);
+
+            // A failed roll scatters the orb, so cast until one lands.
+            bool hit = false;
+            for (int i = 0; i < 100 && !hit; i++)
+            {
+                int before = orc.getHealth();
+                Actions.castSpellAt(Singletons.player, 2, 1, Spells.FLAMING_ORB);
+                int taken = before - orc.getHealth();
+                if (taken > 0)
+                {
+                    Assert.True(taken <= most, taken + " > " + most);
+                    hit = true;
+                }
+                orc.adjustHealth(orc.getMaxHealth(), null);
+            }
+            Assert.True(hit);
+            Assert.True(Singletons.player.isEnemy(orc));
+        }
+
+        [Fact]
+        public void AMiscastHurtsTheCasterByAD6()
+        {
+            startGame();
+            Player player = Singletons.player;
+            int health = player.getHealth();
+
+            Spells.handleMiscast(player, Spells.FLAMING_ORB);
+
+            int taken = health - player.getHealth();
+            Assert.InRange(taken, 1, 6);
+        }
+    }
+}

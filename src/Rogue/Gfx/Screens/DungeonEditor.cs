@@ -353,9 +353,10 @@ namespace Rogue.Gfx.Screens
         /// <summary>
         /// Paints the tile at (x, y) with the current tool and redraws the area. Floor, lava and
         /// water toggle the ground; the other tools put their tile there, or take it away when a
-        /// tile of the same kind is already there. Spawns and random features are placed as Extra
-        /// placeholders, resolved when the map is loaded for play. The selection tools have no
-        /// effect on single tiles.
+        /// tile of the same kind is already there. The player start and random features are placed
+        /// as Extra placeholders, resolved when the map is loaded for play; spawn markers are the
+        /// decals that Area.getSpawnLocation finds. The selection tools have no effect on single
+        /// tiles.
         /// </summary>
         public void paintTile(int x, int y)
         {
@@ -413,14 +414,34 @@ namespace Rogue.Gfx.Screens
                 case PaintMode.Sign:     tile = new Sign(); break;
                 case PaintMode.Pillar:   tile = new Pillar(Direction.South); break;
                 case PaintMode.Decal:    tile = new Decal(Decal.SYMBOL_NW); break;
-                case PaintMode.Spawn:    tile = new Spawner(); break;
+                case PaintMode.Spawn:
+                    // Spawn markers First, Second and Third: a marker already there is taken
+                    // away, otherwise the first one not yet on the map is placed.
+                    Tile marker = area.getDecalTile(x, y);
+                    if (marker != null && marker.getSubType() >= Decal.SPAWN_1 && marker.getSubType() <= Decal.SPAWN_3)
+                    {
+                        tile = new Decal(marker.getSubType());
+                    }
+                    for (int i = 0; i < 3 && tile == null; i++)
+                    {
+                        if (area.getSpawnLocation((SpawnType)i) == null)
+                        {
+                            tile = new Decal(Decal.SPAWN_1 + i);
+                        }
+                    }
+                    if (tile == null)
+                    {
+                        return;
+                    }
+                    break;
                 default:
                     return;
             }
 
             if (tile != null)
             {
-                Tile old = area.getTile(x, y);
+                // Decals lie under the other tiles and are asked for apart.
+                Tile old = (tile is Decal) ? area.getDecalTile(x, y) : area.getTile(x, y);
                 area.removeAllTiles(x, y);
 
                 // Painting the same kind of tile again clears the spot.

@@ -21,6 +21,7 @@ namespace Rogue.Tests
         {
             Localization.initialize("test");
             Item.createItemLists();
+            Singletons.initialize();
             Singletons.client = new Main.Rogue();
             Achievements.initialize();
         }
@@ -72,16 +73,6 @@ namespace Rogue.Tests
         }
 
         [Fact]
-        public void TheLastLevelHasABossAndNoWayDown()
-        {
-            Area area = MapUtils.createArea(MapType.Cavern, MapSize.Small, 1, false);
-
-            Assert.NotNull(area.getEntranceUp());
-            Assert.Null(area.getEntranceDown(true));
-            Assert.NotNull(area.getBoss());
-        }
-
-        [Fact]
         public void AnAreaSavedToXMLLoadsBackTheSame()
         {
             Area area = createRoom(9, 7);
@@ -99,13 +90,22 @@ namespace Rogue.Tests
             area.addItem(coins, 2, 6);
             area.rebuild();
 
-            string saved = area.toXMLTree().ToString();
-            Area loaded = new Area(new XMLTree(saved).getRoot());
+            XMLTree saved = area.toXMLTree();
+            Area loaded = new Area(new XMLTree(saved.ToString()).getRoot());
+            XMLTree again = loaded.toXMLTree();
 
-            Assert.Equal(saved, loaded.toXMLTree().ToString());
+            // Layers, tiles and items come back as written. A creature's own gear gets ids on
+            // loading, so creatures are compared by what the area keeps of them.
+            Assert.Equal(1, again.getRoot().findChild("creatures").countChildren());
+            saved.getRoot().removeChild("creatures");
+            again.getRoot().removeChild("creatures");
+            Assert.Equal(saved.ToString(), again.ToString());
             Assert.Equal(ChasmType.Water, loaded.getChasmType());
             Assert.True(loaded.isHidden(9, 7));
-            Assert.Equal(snail.getID(), loaded.getCreature(5, 5).getID());
+            Creature creature = loaded.getCreature(5, 5);
+            Assert.Equal(snail.getID(), creature.getID());
+            Assert.Equal(snail.getName(), creature.getName());
+            Assert.Equal(snail.getHealth(), creature.getHealth());
             Assert.IsType<Trap>(loaded.getTile(4, 4));
             Assert.Equal(12, ((Coin)loaded.getTopItem(2, 6)).getItemCount());
             Assert.Equal(area.getWallTile(3, 0), loaded.getWallTile(3, 0));

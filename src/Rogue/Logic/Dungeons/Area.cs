@@ -1558,10 +1558,27 @@ namespace Rogue.Logic.Dungeons
 
 		private Location getRandomLocation(int x, int y, int radius, bool allowHazards, bool includeOccupied)
 		{
-			List<Location> list = new List<Location>();
-			for (int j = Math.Max(0, y - radius); j <= Math.Min(height - 1, y + radius); ++j)
+			int left = Math.Max(0, x - radius);
+			int top = Math.Max(0, y - radius);
+			int right = Math.Min(width - 1, x + radius);
+			int bottom = Math.Min(height - 1, y + radius);
+
+			// Random tries first, which keeps every free cell equally likely; only a crowded
+			// range is searched cell by cell.
+			for (int tries = 0; tries < 64 && left <= right && top <= bottom; ++tries)
 			{
-				for (int i = Math.Max(0, x - radius); i <= Math.Min(width - 1, x + radius); ++i)
+				int i = left + RNG.random(right - left + 1);
+				int j = top + RNG.random(bottom - top + 1);
+				if (isFree(i, j, allowHazards, includeOccupied))
+				{
+					return new Location(i, j);
+				}
+			}
+
+			List<Location> list = new List<Location>();
+			for (int j = top; j <= bottom; ++j)
+			{
+				for (int i = left; i <= right; ++i)
 				{
 					if (isFree(i, j, allowHazards, includeOccupied))
 					{

@@ -400,10 +400,10 @@ namespace Rogue.Logic.Knowledge
             case RENEWING_TOUCH:   handleRenewingTouch(src, power, result, x, y); break;
             case TURN_UNDEAD:      handleTurnUndeadSpell(src, power, result, printLog); break;
             case AMPLIFY_MAGIC:    handleBuffSpell(src, spell, Effects.AMPLIFY_MAGIC, power, result, src.getX(), src.getY()); break;
-            case ELECTRIC_ORB:     handleElectricOrb(src, power, result, x, y); break;
+            case ELECTRIC_ORB:     printSpellHits(src, spell, result, x, y, printLog); handleElectricOrb(src, power, result, x, y); break;
             case ENLARGE_ORB:      handleBuffSpell(src, spell, Effects.ENLARGE_ORB, power, result, src.getX(), src.getY()); break;
-            case FLAMING_ORB:      handleFlamingOrb(src, power, result, x, y); break;
-            case FROZEN_ORB:       handleFrozenOrb(src, power, result, x, y); break;
+            case FLAMING_ORB:      printSpellHits(src, spell, result, x, y, printLog); handleFlamingOrb(src, power, result, x, y); break;
+            case FROZEN_ORB:       printSpellHits(src, spell, result, x, y, printLog); handleFrozenOrb(src, power, result, x, y); break;
             case ILLUMINATION:     handleBuffSpell(src, spell, Effects.ILLUMINATION, power, result, x, y); break;
             case MAGE_ARMOUR:      handleMageArmour(src, power, result); break;
             case MIRROR_IMAGE:     handleMirrorImage(src, power, result, x, y); break;
@@ -417,8 +417,8 @@ namespace Rogue.Logic.Knowledge
             case PLANE_SHIFT:      handlePlaneShift(src, power, result, x, y); break;
             case RELEASE_SOUL:     handleReleaseSoul(src, power, result, x, y, printLog); break;
             case SUMMON_DAEMON:    handleSummonDaemon(src, power, result, x, y, false, false); break;
-            case VENOMOUS_ORB:     handleVenomousOrb(src, power, result, x, y); break;
-            case VIRULENT_ORB:     handleVirulentOrb(src, power, result, x, y); break;
+            case VENOMOUS_ORB:     printSpellHits(src, spell, result, x, y, printLog); handleVenomousOrb(src, power, result, x, y); break;
+            case VIRULENT_ORB:     printSpellHits(src, spell, result, x, y, printLog); handleVirulentOrb(src, power, result, x, y); break;
             case ABJURATION:
             case CONJURATION:
             case EVOCATION:
@@ -438,7 +438,7 @@ namespace Rogue.Logic.Knowledge
             case SUMMON_BEASTS:    handleSummonSpell(src, spell, "Dire wolf", power, result, x, y); break;
             case ABYSSAL_CLAW:     handleSummonSpell(src, spell, "Abyssal claw", power, result, x, y); break;
             case ARMY_OF_THE_DEAD: handleArmyOfTheDead(src, power, result, x, y); break;
-            case DARK_ORB:         handleDarkOrb(src, power, result, x, y); break;
+            case DARK_ORB:         printSpellHits(src, spell, result, x, y, printLog); handleDarkOrb(src, power, result, x, y); break;
             case LURKER:           handleSummonSpell(src, spell, "Lurker", power, result, x, y); break;
             case RITUAL_SACRIFICE: handleRitualSacrifice(src, power, result, x, y, false); break;
             case SEVER:            handleSever(src, power, result, x, y, printLog); break;
@@ -447,6 +447,21 @@ namespace Rogue.Logic.Knowledge
             case VOID_GAZE:        handleDamageSpell(src, spell, "D6", MAGIC, Effects.BLINDED, power, result, x, y, printLog); break;
             case WITHER:           handleDamageSpell(src, spell, "D6", DISEASE, Effects.STRENGTH_DAMAGE, power, result, x, y, printLog); break;
             }
+        }
+
+        /// <summary>
+        /// The hit line of a spell that lands on a square, naming the creature there if any. The
+        /// orb handlers leave it to their callers, as the wands print their own.
+        /// </summary>
+        private static void printSpellHits(Creature src, long spell, int result, int x, int y, bool printLog)
+        {
+            if (!printLog)
+                return;
+            Creature dst = Singletons.area.getCreature(x, y);
+            if (dst != null)
+                Localization.printSpellHits(src, dst, spell, result);
+            else
+                Localization.printSpellHits(src, spell, result, x, y);
         }
 
         /// <summary>

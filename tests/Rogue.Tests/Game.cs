@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using Jaldalin.Utils;
+using UnityPlayer;
+using Xunit;
+
+// The game keeps its state in static classes, so its tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Rogue.Tests {
+
+    /// <summary>
+    /// The program as the host driver (stubs/UnityPlayer) joins it, in a home folder of its own, so
+    /// that its profiles, settings and mods start empty. With steam, the test begins behind the
+    /// game's Steam check by setting the stand-in's flag with its own call.
+    /// </summary>
+    public sealed class Game : IDisposable {
+
+        public readonly Player player = new Player();
+        public readonly string home = Path.Combine(Path.GetTempPath(), "rogue-home-" + Guid.NewGuid().ToString("N"));
+        private readonly string oldHome = Environment.GetEnvironmentVariable("HOME");
+
+        public Game(bool steam = true) {
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+            SteamManager.Initialized = steam;
+            player.loadScene();
+            // The loading sequence takes a frame a state, then waits 500 ms
+            player.frames(90);
+        }
+
+        /// <summary>Runs the driver's commands; returns what they printed.</summary>
+        public string run(params string[] commands) {
+            StringWriter output = new StringWriter();
+            foreach (string command in commands) {
+                Assert.True(player.command(command, output), "unknown command: " + command);
+            }
+            return output.ToString();
+        }
+
+        public string screen() {
+            return player.screen();
+        }
+
+        /// <summary>A file under the game's BASE_PATH.</summary>
+        public string file(string name) {
+            return FileManager.BASE_PATH + name;
+        }
+
+        public void Dispose() {
+            player.close();
+            SteamManager.Initialized = false;
+            Environment.SetEnvironmentVariable("HOME", oldHome);
+            try {
+                Directory.Delete(home, true);
+            } catch (IOException) {
+            }
+        }
+    }
+}

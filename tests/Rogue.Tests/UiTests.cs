@@ -1,8 +1,5 @@
-using System;
-using System.IO;
 using Jaldalin.Gfx;
 using Jaldalin.Gfx.Anims;
-using Jaldalin.Utils;
 using Rogue.Gfx.Screens;
 using Rogue.Logic.Dungeons;
 using UnityEngine;
@@ -11,64 +8,15 @@ using Xunit;
 namespace Rogue.Tests
 {
     /// <summary>
-    /// Widgets and screens need the engine's scene: it is built once, as the host driver builds
-    /// the scene "Rogue" (a Sequencer with its cameras and Main.Rogue), with Steam let through by
-    /// the test's own call and the home folder in a temporary place, and run until loading ends.
+    /// Widgets and screens need the engine's scene, so each test runs in the program as the host
+    /// driver starts it (Game), behind the Steam check, with its own home folder.
     /// </summary>
-    [Collection("BASE_PATH")]
     public class UiTests
     {
-        private static Main.Rogue rogue;
-
-        private static Main.Rogue startGame()
+        private static DungeonEditor openDungeonEditor(Game game)
         {
-            if (rogue == null)
-            {
-                string home = Path.Combine(Path.GetTempPath(), "rogue-ui-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(home);
-                Environment.SetEnvironmentVariable("HOME", home);
-                SteamManager.Initialized = true;
-
-                PlayerLoop.loadingScene = true;
-                GameObject root = new GameObject("Rogue");
-                GameObject cameraObject = new GameObject("Main Camera");
-                cameraObject.transform.parent = root.transform;
-                Camera mainCamera = cameraObject.AddComponent<Camera>();
-                mainCamera.orthographicSize = 5.4f;
-                GameObject renderObject = new GameObject("Render Camera");
-                renderObject.transform.parent = root.transform;
-                Camera renderCamera = renderObject.AddComponent<Camera>();
-                renderCamera.orthographicSize = 5.4f;
-                renderObject.SetActive(false);
-                Sequencer sequencer = root.AddComponent<Sequencer>();
-                sequencer.mainCamera = mainCamera;
-                sequencer.renderCamera = renderCamera;
-                rogue = root.AddComponent<Main.Rogue>();
-                rogue.sequencer = sequencer;
-                PlayerLoop.awakeScene();
-
-                // One loading step a frame, then the 500 ms wait before the login screen.
-                for (int i = 0; i < 120; i++)
-                {
-                    PlayerLoop.frame(1f / 60f);
-                }
-                Assert.Null(PlayerLoop.lastException);
-            }
-            return rogue;
-        }
-
-        private static DungeonEditor openDungeonEditor(string baseDir)
-        {
-            startGame().handleGUIEvent(GUIEvent.DungeonEditor);
-            FileManager.BASE_PATH = baseDir;
+            game.player.getRogue().handleGUIEvent(GUIEvent.DungeonEditor);
             return (DungeonEditor)Singletons.areaAnim.getParent().findChild("DungeonEditor");
-        }
-
-        private static string tempBase()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "rogue-ui-" + Guid.NewGuid().ToString("N")) + "/";
-            Directory.CreateDirectory(dir);
-            return dir;
         }
 
         private class Counter : InputListener
@@ -87,7 +35,7 @@ namespace Rogue.Tests
         [Fact]
         public void RangeClampsItsValueAndReportsOnlyRealChanges()
         {
-            startGame();
+            using Game game = new Game();
             RangeAnim range = new RangeAnim("TestRange", null, 0, 0, 150, null, 26, AnimObject.Align.Center);
             range.setEnabled(true);
             Counter counter = new Counter();
@@ -120,61 +68,42 @@ namespace Rogue.Tests
         [Fact]
         public void DungeonEditorSavesAPaintedAreaThatLoadCustomAreaReadsBack()
         {
-            string old = FileManager.BASE_PATH;
-            try
-            {
-                DungeonEditor editor = openDungeonEditor(tempBase());
-                Assert.True(Singletons.createCustomAsset("uiTest", "dungeons", new Area(MapSize.Small).toXMLTree()));
+            using Game game = new Game();
+            DungeonEditor editor = openDungeonEditor(game);
+            Assert.True(Singletons.createCustomAsset("uiTest", "dungeons", new Area(MapSize.Small).toXMLTree(), true));
 
-                editor.editDungeon("uiTest");
-                editor.setPaintMode(PaintMode.Floor);
-                editor.paintTile(5, 6);
-                editor.paintTile(6, 6);
-                editor.setPaintMode(PaintMode.Player);
-                editor.paintTile(5, 6);
-                // Painting the same kind again clears the spot.
-                editor.setPaintMode(PaintMode.Boulder);
-                editor.paintTile(6, 6);
-                editor.paintTile(6, 6);
-                Assert.True(editor.saveDungeon());
+            editor.editDungeon("uiTest");
+            editor.setPaintMode(PaintMode.Floor);
+            editor.paintTile(5, 6);
+            editor.paintTile(6, 6);
+            editor.setPaintMode(PaintMode.Player);
+            editor.paintTile(5, 6);
+            // Painting the same kind again clears the spot.
+            editor.setPaintMode(PaintMode.Boulder);
+            editor.paintTile(6, 6);
+            editor.paintTile(6, 6);
+            Assert.True(editor.saveDungeon());
 
-                Area area = MapUtils.loadCustomArea("uiTest", false, false);
-                Assert.NotNull(area);
-                Assert.True(area.isFloor(5, 6));
-                Assert.True(area.isFloor(6, 6));
-                Assert.False(area.isFloor(7, 6));
-                Assert.Null(area.getTile(6, 6));
-                Assert.Equal(5, area.getPlayerSpawn().x);
-                Assert.Equal(6, area.getPlayerSpawn().y);
-
-                editor.closeMapEditor();
-            }
-            finally
-            {
-                FileManager.BASE_PATH = old;
-            }
+            Area area = MapUtils.loadCustomArea("uiTest", false, false);
+            Assert.NotNull(area);
+            Assert.True(area.isFloor(5, 6));
+            Assert.True(area.isFloor(6, 6));
+            Assert.False(area.isFloor(7, 6));
+            Assert.Null(area.getTile(6, 6));
+            Assert.Equal(5, area.getPlayerSpawn().x);
+            Assert.Equal(6, area.getPlayerSpawn().y);
         }
 
         [Fact]
         public void DungeonEditorRaisesTheMapErrorForAMissingFile()
         {
-            string old = FileManager.BASE_PATH;
-            try
-            {
-                DungeonEditor editor = openDungeonEditor(tempBase());
-                editor.editDungeon("noSuchDungeon");
+            using Game game = new Game();
+            DungeonEditor editor = openDungeonEditor(game);
+            editor.editDungeon("noSuchDungeon");
 
-                Assert.True(DialogAnim.defaultDialog.isVisible());
-                Assert.Equal("MAP_EDITOR_ERROR", DialogAnim.defaultDialog.getAction());
-                Assert.Null(Singletons.area);
-
-                editor.closeMapEditor();
-                DialogAnim.defaultDialog.setVisible(false);
-            }
-            finally
-            {
-                FileManager.BASE_PATH = old;
-            }
+            Assert.True(DialogAnim.defaultDialog.isVisible());
+            Assert.Equal("MAP_EDITOR_ERROR", DialogAnim.defaultDialog.getAction());
+            Assert.Null(Singletons.area);
         }
     }
 }

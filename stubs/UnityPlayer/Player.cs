@@ -164,12 +164,20 @@ namespace UnityPlayer {
     }
 
     private static void describe(AnimObject anim, int depth, StringBuilder sb) {
-      sb.Append(' ', depth * 2).Append(anim.getName() ?? "?")
-        .Append(" [").Append(anim.getScreenX()).Append(',').Append(anim.getScreenY())
-        .Append(' ').Append(anim.getWidth()).Append('x').Append(anim.getHeight()).Append(']');
       GameObject go = anim.getGameObject();
+      TextMesh textMesh = go != null ? go.GetComponent<TextMesh>() : null;
+      int x = anim.getScreenX(), y = anim.getScreenY(), w = anim.getWidth(), h = anim.getHeight();
+      if (textMesh != null && anim.getBounds().w == 0 && anim.getBounds().h == 0) {
+        // Text is drawn around its anchor point, as the text mesh's anchor says.
+        TextAnchor a = textMesh.anchor;
+        x -= a == TextAnchor.UpperCenter || a == TextAnchor.MiddleCenter || a == TextAnchor.LowerCenter ? w / 2
+          : a == TextAnchor.UpperRight || a == TextAnchor.MiddleRight || a == TextAnchor.LowerRight ? w : 0;
+        y -= a == TextAnchor.MiddleLeft || a == TextAnchor.MiddleCenter || a == TextAnchor.MiddleRight ? h / 2
+          : a == TextAnchor.LowerLeft || a == TextAnchor.LowerCenter || a == TextAnchor.LowerRight ? h : 0;
+      }
+      sb.Append(' ', depth * 2).Append(anim.getName() ?? "?")
+        .Append(" [").Append(x).Append(',').Append(y).Append(' ').Append(w).Append('x').Append(h).Append(']');
       if (go != null) {
-        TextMesh textMesh = go.GetComponent<TextMesh>();
         if (textMesh != null && !string.IsNullOrEmpty(textMesh.text)) {
           string text = textMesh.richText ? Regex.Replace(textMesh.text, "</?color[^>]*>", "") : textMesh.text;
           sb.Append(" text=\"").Append(text.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\"", "\\\"")).Append('"');

@@ -1,0 +1,195 @@
+using System;
+using System.IO;
+using Jaldalin.Gfx;
+using Jaldalin.XML;
+using Rogue.Logic;
+using Rogue.Logic.Creatures;
+using Rogue.Logic.Dungeons;
+using Rogue.Logic.Items;
+using UnityEngine;
+using Xunit;
+
+namespace Rogue.Tests
+{
+    /// <summary>
+    /// Combat, effects, equipment and saving through the game's own logic. The game is started
+    /// once so that the screens the logic prints to exist; each test then plays in a small room
+    /// of its own. Shares the collection of the other tests that set the game's statics.
+    /// </summary>
+    [Collection("BASE_PATH")]
+    public class LogicTests
+    {
+        private static bool started;
+
+        public LogicTests()
+        {
+            if (!started)
+            {
+                started = true;
+                string home = Path.Combine(Path.GetTempPath(), "rogue-logic-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(home);
+                Environment.SetEnvironmentVariable("HOME", home);
+                SteamManager.Initialized = true;
+                PlayerLoop.loadingScene = true;
+                GameObject root = new GameObject("Rogue");
+                Camera main = new GameObject("Main Camera").AddComponent<Camera>();
+                Camera render = new GameObject("Render Camera").AddComponent<Camera>();
+                main.transform.parent = root.transform;
+                render.transform.parent = root.transform;
+                render.gameObject.SetActive(false);
+                Sequencer sequencer = root.AddComponent<Sequencer>();
+                sequencer.mainCamera = main;
+                sequencer.renderCamera = render;
+                root.AddComponent<Main.Rogue>().sequencer = sequencer;
+                PlayerLoop.awakeScene();
+                for (int i = 0; i < 120; i++)
+                {
+                    PlayerLoop.frame(1f / 60f);
+                }
+                Assert.Null(PlayerLoop.lastException);
+            }
+            Singletons.area = new Area(MapSize.Small);
+            for (int y = 1; y <= 5; y++)
+            {
+                for (int x = 1; x <= 5; x++)
+                {
+                    Singletons.area.setFloor(x, y, true);
+                }
+            }
+            Singletons.area.rebuild();
+            Singletons.player = new Player("Tester", new System.Collections.Generic.List<Heritage>(), Player.HeroType.CasualWarrior);
+            Singletons.area.addCreature(Singletons.player, 1, 1);
+        }
+
+        private static Creature addCreature(string name, int x, int y)
+        {
+            Creature creature = Creature.createNamedCreature(name);
+            Singletons.area.addCreature(creature, x, y);
+            return creature;
+        }
+
+        [Fact]
+        public void AWeaponHitTakesWithinItsDiceAndTheLastHitKillsThroughDie()
+        {
+            Creature rat = addCreature("Giant rat", 2, 1);
+            Weapon dagger = (Weapon)Item.createItem("Dagger", true);
+            Assert.Equal("D3+1", dagger.getDamage().getExpression());
+            Assert.Equal(0, rat.getModifiedPhysicalResistance(false));
+
+            // Without a modifier a plain hit deals the dagger's own dice: 2 to 4.
+            bool[] seen = new bool[6];
+            for (int i = 0; i < 300; i++)
+            {
+                int damage = Damage.getWeaponDamage(Singletons.player, rat, dagger, null, 0, 0, false, false, false).getPhysicalDamage();
+                Assert.InRange(damage, 2, 4);
+                seen[damage] = true;
+            }
+            Assert.True(seen[2] && seen[3] && seen[4]);
+
+            // Struck until it falls: every swing hits or misses, health only goes down, and the
+            // end of the turn lays the dead rat down through Actions.die, once.
+            int health = rat.getHealth();
+            for (int i = 0; i < 200 && !rat.isDead(); i++)
+            {
+                Actions.handleMeleeAttack(Singletons.player, rat, dagger, 0, false);
+                Assert.True(rat.getHealth() <= health);
+                health = rat.getHealth();
+            }
+            Assert.True(rat.isDead());
+            Assert.Null(Singletons.area.getCreature(2, 1));
+            Assert.False(rat.isDeadened());
+            Actions.handleEndOfTurn();
+            Assert.True(rat.isDeadened());
+            Assert.Same(rat, Singletons.area.getDeadCreature(2, 1));
+        }
+
+        [Fact]
+        public void SleepCostsTheHeroItsTurnsUntilGameLogicCountsItDown()
+        {
+            Player player = Singletons.player;
+            Assert.True(player.getEffects().addStatusEffect(Effects.ASLEEP, 3, 0, null));
+            Assert.True(player.isAsleep());
+            GameLogic.setGameState(GameState.WaitForInput);
+
+            int missed = 0;
+            for (int i = 0; i < 50 && player.isAsleep(); i++)
+            {
+                if (GameLogic.getGameState() == GameState.WaitForInput)
+                {
+                    missed++;
+                }
+                GameLogic.update();
+            }
+            Assert.False(player.isAsleep());
+            Assert.Null(player.getEffects().findEffect(Effects.ASLEEP));
+            Assert.Equal(3, missed);
+        }
+
+        [Fact]
+        public void WornArmourRaisesThePhysicalResistanceUntilItIsTakenOff()
+        {
+            Creature rat = addCreature("Giant rat", 3, 3);
+            Armour armour = (Armour)Item.createItem("Leather Armour", true);
+            int before = rat.getModifiedPhysicalResistance(false);
+
+            rat.setEquippedItem(Equipment.ARMOUR, armour);
+            Assert.Same(armour, rat.getEquippedItem(Equipment.ARMOUR));
+            Assert.True(rat.getModifiedPhysicalResistance(false) > before);
+
+            Assert.True(rat.getEquipment().removeItem(armour));
+            Assert.Null(rat.getEquippedItem(Equipment.ARMOUR));
+            Assert.Equal(before, rat.getModifiedPhysicalResistance(false));
+        }
+
+        [Fact]
+        public void ACreatureSavedToXMLLoadsBackTheSame()
+        {
+            Creature rat = addCreature("Giant rat", 4, 4);
+            rat.setEquippedItem(Equipment.ARMOUR, Item.createItem("Leather Armour", true));
+            rat.getEffects().addStatusEffect(Effects.SLOWED, 7, 1, null);
+            rat.adjustHealth(-1, null);
+
+            string saved = rat.toXMLTree().ToString();
+            Creature loaded = Creature.createSubClass(new XMLTree(saved).getRoot());
+
+            Assert.IsType<Beast>(loaded);
+            Assert.Equal(rat.getID(), loaded.getID());
+            Assert.Equal(rat.getName(), loaded.getName());
+            Assert.Equal(rat.getX(), loaded.getX());
+            Assert.Equal(rat.getHealth(), loaded.getHealth());
+            Assert.Equal("Leather Armour", loaded.getEquippedItem(Equipment.ARMOUR).getName());
+            Assert.Equal(7, loaded.getEffects().findEffect(Effects.SLOWED).getDuration());
+        }
+
+        [Fact]
+        public void TheHelmetAndArmourSlotsTakeOnlyTheirOwnKindOfArmour()
+        {
+            Equipment equipment = addCreature("Giant rat", 3, 4).getEquipment();
+            Armour cap = (Armour)Item.createItem("Studded Cap", true);
+            Armour leather = (Armour)Item.createItem("Leather Armour", true);
+
+            // A refused item is handed back and the slot stays as it was.
+            Assert.Same(leather, equipment.setItem(Equipment.HELMET, leather));
+            Assert.Same(cap, equipment.setItem(Equipment.ARMOUR, cap));
+            Assert.Null(equipment.getItem(Equipment.HELMET));
+
+            Assert.Null(equipment.setItem(Equipment.HELMET, cap));
+            Assert.Null(equipment.setItem(Equipment.ARMOUR, leather));
+            Assert.Same(cap, equipment.getItem(Equipment.HELMET));
+            Assert.Same(leather, equipment.getItem(Equipment.ARMOUR));
+        }
+
+        [Fact]
+        public void DamageEffectsOfOneKindStackToFiveAtMost()
+        {
+            Effects effects = addCreature("Giant rat", 5, 5).getEffects();
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.True(effects.addDamageEffect(Effects.STRENGTH_DAMAGE, 0, 0, null));
+            }
+            Assert.False(effects.addDamageEffect(Effects.STRENGTH_DAMAGE, 0, 0, null));
+            Assert.Equal(5, effects.countEffects(Effects.STRENGTH_DAMAGE));
+            Assert.True(effects.addDamageEffect(Effects.AGILITY_DAMAGE, 0, 0, null));
+        }
+    }
+}

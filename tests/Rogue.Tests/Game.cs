@@ -17,12 +17,17 @@ namespace Rogue.Tests {
     public sealed class Game : IDisposable {
 
         public readonly Player player = new Player();
-        public readonly string home = Path.Combine(Path.GetTempPath(), "rogue-home-" + Guid.NewGuid().ToString("N"));
+        public readonly string home;
+        private readonly bool ownHome;
         private readonly string oldHome = Environment.GetEnvironmentVariable("HOME");
 
-        public Game(bool steam = true) {
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
+        /// <summary>A start in a new home folder, or in the given one (which stays after the game).</summary>
+        public Game(bool steam = true, string home = null) {
+            ownHome = home == null;
+            this.home = home ?? Path.Combine(Path.GetTempPath(), "rogue-home-" + Guid.NewGuid().ToString("N"));
+            // The game keeps its files under the documents folder, which must exist
+            Directory.CreateDirectory(Path.Combine(this.home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", this.home);
             SteamManager.Initialized = steam;
             player.loadScene();
             // The loading sequence takes a frame a state, then waits 500 ms
@@ -42,6 +47,15 @@ namespace Rogue.Tests {
             return player.screen();
         }
 
+        /// <summary>
+        /// From the login screen: Offline and the first save slot, Play game, then a casual hero of the
+        /// first class named name, up to the game screen.
+        /// </summary>
+        public string newHero(string name = "Aria") {
+            run("click 960 604", "frames 10", "type " + name, "click 960 552", "key RightArrow", "click 960 760", "frames 60");
+            return screen();
+        }
+
         /// <summary>A file under the game's BASE_PATH.</summary>
         public string file(string name) {
             return FileManager.BASE_PATH + name;
@@ -51,9 +65,8 @@ namespace Rogue.Tests {
             player.close();
             SteamManager.Initialized = false;
             Environment.SetEnvironmentVariable("HOME", oldHome);
-            try {
+            if (ownHome) {
                 Directory.Delete(home, true);
-            } catch (IOException) {
             }
         }
     }

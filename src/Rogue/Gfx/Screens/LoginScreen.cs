@@ -823,9 +823,9 @@ namespace Rogue.Gfx.Screens
                     return;
                 }
             }
-            else if (e.getID() == InputEvent.MOUSE_MOVED)
+            else if (e.getID() == InputEvent.FOCUS_LOST)
             {
-                // Moving the mouse cancels a focus request only when no object holds the request.
+                // Losing focus to nothing is cancelled, so the screen keeps it until another object asks.
                 if (gfx.getFocusRequester() == null)
                     gfx.cancelFocusRequest();
             }

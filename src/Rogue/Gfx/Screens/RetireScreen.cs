@@ -195,7 +195,7 @@ namespace Rogue.Gfx.Screens
 						break;
 				}
 			}
-			else if (e.getID() == InputEvent.MOUSE_MOVED)
+			else if (e.getID() == InputEvent.FOCUS_LOST)
 			{
 				if (gfx.getFocusRequester() == null)
 				{

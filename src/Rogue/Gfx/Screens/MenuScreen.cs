@@ -288,7 +288,7 @@ namespace Rogue.Gfx.Screens
 						break;
 				}
 			}
-			else if (e.getID() == InputEvent.MOUSE_MOVED)
+			else if (e.getID() == InputEvent.FOCUS_LOST)
 			{
 				// The focus request is cancelled only when getFocusRequester returns null.
 				if (gfx.getFocusRequester() == null)

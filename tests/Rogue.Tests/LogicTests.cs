@@ -13,41 +13,21 @@ namespace Rogue.Tests
 {
     /// <summary>
     /// Combat, effects, equipment and saving through the game's own logic. The game is started
-    /// once so that the screens the logic prints to exist; each test then plays in a small room
+    /// for each test so that the screens the logic prints to exist; each test then plays in a small room
     /// of its own. Shares the collection of the other tests that set the game's statics.
     /// </summary>
     [Collection("BASE_PATH")]
-    public class LogicTests
+    public class LogicTests : IDisposable
     {
-        private static bool started;
+        private readonly Game game = new Game();
+
+        public void Dispose()
+        {
+            game.Dispose();
+        }
 
         public LogicTests()
         {
-            if (!started)
-            {
-                started = true;
-                string home = Path.Combine(Path.GetTempPath(), "rogue-logic-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(home);
-                Environment.SetEnvironmentVariable("HOME", home);
-                SteamManager.Initialized = true;
-                PlayerLoop.loadingScene = true;
-                GameObject root = new GameObject("Rogue");
-                Camera main = new GameObject("Main Camera").AddComponent<Camera>();
-                Camera render = new GameObject("Render Camera").AddComponent<Camera>();
-                main.transform.parent = root.transform;
-                render.transform.parent = root.transform;
-                render.gameObject.SetActive(false);
-                Sequencer sequencer = root.AddComponent<Sequencer>();
-                sequencer.mainCamera = main;
-                sequencer.renderCamera = render;
-                root.AddComponent<Main.Rogue>().sequencer = sequencer;
-                PlayerLoop.awakeScene();
-                for (int i = 0; i < 120; i++)
-                {
-                    PlayerLoop.frame(1f / 60f);
-                }
-                Assert.Null(PlayerLoop.lastException);
-            }
             Singletons.area = new Area(MapSize.Small);
             for (int y = 1; y <= 5; y++)
             {

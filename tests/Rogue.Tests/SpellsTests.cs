@@ -14,7 +14,7 @@ namespace Rogue.Tests
     /// <summary>
     /// The spell table and the spell effects: spells kept in a creature's Spells through saving,
     /// a damage spell cast at a monster, and a miscast. Casting prints to the game's screens, so
-    /// those tests start the game once (unless another test class already has).
+    /// those tests start the game.
     /// </summary>
     [Collection("BASE_PATH")]
     public class SpellsTests
@@ -25,32 +25,9 @@ namespace Rogue.Tests
             Item.createItemLists();
         }
 
-        private static void startGame()
+        private static Game startGame()
         {
-            if (Singletons.combatLog == null)
-            {
-                string home = Path.Combine(Path.GetTempPath(), "rogue-spells-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(home);
-                Environment.SetEnvironmentVariable("HOME", home);
-                SteamManager.Initialized = true;
-                PlayerLoop.loadingScene = true;
-                GameObject root = new GameObject("Rogue");
-                Camera main = new GameObject("Main Camera").AddComponent<Camera>();
-                Camera render = new GameObject("Render Camera").AddComponent<Camera>();
-                main.transform.parent = root.transform;
-                render.transform.parent = root.transform;
-                render.gameObject.SetActive(false);
-                Sequencer sequencer = root.AddComponent<Sequencer>();
-                sequencer.mainCamera = main;
-                sequencer.renderCamera = render;
-                root.AddComponent<Main.Rogue>().sequencer = sequencer;
-                PlayerLoop.awakeScene();
-                for (int i = 0; i < 120; i++)
-                {
-                    PlayerLoop.frame(1f / 60f);
-                }
-                if (PlayerLoop.lastException != null) throw new Exception(PlayerLoop.lastException.ToString());
-            }
+            Game game = new Game();
             Singletons.area = new Area(MapSize.Small);
             for (int y = 1; y <= 5; y++)
             {
@@ -63,6 +40,7 @@ namespace Rogue.Tests
             Singletons.player = new Player("Tester", new System.Collections.Generic.List<Heritage>(), Player.HeroType.CasualWarrior);
             Singletons.area.addCreature(Singletons.player, 1, 1);
             GameLogic.skipAnim = true;
+            return game;
         }
 
         [Fact]
@@ -85,7 +63,7 @@ namespace Rogue.Tests
         [Fact]
         public void AnOrbCastAtAMonsterTakesHealthWithinItsDice()
         {
-            startGame();
+            using Game game = startGame();
             Creature orc = Creature.createNamedCreature("Orc grunt");
             Singletons.area.addCreature(orc, 2, 1);
 
@@ -115,7 +93,7 @@ namespace Rogue.Tests
         [Fact]
         public void AMiscastHurtsTheCasterByAD6()
         {
-            startGame();
+            using Game game = startGame();
             Player player = Singletons.player;
             int health = player.getHealth();
 

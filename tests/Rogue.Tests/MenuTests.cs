@@ -52,8 +52,9 @@ namespace Rogue.Tests {
                 game.run("click 960 320", "frames 30");
                 Assert.DoesNotContain("RetireScreen", game.screen());
                 game.run("click 960 705", "frames 30");
-                for (int i = 0; i < 200 && Statistics.get(Statistic.TURNS_PLAYED) < 100; i++) {
-                    game.run("key Keypad5");
+                // A rest a turn, given the frames the turn takes
+                for (int i = 0; i < 150 && Statistics.get(Statistic.TURNS_PLAYED) < 100; i++) {
+                    game.run("key Keypad5", "frames 2");
                 }
                 openMenu(game);
                 game.run("click 960 320", "frames 30", "type RETIRE", "click 960 540", "frames 30");
@@ -86,6 +87,29 @@ namespace Rogue.Tests {
                 game.run("key L", "frames 20");
                 Assert.Equal(x + moves[m, 0], Singletons.player.getX());
                 Assert.Equal(y + moves[m, 1], Singletons.player.getY());
+            }
+        }
+
+        [Fact]
+        public void LootingTheCrownCrownsTheHeroAndNewGameLeadsToANewHero() {
+            using (Game game = new Game()) {
+                game.newHero();
+                dismissTutorial(game);
+                // The King's crown, under the hero: hold the loot key and take it
+                Singletons.area.addItem(Logic.Items.Item.createItem("Crown", true), Singletons.player.getX(), Singletons.player.getY());
+                Input.press(KeyCode.LeftAlt);
+                game.run("frames 20", "key Return", "frames 5");
+                Input.release(KeyCode.LeftAlt);
+                game.run("frames 5");
+                Assert.Contains("KingScreen", game.screen());
+                // The portrait, the story and the verdict take some 45 seconds
+                game.player.frameStep = 0.1f;
+                game.run("frames 460", "key Return", "frames 10");
+                Assert.Contains("NewGameButton", game.screen());
+                game.run("click 1760 1044", "frames 30");
+                Assert.Contains("HeroScreen", game.screen());
+                Assert.False(File.Exists(game.file("users/profile0.herodata")));
+                Assert.Contains("name=\"Aria\"", File.ReadAllText(game.file("users/profile0.highscores")));
             }
         }
 

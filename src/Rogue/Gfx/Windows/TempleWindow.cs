@@ -211,7 +211,7 @@ namespace Rogue.Gfx.Windows
         /// </summary>
         public override void handleInputEvent(InputEvent e)
         {
-            if (e.getID() == InputEvent.FOCUS_GAINED) {
+            if (e.getID() == InputEvent.ACTION_EVENT) {
                 string cmd = e.getText();
 
                 if (cmd != null) {
@@ -306,12 +306,12 @@ namespace Rogue.Gfx.Windows
                             // North and south keys are turned into synthetic backward and forward
                             // traversal events. They only do this while at least one row exists.
                             if (buttons[0].isVisible()) {
-                                handleInputEvent(new InputEvent(InputEvent.FOCUS_GAINED, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
+                                handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
                             }
                             break;
                         case KeyConfig.Key.Move_S:
                             if (buttons[0].isVisible()) {
-                                handleInputEvent(new InputEvent(InputEvent.FOCUS_GAINED, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
+                                handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
                             }
                             break;
                     }

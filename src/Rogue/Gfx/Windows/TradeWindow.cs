@@ -207,7 +207,7 @@ namespace Rogue.Gfx.Windows
 		/// </summary>
 		public override void handleInputEvent(InputEvent e)
 		{
-			if (e.getID() == InputEvent.FOCUS_GAINED)
+			if (e.getID() == InputEvent.ACTION_EVENT)
 			{
 				string cmd = e.getText();
 

@@ -1,27 +1,21 @@
 using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using Rogue.Logic;
 using Rogue.Logic.Creatures;
 using Rogue.Logic.Dungeons;
 using Rogue.Logic.Items;
-using Rogue.Logic.Knowledge;
+using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Rogue.Tests {
 
     /// <summary>Playing in the dungeon, from the hero's first turn, through the driver's keys and clicks.</summary>
     public class DungeonTests {
 
-        private readonly ITestOutputHelper log;
-
-        public DungeonTests(ITestOutputHelper log) {
-            this.log = log;
-        }
-
         /// <summary>
-        /// A new offline casual hero of the class (1 warrior ... 5 wizard) on the game screen, the
-        /// tutorial dog sent away.
+        /// A new offline casual hero of the class (1 warrior, 2 archer ... 5 wizard) on the game
+        /// screen, the tutorial dog sent away. The hero stands on the way up to town.
         /// </summary>
         static Game enter(int heroClass = 1) {
             Game game = new Game();
@@ -38,16 +32,28 @@ namespace Rogue.Tests {
             return game;
         }
 
-        /// <summary>The key that moves the hero by dx, dy (the default bindings).</summary>
+        /// <summary>The driver's command for the key that moves the hero by dx, dy (default bindings).</summary>
         static string key(int dx, int dy) {
             string[] keys = { "Home", "UpArrow", "PageUp", "LeftArrow", "Keypad5", "RightArrow", "End", "DownArrow", "PageDown" };
             return "key " + keys[(Math.Sign(dy) + 1) * 3 + Math.Sign(dx) + 1];
         }
 
-        /// <summary>A monster of the name on a free cell next to the hero, held in place.</summary>
+        /// <summary>The key towards the creature, held with Ctrl (use), which the driver's single keys can't do.</summary>
+        static void use(Game game, Creature hero, int x, int y) {
+            Input.press(KeyCode.LeftControl);
+            game.run("frames 1", key(x - hero.getX(), y - hero.getY()));
+            Input.release(KeyCode.LeftControl);
+            game.run("frames 20");
+        }
+
+        /// <summary>A free cell next to the hero.</summary>
+        static Location nextToHero() {
+            return Singletons.area.getRandomAdjacentLocation(Singletons.player.getX(), Singletons.player.getY(), false);
+        }
+
+        /// <summary>A creature of the name on a free cell next to the hero, held in place (paralysed).</summary>
         static Creature monsterNextToHero(string name) {
-            Player hero = Singletons.player;
-            Location cell = Singletons.area.getRandomAdjacentLocation(hero.getX(), hero.getY(), false);
+            Location cell = nextToHero();
             Creature creature = Creature.createNamedCreature(name);
             Singletons.area.addCreature(creature, cell.x, cell.y);
             creature.getEffects().addStatusEffect(61, 100, 1, null, true);
@@ -58,30 +64,34 @@ namespace Rogue.Tests {
             return Statistics.get(Statistic.TURNS_PLAYED);
         }
 
-        /// <summary>The screen position of the anim of that name, from the driver's screen list.</summary>
+        /// <summary>The screen position of the first anim of that name, from the driver's screen list.</summary>
         static int[] where(Game game, string name) {
             Match m = Regex.Match(game.screen(), " " + name + @" \[(-?\d+),(-?\d+) ");
             Assert.True(m.Success, name + " not on screen");
             return new[] { int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value) };
         }
 
-        /// <summary>Clicks the middle of the backpack cell that holds the item (the pack is open).</summary>
+        /// <summary>Clicks the backpack cell that holds the item (the pack is open): a click in place uses it.</summary>
         static void clickItem(Game game, Item item) {
             int[] pack = where(game, "Backpack");
-            game.run("click " + (pack[0] + 1 + item.getTempX() * 66 + 33) + " " + (pack[1] + 1 + item.getTempY() * 66 + 33));
+            game.run("click " + (pack[0] + 1 + item.getTempX() * 66 + 33) + " " + (pack[1] + 1 + item.getTempY() * 66 + 33), "frames 20");
+        }
+
+        /// <summary>Clicks the map cell of the creature (64 pixels a cell around the hero at the screen's centre).</summary>
+        static string clickAt(Creature hero, Creature target) {
+            return "click " + (960 + (target.getX() - hero.getX()) * 64) + " " + (540 + (target.getY() - hero.getY()) * 64);
         }
 
         [Fact]
-        public void AnArrowKeyMovesTheHeroOneCellAndTheTurnCounterAdvances() {
+        public void AnArrowKeyMovesTheHeroOneCellAndRestAndSearchTakeATurnEach() {
             using (Game game = enter()) {
                 Player hero = Singletons.player;
-                Location cell = Singletons.area.getRandomAdjacentLocation(hero.getX(), hero.getY(), false);
-                int x = hero.getX(), y = hero.getY(), turn = turns();
-                game.run(key(cell.x - x, cell.y - y), "frames 20");
+                Location cell = nextToHero();
+                int turn = turns();
+                game.run(key(cell.x - hero.getX(), cell.y - hero.getY()), "frames 20");
                 Assert.Equal(cell.x, hero.getX());
                 Assert.Equal(cell.y, hero.getY());
                 Assert.Equal(turn + 1, turns());
-                // Keypad 5 rests and S searches, a turn each
                 game.run("key Keypad5", "frames 10", "key S", "frames 10");
                 Assert.Equal(turn + 3, turns());
                 Assert.Contains("You search your surroundings.", game.screen());
@@ -99,22 +109,45 @@ namespace Rogue.Tests {
                 }
                 game.run("frames 30");
                 Assert.True(rat.isDeadened());
+                Assert.Same(rat, Singletons.area.getDeadCreature(rat.getX(), rat.getY()));
                 Assert.True(hero.getExperience().getValue() > experience);
             }
         }
 
         [Fact]
-        public void EnterOnTheWayDownLeadsToANewLevelAndTheWayUpBack() {
+        public void CtrlAndADirectionOpensTheDoorThereAndClosesItAgain() {
+            using (Game game = enter()) {
+                Player hero = Singletons.player;
+                Location cell = nextToHero();
+                Door door = new Door();
+                Singletons.area.addTile(door, cell.x, cell.y, true);
+                Assert.True(door.isClosed());
+                use(game, hero, cell.x, cell.y);
+                Assert.False(door.isClosed());
+                Assert.Contains("You open the door.", game.screen());
+                use(game, hero, cell.x, cell.y);
+                Assert.True(door.isClosed());
+            }
+        }
+
+        [Fact]
+        public void EnterOnTheWayDownLeadsToANewLevelTheWayUpBackAndTravelToTown() {
             using (Game game = enter()) {
                 Area first = Singletons.area;
                 Location down = first.getEntranceDown(false);
                 Singletons.player.setLocation(down.x, down.y);
                 game.run("key Return", "frames 30");
-                log.WriteLine(game.screen());
-                Assert.NotSame(first, Singletons.area);
-                Assert.Same(first, Singletons.area.getPrevArea());
+                Area second = Singletons.area;
+                Assert.NotSame(first, second);
+                Assert.Same(first, second.getPrevArea());
+                // Enter takes one use every two seconds
                 game.run("frames 130", "key Return", "frames 30");
                 Assert.Same(first, Singletons.area);
+                game.run("frames 130", "key Return", "frames 30");
+                Assert.Same(second, Singletons.area);
+                game.run("key T", "frames 10", "key Return", "frames 30");
+                Assert.True(Singletons.townWindow.isShown());
+                Assert.Contains("You leave the dungeon and enter the town.", game.screen());
             }
         }
 
@@ -125,7 +158,6 @@ namespace Rogue.Tests {
                 Item dagger = Item.createItem("Dagger", true);
                 Singletons.area.addItem(dagger, hero.getX(), hero.getY());
                 game.run("click 1800 540", "frames 20");
-                log.WriteLine(game.screen());
                 Assert.True(Singletons.lootWindow.isShown());
                 game.run("key Return", "frames 20");
                 Assert.True(hero.getItemArray().contains(dagger));
@@ -133,19 +165,54 @@ namespace Rogue.Tests {
         }
 
         [Fact]
-        public void APotionDrunkFromTheInventoryHeals() {
+        public void APotionClickedInThePackIsDrunkAndHeals() {
             using (Game game = enter()) {
                 Player hero = Singletons.player;
                 Item potion = Item.createItem("Potion of Healing", true);
                 Assert.True(hero.getItemArray().addItem(potion));
                 hero.adjustHealth(-5, null);
-                int health = hero.getHealth();
+                int health = hero.getHealth(), turn = turns();
                 game.run("key E", "frames 20");
                 clickItem(game, potion);
-                game.run("key Return", "frames 30");
-                log.WriteLine(game.screen());
                 Assert.False(hero.getItemArray().contains(potion));
                 Assert.True(hero.getHealth() > health);
+                Assert.Equal(turn + 1, turns());
+            }
+        }
+
+        [Fact]
+        public void AWeaponClickedInThePackIsWieldedAndDropClickedPutsTheOldOneOnTheFloor() {
+            using (Game game = enter()) {
+                Player hero = Singletons.player;
+                Item dagger = Item.createItem("Dagger", true);
+                Assert.True(hero.getItemArray().addItem(dagger));
+                Item old = hero.getMainHandItem();
+                game.run("key E", "frames 20");
+                clickItem(game, dagger);
+                Assert.Same(dagger, hero.getMainHandItem());
+                Assert.True(hero.getItemArray().contains(old));
+                game.run("key D", "frames 20");
+                clickItem(game, old);
+                Assert.False(hero.getItemArray().contains(old));
+                Assert.Contains(old, Singletons.area.getItems(hero.getX(), hero.getY()));
+            }
+        }
+
+        [Fact]
+        public void AScrollOfIdentifyReadFromThePackIdentifiesTheItemClickedNext() {
+            using (Game game = enter()) {
+                Player hero = Singletons.player;
+                Item scroll = Item.createItem("Scroll of Identify", true);
+                Item ring = Item.createItem("Ring of Accuracy", true);
+                ring.setIdentified(false);
+                Assert.True(hero.getItemArray().addItem(scroll));
+                Assert.True(hero.getItemArray().addItem(ring));
+                game.run("key E", "frames 20");
+                clickItem(game, scroll);
+                Assert.Contains("Select an item to cast a scroll on", game.screen());
+                clickItem(game, ring);
+                Assert.True(ring.isIdentified());
+                Assert.False(hero.getItemArray().contains(scroll));
             }
         }
 
@@ -155,14 +222,89 @@ namespace Rogue.Tests {
                 Player hero = Singletons.player;
                 Creature rat = monsterNextToHero("Giant rat");
                 int health = rat.getHealth(), turn = turns();
+                // The wizard's spells are on the third tab
                 game.run("key C", "frames 20", "key RightArrow", "key RightArrow", "frames 5");
-                log.WriteLine(game.screen());
+                Assert.Contains("text=\"Flaming Orb\"", game.screen());
                 game.run("key Return", "frames 10");
-                log.WriteLine(game.screen());
-                game.run("click " + (960 + (rat.getX() - hero.getX()) * 64) + " " + (540 + (rat.getY() - hero.getY()) * 64), "frames 60");
-                log.WriteLine(game.screen());
+                Assert.True(Singletons.cursorAnim.isVisible());
+                game.run(clickAt(hero, rat), "frames 60");
                 Assert.True(rat.getHealth() < health);
                 Assert.Equal(turn + 1, turns());
+            }
+        }
+
+        [Fact]
+        public void AHotkeyBoundInTheSpellbookFiresItsSpell() {
+            using (Game game = enter(5)) {
+                Player hero = Singletons.player;
+                Creature rat = monsterNextToHero("Giant rat");
+                int health = rat.getHealth();
+                // Flaming Orb highlighted, then bound to the fifth hotkey
+                game.run("key C", "frames 20", "key RightArrow", "key RightArrow", "key Alpha5", "key Escape", "frames 20");
+                Assert.False(Singletons.spellbookWindow.isShown());
+                Assert.Equal(Rogue.Logic.Knowledge.Spells.FLAMING_ORB, KeyConfig.getHotkeySpell(4));
+                game.run("key Alpha5", "frames 10");
+                Assert.True(Singletons.cursorAnim.isVisible());
+                game.run(clickAt(hero, rat), "frames 60");
+                Assert.True(rat.getHealth() < health);
+            }
+        }
+
+        [Fact]
+        public void TheArchersRangedAttackKeyAimsAtTheNearestFoeAndEnterShoots() {
+            using (Game game = enter(2)) {
+                Player hero = Singletons.player;
+                Creature rat = monsterNextToHero("Giant rat");
+                rat.addEnemy(hero);
+                int health = rat.getHealth();
+                game.run("key A", "frames 10");
+                Assert.Contains("Select a target to shoot at", game.screen());
+                game.run("key Return", "frames 60");
+                Assert.Contains("You shoot", game.screen());
+                Assert.True(rat.getHealth() < health || game.screen().Contains("miss"));
+            }
+        }
+
+        [Fact]
+        public void ALevelGainedOpensTheAbilityWindowAndAcceptRaisesTheChosenAbility() {
+            using (Game game = enter()) {
+                Player hero = Singletons.player;
+                int strength = hero.getStrength();
+                hero.gainExperience(10);
+                game.run("frames 30");
+                Assert.Contains("text=\"Select ability to increase:\"", game.screen());
+                int[] accept = where(game, "AcceptButton");
+                game.run("key RightArrow", "click " + (accept[0] + 150) + " " + (accept[1] + 24), "frames 30");
+                Assert.Equal(strength + 1, hero.getStrength());
+            }
+        }
+
+        [Fact]
+        public void TalkingToAMarksmanOpensItsDialogueAndNoThanksClosesIt() {
+            using (Game game = enter()) {
+                Player hero = Singletons.player;
+                Creature marksman = monsterNextToHero("Marksman");
+                use(game, hero, marksman.getX(), marksman.getY());
+                Assert.True(Singletons.dialogueWindow.isShown());
+                // The shipped dialogue's first page: its title and three choices
+                Assert.Contains("text=\"STR_INTRO_1\"", game.screen());
+                Assert.Contains("text=\"STR_NO_THANKS\"", game.screen());
+                int[] no = where(game, "TextAnim3");
+                game.run("click " + (no[0] + 20) + " " + (no[1] + 19), "frames 30");
+                Assert.False(Singletons.dialogueWindow.isShown());
+                Assert.Contains("- STR_WHATEVER", game.screen());
+            }
+        }
+
+        [Fact]
+        public void TheFunctionKeysOpenTheirWindowsAndTheChatConsoleAnswersScore() {
+            using (Game game = enter()) {
+                game.run("key F1", "frames 20");
+                Assert.Contains("ManualWindow", game.screen());
+                game.run("key Escape", "frames 20", "key F2", "frames 20");
+                Assert.Contains("HighscoreWindow", game.screen());
+                game.run("key Escape", "frames 20", "key G", "frames 10", "type /score", "key Return", "frames 10");
+                Assert.Contains("Your current score is", game.screen());
             }
         }
 
@@ -178,11 +320,25 @@ namespace Rogue.Tests {
                 int[] rest = where(game, "DeleteButton");
                 game.run("click " + (rest[0] + 150) + " " + (rest[1] + 24), "frames 30");
                 Assert.Contains("properly buried", game.screen());
-                string[] files = System.IO.Directory.GetFiles(game.file("users"), "*.highscores");
+                string[] files = Directory.GetFiles(game.file("users"), "*.highscores");
                 Assert.Single(files);
                 Highscores.clear();
-                Highscores.fromXMLNode(Singletons.readData("users/" + System.IO.Path.GetFileName(files[0])).getRoot());
+                Highscores.fromXMLNode(Singletons.readData("users/" + Path.GetFileName(files[0])).getRoot());
                 Assert.Equal("Aria", Highscores.get(0).name);
+            }
+        }
+
+        [Fact]
+        public void EveryTwoHundredthTurnSavesTheHero() {
+            using (Game game = enter()) {
+                string[] files = Directory.GetFiles(game.file("users"), "*.herodata");
+                Assert.Single(files);
+                File.Delete(files[0]);
+                Statistics.set(Statistic.TURNS_PLAYED, 198);
+                game.run("key Keypad5", "frames 10");
+                Assert.False(File.Exists(files[0]));
+                game.run("key Keypad5", "frames 10");
+                Assert.True(File.Exists(files[0]));
             }
         }
     }

@@ -31,6 +31,12 @@ namespace Rogue
 			{
 				addString(grammar, key, key.Substring(8).Replace("_sub", "").Replace("_obj", "").Replace('_', ' '));
 			}
+			// The item name keys only join their parts: a prefix before the name, and a suffix that
+			// brings its own leading space (" of Legends").
+			Jaldalin.XML.XMLNode itemNames = strings.getRoot().getChild((int)StrCat.ItemNames);
+			addString(itemNames, "PrefixedItem", "%s %s");
+			addString(itemNames, "SingleEnchant", "%s%s");
+			addString(itemNames, "DoubleEnchant", "%s %s%s");
 			// The locale file is matched as the locale editor writes it: categories by name and
 			// entries by id. Entries it lacks, or leaves untranslated, keep the English text.
 			string? data = Jaldalin.Utils.FileManager.readFile("locale.xml");

@@ -1564,9 +1564,6 @@ namespace Rogue
 			},
 			// ItemNames
 			new string[] {
-				"DoubleEnchant",
-				"SingleEnchant",
-				"PrefixedItem",
 				"Unidentified",
 			},
 			// ItemLogs

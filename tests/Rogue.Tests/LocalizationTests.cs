@@ -46,6 +46,7 @@ namespace Rogue.Tests
 
                 Assert.Equal("Return", Localization.getString(StrCat.Buttons, "Return"));
                 Assert.Equal("Save slot 3", Localization.getString(StrCat.Labels, "Save slot %d", 3));
+                Assert.Equal("Black chain mail of Legends", Localization.getString(StrCat.ItemNames, "DoubleEnchant", "Black", "chain mail", " of Legends"));
                 Assert.Equal("3 coins buy a sword.", Localization.getString(StrCat.ItemLogs, "You buy %s for %d gold coins.", "a sword", 3));
                 Human woman = new Human(new XMLTree("<human name=\"Human\"/>").getRoot());
                 woman.setProperties(Creature.FEMALE | Creature.HUMANOID);

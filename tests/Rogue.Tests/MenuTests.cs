@@ -48,14 +48,14 @@ namespace Rogue.Tests {
             using (Game game = new Game()) {
                 game.newHero();
                 dismissTutorial(game);
+                // 99 turns played: the menu's retire button refuses
+                Statistics.set(Statistic.TURNS_PLAYED, 99);
                 openMenu(game);
                 game.run("click 960 320", "frames 30");
                 Assert.DoesNotContain("RetireScreen", game.screen());
-                game.run("click 960 705", "frames 30");
-                // A rest a turn, given the frames the turn takes
-                for (int i = 0; i < 150 && Statistics.get(Statistic.TURNS_PLAYED) < 100; i++) {
-                    game.run("key Keypad5", "frames 2");
-                }
+                // One rest more makes 100
+                game.run("click 960 705", "frames 30", "key Keypad5", "frames 2");
+                Assert.Equal(100, Statistics.get(Statistic.TURNS_PLAYED));
                 openMenu(game);
                 game.run("click 960 320", "frames 30", "type RETIRE", "click 960 540", "frames 30");
                 Assert.Contains("DeathScreen", game.screen());

@@ -66,6 +66,7 @@ namespace GameServer {
         }
 
         public void handleSocketEvent(SocketEvent e) {
+            Debugger.debug("Server: %s", e.ToString());
             if (e.getSource() is ListenSocket) {
                 if (e.getID() == SocketEvent.CONNECTED) {
                     sessions[e.getSource()] = new Session();

@@ -77,6 +77,20 @@ namespace Rogue.Tests {
             game.run("click " + (pack[0] + 1 + item.getTempX() * 66 + 33) + " " + (pack[1] + 1 + item.getTempY() * 66 + 33), "frames 20");
         }
 
+        /// <summary>Presses the left button at one point and lets it go at another, which the driver's click can't do.</summary>
+        static void drag(Game game, int x, int y, int toX, int toY) {
+            Input.setMouse(x, Screen.height - y);
+            game.run("frames 1");
+            Input.press(KeyCode.Mouse0);
+            game.run("frames 1");
+            Input.setMouse((x + toX) / 2, Screen.height - (y + toY) / 2);
+            game.run("frames 3");
+            Input.setMouse(toX, Screen.height - toY);
+            game.run("frames 3");
+            Input.release(KeyCode.Mouse0);
+            game.run("frames 10");
+        }
+
         /// <summary>Clicks the map cell of the creature (64 pixels a cell around the hero at the screen's centre).</summary>
         static string clickAt(Creature hero, Creature target) {
             return "click " + (960 + (target.getX() - hero.getX()) * 64) + " " + (540 + (target.getY() - hero.getY()) * 64);
@@ -145,6 +159,12 @@ namespace Rogue.Tests {
                 Assert.Same(first, Singletons.area);
                 game.run("frames 130", "key Return", "frames 30");
                 Assert.Same(second, Singletons.area);
+                // Travel is refused while a foe sees the hero: the level's own monsters are sent away
+                foreach (Creature creature in Singletons.area.getCreaturesWithin(Singletons.player.getX(), Singletons.player.getY(), 8, false, false)) {
+                    if (creature != Singletons.player) {
+                        Singletons.area.removeCreature(creature);
+                    }
+                }
                 game.run("key T", "frames 10", "key Return", "frames 30");
                 Assert.True(Singletons.townWindow.isShown());
                 Assert.Contains("You leave the dungeon and enter the town.", game.screen());
@@ -161,6 +181,14 @@ namespace Rogue.Tests {
                 Assert.True(Singletons.lootWindow.isShown());
                 game.run("key Return", "frames 20");
                 Assert.True(hero.getItemArray().contains(dagger));
+                // A second item dragged from the loot window onto the pack (the button held while the pointer moves)
+                Item mace = Item.createItem("Mace", true);
+                Singletons.area.addItem(mace, hero.getX(), hero.getY());
+                game.run("key Escape", "frames 20", "click 1800 540", "frames 20");
+                Match loot = Regex.Match(game.screen(), @" LootWindow \[(\d+),(\d+) 792x198\]");
+                drag(game, int.Parse(loot.Groups[1].Value) + 34, int.Parse(loot.Groups[2].Value) + 66, 1600, 800);
+                Assert.True(hero.getItemArray().contains(mace));
+                Assert.Contains("You pick up a mace.", game.screen());
             }
         }
 
@@ -228,8 +256,12 @@ namespace Rogue.Tests {
                 game.run("key Return", "frames 10");
                 Assert.True(Singletons.cursorAnim.isVisible());
                 game.run(clickAt(hero, rat), "frames 60");
-                Assert.True(rat.getHealth() < health);
                 Assert.Equal(turn + 1, turns());
+                // A spell may miss: cast again until it hits
+                for (int i = 0; i < 10 && rat.getHealth() == health; i++) {
+                    game.run("key C", "frames 20", "key Return", "frames 10", clickAt(hero, rat), "frames 60");
+                }
+                Assert.True(rat.getHealth() < health);
             }
         }
 
@@ -246,6 +278,9 @@ namespace Rogue.Tests {
                 game.run("key Alpha5", "frames 10");
                 Assert.True(Singletons.cursorAnim.isVisible());
                 game.run(clickAt(hero, rat), "frames 60");
+                for (int i = 0; i < 10 && rat.getHealth() == health; i++) {
+                    game.run("key Alpha5", "frames 10", clickAt(hero, rat), "frames 60");
+                }
                 Assert.True(rat.getHealth() < health);
             }
         }
@@ -305,6 +340,45 @@ namespace Rogue.Tests {
                 Assert.Contains("HighscoreWindow", game.screen());
                 game.run("key Escape", "frames 20", "key G", "frames 10", "type /score", "key Return", "frames 10");
                 Assert.Contains("Your current score is", game.screen());
+            }
+        }
+
+        [Fact]
+        public void TheTutorialDogGreetsANewHeroAndOkayBringsItsNextTip() {
+            using (Game game = new Game()) {
+                game.newHero();
+                Assert.Contains("Woof! I am the tutorial dog", game.screen());
+                int[] okay = where(game, "CloseButton");
+                game.run("click " + (okay[0] + 60) + " " + (okay[1] + 24), "frames 30");
+                Assert.True(Achievements.isCompleted(Tutorial.INTRODUCTION_2));
+                Assert.DoesNotContain("Woof! I am the tutorial dog", game.screen());
+                Assert.Contains("TutorialText", game.screen());
+            }
+        }
+
+        [Fact]
+        public void TheTestHeroOfAQuestMapDiesBackIntoTheMapEditor() {
+            using (Game game = new Game()) {
+                // The dungeon editor (Left Alt shows its button), a copy of the first quest map, opened and test played
+                Input.press(KeyCode.LeftAlt);
+                game.run("frames 30", "click 1700 135", "frames 5");
+                Input.release(KeyCode.LeftAlt);
+                game.run("frames 30", "click 510 333", "frames 15");
+                Input.setMouse(620, Screen.height - 365);
+                game.run("frames 1");
+                Input.press(KeyCode.Mouse1);
+                game.run("frames 1");
+                Input.release(KeyCode.Mouse1);
+                game.run("frames 5", "click 660 387", "frames 5", "type Mod", "key Return", "frames 15", "click 640 397", "click 640 397", "frames 30");
+                Input.press(KeyCode.LeftControl);
+                game.run("key R");
+                Input.release(KeyCode.LeftControl);
+                game.run("frames 60", "key Escape", "frames 30");
+                Assert.Equal("[DungeonTester]", Singletons.player.getName());
+                Singletons.player.adjustHealth(-1000, null);
+                game.run("frames 60", "key Return", "frames 30");
+                Assert.Contains("MapShadow", game.screen());
+                Assert.DoesNotContain("DeathScreen", game.screen());
             }
         }
 

@@ -260,6 +260,9 @@ namespace Rogue.Gfx.Screens
                     Singletons.areaAnim.repaint();
                     Singletons.areaAnim.setVisible(true);
 
+                    // A tutorial left open when a test play ends keeps the focus on its close
+                    // button, so it is put away before the map takes the focus.
+                    Singletons.dialogueWindow.hide();
                     gfx.requestFocus(this.mapShadow);
                 }
                 else

@@ -133,7 +133,7 @@ namespace Rogue.Tests {
             using (Game game = enter()) {
                 Player hero = Singletons.player;
                 Location cell = nextToHero();
-                Door door = new Door();
+                Door door = new Door(0);
                 Singletons.area.addTile(door, cell.x, cell.y, true);
                 Assert.True(door.isClosed());
                 use(game, hero, cell.x, cell.y);

@@ -415,5 +415,26 @@ namespace Rogue.Tests {
                 Assert.True(File.Exists(files[0]));
             }
         }
+
+        [Fact]
+        public void LevelsGainedAtOnceOpenTheAbilityWindowOncePerPointAndThenGiveTheKeysBack() {
+            using (Game game = enter()) {
+                Player hero = Singletons.player;
+                int score = hero.getAbilityScore();
+                // Level 5 at once: two ability points, one window each
+                hero.gainExperience(100);
+                game.run("frames 90");
+                int[] accept = where(game, "AcceptButton");
+                for (int i = 1; i <= 2; i++) {
+                    Assert.Contains("text=\"Select ability to increase:\"", game.screen());
+                    game.run("key RightArrow", "click " + (accept[0] + 150) + " " + (accept[1] + 24), "frames 90");
+                    Assert.Equal(score + i, hero.getAbilityScore());
+                }
+                Assert.DoesNotContain("AbilityGainWindow", game.screen());
+                int turn = turns();
+                game.run("key Keypad5", "frames 10");
+                Assert.Equal(turn + 1, turns());
+            }
+        }
     }
 }

@@ -218,6 +218,12 @@ namespace Rogue.Gfx.Windows
             if (shown)
             {
                 shown = false;
+                // The fade and the focus hand-back come before the save, so a window that the
+                // ability event opens again stops the fade and keeps its own focus.
+                blender.start();
+                SoundDefines.playSound(Sound.HideWindow);
+                // Focus is handed back to the game screen while the fade runs.
+                AnimObject.gfx.requestFocus(Singletons.gameScreen.getFocusTarget(false));
                 if (countRemaining() == 0)
                 {
                     // Only the first field found at min+1 is saved; the focus handling locks the
@@ -247,10 +253,6 @@ namespace Rogue.Gfx.Windows
                 {
                     Singletons.client.handleGUIEvent(GUIEvent.PlayerCheat);
                 }
-                blender.start();
-                SoundDefines.playSound(Sound.HideWindow);
-                // Focus is handed back to the game screen while the fade runs.
-                AnimObject.gfx.requestFocus(Singletons.gameScreen.getFocusTarget(false));
             }
         }
 
@@ -264,13 +266,13 @@ namespace Rogue.Gfx.Windows
         }
 
         /// <summary>
-        /// Points left to spend, assuming the four scores start summing to 28 plus the choices
-        /// granted. Example: 28 + 1 choice with scores 7, 7, 7, 7 leaves 1; raising any field to 8
-        /// leaves 0.
+        /// Points left to spend: one a window, as hide saves one raised field and the ability event
+        /// opens the window again while choices remain. Scores 7, 7, 7, 7 leave 1; raising any
+        /// field to 8 leaves 0.
         /// </summary>
         private int countRemaining()
         {
-            return 28 + Singletons.player.getAbilityChoices() - strengthRange.getValue() - agilityRange.getValue() - staminaRange.getValue() - charismaRange.getValue();
+            return 1 + Singletons.player.getAbilityScore() - strengthRange.getValue() - agilityRange.getValue() - staminaRange.getValue() - charismaRange.getValue();
         }
 
         public void handleAnimEvent(AnimEvent e)

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Jaldalin.Utils;
+using Rogue.Logic.Dungeons;
 using UnityPlayer;
 using Xunit;
 
@@ -54,6 +56,19 @@ namespace Rogue.Tests {
         public string newHero(string name = "Aria") {
             run("click 960 604", "frames 10", "type " + name, "click 960 552", "key RightArrow", "click 960 760", "frames 60");
             return screen();
+        }
+
+        /// <summary>A small room of 5 by 5 floor cells as the current area, with a casual warrior at 1,1 as the hero.</summary>
+        public void smallRoom() {
+            Singletons.area = new Area(MapSize.Small);
+            for (int y = 1; y <= 5; y++) {
+                for (int x = 1; x <= 5; x++) {
+                    Singletons.area.setFloor(x, y, true);
+                }
+            }
+            Singletons.area.rebuild();
+            Singletons.player = new Rogue.Logic.Creatures.Player("Tester", new List<Heritage>(), Rogue.Logic.Creatures.Player.HeroType.CasualWarrior);
+            Singletons.area.addCreature(Singletons.player, 1, 1);
         }
 
         /// <summary>A file under the game's BASE_PATH.</summary>

@@ -28,17 +28,7 @@ namespace Rogue.Tests
         private static Game startGame()
         {
             Game game = new Game();
-            Singletons.area = new Area(MapSize.Small);
-            for (int y = 1; y <= 5; y++)
-            {
-                for (int x = 1; x <= 5; x++)
-                {
-                    Singletons.area.setFloor(x, y, true);
-                }
-            }
-            Singletons.area.rebuild();
-            Singletons.player = new Player("Tester", new System.Collections.Generic.List<Heritage>(), Player.HeroType.CasualWarrior);
-            Singletons.area.addCreature(Singletons.player, 1, 1);
+            game.smallRoom();
             GameLogic.skipAnim = true;
             return game;
         }

@@ -319,6 +319,11 @@ namespace Rogue.Tests {
             using (Game game = enter()) {
                 Player hero = Singletons.player;
                 Creature marksman = monsterNextToHero("Marksman");
+                // A marksman may wear what hides him, or stand on a tile that is used before him
+                while (marksman.isInvisible() || Singletons.area.getVisibleTile(marksman.getX(), marksman.getY()) != null) {
+                    Singletons.area.removeCreature(marksman);
+                    marksman = monsterNextToHero("Marksman");
+                }
                 use(game, hero, marksman.getX(), marksman.getY());
                 Assert.True(Singletons.dialogueWindow.isShown());
                 // The shipped dialogue's first page: its title and three choices

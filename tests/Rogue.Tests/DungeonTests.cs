@@ -108,6 +108,8 @@ namespace Rogue.Tests {
                 Assert.Equal(turn + 1, turns());
                 game.run("key Keypad5", "frames 10", "key S", "frames 10");
                 Assert.Equal(turn + 3, turns());
+                // Later lines (a find, a foe's noise) can push it out of the last three: the history keeps it
+                Singletons.combatLog.showHistory();
                 Assert.Contains("You search your surroundings.", game.screen());
             }
         }

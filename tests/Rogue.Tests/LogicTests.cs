@@ -161,5 +161,20 @@ namespace Rogue.Tests
             Assert.Equal(5, effects.countEffects(Effects.STRENGTH_DAMAGE));
             Assert.True(effects.addDamageEffect(Effects.AGILITY_DAMAGE, 0, 0, null));
         }
+
+        [Fact]
+        public void AHungryCreatureWhoseTargetStandsOnItsOwnCellRestsAndDropsIt()
+        {
+            // A hungry creature at its food target with nothing left there to eat has no step to take
+            // (and no hero in sight to go after instead).
+            Singletons.area.removeCreature(Singletons.player);
+            Target food = new Target(3, 3);
+            Creature rat = addCreature("Giant rat", 3, 3);
+            rat.setHunger(Hunger.LEVEL_RANGE * 2);
+            rat.setTarget(food);
+            AI.observeDecideAct(rat);
+            Assert.Null(rat.getTarget());
+            Assert.Same(rat, Singletons.area.getCreature(3, 3));
+        }
     }
 }

@@ -1682,12 +1682,12 @@ namespace Rogue.Logic.Dungeons
 		/// <summary>
 		/// the shortest walk from (x1, y1) to (x2, y2) in steps to any of the eight neighbours,
 		/// staying within radius of the start; the list holds both ends, or is null when there is
-		/// no way. Locked doors, visible traps, chasms and living creatures bar the way unless
+		/// no way or no step (start and goal are one cell). Locked doors, visible traps, chasms and living creatures bar the way unless
 		/// ignored; the goal itself is always allowed.
 		/// </summary>
 		public List<Location> getShortestPath(int x1, int y1, int x2, int y2, int radius, bool ignoreDoors, bool ignoreTraps, bool ignoreFriends, bool ignoreHazard)
 		{
-			if (!isInside(x1, y1) || !isInside(x2, y2) || Math.Abs(x2 - x1) > radius || Math.Abs(y2 - y1) > radius)
+			if (!isInside(x1, y1) || !isInside(x2, y2) || Math.Abs(x2 - x1) > radius || Math.Abs(y2 - y1) > radius || (x1 == x2 && y1 == y2))
 			{
 				return null;
 			}

@@ -12,6 +12,7 @@ using System.Threading;
 using Jaldalin.Net;
 using Jaldalin.Utils;
 using Jaldalin.XML;
+using Rogue;
 
 namespace GameServer {
 
@@ -109,8 +110,7 @@ namespace GameServer {
                     sesLogin(socket, session, msg);
                     return;
                 case "olddatalist":
-                    // No data from before the store accounts is kept here
-                    reply(socket, id, "error", "No old data was found for this account.");
+                    oldDataList(socket, msg);
                     return;
             }
             if (account == null) {
@@ -240,9 +240,36 @@ namespace GameServer {
             if (highscores.Count > 99) highscores.RemoveRange(99, highscores.Count - 99);
         }
 
+        // The old account is one kept here: its completed heritages and challenges, one enum name a
+        // line, from the achievements part it saved. No match, or nothing completed, is an error.
+        private void oldDataList(ListenSocket socket, XMLNode msg) {
+            string name = msg.getAttribute("username");
+            StringBuilder sb = new StringBuilder();
+            if (name != null && accounts.ContainsKey(name) && accounts[name].hash == msg.getAttribute("password")
+                && accounts[name].parts.ContainsKey("achievements")) {
+                XMLNode part = new XMLTree(accounts[name].parts["achievements"]).getRoot();
+                appendCompleted(sb, part.getAttribute("heritages"), typeof(Heritage));
+                appendCompleted(sb, part.getAttribute("challenges"), typeof(Challenge));
+            }
+            if (sb.Length == 0) {
+                reply(socket, "olddatalist", "error", "No old data was found for this account.");
+            } else {
+                socket.send("<msg id=\"olddatalist\">" + sb + "</msg>");
+            }
+        }
+
         //=========
         // Helpers
         //=========
+
+        // The part keeps comma separated words of 31 entries each: entry i is bit i % 31 of word i / 31
+        private static void appendCompleted(StringBuilder sb, string words, Type kind) {
+            int[] values = ArrayUtils.stringToArray(words, ',') ?? new int[0];
+            foreach (object entry in Enum.GetValues(kind)) {
+                int i = (int)entry;
+                if (i >= 0 && i / 31 < values.Length && (values[i / 31] & BitDefines.BITS[i % 31]) != 0) sb.Append(entry).Append('\n');
+            }
+        }
 
         private static long parse(string value) {
             long result;

@@ -70,17 +70,22 @@ namespace Rogue.Tests {
             game.run("click 960 560");
         }
 
+        /// <summary>From the hero screen: a hero of the first class named name, up to the game screen, the tutorial dog's tips walked through with Escape.</summary>
+        private static void newHero(Game game, string name) {
+            game.run("type " + name, "click 960 552", "key RightArrow", "click 960 760");
+            until(game, "GameScreen");
+            game.run("frames 60");
+            for (int i = 0; i < 40 && game.screen().Contains("TutorialText"); i++) {
+                game.run("key Escape");
+            }
+        }
+
         [Fact]
         public void ANewAccountCreatesAHeroThatTheNextLoginLoads() {
             using (Game game = new Game(true, home)) {
                 login(game, "alice", "secret1", 0, true);
                 until(game, "HeroScreen");
-                game.run("type Aria", "click 960 552", "key RightArrow", "click 960 760");
-                until(game, "GameScreen");
-                game.run("frames 60");
-                for (int i = 0; i < 40 && game.screen().Contains("TutorialText"); i++) {
-                    game.run("key Escape");
-                }
+                newHero(game, "Aria");
                 // The menu's Logout saves the hero, then the session ends
                 game.run("click 35 1045", "frames 30", "click 960 540");
                 until(game, "LoginScreen");
@@ -89,6 +94,31 @@ namespace Rogue.Tests {
                 string screen = until(game, "GameScreen");
                 Assert.Contains("NameText [734,20 64x40] text=\"Aria\"", screen);
                 Assert.Equal("Aria", Singletons.player.getName());
+            }
+        }
+
+        [Fact]
+        public void PresteamMergesTheHeritagesThatTheOldAccountSaved() {
+            using (Game game = new Game(true, home)) {
+                // The old account sees every tip, so the dog's "/dog" grants The Interface Dog, then logs out
+                login(game, "oldrogue", "0ldpass", 0, true);
+                until(game, "HeroScreen");
+                newHero(game, "Aria");
+                game.run("frames 30", "key G", "frames 10", "type /dog", "key Return");
+                until(game, "You have gained the heritage The Interface Dog.");
+                game.run("click 35 1045", "frames 30", "click 960 540");
+                until(game, "LoginScreen");
+                game.run("frames 30");
+                login(game, "newrogue", "n3wpass", 7, true);
+                until(game, "HeroScreen");
+                newHero(game, "Bria");
+                Assert.False(Achievements.isCompleted(Heritage.THE_INTERFACE_DOG));
+                game.run("frames 30", "key G", "frames 10", "type /presteam oldrogue 0ldpass", "key Return");
+                Assert.DoesNotContain("text=\"0 achievements", until(game, "achievements were merged from your old account."));
+                // The achievements window (F3) shows the heritage checked
+                game.run("key F3", "frames 30");
+                Assert.Contains("text=\"The Interface Dog\"", game.screen());
+                Assert.True(((Jaldalin.Gfx.Anims.CheckBoxAnim) Singletons.achievementWindow.findChild("CheckBox8")).isChecked());
             }
         }
 

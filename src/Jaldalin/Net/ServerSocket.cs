@@ -217,9 +217,12 @@ namespace Jaldalin.Net {
       // moves to 3; from any other nonzero state it resets everything and raises DISCONNECTED.
       if (this.status != 0) {
         if (this.status == 2) {
-          for (int i = this.sockets.Count - 1; i >= 0; i--) {
-            this.sockets[i].disconnect();
-            this.sockets.RemoveAt(i);
+          // The relay thread may be dropping a client from the list at the same time
+          lock (this.lockObj) {
+            for (int i = this.sockets.Count - 1; i >= 0; i--) {
+              this.sockets[i].disconnect();
+              this.sockets.RemoveAt(i);
+            }
           }
           this.status = 3;
           this.accepting = false;

@@ -1,7 +1,7 @@
 // Stands in for the Steam client API (namespace Steamworks): the types and calls src/Main/Rogue.cs
 // makes. The Steam client is not running here: no DLC is bought unless a test's own internal call
-// says so, user stats keep achievements in memory, and callbacks are created and stored but
-// nothing raises them.
+// says so, user stats keep achievements in memory, and callbacks are created but nothing
+// raises them.
 using System.Collections.Generic;
 
 namespace Steamworks {
@@ -49,9 +49,6 @@ namespace Steamworks {
   public class Callback<T> {
     public delegate void DispatchDelegate(T param);
 
-    /// <summary>Every callback created, kept so a test can see and raise them.</summary>
-    internal static readonly List<Callback<T>> created = new List<Callback<T>>();
-
     internal readonly DispatchDelegate func;
 
     private Callback(DispatchDelegate func) {
@@ -59,9 +56,7 @@ namespace Steamworks {
     }
 
     public static Callback<T> Create(DispatchDelegate func) {
-      Callback<T> callback = new Callback<T>(func);
-      created.Add(callback);
-      return callback;
+      return new Callback<T>(func);
     }
   }
 

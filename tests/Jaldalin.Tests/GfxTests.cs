@@ -79,6 +79,20 @@ namespace Jaldalin.Tests {
     }
 
     [Fact]
+    public void OneSpaceTapTogglesTheFocusedCheckBoxOnce() {
+      LayerAnim root = Stage.root();
+      CheckBoxAnim box = new CheckBoxAnim("Box", "jaldalin/images/interface/defaultButton", 0, 0, 0, AnimObject.Align.Center);
+      box.setEnabled(true);
+      root.addChild(box);
+      Stage.get().requestFocus(box);
+      Input.press(KeyCode.Space);
+      Stage.frames(1);
+      Input.release(KeyCode.Space);
+      Stage.frames(1);
+      Assert.True(box.isChecked());
+    }
+
+    [Fact]
     public void EllipticMoveBendsOffTheLineAndEndsOnTarget() {
       LayerAnim root = Stage.root();
       LayerAnim box = new LayerAnim("Box", 0, 0, 10, 10);

@@ -14,7 +14,7 @@ namespace Rogue.Tests {
         /// <summary>Escape through the tutorial dog's tips until its window is gone.</summary>
         private static void dismissTutorial(Game game) {
             for (int i = 0; i < 40 && game.screen().Contains("TutorialText"); i++) {
-                game.run("key Escape");
+                game.run("key Escape", "frames 10");
             }
             Assert.DoesNotContain("TutorialText", game.screen());
         }
@@ -24,6 +24,19 @@ namespace Rogue.Tests {
             game.run("click 35 1045", "frames 30");
             Assert.Contains("MenuScreen", game.screen());
             return game.screen();
+        }
+
+        [Fact]
+        public void EscapeOpensTheMainMenuFromTheGameScreenAndItStaysOpen() {
+            using (Game game = new Game()) {
+                game.newHero();
+                dismissTutorial(game);
+                // The press opens the menu; its release reaches the focused button and must not close it
+                game.run("key Escape", "frames 30");
+                Assert.Contains("MenuScreen", game.screen());
+                game.run("key Escape", "frames 30");
+                Assert.DoesNotContain("MenuScreen", game.screen());
+            }
         }
 
         [Fact]
@@ -142,7 +155,7 @@ namespace Rogue.Tests {
                     game.run("click 1760 994", "frames 20", "click 1045 620", "click 960 700", "frames 20", "click 960 820", "frames 30");
                     game.newHero();
                     dismissTutorial(game);
-                    game.run("key G", "frames 20", "type /gamepad", "key Return", "frames 10");
+                    game.run("key G", "frames 20", "type /gamepad", "key Return", "frames 10", "key Return", "frames 10");
                     Assert.Contains("Press the left trigger (L2)...", game.screen());
                     // One button a control, 24 in all; a step refuses only the button of the step before
                     for (int i = 0; i < 24; i++) {

@@ -137,9 +137,7 @@ namespace Jaldalin.Gfx.Anims
         {
             switch (e.getID())
             {
-                // Press and release both reach here, so a key can raise the action twice.
                 case InputEvent.KEY_PRESSED:
-                case InputEvent.KEY_RELEASED:
                     if (isEnabled())
                     {
                         KeyCode keyCode = e.getKey().keyCode;

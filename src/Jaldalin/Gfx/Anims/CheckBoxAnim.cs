@@ -203,9 +203,6 @@ namespace Jaldalin.Gfx.Anims
             switch (e.getID())
             {
                 case InputEvent.KEY_PRESSED:
-                // Press and release both reach here, so one Space tap toggles twice and leaves the
-                // state as it was.
-                case InputEvent.KEY_RELEASED:
                     if (isEnabled())
                     {
                         KeyCode keyCode = e.getKey().keyCode;

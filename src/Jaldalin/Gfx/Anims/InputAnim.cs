@@ -377,8 +377,6 @@ namespace Jaldalin.Gfx.Anims
 		{
 			int id = e.getID();
 			switch (id) {
-				// Both press and release run the same handling.
-				case InputEvent.KEY_RELEASED:
 				case InputEvent.KEY_PRESSED:
 					if (!isEnabled()) {
 						break;

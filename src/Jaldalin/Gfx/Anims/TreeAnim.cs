@@ -466,7 +466,6 @@ namespace Jaldalin.Gfx.Anims
  	    {
  			switch (e.getID()) {
  			case InputEvent.KEY_PRESSED:
- 			case InputEvent.KEY_RELEASED:
 				if (isEnabled()) {
 					KeyCode key = e.getKey().keyCode;
 					// Scroll keys go to the scroll bar only while it is shown.

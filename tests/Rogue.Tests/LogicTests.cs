@@ -1,11 +1,13 @@
 using System;
 using System.IO;
 using Jaldalin.Gfx;
+using Jaldalin.Gfx.Anims;
 using Jaldalin.XML;
 using Rogue.Logic;
 using Rogue.Logic.Creatures;
 using Rogue.Logic.Dungeons;
 using Rogue.Logic.Items;
+using Rogue.Logic.Knowledge;
 using UnityEngine;
 using Xunit;
 
@@ -36,6 +38,17 @@ namespace Rogue.Tests
             Creature creature = Creature.createNamedCreature(name);
             Singletons.area.addCreature(creature, x, y);
             return creature;
+        }
+
+        /// <summary>The combat log's eight newest lines, one a line.</summary>
+        private static string log()
+        {
+            string lines = "";
+            for (int i = 20; i < 28; i++)
+            {
+                lines += ((TextAnim)Singletons.combatLog.findChild("TextAnim" + i)).getText() + "\n";
+            }
+            return lines;
         }
 
         [Fact]
@@ -160,6 +173,67 @@ namespace Rogue.Tests
             Assert.False(effects.addDamageEffect(Effects.STRENGTH_DAMAGE, 0, 0, null));
             Assert.Equal(5, effects.countEffects(Effects.STRENGTH_DAMAGE));
             Assert.True(effects.addDamageEffect(Effects.AGILITY_DAMAGE, 0, 0, null));
+        }
+
+        [Fact]
+        public void TheOffHandStrikeOfASweepingBlowGoesToTheCreatureAttacked()
+        {
+            Player hero = Singletons.player;
+            // Strength 8 sweeps one creature beside the one attacked
+            hero.setStrength(8);
+            hero.setEquippedItem(Equipment.PRI_MH, Item.createItem("Club", true));
+            hero.setEquippedItem(Equipment.PRI_OH, Item.createItem("Dagger", true));
+            Creature rat = addCreature("Giant rat", 2, 1);
+            addCreature("Snake", 1, 2);
+            rat.setStamina(40);
+            rat.adjustHealth(rat.getMaxHealth(), null);
+            Singletons.area.setKnown(2, 1, true);
+            Singletons.combatLog.clear();
+
+            Actions.attackAt(hero, 2, 1, Talents.SWEEPING_BLOW);
+            Assert.Matches("(?i)dagger.*rat|rat.*dagger", log());
+            Assert.DoesNotMatch("(?i)dagger.*snake|snake.*dagger", log());
+        }
+
+        [Fact]
+        public void AnInvisibleTargetAddsFiveToItsDodgeSoOnlyACriticalHitReachesIt()
+        {
+            // Fists at +5 to hit against 7 + dodge 5 + 5: no roll short of a critical 12 hits
+            Player hero = Singletons.player;
+            hero.setStrength(12);
+            Creature rat = addCreature("Giant rat", 2, 1);
+            rat.setAgility(12);
+            rat.setStamina(40);
+            Assert.True(rat.getEffects().addStatusEffect(Effects.INVISIBLE, 1000, 1, null));
+            for (int i = 0; i < 60; i++)
+            {
+                rat.setDodgeState(true);
+                rat.adjustHealth(rat.getMaxHealth(), null);
+                Singletons.combatLog.clear();
+                Actions.handleMeleeAttack(hero, rat, null, 0, false);
+                Assert.DoesNotContain("You hit", log());
+            }
+        }
+
+        [Fact]
+        public void AFumbledThrowThatLandsOnACreatureIsNoCriticalHit()
+        {
+            addCreature("Giant rat", 2, 1);
+            Singletons.combatLog.clear();
+            Actions.handleThrownHit(Singletons.player, Item.createItem("Dagger", true), Dice.CRITICAL_FAILURE, 2, 1, 0);
+            Assert.Contains("misses its target and hits", log());
+        }
+
+        [Fact]
+        public void AMilkJarCuresTheBloodyFluxAndKeepsItsUses()
+        {
+            Player hero = Singletons.player;
+            Assert.True(hero.getEffects().addDiseaseEffect(Effects.BLOODY_FLUX, 100, 1, null));
+            Food milk = (Food)Item.createItem("Milk Jar", true);
+            int uses = milk.getUseCount();
+            Assert.True(milk.consume(hero));
+            Assert.False(hero.isAffectedBy(Effects.BLOODY_FLUX));
+            Assert.Equal(uses, milk.getUseCount());
         }
     }
 }

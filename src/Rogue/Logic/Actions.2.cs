@@ -166,19 +166,16 @@ namespace Rogue.Logic
 
 										if (tmpCreatures != null) {
 											for (int i = 0; i < tmpCreatures.Count; i = i + 1) {
-												target = tmpCreatures[i];
+												Creature swept = tmpCreatures[i];
 
-												handleMeleeAttack(creature, target, (Weapon) left, talent, false);
+												handleMeleeAttack(creature, swept, (Weapon) left, talent, false);
 
-												if (target.getHealth() <= 0) {
+												if (swept.getHealth() <= 0) {
 													tmpDead++;
 												}
 											}
 										}
 
-										// After the loop, target holds the last creature swept, so
-										// the off-hand strike goes to that one rather than the
-										// creature at (x, y).
 										if (!((Weapon) left).isTwoHanded() && !target.isDead()) {
 											Item right = getOffhandItem(creature, talent);
 
@@ -391,9 +388,7 @@ namespace Rogue.Logic
 
 				// Invisible targets are harder to hit for those who can't see them.
 				if (dst.isInvisible() && !AI.canSeeInvisible(src)) {
-					// This overwrites any dodge value, including one raised by a ring, rather than
-					// adding to it.
-					dodgeModifier = 5;
+					dodgeModifier += 5;
 				}
 
 				// 7 for all to hit rolls (hit threshold)

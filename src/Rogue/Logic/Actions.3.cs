@@ -184,9 +184,7 @@ namespace Rogue.Logic
                         }
                     }
 
-                    // A fumble is also treated as critical for damage, so a FUMBLE both doubles as
-                    // a critical hit here and can damage a thrown weapon further down.
-                    bool critical_hit = result == (int) Dice.CRITICAL_SUCCESS || result == (int) Dice.CRITICAL_FAILURE;
+                    bool critical_hit = result == (int) Dice.CRITICAL_SUCCESS;
                     // The base is the strength modifier. With the DEXTERITY talent, the higher of
                     // strength and agility is used. Example: strength 3 and agility 5 give 5,
                     // while strength 4 and agility 2 keep 4.

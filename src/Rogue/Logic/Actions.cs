@@ -416,14 +416,11 @@ namespace Rogue.Logic
                                         int numFriends2 = friend.getFriendCount();
                                         // Before the attack order, each friend drops its other
                                         // friendships so it can turn on a former ally; the player
-                                        // is always kept as a friend.
-                                        for (int j = 0; j < numFriends2; j++)
+                                        // is always kept as a friend. Backwards, as each removal
+                                        // shifts the list.
+                                        for (int j = numFriends2 - 1; j >= 0; j--)
                                         {
-                                            // Indexes the friend list with the outer counter i
-                                            // rather than j, so each pass of this loop looks up
-                                            // the same friend slot i of this friend, numFriends2
-                                            // times.
-                                            Creature victim = Singletons.area.getCreature(friend.getFriend(i)); //note "i" is used correctly here
+                                            Creature victim = Singletons.area.getCreature(friend.getFriend(j));
                                             if (victim != null && victim != Singletons.player)
                                                 friend.removeFriend(victim);
                                         }

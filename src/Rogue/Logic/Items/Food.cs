@@ -492,7 +492,7 @@ namespace Rogue.Logic.Items
 							setUseCount(0);
 							return true;
 						}
-						if (text.CompareTo("Milk") == 0 && creature.isAffectedBy(36))
+						if (text.CompareTo("Milk Jar") == 0 && creature.isAffectedBy(36))
 						{
 							creature.getEffects().removeEffect(creature.getEffects().findEffect(36));
 							Singletons.combatLog.println(Rogue.Logic.Creatures.Effects.getRemoveString(creature, 36));
@@ -1096,8 +1096,6 @@ namespace Rogue.Logic.Items
 			item.setHungerRegen(new Regen("120,1,10"));
 			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
-			// The name "Milk Jar" doesn't match the exact "Milk" check in consume, so this item
-			// doesn't take the cure branch.
 			item.setName("Milk Jar");
 			item.setImageIndex(383);
 			item.setProbability(5);

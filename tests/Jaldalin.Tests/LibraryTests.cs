@@ -23,6 +23,14 @@ namespace Jaldalin.Tests {
     }
 
     [Fact]
+    public void SortingByNameAndAttributePlacesEveryNamedChildBeforeTheOthers() {
+      XMLTree tree = new XMLTree("<r><c/><b x=\"1\"/><a x=\"1\"/></r>");
+      tree.getRoot().sortChildrenByNameAndAttribute("x");
+      XMLNode node = tree.getRoot().getChild();
+      Assert.Equal("a b c", node.getName() + " " + node.getNext().getName() + " " + node.getNext().getNext().getName());
+    }
+
+    [Fact]
     public void ProtocolSendsALongMessageInChunksAndReassemblesIt() {
       string message = "<msg id=\"chat\" text=\"" + new string('x', 200) + "\"/>";
       string encoded = new Protocol().encode(message);

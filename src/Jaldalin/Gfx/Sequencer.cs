@@ -16,6 +16,10 @@ namespace Jaldalin.Gfx {
     /// Sequencer instance advances the same clock.
     /// </summary>
     private static long currentTime;
+    /// <summary>
+    /// The same clock with the fractions of a millisecond that each frame's delta carries.
+    /// </summary>
+    private static double exactTime;
 
     /// <summary>
     /// Starting repeat delay in ms for held keys and buttons. Update halves it on each repeat down
@@ -623,8 +627,8 @@ namespace Jaldalin.Gfx {
       AnimObject anim;
       int mouseX;
       int mouseY;
-      // Truncates each frame's delta to whole ms, so fractional milliseconds are lost every frame.
-      currentTime += (long) (Time.deltaTime * 1000f);
+      exactTime += Time.deltaTime * 1000f;
+      currentTime = (long) exactTime;
       if(timers != null && timers.Count > 0) {
         // Walks backwards so that RemoveAt does not skip the next timer.
         for(int i = timers.Count - 1; i >= 0; i--) {

@@ -31,10 +31,10 @@ public class Identifier {
         // thread-safe, as the statics are unguarded.
         if (uniqueID != null && uniqueID.CompareTo(tmp) == 0) {
             if (++uniquefier == 1000) {
-                // Only 1000 ids fit in one second; the 1001st waits a second and restarts at 000,
-                // yet keeps the stale prefix just computed.
+                // Only 1000 ids fit in one second; the 1001st waits a second and starts the next
+                // second's prefix at 000.
                 Thread.Sleep(1000);
-                uniquefier = 0;
+                return createUniqueID();
             }
         } else {
             uniquefier = 0;

@@ -946,8 +946,8 @@ namespace Jaldalin.XML
                     	sortedNames.Reverse();
 
                     size = sortedNames.Count;
-					// Only as many slots are filled as there are distinct sorted names, and the
-					// last one is never placed. Children sharing a name are not grouped further.
+					// One slot is filled for each sorted name; children without the attribute end
+					// up after them.
 					String nodename = sortedNames[0];
 
                     XMLNode first = findFirstChildByNameAndAttribute(nodename, attrname);
@@ -957,7 +957,7 @@ namespace Jaldalin.XML
                         child = first;
 
                         XMLNode current = first.next;
-                        for (j = 1; j < size - 1; j++)
+                        for (j = 1; j < size; j++)
                         {
                             nodename = sortedNames[j];
                             c = findFirstChildByNameAndAttribute(nodename, attrname, current);

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Jaldalin.Gfx;
 using Jaldalin.Gfx.Anims;
 using Rogue.Logic;
@@ -111,6 +112,29 @@ namespace Rogue.Tests
             Singletons.dialogueWindow.showDialogue(player);
             Assert.Equal("Halt, stranger!", ((TextAnim)Singletons.dialogueWindow.findChild("TextAnim0")).getText());
             Assert.Equal("Who are you?", ((TextAnim)Singletons.dialogueWindow.findChild("TextAnim1")).getText());
+        }
+
+        [Fact]
+        public void AnEntryIdTheDialogueAlreadyHasIsRefused()
+        {
+            using Game game = new Game();
+            openEditor(game, 85);
+            game.run("click 510 333", "frames 15");
+            rightClick(game, 620, 429);
+            game.run("click 660 435", "frames 5", "type Mod", "key Return", "frames 15");
+            game.run("click 640 397", "click 640 397", "frames 15");
+
+            // The cabinet's menu: Collapse, so that each entry is one row, then Add entry twice with one id.
+            rightClick(game, 620, 301);
+            game.run("click 660 365", "frames 5");
+            for (int i = 0; i < 2; i++)
+            {
+                rightClick(game, 620, 301);
+                game.run("click 660 320", "frames 5");
+                ctrl(game, "A");
+                game.run("type greet", "key Return", "frames 15");
+            }
+            Assert.Single(Regex.Matches(game.screen(), "text=\"\\[greet\\] "));
         }
 
         [Fact]

@@ -332,14 +332,10 @@ namespace Rogue.Gfx.Screens
         {
             if (isAcceptableID(id) && this.dialogue != null)
             {
-                // Entry folders carry no "id" attribute (the id lives inside "name"), so this
-                // lookup finds nothing on the tree built by loadDialogue and the duplicate branch
-                // is reached only if such an attribute was added elsewhere.
-                XMLNode node = this.dialogue.getRoot().findChildByAttribute("id", id);
-
-                if (node == null)
+                // Entry folders carry their id inside "name", as listEntries reads it.
+                if (!listEntries().Contains(id))
                 {
-                    node = new XMLNode("folder");                    
+                    XMLNode node = new XMLNode("folder");                    
                     node.addAttribute("name", "[" + id + "] Description.");
                     // Icon numbers also mark node roles: 8 is an entry, 9 a choice, 10 its
                     // response, 11 its result and 12 its next entry. renameEntry and removeEntry

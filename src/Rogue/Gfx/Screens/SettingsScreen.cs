@@ -211,20 +211,13 @@ namespace Rogue.Gfx.Screens {
 				} else {
 					error = true;
 				}
-				// A width below the minimum resets both dimensions. The height is read afterwards
-				// and overwrites the reset height when it is present, so only the width stays
-				// reset.
-				if(screenWidth < MIN_WIDTH) {
-					screenWidth = MIN_WIDTH;
-					screenHeight = MIN_HEIGHT;
-					error = true;
-				}
 				if(settings.getRoot().getAttribute("screenheight") != null) {
 					screenHeight = settings.getRoot().getIntAttribute("screenheight");
 				} else {
 					error = true;
 				}
-				if(screenHeight < MIN_HEIGHT) {
+				// A width or a height below the minimum resets both dimensions.
+				if(screenWidth < MIN_WIDTH || screenHeight < MIN_HEIGHT) {
 					screenWidth = MIN_WIDTH;
 					screenHeight = MIN_HEIGHT;
 					error = true;

@@ -198,14 +198,12 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         Item obj = this.itemArrayAnim.getItem();
         if (obj == null && this.itemArrayAnim.getItemCount() > 0) {
             int cursorX = this.itemArrayAnim.getCursorX();
-            // cursorX1 also reads the X coordinate, so the upward step is tested on X and not on
-            // Y.
-            int cursorX1 = this.itemArrayAnim.getCursorX();
+            int cursorY = this.itemArrayAnim.getCursorY();
             if (cursorX > 0) {
                 this.itemArrayAnim.moveCursor(-1, 0);
                 obj = this.itemArrayAnim.getItem();
             }
-            if (obj == null && cursorX1 > 0) {
+            if (obj == null && cursorY > 0) {
                 this.itemArrayAnim.moveCursor(0, -1);
                 obj = this.itemArrayAnim.getItem();
             }

@@ -52,13 +52,14 @@ namespace UnityPlayer {
       mainCameraObject.transform.parent = root.transform;
       mainCameraObject.transform.localPosition = new Vector3(0f, 0f, -10f);
       Camera mainCamera = mainCameraObject.AddComponent<Camera>();
-      // Half the view height in units, at 100 pixels a unit on the default 1080 lines.
-      mainCamera.orthographicSize = 5.4f;
+      // Half the view height in units: 5, which the game's RenderAnim takes for granted when it sizes
+      // the render camera for a screen other than its layout (so that clicks find their widgets there).
+      mainCamera.orthographicSize = 5f;
       GameObject renderCameraObject = new GameObject("Render Camera");
       renderCameraObject.transform.parent = root.transform;
       renderCameraObject.transform.localPosition = new Vector3(0f, 0f, -10f);
       Camera renderCamera = renderCameraObject.AddComponent<Camera>();
-      renderCamera.orthographicSize = 5.4f;
+      renderCamera.orthographicSize = 5f;
       renderCameraObject.SetActive(false);
       sequencer = root.AddComponent<Sequencer>();
       sequencer.mainCamera = mainCamera;
@@ -108,10 +109,19 @@ namespace UnityPlayer {
 
     /// <summary>Presses a key (a KeyCode name) for one frame and releases it the next.</summary>
     public void key(string name) {
-      KeyCode code = (KeyCode) Enum.Parse(typeof(KeyCode), name, true);
-      Input.press(code);
+      hold(name);
+      release(name);
+    }
+
+    /// <summary>Presses a key or mouse button (a KeyCode name, Mouse0 to Mouse6 included) and keeps it down for the frames that follow.</summary>
+    public void hold(string name) {
+      Input.press((KeyCode) Enum.Parse(typeof(KeyCode), name, true));
       frame();
-      Input.release(code);
+    }
+
+    /// <summary>Lets a held key or mouse button go.</summary>
+    public void release(string name) {
+      Input.release((KeyCode) Enum.Parse(typeof(KeyCode), name, true));
       frame();
     }
 
@@ -125,11 +135,13 @@ namespace UnityPlayer {
 
     /// <summary>Moves the pointer to x, y (screen pixels from the top left), then presses and releases the left button.</summary>
     public void click(int x, int y) {
+      move(x, y);
+      key("Mouse0");
+    }
+
+    /// <summary>Moves the pointer to x, y (screen pixels from the top left), where it stays, and runs a frame.</summary>
+    public void move(int x, int y) {
       Input.setMouse(x, Screen.height - y);
-      frame();
-      Input.press(KeyCode.Mouse0);
-      frame();
-      Input.release(KeyCode.Mouse0);
       frame();
     }
 
@@ -209,9 +221,19 @@ namespace UnityPlayer {
         case "type":
           type(arg);
           return true;
+        case "hold":
+          hold(arg.Trim());
+          return true;
+        case "release":
+          release(arg.Trim());
+          return true;
         case "click":
           string[] xy = arg.Split((char[]) null, StringSplitOptions.RemoveEmptyEntries);
           click(int.Parse(xy[0], CultureInfo.InvariantCulture), int.Parse(xy[1], CultureInfo.InvariantCulture));
+          return true;
+        case "move":
+          string[] to = arg.Split((char[]) null, StringSplitOptions.RemoveEmptyEntries);
+          move(int.Parse(to[0], CultureInfo.InvariantCulture), int.Parse(to[1], CultureInfo.InvariantCulture));
           return true;
         case "screen":
           output.Write(screen());
@@ -242,6 +264,18 @@ namespace UnityPlayer {
           player.frameStep = float.Parse(args[i + 1], CultureInfo.InvariantCulture) / 1000f;
         }
       }
+      // The display's sizes, smallest first and its own (the --screen size) last: the common sizes
+      // that fit in it. Where the saved size is not offered the game takes the last one, and
+      // 1280x720, its first-start size, is left out, so that a first start keeps the --screen size.
+      int[,] sizes = { { 1600, 900 }, { 1680, 1050 }, { 1920, 1080 }, { 1920, 1200 }, { 2560, 1440 } };
+      List<Resolution> offered = new List<Resolution>();
+      for (int i = 0; i < sizes.GetLength(0); i++) {
+        if (sizes[i, 0] <= Screen.width && sizes[i, 1] <= Screen.height && (sizes[i, 0] < Screen.width || sizes[i, 1] < Screen.height)) {
+          offered.Add(new Resolution { width = sizes[i, 0], height = sizes[i, 1] });
+        }
+      }
+      offered.Add(new Resolution { width = Screen.width, height = Screen.height });
+      Screen.offered = offered.ToArray();
       player.loadScene();
       player.frame();
       TextWriter output = Console.Out;
@@ -260,6 +294,9 @@ namespace UnityPlayer {
         output.WriteLine("the game quit");
       }
       player.close();
+      // The process ends with the application, as the engine's does, whatever threads the game
+      // left running (a client socket's thread keeps it alive otherwise).
+      Environment.Exit(0);
       return 0;
     }
   }

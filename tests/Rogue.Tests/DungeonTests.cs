@@ -38,12 +38,9 @@ namespace Rogue.Tests {
             return "key " + keys[(Math.Sign(dy) + 1) * 3 + Math.Sign(dx) + 1];
         }
 
-        /// <summary>The key towards the creature, held with Ctrl (use), which the driver's single keys can't do.</summary>
+        /// <summary>The key towards the creature, with Ctrl held (use).</summary>
         static void use(Game game, Creature hero, int x, int y) {
-            Input.press(KeyCode.LeftControl);
-            game.run("frames 1", key(x - hero.getX(), y - hero.getY()));
-            Input.release(KeyCode.LeftControl);
-            game.run("frames 20");
+            game.run("hold LeftControl", key(x - hero.getX(), y - hero.getY()), "release LeftControl", "frames 20");
         }
 
         /// <summary>A free cell next to the hero.</summary>
@@ -77,18 +74,10 @@ namespace Rogue.Tests {
             game.run("click " + (pack[0] + 1 + item.getTempX() * 66 + 33) + " " + (pack[1] + 1 + item.getTempY() * 66 + 33), "frames 20");
         }
 
-        /// <summary>Presses the left button at one point and lets it go at another, which the driver's click can't do.</summary>
+        /// <summary>Presses the left button at one point and lets it go at another.</summary>
         static void drag(Game game, int x, int y, int toX, int toY) {
-            Input.setMouse(x, Screen.height - y);
-            game.run("frames 1");
-            Input.press(KeyCode.Mouse0);
-            game.run("frames 1");
-            Input.setMouse((x + toX) / 2, Screen.height - (y + toY) / 2);
-            game.run("frames 3");
-            Input.setMouse(toX, Screen.height - toY);
-            game.run("frames 3");
-            Input.release(KeyCode.Mouse0);
-            game.run("frames 10");
+            game.run("move " + x + " " + y, "hold Mouse0", "move " + (x + toX) / 2 + " " + (y + toY) / 2, "frames 2",
+                "move " + toX + " " + toY, "frames 2", "release Mouse0", "frames 10");
         }
 
         /// <summary>Clicks the map cell of the creature (64 pixels a cell around the hero at the screen's centre).</summary>

@@ -18,28 +18,17 @@ namespace Rogue.Tests
         /// <summary>Holds Left Alt while the editor button at y (from the top) is clicked.</summary>
         private static void openEditor(Game game, int y)
         {
-            Input.press(KeyCode.LeftAlt);
-            game.run("frames 30", "click 1700 " + y, "frames 5");
-            Input.release(KeyCode.LeftAlt);
-            game.run("frames 30");
+            game.run("hold LeftAlt", "frames 30", "click 1700 " + y, "frames 5", "release LeftAlt", "frames 30");
         }
 
         private static void rightClick(Game game, int x, int y)
         {
-            Input.setMouse(x, Screen.height - y);
-            game.run("frames 1");
-            Input.press(KeyCode.Mouse1);
-            game.run("frames 1");
-            Input.release(KeyCode.Mouse1);
-            game.run("frames 5");
+            game.run("move " + x + " " + y, "hold Mouse1", "release Mouse1", "frames 5");
         }
 
         private static void ctrl(Game game, string key)
         {
-            Input.press(KeyCode.LeftControl);
-            game.run("key " + key);
-            Input.release(KeyCode.LeftControl);
-            game.run("frames 1");
+            game.run("hold LeftControl", "key " + key, "release LeftControl");
         }
 
         [Fact]

@@ -5,7 +5,6 @@ using Rogue.Logic;
 using Rogue.Logic.Creatures;
 using Rogue.Logic.Dungeons;
 using Rogue.Logic.Items;
-using UnityEngine;
 using Xunit;
 
 namespace Rogue.Tests {
@@ -356,20 +355,9 @@ namespace Rogue.Tests {
         public void TheTestHeroOfAQuestMapDiesBackIntoTheMapEditor() {
             using (Game game = new Game()) {
                 // The dungeon editor (Left Alt shows its button), a copy of the first quest map, opened and test played
-                Input.press(KeyCode.LeftAlt);
-                game.run("frames 30", "click 1700 135", "frames 5");
-                Input.release(KeyCode.LeftAlt);
-                game.run("frames 30", "click 510 333", "frames 15");
-                Input.setMouse(620, Screen.height - 365);
-                game.run("frames 1");
-                Input.press(KeyCode.Mouse1);
-                game.run("frames 1");
-                Input.release(KeyCode.Mouse1);
-                game.run("frames 5", "click 660 387", "frames 5", "type Mod", "key Return", "frames 15", "click 640 397", "click 640 397", "frames 30");
-                Input.press(KeyCode.LeftControl);
-                game.run("key R");
-                Input.release(KeyCode.LeftControl);
-                game.run("frames 60", "key Escape", "frames 30");
+                game.run("hold LeftAlt", "frames 30", "click 1700 135", "frames 5", "release LeftAlt", "frames 30", "click 510 333", "frames 15",
+                    "move 620 365", "hold Mouse1", "release Mouse1", "frames 5", "click 660 387", "frames 5", "type Mod", "key Return", "frames 15",
+                    "click 640 397", "click 640 397", "frames 30", "hold LeftControl", "key R", "release LeftControl", "frames 60", "key Escape", "frames 30");
                 Assert.Equal("[DungeonTester]", Singletons.player.getName());
                 Singletons.player.adjustHealth(-1000, null);
                 game.run("frames 60", "key Return", "frames 30");

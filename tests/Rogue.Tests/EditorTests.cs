@@ -4,7 +4,6 @@ using Jaldalin.Gfx.Anims;
 using Rogue.Logic;
 using Rogue.Logic.Creatures;
 using Rogue.Logic.Dungeons;
-using UnityEngine;
 using Xunit;
 
 namespace Rogue.Tests

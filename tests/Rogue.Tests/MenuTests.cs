@@ -90,10 +90,7 @@ namespace Rogue.Tests {
                 openMenu(game);
                 game.run("click 960 375", "frames 30", "click 1300 " + moves[m, 2]);
                 // A key held on the focused binding becomes its new key
-                Input.press(KeyCode.L);
-                game.player.frames(40);
-                Input.release(KeyCode.L);
-                game.run("frames 2");
+                game.run("hold L", "frames 39", "release L", "frames 1");
                 Assert.Contains("text=\"L\"", game.screen());
                 game.run("click 960 880", "frames 30", "click 960 705", "frames 30");
                 Assert.Contains("primary=\"" + (int) KeyCode.L + "\"", File.ReadAllText(game.file("users/profile0.keyconfig")));
@@ -110,10 +107,7 @@ namespace Rogue.Tests {
                 dismissTutorial(game);
                 // The King's crown, under the hero: hold the loot key and take it
                 Singletons.area.addItem(Logic.Items.Item.createItem("Crown", true), Singletons.player.getX(), Singletons.player.getY());
-                Input.press(KeyCode.LeftAlt);
-                game.run("frames 20", "key Return", "frames 5");
-                Input.release(KeyCode.LeftAlt);
-                game.run("frames 5");
+                game.run("hold LeftAlt", "frames 19", "key Return", "frames 5", "release LeftAlt", "frames 4");
                 Assert.Contains("KingScreen", game.screen());
                 // The portrait, the story and the verdict take some 45 seconds
                 game.player.frameStep = 0.1f;

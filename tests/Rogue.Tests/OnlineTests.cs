@@ -76,7 +76,7 @@ namespace Rogue.Tests {
             until(game, "GameScreen");
             game.run("frames 60");
             for (int i = 0; i < 40 && game.screen().Contains("TutorialText"); i++) {
-                game.run("key Escape");
+                game.run("key Escape", "frames 10");
             }
         }
 

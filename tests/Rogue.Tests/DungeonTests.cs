@@ -285,6 +285,8 @@ namespace Rogue.Tests {
                 game.run("key A", "frames 10");
                 Assert.Contains("Select a target to shoot at", game.screen());
                 game.run("key Return", "frames 60");
+                // The hit, a death and the experience can push the shot out of the last three lines
+                Singletons.combatLog.showHistory();
                 Assert.Contains("You shoot", game.screen());
                 Assert.True(rat.getHealth() < health || game.screen().Contains("miss"));
             }

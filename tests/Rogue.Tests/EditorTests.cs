@@ -31,6 +31,14 @@ namespace Rogue.Tests
             game.run("hold LeftControl", "key " + key, "release LeftControl");
         }
 
+        /// <summary>From the file list: the file at row y exported under a new name (Mod) through the menu item at menuY, and the copy opened.</summary>
+        private static void exportAndOpen(Game game, int y, int menuY)
+        {
+            rightClick(game, 620, y);
+            game.run("click 660 " + menuY, "frames 5", "type Mod", "key Return", "frames 15");
+            game.run("click 640 397", "click 640 397", "frames 30");
+        }
+
         [Fact]
         public void ATranslationExportedByTheLocaleEditorIsReadBackByLocalization()
         {
@@ -67,11 +75,8 @@ namespace Rogue.Tests
             // The shipped dialogues are listed from the fileManifest; one is exported under a new name.
             game.run("click 510 333", "frames 15");
             Assert.Contains("text=\"npcHumanArcher\"", game.screen());
-            rightClick(game, 620, 429);
-            game.run("click 660 435", "frames 5", "type Mod", "key Return", "frames 15");
-
             // The copy opens for editing: the intro entry's text and its first choice.
-            game.run("click 640 397", "click 640 397", "frames 15");
+            exportAndOpen(game, 429, 435);
             rightClick(game, 640, 333);
             game.run("click 680 353", "frames 5");
             ctrl(game, "A");
@@ -108,9 +113,7 @@ namespace Rogue.Tests
             using Game game = new Game();
             openEditor(game, 85);
             game.run("click 510 333", "frames 15");
-            rightClick(game, 620, 429);
-            game.run("click 660 435", "frames 5", "type Mod", "key Return", "frames 15");
-            game.run("click 640 397", "click 640 397", "frames 15");
+            exportAndOpen(game, 429, 435);
 
             // The cabinet's menu: Collapse, so that each entry is one row, then Add entry twice with one id.
             rightClick(game, 620, 301);
@@ -131,9 +134,7 @@ namespace Rogue.Tests
             using Game game = new Game();
             openEditor(game, 135);
             game.run("click 510 333", "frames 15");
-            rightClick(game, 620, 365);
-            game.run("click 660 387", "frames 5", "type Mod", "key Return", "frames 15");
-            game.run("click 640 397", "click 640 397", "frames 30");
+            exportAndOpen(game, 365, 387);
             Location center = Singletons.areaAnim.getCenterPosition();
 
             // Select tile from the map menu, the boulder cell of the tile window, then a click two

@@ -80,16 +80,20 @@ namespace Rogue.Tests {
             }
         }
 
+        /// <summary>The menu's Logout: it saves the hero, then the session ends on the login screen.</summary>
+        private static void logout(Game game) {
+            game.run("click 35 1045", "frames 30", "click 960 540");
+            until(game, "LoginScreen");
+            game.run("frames 30");
+        }
+
         [Fact]
         public void ANewAccountCreatesAHeroThatTheNextLoginLoads() {
             using (Game game = new Game(true, home)) {
                 login(game, "alice", "secret1", 0, true);
                 until(game, "HeroScreen");
                 newHero(game, "Aria");
-                // The menu's Logout saves the hero, then the session ends
-                game.run("click 35 1045", "frames 30", "click 960 540");
-                until(game, "LoginScreen");
-                game.run("frames 30");
+                logout(game);
                 login(game, "alice", "secret1", 7);
                 string screen = until(game, "GameScreen");
                 Assert.Contains("NameText [734,20 64x40] text=\"Aria\"", screen);
@@ -106,9 +110,7 @@ namespace Rogue.Tests {
                 newHero(game, "Aria");
                 game.run("frames 30", "key G", "frames 10", "type /dog", "key Return");
                 until(game, "You have gained the heritage The Interface Dog.");
-                game.run("click 35 1045", "frames 30", "click 960 540");
-                until(game, "LoginScreen");
-                game.run("frames 30");
+                logout(game);
                 login(game, "newrogue", "n3wpass", 7, true);
                 until(game, "HeroScreen");
                 newHero(game, "Bria");

@@ -307,7 +307,7 @@ namespace Rogue.Tests {
         }
 
         [Fact]
-        public void TalkingToAMarksmanOpensItsDialogueAndNoThanksClosesIt() {
+        public void TalkingToAMarksmanOpensItsDialogueNoThanksClosesItAndOneDownAndReturnPickTheSecondChoice() {
             using (Game game = enter()) {
                 Player hero = Singletons.player;
                 Creature marksman = monsterNextToHero("Marksman");
@@ -325,6 +325,34 @@ namespace Rogue.Tests {
                 game.run("click " + (no[0] + 20) + " " + (no[1] + 19), "frames 30");
                 Assert.False(Singletons.dialogueWindow.isShown());
                 Assert.Contains("- STR_WHATEVER", game.screen());
+                // A key acts once: its release neither moves the pointer nor picks again
+                use(game, hero, marksman.getX(), marksman.getY());
+                game.run("key DownArrow", "frames 5", "key Return", "frames 30");
+                Singletons.combatLog.showHistory();
+                Assert.Contains("- STR_TAUNT_1", game.screen());
+                Assert.DoesNotContain("- STR_TELL_NAME_1", game.screen());
+            }
+        }
+
+        [Fact]
+        public void DownAndSpaceAtATrainerPickTheSecondTalentAndAcceptTeachesIt() {
+            using (Game game = enter()) {
+                Player hero = Singletons.player;
+                // One talent point. A warrior knows Crushing Blow, so the dummy's second talent is Killing Blow
+                hero.getExperience().setLevel(3 * (hero.getNumberOfKnownTalents() + 1));
+                Location cell = nextToHero();
+                Singletons.area.addTile(new Trainer(Trainer.TRAINING_DUMMY), cell.x, cell.y, true);
+                // The use may fail (difficulty 2)
+                for (int i = 0; i < 20 && !game.screen().Contains("TalentGainWindow"); i++) {
+                    use(game, hero, cell.x, cell.y);
+                }
+                game.run("frames 30", "key DownArrow", "frames 5", "key Space", "frames 5");
+                Match accept = Regex.Match(game.screen(), @"CancelButton \[(\d+),(\d+) .*\n.*text=""Accept""");
+                game.run("click " + (int.Parse(accept.Groups[1].Value) + 100) + " " + (int.Parse(accept.Groups[2].Value) + 24), "frames 30");
+                Assert.True(hero.isTalentKnown(256L));
+                Assert.False(hero.isTalentKnown(16L) || hero.isTalentKnown(512L));
+                Singletons.combatLog.showHistory();
+                Assert.Contains("You have learned a new talent.", game.screen());
             }
         }
 

@@ -1609,7 +1609,7 @@ namespace Rogue.Gfx.Screens
 					enableAcceptButton();
 				}
 			}
-			else if(e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_RELEASED)
+			else if(e.getID() == InputEvent.KEY_PRESSED)
 			{
 				KeyCode keyCode = e.getKey().keyCode;
 				KeyConfig.Key key = KeyConfig.getKey(keyCode);

@@ -1595,7 +1595,7 @@ namespace Rogue.Gfx.Windows
 						this.handleEscapeButton();
 					}
 				}
-				else if(e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_RELEASED)
+				else if(e.getID() == InputEvent.KEY_PRESSED)
 				{
 					KeyConfig.Key key = KeyConfig.getKey(e.getKey().keyCode);
 					
@@ -1668,7 +1668,6 @@ namespace Rogue.Gfx.Windows
 				switch(e.getID())
 				{
 					case InputEvent.KEY_PRESSED:
-					case InputEvent.KEY_RELEASED:
 					{
 						KeyCode keyCode = e.getKey().keyCode;
 						KeyConfig.Key key = KeyConfig.getKey(keyCode);

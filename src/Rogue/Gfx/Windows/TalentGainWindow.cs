@@ -557,12 +557,7 @@ namespace Rogue.Gfx.Windows
 				) {
 					gfx.requestFocus(e.getSource());
 				}
-			} else if (
-				e.getID() == InputEvent.KEY_PRESSED ||
-				e.getID() == InputEvent.KEY_RELEASED
-			) {
-				// Both press and release are forwarded, so each key may yield two traversal steps
-				// unless the key config filters one out.
+			} else if (e.getID() == InputEvent.KEY_PRESSED) {
 				switch (KeyConfig.getKey(e.getKey().keyCode)) {
 					case KeyConfig.Key.Move_N: {
 						handleInputEvent(new InputEvent(

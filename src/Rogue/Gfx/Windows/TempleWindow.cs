@@ -299,7 +299,7 @@ namespace Rogue.Gfx.Windows
                     }
                 }
             }
-            else if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_RELEASED) {
+            else if (e.getID() == InputEvent.KEY_PRESSED) {
                 if (Singletons.player != null) {
                     switch (KeyConfig.getKey(e.getKey().keyCode)) {
                         case KeyConfig.Key.Move_N:

@@ -293,6 +293,31 @@ namespace Rogue.Tests {
         }
 
         [Fact]
+        public void ADoorKickedOpenStandsOpenForTheNextStepAndWontClose() {
+            using (Game game = enter()) {
+                Player hero = Singletons.player;
+                int x = hero.getX(), y = hero.getY();
+                Location cell = nextToHero();
+                Door door = new Door(0);
+                Singletons.area.addTile(door, cell.x, cell.y, true);
+                // Walking into a closed door kicks it (difficulty 6)
+                for (int i = 0; i < 30 && !door.isBroken(); i++) {
+                    game.run(key(cell.x - x, cell.y - y), "frames 20");
+                }
+                Assert.True(door.isBroken());
+                Assert.False(door.isClosed());
+                Assert.Equal(x, hero.getX());
+                game.run(key(cell.x - x, cell.y - y), "frames 20");
+                Assert.Equal(cell.x, hero.getX());
+                Assert.Equal(cell.y, hero.getY());
+                game.run(key(x - cell.x, y - cell.y), "frames 20");
+                use(game, hero, cell.x, cell.y);
+                Assert.False(door.isClosed());
+                Assert.Contains("BROKEN_DOOR_WONT_CLOSE", game.screen());
+            }
+        }
+
+        [Fact]
         public void ALevelGainedOpensTheAbilityWindowAndAcceptRaisesTheChosenAbility() {
             using (Game game = enter()) {
                 Player hero = Singletons.player;

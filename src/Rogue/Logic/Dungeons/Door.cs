@@ -98,6 +98,14 @@ namespace Rogue.Logic.Dungeons
 				return 16 + this.getSubType()*2;
 			return 17 + this.getSubType()*2;
 		}
+
+		/// <summary>
+		/// A broken door stands open.
+		/// </summary>
+		public override bool isClosed()
+		{
+			return base.isClosed() && !isBroken();
+		}
 		
 		public override String? onEntry()
 		{

@@ -153,10 +153,11 @@ namespace GameServer {
                     highscoreAdd(msg);
                     break;
                 case "broadcast":
-                    // The message goes back to every client as it came, from the sender's hero
+                    // The message goes back to every client as it came (encoded again, as the parse
+                    // decoded it), from the sender's hero
                     string title = msg.getAttribute("title");
-                    server.send("<msg id=\"broadcast\" message=\"" + msg.getAttribute("message") + "\" source=\"" + getHeroName(account.hero) + "\""
-                        + (title != null ? " title=\"" + title + "\"" : "") + "/>");
+                    server.send("<msg id=\"broadcast\" message=\"" + XMLTree.addEntities(msg.getAttribute("message")) + "\" source=\"" + getHeroName(account.hero) + "\""
+                        + (title != null ? " title=\"" + XMLTree.addEntities(title) + "\"" : "") + "/>");
                     break;
                 case "userchangepass":
                     account.hash = msg.getAttribute("password");
@@ -218,14 +219,15 @@ namespace GameServer {
                 }
                 socket.send("<msg id=\"dataload\" type=\"undefined\">" + sb + "</msg>");
             } else {
-                socket.send("<msg id=\"dataload\" type=\"" + type + "\">" + (account.parts.ContainsKey(type) ? account.parts[type] : "<" + type + "/>") + "</msg>");
+                socket.send("<msg id=\"dataload\" type=\"" + XMLTree.addEntities(type) + "\">" + (account.parts.ContainsKey(type) ? account.parts[type] : "<" + type + "/>") + "</msg>");
             }
         }
 
         private void highscoreList(ListenSocket socket) {
             StringBuilder sb = new StringBuilder("<highscores entries=\"" + highscores.Count + "\">");
             foreach (Score s in highscores) {
-                sb.Append("<highscore name=\"" + s.name + "\" turns=\"" + s.turns + "\" score=\"" + s.score + "\" female=\"" + s.female + "\"/>");
+                sb.Append("<highscore name=\"" + XMLTree.addEntities(s.name) + "\" turns=\"" + XMLTree.addEntities(s.turns) + "\" score=\"" + XMLTree.addEntities(s.score)
+                    + "\" female=\"" + XMLTree.addEntities(s.female) + "\"/>");
             }
             socket.send("<msg id=\"highscorelist\">" + sb + "</highscores></msg>");
         }

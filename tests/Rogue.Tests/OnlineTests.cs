@@ -125,6 +125,18 @@ namespace Rogue.Tests {
         }
 
         [Fact]
+        public void AChatLineWithEntitiesComesBackFromTheServerAsTyped() {
+            using (Game game = new Game(true, home)) {
+                login(game, "carol", "secret1", 0, true);
+                until(game, "HeroScreen");
+                newHero(game, "Cara");
+                game.run("frames 30", "key G", "frames 10", "type Fish & chips <3", "key Return");
+                // The server sends the line back to every client, the sender too
+                until(game, "text=\"Cara: Fish & chips <3\"");
+            }
+        }
+
+        [Fact]
         public void AWrongPasswordIsRefusedWithTheServersText() {
             using (Game game = new Game(true, home)) {
                 login(game, "bob", "secret1", 0, true);

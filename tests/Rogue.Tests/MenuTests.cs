@@ -111,7 +111,8 @@ namespace Rogue.Tests {
                 Assert.Contains("KingScreen", game.screen());
                 // The portrait, the story and the verdict take some 45 seconds
                 game.player.frameStep = 0.1f;
-                game.run("frames 460", "key Return", "frames 10");
+                // Return picks the first answer, then Yes to the verdict
+                game.run("frames 460", "key Return", "frames 10", "key Return", "frames 10");
                 Assert.Contains("NewGameButton", game.screen());
                 game.run("click 1760 1044", "frames 30");
                 Assert.Contains("HeroScreen", game.screen());

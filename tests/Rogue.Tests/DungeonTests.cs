@@ -247,11 +247,12 @@ namespace Rogue.Tests {
                 Assert.True(Singletons.cursorAnim.isVisible());
                 game.run(clickAt(hero, rat), "frames 60");
                 Assert.Equal(turn + 1, turns());
-                // A spell may miss: cast again until it hits
-                for (int i = 0; i < 10 && rat.getHealth() == health; i++) {
+                // A spell may miss: cast again until it hits. A miss scatters the orb to a cell
+                // next to the rat, which may be the hero's own, and kill the wizard.
+                for (int i = 0; i < 10 && rat.getHealth() == health && !hero.isDead(); i++) {
                     game.run("key C", "frames 20", "key Return", "frames 10", clickAt(hero, rat), "frames 60");
                 }
-                Assert.True(rat.getHealth() < health);
+                Assert.True(rat.getHealth() < health || hero.isDead());
             }
         }
 
@@ -268,10 +269,11 @@ namespace Rogue.Tests {
                 game.run("key Alpha5", "frames 10");
                 Assert.True(Singletons.cursorAnim.isVisible());
                 game.run(clickAt(hero, rat), "frames 60");
-                for (int i = 0; i < 10 && rat.getHealth() == health; i++) {
+                // A missed orb may scatter onto the hero, as above
+                for (int i = 0; i < 10 && rat.getHealth() == health && !hero.isDead(); i++) {
                     game.run("key Alpha5", "frames 10", clickAt(hero, rat), "frames 60");
                 }
-                Assert.True(rat.getHealth() < health);
+                Assert.True(rat.getHealth() < health || hero.isDead());
             }
         }
 

@@ -42,9 +42,11 @@ namespace Rogue.Tests {
             game.run("hold LeftControl", key(x - hero.getX(), y - hero.getY()), "release LeftControl", "frames 20");
         }
 
-        /// <summary>A free cell next to the hero.</summary>
+        /// <summary>A free cell next to the hero, its items taken away: a use there would loot them first.</summary>
         static Location nextToHero() {
-            return Singletons.area.getRandomAdjacentLocation(Singletons.player.getX(), Singletons.player.getY(), false);
+            Location cell = Singletons.area.getRandomAdjacentLocation(Singletons.player.getX(), Singletons.player.getY(), false);
+            Singletons.area.removeAllItems(cell.x, cell.y);
+            return cell;
         }
 
         /// <summary>A creature of the name on a free cell next to the hero, held in place (paralysed).</summary>

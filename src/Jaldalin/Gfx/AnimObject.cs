@@ -171,7 +171,7 @@ namespace Jaldalin.Gfx {
     }
 
     public AnimObject getLastChild() {
-      return getChild(-1);
+      return child?.prev;
     }
 
     public AnimObject getParent() {
@@ -662,7 +662,7 @@ namespace Jaldalin.Gfx {
     }
 
     public AnimObject removeLastChild() {
-      return removeChild(-1);
+      return removeChild(countChildren() - 1);
     }
 
     public AnimObject findChild(string name) {
@@ -911,13 +911,14 @@ namespace Jaldalin.Gfx {
 
     /// <summary>
     /// The listener count is read once, so listeners added during dispatch are not called for this
-    /// event. Removing a listener during dispatch would shift indices.
+    /// event. A listener removed during dispatch is still called for this event.
     /// </summary>
     public void processInputEvent(int id) {
       InputEvent e = new InputEvent(id, this);
-      int count = inputListeners.Count;
+      InputListener[] listeners = inputListeners.ToArray();
+      int count = listeners.Length;
       for (int i = 0; i < count; i++) {
-        inputListeners[i].handleInputEvent(e);
+        listeners[i].handleInputEvent(e);
       }
 
       Debugger.flood(e.ToString());
@@ -925,9 +926,10 @@ namespace Jaldalin.Gfx {
 
     public void processInputEvent(int id, string text) {
       InputEvent e = new InputEvent(id, this, text);
-      int count = inputListeners.Count;
+      InputListener[] listeners = inputListeners.ToArray();
+      int count = listeners.Length;
       for (int i = 0; i < count; i++) {
-        inputListeners[i].handleInputEvent(e);
+        listeners[i].handleInputEvent(e);
       }
 
       Debugger.flood(e.ToString());
@@ -952,9 +954,10 @@ namespace Jaldalin.Gfx {
 
     public void processInputEvent(int id, InputKey key) {
       InputEvent e = new InputEvent(id, this, key);
-      int count = inputListeners.Count;
+      InputListener[] listeners = inputListeners.ToArray();
+      int count = listeners.Length;
       for (int i = 0; i < count; i++) {
-        inputListeners[i].handleInputEvent(e);
+        listeners[i].handleInputEvent(e);
       }
 
       Debugger.flood(e.ToString());
@@ -971,9 +974,10 @@ namespace Jaldalin.Gfx {
       }
 
       InputEvent e = new InputEvent(id, this, button, x, y);
-      int count = inputListeners.Count;
+      InputListener[] listeners = inputListeners.ToArray();
+      int count = listeners.Length;
       for (int i = 0; i < count; i++) {
-        inputListeners[i].handleInputEvent(e);
+        listeners[i].handleInputEvent(e);
       }
 
       Debugger.flood(e.ToString());

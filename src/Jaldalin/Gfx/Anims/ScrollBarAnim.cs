@@ -97,6 +97,7 @@ namespace Jaldalin.Gfx.Anims
 				lineCount = 0;
 
 			this.lineCount = lineCount;
+			setFirstLine (firstLine);
 			// Thumb length depends on lineCount and viewRange, so these setters resize it while
 			// setFirstLine only moves it.
 			updateScrollBar (true);
@@ -108,6 +109,7 @@ namespace Jaldalin.Gfx.Anims
 				viewRange = 0;
 
 			this.viewRange = viewRange;
+			setFirstLine (firstLine);
 			updateScrollBar (true);
 		}
 

@@ -220,10 +220,10 @@ namespace Jaldalin.Gfx.Anims {
 					processInputEvent(17, AnimObject.FOCUS_TRAVERSE_BACKWARD);
 				} else if (e.getButton() == 13) {
 					processInputEvent(17, AnimObject.FOCUS_TRAVERSE_FORWARD);
-				} else if (e.getButton() == 14) {
+				} else if (e.getButton() == 14 && isEnabled()) {
 					setIndex(index - 1);
 					processInputEvent(17, action);
-				} else if (e.getButton() == 15) {
+				} else if (e.getButton() == 15 && isEnabled()) {
 					setIndex(index + 1);
 					processInputEvent(17, action);
 				}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace Jaldalin.Gfx.Anims {
@@ -139,7 +140,11 @@ namespace Jaldalin.Gfx.Anims {
 		}
 
 		private void updateSize() {
-			width = getTextWidth(textMesh.text, textMesh.font, fontSize);
+			string shown = textMesh.text;
+			if (textMesh.richText && shown != null) {
+				shown = Regex.Replace(shown, "</?color(=#[0-9A-Fa-f]{6})?>", "");
+			}
+			width = getTextWidth(shown, textMesh.font, fontSize);
 			height = getTextHeight(textMesh.text, textMesh.font, fontSize, textMesh.lineSpacing);
 		}
 

@@ -12,8 +12,8 @@ namespace Jaldalin.Gfx {
 
 		private static Material BOX_BLUR;
 		/// <summary>
-		/// The materials are static and are rebuilt in every Awake, so all instances share the
-		/// last-created set.
+		/// The materials are static and are built by the first Awake that finds them missing, so
+		/// all instances share one set.
 		/// </summary>
 		private static Material BRIGHTEN;
 		private static Material GREYSCALE;
@@ -50,9 +50,9 @@ namespace Jaldalin.Gfx {
 		// POST RENDER INTERFACE METHODS ------------------------------------------------------------
 
 		private void Awake() {
-			BOX_BLUR = new Material(Shader.Find("Jaldalin/BoxBlur"));
-			BRIGHTEN = new Material(Shader.Find("Jaldalin/Brighten"));
-			GREYSCALE = new Material(Shader.Find("Jaldalin/Greyscale"));
+			if (BOX_BLUR == null) BOX_BLUR = new Material(Shader.Find("Jaldalin/BoxBlur"));
+			if (BRIGHTEN == null) BRIGHTEN = new Material(Shader.Find("Jaldalin/Brighten"));
+			if (GREYSCALE == null) GREYSCALE = new Material(Shader.Find("Jaldalin/Greyscale"));
 			setEffect(defaultEffect);
 		}
 

@@ -527,8 +527,8 @@ namespace Jaldalin.Gfx
             // just for safety
             if (texture != null)
             {
-                // Writes only when the texture is non-null; the result is false in every case.
-                FileManager.writeBinaryFile(file, texture.EncodeToPNG());
+                // Writes only when the texture is non-null; the result tells whether it was written.
+                return FileManager.writeBinaryFile(file, texture.EncodeToPNG());
             }
 
             return false;

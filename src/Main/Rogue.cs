@@ -2702,17 +2702,18 @@ namespace Main
                             // "title" is sent only when the player has one. Offline, or without a
                             // socket, non-command text is dropped.
                             if (Singletons.player.getTitle() != null) {
-                                // The message is entity-encoded twice before sending. The receiver
-                                // uses XMLTree.parseEntities once on the "message" attribute.
+                                // The message is entity-encoded here and escaped again by
+                                // sendMessage. The receiver uses XMLTree.parseEntities once on the
+                                // "message" attribute.
                                 string[,] args = { 
-                                {"message", XMLTree.addEntities(XMLTree.addEntities(message))}, 
+                                {"message", XMLTree.addEntities(message)}, 
                                 {"title", Singletons.player.getTitle()}, 
                                 {"level", Singletons.player.getLevel().ToString()}
                                 };
                                 socket.sendMessage("broadcast", args);
                             } else {
                                 string[,] args = { 
-                                {"message", XMLTree.addEntities(XMLTree.addEntities(message))},
+                                {"message", XMLTree.addEntities(message)},
                                 {"level", Singletons.player.getLevel().ToString()}
                                 };
                                 socket.sendMessage("broadcast", args);

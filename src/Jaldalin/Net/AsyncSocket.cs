@@ -1,4 +1,5 @@
 using System.Net.Sockets;
+using System.Security;
 using System.Text;
 
 namespace Jaldalin.Net {
@@ -104,14 +105,15 @@ public abstract class AsyncSocket {
 
 
     /// <summary>
-    /// Builds &lt;msg id="..." k="v"/&gt; or wraps data in &lt;msg&gt;; values are inserted
-    /// unescaped. Attributes are rows of {name, value}.
+    /// Builds &lt;msg id="..." k="v"/&gt; or wraps data in &lt;msg&gt;; attribute values are
+    /// XML-escaped (an apostrophe stays as it is), data is inserted as markup. Attributes are rows
+    /// of {name, value}.
     /// </summary>
     public void sendMessage(string msgid, string[,] attributes, string data) {
         StringBuilder sb = new StringBuilder("<msg id=\""+msgid+"\"");
         if (attributes != null) {
             for (int i = 0; i < attributes.GetLength(0); i++) {
-                sb.Append(" "+attributes[i,0]+"=\""+attributes[i,1]+"\"");
+                sb.Append(" "+attributes[i,0]+"=\""+SecurityElement.Escape(attributes[i,1])?.Replace("&apos;", "'")+"\"");
             }
         }
         if (data != null) {

@@ -68,6 +68,8 @@ namespace Jaldalin.XML
                                 {
                                     //data has </ so forward till >
                                     i = data.IndexOf('>', i);
+                                    if(i < 0)
+                                        i = length;
                                     // node is still null here if the data starts with a closing
                                     // tag, so the input must open with a real tag.
                                     if(node.getParent() != null)
@@ -121,6 +123,12 @@ namespace Jaldalin.XML
                                 }
                                 continue;
                             case TAG_SPACE:
+                                if(c == '>')
+                                {
+                                    nodedata = "";
+                                    parserstate = ELEM_DATA;
+                                    continue;
+                                }
                                 if(c == '/')
                                 {
                                     parserstate = TAG_SLASH;
@@ -882,6 +890,7 @@ namespace Jaldalin.XML
                     {
                         hierint.Insert(0, next.getNext());
                         hierint.Insert(0, node);
+                        hierint.Insert(0, hier);
                         next = next.getChild();
                         node = next;
                         hier++;
@@ -911,13 +920,14 @@ namespace Jaldalin.XML
                 {
                     break;
                 }
+                hier = (int) hierint[0];
+                hierint.RemoveAt(0);
                 node = (XMLNode) hierint[0];
                 hierint.RemoveAt(0);
                 next = (XMLNode) hierint[0];
                 hierint.RemoveAt(0);
-                // Climbing out of a finished layer goes back one level, which keeps hier equal to
-                // the depth of next.
-                hier--;
+                // Climbing out of a finished layer restores the depth saved on entry, which keeps
+                // hier equal to the depth of next.
             }
             return depth;
         }

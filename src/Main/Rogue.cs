@@ -610,9 +610,14 @@ namespace Main
             // refused as well until the disconnect comes.
             if (socket != null && socket.isConnected())
             {
-                // With no hero loaded there is nothing to save, so quitting is simply refused
-                // while the socket stays connected.
-                if (!windowClosing && Singletons.player != null)
+                // With no hero loaded there is nothing to save, so the session is logged out and
+                // the quit follows on disconnect.
+                if (!windowClosing && Singletons.player == null)
+                {
+                    windowClosing = true;
+                    SesLogout();
+                }
+                else if (!windowClosing && Singletons.player != null)
                 {
                     // All game screens are disabled so that no input changes the hero between the
                     // save and the disconnect.

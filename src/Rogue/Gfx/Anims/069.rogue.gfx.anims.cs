@@ -251,11 +251,12 @@ namespace Rogue.Gfx.Anims
                     vrtImages = num2;
                     setBounds(x, y, texture.width / num, texture.height / num2, align);
                     meshRenderer.material.mainTexture = texture;
-                    // This destroys whatever mesh the filter holds, which after an earlier swap
-                    // can be one of the shared static meshes.
-                    if (meshFilter.mesh != null)
+                    // This destroys the mesh the filter holds unless it is one of the shared
+                    // static meshes.
+                    Mesh current = meshFilter.sharedMesh;
+                    if (current != null && !isSharedMesh(current))
                     {
-                        UnityEngine.Object.Destroy(meshFilter.mesh);
+                        UnityEngine.Object.Destroy(current);
                     }
                     meshFilter.mesh = sharedMesh;
                 }
@@ -290,6 +291,12 @@ namespace Rogue.Gfx.Anims
         public void setWorld(bool world)
         {
             this.world = world;
+        }
+
+        private static bool isSharedMesh(Mesh mesh)
+        {
+            return mesh == MESH_1X1 || mesh == MESH_1X2 || mesh == MESH_1X3
+                || mesh == MESH_2X1 || mesh == MESH_2X2 || mesh == MESH_2X3;
         }
     }
 }

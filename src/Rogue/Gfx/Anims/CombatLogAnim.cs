@@ -144,9 +144,9 @@ namespace Rogue.Gfx.Anims
         {
             // Scrolling up stops once the oldest line reaches the top row, so offset never goes
             // above size - LINES.
-            if (lineBuffer.getSize () > LINES + offset)
+            if ((chatShown ? chatBuffer : lineBuffer).getSize () > LINES + offset)
             {
-                offset = lineBuffer.getSize () - LINES;
+                offset = (chatShown ? chatBuffer : lineBuffer).getSize () - LINES;
                 updateAnims ();
             }
         }
@@ -162,7 +162,7 @@ namespace Rogue.Gfx.Anims
 
         public void handleKeyUp ()
         {
-            if ((lineBuffer.getSize () > LINES + offset))
+            if (((chatShown ? chatBuffer : lineBuffer).getSize () > LINES + offset))
             {
                 offset++;
                 updateAnims ();
@@ -180,13 +180,13 @@ namespace Rogue.Gfx.Anims
 
         public void handlePageUp ()
         {
-            if (lineBuffer.getSize () > LINES + offset)
+            if ((chatShown ? chatBuffer : lineBuffer).getSize () > LINES + offset)
             {
                 // Jumps 25 lines; for example with size 60, offset 10 gives 10 + 28 + 25 > 60, so
                 // offset is clamped to 32.
-                if (LINES + offset + 25 > lineBuffer.getSize ())
+                if (LINES + offset + 25 > (chatShown ? chatBuffer : lineBuffer).getSize ())
                 {
-                    offset = lineBuffer.getSize () - LINES;
+                    offset = (chatShown ? chatBuffer : lineBuffer).getSize () - LINES;
                 }
                 else
                 {

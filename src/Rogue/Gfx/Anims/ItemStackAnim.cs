@@ -38,9 +38,8 @@ namespace Rogue.Gfx.Anims
 
 		public void setLocation(int x, int y)
 		{
-			// The y coordinate also goes through getPixelPositionX, so both axes use the same
-			// tile-to-pixel mapping.
-			setPosition(Rogue.Singletons.areaAnim.getPixelPositionX(x), Rogue.Singletons.areaAnim.getPixelPositionX(y));
+			// Each coordinate goes through its own axis's tile-to-pixel mapping.
+			setPosition(Rogue.Singletons.areaAnim.getPixelPositionX(x), Rogue.Singletons.areaAnim.getPixelPositionY(y));
 
 			// handle items
 			System.Collections.Generic.List<Rogue.Logic.Items.Item> items = Rogue.Singletons.area.getItems(x, y);

@@ -301,6 +301,10 @@ namespace Rogue.Gfx.Anims {
 									this.materials[i].setVisible(false);
 								}
 							}
+						} else {
+							for (int i = 0; (i < this.materials.Length); i++) {
+								this.materials[i].setVisible(false);
+							}
 						}
 						// The gap is added even when the item has no schematic, so craft-mode
 						// layout always gains 8 px here.
@@ -378,6 +382,9 @@ namespace Rogue.Gfx.Anims {
 							this.costIcon.setVisible(false);
 							this.costText.setVisible(false);
 						}
+					} else {
+						this.costIcon.setVisible(false);
+						this.costText.setVisible(false);
 					}
 					// The portrait hint needs both a cursed or dispellable item and the talent
 					// checked here.

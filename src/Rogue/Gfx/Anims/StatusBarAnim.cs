@@ -353,7 +353,7 @@ namespace Rogue.Gfx.Anims
 			case 2:
 				if (Singletons.player != null)
 				{
-					// Stamina and charisma both build their figures from the same three spell
+					// Stamina and charisma each build their figures from their own three spell
 					// masks.
 					text = "\n\n" + Localization.getString(StrCat.StatusBarAnim, "Stamina based hit modifiers, damage and duration:") + "\n" + this.getStats(16L, 1024L, 2097152L);
 				}
@@ -364,7 +364,7 @@ namespace Rogue.Gfx.Anims
 					Actions.getSpellHitModifier(Singletons.player, 1L);
 					Actions.getSpellHitModifier(Singletons.player, 131072L);
 					Actions.getSpellHitModifier(Singletons.player, 1048576L);
-					text = "\n\n" + Localization.getString(StrCat.StatusBarAnim, "Charisma based hit modifiers, damage and duration:") + "\n" + this.getStats(16L, 1024L, 2097152L);
+					text = "\n\n" + Localization.getString(StrCat.StatusBarAnim, "Charisma based hit modifiers, damage and duration:") + "\n" + this.getStats(1L, 131072L, 1048576L);
 				}
 				return Localization.getString(StrCat.StatusBarAnim, Localization.CHARISMA_MODIFIER_DESC) + text;
 			case 4:

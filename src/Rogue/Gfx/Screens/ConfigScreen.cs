@@ -624,7 +624,7 @@ namespace Rogue.Gfx.Screens
             {
                 // Records whether the last key was a navigation key, so the KEY_TYPED that follows
                 // does not bind it.
-                if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_RELEASED)
+                if (e.getID() == InputEvent.KEY_PRESSED)
                 {
                     KeyCode kc = e.getKey().keyCode;
                     if (kc == KeyCode.Tab || kc == KeyCode.UpArrow || kc == KeyCode.DownArrow ||

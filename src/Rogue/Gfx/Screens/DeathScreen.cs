@@ -149,9 +149,10 @@ namespace Rogue.Gfx.Screens
 			// event was sent, and the high-score view reuses the same screen.
 			setEnabled( true );
 			screenTitle.setImageIndex( 5, 0, 0 );
-			// Clearing the summary text leaves the summary area visible, so backward focus
-			// traversal from the logout button still moves to the summary area in this view.
+			// The summary area is cleared and hidden, so backward focus traversal from the logout
+			// button moves to the high-score list in this view.
 			summaryArea.setText( null );
+			summaryArea.setVisible( false );
 			highscores.setVisible( true );
 			highscores.updateLines( true );
 			deleteButton.setVisible( false );

@@ -66,10 +66,10 @@ namespace Rogue.Gfx.Windows
             mover.addMutation(new Mutation(900L, new Position(x, -AnimObject.screenHeight), new Position(x, -AnimObject.screenHeight), Mutation.Movement.Linear));
             // Then it drops to 16 px below its resting y, bounces to 8 above, 4 below, and settles
             // at y; a total of 1400 ms.
-            mover.addMutation(new Mutation(300L, new Position(x, -AnimObject.screenHeight), new Position(0, y + 16), Mutation.Movement.Linear));
-            mover.addMutation(new Mutation(100L, new Position(x, y + 16), new Position(0, y - 8), Mutation.Movement.Linear));
-            mover.addMutation(new Mutation(50L, new Position(x, y - 8), new Position(0, y + 4), Mutation.Movement.Linear));
-            mover.addMutation(new Mutation(50L, new Position(x, y + 4), new Position(0, y), Mutation.Movement.Linear));
+            mover.addMutation(new Mutation(300L, new Position(x, -AnimObject.screenHeight), new Position(x, y + 16), Mutation.Movement.Linear));
+            mover.addMutation(new Mutation(100L, new Position(x, y + 16), new Position(x, y - 8), Mutation.Movement.Linear));
+            mover.addMutation(new Mutation(50L, new Position(x, y - 8), new Position(x, y + 4), Mutation.Movement.Linear));
+            mover.addMutation(new Mutation(50L, new Position(x, y + 4), new Position(x, y), Mutation.Movement.Linear));
             blender = new Mutator(this);
             // Fades opacity from 1 to 0 over 300 ms when the window is hidden.
             blender.addMutation(new Mutation(300L, 1f, 0f));

@@ -36,10 +36,10 @@ namespace Rogue.Gfx.Windows {
 			mover = new Mutator(this);
 			// Slides in from above the screen, overshoots 16 below the target, bounces 8 above,
 			// then 4 below, before settling at y.
-			mover.addMutation(new Mutation(300L, new Position(x, -screenHeight), new Position(0, y + 16), Mutation.Movement.Linear));
-			mover.addMutation(new Mutation(100L, new Position(x, y + 16), new Position(0, y - 8), Mutation.Movement.Linear));
-			mover.addMutation(new Mutation(50L, new Position(x, y - 8), new Position(0, y + 4), Mutation.Movement.Linear));
-			mover.addMutation(new Mutation(50L, new Position(x, y + 4), new Position(0, y), Mutation.Movement.Linear));
+			mover.addMutation(new Mutation(300L, new Position(x, -screenHeight), new Position(x, y + 16), Mutation.Movement.Linear));
+			mover.addMutation(new Mutation(100L, new Position(x, y + 16), new Position(x, y - 8), Mutation.Movement.Linear));
+			mover.addMutation(new Mutation(50L, new Position(x, y - 8), new Position(x, y + 4), Mutation.Movement.Linear));
+			mover.addMutation(new Mutation(50L, new Position(x, y + 4), new Position(x, y), Mutation.Movement.Linear));
 
 			blender = new Mutator(this);
 			blender.addMutation(new Mutation(300L, 1.0f, 0.0f));

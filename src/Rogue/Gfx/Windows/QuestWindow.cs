@@ -217,7 +217,7 @@ public class QuestWindow : WindowAnim, InputListener {
                         this.handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
                         return;
                     case KeyConfig.Key.Move_E:
-                        if (!this.nextButton.isVisible())
+                        if (!this.nextButton.isEnabled())
                             return;
                         this.showQuest(this.quest + 1);
                         return;
@@ -225,7 +225,7 @@ public class QuestWindow : WindowAnim, InputListener {
                         this.handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
                         return;
                     case KeyConfig.Key.Move_W:
-                        if (!this.prevButton.isVisible())
+                        if (!this.prevButton.isEnabled())
                             return;
                         this.showQuest(this.quest - 1);
                         return;

@@ -348,7 +348,7 @@ namespace Rogue.Gfx.Windows
 		{
 			// Requires an unspent talent choice, lack of that talent, and a vacant location
 			// returned for the arguments 2, 3 in the item array.
-			return Singletons.THE_HOARD && Achievements.isCompleted(Heritage.CRAFTALICIOUS) && Singletons.player.getTalentChoices() > Singletons.player.getNumberOfKnownTalents() && !Singletons.player.isTalentKnown(134217728L) && Singletons.player.getItemArray().getVacantLocation(2, 3) != null;
+			return Singletons.THE_HOARD && Achievements.isCompleted(Heritage.CRAFTALICIOUS) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.MARKSMAN_SPAWNED) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.MARKSMAN_FINISHED) && Singletons.player.getTalentChoices() > Singletons.player.getNumberOfKnownTalents() && !Singletons.player.isTalentKnown(134217728L) && Singletons.player.getItemArray().getVacantLocation(2, 3) != null;
 		}
 		
 		private bool isGurmurQuestAvailable()

@@ -271,6 +271,10 @@ namespace Rogue
 									{
 										sb.Append(val);
 									}
+									if (c >= '1' && c <= '9')
+									{
+										i++;
+									}
 								}
 								else
 								{

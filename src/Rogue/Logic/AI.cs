@@ -272,7 +272,7 @@ namespace Rogue.Logic
 				{
 					long spell = BitDefines.BITSL [index];
 
-					if (spell != ignoreSpell && src.isSpellKnown (spell))
+					if ((spell & ignoreSpell) == 0 && src.isSpellKnown (spell))
 					{
 						if (spell == 67108864L)
 						{
@@ -300,12 +300,12 @@ namespace Rogue.Logic
 
 				if (dx <= 2 && dy <= 2)
 				{
-					if (ignoreSpell != 33554432L && src.isSpellKnown (33554432L))
+					if ((ignoreSpell & 33554432L) == 0 && src.isSpellKnown (33554432L))
 					{
 						spells.Add (33554432L);
 					}
 
-					if (ignoreSpell != 2251799813685248L && src.isSpellKnown (2251799813685248L))
+					if ((ignoreSpell & 2251799813685248L) == 0 && src.isSpellKnown (2251799813685248L))
 					{
 						if (src.getItemArray ().contains ("Soul Gem"))
 						{
@@ -316,34 +316,34 @@ namespace Rogue.Logic
 
 				if (dx >= 4 || dy >= 4)
 				{
-					if (ignoreSpell != 131072L && src.isSpellKnown (131072L))
+					if ((ignoreSpell & 131072L) == 0 && src.isSpellKnown (131072L))
 					{
 						spells.Add (131072L);
 					}
 
 					if (src.getModifiedCharisma () >= 9)
 					{
-						if (ignoreSpell != 134217728L && src.isSpellKnown (134217728L))
+						if ((ignoreSpell & 134217728L) == 0 && src.isSpellKnown (134217728L))
 						{
 							spells.Add (134217728L);
 						}
 
-						if (ignoreSpell != 562949953421312L && src.isSpellKnown (562949953421312L) && src.getBeastFriendCount () < 3)
+						if ((ignoreSpell & 562949953421312L) == 0 && src.isSpellKnown (562949953421312L) && src.getBeastFriendCount () < 3)
 						{
 							spells.Add (562949953421312L);
 						}
 
-						if (ignoreSpell != 1125899906842624L && src.isSpellKnown (1125899906842624L) && src.getMonsterFriendCount () < 1)
+						if ((ignoreSpell & 1125899906842624L) == 0 && src.isSpellKnown (1125899906842624L) && src.getMonsterFriendCount () < 1)
 						{
 							spells.Add (1125899906842624L);
 						}
 
-						if (ignoreSpell != 9007199254740992L && src.isSpellKnown (9007199254740992L) && src.getMonsterFriendCount () < 1)
+						if ((ignoreSpell & 9007199254740992L) == 0 && src.isSpellKnown (9007199254740992L) && src.getMonsterFriendCount () < 1)
 						{
 							spells.Add (9007199254740992L);
 						}
 
-						if (ignoreSpell != 8796093022208L && src.isSpellKnown (8796093022208L))
+						if ((ignoreSpell & 8796093022208L) == 0 && src.isSpellKnown (8796093022208L))
 						{
 							List <Location> locations = Singletons.area.getLocationsWithinRadius (dst.getX (), dst.getY (), 1, false, false);
 
@@ -376,12 +376,12 @@ namespace Rogue.Logic
 						dx = System.Math.Abs (enemy.getX () - src.getX ());
 						dy = System.Math.Abs (enemy.getY () - src.getY ());
 
-						if (dx <= 1 && dy <= 1 && ignoreSpell != 72057594037927936L && src.isSpellKnown (72057594037927936L))
+						if (dx <= 1 && dy <= 1 && (ignoreSpell & 72057594037927936L) == 0 && src.isSpellKnown (72057594037927936L))
 						{
 							spells.Add (72057594037927936L);
 						}
 
-						if (enemy.isSummoned () && ignoreSpell != 36028797018963968L && src.isSpellKnown (36028797018963968L))
+						if (enemy.isSummoned () && (ignoreSpell & 36028797018963968L) == 0 && src.isSpellKnown (36028797018963968L))
 						{
 							spells.Add (36028797018963968L);
 						}
@@ -3346,8 +3346,8 @@ namespace Rogue.Logic
 
 		/// <summary>
 		/// The spell is chosen at random from those that fit. When a spell cannot find a valid
-		/// location, this is tried again with that spell excluded. ignoreSpell holds only one
-		/// spell, so a second failing spell can be chosen again. When nothing fits, the creature
+		/// location, this is tried again with that spell excluded. ignoreSpell collects every
+		/// excluded spell, so a failing spell is not chosen again. When nothing fits, the creature
 		/// rests.
 		/// </summary>
 		private static bool castAt (Creature src, int dx, int dy, long ignoreSpell = 0)
@@ -3374,7 +3374,7 @@ namespace Rogue.Logic
 						}
 						else
 						{
-							return castAt (src, dx, dy, 131072L);
+							return castAt (src, dx, dy, ignoreSpell | 131072L);
 						}
 					}
 					else if (damageSpell == 33554432L)
@@ -3388,7 +3388,7 @@ namespace Rogue.Logic
 						}
 						else
 						{
-							return castAt (src, dx, dy, 33554432L);
+							return castAt (src, dx, dy, ignoreSpell | 33554432L);
 						}
 					}
 					else if (damageSpell == 134217728L
@@ -3405,7 +3405,7 @@ namespace Rogue.Logic
 						}
 						else
 						{
-							return castAt (src, dx, dy, damageSpell);
+							return castAt (src, dx, dy, ignoreSpell | damageSpell);
 						}
 					}
 					else if (damageSpell == 8796093022208L)
@@ -3438,7 +3438,7 @@ namespace Rogue.Logic
 							}
 							else
 							{
-								return castAt (src, dx, dy, damageSpell);
+								return castAt (src, dx, dy, ignoreSpell | damageSpell);
 							}
 						}
 					}
@@ -4109,8 +4109,8 @@ namespace Rogue.Logic
 
 					if (location != null)
 					{
-						dx = location.x - thatX;
-						dy = location.y - thatY;
+						thatX = location.x;
+						thatY = location.y;
 					}
 				}
 				else if (scroll.getEffect () == 131072L || scroll.getEffect () == 4194304L)
@@ -4119,8 +4119,8 @@ namespace Rogue.Logic
 
 					if (location != null)
 					{
-						dx = location.x - thatX;
-						dy = location.y - thatY;
+						thatX = location.x;
+						thatY = location.y;
 					}
 				}
 				else if (scroll.getEffect () == 134217728L)

@@ -381,10 +381,10 @@ namespace Rogue.Logic
                         // A negative stamina modifier is clamped to 0, so the base damage is
                         // always at least 1 (from the D3).
                         if (modifier < 0) modifier = 0;
-                        // baseDamage is rolled once and then changed in place for each target and
-                        // each element. Boosts, doubling and resistance cuts carry over to later
-                        // targets and later elements in the same turn.
-                        int baseDamage = Dice.roll("D3") + modifier;
+                        // The damage is rolled once per turn. Each target and each element starts
+                        // from that roll, so boosts, doubling and resistance cuts do not carry over.
+                        int rolledDamage = Dice.roll("D3") + modifier;
+                        int baseDamage = rolledDamage;
                         for (int j = 0; j < creaturesWithin.Count; j++)
                         {
                             Creatures.Creature target = creaturesWithin[j];
@@ -394,12 +394,14 @@ namespace Rogue.Logic
                                 int deltaY = Math.Abs(target.getY() - y);
                                 // With radius 2, targets right next to the creature take 1.5 times
                                 // damage, rounded down. For example, 3 becomes 4.
+                                int targetDamage = rolledDamage;
                                 if (damageAuraRadius == 2 && deltaX <= 1 && deltaY <= 1)
                                 {
-                                    baseDamage = (int)(baseDamage * 1.5);
+                                    targetDamage = (int)(targetDamage * 1.5);
                                 }
                                 if (creature.hasFireAura())
                                 {
+                                    baseDamage = targetDamage;
                                     if (target.hasFireAura())
                                     {
                                     // A target that shares the fire aura is healed by baseDamage,
@@ -455,6 +457,7 @@ namespace Rogue.Logic
                                 }
                                 if (creature.hasFrostAura())
                                 {
+                                    baseDamage = targetDamage;
                                     if (target.hasFrostAura())
                                     {
                                         target.adjustHealth(baseDamage, creature.getID());
@@ -500,6 +503,7 @@ namespace Rogue.Logic
                                 }
                                 if (creature.hasShockAura())
                                 {
+                                    baseDamage = targetDamage;
                                     if (target.hasShockAura())
                                     {
                                         target.adjustHealth(baseDamage, creature.getID());
@@ -546,6 +550,7 @@ namespace Rogue.Logic
                                 }
                                 if (creature.hasPoisonAura())
                                 {
+                                    baseDamage = targetDamage;
                                     if (target.hasPoisonAura())
                                     {
                                         // Only injured targets that share the poison aura count
@@ -604,6 +609,7 @@ namespace Rogue.Logic
                                 }
                                 if (creature.hasDiseaseAura())
                                 {
+                                    baseDamage = targetDamage;
                                     if (target.hasDiseaseAura())
                                     {
                                         target.adjustHealth(baseDamage, creature.getID());

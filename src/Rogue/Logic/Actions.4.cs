@@ -453,6 +453,8 @@ namespace Rogue.Logic
 										}
 									}
 								}
+								// The volley waits for its arrows while any of them flies; the last to land ends the turn.
+								ActionState state = ActionState.FinishAction;
 								// The loop stops at the first empty slot, so running out of ammo
 								// shortens the volley instead of firing nulls.
 								for (int i = 0; i < locations.Count && arrows[i] != null; i++)
@@ -494,7 +496,10 @@ namespace Rogue.Logic
 									{
 										SoundDefines.playSound(Sound.RangedMiss, creature, new Location(x, y));
 									}
-									Singletons.areaAnim.getProjectileAnim().shootArrowAt(creature, arrows[i], x, y, result, 2305843009213693952L);
+									if (Singletons.areaAnim.getProjectileAnim().shootArrowAt(creature, arrows[i], x, y, result, 2305843009213693952L) == ActionState.WaitForAnim)
+									{
+										state = ActionState.WaitForAnim;
+									}
 								}
 								if (creature == Singletons.player)
 								{
@@ -511,6 +516,7 @@ namespace Rogue.Logic
 								creature.adjustEnergy(-1);
 								Actions.revealHiddenCreature(creature);
 								creature.processCreatureEvent(new CreatureEvent(18, creature, 0L));
+								return state;
 							}
 							if (creature == Singletons.player)
 							{

@@ -703,6 +703,10 @@ namespace Rogue.Logic
 					{
 						Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "You discard %s.", new object[1] { item.getPrefixedName(false) }), false);
 						SoundDefines.playSound(Sound.DropItem, creature);
+						if (flag)
+						{
+							checkItemEffects(creature, item, null);
+						}
 					}
 					else
 					{

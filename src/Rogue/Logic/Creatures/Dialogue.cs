@@ -38,6 +38,10 @@ namespace Rogue.Logic.Creatures
 				// use.
 				file = String.Copy( dialogue.file );
 			}
+			else
+			{
+				data = dialogue.data;
+			}
 			if( dialogue.entry != null )
 			{
 				entry = String.Copy( dialogue.entry );

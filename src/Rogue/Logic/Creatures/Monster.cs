@@ -243,14 +243,14 @@ namespace Rogue.Logic.Creatures
 				}
 				else if (this.isInstanceOf ("lasher") || this.isInstanceOf ("slicer"))
 				{
-					if (creature is Boss || this.isInstanceOf ("snake") || this.isInstanceOf ("lasher") || this.isInstanceOf ("slicer"))
+					if (creature is Boss || creature.isInstanceOf ("snake") || creature.isInstanceOf ("lasher") || creature.isInstanceOf ("slicer"))
 					{
 						return true;
 					}
 				}
 				else if (this.isInstanceOf ("dweller") || this.isInstanceOf ("lurker"))
 				{
-					if (this.isInstanceOf ("snake") || this.isInstanceOf ("dweller") || this.isInstanceOf ("lurker"))
+					if (creature.isInstanceOf ("snake") || creature.isInstanceOf ("dweller") || creature.isInstanceOf ("lurker"))
 					{
 						return true;
 					}
@@ -343,11 +343,11 @@ namespace Rogue.Logic.Creatures
 						return true;
 					}
 				} else if (this.isInstanceOf ("lasher") || this.isInstanceOf ("slicer")) {
-					if (!(creature is Boss) && !this.isInstanceOf ("snake") && !this.isInstanceOf ("lasher") && !this.isInstanceOf ("slicer")) {
+					if (!(creature is Boss) && !creature.isInstanceOf ("snake") && !creature.isInstanceOf ("lasher") && !creature.isInstanceOf ("slicer")) {
 						return true;
 					}
 				} else if (this.isInstanceOf ("dweller") || this.isInstanceOf ("lurker")) {
-					if (!this.isInstanceOf ("snake") && !this.isInstanceOf ("dweller") && !this.isInstanceOf ("lurker")) {
+					if (!creature.isInstanceOf ("snake") && !creature.isInstanceOf ("dweller") && !creature.isInstanceOf ("lurker")) {
 						return true;
 					}
 				} else if (this.isElemental ()) {

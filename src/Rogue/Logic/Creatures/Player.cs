@@ -641,14 +641,14 @@ namespace Rogue.Logic.Creatures {
 
         /// <summary>
         /// Copy constructor. Lore sets and strings are copied, not shared. gameEvents is allocated
-        /// fresh at the full size.
+        /// fresh at the full size and takes the events of the copied player.
         /// </summary>
         public Player(Player player) : base(player) {
             shirt = player.shirt.duplicate();
             hood = player.hood.duplicate();
-            title = String.Copy(player.title);
-            playerid = String.Copy(player.playerid);
-            causeOfDeath = String.Copy(player.causeOfDeath);
+            title = player.title == null ? null : String.Copy(player.title);
+            playerid = player.playerid == null ? null : String.Copy(player.playerid);
+            causeOfDeath = player.causeOfDeath == null ? null : String.Copy(player.causeOfDeath);
             heroType = player.heroType;
             knownAmulets = new Amulets(player.knownAmulets);
             knownRings = new Rings(player.knownRings);
@@ -658,6 +658,7 @@ namespace Rogue.Logic.Creatures {
             knownPotions = new Potions(player.knownPotions);
             knownEnchants = new Enchants(player.knownEnchants);
             gameEvents = new long[(int)GameEvent.LAST_EVENT / 60 + 1];
+            Array.Copy(player.gameEvents, gameEvents, Math.Min(gameEvents.Length, player.gameEvents.Length));
             feasts = player.feasts;
             woofus = player.woofus;
         }

@@ -4410,6 +4410,7 @@ namespace Rogue.Logic.Creatures
 				int roll = Dice.roll("D6");
 				if (roll == 1 || roll == 2 || roll == 3 || roll == 4) {
 					this.setLevel(level-1);
+					return;
 				} else if (roll != 5 && roll != 6) {
 					return;
 				}

@@ -650,7 +650,7 @@ namespace Rogue.Logic
 							{
 								Statistics.inc(Statistic.VAMPIRE_DRAINS, healthDrainDamage);
 							}
-							if (src != Singletons.player)
+							if (src != null && src != Singletons.player)
 							{
 								if (dst == Singletons.player)
 								{
@@ -1132,12 +1132,12 @@ namespace Rogue.Logic
 
 							if (dst is Human && dst.getName().CompareTo("Boarstone") == 0
 								&& src.isTalentKnown(Talents.SLOW_AND_STEADY)
-								&& weapon.getName() != null && weapon.getName().CompareTo("Torquemada") == 0)
+								&& weapon != null && weapon.getName() != null && weapon.getName().CompareTo("Torquemada") == 0)
 							{
 								Achievements.setCompleted(Challenge.FITTING_JUST_US, true, true);
 							}
 
-							if (dst is King && weapon.getLegendaryEffectName() != null
+							if (dst is King && weapon != null && weapon.getLegendaryEffectName() != null
 								&& weapon.getLegendaryEffectName().CompareTo(Weapon.BLOODY_CLUB) == 0)
 							{
 								Achievements.setCompleted(Challenge.THE_SEAL_CLUB, true, true);

@@ -245,6 +245,12 @@ namespace Rogue.Logic
                     }
                 }
 
+                // A constant still being read when the string ends is added as a flat modifier.
+                if ( state == PREFIX )
+                {
+                    result += ( value * sign ) ;
+                }
+
                 // Any parse error discards every partial sum and returns 0, even when dice were
                 // already rolled earlier in the string.
                 if ( state == ERROR )

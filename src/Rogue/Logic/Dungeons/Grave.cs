@@ -21,6 +21,7 @@ namespace Rogue.Logic.Dungeons
     public Grave(Grave grave)
       : base(grave)
     {
+      title = grave.title;
     }
     public Grave(XMLNode node)
       : base(TileType.Grave)

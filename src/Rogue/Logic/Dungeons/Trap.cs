@@ -64,7 +64,10 @@ namespace Rogue.Logic.Dungeons
 		/******************************************************************************
 		 * Copy Constructor
 		 *****************************************************************************/
-		public Trap(Trap trap) : base(trap){}
+		public Trap(Trap trap) : base(trap)
+		{
+			damage = trap.damage;
+		}
 
 		/// <summary>
 		/// The trap is built without calling setSubType, so damage stays null unless the node has a

@@ -406,7 +406,7 @@ namespace Rogue.Logic {
                 if (res == ActionState.WaitForAnim) {
                     setGameState(GameState.WaitForAnim);
                 }
-                else if (res != ActionState.CancelAction) {
+                else if (res == ActionState.CancelAction) {
                     Singletons.combatLog.println(Localization.getString(StrCat.GameLogic, "You can't jump there."));
                     SoundDefines.playSound(Sound.CantUse, null, null);
                     setGameState(GameState.WaitForInput);

@@ -430,11 +430,11 @@ namespace Rogue.Logic.Items
                             {
                                 valueNotToChange = 1152920406168961023L;
 
-                                int randomBit = BitDefines.getRandomZeroBit(Singletons.player.getKnownSpells().getValue() | valueNotToChange, Spells.ENTRIES);
+                                long randomBit = BitDefines.getRandomZeroBit(Singletons.player.getKnownSpells().getValue() | valueNotToChange, Spells.ENTRIES);
 
                                 if (randomBit >= 0)
                                 {
-                                    randomBit = BitDefines.BITS[randomBit];
+                                    randomBit = BitDefines.BITSL[randomBit];
 
                                     consumed = true;
                                     Singletons.player.setTomeKnown(randomBit, true);
@@ -450,11 +450,11 @@ namespace Rogue.Logic.Items
                             {
                                 valueNotToChange = 1151796704211632127L;
 
-                                int randomBit = BitDefines.getRandomZeroBit(Singletons.player.getKnownSpells().getValue() | valueNotToChange, Spells.ENTRIES);
+                                long randomBit = BitDefines.getRandomZeroBit(Singletons.player.getKnownSpells().getValue() | valueNotToChange, Spells.ENTRIES);
 
                                 if (randomBit >= 0)
                                 {
-                                    randomBit = BitDefines.BITS[randomBit];
+                                    randomBit = BitDefines.BITSL[randomBit];
 
                                     consumed = true;
                                     Singletons.player.setTomeKnown(randomBit, true);
@@ -470,11 +470,11 @@ namespace Rogue.Logic.Items
                             {
                                 valueNotToChange = 1125899906842623L;
 
-                                int randomBit = BitDefines.getRandomZeroBit(Singletons.player.getKnownSpells().getValue() | valueNotToChange, Spells.ENTRIES);
+                                long randomBit = BitDefines.getRandomZeroBit(Singletons.player.getKnownSpells().getValue() | valueNotToChange, Spells.ENTRIES);
 
                                 if (randomBit >= 0)
                                 {
-                                    randomBit = BitDefines.BITS[randomBit];
+                                    randomBit = BitDefines.BITSL[randomBit];
 
                                     consumed = true;
                                     Singletons.player.setTomeKnown(randomBit, true);

@@ -2600,6 +2600,10 @@ namespace Rogue.Logic.Items
 				{
 					return Weapon.SERRATED_ARM;
 				}
+				if(name.CompareTo(Weapon.SERRATED_CLAW.getName()) == 0)
+				{
+					return Weapon.SERRATED_CLAW;
+				}
 				if(name.CompareTo(Weapon.MASSIVE_CLAW.getName()) == 0)
 				{
 					return Weapon.MASSIVE_CLAW;

@@ -220,7 +220,7 @@ namespace Rogue.Logic.Items
 			{
 				tree.getRoot().addAttribute("enchant", this.enchant + "");
 			}
-			if(this.poison > 0)
+			if(this.poison != 0)
 			{
 				tree.getRoot().addAttribute("poison", this.poison + "");
 			}
@@ -1004,7 +1004,7 @@ namespace Rogue.Logic.Items
 		//***************************************************************************************
 		public bool isPoisoned()
 		{
-			return this.poison > 0L;
+			return this.poison != 0L;
 		}
 
 		public long getPoison()

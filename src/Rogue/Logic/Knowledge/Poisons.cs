@@ -25,7 +25,7 @@ namespace Rogue.Logic.Knowledge
 		public const long POTENCY_3 = 4611686018427387904L;
 
 		public const long EFFECT_MASK = 2047;
-		public const long POTENCY_MASK = 8070450532247928832L;
+		public const long POTENCY_MASK = -2305843009213693952L;
 
 		public static int ENTRIES;
 		private static EffectData[] DATA;
@@ -92,9 +92,8 @@ namespace Rogue.Logic.Knowledge
 
 		public static int getPoisonCount(long poison)
 		{
-			// Values with bit 63 set, which means potency 4 or 5, are negative and count as 0
-			// here.
-			if (poison > 0)
+			// Values with bit 63 set, which means potency 4 or 5, are negative and count too.
+			if (poison != 0)
 			{
 				int count = 0;
 				for (int i = 0; i < DATA.Length; i++)
@@ -112,7 +111,7 @@ namespace Rogue.Logic.Knowledge
 
 		public static string getLootTipName(long poison, int index)
 		{
-			if (poison > 0 && index >= 0)
+			if (poison != 0 && index >= 0)
 			{
 				int count = 0;
 				for (int i = 0; i < DATA.Length; i++)
@@ -133,9 +132,8 @@ namespace Rogue.Logic.Knowledge
 
 		public static int getPotency (long poison)
 		{
-			// The masked field is shifted down arithmetically. Potency 4 and above set bit 63, so
-			// the value reads back negative. For example, 4 << 61 gives -4, not 4.
-			return (int) ((poison & POTENCY_MASK) >> 61);
+			// The masked field is shifted down unsigned, as potency 4 and above set bit 63.
+			return (int) ((ulong) (poison & POTENCY_MASK) >> 61);
 		}
 
 		/// <summary>

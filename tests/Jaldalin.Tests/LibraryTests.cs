@@ -23,6 +23,16 @@ namespace Jaldalin.Tests {
     }
 
     [Fact]
+    public void XmlTreeKeepsWhatItReadOfATruncatedTextAndASpaceBeforeATagsEnd() {
+      System.Threading.Tasks.Task<XMLTree> truncated = System.Threading.Tasks.Task.Run(() => new XMLTree("<a><b></b"));
+      Assert.True(truncated.Wait(5000));
+      Assert.Equal("b", truncated.Result.getRoot().getChild().getName());
+      XMLTree spaced = new XMLTree("<a x=\"1\" ><b/></a>");
+      Assert.Equal("1", spaced.getRoot().getAttribute("x"));
+      Assert.Equal("b", spaced.getRoot().getChild().getName());
+    }
+
+    [Fact]
     public void SortingByNameAndAttributePlacesEveryNamedChildBeforeTheOthers() {
       XMLTree tree = new XMLTree("<r><c/><b x=\"1\"/><a x=\"1\"/></r>");
       tree.getRoot().sortChildrenByNameAndAttribute("x");

@@ -237,6 +237,47 @@ namespace Rogue.Tests
         }
 
         [Fact]
+        public void TheKingFallsToDamageThatNoWeaponDealt()
+        {
+            King king = new King();
+            Singletons.area.addCreature(king, 2, 1);
+            Damage.applyDamageEffects(Singletons.player, king, Damage.getRandomDamage(king, new Damage("200D6")));
+            Assert.True(king.getHealth() <= 0);
+        }
+
+        [Fact]
+        public void APoisonCoatOfPotencyFourOrFiveKeepsItsPotencyThroughSaving()
+        {
+            Weapon dagger = (Weapon)Item.createItem("Dagger", true);
+            dagger.setPoison(Poisons.DEADLY_POISON, 4);
+            Assert.Equal(4, dagger.getPotency());
+            dagger.setPoison(Poisons.DEADLY_POISON, 1);
+            Assert.Equal(1, dagger.getPotency());
+            dagger.setPoison(Poisons.DEADLY_POISON, 5);
+
+            Weapon loaded = (Weapon)Item.createSubClass(new XMLTree(dagger.toXMLTree().ToString()).getRoot());
+
+            Assert.Equal(5, loaded.getPotency());
+            Assert.Equal(1, Poisons.getPoisonCount(loaded.getPoison()));
+        }
+
+        [Fact]
+        public void AMultiShotLoosesItsVolleyAndEndsTheTurn()
+        {
+            Player player = Singletons.player;
+            player.setEquippedItem(Equipment.PRI_MH, Item.createItem("Bow", true));
+            Arrow arrows = (Arrow)Item.createItem("Arrow", true);
+            arrows.setItemCount(10);
+            player.setEquippedItem(Equipment.PRI_OH, arrows);
+            addCreature("Giant rat", 3, 1);
+            addCreature("Giant rat", 3, 2);
+
+            Assert.NotEqual(ActionState.CancelAction, Actions.shootAt(player, 3, 1, 2L));
+            Assert.True(arrows.getItemCount() < 10);
+            Assert.DoesNotContain("You can't shoot multi shot there.", log());
+        }
+
+        [Fact]
         public void AHungryCreatureWhoseTargetStandsOnItsOwnCellRestsAndDropsIt()
         {
             // A hungry creature at its food target with nothing left there to eat has no step to take

@@ -137,6 +137,21 @@ namespace Rogue.Tests {
         }
 
         [Fact]
+        public void ClosingTheWindowOnTheHeroScreenLogsOutAndQuits() {
+            using (Game game = new Game(true, home)) {
+                login(game, "dave", "secret1", 0, true);
+                until(game, "HeroScreen");
+                game.run("quit");
+                DateTime end = DateTime.Now.AddSeconds(20);
+                while (!game.player.hasEnded() && DateTime.Now < end) {
+                    game.player.frame();
+                    Thread.Sleep(10);
+                }
+                Assert.True(game.player.hasEnded());
+            }
+        }
+
+        [Fact]
         public void AWrongPasswordIsRefusedWithTheServersText() {
             using (Game game = new Game(true, home)) {
                 login(game, "bob", "secret1", 0, true);

@@ -81,6 +81,24 @@ namespace Rogue.Tests
         }
 
         [Fact]
+        public void ABlessedArcaneTomeAlsoTeachesASpellFromItsAppendix()
+        {
+            using Game game = startGame();
+            Achievements.setCompleted(Heritage.SECOND_AMENDMENT, true, false);
+            Achievements.setCompleted(Heritage.ARCANE_MASTERY, true, false);
+            Singletons.player.setTalentKnown(Item.UNIQUE, true);
+            Tome tome = (Tome)Item.createItem("Tome of " + Spells.getName(Jaldalin.Utils.BitDefines.BITSL[30]), true);
+            tome.setBlessed(true);
+            long before = Singletons.player.getKnownSpells().getValue();
+
+            tome.consume(Singletons.player);
+
+            long appendix = Singletons.player.getKnownSpells().getValue() & ~before & ~tome.getSpell();
+            Assert.Equal(1, System.Numerics.BitOperations.PopCount((ulong)appendix));
+            Assert.Equal(SpellSchool.Arcane, Spells.getSchool(appendix));
+        }
+
+        [Fact]
         public void AMiscastHurtsTheCasterByAD6()
         {
             using Game game = startGame();

@@ -137,39 +137,39 @@ namespace Jaldalin.Gfx.Anims {
 
 		public void handleInputEvent(InputEvent e) {
 			switch (e.getID()) {
-			case 1:
-			case 3:
+			case InputEvent.KEY_PRESSED:
+			case InputEvent.KEY_HELD_DOWN:
 				if (isEnabled()) {
 					KeyCode code = e.getKey().keyCode;
 					// In PlusMinus mode only the keypad plus and minus keys step the value; the
 					// arrows and keypad 4/6 are left free.
 					if (code == KeyCode.KeypadMinus || (mode != Mode.PlusMinus && (code == KeyCode.Keypad4 || code == KeyCode.LeftArrow))) {
 						setIndex(index - 1);
-						processInputEvent(17, action);
+						processInputEvent(InputEvent.ACTION_EVENT, action);
 					} else if (code == KeyCode.KeypadPlus || (mode != Mode.PlusMinus && (code == KeyCode.Keypad6 || code == KeyCode.RightArrow))) {
 						setIndex(index + 1);
-						processInputEvent(17, action);
+						processInputEvent(InputEvent.ACTION_EVENT, action);
 					} else if (code == KeyCode.Escape) {
-						processInputEvent(17, AnimObject.FOCUS_TRAVERSE_ESCAPE);
+						processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_ESCAPE);
 					} else if (code == KeyCode.Tab) {
 						if (AnimObject.gfx.shiftPressed()) {
-							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_BACKWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_BACKWARD);
 						} else {
-							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_FORWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_FORWARD);
 						}
 					} else if (AnimObject.gfx.getGamepadType() == GamepadType.Custom) {
 						if (code == Gamepad.getKeyCode(Gamepad.B)) {
-							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_ESCAPE);
+							processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_ESCAPE);
 						} else if (code == Gamepad.getKeyCode(Gamepad.Y)) {
-							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_BACKWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_BACKWARD);
 						} else if (code == Gamepad.getKeyCode(Gamepad.LEFT_BUMPER)) {
-							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_FORWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_FORWARD);
 						}
 					}
 				}
 				break;
-			case 4:
-				if (e.getButton() == 1) {
+			case InputEvent.MOUSE_PRESSED:
+				if (e.getButton() == InputEvent.LEFT_BUTTON) {
 					// The arrow areas are squares of the widget's height at each end; the middle
 					// strip starts a drag.
 					int x = e.getX(), y = e.getY(), h = bounds.h;
@@ -187,51 +187,51 @@ namespace Jaldalin.Gfx.Anims {
 					}
 				}
 				break;
-			case 5:
-				if (e.getButton() == 1) {
+			case InputEvent.MOUSE_RELEASED:
+				if (e.getButton() == InputEvent.LEFT_BUTTON) {
 					handleMouseRelease(e.getX(), e.getY());
 					// handleMouseRelease reads the pressed flags, so they are cleared only after
 					// it runs.
 					dragSelect = leftPressed = rightPressed = false;
 				}
 				break;
-			case 6:
-				if (e.getButton() == 1) {
+			case InputEvent.MOUSE_HELD_DOWN:
+				if (e.getButton() == InputEvent.LEFT_BUTTON) {
 					// This event runs the same release check but keeps the pressed flags set.
 					handleMouseRelease(e.getX(), e.getY());
 				}
 				break;
-			case 9:
+			case InputEvent.MOUSE_MOVED:
 				if (isEnabled() && dragSelect) {
 					if (e.getX() < mpx - 5) {
 						mpx = e.getX();
 						setIndex(index - 1);
-						processInputEvent(17, action);
+						processInputEvent(InputEvent.ACTION_EVENT, action);
 					} else if (e.getX() > mpx + 5) {
 						mpx = e.getX();
 						setIndex(index + 1);
-						processInputEvent(17, action);
+						processInputEvent(InputEvent.ACTION_EVENT, action);
 					}
 				}
 				break;
-			case 14:
-			case 16:
-				if (e.getButton() == 12) {
-					processInputEvent(17, AnimObject.FOCUS_TRAVERSE_BACKWARD);
-				} else if (e.getButton() == 13) {
-					processInputEvent(17, AnimObject.FOCUS_TRAVERSE_FORWARD);
-				} else if (e.getButton() == 14 && isEnabled()) {
+			case InputEvent.ARROW_PRESSED:
+			case InputEvent.ARROW_HELD_DOWN:
+				if (e.getButton() == InputEvent.ARROW_UP) {
+					processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_BACKWARD);
+				} else if (e.getButton() == InputEvent.ARROW_DOWN) {
+					processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_FORWARD);
+				} else if (e.getButton() == InputEvent.ARROW_LEFT && isEnabled()) {
 					setIndex(index - 1);
-					processInputEvent(17, action);
-				} else if (e.getButton() == 15 && isEnabled()) {
+					processInputEvent(InputEvent.ACTION_EVENT, action);
+				} else if (e.getButton() == InputEvent.ARROW_RIGHT && isEnabled()) {
 					setIndex(index + 1);
-					processInputEvent(17, action);
+					processInputEvent(InputEvent.ACTION_EVENT, action);
 				}
 				break;
-			case 19:
+			case InputEvent.FOCUS_GAINED:
 				focusGained = true;
 				break;
-			case 20:
+			case InputEvent.FOCUS_LOST:
 				// Losing focus drops every press and drag state, so no stale frame stays shown.
 				dragSelect = leftPressed = rightPressed = focusGained = false;
 				break;
@@ -247,12 +247,12 @@ namespace Jaldalin.Gfx.Anims {
 						// A step needs the press and the release in the same arrow area.
 						if (leftPressed) {
 							setIndex(index - 1);
-							processInputEvent(17, action);
+							processInputEvent(InputEvent.ACTION_EVENT, action);
 						}
 					} else if (x >= bounds.w - h && x < bounds.w) {
 						if (rightPressed) {
 							setIndex(index + 1);
-							processInputEvent(17, action);
+							processInputEvent(InputEvent.ACTION_EVENT, action);
 						}
 					}
 				}

@@ -7,7 +7,7 @@ namespace Jaldalin.Gfx.Anims {
 	/// <summary>
 	/// A number picker over a whole-number range, drawn from a strip of 6 frames like one mode of
 	/// SelectAnim. The text child shows the value; every change is reported to the input
-	/// listeners as event 17 with null text, and Tab/Escape as the usual focus actions.
+	/// listeners as an ACTION_EVENT with null text, and Tab/Escape as the usual focus actions.
 	/// </summary>
 	public class RangeAnim : ImageAnim, InputListener {
 		public RangeAnim(string name, string file, int x, int y, int w, Font font = null, int fontSize = 26, AnimObject.Align align = AnimObject.Align.Center) : base(name, loadTexture(file, w), x, y, 1, 6, align) {
@@ -89,7 +89,7 @@ namespace Jaldalin.Gfx.Anims {
 				int oldValue = value;
 				setValue(value + delta);
 				if (value != oldValue) {
-					processInputEvent(17, (string) null);
+					processInputEvent(InputEvent.ACTION_EVENT, (string) null);
 				}
 			}
 		}
@@ -123,8 +123,8 @@ namespace Jaldalin.Gfx.Anims {
 
 		public void handleInputEvent(InputEvent e) {
 			switch (e.getID()) {
-			case 1:
-			case 3:
+			case InputEvent.KEY_PRESSED:
+			case InputEvent.KEY_HELD_DOWN:
 				if (isEnabled()) {
 					KeyCode code = e.getKey().keyCode;
 					if (code == KeyCode.KeypadMinus || code == KeyCode.Keypad4 || code == KeyCode.LeftArrow) {
@@ -132,26 +132,26 @@ namespace Jaldalin.Gfx.Anims {
 					} else if (code == KeyCode.KeypadPlus || code == KeyCode.Keypad6 || code == KeyCode.RightArrow) {
 						adjustValue(1);
 					} else if (code == KeyCode.Escape) {
-						processInputEvent(17, AnimObject.FOCUS_TRAVERSE_ESCAPE);
+						processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_ESCAPE);
 					} else if (code == KeyCode.Tab) {
 						if (AnimObject.gfx.shiftPressed()) {
-							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_BACKWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_BACKWARD);
 						} else {
-							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_FORWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_FORWARD);
 						}
 					} else if (AnimObject.gfx.getGamepadType() == GamepadType.Custom) {
 						if (code == Gamepad.getKeyCode(Gamepad.B)) {
-							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_ESCAPE);
+							processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_ESCAPE);
 						} else if (code == Gamepad.getKeyCode(Gamepad.Y)) {
-							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_BACKWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_BACKWARD);
 						} else if (code == Gamepad.getKeyCode(Gamepad.LEFT_BUMPER)) {
-							processInputEvent(17, AnimObject.FOCUS_TRAVERSE_FORWARD);
+							processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_FORWARD);
 						}
 					}
 				}
 				break;
-			case 4:
-				if (e.getButton() == 1) {
+			case InputEvent.MOUSE_PRESSED:
+				if (e.getButton() == InputEvent.LEFT_BUTTON) {
 					// The arrow areas are squares of the widget's height at each end; the middle
 					// strip starts a drag.
 					int x = e.getX(), y = e.getY(), h = bounds.h;
@@ -167,13 +167,13 @@ namespace Jaldalin.Gfx.Anims {
 					}
 				}
 				break;
-			case 5:
-				if (e.getButton() == 1) {
+			case InputEvent.MOUSE_RELEASED:
+				if (e.getButton() == InputEvent.LEFT_BUTTON) {
 					handleMouseRelease(e.getX(), e.getY());
 					dragValue = leftPressed = rightPressed = false;
 				}
 				break;
-			case 9:
+			case InputEvent.MOUSE_MOVED:
 				if (isEnabled() && dragValue) {
 					// Each move of more than 5 pixels from the drag start steps the value once.
 					if (e.getX() < mpx - 5) {
@@ -185,22 +185,22 @@ namespace Jaldalin.Gfx.Anims {
 					}
 				}
 				break;
-			case 14:
-			case 16:
-				if (e.getButton() == 12) {
-					processInputEvent(17, AnimObject.FOCUS_TRAVERSE_BACKWARD);
-				} else if (e.getButton() == 13) {
-					processInputEvent(17, AnimObject.FOCUS_TRAVERSE_FORWARD);
-				} else if (e.getButton() == 14) {
+			case InputEvent.ARROW_PRESSED:
+			case InputEvent.ARROW_HELD_DOWN:
+				if (e.getButton() == InputEvent.ARROW_UP) {
+					processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_BACKWARD);
+				} else if (e.getButton() == InputEvent.ARROW_DOWN) {
+					processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_FORWARD);
+				} else if (e.getButton() == InputEvent.ARROW_LEFT) {
 					adjustValue(-1);
-				} else if (e.getButton() == 15) {
+				} else if (e.getButton() == InputEvent.ARROW_RIGHT) {
 					adjustValue(1);
 				}
 				break;
-			case 19:
+			case InputEvent.FOCUS_GAINED:
 				focusGained = true;
 				break;
-			case 20:
+			case InputEvent.FOCUS_LOST:
 				dragValue = leftPressed = rightPressed = focusGained = false;
 				break;
 			}

@@ -184,11 +184,11 @@ namespace Jaldalin.Gfx.Anims.DnD {
 
 		public void handleInputEvent(InputEvent e) {
 			switch(e.getID()) {
-				case 5:
-					// Only a release of button 1 ends the drag; other buttons leave it going.
-					if(e.getButton() == 1) drop(e.getX(), e.getY());
+				case InputEvent.MOUSE_RELEASED:
+					// Only a LEFT_BUTTON release ends the drag; other buttons leave it going.
+					if(e.getButton() == InputEvent.LEFT_BUTTON) drop(e.getX(), e.getY());
 					break;
-				case 9:
+				case InputEvent.MOUSE_MOVED:
 					// Move events matter only while a drag is active; data.anim is positioned so
 					// the grab offset stays under the pointer.
 					if(focusable && mousePressed) data.anim.setPosition(

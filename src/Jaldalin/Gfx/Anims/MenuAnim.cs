@@ -213,13 +213,13 @@ namespace Jaldalin.Gfx.Anims
 				int id = e.getID();
 				switch (id) {
 					case InputEvent.MOUSE_PRESSED:
-						if (e.getButton() != 1 || !bounds.isInside(e.getX(), e.getY())) {
+						if (e.getButton() != InputEvent.LEFT_BUTTON || !bounds.isInside(e.getX(), e.getY())) {
 							break;
 						}
 						mousePressed = true;
 						break;
 					case InputEvent.MOUSE_RELEASED:
-						if (e.getButton() != 1) {
+						if (e.getButton() != InputEvent.LEFT_BUTTON) {
 							break;
 						}
 						// The action fires only if the release is still inside the item, so

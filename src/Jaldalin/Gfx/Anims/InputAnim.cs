@@ -407,22 +407,22 @@ namespace Jaldalin.Gfx.Anims
 						if (gfx.getGamepadType() != GamepadType.Custom) {
 							break;
 						}
-						if (key == Gamepad.getKeyCode(20)) {
+						if (key == Gamepad.getKeyCode(Gamepad.A)) {
 							processInputEvent(InputEvent.ACTION_EVENT, action);
 							break;
 						}
-						if (key == Gamepad.getKeyCode(19)) {
+						if (key == Gamepad.getKeyCode(Gamepad.B)) {
 							processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_ESCAPE);
 							break;
 						}
-						if (key == Gamepad.getKeyCode(18)) {
+						if (key == Gamepad.getKeyCode(Gamepad.Y)) {
 							break;
 						}
-						else if (key == Gamepad.getKeyCode(2)) {
+						else if (key == Gamepad.getKeyCode(Gamepad.LEFT_BUMPER)) {
 							processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
 							break;
 						}
-						else if (key == Gamepad.getKeyCode(3)) {
+						else if (key == Gamepad.getKeyCode(Gamepad.RIGHT_BUMPER)) {
 							processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);
 							break;
 						}
@@ -601,7 +601,7 @@ namespace Jaldalin.Gfx.Anims
 					break;
 				case InputEvent.MOUSE_PRESSED:
 				{
-					if (e.getButton() != 1 || !bounds.isInside(e.getX(), e.getY())) {
+					if (e.getButton() != InputEvent.LEFT_BUTTON || !bounds.isInside(e.getX(), e.getY())) {
 						break;
 					}
 					// Press position relative to the text start; a press on a character's left
@@ -645,7 +645,7 @@ namespace Jaldalin.Gfx.Anims
 					break;
 				}
 				case InputEvent.MOUSE_RELEASED:
-					if (e.getButton() != 1) {
+					if (e.getButton() != InputEvent.LEFT_BUTTON) {
 						break;
 					}
 					mousePressed = false;
@@ -713,12 +713,12 @@ namespace Jaldalin.Gfx.Anims
 				}
 				case InputEvent.ARROW_PRESSED:
 				case InputEvent.ARROW_RELEASED:
-					// Buttons 12 and 13 move focus backward and forward.
-					if (e.getButton() == 12) {
+					// ARROW_UP and ARROW_DOWN move focus backward and forward.
+					if (e.getButton() == InputEvent.ARROW_UP) {
 						processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_BACKWARD);
 						break;
 					}
-					if (e.getButton() != 13) {
+					if (e.getButton() != InputEvent.ARROW_DOWN) {
 						break;
 					}
 					processInputEvent(InputEvent.ACTION_EVENT, FOCUS_TRAVERSE_FORWARD);

@@ -288,17 +288,17 @@ namespace Jaldalin.Gfx.Anims
 						if (caretIndex == text.Length) {
 							setText(null);
 						} else {
-							String str1 = text.Substring(caretIndex);
+							String remaining = text.Substring(caretIndex);
 							caretIndex = 0;
-							setText(str1);
+							setText(remaining);
 						}
 					} else {
 						if (caretIndex == text.Length) {
 							setText(text.Substring(0, selectionIndex));
 						} else {
-							String str2 = text.Substring(0, selectionIndex) + text.Substring(caretIndex);
+							String remaining = text.Substring(0, selectionIndex) + text.Substring(caretIndex);
 							caretIndex = selectionIndex;
-							setText(str2);
+							setText(remaining);
 						}
 					}
 				}
@@ -528,26 +528,26 @@ namespace Jaldalin.Gfx.Anims
 						}
 						else if (caretIndex == text.Length) {
 							if (text.Length > 1) {
-								String str1 = text.Substring(0, text.Length - 1);
+								String remaining = text.Substring(0, text.Length - 1);
 								// The caret is moved back before setText so setText's clamp does
 								// not have to do it.
 								caretIndex--;
-								setText(str1);
+								setText(remaining);
 							}
 							else{
 								setText(null);
 							}
 						}
 						else if (caretIndex > 1) {
-							String str2 = text.Substring(0, caretIndex - 1) + text.Substring(caretIndex);
+							String remaining = text.Substring(0, caretIndex - 1) + text.Substring(caretIndex);
 							caretIndex--;
-							setText(str2);
+							setText(remaining);
 						}
 						else if (caretIndex == 1) {
 							if (text.Length > 1) {
-								String str3 = text.Substring(caretIndex);
+								String remaining = text.Substring(caretIndex);
 								caretIndex--;
-								setText(str3);
+								setText(remaining);
 							}
 							else{
 								setText(null);
@@ -687,12 +687,12 @@ namespace Jaldalin.Gfx.Anims
 				}
 				case InputEvent.TEXT_TYPED:
 				{
-					String str = Input.inputString;
+					String inputString = Input.inputString;
 					// Input.inputString with several characters, from IME commit or fast typing,
 					// is typed in full instead of the event's single character.
-					if (str != null && str.Length > 1) {
-						for (int i = 0; i < str.Length; i++) {
-							typeCharacter(str[i]);
+					if (inputString != null && inputString.Length > 1) {
+						for (int i = 0; i < inputString.Length; i++) {
+							typeCharacter(inputString[i]);
 						}
 						gfx.playSound(TYPE_SOUND, 0);
 					} else {

@@ -53,9 +53,9 @@ namespace Jaldalin.Net {
     /// @since Unity (jaldaLin) v1.0
     public void run() {
       Debugger.debug("ServerSocket thread started.");
-      // Status 2 means listening; any other value ends the loop, and status 3 is then finished by
-      // a second disconnect call.
-      while (this.status == 2) {
+      // CONNECTED means listening; any other status ends the loop, and DISCONNECTING is then
+      // finished by a second disconnect call.
+      while (this.status == CONNECTED) {
         try {
           // A dequeued message is sent to every connected client, so one queued message goes out
           // to all of them.
@@ -78,14 +78,14 @@ namespace Jaldalin.Net {
         }
         catch (Exception e) {
           Debugger.error(e.ToString());
-          // After the first disconnect the status becomes 3, so the loop ends and the cleanup call
-          // at the bottom runs.
+          // After the first disconnect the status becomes DISCONNECTING, so the loop ends and the
+          // cleanup call at the bottom runs.
           this.disconnect();
         }
       }
       // The second disconnect takes the non-listening branch, resetting state and raising
       // DISCONNECTED.
-      if (this.status == 3) this.disconnect();
+      if (this.status == DISCONNECTING) this.disconnect();
       Debugger.debug("ServerSocket thread stopped.");
     }
 
@@ -93,7 +93,7 @@ namespace Jaldalin.Net {
     /// @since Unity (jaldaLin) v1.0
     /// @return true if it's listening and false otherwise
     public bool isListening() {
-      return this.status == 2;
+      return this.status == CONNECTED;
     }
 
     /// <summary>Determines if the listen socket is ready to accept new connections or not.</summary>
@@ -107,16 +107,16 @@ namespace Jaldalin.Net {
     /// @since Unity (jaldaLin) v1.0
     /// @param port the port to listen with
     public void connect(int port) {
-      // Only a fully idle socket (status 0) can start listening; calls in any other state are
-      // ignored.
-      if (this.status == 0) {
+      // Only a fully idle socket (DISCONNECTED) can start listening; calls in any other state
+      // are ignored.
+      if (this.status == DISCONNECTED) {
         if (port < 0 || port > 65535) {
-          this.eventQueue.enqueue(new SocketEvent(1, this, null));
+          this.eventQueue.enqueue(new SocketEvent(SocketEvent.INVALID_PORT, this, null));
           return;
         }
         try {
           this.port = port;
-          this.status = 1;
+          this.status = CONNECTING;
           // The listener binds to the first IPv4 address that localhost resolves to, so it accepts
           // local clients only.
           IPHostEntry ipHostEntry = Dns.GetHostEntry("localhost");
@@ -140,21 +140,21 @@ namespace Jaldalin.Net {
           // A backlog of 1 queues at most one pending connection at a time.
           this.socket.Listen(1);
           if (this.socket.IsBound) {
-            this.status = 2;
-            this.eventQueue.enqueue(new SocketEvent(8, this, null));
-            // The relay thread starts only after the status is set to 2, because run exits at once
-            // otherwise.
+            this.status = CONNECTED;
+            this.eventQueue.enqueue(new SocketEvent(SocketEvent.CONNECTED, this, null));
+            // The relay thread starts only after the status is set to CONNECTED, because run
+            // exits at once otherwise.
             this.thread = new Thread(run);
             this.thread.Start();
           }
           else {
-            this.eventQueue.enqueue(new SocketEvent(4, this, null));
+            this.eventQueue.enqueue(new SocketEvent(SocketEvent.LISTEN_FAILED, this, null));
             this.disconnect();
           }
         }
         catch (Exception e) {
           Debugger.error(e.ToString());
-          this.eventQueue.enqueue(new SocketEvent(4, this, null));
+          this.eventQueue.enqueue(new SocketEvent(SocketEvent.LISTEN_FAILED, this, null));
           this.disconnect();
         }
       }
@@ -165,14 +165,14 @@ namespace Jaldalin.Net {
     public void accept() {
       // The accepting flag allows only one BeginAccept at a time; the callback clears it so the
       // caller can accept again.
-      if (this.status == 2 && !this.accepting) {
+      if (this.status == CONNECTED && !this.accepting) {
         try {
           this.accepting = true;
           this.socket.BeginAccept(new AsyncCallback(this.accepted), this.socket);
         }
         catch (Exception e) {
           Debugger.error(e.ToString());
-          this.eventQueue.enqueue(new SocketEvent(5, this, null));
+          this.eventQueue.enqueue(new SocketEvent(SocketEvent.ACCEPT_FAILED, this, null));
           this.disconnect();
         }
       }
@@ -183,7 +183,7 @@ namespace Jaldalin.Net {
     /// @param ar the result of a asynchronous request
     private void accepted(IAsyncResult ar) {
       // A callback that arrives after disconnect has changed the status or flag is ignored.
-      if (this.status == 2 && this.accepting) {
+      if (this.status == CONNECTED && this.accepting) {
         try {
           Socket tmp = (Socket)ar.AsyncState;
           Socket socket = tmp.EndAccept(ar);
@@ -200,12 +200,12 @@ namespace Jaldalin.Net {
             this.sockets.Add(listenSocket);
           }
           this.accepting = false;
-          this.eventQueue.enqueue(new SocketEvent(8, listenSocket, null));
+          this.eventQueue.enqueue(new SocketEvent(SocketEvent.CONNECTED, listenSocket, null));
         }
         catch (Exception e) {
           this.accepting = false;
           Debugger.error(e.ToString());
-          this.eventQueue.enqueue(new SocketEvent(5, this, null));
+          this.eventQueue.enqueue(new SocketEvent(SocketEvent.ACCEPT_FAILED, this, null));
         }
       }
     }
@@ -214,9 +214,10 @@ namespace Jaldalin.Net {
     /// @since Unity (jaldaLin) v1.0
     public override void disconnect() {
       // Disconnecting runs in two stages: from listening it closes clients and the socket and
-      // moves to 3; from any other nonzero state it resets everything and raises DISCONNECTED.
-      if (this.status != 0) {
-        if (this.status == 2) {
+      // moves to DISCONNECTING; from any other state but DISCONNECTED it resets everything and
+      // raises the DISCONNECTED event.
+      if (this.status != DISCONNECTED) {
+        if (this.status == CONNECTED) {
           // The relay thread may be dropping a client from the list at the same time
           lock (this.lockObj) {
             for (int i = this.sockets.Count - 1; i >= 0; i--) {
@@ -224,7 +225,7 @@ namespace Jaldalin.Net {
               this.sockets.RemoveAt(i);
             }
           }
-          this.status = 3;
+          this.status = DISCONNECTING;
           this.accepting = false;
           this.socket.Close();
           this.socket = null;
@@ -232,12 +233,12 @@ namespace Jaldalin.Net {
         else {
           // The queue is replaced, so messages never sent are discarded.
           this.msgQueue = new MsgQueue();
-          this.status = 0;
+          this.status = DISCONNECTED;
           this.thread = null;
           this.socket = null;
           this.accepting = false;
           this.sockets = new List <ListenSocket>();
-          this.eventQueue.enqueue(new SocketEvent(9, this, null));
+          this.eventQueue.enqueue(new SocketEvent(SocketEvent.DISCONNECTED, this, null));
         }
       }
     }

@@ -185,8 +185,8 @@ namespace Jaldalin.Net {
       // A callback that arrives after disconnect has changed the status or flag is ignored.
       if (this.status == CONNECTED && this.accepting) {
         try {
-          Socket tmp = (Socket)ar.AsyncState;
-          Socket socket = tmp.EndAccept(ar);
+          Socket listeningSocket = (Socket)ar.AsyncState;
+          Socket socket = listeningSocket.EndAccept(ar);
           if (SystemInfo.operatingSystemFamily == OperatingSystemFamily.Windows) {
             socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
             socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Linger, true);

@@ -934,10 +934,10 @@ namespace Jaldalin.Gfx {
 
       Debugger.flood(e.ToString());
 
-      // Event id 17 plays a sound unless a listener muted it. Focus-traversal texts choose the
+      // An ACTION_EVENT plays a sound unless a listener muted it. Focus-traversal texts choose the
       // check or focus sound, matching the FOCUS_TRAVERSE_ constants above, and anything else
       // plays this element's clickSound.
-      if (id == 17 && !e.isSoundMuted()) {
+      if (id == InputEvent.ACTION_EVENT && !e.isSoundMuted()) {
         string text2 = e.getText();
         if (text2 != null && text2.StartsWith("FOCUS_TRAVERSE_")) {
           if (text2.EndsWith("CHECK")) {
@@ -965,10 +965,10 @@ namespace Jaldalin.Gfx {
 
     /// <summary>
     /// Coordinates arrive in screen pixels and are made relative to this element's top-left corner,
-    /// except when local is set or the id is 10.
+    /// except when local is set or the id is GAMEPAD_INPUT.
     /// </summary>
     public void processInputEvent(int id, int button, int x, int y, bool local = false) {
-      if (!local && id != 10) {
+      if (!local && id != InputEvent.GAMEPAD_INPUT) {
         x -= getScreenX();
         y -= getScreenY();
       }

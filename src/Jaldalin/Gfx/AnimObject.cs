@@ -938,9 +938,9 @@ namespace Jaldalin.Gfx {
       // check or focus sound, matching the FOCUS_TRAVERSE_ constants above, and anything else
       // plays this element's clickSound.
       if (id == InputEvent.ACTION_EVENT && !e.isSoundMuted()) {
-        string text2 = e.getText();
-        if (text2 != null && text2.StartsWith("FOCUS_TRAVERSE_")) {
-          if (text2.EndsWith("CHECK")) {
+        string eventText = e.getText();
+        if (eventText != null && eventText.StartsWith("FOCUS_TRAVERSE_")) {
+          if (eventText.EndsWith("CHECK")) {
             gfx.playSound(CHECK_SOUND, 0);
           } else {
             gfx.playSound(FOCUS_SOUND, 0);

@@ -144,27 +144,27 @@ namespace Jaldalin.Gfx {
     public AnimObject getChild(int index) {
       if (child != null) {
         if (index < 0) {
-          AnimObject bob = child.prev;
+          AnimObject backward = child.prev;
           for (int i = -1; i > index; i--) {
-            if ((bob = bob.prev) == child) {
+            if ((backward = backward.prev) == child) {
               return null;
             }
           }
-          if (bob != child) {
-            return bob;
+          if (backward != child) {
+            return backward;
           }
         }
         if (index == 0) {
           return child;
         }
-        AnimObject bob2 = child;
+        AnimObject forward = child;
         for (int j = 0; j < index; j++) {
-          if ((bob2 = bob2.next) == child) {
+          if ((forward = forward.next) == child) {
             return null;
           }
         }
-        if (bob2 != child) {
-          return bob2;
+        if (forward != child) {
+          return forward;
         }
       }
       return null;
@@ -687,7 +687,7 @@ namespace Jaldalin.Gfx {
     public bool isChild(AnimObject anim, bool recursive = false) {
       if (child != null) {
         if (recursive) {
-          List<AnimObject> list = new List<AnimObject>();
+          List<AnimObject> stack = new List<AnimObject>();
           AnimObject bob = child, break_point = bob;
           while (bob != null) {
             if (bob == anim) {
@@ -695,8 +695,8 @@ namespace Jaldalin.Gfx {
             }
             if (bob.getNext() != break_point) {
               if (bob.getChild() != null) {
-                list.Insert(0, bob.getNext());
-                list.Insert(0, break_point);
+                stack.Insert(0, bob.getNext());
+                stack.Insert(0, break_point);
                 bob = bob.getChild();
                 break_point = bob;
               } else {
@@ -705,11 +705,11 @@ namespace Jaldalin.Gfx {
             } else if (bob.getChild() != null) {
               bob = bob.getChild();
               break_point = bob;
-            } else if (list.Count > 0) {
-              break_point = list[0];
-              list.RemoveAt(0);
-              bob = list[0];
-              list.RemoveAt(0);
+            } else if (stack.Count > 0) {
+              break_point = stack[0];
+              stack.RemoveAt(0);
+              bob = stack[0];
+              stack.RemoveAt(0);
             } else {
               break;
             }

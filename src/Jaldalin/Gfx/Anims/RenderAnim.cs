@@ -26,9 +26,9 @@ namespace Jaldalin.Gfx.Anims
 			float w = gfx.getUnits (bounds.w);
 			float h = gfx.getUnits (bounds.h);
 
-			Modeller modeller0 = new Modeller (new Vector3 (w / 2.0f, h / 2.0f, 0));
-			modeller0.addRectangle (new Vector3 (0, h, 0), new Vector3 (w, h, 0), new Vector3 (0, 0, 0), new Vector3 (w, 0, 0));
-			meshFilter.mesh = modeller0.createMesh ("RenderAnim", Axis.Y);
+			Modeller modeller = new Modeller (new Vector3 (w / 2.0f, h / 2.0f, 0));
+			modeller.addRectangle (new Vector3 (0, h, 0), new Vector3 (w, h, 0), new Vector3 (0, 0, 0), new Vector3 (w, 0, 0));
+			meshFilter.mesh = modeller.createMesh ("RenderAnim", Axis.Y);
 
 			meshRenderer.material = new Material (Shader.Find ("Unlit/Texture"));
 			meshRenderer.material.mainTexture = texture;

@@ -228,12 +228,12 @@ namespace Jaldalin.Gfx.Anims
         // This walk relies on the line widgets being the siblings chained ahead of the scroll bar,
         // so it stops at the scroll bar and destroys everything before it. Children added by other
         // means would be destroyed as well.
-        AnimObject a = lines[0], a2 = null;
-        while (a != scrollBar)
+        AnimObject line = lines[0], nextLine = null;
+        while (line != scrollBar)
         {
-          a2 = a.getNext();
-          a.destroy();
-          a = a2;
+          nextLine = line.getNext();
+          line.destroy();
+          line = nextLine;
         }
         lines = null;
         // The scroll bar becomes the only child again by making its sibling links point back to
@@ -246,10 +246,10 @@ namespace Jaldalin.Gfx.Anims
       {
         // A null wrapped result leaves the area with no lines at all. An empty string still yields
         // one line after the split.
-        string t = TextAnim.getWrappedText(text, font, fontSize, wrapWidth);
-        if (t != null)
+        string wrapped = TextAnim.getWrappedText(text, font, fontSize, wrapWidth);
+        if (wrapped != null)
         {
-          string[] items = t.Split('\n');
+          string[] items = wrapped.Split('\n');
           if (items != null)
           {
             lines = new TextAnim[items.Length];

@@ -353,8 +353,7 @@ namespace Jaldalin.Gfx.Anims
         case InputEvent.KEY_PRESSED:
           if (isEnabled())
           {
-            InputKey ev = e.getKey();
-            KeyCode key = ev.keyCode;
+            KeyCode key = e.getKey().keyCode;
             // Scroll keys are consumed even while the bar is hidden, so they never reach the focus
             // handling below.
             if (ScrollBarAnim.isScrollKey(key))

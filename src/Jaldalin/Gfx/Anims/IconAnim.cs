@@ -33,14 +33,14 @@ public class IconAnim : ImageAnim, InputListener
   {
     switch (e.getID ()) {
     case InputEvent.MOUSE_PRESSED:
-      if (e.getButton () == 1 && bounds.isInside (e.getX (), e.getY ())) {
+      if (e.getButton () == InputEvent.LEFT_BUTTON && bounds.isInside (e.getX (), e.getY ())) {
         mousePressed = true;
         setScale (0.95f);
       }
       break;
 
     case InputEvent.MOUSE_RELEASED:
-      if (e.getButton () == 1) {
+      if (e.getButton () == InputEvent.LEFT_BUTTON) {
         // A click needs the press to start inside as well, so pressing outside and releasing
         // inside does nothing.
         if (mousePressed && isEnabled () && bounds.isInside (e.getX (), e.getY ())) {

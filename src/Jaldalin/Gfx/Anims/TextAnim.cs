@@ -14,10 +14,10 @@ namespace Jaldalin.Gfx.Anims {
 				font = DEFAULT_SANS_FONT;
 			}
 			// Font size is clamped to 16..64.
-			if (fontSize < 16) {
-				fontSize = 16;
-			} else if (fontSize > 64) {
-				fontSize = 64;
+			if (fontSize < MINIMUM_FONT_SIZE) {
+				fontSize = MINIMUM_FONT_SIZE;
+			} else if (fontSize > MAXIMUM_FONT_SIZE) {
+				fontSize = MAXIMUM_FONT_SIZE;
 			}
 			this.fontSize = fontSize;
 			textMesh = gameObject.AddComponent<TextMesh>();

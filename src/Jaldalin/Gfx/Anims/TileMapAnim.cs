@@ -169,12 +169,12 @@ namespace Jaldalin.Gfx.Anims
         {
           // Rows are emitted top down with y measured from the top, so tile index i * hrzTiles + j
           // follows the left to right, top to bottom order.
-          float x2 = j * tw, y1 = h - i * th;
+          float left = j * tw, top = h - i * th;
           m.addRectangle(new Vector3(
-            x2, y1, 0),
-            new Vector3(x2 + tw, y1, 0),
-            new Vector3(x2, y1 - th, 0),
-            new Vector3(x2 + tw, y1 - th, 0));
+            left, top, 0),
+            new Vector3(left + tw, top, 0),
+            new Vector3(left, top - th, 0),
+            new Vector3(left + tw, top - th, 0));
         }
       }
       meshFilter.mesh = m.createMesh("TileMapAnim", Axis.Y);

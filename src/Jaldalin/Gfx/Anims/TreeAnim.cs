@@ -286,7 +286,7 @@ namespace Jaldalin.Gfx.Anims
 			}
 
 			// This event is raised after every rebuild, including one that clears the tree.
-			processInputEvent(TreeAnim.EXTRA_ICONS);
+			processInputEvent(InputEvent.TREE_MODIFIED);
 		}
 
 		/**

@@ -87,7 +87,7 @@ namespace Jaldalin.Gfx {
 			case GamepadAxis.TriggerR:
 				return getDirection(1, -1);
 			case GamepadAxis.ArrowX:
-				return getDirection(5, 7);
+				return getDirection(DPAD_RIGHT, DPAD_LEFT);
 			case GamepadAxis.ArrowY:
 				return getDirection(6, 4);
 			case GamepadAxis.LeftStickX:

@@ -273,7 +273,7 @@ namespace Jaldalin.Gfx {
 		private GamepadData getGamepadData(float limit, string ignoreAxis, KeyCode ignoreKey, bool trigger = false) {
 			string axis = null;
 			bool invert = false;
-			KeyCode keyCode = 0;
+			KeyCode keyCode = KeyCode.None;
 			// Scans Axis1 to Axis16. An axis counts when it sits exactly at the limit; one at
 			// -limit counts as inverted. For a trigger step, a -limit axis is instead remembered
 			// as counterAxis so it is never taken later.
@@ -297,7 +297,7 @@ namespace Jaldalin.Gfx {
 					// rise above -1 counts as a press. Only the first step, or a step right after
 					// data[0], may claim such an axis, and never the same one twice in a row.
 					if (Input.GetAxis(id) > -1f) {
-						if (ignoreAxis == null && ignoreKey == 0) {
+						if (ignoreAxis == null && ignoreKey == KeyCode.None) {
 							axis = id;
 						} else if (data[0] != null && ignoreAxis == data[0].axis && ignoreKey == data[0].keyCode && id.CompareTo(ignoreAxis) != 0) {
 							axis = id;
@@ -322,7 +322,7 @@ namespace Jaldalin.Gfx {
 				}
 			}
 			// Returns null until something answers, so the step simply waits for the next poll.
-			if (axis != null || keyCode != 0) {
+			if (axis != null || keyCode != KeyCode.None) {
 				return new GamepadData(axis, invert, keyCode);
 			}
 			return null;

@@ -34,12 +34,12 @@ public class FileManager {
     /// </summary>
     public static string readFileFromURL(string url) {
         WebClient client = new WebClient();
-        string str = null;
+        string text = null;
         try {
-            str = client.DownloadString(url);
+            text = client.DownloadString(url);
         } catch (Exception e) {}
         client.Dispose();
-        return str;
+        return text;
     }
 
 
@@ -71,12 +71,12 @@ public class FileManager {
 
     public static byte[] readBinaryFileFromURL(string url) {
         WebClient client = new WebClient();
-        byte[] array = null;
+        byte[] data = null;
         try {
-            array = client.DownloadData(url);
+            data = client.DownloadData(url);
         } catch (Exception e) {}
         client.Dispose();
-        return array;
+        return data;
     }
 
 
@@ -162,16 +162,16 @@ public class FileManager {
     /// </summary>
     public static List<string> listFiles(string path) {
         try {
-            string[] list = Directory.GetFiles(BASE_PATH+path);
-            if (list != null && list.Length > 0) {
-                List<string> array = new List<string>();
-                for (int i = 0; i < list.Length; i++) {
+            string[] paths = Directory.GetFiles(BASE_PATH+path);
+            if (paths != null && paths.Length > 0) {
+                List<string> names = new List<string>();
+                for (int i = 0; i < paths.Length; i++) {
                     // Skips BASE_PATH, path and one separator, so path must not end with a slash
                     // or the first character of each name is lost.
-                    array.Add(list[i].Substring(BASE_PATH.Length+path.Length+1).Replace('\\', '/'));
+                    names.Add(paths[i].Substring(BASE_PATH.Length+path.Length+1).Replace('\\', '/'));
                 }
-                array.Sort();
-                return array;
+                names.Sort();
+                return names;
             }
         } catch (Exception e) {}
         return null;
@@ -209,15 +209,15 @@ public class FileManager {
 
     public static List<string> listDirectories(string path) {
         try {
-            string[] list = Directory.GetDirectories(BASE_PATH+path);
-            if (list != null && list.Length > 0) {
-                List<string> array = new List<string>();
-                for (int i = 0; i < list.Length; i++) {
+            string[] paths = Directory.GetDirectories(BASE_PATH+path);
+            if (paths != null && paths.Length > 0) {
+                List<string> names = new List<string>();
+                for (int i = 0; i < paths.Length; i++) {
                     // Unlike listFiles, backslashes are kept here.
-                    array.Add(list[i].Substring(BASE_PATH.Length+path.Length+1));
+                    names.Add(paths[i].Substring(BASE_PATH.Length+path.Length+1));
                 }
-                array.Sort();
-                return array;
+                names.Sort();
+                return names;
             }
         } catch (Exception e) {}
         return null;

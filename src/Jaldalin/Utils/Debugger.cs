@@ -60,7 +60,7 @@ public static class Debugger {
                     } else if(c=='d'  ||  c=='i') {
                         //-> %d and %i Integer
                         int value = (int)args[argIndex];
-                        sb.Append((int)value);
+                        sb.Append(value);
                     } else if(c=='f') {
                         //-> %f Floating point
                         float value = (float)args[argIndex];

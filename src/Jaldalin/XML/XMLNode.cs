@@ -201,7 +201,7 @@ namespace Jaldalin.XML
                 String[,] result = new String[attributes.Count, 2];
                 for (int j = 0; j < attributes.Count; j++)
                 {
-                    XMLAttribute attr = (XMLAttribute)attributes[j];
+                    XMLAttribute attr = attributes[j];
                     result[j, 0] = attr.getName();
                     result[j, 1] = attr.getValue();
                 }
@@ -221,7 +221,7 @@ namespace Jaldalin.XML
             int size = attributes.Count;
             for (int j = 0; j < size; j++)
             {
-                XMLAttribute attr = (XMLAttribute) attributes[j];
+                XMLAttribute attr = attributes[j];
                 // Name matching is exact and case-sensitive. attrname must not be null, or
                 // CompareTo throws.
                 if (attrname.CompareTo(attr.getName()) == 0)
@@ -419,7 +419,7 @@ namespace Jaldalin.XML
             int size = attributes.Count;
             for (int j = 0; j < size; j++)
             {
-                XMLAttribute attr = (XMLAttribute) attributes[j];
+                XMLAttribute attr = attributes[j];
                 if (attrname.CompareTo(attr.getName()) == 0)
                 {
                     // Replaces only the first match with a new attribute object, and does nothing
@@ -439,7 +439,7 @@ namespace Jaldalin.XML
             int size = attributes.Count;
             for (int j = 0; j < size; j++)
             {
-                XMLAttribute attr = (XMLAttribute) attributes[j];
+                XMLAttribute attr = attributes[j];
                 if (attrname.CompareTo(attr.getName()) == 0)
                 {
                     attr.setName(name);
@@ -502,7 +502,7 @@ namespace Jaldalin.XML
             int size = attributes.Count;
             for (int j = 0; j < size; j++)
             {
-                XMLAttribute attr = (XMLAttribute) attributes[j];
+                XMLAttribute attr = attributes[j];
                 if (attrname.CompareTo(attr.getName()) == 0)
                 {
                     attributes.Remove(attr);

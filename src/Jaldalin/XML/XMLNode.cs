@@ -718,8 +718,8 @@ namespace Jaldalin.XML
                 XMLNode c = child;
                 do
                 {
-                    String str = c.getAttribute(attrname);
-                    if (str != null && str.CompareTo(value) == 0)
+                    String attrValue = c.getAttribute(attrname);
+                    if (attrValue != null && attrValue.CompareTo(value) == 0)
                         return c;
                     c = c.next;
                 } while (c != child);
@@ -741,8 +741,8 @@ namespace Jaldalin.XML
                     int count = 0;
                     for (int j = 0; j < attrnames.Length; j++)
                     {
-                        String str = c.getAttribute(attrnames[j]);
-                        if (str != null && str.CompareTo(values[j]) == 0)
+                        String attrValue = c.getAttribute(attrnames[j]);
+                        if (attrValue != null && attrValue.CompareTo(values[j]) == 0)
                             count++;
                     }
                     // An empty attrnames array matches the head child at once. values must be at
@@ -784,8 +784,8 @@ namespace Jaldalin.XML
                     {
                         if (first != null)
                         {
-                            String value2 = first.getAttribute(attrname);
-                            if (value.CompareTo(value2) < 0)
+                            String firstValue = first.getAttribute(attrname);
+                            if (value.CompareTo(firstValue) < 0)
                                 first = n;
                         }
                         else
@@ -829,8 +829,8 @@ namespace Jaldalin.XML
                         {
                             if (first != null)
                             {
-                                String value2 = first.getAttribute(attrname);
-                                if (value.CompareTo(value2) < 0)
+                                String firstValue = first.getAttribute(attrname);
+                                if (value.CompareTo(firstValue) < 0)
                                     first = n;
                             }
                             else

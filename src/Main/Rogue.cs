@@ -2564,9 +2564,9 @@ namespace Main
                     {
                         if (!Achievements.isCompleted(Heritage.THE_PINK_ORDER, false))
                         {
-                            // This needs the pink-shirt hero with nothing in equipment slot 5, and
+                            // This needs the pink-shirt hero with nothing in the armour slot, and
                             // only while THE_PINK_ORDER is incomplete.
-                            if (Singletons.player.isPinkShirt() && Singletons.player.getEquippedItem(5) == null)
+                            if (Singletons.player.isPinkShirt() && Singletons.player.getEquippedItem(Equipment.ARMOUR) == null)
                             {
                                 Actions.handleShirtEncounter(ShirtColor.Pink);
                                 Singletons.areaAnim.repaint();

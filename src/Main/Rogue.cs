@@ -2748,7 +2748,7 @@ namespace Main
                 string source = data.getRoot().getAttribute("source");
                 string title = data.getRoot().getAttribute("title");
                 bool admin = data.getRoot().getBooleanAttribute("admin");
-                bool cier = data.getRoot().getBooleanAttribute("crier");
+                bool crier = data.getRoot().getBooleanAttribute("crier");
 
                 if (message != null && source != null && Singletons.player != null)
                 {
@@ -2780,7 +2780,7 @@ namespace Main
                     {
                         // Crier lines are printed without color, your own lines in $6, and other
                         // players' lines in $3.
-                        if (cier) {
+                        if (crier) {
                             Singletons.combatLog.println(name + ":$7 " + message, true);
                         } else if (source.CompareTo(Singletons.player.getName()) == 0) {
                             Singletons.combatLog.println("$6" + name + ":$7 " + message, true);

@@ -375,8 +375,7 @@ namespace Jaldalin.Gfx.Anims
 		
 		public void handleInputEvent(InputEvent e)
 		{
-			int id = e.getID();
-			switch (id) {
+			switch (e.getID()) {
 				case InputEvent.KEY_PRESSED:
 					if (!isEnabled()) {
 						break;

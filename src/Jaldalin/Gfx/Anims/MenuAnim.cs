@@ -210,8 +210,7 @@ namespace Jaldalin.Gfx.Anims
 			
 			public void handleInputEvent(InputEvent e)
 			{
-				int id = e.getID();
-				switch (id) {
+				switch (e.getID()) {
 					case InputEvent.MOUSE_PRESSED:
 						if (e.getButton() != InputEvent.LEFT_BUTTON || !bounds.isInside(e.getX(), e.getY())) {
 							break;

@@ -34,8 +34,7 @@ namespace Jaldalin.Gfx.Anims
 		
 		public void handleAnimEvent(AnimEvent e)
 		{
-			int id = e.getID();
-			switch (id) {
+			switch (e.getID()) {
 				// Hides the icon once the fade sequence ends.
 				case AnimEvent.TRIGGERED:
 					setVisible(false);

@@ -381,20 +381,20 @@ namespace Rogue.Logic.Knowledge {
 					// log says "refreshed" instead of "gained".
 					if (src.getEffects().addMagicEffect(Effects.DIVINE_MIGHT, 720, 5, src.getID())) {
 						if (src == Singletons.player) {
-							Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "You have gained %s.", Spells.getLowerCaseName(16L)));
+							Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "You have gained %s.", Spells.getLowerCaseName(Spells.DIVINE_MIGHT)));
 						}
 					}
 					else if (src == Singletons.player) {
-						Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "Your %s is refreshed.", Spells.getLowerCaseName(16L)));
+						Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "Your %s is refreshed.", Spells.getLowerCaseName(Spells.DIVINE_MIGHT)));
 					}
 
 					if (src.getEffects().addMagicEffect(Effects.DIVINE_GRACE, 720, 5, src.getID())) {
 						if (src == Singletons.player) {
-							Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "You have gained %s.", Spells.getLowerCaseName(8L)));
+							Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "You have gained %s.", Spells.getLowerCaseName(Spells.DIVINE_GRACE)));
 						}
 					}
 					else if (src == Singletons.player) {
-						Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "Your %s is refreshed.", Spells.getLowerCaseName(8L)));
+						Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "Your %s is refreshed.", Spells.getLowerCaseName(Spells.DIVINE_GRACE)));
 					}
 				}
 

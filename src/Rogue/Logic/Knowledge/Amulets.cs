@@ -744,28 +744,28 @@ namespace Rogue.Logic.Knowledge {
 			if (src is not null && amulet is not null) {
 			
 				// Check if there's a creature in the way.
-				Creature obj = Singletons.area.getCreature(x, y);
-				if (obj is not null) {
-					Localization.printSpellHasNoEffect(src, obj, Spells.NECROMANCY);
+				Creature creature = Singletons.area.getCreature(x, y);
+				if (creature is not null) {
+					Localization.printSpellHasNoEffect(src, creature, Spells.NECROMANCY);
 					return;
 				}
 				
 				// Check for a dead human.
-				obj = Singletons.area.getDeadCreature(x, y);
-				if (obj is not null) {
-					if (obj is Human) {
+				creature = Singletons.area.getDeadCreature(x, y);
+				if (creature is not null) {
+					if (creature is Human) {
 					
 						// Remove the human...
-						Singletons.area.removeCreature(obj);
+						Singletons.area.removeCreature(creature);
 					
 						// Animate the human.
-						Undead undead = new Undead((Human)obj);
+						Undead undead = new Undead((Human)creature);
 						if (src == Singletons.player) {
 							undead.setHostile(false);
 						}
 					
 						// Print message.
-						Localization.printAnimateCreature(src, obj, undead);
+						Localization.printAnimateCreature(src, creature, undead);
 						
 						// Add undead...
 						Singletons.area.addCreature(undead, x, y);
@@ -788,7 +788,7 @@ namespace Rogue.Logic.Knowledge {
 					}
 
 					// Spell does nothing here.
-					Localization.printSpellHasNoEffect(src, obj, Spells.NECROMANCY);
+					Localization.printSpellHasNoEffect(src, creature, Spells.NECROMANCY);
 					return;
 				}
 
@@ -910,12 +910,12 @@ namespace Rogue.Logic.Knowledge {
 		public static void handleAlterTerrain(Creature src, Amulet amulet, int x, int y) {
 		
 			// Get a potential creature.
-			Creature obj = Singletons.area.getCreature(x, y);
+			Creature creature = Singletons.area.getCreature(x, y);
 
 			if (src is not null && amulet is not null) {
 				// Edge tiles are excluded so the map border stays intact. The tile must be empty
 				// of creatures, not an overlay, and no encounter may be running.
-				if (!Singletons.player.isCompleted(Player.GameEvent.FINAL_PHASE_1) && !Singletons.player.isEncounterInProgress() && !Singletons.area.isOverlay(x, y) && x > 0 && y > 0 && x < Singletons.area.getWidth() - 1 && y < Singletons.area.getHeight() - 1 && obj is null) {
+				if (!Singletons.player.isCompleted(Player.GameEvent.FINAL_PHASE_1) && !Singletons.player.isEncounterInProgress() && !Singletons.area.isOverlay(x, y) && x > 0 && y > 0 && x < Singletons.area.getWidth() - 1 && y < Singletons.area.getHeight() - 1 && creature is null) {
 				
 					// Animate a blast...
 					Tile tile = Singletons.area.getTile(x, y);
@@ -1014,8 +1014,8 @@ namespace Rogue.Logic.Knowledge {
 				}
 			
 				// Creature here...
-				else if (obj is not null) {
-					Localization.printSpellHasNoEffect(src, obj, Spells.GEOMANCY);
+				else if (creature is not null) {
+					Localization.printSpellHasNoEffect(src, creature, Spells.GEOMANCY);
 				}
 				else {
 					Localization.printSpellHasNoEffect(src, Spells.GEOMANCY, x, y);

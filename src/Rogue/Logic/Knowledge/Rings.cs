@@ -213,7 +213,7 @@ namespace Rogue.Logic.Knowledge {
 								// owner is cleared, so the destroyed ring holds no link to the
 								// removed familiar.
 								creature.removeItem (oldItem);
-								ParticleEffects.showSpellEffect (4L,
+								ParticleEffects.showSpellEffect (Spells.DISPEL_MAGIC,
 								                                 creature.getX (), creature.getY (), false);
 
 								if (creature == Singletons.player) {
@@ -290,7 +290,7 @@ namespace Rogue.Logic.Knowledge {
 				}
 
 				// Slots 7 and 8 are cast to Ring unchecked, so only rings may occupy them.
-				Item item1 = creature.getEquippedItem (7);
+				Item item1 = creature.getEquippedItem (Equipment.RING_1);
 
 				if (item1 != null && (((Ring) item1).getEffect () & SHADOWS) > 0) {
 					if (item1.isBlessed ()) {
@@ -300,7 +300,7 @@ namespace Rogue.Logic.Knowledge {
 					revealedByShadows = true;
 				}
 
-				Item item2 = creature.getEquippedItem (8);
+				Item item2 = creature.getEquippedItem (Equipment.RING_2);
 
 				if (item2 != null && (((Ring) item2).getEffect () & SHADOWS) > 0) {
 					if (item2.isBlessed ()) {
@@ -321,7 +321,7 @@ namespace Rogue.Logic.Knowledge {
 
 					if (sneakAttacked && attacker != null) {
 						creature.removeEnemy (attacker);
-						attacker.getEffects ().addStatusEffect (46,
+						attacker.getEffects ().addStatusEffect (Effects.BLINDED,
 						                                       Dice.roll ("D3"), 0, null, false);
 					}
 				}

@@ -231,15 +231,15 @@ namespace Rogue.Logic.Knowledge {
 				Ring newRing = (Ring) newItem;
 
 				if ((newRing.getEffect () & FAMILIAR) > 0) {
-					Dungeons.Location loc1 = Singletons.area.getRandomAdjacentLocation (creature.getX (), creature.getY (), false);
+					Dungeons.Location location = Singletons.area.getRandomAdjacentLocation (creature.getX (), creature.getY (), false);
 					
 					// Falls back to any random location when no adjacent cell is free; if that
 					// also fails, no familiar is summoned and the ring keeps no owner.
-					if (loc1 == null) {
-						loc1 = Singletons.area.getRandomLocation (false, false);
+					if (location == null) {
+						location = Singletons.area.getRandomLocation (false, false);
 					}
 					
-					if (loc1 != null) {
+					if (location != null) {
 						Creature familiar = null;
 
 						if (newRing.isBlessed ()) {
@@ -258,13 +258,13 @@ namespace Rogue.Logic.Knowledge {
 						creature.copyFriendsToFriend (familiar);
 						creature.copyEnemiesToFriend (familiar);
 						creature.addFriend (familiar);
-						Singletons.area.addCreature (familiar, loc1.x, loc1.y);
+						Singletons.area.addCreature (familiar, location.x, location.y);
 
 						if (creature == Singletons.player) {
 							// Only the player's familiar is set non-hostile here; for other
 							// wearers hostility is left as the constructor sets it.
 							familiar.setHostile (false);
-							ParticleEffects.showPrefab (loc1.x, loc1.y, 0, PrefabColor.Magic,
+							ParticleEffects.showPrefab (location.x, location.y, 0, PrefabColor.Magic,
 							                            PrefabEffect.Swirl, Variation.Default, false);
 							Singletons.combatLog.println (Localization.getString (StrCat.SpellLogs,
 							                                                      "%s appears out of thin air.",
@@ -290,20 +290,20 @@ namespace Rogue.Logic.Knowledge {
 				}
 
 				// Slots 7 and 8 are cast to Ring unchecked, so only rings may occupy them.
-				Item item1 = creature.getEquippedItem (Equipment.RING_1);
+				Item ring1 = creature.getEquippedItem (Equipment.RING_1);
 
-				if (item1 != null && (((Ring) item1).getEffect () & SHADOWS) > 0) {
-					if (item1.isBlessed ()) {
+				if (ring1 != null && (((Ring) ring1).getEffect () & SHADOWS) > 0) {
+					if (ring1.isBlessed ()) {
 						sneakAttacked = true;
 					}
 
 					revealedByShadows = true;
 				}
 
-				Item item2 = creature.getEquippedItem (Equipment.RING_2);
+				Item ring2 = creature.getEquippedItem (Equipment.RING_2);
 
-				if (item2 != null && (((Ring) item2).getEffect () & SHADOWS) > 0) {
-					if (item2.isBlessed ()) {
+				if (ring2 != null && (((Ring) ring2).getEffect () & SHADOWS) > 0) {
+					if (ring2.isBlessed ()) {
 						sneakAttacked = true;
 					}
 

@@ -219,7 +219,7 @@ namespace Rogue.Logic.Dungeons
       }
       // This wraith appears only while the achievement is not yet completed and equipment slot 5
       // is empty; setting the achievement here stops it from repeating.
-      if (Singletons.player.isBlackShirt() && !Achievements.isCompleted(Heritage.DEFILE_THIS, false) && Singletons.player.getEquippedItem(5) == null)
+      if (Singletons.player.isBlackShirt() && !Achievements.isCompleted(Heritage.DEFILE_THIS, false) && Singletons.player.getEquippedItem(Creatures.Equipment.ARMOUR) == null)
       {
         Achievements.setCompleted(Heritage.DEFILE_THIS, true, true);
         return new Creatures.Monster("Wraith");

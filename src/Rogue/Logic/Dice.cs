@@ -556,7 +556,7 @@ namespace Rogue.Logic
             {
                 // An item in equipment slot 9 on the target raises the difficulty from NORMAL (7)
                 // to MEDIUM (8).
-                int parry = ( target.getEquippedItem ( 9 ) != null ) ? MEDIUM : NORMAL ;
+                int parry = ( target.getEquippedItem ( Equipment.SPAULDERS ) != null ) ? MEDIUM : NORMAL ;
 
                 // The difference in strength is floored at zero below, so a stronger target never
                 // imposes a penalty. For example, 3 - 5 becomes 0, and 5 - 3 stays 2.
@@ -622,7 +622,7 @@ namespace Rogue.Logic
             {
                 // Either the equipped ring or the effect with the same flag value grants this
                 // reroll. The flag value 4L is shared by both lookups.
-                if ( creature.getEquipment ().isEquipped ( Rings.getName ( 4L ) ) || creature.hasThirdLegEffect ( 4L ) )
+                if ( creature.getEquipment ().isEquipped ( Rings.getName ( Rings.BRUTALITY ) ) || creature.hasThirdLegEffect ( Rings.BRUTALITY ) )
                 {
                     return ( true ) ;
                 }
@@ -637,7 +637,7 @@ namespace Rogue.Logic
             if ( creature != null )
             {
                 // The ring and the effect are both looked up with the same flag value, 1L.
-                if ( creature.getEquipment ().isEquipped ( Rings.getName ( 1L ) ) || creature.hasThirdLegEffect ( 1L ) )
+                if ( creature.getEquipment ().isEquipped ( Rings.getName ( Rings.ACCURACY ) ) || creature.hasThirdLegEffect ( Rings.ACCURACY ) )
                 {
                     return ( true ) ;
                 }
@@ -686,7 +686,7 @@ namespace Rogue.Logic
             {
                 // Any one of these three sources is enough. The ring and the effect share the flag
                 // value 65536L.
-                if ( creature.isEnergised () || creature.hasThirdLegEffect ( 65536L ) || creature.getEquipment ().isEquipped ( Rings.getName ( 65536L ) ) )
+                if ( creature.isEnergised () || creature.hasThirdLegEffect ( Rings.REGENERATION ) || creature.getEquipment ().isEquipped ( Rings.getName ( Rings.REGENERATION ) ) )
                 {
                     return ( true ) ;
                 }
@@ -698,7 +698,7 @@ namespace Rogue.Logic
         /// <summary>Returns whether mental checks should be re-rolled on a failure.<para /></summary>
         public static bool rerollFailedMentalChecks ( Creature creature )
         {
-            return ( ( creature != null ) ? creature.isTalentKnown ( 4194304L ) : false ) ;
+            return ( ( creature != null ) ? creature.isTalentKnown ( Talents.STRONG_WILL ) : false ) ;
         }
 
         /// <summary>Returns whether search checks should be re-rolled on a failure.<para /></summary>
@@ -708,7 +708,7 @@ namespace Rogue.Logic
             {
                 // The talent uses a different flag value, 1048576L, from the effect and the ring,
                 // which share 524288L.
-                if ( creature.isTalentKnown ( 1048576L ) || creature.hasThirdLegEffect ( 524288L ) || creature.getEquipment ().isEquipped ( Rings.getName ( 524288L ) ) )
+                if ( creature.isTalentKnown ( Talents.KEEN_EYE ) || creature.hasThirdLegEffect ( Rings.SEARCHING ) || creature.getEquipment ().isEquipped ( Rings.getName ( Rings.SEARCHING ) ) )
                 {
                     return ( true ) ;
                 }
@@ -785,7 +785,7 @@ namespace Rogue.Logic
         /// <summary>Returns whether reflex checks should be re-rolled on a failure.<para /></summary>
         public static bool rerollFailedReflexChecks ( Creature creature )
         {
-            return ( ( creature != null ) ? creature.isTalentKnown ( 2097152L ) : false ) ;
+            return ( ( creature != null ) ? creature.isTalentKnown ( Talents.SIXTH_SENSE ) : false ) ;
         }
 
         /// <summary>Returns whether the melee to hit roll should be re-rolled on a success.<para /></summary>
@@ -803,7 +803,7 @@ namespace Rogue.Logic
             {
                 // A ring forces a reroll of a successful ranged hit, and that reroll can replace
                 // the hit with a miss.
-                if ( creature.getEquipment ().isEquipped ( Rings.getName ( 2048L ) ) )
+                if ( creature.getEquipment ().isEquipped ( Rings.getName ( Rings.GREASE ) ) )
                 {
                     return ( true ) ;
                 }
@@ -834,14 +834,14 @@ namespace Rogue.Logic
         public static bool rerollSuccessfulHealthRegenRolls ( Creature creature )
         {
             // Effect 27 forces successful health regeneration to be rolled again.
-            return ( ( creature != null ) ? creature.isAffectedBy ( 27 ) : false ) ;
+            return ( ( creature != null ) ? creature.isAffectedBy ( Effects.DEADLY_POISON ) : false ) ;
         }
 
         /// <summary>Returns whether the energy regeneration roll should be re-rolled on a success.<para /></summary>
         public static bool rerollSuccessfulEnergyRegenRolls ( Creature creature )
         {
             // Effect 21 forces successful energy regeneration to be rolled again.
-            return ( ( creature != null ) ? creature.isAffectedBy ( 21 ) : false ) ;
+            return ( ( creature != null ) ? creature.isAffectedBy ( Effects.CURSE_OF_SLOTH ) : false ) ;
         }
 
         /// <summary>Returns whether mental checks should be re-rolled on a success.<para /></summary>
@@ -885,7 +885,7 @@ namespace Rogue.Logic
         public static bool rerollSuccessfulDisarmChecks ( Creature source , Creature target )
         {
             // An item in the target's slot 10 makes the source reroll a successful disarm.
-            return ( ( target != null ) ? ( target.getEquippedItem ( 10 ) != null ) : false ) ;
+            return ( ( target != null ) ? ( target.getEquippedItem ( Equipment.VAMBRACES ) != null ) : false ) ;
         }
 
         /// <summary>Returns whether reflex checks should be re-rolled on a success.<para /></summary>

@@ -86,7 +86,7 @@ namespace Rogue.Logic {
                         !creature.isInvisible() && 
                         Singletons.area.isLit(creature.getX(), creature.getY()) && 
                         Singletons.area.canBeSeen(src.getX(), src.getY(), creature.getX(), creature.getY()) && (
-                                spell == 0 || src.isAffectedBy(Effects.BLINDED) || src.isTalentKnown(65536L) || 
+                                spell == 0 || src.isAffectedBy(Effects.BLINDED) || src.isTalentKnown(Talents.FOCUSED_CAST) || 
                                 Math.Abs(creature.getX() - src.getX()) <= 1 && Math.Abs(creature.getY() - src.getY()) <= 1
                             ) && 
                         Math.Abs(creature.getX() - src.getX()) <= radius && Math.Abs(creature.getY() - src.getY()) <= radius) {
@@ -99,7 +99,7 @@ namespace Rogue.Logic {
                             Singletons.area.wallCanBeSeen(src, location.x, location.y) // target isn't really Lit, but we still need to handle cannons and nets
                         )) {
                         
-                        if (spell == 0 || src.isAffectedBy(Effects.BLINDED) || src.isTalentKnown(65536L) || 
+                        if (spell == 0 || src.isAffectedBy(Effects.BLINDED) || src.isTalentKnown(Talents.FOCUSED_CAST) || 
                                 Math.Abs(location.x - src.getX()) <= 1 && Math.Abs(location.y - src.getY()) <= 1
                             ) {
 

@@ -627,7 +627,7 @@ namespace Rogue
                 Statistics.set(Statistic.TRUMP_GOALS, 3);
             }
 
-            if (player.hasThirdLegEffect(32768L)) {
+            if (player.hasThirdLegEffect(Rings.OUTCASTS)) {
                 Location location = newArea.getRandomLocation();
                 if (location != null) {
                     Creature thief = Creature.createNamedCreature("Loot hoarder");

@@ -932,18 +932,18 @@ namespace Rogue
         }
 
         public static string listCustomAssets(string path, string indent = "") {
-            List<string> list = FileManager.listFiles("mods/" + path);
-            if (list != null) {
+            List<string> files = FileManager.listFiles("mods/" + path);
+            if (files != null) {
                 StringBuilder builder = new StringBuilder();
                 // Removing from the end keeps RemoveAt from shifting items that have not been
                 // checked yet.
-                for (int index = list.Count-1; index >= 0; index--) {
-                    if (!list[index].EndsWith(".xml")) {
-                        list.RemoveAt(index);
+                for (int index = files.Count-1; index >= 0; index--) {
+                    if (!files[index].EndsWith(".xml")) {
+                        files.RemoveAt(index);
                     }
                 }
-                for (int index = 0; index < list.Count; index++) {
-                    string fileName = list[index].Trim();
+                for (int index = 0; index < files.Count; index++) {
+                    string fileName = files[index].Trim();
                     // A name must be longer than ".xml" itself. The last 4 characters are cut, so
                     // "map.xml" is listed as "map".
                     if (fileName != null && fileName.Length > 4) {

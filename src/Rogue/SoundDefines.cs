@@ -490,48 +490,48 @@ namespace Rogue {
 			if(creature != null) {
 				if(tile is Rogue.Logic.Dungeons.Trap) {
 					switch(((Rogue.Logic.Dungeons.Trap)tile).getSubType()) {
-						case 0:
+						case Rogue.Logic.Dungeons.Trap.BEAR_TRAP:
 							// Besides the snare test, this also needs the creature not to know the
 							// given talent. The other subtypes check only canSnare.
-							if(Rogue.Logic.Actions.canSnare((Rogue.Logic.Dungeons.Trap)tile, creature) && !creature.isTalentKnown(8388608L))
+							if(Rogue.Logic.Actions.canSnare((Rogue.Logic.Dungeons.Trap)tile, creature) && !creature.isTalentKnown(Rogue.Logic.Knowledge.Talents.TRAP_MASTER))
 								playSound(Sound.EnterBearTrap, creature);
 							break;
-						case 1:
+						case Rogue.Logic.Dungeons.Trap.SPIKE_TRAP:
 							if(Rogue.Logic.Actions.canSnare((Rogue.Logic.Dungeons.Trap)tile, creature))
 								playSound(Sound.EnterSpikeTrap, creature);
 							break;
-						case 2:
+						case Rogue.Logic.Dungeons.Trap.SPIDER_WEB:
 							if(Rogue.Logic.Actions.canSnare((Rogue.Logic.Dungeons.Trap)tile, creature))
 								playSound(Sound.Groan, creature);
 							break;
-						case 3:
+						case Rogue.Logic.Dungeons.Trap.SPIKED_PIT:
 							if(Rogue.Logic.Actions.canSnare((Rogue.Logic.Dungeons.Trap)tile, creature))
 								playSound(Sound.EnterSpikedPit, creature);
 							break;
-						case 4:
+						case Rogue.Logic.Dungeons.Trap.WATER_PIT:
 							if(Rogue.Logic.Actions.canSnare((Rogue.Logic.Dungeons.Trap)tile, creature))
 								playSound(Sound.EnterWaterPit, creature);
 							break;
-						case 5:
+						case Rogue.Logic.Dungeons.Trap.MAGIC_TRAP:
 							// This subtype plays no sound. It shows one particle effect chosen by
 							// damage kind, and the first matching kind wins. The effect is skipped
 							// only for the player when both the talent and the heritage condition
 							// hold.
-							if(Rogue.Logic.Actions.canSnare((Rogue.Logic.Dungeons.Trap)tile, creature) && (!((creature == Singletons.player) && creature.isTalentKnown(8388608L) && Achievements.isCompleted(Heritage.ARCANE_GIMMICKRY, false)))) {
+							if(Rogue.Logic.Actions.canSnare((Rogue.Logic.Dungeons.Trap)tile, creature) && (!((creature == Singletons.player) && creature.isTalentKnown(Rogue.Logic.Knowledge.Talents.TRAP_MASTER) && Achievements.isCompleted(Heritage.ARCANE_GIMMICKRY, false)))) {
 								if(((Rogue.Logic.Dungeons.Trap)tile).getSnareDamage().isDisease())
-									ParticleEffects.showSpellEffect(536870912L, tile.getX(), tile.getY(), false);
+									ParticleEffects.showSpellEffect(Rogue.Logic.Knowledge.Spells.VIRULENT_ORB, tile.getX(), tile.getY(), false);
 								else if(((Rogue.Logic.Dungeons.Trap)tile).getSnareDamage().isPoison())
-									ParticleEffects.showSpellEffect(268435456L, tile.getX(), tile.getY(), false);
+									ParticleEffects.showSpellEffect(Rogue.Logic.Knowledge.Spells.VENOMOUS_ORB, tile.getX(), tile.getY(), false);
 								else if(((Rogue.Logic.Dungeons.Trap)tile).getSnareDamage().isFire())
-									ParticleEffects.showSpellEffect(8192L, tile.getX(), tile.getY(), false);
+									ParticleEffects.showSpellEffect(Rogue.Logic.Knowledge.Spells.FLAMING_ORB, tile.getX(), tile.getY(), false);
 								else if(((Rogue.Logic.Dungeons.Trap)tile).getSnareDamage().isFrost())
-									ParticleEffects.showSpellEffect(16384L, tile.getX(), tile.getY(), false);
+									ParticleEffects.showSpellEffect(Rogue.Logic.Knowledge.Spells.FROZEN_ORB, tile.getX(), tile.getY(), false);
 								else if(((Rogue.Logic.Dungeons.Trap)tile).getSnareDamage().isShock())
-									ParticleEffects.showSpellEffect(2048L, tile.getX(), tile.getY(), false);
+									ParticleEffects.showSpellEffect(Rogue.Logic.Knowledge.Spells.ELECTRIC_ORB, tile.getX(), tile.getY(), false);
 								else if(((Rogue.Logic.Dungeons.Trap)tile).getSnareDamage().teleports())
-									ParticleEffects.showSpellEffect(33554432L, tile.getX(), tile.getY(), false);
+									ParticleEffects.showSpellEffect(Rogue.Logic.Knowledge.Spells.PLANE_SHIFT, tile.getX(), tile.getY(), false);
 								else if(((Rogue.Logic.Dungeons.Trap)tile).getSnareDamage().isMagical())
-									ParticleEffects.showSpellEffect(67108864L, tile.getX(), tile.getY(), false);
+									ParticleEffects.showSpellEffect(Rogue.Logic.Knowledge.Spells.RELEASE_SOUL, tile.getX(), tile.getY(), false);
 							}
 							break;
 						default:
@@ -540,7 +540,7 @@ namespace Rogue {
 				} else if(tile is Rogue.Logic.Dungeons.Trigger) {
 					// An alarm plays without a source, so it is heard at any distance. Levitating
 					// creatures do not set it off.
-					if((!creature.isLevitated()) && tile.getSubType() == 0)
+					if((!creature.isLevitated()) && tile.getSubType() == Rogue.Logic.Dungeons.Trigger.ALARM_TRIGGER)
 						playSound(Sound.AlarmTrigger);
 				} else if(tile is Rogue.Logic.Dungeons.Bridge) {
 					// Levitating creatures cross bridges silently.

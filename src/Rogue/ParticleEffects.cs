@@ -267,19 +267,17 @@ namespace Rogue
                 case Logic.Knowledge.Spells.GEOMANCY : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Blast,   Variation.Default,  false); break;            
                 case Logic.Knowledge.Spells.WIZARDRY        : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Blast,   Variation.Default,  false); break;
                 case Logic.Knowledge.Spells.BARBED_VINES          : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Effect1, Variation.Blasted,  false); break;
-                // These cases are matched on literal IDs instead of named constants. They must not
-                // share a value with any named constant above, or the switch will not compile.
-                case 2199023255552L                  : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect2, Variation.Default,  false); break;
-                case 4398046511104L                  : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Dispel,  Variation.Blasted,  false); break;
-                case 8796093022208L                  : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Swirl,   Variation.Blasted,  false); break;
-                case 17592186044416L                 : showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Logic.Knowledge.Spells.BERSERK                  : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect2, Variation.Default,  false); break;
+                case Logic.Knowledge.Spells.BIND_WOUNDS                  : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Dispel,  Variation.Blasted,  false); break;
+                case Logic.Knowledge.Spells.FUNGAL_BURST                  : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Logic.Knowledge.Spells.IRON_SKIN                 : showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Effect2, Variation.Default,  false); break;
                 case Logic.Knowledge.Spells.REGROWTH       : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Blast,   Variation.Enlarged, false); break;
-                case 70368744177664L                 : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Blast,   Variation.Default,  false); break;
-                case 140737488355328L                : showPrefab(x, y, 0, PrefabColor.Poison,    PrefabEffect.Blast,   Variation.Default,  false); break;
-                case 281474976710656L                : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect1, Variation.Default,  false); break;
-                case 562949953421312L                : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Swirl,   Variation.Blasted,  false); break;
-                case 1125899906842624L               : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
-                case 2251799813685248L               : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Logic.Knowledge.Spells.SAVAGE_ROAR                 : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Logic.Knowledge.Spells.SHROOM_GRENADE                : showPrefab(x, y, 0, PrefabColor.Poison,    PrefabEffect.Blast,   Variation.Default,  false); break;
+                case Logic.Knowledge.Spells.STINGING_SWARM                : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Effect1, Variation.Default,  false); break;
+                case Logic.Knowledge.Spells.SUMMON_BEASTS                : showPrefab(x, y, 0, PrefabColor.Divine,    PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Logic.Knowledge.Spells.ABYSSAL_CLAW               : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
+                case Logic.Knowledge.Spells.ARMY_OF_THE_DEAD               : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
                 case Logic.Knowledge.Spells.DARK_ORB      : showPrefab(x, y, 0, PrefabColor.Death,     PrefabEffect.Blast,   Variation.Enlarged, false); break;
                 case Logic.Knowledge.Spells.LURKER       : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Swirl,   Variation.Blasted,  false); break;
                 case Logic.Knowledge.Spells.RITUAL_SACRIFICE       : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Blast,   variation,          false); break;
@@ -337,9 +335,7 @@ namespace Rogue
                 case Logic.Knowledge.Scrolls.KNOWLEDGE     : showPrefab(x, y, 0, PrefabColor.Elemental, PrefabEffect.Buff1,  Variation.Default,  false); break; 
                 case Logic.Knowledge.Scrolls.LEVITATION        : showPrefab(x, y, 0, PrefabColor.Fire,      PrefabEffect.Effect2, Variation.Default,  false); break; 
                 case Logic.Knowledge.Scrolls.LIGHT            : showPrefab(x, y, 0, PrefabColor.Arcane,    PrefabEffect.Effect2, Variation.Default,  false); break;
-                // Matched on a literal ID. Like the named cases, it must not share a value with
-                // any other case label.
-                case 32768L                          : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Buff2,   Variation.Blasted,  false); break;
+                case Logic.Knowledge.Scrolls.POLYMORPH                          : showPrefab(x, y, 0, PrefabColor.Disease,   PrefabEffect.Buff2,   Variation.Blasted,  false); break;
                 case Logic.Knowledge.Scrolls.RECHARGING        : showPrefab(x, y, 0, PrefabColor.Shock,     PrefabEffect.Effect2, Variation.Default,  false); break;
                 case Logic.Knowledge.Scrolls.SUMMONING        : showPrefab(x, y, 0, PrefabColor.Blood,     PrefabEffect.Swirl,   Variation.Blasted,  false); break;
                 case Logic.Knowledge.Scrolls.TELEPORT : showPrefab(x, y, 0, PrefabColor.Magic,     PrefabEffect.Effect1, Variation.Blasted,  false); break;

@@ -55,7 +55,7 @@ namespace Rogue
             {
                 // Only event ID 2 from this object's own timer triggers the effect. Other events,
                 // or events from other timers passed to this listener, are ignored.
-                if (e.getID() == 2 && e.getSource() == timer)
+                if (e.getID() == TimerEvent.TIMER_STOPPED && e.getSource() == timer)
                 {
                     // The entry is removed from the list before the effect is shown, so the list
                     // holds only effects that are still waiting.

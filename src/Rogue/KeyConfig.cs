@@ -375,9 +375,9 @@ namespace Rogue
                 {
                     switch (hotkey)
                     {
-                        case 0: return (Singletons.player.getLevel() < 3 ? 0 : ((long)1 << 6));
-                        case 1: return (Singletons.player.getLevel() < 6 ? 0 : ((long)1 << 11));
-                        case 2: return ((long)1 << 24);
+                        case 0: return (Singletons.player.getLevel() < 3 ? 0 : Logic.Knowledge.Talents.HEROIC_CHARGE);
+                        case 1: return (Singletons.player.getLevel() < 6 ? 0 : Logic.Knowledge.Talents.SILENT_MOVE);
+                        case 2: return Logic.Knowledge.Talents.SHAPESHIFT_WOLF;
                         default: return 0;
                     }
                 }
@@ -385,9 +385,9 @@ namespace Rogue
                 {
                     switch (hotkey)
                     {
-                        case 0: return (Singletons.player.getLevel() < 3 ? 0 : ((long)1 << 6));
-                        case 1: return (Singletons.player.getLevel() < 6 ? 0 : ((long)1 << 7));
-                        case 2: return ((long)1 << 25);
+                        case 0: return (Singletons.player.getLevel() < 3 ? 0 : Logic.Knowledge.Talents.HEROIC_CHARGE);
+                        case 1: return (Singletons.player.getLevel() < 6 ? 0 : Logic.Knowledge.Talents.CRUSHING_BLOW);
+                        case 2: return Logic.Knowledge.Talents.SHAPESHIFT_BEAR;
                         default: return 0;
                     }
                 }
@@ -407,9 +407,9 @@ namespace Rogue
                     // already knows; any other slot gives 0.
                     switch (hotkey)
                     {
-                        case 4: return (!Singletons.player.isSpellKnown((long)1 << 46) ? 0 : ((long)1 << 46));
-                        case 5: return (!Singletons.player.isSpellKnown((long)1 << 44) ? 0 : ((long)1 << 44));
-                        case HOTKEYS - 1: return (!Singletons.player.isSpellKnown((long)1 << 49) ? 0 : ((long)1 << 49));
+                        case 4: return (!Singletons.player.isSpellKnown(Logic.Knowledge.Spells.SAVAGE_ROAR) ? 0 : Logic.Knowledge.Spells.SAVAGE_ROAR);
+                        case 5: return (!Singletons.player.isSpellKnown(Logic.Knowledge.Spells.IRON_SKIN) ? 0 : Logic.Knowledge.Spells.IRON_SKIN);
+                        case HOTKEYS - 1: return (!Singletons.player.isSpellKnown(Logic.Knowledge.Spells.SUMMON_BEASTS) ? 0 : Logic.Knowledge.Spells.SUMMON_BEASTS);
                         default: return 0;
                     }
                 }
@@ -417,9 +417,9 @@ namespace Rogue
                 {
                     switch (hotkey)
                     {
-                        case 4: return (!Singletons.player.isSpellKnown((long)1 << 40) ? 0 : ((long)1 << 40));
-                        case 5: return (!Singletons.player.isSpellKnown((long)1 << 48) ? 0 : ((long)1 << 48));
-                        case HOTKEYS - 1: return (!Singletons.player.isSpellKnown((long)1 << 45) ? 0 : ((long)1 << 45));
+                        case 4: return (!Singletons.player.isSpellKnown(Logic.Knowledge.Spells.BARBED_VINES) ? 0 : Logic.Knowledge.Spells.BARBED_VINES);
+                        case 5: return (!Singletons.player.isSpellKnown(Logic.Knowledge.Spells.STINGING_SWARM) ? 0 : Logic.Knowledge.Spells.STINGING_SWARM);
+                        case HOTKEYS - 1: return (!Singletons.player.isSpellKnown(Logic.Knowledge.Spells.REGROWTH) ? 0 : Logic.Knowledge.Spells.REGROWTH);
                         default: return 0;
                     }
                 }

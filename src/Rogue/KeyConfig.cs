@@ -556,7 +556,7 @@ namespace Rogue
                 {
                     // Event 32 is sent after every hotkey or group change so the player object can
                     // refresh; new players skip it.
-                    Singletons.player.processCreatureEvent(new CreatureEvent(32, Singletons.player, 0));
+                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.HOTKEY_CHANGED, Singletons.player, 0));
                 }
             }
         }
@@ -569,7 +569,7 @@ namespace Rogue
                 KeyConfig.hotkeyGroup = group;
                 if (Singletons.player != null) 
                 { 
-                    Singletons.player.processCreatureEvent(new CreatureEvent(32, Singletons.player, 0)); 
+                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.HOTKEY_CHANGED, Singletons.player, 0)); 
                 }
             }
         }
@@ -585,7 +585,7 @@ namespace Rogue
             hotkeyGroup = 0;
             if (Singletons.player != null)
             {
-                Singletons.player.processCreatureEvent(new CreatureEvent(32, Singletons.player, 0));
+                Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.HOTKEY_CHANGED, Singletons.player, 0));
             }
         }
 
@@ -600,7 +600,7 @@ namespace Rogue
             }
             if (Singletons.player != null)
             {
-                Singletons.player.processCreatureEvent(new CreatureEvent(32, Singletons.player, 0));
+                Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.HOTKEY_CHANGED, Singletons.player, 0));
             }
         }
 

@@ -923,8 +923,8 @@ namespace Rogue.Logic
 									if ((poison & Poisons.SILENCING_POISON) > 0)
 										dst.getEffects().addPoisonEffect(Effects.SILENCING_POISON, duration, potency, src.getID());
 
-									if ((poison & 512L) > 0)
-										dst.getEffects().addPoisonEffect(33, duration, potency, src.getID());
+									if ((poison & Poisons.SLEEPING_POISON) > 0)
+										dst.getEffects().addPoisonEffect(Effects.SLEEPING_POISON, duration, potency, src.getID());
 
 									if ((poison & Poisons.SLOWING_POISON) > 0)
 										dst.getEffects().addPoisonEffect(Effects.SLOWING_POISON, duration, potency, src.getID());
@@ -1061,7 +1061,7 @@ namespace Rogue.Logic
 						}
 
 						if (src != null && dst.getEquippedItem(Equipment.AMULET) != null
-							&& ((Amulet)dst.getEquippedItem(Equipment.AMULET)).getEffect() == 134217728L)
+							&& ((Amulet)dst.getEquippedItem(Equipment.AMULET)).getEffect() == Amulets.SUBMISSION)
 						{
 							Int32 roll = 0;
 							for (Int32 i = 0; i < combinedDamage; i++)
@@ -1865,7 +1865,7 @@ namespace Rogue.Logic
 										healthDrainDamage += Dice.roll("D2");
 									break;
 
-								case 134217728L:
+								case Enchants.SYMBOL_OF_MIGHT:
 									physicalDamage += Dice.roll("D3");
 									break;
 								

@@ -728,13 +728,13 @@ namespace Rogue.Logic
 										// Confusion lasts one third of combined damage, halved
 										// again by closed body armour. For example, 20 gives 6, or
 										// 3 with closed armour. Under 3 damage nothing is applied.
-										Int32 effectBonus = (Int32)(combinedDamage / 3);
+										Int32 effectBonus = combinedDamage / 3;
 										if (combinedDamage == 0)
 											combinedDamage = 1;
 
 										Item armour = dst.getEquippedItem(Equipment.ARMOUR);
 										if (armour != null && armour is Armour && ((Armour)armour).isClosed())
-											effectBonus = (Int32)(effectBonus / 2);
+											effectBonus = effectBonus / 2;
 
 										if (effectBonus > 0)
 											dst.getEffects().addStatusEffect(
@@ -760,11 +760,11 @@ namespace Rogue.Logic
 										// Bleeding lasts (damage/10 + 1) D6, and its potency is
 										// (damage/5) mod 6. At 27 damage that is 3D6 with potency
 										// 5. At 30 damage the potency is 0.
-										Int32 durationBonus = Dice.roll(((Int32)(combinedDamage / 10) + 1) + "D6");
+										Int32 durationBonus = Dice.roll(((combinedDamage / 10) + 1) + "D6");
 										dst.getEffects().addStatusEffect(
 											Effects.WOUNDED,
 											durationBonus,
-											(Int32)(combinedDamage / 5) % 6,
+											(combinedDamage / 5) % 6,
 											src.getID());
 									}
 									break;
@@ -1014,11 +1014,11 @@ namespace Rogue.Logic
 							{
 								if ((Dice.roll("D6") + src.getSizeModifier())>= 6)
 								{
-									Int32 durationBonus = Dice.roll(((Int32)(combinedDamage / 10) + 1) + "D6");
+									Int32 durationBonus = Dice.roll(((combinedDamage / 10) + 1) + "D6");
 									dst.getEffects().addStatusEffect(
 										Effects.WOUNDED,
 										durationBonus,
-										(Int32)(combinedDamage / 5) % 6,
+										(combinedDamage / 5) % 6,
 										src.getID());
 								}
 							}
@@ -1508,7 +1508,7 @@ namespace Rogue.Logic
 				// Physical damage starts at the attack modifier. The talents below may replace it
 				// with a dice roll, and armour is taken off only after every physical source has
 				// been added.
-				Int32 physicalDamage = (Int32)modifier;
+				Int32 physicalDamage = modifier;
 				// Each elemental component starts at the negative of the target's resistance, and
 				// weapon, ammunition and enchant damage is added on top. The Result setters clamp
 				// below zero, so with a fire resistance of 3, a 5-point fire hit yields 2 and a
@@ -2057,37 +2057,37 @@ namespace Rogue.Logic
 				if (Singletons.isCasual() && dst == Singletons.player)
 				{
 					if (physicalDamage > 1)
-						physicalDamage = (Int32)(physicalDamage / 2) + physicalDamage % 2;
+						physicalDamage = (physicalDamage / 2) + physicalDamage % 2;
 
 					if (magicalDamage > 1)
-						magicalDamage = (Int32)(magicalDamage / 2) + magicalDamage % 2;
+						magicalDamage = (magicalDamage / 2) + magicalDamage % 2;
 
 					if (diseaseDamage > 1)
-						diseaseDamage = (Int32)(diseaseDamage / 2) + diseaseDamage % 2;
+						diseaseDamage = (diseaseDamage / 2) + diseaseDamage % 2;
 
 					if (poisonDamage > 1)
-						poisonDamage = (Int32)(poisonDamage / 2) + poisonDamage % 2;
+						poisonDamage = (poisonDamage / 2) + poisonDamage % 2;
 
 					if (fireDamage > 1)
-						fireDamage = (Int32)(fireDamage / 2) + fireDamage % 2;
+						fireDamage = (fireDamage / 2) + fireDamage % 2;
 
 					if (frostDamage > 1)
-						frostDamage = (Int32)(frostDamage / 2) + frostDamage % 2;
+						frostDamage = (frostDamage / 2) + frostDamage % 2;
 
 					if (shockDamage > 1)
-						shockDamage = (Int32)(shockDamage / 2) + shockDamage % 2;
+						shockDamage = (shockDamage / 2) + shockDamage % 2;
 
 					if (energyDrainDamage > 1)
-						energyDrainDamage = (Int32)(energyDrainDamage / 2) + energyDrainDamage % 2;
+						energyDrainDamage = (energyDrainDamage / 2) + energyDrainDamage % 2;
 
 					if (healthDrainDamage > 1)
-						healthDrainDamage = (Int32)(healthDrainDamage / 2) + healthDrainDamage % 2;
+						healthDrainDamage = (healthDrainDamage / 2) + healthDrainDamage % 2;
 
 					if (knockBackDamage > 1)
-						knockBackDamage = (Int32)(knockBackDamage / 2) + knockBackDamage % 2;
+						knockBackDamage = (knockBackDamage / 2) + knockBackDamage % 2;
 
 					if (corrosionDamage > 1)
-						corrosionDamage = (Int32)(corrosionDamage / 2) + corrosionDamage % 2;
+						corrosionDamage = (corrosionDamage / 2) + corrosionDamage % 2;
 				}
 
 				Result result = new Result(critical);

@@ -102,50 +102,50 @@ namespace Rogue.Logic.Knowledge
         {
             // The flag becomes an array index. Anything outside DATA, including flags with no
             // entry, yields null.
-            var num = BitDefines.getBit(talent);
-            if (num >= 0 && num < DATA.Length)
+            var bit = BitDefines.getBit(talent);
+            if (bit >= 0 && bit < DATA.Length)
             {
-                return DATA[num].name;
+                return DATA[bit].name;
             }
             return null;
         }
 
         public static string getLocalizedName(long talent)
         {
-            var num = BitDefines.getBit(talent);
-            if (num >= 0 && num < DATA.Length)
+            var bit = BitDefines.getBit(talent);
+            if (bit >= 0 && bit < DATA.Length)
             {
-                return DATA[num].localized;
+                return DATA[bit].localized;
             }
             return null;
         }
 
         public static string getUpperCaseName(long talent)
         {
-            var num = BitDefines.getBit(talent);
-            if (num >= 0 && num < DATA.Length)
+            var bit = BitDefines.getBit(talent);
+            if (bit >= 0 && bit < DATA.Length)
             {
-                return DATA[num].uppercase;
+                return DATA[bit].uppercase;
             }
             return null;
         }
 
         public static string getLowerCaseName(long talent)
         {
-            var num = BitDefines.getBit(talent);
-            if (num >= 0 && num < DATA.Length)
+            var bit = BitDefines.getBit(talent);
+            if (bit >= 0 && bit < DATA.Length)
             {
-                return DATA[num].lowercase;
+                return DATA[bit].lowercase;
             }
             return null;
         }
 
         public static string getDesc(long talent)
         {
-            var num = BitDefines.getBit(talent);
-            if (num >= 0 && num < DATA.Length)
+            var bit = BitDefines.getBit(talent);
+            if (bit >= 0 && bit < DATA.Length)
             {
-                return DATA[num].desc;
+                return DATA[bit].desc;
             }
             return null;
         }

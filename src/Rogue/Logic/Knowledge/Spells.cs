@@ -362,10 +362,10 @@ namespace Rogue.Logic.Knowledge
             {
                 bool reroll1 = Dice.rerollFailedSpellToHitRolls(src, spell);
                 bool reroll2 = Dice.rerollSuccessfulSpellToHitRolls(src, spell);
-                int result = Dice.abilityCheck(src, 7 + rangeModifier, toHit);
+                int result = Dice.abilityCheck(src, Dice.NORMAL + rangeModifier, toHit);
 
                 if ((Dice.isFailure(result) && reroll1) || (Dice.isSuccess(result) && reroll2))
-                    result = Dice.abilityCheck(src, 7 + rangeModifier, toHit);
+                    result = Dice.abilityCheck(src, Dice.NORMAL + rangeModifier, toHit);
 
                 return result;
             }

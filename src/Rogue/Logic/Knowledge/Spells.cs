@@ -360,11 +360,11 @@ namespace Rogue.Logic.Knowledge
         {
             if (src != null)
             {
-                bool reroll1 = Dice.rerollFailedSpellToHitRolls(src, spell);
-                bool reroll2 = Dice.rerollSuccessfulSpellToHitRolls(src, spell);
+                bool rerollFailure = Dice.rerollFailedSpellToHitRolls(src, spell);
+                bool rerollSuccess = Dice.rerollSuccessfulSpellToHitRolls(src, spell);
                 int result = Dice.abilityCheck(src, Dice.NORMAL + rangeModifier, toHit);
 
-                if ((Dice.isFailure(result) && reroll1) || (Dice.isSuccess(result) && reroll2))
+                if ((Dice.isFailure(result) && rerollFailure) || (Dice.isSuccess(result) && rerollSuccess))
                     result = Dice.abilityCheck(src, Dice.NORMAL + rangeModifier, toHit);
 
                 return result;

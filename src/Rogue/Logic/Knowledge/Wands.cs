@@ -691,7 +691,7 @@ namespace Rogue.Logic.Knowledge
                         // left alone.
                         if (!Singletons.area.isWall(loc.x, loc.y) && (tile == null || (tile is Blood)))
                         {
-                            Trap trap = new Trap(2);
+                            Trap trap = new Trap(Trap.SPIDER_WEB);
                             Singletons.area.addTile(trap, loc.x, loc.y, true);
                             trap.setHidden(false);
 
@@ -800,7 +800,7 @@ namespace Rogue.Logic.Knowledge
                         while ((deadbeat = Singletons.area.getDeadCreature(x, y)) != null)
                             Singletons.area.removeCreature(deadbeat);
 
-                        Trap spikes = new Trap(3);
+                        Trap spikes = new Trap(Trap.SPIKED_PIT);
                         Singletons.area.addTile(spikes, x, y, true);
                         spikes.setHidden(false);
 
@@ -1500,7 +1500,7 @@ namespace Rogue.Logic.Knowledge
                 // The web is added only on an empty square.
                 if (Singletons.area.getTile(x, y) == null)
                 {
-                    Trap web = new Trap(0);
+                    Trap web = new Trap(Trap.BEAR_TRAP);
                     web.setHidden(false);
 
                     Singletons.area.addTile(web, x, y, false);
@@ -1588,16 +1588,16 @@ namespace Rogue.Logic.Knowledge
 
                         // Decal indices 0–7 run row by row around the centre, and the centre
                         // itself is skipped.
-                        Singletons.area.addTile(new Decal(0), x - 1, y - 1, false);
-                        Singletons.area.addTile(new Decal(1), x, y - 1, false);
-                        Singletons.area.addTile(new Decal(2), x + 1, y - 1, false);
+                        Singletons.area.addTile(new Decal(Decal.SYMBOL_NW), x - 1, y - 1, false);
+                        Singletons.area.addTile(new Decal(Decal.SYMBOL_N), x, y - 1, false);
+                        Singletons.area.addTile(new Decal(Decal.SYMBOL_NE), x + 1, y - 1, false);
 
-                        Singletons.area.addTile(new Decal(3), x - 1, y, false);
-                        Singletons.area.addTile(new Decal(4), x + 1, y, false);
+                        Singletons.area.addTile(new Decal(Decal.SYMBOL_W), x - 1, y, false);
+                        Singletons.area.addTile(new Decal(Decal.SYMBOL_E), x + 1, y, false);
 
-                        Singletons.area.addTile(new Decal(5), x - 1, y + 1, false);
-                        Singletons.area.addTile(new Decal(6), x, y + 1, false);
-                        Singletons.area.addTile(new Decal(7), x + 1, y + 1, false);
+                        Singletons.area.addTile(new Decal(Decal.SYMBOL_SW), x - 1, y + 1, false);
+                        Singletons.area.addTile(new Decal(Decal.SYMBOL_S), x, y + 1, false);
+                        Singletons.area.addTile(new Decal(Decal.SYMBOL_SE), x + 1, y + 1, false);
 
                         ParticleEffects.showPrefab(x - 1, y - 1, 0, PrefabColor.Blood, PrefabEffect.Blast, Variation.Default, false);
                         ParticleEffects.showPrefab(x, y - 1, 0, PrefabColor.Blood, PrefabEffect.Blast, Variation.Default, false);

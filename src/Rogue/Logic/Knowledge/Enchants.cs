@@ -567,12 +567,12 @@ namespace Rogue.Logic.Knowledge
 
                 if (enchants >= maxEnchants)
                 {
-                    long eflag = 0;
+                    long heldMarks = 0;
                     // For a blessed slowing ring, the four Mark bits are held aside so the random
                     // removal can never take them, and then put back.
                     if (slowRing && blessed)
                     {
-                        eflag = itemEnchant & RING_OF_EBBIN;
+                        heldMarks = itemEnchant & RING_OF_EBBIN;
                         itemEnchant &= ~RING_OF_EBBIN;
                     }
 
@@ -582,9 +582,9 @@ namespace Rogue.Logic.Knowledge
                         itemEnchant &= ~BitDefines.BITS[bit];
                     }
 
-                    if (slowRing && blessed && eflag > 0)
+                    if (slowRing && blessed && heldMarks > 0)
                     {
-                        itemEnchant |= eflag;
+                        itemEnchant |= heldMarks;
                     }
                 }
 
@@ -640,9 +640,9 @@ namespace Rogue.Logic.Knowledge
                     maxEnchants = 2;
                 }
 
-                Item tempItem = null;
-                long tempEnchants = 0;
-                long spEnchant = 0;
+                Item option = null;
+                long optionEnchants = 0;
+                long addedBitIndex = 0;
 
                 long itemEnchants = item.getEnchant();
                 itemEnchants &= ~PLAYER_ENCHANTED;
@@ -653,45 +653,45 @@ namespace Rogue.Logic.Knowledge
                 {
                     if (count == 2)
                     {
-                        tempEnchants = removeFirstEnchant(itemEnchants);
-                        spEnchant = BitDefines.getRandomZeroBit(tempEnchants, DATA.Length);
-                        tempEnchants |= BitDefines.BITSL[spEnchant];
-                        tempItem = ((Item)item).duplicate();
-                        ((Enchantable)tempItem).setEnchant(tempEnchants);
-                        items.Add(tempItem);
+                        optionEnchants = removeFirstEnchant(itemEnchants);
+                        addedBitIndex = BitDefines.getRandomZeroBit(optionEnchants, DATA.Length);
+                        optionEnchants |= BitDefines.BITSL[addedBitIndex];
+                        option = ((Item)item).duplicate();
+                        ((Enchantable)option).setEnchant(optionEnchants);
+                        items.Add(option);
 
-                        tempEnchants = removeLastEnchant(itemEnchants);
-                        spEnchant = BitDefines.getRandomZeroBit(tempEnchants, DATA.Length);
-                        tempEnchants |= BitDefines.BITSL[spEnchant];
-                        tempItem = ((Item)item).duplicate();
-                        ((Enchantable)tempItem).setEnchant(tempEnchants);
-                        items.Add(tempItem);
+                        optionEnchants = removeLastEnchant(itemEnchants);
+                        addedBitIndex = BitDefines.getRandomZeroBit(optionEnchants, DATA.Length);
+                        optionEnchants |= BitDefines.BITSL[addedBitIndex];
+                        option = ((Item)item).duplicate();
+                        ((Enchantable)option).setEnchant(optionEnchants);
+                        items.Add(option);
                     }
                     else
                     {
-                        tempEnchants = itemEnchants;
-                        spEnchant = BitDefines.getRandomZeroBit(tempEnchants, DATA.Length);
-                        tempEnchants |= BitDefines.BITSL[spEnchant];
-                        tempItem = ((Item)item).duplicate();
-                        ((Enchantable)tempItem).setEnchant(tempEnchants);
-                        items.Add(tempItem);
+                        optionEnchants = itemEnchants;
+                        addedBitIndex = BitDefines.getRandomZeroBit(optionEnchants, DATA.Length);
+                        optionEnchants |= BitDefines.BITSL[addedBitIndex];
+                        option = ((Item)item).duplicate();
+                        ((Enchantable)option).setEnchant(optionEnchants);
+                        items.Add(option);
 
-                        tempEnchants = itemEnchants;
-                        spEnchant = BitDefines.getRandomZeroBit(tempEnchants, DATA.Length);
-                        tempEnchants |= BitDefines.BITSL[spEnchant];
-                        tempItem = ((Item)item).duplicate();
-                        ((Enchantable)tempItem).setEnchant(tempEnchants);
-                        items.Add(tempItem);
+                        optionEnchants = itemEnchants;
+                        addedBitIndex = BitDefines.getRandomZeroBit(optionEnchants, DATA.Length);
+                        optionEnchants |= BitDefines.BITSL[addedBitIndex];
+                        option = ((Item)item).duplicate();
+                        ((Enchantable)option).setEnchant(optionEnchants);
+                        items.Add(option);
                     }
 
                     // This option ignores the item's current enchants. It is a random enchant plus
                     // a random one not equal to it.
-                    tempEnchants = BitDefines.BITSL[RNG.random(DATA.Length)];
-                    spEnchant = BitDefines.getRandomZeroBit(tempEnchants, DATA.Length);
-                    tempEnchants |= BitDefines.BITSL[spEnchant];
-                    tempItem = ((Item)item).duplicate();
-                    ((Enchantable)tempItem).setEnchant(tempEnchants);
-                    items.Add(tempItem);
+                    optionEnchants = BitDefines.BITSL[RNG.random(DATA.Length)];
+                    addedBitIndex = BitDefines.getRandomZeroBit(optionEnchants, DATA.Length);
+                    optionEnchants |= BitDefines.BITSL[addedBitIndex];
+                    option = ((Item)item).duplicate();
+                    ((Enchantable)option).setEnchant(optionEnchants);
+                    items.Add(option);
                 }
                 else
                 {
@@ -699,10 +699,10 @@ namespace Rogue.Logic.Knowledge
                     // existing ones, and duplicates among the options are possible.
                     for (int i = 0; i < 3; i++)
                     {
-                        tempEnchants = BitDefines.BITS[RNG.random(DATA.Length)];
-                        tempItem = ((Item)item).duplicate();
-                        ((Enchantable)tempItem).setEnchant(tempEnchants);
-                        items.Add(tempItem);
+                        optionEnchants = BitDefines.BITS[RNG.random(DATA.Length)];
+                        option = ((Item)item).duplicate();
+                        ((Enchantable)option).setEnchant(optionEnchants);
+                        items.Add(option);
                     }
                 }
 

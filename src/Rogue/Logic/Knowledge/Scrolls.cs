@@ -385,7 +385,7 @@ namespace Rogue.Logic.Knowledge
                 return;
             }
 
-            bool heardSomething2 = false;
+            bool madeNewEnemies = false;
             for (int i = 0; i < Singletons.area.getCreatureCount(); i++)
             {
                 Creature creature = Singletons.area.getCreature(i);
@@ -397,14 +397,14 @@ namespace Rogue.Logic.Knowledge
                     if (!creature.isFriend(src) && !creature.isEnemy(src))
                     {
                         creature.addEnemy(src);
-                        heardSomething2 = true;
+                        madeNewEnemies = true;
                         ParticleEffects.showScrollEffect(AGGRAVATION, creature.getX(), creature.getY());
                     }
                 }
             }
             if (src == Singletons.player)
             {
-                if (heardSomething2)
+                if (madeNewEnemies)
                     Singletons.combatLog.println(Localization.getString(StrCat.ScrollLogs, "You feel that you have made new enemies."));
                 else
                     Localization.printScrollHasNoEffect(src, scroll);
@@ -909,12 +909,12 @@ namespace Rogue.Logic.Knowledge
                     int creatureCount = Singletons.area.getCreatureCount();
                     for (int i = 0; i < creatureCount; i++)
                     {
-                        Creature creature2 = Singletons.area.getCreature(i);
-                        if (creature != creature2 && Singletons.area.canBeSeen(x, y, creature2.getX(), creature2.getY()))
+                        Creature other = Singletons.area.getCreature(i);
+                        if (creature != other && Singletons.area.canBeSeen(x, y, other.getX(), other.getY()))
                         {
                             // The target becomes the caster of each recursive call, so every
                             // creature it can see is dislocated away from it.
-                            handleDislocationScroll(creature, scroll, creature2.getX(), creature2.getY());
+                            handleDislocationScroll(creature, scroll, other.getX(), other.getY());
                             hasKnowledge = true;
                         }
                     }
@@ -1319,11 +1319,11 @@ namespace Rogue.Logic.Knowledge
                         int creatureCount = Singletons.area.getCreatureCount();
                         for (int i = 0; i < creatureCount; i++)
                         {
-                            Creature creature2 = Singletons.area.getCreature(i);
+                            Creature other = Singletons.area.getCreature(i);
                             // Visibility is measured from the target cell, not from the caster.
-                            if (creature != creature2 && Singletons.area.canBeSeen(x, y, creature2.getX(), creature2.getY()))
+                            if (creature != other && Singletons.area.canBeSeen(x, y, other.getX(), other.getY()))
                             {
-                                handleLevitationScroll(src, scroll, creature2.getX(), creature2.getY());
+                                handleLevitationScroll(src, scroll, other.getX(), other.getY());
                             }
                         }
                     }
@@ -1760,8 +1760,8 @@ namespace Rogue.Logic.Knowledge
                     {
                         for (int j = x - aoeRadius; j <= x + aoeRadius; j++)
                         {
-                            Creature? creature2 = Singletons.area.getCreature(j, i);
-                            if (creature2 != null)
+                            Creature? creature = Singletons.area.getCreature(j, i);
+                            if (creature != null)
                             {
 						        // For example, aoeRadius 1 and mastery 2 give 3D6 + 2. That damage
 						        // is then doubled for creatures vulnerable to poison, halved for
@@ -1769,42 +1769,42 @@ namespace Rogue.Logic.Knowledge
 						        int poisonDamage = Dice.roll((aoeRadius + scroll.getMastery()) + "D6") + scroll.getMastery();
                                 // Every creature in the blast except friends, including neutral
                                 // ones, becomes hostile to the caster.
-                                if (creature2 != src && !creature2.isFriend(src))
+                                if (creature != src && !creature.isFriend(src))
                                 {
-                                    creature2.addEnemy(src);
+                                    creature.addEnemy(src);
                                 }
 
-                                if (creature2.isVulnerableToPoison())
+                                if (creature.isVulnerableToPoison())
                                 {
                                     poisonDamage *= 2;
                                 }
-                                if (creature2.isEthereal())
+                                if (creature.isEthereal())
                                 {
                                     poisonDamage /= 2;
                                 }
 
-                                int poisonResistance = creature2.getModifiedPoisonResistance(scroll.isBlessed());
+                                int poisonResistance = creature.getModifiedPoisonResistance(scroll.isBlessed());
                                 poisonDamage -= poisonResistance;
                                 // creatures with a poison aura are not hurt by the blast
-                                if (poisonDamage > 0 && !creature2.hasPoisonAura())
+                                if (poisonDamage > 0 && !creature.hasPoisonAura())
                                 {
                                     // Reflected damage is subtracted from what the target takes.
-                                    int reflected = Spells.getReflectedDamage(creature2, poisonDamage);
+                                    int reflected = Spells.getReflectedDamage(creature, poisonDamage);
                                     if (reflected > 0)
                                     {
                                         poisonDamage -= reflected;
                                     }
-                                    creature2.adjustHealth(-poisonDamage, src.getID());
+                                    creature.adjustHealth(-poisonDamage, src.getID());
 
                                     // The cause of death is recorded only for the player.
-                                    if (creature2.getHealth() <= 0 && creature2 == Singletons.player)
+                                    if (creature.getHealth() <= 0 && creature == Singletons.player)
                                     {
                                         Singletons.player.setCauseOfDeath(Localization.getString(StrCat.CauseOfDeath, Localization.COD_BOOMSHROOM, Localization.getPronounString(Pronoun.He)));
                                     }
 
                                     if (poisonDamage > 0)
                                     {
-                                        Spells.applyPoisonEffect(src, creature2, scroll.getMastery());
+                                        Spells.applyPoisonEffect(src, creature, scroll.getMastery());
                                     }
                                 }
                             }
@@ -1860,9 +1860,9 @@ namespace Rogue.Logic.Knowledge
             {
                 for (int i = 0; i < locations.Count; i++)
                 {
-                    Location location2 = locations[i];
-                    Tile? tile = Singletons.area.getTile(location2.x, location2.y);
-                    if (!Singletons.area.isWall(location2.x, location2.y))
+                    Location location = locations[i];
+                    Tile? tile = Singletons.area.getTile(location.x, location.y);
+                    if (!Singletons.area.isWall(location.x, location.y))
                     {
                         // New shrooms grow only on empty cells or on blood, and never on walls.
                         if (tile == null || tile is Blood)
@@ -1873,8 +1873,8 @@ namespace Rogue.Logic.Knowledge
                             if (chance >= 4 || (scroll.isBlessed() && chance >= 3))
                             {
                                 Shroom shroom = new Shroom();
-                                Singletons.area.addTile(shroom, location2.x, location2.y, true);
-                                ParticleEffects.showScrollEffect(CULTIVATION, location2.x, location2.y);
+                                Singletons.area.addTile(shroom, location.x, location.y, true);
+                                ParticleEffects.showScrollEffect(CULTIVATION, location.x, location.y);
                             }
                         }
                     }
@@ -1933,17 +1933,17 @@ namespace Rogue.Logic.Knowledge
                     Location? location = Singletons.area.getRandomAdjacentLocation(x, y);
                     if (location != null)
                     {
-                        Creature creature2 = Creature.createNamedCreature("Snake");
-                        if (creature2 != null)
+                        Creature snake = Creature.createNamedCreature("Snake");
+                        if (snake != null)
                         {
-                            creature2.setSummoned(true);
-                            creature2.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null, false);
+                            snake.setSummoned(true);
+                            snake.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null, false);
                             if (scroll.isBlessed() && src == Singletons.player)
                             {
-                                creature2.setHostile(false);
-                                creature2.addFriend(src);
+                                snake.setHostile(false);
+                                snake.addFriend(src);
                             }
-                            Singletons.area.addCreature(creature2, location.x, location.y);
+                            Singletons.area.addCreature(snake, location.x, location.y);
                             ParticleEffects.showScrollEffect(DISORDER, location.x, location.y);
                         }
                     }
@@ -2215,13 +2215,13 @@ namespace Rogue.Logic.Knowledge
                         Actions.disarmItem(src, src, true);
 
                     // CURSED: equip club
-                    Item c = Item.createItem("Club");
-                    c.setIdentified(true);
-                    c.setDamaged(true);
-                    c.setCursed(true);
-                    src.getEquipment().setMainHandItem(c);
+                    Item club = Item.createItem("Club");
+                    club.setIdentified(true);
+                    club.setDamaged(true);
+                    club.setCursed(true);
+                    src.getEquipment().setMainHandItem(club);
                     if (src == Singletons.player)
-                        Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "You equip %s.", c.getPrefixedName(false)));
+                        Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "You equip %s.", club.getPrefixedName(false)));
                 }
                 else
                     Localization.printScrollHasNoEffect(src, scroll, src);
@@ -2235,7 +2235,7 @@ namespace Rogue.Logic.Knowledge
                     {
                         Item? mainHandItem = creature.getMainHandItem();
                         Item? offhandItem = creature.getOffhandItem();
-                        bool ok = false;
+                        bool stole = false;
 
                         // The off-hand item is stolen only on a blessed scroll. Each hand is
                         // stolen only when the caster's matching hand is empty.
@@ -2247,7 +2247,7 @@ namespace Rogue.Logic.Knowledge
                                 Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "%s's %s slips and is stolen by you", creature.getTheName(true), offhandItem.getLowerCaseName()));
                             creature.removeItem(offhandItem);
                             src.getEquipment().setOffhandItem(offhandItem);
-                            ok = true;
+                            stole = true;
                         }
 
                         if (mainHandItem != null && src.getMainHandItem() == null)
@@ -2258,10 +2258,10 @@ namespace Rogue.Logic.Knowledge
                                 Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "%s's %s slips and is stolen by you", creature.getTheName(true), mainHandItem.getLowerCaseName()));
                             creature.removeItem(mainHandItem);
                             src.getEquipment().setMainHandItem(mainHandItem);
-                            ok = true;
+                            stole = true;
                         }
 
-                        if (!ok)
+                        if (!stole)
                         {
                             Localization.printScrollHasNoEffect(src, scroll, creature);
                             return;

@@ -2050,7 +2050,7 @@ namespace Rogue.Logic.Knowledge
             if (Singletons.area.getTile(x, y) == null)
             {
                 // A web trap is placed only on a cell with no tile.
-                Trap trap = new Trap(2); // level = webs
+                Trap trap = new Trap(Trap.SPIDER_WEB);
                 trap.setHidden(false);
                 Singletons.area.addTile(trap, x, y);
             }

@@ -216,17 +216,17 @@ namespace Rogue.Logic.Knowledge
                     // These are poison bit values, not potion bits. DEATH maps to 8 and DEAFNESS
                     // to 16, so the list is not in ascending order of result. The value 8 is
                     // compared against in usePotion.
-                    case BLINDNESS:     return 1;
-                    case CHARMING:      return 2;
-                    case CONFUSION:     return 4;
-                    case DEAFNESS:      return 16;
-                    case DEATH:         return 8;
-                    case DRAINING:      return 32;
-                    case LEECHING:      return 64;
-                    case PARALYSIS:     return 128;
-                    case SILENCING:     return 256;
-                    case SLEEPING:      return 512;
-                    case SLOWNESS:      return 1024;
+                    case BLINDNESS:     return Poisons.BLINDING_POISON;
+                    case CHARMING:      return Poisons.CHARMING_POISON;
+                    case CONFUSION:     return Poisons.CONFUSING_POISON;
+                    case DEAFNESS:      return Poisons.DEAFENING_POISON;
+                    case DEATH:         return Poisons.DEADLY_POISON;
+                    case DRAINING:      return Poisons.DRAINING_POISON;
+                    case LEECHING:      return Poisons.LEECHING_POISON;
+                    case PARALYSIS:     return Poisons.PARALYTIC_POISON;
+                    case SILENCING:     return Poisons.SILENCING_POISON;
+                    case SLEEPING:      return Poisons.SLEEPING_POISON;
+                    case SLOWNESS:      return Poisons.SLOWING_POISON;
                 }
             }
             return 0;
@@ -296,7 +296,7 @@ namespace Rogue.Logic.Knowledge
                                     // 8 is the poison value that getPoisonEffect returns for
                                     // DEATH. Only the player gets the legendary imbue, and only
                                     // from a blessed or potent bottle.
-                                    if(poisonEffect == 8)
+                                    if(poisonEffect == Poisons.DEADLY_POISON)
                                     {
                                         if(potion.isBlessed() || potion.isPotent())
                                             Enchants.imbueLegendaryEffect(Challenge.NIGHTSHADE, Items.Weapon.NIGHTSHADE);

@@ -51,7 +51,7 @@ namespace Rogue.Logic.Dungeons
 
         private int[,] generateMap(int threshold)
         {
-            int[,] array = new int[this.width, this.height];
+            int[,] map = new int[this.width, this.height];
 
 			List<Location> stack = new List<Location>();
 
@@ -69,8 +69,8 @@ namespace Rogue.Logic.Dungeons
 					// the 3x3 room never touches the border.
 					x = (RNG.random((this.width / 2) - 4) * 2) + 3;
 					y = 3;
-					MapUtils.carveRectangle(array, x, y, 3, 3, 1);
-					array[x + 1, y + 1] = 54;
+					MapUtils.carveRectangle(map, x, y, 3, 3, 1);
+					map[x + 1, y + 1] = 54;
 
 					if (this.entrances == 2)
 					{
@@ -78,50 +78,50 @@ namespace Rogue.Logic.Dungeons
 						// For height 31 this gives 25, which keeps the room's last row at 27, well
 						// inside the border.
 						y2 = this.height - 6;
-						MapUtils.carveRectangle(array, x2, y2, 3, 3, 1);
-						array[x2 + 1, y2 + 1] = 55;
+						MapUtils.carveRectangle(map, x2, y2, 3, 3, 1);
+						map[x2 + 1, y2 + 1] = 55;
 					}
 					break;
 				case Direction.South:
 					x = (RNG.random((this.width / 2) - 4) * 2) + 3;
 					y = this.height - 6;
-					MapUtils.carveRectangle(array, x, y, 3, 3, 1);
-					array[x + 1, y + 1] = 54;
+					MapUtils.carveRectangle(map, x, y, 3, 3, 1);
+					map[x + 1, y + 1] = 54;
 
 					if (this.entrances == 2)
 					{
 						x2 = (RNG.random((this.width / 2) - 4) * 2) + 3;
 						y2 = 3;
-						MapUtils.carveRectangle(array, x2, y2, 3, 3, 1);
-						array[x2 + 1, y2 + 1] = 55;
+						MapUtils.carveRectangle(map, x2, y2, 3, 3, 1);
+						map[x2 + 1, y2 + 1] = 55;
 					}
 					break;
 				case Direction.East:
 					x = this.width - 6;
 					y = (RNG.random((this.height / 2) - 4) * 2) + 3;
-					MapUtils.carveRectangle(array, x, y, 3, 3, 1);
-					array[x + 1, y + 1] = 54;
+					MapUtils.carveRectangle(map, x, y, 3, 3, 1);
+					map[x + 1, y + 1] = 54;
 
 					if (this.entrances == 2)
 					{
 						x2 = 3;
 						y2 = (RNG.random((this.height / 2) - 4) * 2) + 3;
-						MapUtils.carveRectangle(array, x2, y2, 3, 3, 1);
-						array[x2 + 1, y2 + 1] = 55;
+						MapUtils.carveRectangle(map, x2, y2, 3, 3, 1);
+						map[x2 + 1, y2 + 1] = 55;
 					}
 					break;
 				case Direction.West:
 					x = 3;
 					y = (RNG.random((this.height / 2) - 4) * 2) + 3;
-					MapUtils.carveRectangle(array, x, y, 3, 3, 1);
-					array[x + 1, y + 1] = 54;
+					MapUtils.carveRectangle(map, x, y, 3, 3, 1);
+					map[x + 1, y + 1] = 54;
 
 					if (this.entrances == 2)
 					{
 						x2 = this.width - 6;
 						y2 = (RNG.random((this.height / 2) - 4) * 2) + 3;
-						MapUtils.carveRectangle(array, x2, y2, 3, 3, 1);
-						array[x2 + 1, y2 + 1] = 55;
+						MapUtils.carveRectangle(map, x2, y2, 3, 3, 1);
+						map[x2 + 1, y2 + 1] = 55;
 					}
 					break;
 			}
@@ -141,11 +141,11 @@ namespace Rogue.Logic.Dungeons
                 int index = RNG.random(stack.Count);
                 Location source = stack[index];
 
-                Location target = getTargetLocation(array, source);
+                Location target = getTargetLocation(map, source);
 
                 if(target != null)
                 {
-                    carvePathTo(array, source, target);
+                    carvePathTo(map, source, target);
                     stack.Add(target);
                 }
                 else
@@ -160,61 +160,61 @@ namespace Rogue.Logic.Dungeons
 				switch (RNG.random(8))
 				{
 					case (0):
-						array[x2 + 0, y2 - 1] = 1;
+						map[x2 + 0, y2 - 1] = 1;
 						break;
 					case (1):
-						array[x2 + 2, y2 - 1] = 1;
+						map[x2 + 2, y2 - 1] = 1;
 						break;
 					case (2):
-						array[x2 + 3, y2 + 0] = 1;
+						map[x2 + 3, y2 + 0] = 1;
 						break;
 					case (3):
-						array[x2 + 3, y2 + 2] = 1;
+						map[x2 + 3, y2 + 2] = 1;
 						break;
 					case (4):
-						array[x2 + 2, y2 + 3] = 1;
+						map[x2 + 2, y2 + 3] = 1;
 						break;
 					case (5):
-						array[x2 + 0, y2 + 3] = 1;
+						map[x2 + 0, y2 + 3] = 1;
 						break;
 					case (6):
-						array[x2 - 1, y2 + 0] = 1;
+						map[x2 - 1, y2 + 0] = 1;
 						break;
 					case (7):
-						array[x2 - 1, y2 + 2] = 1;
+						map[x2 - 1, y2 + 2] = 1;
 						break;
 				}
 			}
 
 			// Later passes each take the remaining floor count and return it reduced, so this
 			// order decides which features claim cells first.
-			int floors = MapUtils.clearFloors(array);
-            floors = MapUtils.addTraps(array, floors, threshold);
-            floors = MapUtils.addTriggers(array, floors, 5 * threshold);
-            floors = MapUtils.addShrooms(array, floors);
+			int floors = MapUtils.clearFloors(map);
+            floors = MapUtils.addTraps(map, floors, threshold);
+            floors = MapUtils.addTriggers(map, floors, 5 * threshold);
+            floors = MapUtils.addShrooms(map, floors);
 
 			// Between 3 and 5 tries are made. A null dead end is skipped, so fewer research spots
 			// can appear.
 			int count = RNG.random(3) + 3;
 			for (int i = 0; i < count; i++)
 			{
-				Location dead = MapUtils.getRandomDeadEnd(array);
+				Location dead = MapUtils.getRandomDeadEnd(map);
 				if (dead != null)
 				{
-					array[dead.x, dead.y] = 70;
+					map[dead.x, dead.y] = 70;
 				}
 			}
 
-			return array;
+			return map;
         }
 
         /// <summary>
         /// Picks a random direction whose two next cells are both uncarved and stay inside the
         /// outer wall. It returns null when none qualify.
         /// </summary>
-        private Location getTargetLocation(int[,] array, Location source)
+        private Location getTargetLocation(int[,] map, Location source)
         {
-            if (array != null && source != null)
+            if (map != null && source != null)
             {
                 bool n = false;
                 bool s = false;
@@ -222,29 +222,29 @@ namespace Rogue.Logic.Dungeons
                 bool w = false;
                 int count = 0;
                 if (source.y - 2 > 0
-                    && array[source.x, source.y - 1] == 0
-                    && array[source.x, source.y - 2] == 0)
+                    && map[source.x, source.y - 1] == 0
+                    && map[source.x, source.y - 2] == 0)
                 {
                     n = true;
                     count++;
                 }
                 if (source.y + 2 < (this.height) - 1
-                    && array[source.x, source.y + 1] == 0
-                    && array[source.x, source.y + 2] == 0)
+                    && map[source.x, source.y + 1] == 0
+                    && map[source.x, source.y + 2] == 0)
                 {
                     s = true;
                     count++;
                 }
                 if (source.x + 2 < (this.width) - 1
-                    && array[source.x + 1, source.y] == 0
-                    && array[source.x + 2, source.y] == 0)
+                    && map[source.x + 1, source.y] == 0
+                    && map[source.x + 2, source.y] == 0)
                 {
                     e = true;
                     count++;
                 }
                 if (source.x - 2 > 0
-                    && array[source.x - 1, source.y] == 0
-                    && array[source.x - 2, source.y] == 0)
+                    && map[source.x - 1, source.y] == 0
+                    && map[source.x - 2, source.y] == 0)
                 {
                     w = true;
                     count++;
@@ -293,9 +293,9 @@ namespace Rogue.Logic.Dungeons
         /// Only straight moves of exactly two cells carve anything. Any other pair, or a point on
         /// the border, is ignored.
         /// </summary>
-        private void carvePathTo(int[,] array, Location source, Location target)
+        private void carvePathTo(int[,] map, Location source, Location target)
         {
-            if (array != null && source != null && target != null
+            if (map != null && source != null && target != null
                 && source.x > 0 && source.x < this.width - 1
                 && source.y > 0 && source.y < this.height - 1
                 && target.x > 0 && target.x < this.width - 1
@@ -308,23 +308,23 @@ namespace Rogue.Logic.Dungeons
 
                     if (x == -2)
                     {
-                        array[source.x - 1, source.y] = 1;
-                        array[source.x - 2, source.y] = 1;
+                        map[source.x - 1, source.y] = 1;
+                        map[source.x - 2, source.y] = 1;
                     }
                     else if (x == 2)
                     {
-                        array[source.x + 1, source.y] = 1;
-                        array[source.x + 2, source.y] = 1;
+                        map[source.x + 1, source.y] = 1;
+                        map[source.x + 2, source.y] = 1;
                     }
                     else if (y == -2)
                     {
-                        array[source.x, source.y - 1] = 1;
-                        array[source.x, source.y - 2] = 1;
+                        map[source.x, source.y - 1] = 1;
+                        map[source.x, source.y - 2] = 1;
                     }
                     else if (y == 2)
                     {
-                        array[source.x, source.y + 1] = 1;
-                        array[source.x, source.y + 2] = 1;
+                        map[source.x, source.y + 1] = 1;
+                        map[source.x, source.y + 2] = 1;
                     }
                 }
             }

@@ -185,8 +185,8 @@ namespace Rogue.Logic.Dungeons {
             return map;
         }
         
-        private void explodeWalls(int[,] array, int x, int y) {
-            if (array != null) {
+        private void explodeWalls(int[,] map, int x, int y) {
+            if (map != null) {
                 // Centers closer than 3 to the left or top edge, or 4 to the right or bottom edge,
                 // are ignored, so carving never reaches the outer ring.
                 if (x >= 3 && x < width - 4 && y >= 3 && y < height - 4) {
@@ -198,7 +198,7 @@ namespace Rogue.Logic.Dungeons {
                             int yDistance = Math.Abs(i - y);
 
                             if (xDistance != 2 || yDistance != 2) {
-                                array[j, i] = 1;
+                                map[j, i] = 1;
                             }
                         }
                     }

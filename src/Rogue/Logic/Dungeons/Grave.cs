@@ -186,8 +186,8 @@ namespace Rogue.Logic.Dungeons
         return null;
       // Marked broken first so the occupant is spawned only once.
       setBroken(true);
-      int r = getSubType();
-      switch (r)
+      int subType = getSubType();
+      switch (subType)
       {
         case ARNOLD:
           Singletons.player.setCompleted(Creatures.Player.GameEvent.ARNOLD_FOUND, true);
@@ -229,7 +229,7 @@ namespace Rogue.Logic.Dungeons
       if (Dice.roll("D6") == 1)
         return new Creatures.Undead("Ghost");
       Creatures.Undead creature = new Creatures.Undead();
-      creature.setFemale(r == FEMALE);
+      creature.setFemale(subType == FEMALE);
       return creature;
     }
     public bool spawnAlways()

@@ -473,13 +473,13 @@ namespace Rogue.Logic.Dungeons {
             stack.Push(new Location(x, y));
 
             while (stack.Count > 0) {
-                Location l = stack.Pop();
-                if (l.x >= 0 && l.y >= 0 && l.x < width && l.y < height && map[l.x, l.y] == old) {
-                    map[l.x, l.y] = value;
-                    stack.Push(new Location(l.x + 1, l.y));
-                    stack.Push(new Location(l.x - 1, l.y));
-                    stack.Push(new Location(l.x, l.y + 1));
-                    stack.Push(new Location(l.x, l.y - 1));
+                Location cell = stack.Pop();
+                if (cell.x >= 0 && cell.y >= 0 && cell.x < width && cell.y < height && map[cell.x, cell.y] == old) {
+                    map[cell.x, cell.y] = value;
+                    stack.Push(new Location(cell.x + 1, cell.y));
+                    stack.Push(new Location(cell.x - 1, cell.y));
+                    stack.Push(new Location(cell.x, cell.y + 1));
+                    stack.Push(new Location(cell.x, cell.y - 1));
                 }
             }
         }

@@ -408,11 +408,11 @@ namespace Rogue.Logic.Dungeons
 			switch(subtype)
 			{
 				case BEAR_TRAP:
-					damage = new Damage(power+"D3"+powerPlus, 64);
+					damage = new Damage(power+"D3"+powerPlus, Damage.MAGICAL);
 					setName("bear trap");
 					break;
 				case SPIKE_TRAP:
-					damage = new Damage(power+"D6"+powerInt, 64);
+					damage = new Damage(power+"D6"+powerInt, Damage.MAGICAL);
 					setName("spike trap");
 					break;
 				case SPIDER_WEB:
@@ -425,11 +425,11 @@ namespace Rogue.Logic.Dungeons
 					setBurnable(true);
 					break;
 				case SPIKED_PIT:
-					damage = new Damage(power+"D6"+powerInt, 64);
+					damage = new Damage(power+"D6"+powerInt, Damage.MAGICAL);
 					setName("spiked pit");
 					break;
 				case WATER_PIT:
-					damage = new Damage(power+"D3"+powerPlus, 64);
+					damage = new Damage(power+"D3"+powerPlus, Damage.MAGICAL);
 					setName("water pit");
 					break;
 				case MAGIC_TRAP:
@@ -439,17 +439,17 @@ namespace Rogue.Logic.Dungeons
 					switch(Dice.roll("D6"))
 					{
 						case 1: 	damage = new Damage(power+"D6"+powerInt,
-										32); break;
+										Damage.DISEASE); break;
 						case 2: 	damage = new Damage(power+"D6"+powerInt,
-										16); break;
+										Damage.POISON); break;
 						case 3: 	damage = new Damage(power+"D6"+powerInt,
-										2); break;
+										Damage.FIRE); break;
 						case 4: 	damage = new Damage(power+"D6"+powerInt,
-										4); break;
+										Damage.FROST); break;
 						case 5:		damage = new Damage(power+"D6"+powerInt,
-										8); break;
+										Damage.SHOCK); break;
 						case 6:	 	damage = new Damage(power+"D6"+powerInt,
-										1024); break;
+										Damage.TELEPORT); break;
 					}
 					setName("magic trap");
 					break;
@@ -869,7 +869,7 @@ namespace Rogue.Logic.Dungeons
 			{
 				case MAGIC_TRAP:
 					if(difficulty == 4)
-						damage = new Damage("D6", 64);
+						damage = new Damage("D6", Damage.MAGICAL);
 					break;
 			}
 		}

@@ -54,7 +54,7 @@ namespace Rogue.Logic.Dungeons
     public Damage getUseDamage()
     {
       // Harvesting can hurt the player, which is why a cause of death is given for spore damage.
-      return new Damage("D3", 16);
+      return new Damage("D3", Damage.POISON);
     }
     public int getUseDifficulty(Creatures.Creature creature)
     {

@@ -812,7 +812,7 @@ namespace Rogue.Logic.Knowledge
                     if (name.CompareTo("Seal Club") == 0 && weapon.getImageIndex() == 6 && Achievements.isCompleted(Challenge.THE_SEAL_CLUB))
                     {
                         imbueLegendaryEffect(Challenge.BLOODY_CLUB, Weapon.BLOODY_CLUB);
-                        weapon.setDamage(new Damage("D6", 64));
+                        weapon.setDamage(new Damage("D6", Damage.MAGICAL));
                     }
                 }
                 else

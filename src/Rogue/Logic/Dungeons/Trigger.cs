@@ -37,7 +37,7 @@ namespace Rogue.Logic.Dungeons
 		private int tx;
 		private int ty;
 
-		public Trigger() : this(0)
+		public Trigger() : this(ALARM_TRIGGER)
 		{
 		}
 
@@ -107,7 +107,7 @@ namespace Rogue.Logic.Dungeons
 			int subType = getSubType() + 1;
 			if (subType == TRIGGER_TYPES)
 			{
-				subType = 0;
+				subType = ALARM_TRIGGER;
 			}
 			setSubType(subType);
 		}

@@ -91,7 +91,7 @@ namespace Rogue.Logic.Dungeons
 			// through setSubType.
 			int newType = getSubType()+1;
 			if(newType == TRAP_TYPES)
-				 newType = 0;
+				 newType = BEAR_TRAP;
 			setSubType(newType);
 		}
 

@@ -85,7 +85,7 @@ namespace Rogue.Logic.Dungeons
             int subtype = getSubType() + 1;
             // Wraps from the last type back to BARREL, so toggling cycles through all 7 types.
             if (subtype == STORAGE_TYPES)
-                subtype = 0;
+                subtype = BARREL;
             setSubType(subtype);
 
             // setSubType may roll a locked or trapped state at random; clearing it here means a

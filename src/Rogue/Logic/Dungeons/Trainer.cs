@@ -57,7 +57,7 @@ namespace Rogue.Logic.Dungeons
             int subtype = getSubType() + 1;
             // Wraps after SPIRIT_TOTEM back to TRAINING_DUMMY.
             if (subtype == TRAINER_TYPES)
-                subtype = 0;
+                subtype = TRAINING_DUMMY;
             setSubType(subtype);
         } // public override void toggleSubType()
 

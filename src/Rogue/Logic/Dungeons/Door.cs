@@ -70,10 +70,10 @@ namespace Rogue.Logic.Dungeons
 		
 		public override void toggleSubType()
 		{
-			int i = this.getSubType() + 1;
-			if (i == VARIATIONS)
-				i = 0;
-			this.setSubType(i);
+			int variation = this.getSubType() + 1;
+			if (variation == VARIATIONS)
+				variation = 0;
+			this.setSubType(variation);
 			// Cycling the variation in the editor also clears the lock and the trap.
 			this.setLocked(false);
 			this.setTrapped(false);

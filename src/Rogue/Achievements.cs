@@ -400,11 +400,11 @@ namespace Rogue
                 {
                     if (node.getAttribute(ATTRIBUTES[kind]) != null)
                     {
-                        int[] array = ArrayUtils.stringToArray(node.getAttribute(ATTRIBUTES[kind]), ',');
-                        for (int i = 0; (i < array.Length) && (i < Achievements.values[kind].Length); i++)
+                        int[] words = ArrayUtils.stringToArray(node.getAttribute(ATTRIBUTES[kind]), ',');
+                        for (int i = 0; (i < words.Length) && (i < Achievements.values[kind].Length); i++)
                         {
-                            Achievements.values[kind][i] = array[i];
-                            Achievements.checksums[kind][i] = Achievements.checksum(array[i]);
+                            Achievements.values[kind][i] = words[i];
+                            Achievements.checksums[kind][i] = Achievements.checksum(words[i]);
                         }
                     }
                 }
@@ -655,16 +655,16 @@ namespace Rogue
                     names.Add(item.getName());
                 }
             }
-            for (int c = 0; c < ADDON_COLLECTIONS.Length; c++)
+            for (int collection = 0; collection < ADDON_COLLECTIONS.Length; collection++)
             {
                 bool complete = true;
-                for (int i = 0; i < ADDON_COLLECTIONS[c].Length; i++)
+                for (int i = 0; i < ADDON_COLLECTIONS[collection].Length; i++)
                 {
-                    complete &= itemArray.contains(ADDON_COLLECTIONS[c][i]);
+                    complete &= itemArray.contains(ADDON_COLLECTIONS[collection][i]);
                 }
                 if (complete)
                 {
-                    setCompleted(ADDON_COLLECTORS[c], true, true);
+                    setCompleted(ADDON_COLLECTORS[collection], true, true);
                 }
             }
             if (amulets.Count >= COLLECTION_SIZE)

@@ -79,26 +79,26 @@ namespace Rogue
 		/// </summary>
 		private static Jaldalin.XML.XMLNode addString(Jaldalin.XML.XMLNode node, string id, string? value = null, Concatenator cat = Concatenator.Paragraph)
 		{
-			Jaldalin.XML.XMLNode n = new Jaldalin.XML.XMLNode("str");
-			n.addAttribute("id", id);
+			Jaldalin.XML.XMLNode entry = new Jaldalin.XML.XMLNode("str");
+			entry.addAttribute("id", id);
 			if (value == null)
 			{
-				n.addAttribute("value", id);
+				entry.addAttribute("value", id);
 			}
 			else
 			{
-				n.addAttribute("value", value);
+				entry.addAttribute("value", value);
 			}
 			if (cat == Concatenator.LineBreak)
 			{
-				n.addAttribute("break", "True");
+				entry.addAttribute("break", "True");
 			}
 			else if (cat == Concatenator.Space)
 			{
-				n.addAttribute("space", "True");
+				entry.addAttribute("space", "True");
 			}
-			node.addChild(n);
-			return n;
+			node.addChild(entry);
+			return entry;
 		}
 		
 		public static string? getString(StrCat category, string id)
@@ -110,36 +110,36 @@ namespace Rogue
 			{
 				// A translated "local" attribute wins over the English "value"; a node with
 				// neither yields null here.
-				string? ret = node.getAttribute("local") ?? node.getAttribute("value");
+				string? text = node.getAttribute("local") ?? node.getAttribute("value");
 				// Child nodes are extra paragraphs appended to the parent text. The separator
 				// comes from the parent's flags: "space" adds a space, "break" adds a newline, and
 				// neither adds a blank line. For example, "A" with children "B" and "C" and break
 				// set gives "A\nB\nC".
 				if (node.getChild() != null)
 				{
-					Jaldalin.XML.XMLNode? p = node.getChild();
+					Jaldalin.XML.XMLNode? child = node.getChild();
 					int count = node.countChildren();
 					for (int i = 0; i < count; i++)
 					{
-						string? str = p.getAttribute("local") ?? p.getAttribute("value");
+						string? paragraph = child.getAttribute("local") ?? child.getAttribute("value");
 						// The parent node is checked, not the child, so one flag applies to every
 						// child of the entry.
 						if (node.getBooleanAttribute("space"))
 						{
-							ret += " " + str;
+							text += " " + paragraph;
 						}
 						else if (node.getBooleanAttribute("break"))
 						{
-							ret += "\n" + str;
+							text += "\n" + paragraph;
 						}
 						else
 						{
-							ret += "\n\n" + str;
+							text += "\n\n" + paragraph;
 						}
-						p = p.getNext();
+						child = child.getNext();
 					}
 				}
-				return ret;
+				return text;
 			}
 			return null;
 		}
@@ -151,39 +151,39 @@ namespace Rogue
 			Jaldalin.XML.XMLNode? node = strings.getRoot().getChild((int)category).findChildByAttribute("id", id);
 			if (node != null)
 			{
-				string? ret = node.getAttribute("local") ?? node.getAttribute("value");
+				string? text = node.getAttribute("local") ?? node.getAttribute("value");
 				if (node.getChild() != null)
 				{
-					Jaldalin.XML.XMLNode? p = node.getChild();
+					Jaldalin.XML.XMLNode? child = node.getChild();
 					int count = node.countChildren();
 					for (int i = 0; i < count; i++)
 					{
-						string? str = p.getAttribute("local") ?? p.getAttribute("value");
+						string? paragraph = child.getAttribute("local") ?? child.getAttribute("value");
 						if (node.getBooleanAttribute("space"))
 						{
-							ret += " " + str;
+							text += " " + paragraph;
 						}
 						else if (node.getBooleanAttribute("break"))
 						{
-							ret += "\n" + str;
+							text += "\n" + paragraph;
 						}
 						else
 						{
-							ret += "\n\n" + str;
+							text += "\n\n" + paragraph;
 						}
-						p = p.getNext();
+						child = child.getNext();
 					}
 				}
 				// There are two placeholder styles. If the text contains "%1", it is treated as
 				// positional and every "%n" is replaced by args[n-1] in any order, so translations
 				// can reorder values. Otherwise it is parsed as a sequential printf-like format.
-				if (ret!.IndexOf("%1") >= 0)
+				if (text!.IndexOf("%1") >= 0)
 				{
 					// Positional replacement stops at %9. Placeholders with no matching argument
 					// are left in the text as written.
 					for (int i = 0; i < args.Length && i < 9; i++)
 					{
-						ret = ret.Replace("%" + (i+1), "" + args[i]);
+						text = text.Replace("%" + (i+1), "" + args[i]);
 					}
 				}
 				else
@@ -194,9 +194,9 @@ namespace Rogue
 					// Each '%' followed by any character uses the next argument slot, including
 					// "%%" and unknown letters. For example, "%s has %d" with ("Bob", 3) gives
 					// "Bob has 3".
-					for (int i = 0; i < ret.Length; i++)
+					for (int i = 0; i < text.Length; i++)
 					{
-						char c = ret[i];
+						char c = text[i];
 						if (mod)
 						{
 							// When there are fewer arguments than placeholders, "arg[n]" is
@@ -228,9 +228,9 @@ namespace Rogue
 								// example 2.5f with "%f2" formats as "2.50". Any other character,
 								// or the end of the text, falls back to the default float
 								// formatting.
-								if (i + 1 < ret.Length)
+								if (i + 1 < text.Length)
 								{
-									c = ret[i+1];
+									c = text[i+1];
 									if (c == '1')
 									{
 										sb.Append(val.ToString("0.0"));
@@ -306,7 +306,7 @@ namespace Rogue
 					}
 					return sb.ToString();
 				}
-				return ret;
+				return text;
 			}
 			// A missing id is reported and null is returned. The print helpers pass that null
 			// straight to the combat log.

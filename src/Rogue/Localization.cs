@@ -706,23 +706,23 @@ namespace Rogue
 		{
 			if (item != null)
 			{
-				string s = item.getTheName(false);
+				string name = item.getTheName(false);
 				// A stack of more than one uses the lower-case name without "the", which reads as
 				// a plural count in these templates.
 				if (item is Logic.Items.Stackable stackable && stackable.getItemCount() > 1)
 				{
-					s = item.getLowerCaseName();
+					name = item.getLowerCaseName();
 				}
 				// A cost of exactly 1 uses the singular sentence; every other cost, including 0,
 				// goes through %d.
 				if (cost == 1)
 				{
-					Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "You buy %s for a gold coin.", s)!);
+					Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "You buy %s for a gold coin.", name)!);
 				}
 				else
 				{
 					// The cost must stay an int, because %d unboxes it as int.
-					Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "You buy %s for %d gold coins.", s, cost)!);
+					Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "You buy %s for %d gold coins.", name, cost)!);
 				}
 			}
 		}

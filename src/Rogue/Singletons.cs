@@ -361,9 +361,9 @@ namespace Rogue
             }
             // Each section uses the same swap rule as the single-section version, with positions
             // shifted by sectionBase.
-            for (int s = 0; s < sections; s++) {
+            for (int section = 0; section < sections; section++) {
                 int sectionSize = size/sections;
-                int sectionBase = s * sectionSize;
+                int sectionBase = section * sectionSize;
                 for (int i = 0; i < sectionSize; i++) {
                     int j = RNG.random(sectionSize - i) + i;
                     int t = mask[i + sectionBase];
@@ -567,15 +567,15 @@ namespace Rogue
         /// there, and any friend not found is skipped.
         /// </summary>
         public static void resetDungeon() {
-            Area temp = area;
-            int objCount = player.getFriendCount();
-            for (int i = 0; i < objCount; i++) {
-                Creature friend = temp.getCreature(player.getFriend(i));
+            Area oldArea = area;
+            int friendCount = player.getFriendCount();
+            for (int i = 0; i < friendCount; i++) {
+                Creature friend = oldArea.getCreature(player.getFriend(i));
                 if (friend != null) {
-                    friend.removeAllEnemies(temp);
+                    friend.removeAllEnemies(oldArea);
                 }
             }
-            player.removeAllEnemies(temp);
+            player.removeAllEnemies(oldArea);
 
             // The new dungeon's up entrance is used as the start, and the hero is saved during the
             // move.
@@ -605,9 +605,9 @@ namespace Rogue
                 Achievements.setCompleted(Challenge.INDIVISIBLE_GREED, true, true);
             }
 
-            // objCount was read before the move, so this message reflects the friends the player
+            // friendCount was read before the move, so this message reflects the friends the player
             // had then.
-            if (objCount > 0) {
+            if (friendCount > 0) {
                 combatLog.println(Localization.getString(StrCat.GUILogs, "You tell your friends to head out to the new dungeon..."));
             } else {
                 combatLog.println(Localization.getString(StrCat.GUILogs, "You prepare yourself for the new challenge ahead..."));
@@ -643,15 +643,15 @@ namespace Rogue
         /// priority: a map file wins, then a traveler area, then a random map.
         /// </summary>
         public static void startQuest(QuestData questData) {
-            Area temp = area;
-            int objCount = player.getFriendCount();
-            for (int i = 0; i < objCount; i++) {
-                Creature friend = temp.getCreature(player.getFriend(i));
+            Area oldArea = area;
+            int friendCount = player.getFriendCount();
+            for (int i = 0; i < friendCount; i++) {
+                Creature friend = oldArea.getCreature(player.getFriend(i));
                 if (friend != null) {
-                    friend.removeAllEnemies(temp);
+                    friend.removeAllEnemies(oldArea);
                 }
             }
-            player.removeAllEnemies(temp);
+            player.removeAllEnemies(oldArea);
 
             Area newArea = null;
             if (questData.mapFile != null) {
@@ -680,7 +680,7 @@ namespace Rogue
                         int undeadCount = 0;
                         // Friends are looked up in the new area, because setArea has already moved
                         // them. Friends that were lost in the move are not counted.
-                        for (int i = 0; i < objCount; i++) {
+                        for (int i = 0; i < friendCount; i++) {
                             Creature friend = newArea.getCreature(player.getFriend(i));
                             if (friend != null && friend.isUndead()) {
                                 undeadCount++;
@@ -697,15 +697,15 @@ namespace Rogue
                             // Tiles are cleared before placing a body, so the spawn cell holds
                             // nothing else. The same clearing is done before each placement below.
                             newArea.removeAllTiles(location.x, location.y);
-                            Creature sorc = Creature.createNamedCreature("Chronomancer");
-                            if (sorc != null) {
-                                sorc.getItemArray().addItem(Item.createItem("Equalizer"));
-                                sorc.getItemArray().addItem(Item.createItem("Amulet of Wizardry", true));
-                                sorc.getItemArray().addItem(Item.createItem("Tome of Arcane Missile", true));
-                                newArea.addCreature(sorc, location.x, location.y);
+                            Creature chronomancer = Creature.createNamedCreature("Chronomancer");
+                            if (chronomancer != null) {
+                                chronomancer.getItemArray().addItem(Item.createItem("Equalizer"));
+                                chronomancer.getItemArray().addItem(Item.createItem("Amulet of Wizardry", true));
+                                chronomancer.getItemArray().addItem(Item.createItem("Tome of Arcane Missile", true));
+                                newArea.addCreature(chronomancer, location.x, location.y);
                                 // The creature is added and then killed at once, which leaves it
                                 // dead at the spot with the items given above.
-                                sorc.killInstantly(null);
+                                chronomancer.killInstantly(null);
                             }
                         }
                     }

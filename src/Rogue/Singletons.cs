@@ -580,8 +580,7 @@ namespace Rogue
             // The new dungeon's up entrance is used as the start, and the hero is saved during the
             // move.
             Area newArea = MapUtils.createArea(MapType.Random, MapSize.Random, 2, true);
-            Location el = newArea.getEntranceUp();
-            setArea(newArea, el, true);
+            setArea(newArea, newArea.getEntranceUp(), true);
 
             // The dog is spawned only when the effect is present, no Dog Collar tool is carried,
             // and the new area has no player dog yet.

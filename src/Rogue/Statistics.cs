@@ -60,15 +60,15 @@ namespace Rogue
             Statistics.initialize();
             if ((node != null) && (node.getAttribute("values") != null))
             {
-                int[] array = ArrayUtils.stringToArray(node.getAttribute("values"), ',');
+                int[] values = ArrayUtils.stringToArray(node.getAttribute("values"), ',');
                 // Stops at the shorter of the two arrays: extra saved values are dropped, and
                 // slots past the saved count stay 0.
-                for (int i = 0; (i < array.Length) && (i < Statistics.statistics.Length); i++)
+                for (int i = 0; (i < values.Length) && (i < Statistics.statistics.Length); i++)
                 {
-                    Statistics.statistics[i] = array[i];
+                    Statistics.statistics[i] = values[i];
                     // Recomputed from the loaded value so the loaded data passes the tamper check
                     // in get() and set().
-                    Statistics.checksums[i] = Statistics.checksum(array[i]);
+                    Statistics.checksums[i] = Statistics.checksum(values[i]);
                 }
             }
         }

@@ -761,7 +761,7 @@ namespace Rogue.Logic.Knowledge
                         if (tile != null)
                         {
                             // The square already holds this pit type, so nothing changes.
-                            if (tile is Trap && ((Trap)tile).getSubType() == 3)
+                            if (tile is Trap && ((Trap)tile).getSubType() == Trap.SPIKED_PIT)
                             {
                                 Localization.printWandHasNoEffect(src, wand, x, y);
                                 return;

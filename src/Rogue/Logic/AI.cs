@@ -151,14 +151,14 @@ namespace Rogue.Logic
 					{
 						// These two spells need a carried item rather than a hostility check on
 						// the target.
-						if (spell == 67108864L)
+						if (spell == Spells.RELEASE_SOUL)
 						{
 							if (src.getItemArray ().contains ("Soul Gem"))
 							{
 								return true;
 							}
 						}
-						else if (spell == 140737488355328L)
+						else if (spell == Spells.SHROOM_GRENADE)
 						{
 							if (src.getItemArray ().contains ("Blood Cap"))
 							{
@@ -180,12 +180,12 @@ namespace Rogue.Logic
 				// least 9.
 				if (dx <= 2 && dy <= 2)
 				{
-					if (src.isSpellKnown (33554432L))
+					if (src.isSpellKnown (Spells.PLANE_SHIFT))
 					{
 						return true;
 					}
 
-					if (src.isSpellKnown (2251799813685248L))
+					if (src.isSpellKnown (Spells.ARMY_OF_THE_DEAD))
 					{
 						if (src.getItemArray ().contains ("Soul Gem"))
 						{
@@ -196,24 +196,24 @@ namespace Rogue.Logic
 
 				if (dx >= 4 || dy >= 4)
 				{
-					if (src.isSpellKnown (131072L))
+					if (src.isSpellKnown (Spells.MIRROR_IMAGE))
 					{
 						return true;
 					}
 
 					if (src.getModifiedCharisma () >= 9)
 					{
-						if (src.isSpellKnown (134217728L))
+						if (src.isSpellKnown (Spells.SUMMON_DAEMON))
 						{
 							return true;
 						}
 
-						if (src.isSpellKnown (562949953421312L) && src.getBeastFriendCount () < 3 || (src.isSpellKnown (1125899906842624L) && src.getMonsterFriendCount () < 1) || (src.isSpellKnown (9007199254740992L) && src.getMonsterFriendCount () < 1))
+						if (src.isSpellKnown (Spells.SUMMON_BEASTS) && src.getBeastFriendCount () < 3 || (src.isSpellKnown (Spells.ABYSSAL_CLAW) && src.getMonsterFriendCount () < 1) || (src.isSpellKnown (Spells.LURKER) && src.getMonsterFriendCount () < 1))
 						{
 							return true;
 						}
 
-						if (src.isSpellKnown (8796093022208L))
+						if (src.isSpellKnown (Spells.FUNGAL_BURST))
 						{
 							List <Location> locations = Singletons.area.getLocationsWithinRadius (dst.getX (), dst.getY (), 1, false, false);
 
@@ -242,12 +242,12 @@ namespace Rogue.Logic
 						dx = System.Math.Abs (enemy.getX () - src.getX ());
 						dy = System.Math.Abs (enemy.getY () - src.getY ());
 
-						if (dx <= 1 && dy <= 1 && src.isSpellKnown (72057594037927936L))
+						if (dx <= 1 && dy <= 1 && src.isSpellKnown (Spells.SOUL_REND))
 						{
 							return true;
 						}
 
-						if (enemy.isSummoned () && src.isSpellKnown (36028797018963968L))
+						if (enemy.isSummoned () && src.isSpellKnown (Spells.SEVER))
 						{
 							return true;
 						}
@@ -274,18 +274,18 @@ namespace Rogue.Logic
 
 					if ((spell & ignoreSpell) == 0 && src.isSpellKnown (spell))
 					{
-						if (spell == 67108864L)
+						if (spell == Spells.RELEASE_SOUL)
 						{
 							if (src.getItemArray ().contains ("Soul Gem"))
 							{
-								spells.Add (67108864L);
+								spells.Add (Spells.RELEASE_SOUL);
 							}
 						}
-						else if (spell == 140737488355328L)
+						else if (spell == Spells.SHROOM_GRENADE)
 						{
 							if (src.getItemArray ().contains ("Blood Cap"))
 							{
-								spells.Add (140737488355328L);
+								spells.Add (Spells.SHROOM_GRENADE);
 							}
 						}
 						else if (Spells.isHostileAgainst (spell, dst))
@@ -300,50 +300,50 @@ namespace Rogue.Logic
 
 				if (dx <= 2 && dy <= 2)
 				{
-					if ((ignoreSpell & 33554432L) == 0 && src.isSpellKnown (33554432L))
+					if ((ignoreSpell & Spells.PLANE_SHIFT) == 0 && src.isSpellKnown (Spells.PLANE_SHIFT))
 					{
-						spells.Add (33554432L);
+						spells.Add (Spells.PLANE_SHIFT);
 					}
 
-					if ((ignoreSpell & 2251799813685248L) == 0 && src.isSpellKnown (2251799813685248L))
+					if ((ignoreSpell & Spells.ARMY_OF_THE_DEAD) == 0 && src.isSpellKnown (Spells.ARMY_OF_THE_DEAD))
 					{
 						if (src.getItemArray ().contains ("Soul Gem"))
 						{
-							spells.Add (2251799813685248L);
+							spells.Add (Spells.ARMY_OF_THE_DEAD);
 						}
 					}
 				}
 
 				if (dx >= 4 || dy >= 4)
 				{
-					if ((ignoreSpell & 131072L) == 0 && src.isSpellKnown (131072L))
+					if ((ignoreSpell & Spells.MIRROR_IMAGE) == 0 && src.isSpellKnown (Spells.MIRROR_IMAGE))
 					{
-						spells.Add (131072L);
+						spells.Add (Spells.MIRROR_IMAGE);
 					}
 
 					if (src.getModifiedCharisma () >= 9)
 					{
-						if ((ignoreSpell & 134217728L) == 0 && src.isSpellKnown (134217728L))
+						if ((ignoreSpell & Spells.SUMMON_DAEMON) == 0 && src.isSpellKnown (Spells.SUMMON_DAEMON))
 						{
-							spells.Add (134217728L);
+							spells.Add (Spells.SUMMON_DAEMON);
 						}
 
-						if ((ignoreSpell & 562949953421312L) == 0 && src.isSpellKnown (562949953421312L) && src.getBeastFriendCount () < 3)
+						if ((ignoreSpell & Spells.SUMMON_BEASTS) == 0 && src.isSpellKnown (Spells.SUMMON_BEASTS) && src.getBeastFriendCount () < 3)
 						{
-							spells.Add (562949953421312L);
+							spells.Add (Spells.SUMMON_BEASTS);
 						}
 
-						if ((ignoreSpell & 1125899906842624L) == 0 && src.isSpellKnown (1125899906842624L) && src.getMonsterFriendCount () < 1)
+						if ((ignoreSpell & Spells.ABYSSAL_CLAW) == 0 && src.isSpellKnown (Spells.ABYSSAL_CLAW) && src.getMonsterFriendCount () < 1)
 						{
-							spells.Add (1125899906842624L);
+							spells.Add (Spells.ABYSSAL_CLAW);
 						}
 
-						if ((ignoreSpell & 9007199254740992L) == 0 && src.isSpellKnown (9007199254740992L) && src.getMonsterFriendCount () < 1)
+						if ((ignoreSpell & Spells.LURKER) == 0 && src.isSpellKnown (Spells.LURKER) && src.getMonsterFriendCount () < 1)
 						{
-							spells.Add (9007199254740992L);
+							spells.Add (Spells.LURKER);
 						}
 
-						if ((ignoreSpell & 8796093022208L) == 0 && src.isSpellKnown (8796093022208L))
+						if ((ignoreSpell & Spells.FUNGAL_BURST) == 0 && src.isSpellKnown (Spells.FUNGAL_BURST))
 						{
 							List <Location> locations = Singletons.area.getLocationsWithinRadius (dst.getX (), dst.getY (), 1, false, false);
 
@@ -357,7 +357,7 @@ namespace Rogue.Logic
 									{
 										if (canSee (src, location.x, location.y))
 										{
-											spells.Add (8796093022208L);
+											spells.Add (Spells.FUNGAL_BURST);
 											break;
 										}
 									}
@@ -376,14 +376,14 @@ namespace Rogue.Logic
 						dx = System.Math.Abs (enemy.getX () - src.getX ());
 						dy = System.Math.Abs (enemy.getY () - src.getY ());
 
-						if (dx <= 1 && dy <= 1 && (ignoreSpell & 72057594037927936L) == 0 && src.isSpellKnown (72057594037927936L))
+						if (dx <= 1 && dy <= 1 && (ignoreSpell & Spells.SOUL_REND) == 0 && src.isSpellKnown (Spells.SOUL_REND))
 						{
-							spells.Add (72057594037927936L);
+							spells.Add (Spells.SOUL_REND);
 						}
 
-						if (enemy.isSummoned () && (ignoreSpell & 36028797018963968L) == 0 && src.isSpellKnown (36028797018963968L))
+						if (enemy.isSummoned () && (ignoreSpell & Spells.SEVER) == 0 && src.isSpellKnown (Spells.SEVER))
 						{
-							spells.Add (36028797018963968L);
+							spells.Add (Spells.SEVER);
 						}
 					}
 				}
@@ -407,7 +407,7 @@ namespace Rogue.Logic
 					{
 						// The third healing spell is not offered when effect 5 is already on the
 						// target. getRandomHealSpell does not repeat that check.
-						if (src.isSpellKnown (1L) && dst.isDiseased () || (src.isSpellKnown (2L) && dst.isPoisoned ()) || (src.isSpellKnown (4L) && dst.isPolymorphed ()) || (src.isSpellKnown (64L) && dst.getHealth () < dst.getMaxHealth ()) || (src.isSpellKnown (128L) && dst.getHealth () < dst.getMaxHealth ()) || (src.isSpellKnown (256L) && dst.getHealth () < dst.getMaxHealth () && !dst.isAffectedBy (5)) || (src.isSpellKnown (262144L) && dst.isCursed ()) || (src.isSpellKnown (4398046511104L) && dst.isBleeding ()))
+						if (src.isSpellKnown (Spells.CURE_DISEASE) && dst.isDiseased () || (src.isSpellKnown (Spells.CURE_POISON) && dst.isPoisoned ()) || (src.isSpellKnown (Spells.DISPEL_MAGIC) && dst.isPolymorphed ()) || (src.isSpellKnown (Spells.HEALING_TOUCH) && dst.getHealth () < dst.getMaxHealth ()) || (src.isSpellKnown (Spells.LAY_ON_HANDS) && dst.getHealth () < dst.getMaxHealth ()) || (src.isSpellKnown (Spells.RENEWING_TOUCH) && dst.getHealth () < dst.getMaxHealth () && !dst.isAffectedBy (5)) || (src.isSpellKnown (Spells.REMOVE_CURSE) && dst.isCursed ()) || (src.isSpellKnown (Spells.BIND_WOUNDS) && dst.isBleeding ()))
 						{
 							return true;
 						}
@@ -424,44 +424,44 @@ namespace Rogue.Logic
 			{
 				List <long> spells = new List <long> ();
 
-				if (src.isSpellKnown (1L) && dst.isDiseased ())
+				if (src.isSpellKnown (Spells.CURE_DISEASE) && dst.isDiseased ())
 				{
-					spells.Add (1L);
+					spells.Add (Spells.CURE_DISEASE);
 				}
 
-				if (src.isSpellKnown (2L) && dst.isPoisoned ())
+				if (src.isSpellKnown (Spells.CURE_POISON) && dst.isPoisoned ())
 				{
-					spells.Add (2L);
+					spells.Add (Spells.CURE_POISON);
 				}
 
-				if (src.isSpellKnown (4L) && dst.isPolymorphed ())
+				if (src.isSpellKnown (Spells.DISPEL_MAGIC) && dst.isPolymorphed ())
 				{
-					spells.Add (4L);
+					spells.Add (Spells.DISPEL_MAGIC);
 				}
 
-				if (src.isSpellKnown (64L) && dst.getHealth () < dst.getMaxHealth ())
+				if (src.isSpellKnown (Spells.HEALING_TOUCH) && dst.getHealth () < dst.getMaxHealth ())
 				{
-					spells.Add (64L);
+					spells.Add (Spells.HEALING_TOUCH);
 				}
 
-				if (src.isSpellKnown (128L) && dst.getHealth () < dst.getMaxHealth ())
+				if (src.isSpellKnown (Spells.LAY_ON_HANDS) && dst.getHealth () < dst.getMaxHealth ())
 				{
-					spells.Add (128L);
+					spells.Add (Spells.LAY_ON_HANDS);
 				}
 
-				if (src.isSpellKnown (256L) && dst.getHealth () < dst.getMaxHealth ())
+				if (src.isSpellKnown (Spells.RENEWING_TOUCH) && dst.getHealth () < dst.getMaxHealth ())
 				{
-					spells.Add (256L);
+					spells.Add (Spells.RENEWING_TOUCH);
 				}
 
-				if (src.isSpellKnown (262144L) && dst.isCursed ())
+				if (src.isSpellKnown (Spells.REMOVE_CURSE) && dst.isCursed ())
 				{
-					spells.Add (262144L);
+					spells.Add (Spells.REMOVE_CURSE);
 				}
 
-				if (src.isSpellKnown (4398046511104L) && dst.isBleeding ())
+				if (src.isSpellKnown (Spells.BIND_WOUNDS) && dst.isBleeding ())
 				{
-					spells.Add (4398046511104L);
+					spells.Add (Spells.BIND_WOUNDS);
 				}
 
 				if (spells.Count > 0)
@@ -483,7 +483,7 @@ namespace Rogue.Logic
 					{
 						// Several buffs are self-only (src == dst). This list must match
 						// getRandomBuffSpell.
-						if (src.isSpellKnown (8L) && !dst.isAffectedBy (1) || (src.isSpellKnown (16L) && !dst.isAffectedBy (2)) || (src.isSpellKnown (32L) && !dst.isAffectedBy (3) && src == dst) || (src.isSpellKnown (1024L) && !dst.isAffectedBy (6) && src == dst) || (src.isSpellKnown (4096L) && !dst.isAffectedBy (7) && src == dst && src.isCaster ()) || (src.isSpellKnown (32768L) && !dst.isAffectedBy (8)) || (src.isSpellKnown (65536L) && !dst.isAffectedBy (9) && src == dst) || (src.isSpellKnown (8388608L) && !dst.isAffectedBy (12) && src == dst))
+						if (src.isSpellKnown (Spells.DIVINE_GRACE) && !dst.isAffectedBy (1) || (src.isSpellKnown (Spells.DIVINE_MIGHT) && !dst.isAffectedBy (2)) || (src.isSpellKnown (Spells.DIVINE_REACH) && !dst.isAffectedBy (3) && src == dst) || (src.isSpellKnown (Spells.AMPLIFY_MAGIC) && !dst.isAffectedBy (6) && src == dst) || (src.isSpellKnown (Spells.ENLARGE_ORB) && !dst.isAffectedBy (7) && src == dst && src.isCaster ()) || (src.isSpellKnown (Spells.ILLUMINATION) && !dst.isAffectedBy (8)) || (src.isSpellKnown (Spells.MAGE_ARMOUR) && !dst.isAffectedBy (9) && src == dst) || (src.isSpellKnown (Spells.DEMONIC_VISAGE) && !dst.isAffectedBy (12) && src == dst))
 						{
 							return true;
 						}
@@ -500,44 +500,44 @@ namespace Rogue.Logic
 			{
 				List <long> spells = new List <long> ();
 
-				if (src.isSpellKnown (8L) && !dst.isAffectedBy (1))
+				if (src.isSpellKnown (Spells.DIVINE_GRACE) && !dst.isAffectedBy (1))
 				{
-					spells.Add (8L);
+					spells.Add (Spells.DIVINE_GRACE);
 				}
 
-				if (src.isSpellKnown (16L) && !dst.isAffectedBy (2))
+				if (src.isSpellKnown (Spells.DIVINE_MIGHT) && !dst.isAffectedBy (2))
 				{
-					spells.Add (16L);
+					spells.Add (Spells.DIVINE_MIGHT);
 				}
 
-				if (src.isSpellKnown (32L) && !dst.isAffectedBy (3) && src == dst)
+				if (src.isSpellKnown (Spells.DIVINE_REACH) && !dst.isAffectedBy (3) && src == dst)
 				{
-					spells.Add (32L);
+					spells.Add (Spells.DIVINE_REACH);
 				}
 
-				if (src.isSpellKnown (1024L) && !dst.isAffectedBy (6) && src == dst)
+				if (src.isSpellKnown (Spells.AMPLIFY_MAGIC) && !dst.isAffectedBy (6) && src == dst)
 				{
-					spells.Add (1024L);
+					spells.Add (Spells.AMPLIFY_MAGIC);
 				}
 
-				if (src.isSpellKnown (4096L) && !dst.isAffectedBy (7) && src == dst && src.isCaster ())
+				if (src.isSpellKnown (Spells.ENLARGE_ORB) && !dst.isAffectedBy (7) && src == dst && src.isCaster ())
 				{
-					spells.Add (4096L);
+					spells.Add (Spells.ENLARGE_ORB);
 				}
 
-				if (src.isSpellKnown (32768L) && !dst.isAffectedBy (8))
+				if (src.isSpellKnown (Spells.ILLUMINATION) && !dst.isAffectedBy (8))
 				{
-					spells.Add (32768L);
+					spells.Add (Spells.ILLUMINATION);
 				}
 
-				if (src.isSpellKnown (65536L) && !dst.isAffectedBy (9) && src == dst)
+				if (src.isSpellKnown (Spells.MAGE_ARMOUR) && !dst.isAffectedBy (9) && src == dst)
 				{
-					spells.Add (65536L);
+					spells.Add (Spells.MAGE_ARMOUR);
 				}
 
-				if (src.isSpellKnown (8388608L) && !dst.isAffectedBy (12) && src == dst)
+				if (src.isSpellKnown (Spells.DEMONIC_VISAGE) && !dst.isAffectedBy (12) && src == dst)
 				{
-					spells.Add (8388608L);
+					spells.Add (Spells.DEMONIC_VISAGE);
 				}
 
 				if (spells.Count > 0)
@@ -809,7 +809,7 @@ namespace Rogue.Logic
 
 		public static bool canBlinkAt (Creature src, Creature dst)
 		{
-			if (canCastAt (src, dst) && src.isSpellKnown (33554432L))
+			if (canCastAt (src, dst) && src.isSpellKnown (Spells.PLANE_SHIFT))
 			{
 				List <Location> path = getShortestPath (src, src.getX (), src.getY (), dst.getX (), dst.getY ());
 
@@ -3361,7 +3361,7 @@ namespace Rogue.Logic
 
 				if (damageSpell > 0)
 				{
-					if (damageSpell == 131072L)
+					if (damageSpell == Spells.MIRROR_IMAGE)
 					{
 						// This location search is centred on the midpoint between caster and
 						// target. For an offset of (6, 0), that is 3 tiles in front of the caster.
@@ -3374,10 +3374,10 @@ namespace Rogue.Logic
 						}
 						else
 						{
-							return castAt (src, dx, dy, ignoreSpell | 131072L);
+							return castAt (src, dx, dy, ignoreSpell | Spells.MIRROR_IMAGE);
 						}
 					}
-					else if (damageSpell == 33554432L)
+					else if (damageSpell == Spells.PLANE_SHIFT)
 					{
 						Location location = Spells.getPlaneShiftLocation (src.getX (), src.getY (), thatX, thatY, 6);
 
@@ -3388,13 +3388,13 @@ namespace Rogue.Logic
 						}
 						else
 						{
-							return castAt (src, dx, dy, ignoreSpell | 33554432L);
+							return castAt (src, dx, dy, ignoreSpell | Spells.PLANE_SHIFT);
 						}
 					}
-					else if (damageSpell == 134217728L
-					         || damageSpell == 562949953421312L
-					         || damageSpell == 1125899906842624L
-					         || damageSpell == 9007199254740992L)
+					else if (damageSpell == Spells.SUMMON_DAEMON
+					         || damageSpell == Spells.SUMMON_BEASTS
+					         || damageSpell == Spells.ABYSSAL_CLAW
+					         || damageSpell == Spells.LURKER)
 					{
 						Location location = Spells.getSummonLocation (src, src.getX () + dx, src.getY () + dy, 2);
 						
@@ -3408,7 +3408,7 @@ namespace Rogue.Logic
 							return castAt (src, dx, dy, ignoreSpell | damageSpell);
 						}
 					}
-					else if (damageSpell == 8796093022208L)
+					else if (damageSpell == Spells.FUNGAL_BURST)
 					{
 						List <Location> locations = Singletons.area.getLocationsWithinRadius (enemy.getX (), enemy.getY (), 1, false, false);
 
@@ -3509,11 +3509,11 @@ namespace Rogue.Logic
 
 				if (AI.canSee (Singletons.player, src) || AI.canSee (Singletons.player, thatX, thatY))
 				{
-					return Actions.castSpellAt (src, thatX, thatY, 33554432L) == ActionState.WaitForAnim;
+					return Actions.castSpellAt (src, thatX, thatY, Spells.PLANE_SHIFT) == ActionState.WaitForAnim;
 				}
 				else
 				{
-					return Actions.castSpellAt (src, thatX, thatY, 33554432L, false) == ActionState.WaitForAnim;
+					return Actions.castSpellAt (src, thatX, thatY, Spells.PLANE_SHIFT, false) == ActionState.WaitForAnim;
 				}
 			}
 			
@@ -4344,8 +4344,8 @@ namespace Rogue.Logic
 						{
 							Boulder.dropBoulder (enemy.getX (), enemy.getY ());
 
-							ParticleEffects.showSpellEffect (274877906944L, src.getX (), src.getY () - 1, false);
-							ParticleEffects.showSpellEffect (274877906944L, enemy.getX (), enemy.getY (), false);
+							ParticleEffects.showSpellEffect (Spells.GEOMANCY, src.getX (), src.getY () - 1, false);
+							ParticleEffects.showSpellEffect (Spells.GEOMANCY, enemy.getX (), enemy.getY (), false);
 							Singletons.areaAnim.repaint ();
 
 							break;
@@ -4363,8 +4363,8 @@ namespace Rogue.Logic
 								break;
 							}
 							
-							ParticleEffects.showSpellEffect (274877906944L, src.getX (), src.getY () - 1, false);
-							ParticleEffects.showSpellEffect (274877906944L, location.x, location.y, false);
+							ParticleEffects.showSpellEffect (Spells.GEOMANCY, src.getX (), src.getY () - 1, false);
+							ParticleEffects.showSpellEffect (Spells.GEOMANCY, location.x, location.y, false);
 							Singletons.area.removeAllDeadCreatures (location.x, location.y);
 							Singletons.area.addTile (new Spawner (), location.x, location.y, false);
 							Singletons.areaAnim.repaint ();
@@ -4384,8 +4384,8 @@ namespace Rogue.Logic
 								break;
 							}
 
-							ParticleEffects.showSpellEffect (131072L, src.getX (), src.getY () - 1, false);
-							ParticleEffects.showSpellEffect (131072L, location.x, location.y, false);
+							ParticleEffects.showSpellEffect (Spells.MIRROR_IMAGE, src.getX (), src.getY () - 1, false);
+							ParticleEffects.showSpellEffect (Spells.MIRROR_IMAGE, location.x, location.y, false);
 							Monster.spawnLasher (null, location.x, location.y);
 							Singletons.areaAnim.repaint ();
 
@@ -4398,32 +4398,32 @@ namespace Rogue.Logic
 							int health = src.getHealth ();
 							int maxHealth = src.getMaxHealth ();
 
-							ParticleEffects.showSpellEffect (64L, src.getX (), src.getY (), false);
+							ParticleEffects.showSpellEffect (Spells.HEALING_TOUCH, src.getX (), src.getY (), false);
 
 							// Lower health adds more dice. At 100 max health: below 80 gives 2D6,
 							// below 60 gives 3D6, below 40 gives 4D6 and below 20 gives 5D6.
 							// Integer division makes each threshold round down.
 							if (health < (4 * maxHealth) / 5)
 							{
-								ParticleEffects.showSpellEffect (64L, src.getX () - 1, src.getY () - 1, false);
+								ParticleEffects.showSpellEffect (Spells.HEALING_TOUCH, src.getX () - 1, src.getY () - 1, false);
 								damage = 2;
 							}
 							
 							if (health < (3 * maxHealth) / 5)
 							{
-								ParticleEffects.showSpellEffect (64L, src.getX () + 1, src.getY () - 1, false);
+								ParticleEffects.showSpellEffect (Spells.HEALING_TOUCH, src.getX () + 1, src.getY () - 1, false);
 								damage = 3;
 							}
 
 							if (health < (2 * maxHealth) / 5)
 							{
-								ParticleEffects.showSpellEffect (64L, src.getX () - 1, src.getY () + 1, false);
+								ParticleEffects.showSpellEffect (Spells.HEALING_TOUCH, src.getX () - 1, src.getY () + 1, false);
 								damage = 4;
 							}
 							
 							if (health < maxHealth / 5)
 							{
-								ParticleEffects.showSpellEffect (64L, src.getX () + 1, src.getY () + 1, false);
+								ParticleEffects.showSpellEffect (Spells.HEALING_TOUCH, src.getX () + 1, src.getY () + 1, false);
 								damage = 5;
 							}
 

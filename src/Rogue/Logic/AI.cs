@@ -617,9 +617,9 @@ namespace Rogue.Logic
 					// Beyond adjacent range, casting needs either the ranged-casting talent or
 					// effect 3. The other talent lets the creature cast while silenced or
 					// polymorphed.
-					if ((dx <= 1 && dy <= 1) || (src.isTalentKnown (65536L) || src.isAffectedBy (3)))
+					if ((dx <= 1 && dy <= 1) || (src.isTalentKnown (Talents.FOCUSED_CAST) || src.isAffectedBy (3)))
 					{
-						if (src.isTalentKnown (131072L) || (!src.isSilenced () && !src.isPolymorphed ()))
+						if (src.isTalentKnown (Talents.SILENT_CAST) || (!src.isSilenced () && !src.isPolymorphed ()))
 						{
 							return true;
 						}
@@ -666,7 +666,7 @@ namespace Rogue.Logic
 
 		public static bool canZapWandAt (Creature src, Creature dst)
 		{
-			if (canSee (src, dst) && src.isTalentKnown (4096L) && !src.isPolymorphed () && !src.isShapeshifted ())
+			if (canSee (src, dst) && src.isTalentKnown (Talents.LITERACY_COMMON) && !src.isPolymorphed () && !src.isShapeshifted ())
 			{
 				Item item = src.getItemArray ().getFirstItemByType (ItemType.Wand);
 
@@ -687,9 +687,9 @@ namespace Rogue.Logic
 
 		public static bool canCastScrollAt (Creature src, Creature dst)
 		{
-			if (canSee (src, dst) && src.isTalentKnown (4096L) && !src.isShapeshifted ())
+			if (canSee (src, dst) && src.isTalentKnown (Talents.LITERACY_COMMON) && !src.isShapeshifted ())
 			{
-				if (src.isTalentKnown (131072L) || (!src.isSilenced () && !src.isPolymorphed ()))
+				if (src.isTalentKnown (Talents.SILENT_CAST) || (!src.isSilenced () && !src.isPolymorphed ()))
 				{
 					int dx = System.Math.Abs (dst.getX () - src.getX ());
 					int dy = System.Math.Abs (dst.getY () - src.getY ());
@@ -831,7 +831,7 @@ namespace Rogue.Logic
 
 		public static bool canChargeAt (Creature src, Creature dst)
 		{
-			if (canSee (src, dst) && !Actions.isSwimming (src) && !src.isPolymorphed () && !(dst is Boss) && src.getEnergy () > 0 && src.isTalentKnown (64L))
+			if (canSee (src, dst) && !Actions.isSwimming (src) && !src.isPolymorphed () && !(dst is Boss) && src.getEnergy () > 0 && src.isTalentKnown (Talents.HEROIC_CHARGE))
 			{
 				List <Location> path = getShortestPath (src, src.getX (), src.getY (), dst.getX (), dst.getY ());
 
@@ -879,7 +879,7 @@ namespace Rogue.Logic
 
 		public static bool canQuickShotAt (Creature src, Creature dst)
 		{
-			if (canSee (src, dst) && canFlee (src, dst) && !Actions.isSwimming (src) && !src.isPolymorphed () && !src.isShapeshifted () && src.getEnergy () > 0 && src.isTalentKnown (4L) && !src.isQuickMoving () && !src.isQuickShooting () && hasRangedWeaponEquipped (src) && !((Weapon) src.getMainHandItem ()).isSlow ())
+			if (canSee (src, dst) && canFlee (src, dst) && !Actions.isSwimming (src) && !src.isPolymorphed () && !src.isShapeshifted () && src.getEnergy () > 0 && src.isTalentKnown (Talents.QUICK_SHOT) && !src.isQuickMoving () && !src.isQuickShooting () && hasRangedWeaponEquipped (src) && !((Weapon) src.getMainHandItem ()).isSlow ())
 			{
 				int dx = System.Math.Abs (dst.getX () - src.getX ());
 				int dy = System.Math.Abs (dst.getY () - src.getY ());
@@ -895,7 +895,7 @@ namespace Rogue.Logic
 
 		public static bool canMoveSilently (Creature src)
 		{
-			if (src != null && !src.isFriend (Singletons.player) && !Actions.isSwimming (src) && !src.isPolymorphed () && src.getEnergy () > 0 && src.isTalentKnown (2048L))
+			if (src != null && !src.isFriend (Singletons.player) && !Actions.isSwimming (src) && !src.isPolymorphed () && src.getEnergy () > 0 && src.isTalentKnown (Talents.SILENT_MOVE))
 			{
 				// The talent is usable while the player cannot see the creature, or while it is
 				// hidden.
@@ -991,17 +991,17 @@ namespace Rogue.Logic
 					itemIsTwoHanded = weapon.isTwoHanded ();
 				}
 
-				if (src.isTalentKnown (512L) && !itemIsTwoHanded && offhandItem == null && inventory.containsLargeMeleeWeapons ())
+				if (src.isTalentKnown (Talents.SWEEPING_BLOW) && !itemIsTwoHanded && offhandItem == null && inventory.containsLargeMeleeWeapons ())
 				{
 					return true;
 				}
 				
-				if (((src.isTalentKnown (128L) || src.isTalentKnown (256L))) && itemIsSmall && inventory.containsMediumMeleeWeapons ())
+				if (((src.isTalentKnown (Talents.CRUSHING_BLOW) || src.isTalentKnown (Talents.KILLING_BLOW))) && itemIsSmall && inventory.containsMediumMeleeWeapons ())
 				{
 					return true;
 				}
 				
-				if (src.isTalentKnown (524288L))
+				if (src.isTalentKnown (Talents.DUAL_WIELD))
 				{
 					if (itemIsTwoHanded && inventory.containsSmallMeleeWeapons ())
 					{
@@ -1014,7 +1014,7 @@ namespace Rogue.Logic
 					}
 				}
 
-				if (src.isTalentKnown (1024L) || src.isMelee ())
+				if (src.isTalentKnown (Talents.SHIELD_BASH) || src.isMelee ())
 				{
 					if (!itemIsTwoHanded && offhandItem == null && inventory.containsShields ())
 					{
@@ -1937,7 +1937,7 @@ namespace Rogue.Logic
 							{
 								// The throwing talent always throws. Without it a creature throws
 								// 1 time in 4; otherwise it goes on to approach.
-								if (src.isTalentKnown (32L) || RNG.random (100) < 25)
+								if (src.isTalentKnown (Talents.DEADLY_THROW) || RNG.random (100) < 25)
 								{
 									decisions.Add (new Decision (Action.THROW, 100, deltaX, deltaY));
 
@@ -2746,7 +2746,7 @@ namespace Rogue.Logic
 
 					case Action.SNEAK:
 					{
-						return move (src, dx, dy, 2048L);
+						return move (src, dx, dy, Talents.SILENT_MOVE);
 					}
 
 					case Action.CHARGE:
@@ -3192,18 +3192,18 @@ namespace Rogue.Logic
 
 					Weapon weapon = (Weapon) mainHandItem;
 
-					if (src.isTalentKnown (128L))
+					if (src.isTalentKnown (Talents.CRUSHING_BLOW))
 					{
 						if (weapon.isMedium () || weapon.isLarge ())
 						{
 							if (src.getStrengthModifier () > 0)
 							{
-								talent = 128L;
+								talent = Talents.CRUSHING_BLOW;
 							}
 						}
 					}
 
-					if (src.isTalentKnown (256L))
+					if (src.isTalentKnown (Talents.KILLING_BLOW))
 					{
 						if (weapon.isMedium () || weapon.isLarge ())
 						{
@@ -3213,13 +3213,13 @@ namespace Rogue.Logic
 								// 50% of the time.
 								if (talent == 0 || RNG.random (100) >= 50)
 								{
-									talent = 256L;
+									talent = Talents.KILLING_BLOW;
 								}
 							}
 						}
 					}
 
-					if (src.isTalentKnown (512L))
+					if (src.isTalentKnown (Talents.SWEEPING_BLOW))
 					{
 						if (weapon.isMedium () || weapon.isLarge ())
 						{
@@ -3251,26 +3251,26 @@ namespace Rogue.Logic
 									// one enemy stand around the destination tile.
 									if (numberFriends == 0 && numberEnemies > 0)
 									{
-										talent = 512L;
+										talent = Talents.SWEEPING_BLOW;
 									}
 								}
 							}
 						}
 					}
 
-					if (src.isTalentKnown (1024L) && offhandItem != null && offhandItem is Shield)
+					if (src.isTalentKnown (Talents.SHIELD_BASH) && offhandItem != null && offhandItem is Shield)
 					{
 						if (talent == 0 || RNG.random (100) >= 50)
 						{
-							talent = 1024L;
+							talent = Talents.SHIELD_BASH;
 						}
 					}
 
-					if (src.isTalentKnown (16L) && src.getAgilityModifier () > 0)
+					if (src.isTalentKnown (Talents.BLADE_FLURRY) && src.getAgilityModifier () > 0)
 					{
 						if ((weapon.isSmall () && offhandItem != null && offhandItem is Weapon && ((Weapon) offhandItem).isSmall ()) || weapon.isMedium ())
 						{
-							talent = 16L;
+							talent = Talents.BLADE_FLURRY;
 						}
 					}
 				}
@@ -3590,22 +3590,22 @@ namespace Rogue.Logic
 				{
 					// Use ranged talents when possible.
 
-					if (src.isTalentKnown (1L))
+					if (src.isTalentKnown (Talents.AIMED_SHOT))
 					{
-						talent = 1L;
+						talent = Talents.AIMED_SHOT;
 					}
 
-					if (src.isTalentKnown (8L))
+					if (src.isTalentKnown (Talents.STEADY_SHOT))
 					{
 						// The long-range talent replaces the first one when the shot spans 6 or
 						// more tiles on either axis.
 						if (talent == 0 || System.Math.Abs (dx) >= 6 || System.Math.Abs (dy) >= 6)
 						{
-							talent = 8L;
+							talent = Talents.STEADY_SHOT;
 						}
 					}
 
-					if (src.isTalentKnown (2L))
+					if (src.isTalentKnown (Talents.MULTI_SHOT))
 					{
 						if (System.Math.Abs (dx) >= 1 || System.Math.Abs (dy) >= 1)
 						{
@@ -3633,7 +3633,7 @@ namespace Rogue.Logic
 								
 								if (numberFriends == 0 && numberEnemies > 0)
 								{
-									talent = 2L;
+									talent = Talents.MULTI_SHOT;
 								}
 							}
 						}
@@ -3663,9 +3663,9 @@ namespace Rogue.Logic
 
 				if (src.getEnergy () > 0 && !src.isPolymorphed () && !src.isShapeshifted () && !Actions.isSwimming (src))
 				{
-					if (src.isTalentKnown (32L))
+					if (src.isTalentKnown (Talents.DEADLY_THROW))
 					{
-						talent = 32L;
+						talent = Talents.DEADLY_THROW;
 					}
 				}
 
@@ -3713,12 +3713,12 @@ namespace Rogue.Logic
 						return Actions.equipItem (src, inventory.getFirstRangedWeapon (), false, target);
 					}
 
-					if (src.isTalentKnown (512L) && !itemIsTwoHanded && inventory.containsLargeMeleeWeapons ())
+					if (src.isTalentKnown (Talents.SWEEPING_BLOW) && !itemIsTwoHanded && inventory.containsLargeMeleeWeapons ())
 					{
 						return Actions.equipItem (src, inventory.getFirstLargeMeleeWeapon (), false, target);
 					}
 						
-					if ((src.isTalentKnown (128L) || src.isTalentKnown (256L)) && inventory.containsMediumMeleeWeapons ())
+					if ((src.isTalentKnown (Talents.CRUSHING_BLOW) || src.isTalentKnown (Talents.KILLING_BLOW)) && inventory.containsMediumMeleeWeapons ())
 					{
 						return Actions.equipItem (src, inventory.getFirstMediumMeleeWeapon (), false, target);
 					}
@@ -3729,17 +3729,17 @@ namespace Rogue.Logic
 					}
 				}
 
-				if (src.isTalentKnown (512L) && !itemIsTwoHanded && offhandItem == null && inventory.containsLargeMeleeWeapons ())
+				if (src.isTalentKnown (Talents.SWEEPING_BLOW) && !itemIsTwoHanded && offhandItem == null && inventory.containsLargeMeleeWeapons ())
 				{
 					return Actions.equipItem (src, inventory.getFirstLargeMeleeWeapon (), false, target);
 				}
 
-				if ((src.isTalentKnown (128L) || src.isTalentKnown (256L)) && itemIsSmall && inventory.containsMediumMeleeWeapons ())
+				if ((src.isTalentKnown (Talents.CRUSHING_BLOW) || src.isTalentKnown (Talents.KILLING_BLOW)) && itemIsSmall && inventory.containsMediumMeleeWeapons ())
 				{
 					return Actions.equipItem (src, inventory.getFirstMediumMeleeWeapon (), false, target);
 				}
 
-				if (src.isTalentKnown (524288L))
+				if (src.isTalentKnown (Talents.DUAL_WIELD))
 				{
 					if (itemIsTwoHanded && inventory.containsSmallMeleeWeapons ())
 					{
@@ -3754,7 +3754,7 @@ namespace Rogue.Logic
 					}
 				}
 
-				if (src.isTalentKnown (1024L) || src.isMelee ())
+				if (src.isTalentKnown (Talents.SHIELD_BASH) || src.isMelee ())
 				{
 					if (!itemIsTwoHanded && offhandItem == null && inventory.containsShields ())
 					{

@@ -407,7 +407,7 @@ namespace Rogue.Logic
 					{
 						// The third healing spell is not offered when effect 5 is already on the
 						// target. getRandomHealSpell does not repeat that check.
-						if (src.isSpellKnown (Spells.CURE_DISEASE) && dst.isDiseased () || (src.isSpellKnown (Spells.CURE_POISON) && dst.isPoisoned ()) || (src.isSpellKnown (Spells.DISPEL_MAGIC) && dst.isPolymorphed ()) || (src.isSpellKnown (Spells.HEALING_TOUCH) && dst.getHealth () < dst.getMaxHealth ()) || (src.isSpellKnown (Spells.LAY_ON_HANDS) && dst.getHealth () < dst.getMaxHealth ()) || (src.isSpellKnown (Spells.RENEWING_TOUCH) && dst.getHealth () < dst.getMaxHealth () && !dst.isAffectedBy (5)) || (src.isSpellKnown (Spells.REMOVE_CURSE) && dst.isCursed ()) || (src.isSpellKnown (Spells.BIND_WOUNDS) && dst.isBleeding ()))
+						if (src.isSpellKnown (Spells.CURE_DISEASE) && dst.isDiseased () || (src.isSpellKnown (Spells.CURE_POISON) && dst.isPoisoned ()) || (src.isSpellKnown (Spells.DISPEL_MAGIC) && dst.isPolymorphed ()) || (src.isSpellKnown (Spells.HEALING_TOUCH) && dst.getHealth () < dst.getMaxHealth ()) || (src.isSpellKnown (Spells.LAY_ON_HANDS) && dst.getHealth () < dst.getMaxHealth ()) || (src.isSpellKnown (Spells.RENEWING_TOUCH) && dst.getHealth () < dst.getMaxHealth () && !dst.isAffectedBy (Effects.RENEWING_TOUCH)) || (src.isSpellKnown (Spells.REMOVE_CURSE) && dst.isCursed ()) || (src.isSpellKnown (Spells.BIND_WOUNDS) && dst.isBleeding ()))
 						{
 							return true;
 						}
@@ -483,7 +483,7 @@ namespace Rogue.Logic
 					{
 						// Several buffs are self-only (src == dst). This list must match
 						// getRandomBuffSpell.
-						if (src.isSpellKnown (Spells.DIVINE_GRACE) && !dst.isAffectedBy (1) || (src.isSpellKnown (Spells.DIVINE_MIGHT) && !dst.isAffectedBy (2)) || (src.isSpellKnown (Spells.DIVINE_REACH) && !dst.isAffectedBy (3) && src == dst) || (src.isSpellKnown (Spells.AMPLIFY_MAGIC) && !dst.isAffectedBy (6) && src == dst) || (src.isSpellKnown (Spells.ENLARGE_ORB) && !dst.isAffectedBy (7) && src == dst && src.isCaster ()) || (src.isSpellKnown (Spells.ILLUMINATION) && !dst.isAffectedBy (8)) || (src.isSpellKnown (Spells.MAGE_ARMOUR) && !dst.isAffectedBy (9) && src == dst) || (src.isSpellKnown (Spells.DEMONIC_VISAGE) && !dst.isAffectedBy (12) && src == dst))
+						if (src.isSpellKnown (Spells.DIVINE_GRACE) && !dst.isAffectedBy (Effects.DIVINE_GRACE) || (src.isSpellKnown (Spells.DIVINE_MIGHT) && !dst.isAffectedBy (Effects.DIVINE_MIGHT)) || (src.isSpellKnown (Spells.DIVINE_REACH) && !dst.isAffectedBy (Effects.DIVINE_REACH) && src == dst) || (src.isSpellKnown (Spells.AMPLIFY_MAGIC) && !dst.isAffectedBy (Effects.AMPLIFY_MAGIC) && src == dst) || (src.isSpellKnown (Spells.ENLARGE_ORB) && !dst.isAffectedBy (Effects.ENLARGE_ORB) && src == dst && src.isCaster ()) || (src.isSpellKnown (Spells.ILLUMINATION) && !dst.isAffectedBy (Effects.ILLUMINATION)) || (src.isSpellKnown (Spells.MAGE_ARMOUR) && !dst.isAffectedBy (Effects.MAGE_ARMOUR) && src == dst) || (src.isSpellKnown (Spells.DEMONIC_VISAGE) && !dst.isAffectedBy (Effects.DEMONIC_VISAGE) && src == dst))
 						{
 							return true;
 						}
@@ -500,42 +500,42 @@ namespace Rogue.Logic
 			{
 				List <long> spells = new List <long> ();
 
-				if (src.isSpellKnown (Spells.DIVINE_GRACE) && !dst.isAffectedBy (1))
+				if (src.isSpellKnown (Spells.DIVINE_GRACE) && !dst.isAffectedBy (Effects.DIVINE_GRACE))
 				{
 					spells.Add (Spells.DIVINE_GRACE);
 				}
 
-				if (src.isSpellKnown (Spells.DIVINE_MIGHT) && !dst.isAffectedBy (2))
+				if (src.isSpellKnown (Spells.DIVINE_MIGHT) && !dst.isAffectedBy (Effects.DIVINE_MIGHT))
 				{
 					spells.Add (Spells.DIVINE_MIGHT);
 				}
 
-				if (src.isSpellKnown (Spells.DIVINE_REACH) && !dst.isAffectedBy (3) && src == dst)
+				if (src.isSpellKnown (Spells.DIVINE_REACH) && !dst.isAffectedBy (Effects.DIVINE_REACH) && src == dst)
 				{
 					spells.Add (Spells.DIVINE_REACH);
 				}
 
-				if (src.isSpellKnown (Spells.AMPLIFY_MAGIC) && !dst.isAffectedBy (6) && src == dst)
+				if (src.isSpellKnown (Spells.AMPLIFY_MAGIC) && !dst.isAffectedBy (Effects.AMPLIFY_MAGIC) && src == dst)
 				{
 					spells.Add (Spells.AMPLIFY_MAGIC);
 				}
 
-				if (src.isSpellKnown (Spells.ENLARGE_ORB) && !dst.isAffectedBy (7) && src == dst && src.isCaster ())
+				if (src.isSpellKnown (Spells.ENLARGE_ORB) && !dst.isAffectedBy (Effects.ENLARGE_ORB) && src == dst && src.isCaster ())
 				{
 					spells.Add (Spells.ENLARGE_ORB);
 				}
 
-				if (src.isSpellKnown (Spells.ILLUMINATION) && !dst.isAffectedBy (8))
+				if (src.isSpellKnown (Spells.ILLUMINATION) && !dst.isAffectedBy (Effects.ILLUMINATION))
 				{
 					spells.Add (Spells.ILLUMINATION);
 				}
 
-				if (src.isSpellKnown (Spells.MAGE_ARMOUR) && !dst.isAffectedBy (9) && src == dst)
+				if (src.isSpellKnown (Spells.MAGE_ARMOUR) && !dst.isAffectedBy (Effects.MAGE_ARMOUR) && src == dst)
 				{
 					spells.Add (Spells.MAGE_ARMOUR);
 				}
 
-				if (src.isSpellKnown (Spells.DEMONIC_VISAGE) && !dst.isAffectedBy (12) && src == dst)
+				if (src.isSpellKnown (Spells.DEMONIC_VISAGE) && !dst.isAffectedBy (Effects.DEMONIC_VISAGE) && src == dst)
 				{
 					spells.Add (Spells.DEMONIC_VISAGE);
 				}
@@ -617,7 +617,7 @@ namespace Rogue.Logic
 					// Beyond adjacent range, casting needs either the ranged-casting talent or
 					// effect 3. The other talent lets the creature cast while silenced or
 					// polymorphed.
-					if ((dx <= 1 && dy <= 1) || (src.isTalentKnown (Talents.FOCUSED_CAST) || src.isAffectedBy (3)))
+					if ((dx <= 1 && dy <= 1) || (src.isTalentKnown (Talents.FOCUSED_CAST) || src.isAffectedBy (Effects.DIVINE_REACH)))
 					{
 						if (src.isTalentKnown (Talents.SILENT_CAST) || (!src.isSilenced () && !src.isPolymorphed ()))
 						{
@@ -717,7 +717,7 @@ namespace Rogue.Logic
 								}
 								else if (dst.isEnemy (src))
 								{
-									if ((effect == 8L && !src.isDaemon () && dst.isDaemon ()) || (effect == 128L && dst.getHealth () > src.getHealth ()) || (effect == 256L && Scrolls.isHostileAgainst (256L, dst)) || (effect == 32768L && !dst.isAffectedBy (62)) || (effect == 524288L && !src.isUndead () && dst.isUndead ()) || (effect == 8388608L && src.getHealth () < src.getMaxHealth () / 2) || (effect == 16777216L && !dst.isBeast ()) || (effect == 134217728L && dst.isHumanoid () && dst.getMainHandItem () != null))
+									if ((effect == 8L && !src.isDaemon () && dst.isDaemon ()) || (effect == 128L && dst.getHealth () > src.getHealth ()) || (effect == 256L && Scrolls.isHostileAgainst (256L, dst)) || (effect == 32768L && !dst.isAffectedBy (Effects.POLYMORPHED)) || (effect == 524288L && !src.isUndead () && dst.isUndead ()) || (effect == 8388608L && src.getHealth () < src.getMaxHealth () / 2) || (effect == 16777216L && !dst.isBeast ()) || (effect == 134217728L && dst.isHumanoid () && dst.getMainHandItem () != null))
 									{
 										return true;
 									}
@@ -2922,7 +2922,7 @@ namespace Rogue.Logic
 
 		public static bool handleConfused (Creature src)
 		{
-			if (src != null && src.getEffects ().findEffect (49) != null)
+			if (src != null && src.getEffects ().findEffect (Effects.CONFUSED) != null)
 			{
 				int dx = 0;
 				int dy = 0;
@@ -2947,7 +2947,7 @@ namespace Rogue.Logic
 		{
 			if (src != null)
 			{
-				Effect effect = src.getEffects ().findEffect (44);
+				Effect effect = src.getEffects ().findEffect (Effects.AFRAID);
 				
 				if (effect != null)
 				{
@@ -2969,11 +2969,11 @@ namespace Rogue.Logic
 		{
 			if (src != null)
 			{
-				Effect effect = src.getEffects ().findEffect (47);
+				Effect effect = src.getEffects ().findEffect (Effects.CHARMED);
 
 				if (effect == null)
 				{
-					effect = src.getEffects ().findEffect (13);
+					effect = src.getEffects ().findEffect (Effects.ENSLAVE_DAEMON);
 				}
 
 				if (effect != null)

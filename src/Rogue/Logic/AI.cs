@@ -936,7 +936,7 @@ namespace Rogue.Logic
 			// ammunition in the inventory.
 			if (src != null && !src.isPolymorphed () && !src.isShapeshifted () && src.isRanged () && src.getEquipment ().isSecondaryWeaponSet ())
 			{
-				Weapon weapon = src.getEquipment ().getItem (0) as Weapon;
+				Weapon weapon = src.getEquipment ().getItem (Equipment.PRI_MH) as Weapon;
 
 				if (weapon != null && weapon.isRanged ())
 				{
@@ -1022,37 +1022,37 @@ namespace Rogue.Logic
 					}
 				}
 
-				if (src.getEquippedItem (4) == null && inventory.containsHelmets ())
+				if (src.getEquippedItem (Equipment.HELMET) == null && inventory.containsHelmets ())
 				{
 					return true;
 				}
 
-				if (src.getEquippedItem (5) == null && inventory.containsArmours ())
+				if (src.getEquippedItem (Equipment.ARMOUR) == null && inventory.containsArmours ())
 				{
 					return true;
 				}
 
-				if (src.getEquippedItem (9) == null && inventory.containsSpaulders ())
+				if (src.getEquippedItem (Equipment.SPAULDERS) == null && inventory.containsSpaulders ())
 				{
 					return true;
 				}
 
-				if (src.getEquippedItem (10) == null && inventory.containsVambraces ())
+				if (src.getEquippedItem (Equipment.VAMBRACES) == null && inventory.containsVambraces ())
 				{
 					return true;
 				}
 
-				if (src.getEquippedItem (11) == null && inventory.containsGloves ())
+				if (src.getEquippedItem (Equipment.GLOVES) == null && inventory.containsGloves ())
 				{
 					return true;
 				}
 
-				if (src.getEquippedItem (12) == null && inventory.containsBoots ())
+				if (src.getEquippedItem (Equipment.BOOTS) == null && inventory.containsBoots ())
 				{
 					return true;
 				}
 
-				if (src.getEquippedItem (6) == null)
+				if (src.getEquippedItem (Equipment.AMULET) == null)
 				{
 					Amulet amulet = (Amulet) inventory.getFirstAmulet (true);
 
@@ -1064,7 +1064,7 @@ namespace Rogue.Logic
 					}
 				}
 
-				if (src.getEquippedItem (7) == null)
+				if (src.getEquippedItem (Equipment.RING_1) == null)
 				{
 					Ring ring = (Ring) inventory.getFirstRing (true);
 
@@ -1074,7 +1074,7 @@ namespace Rogue.Logic
 					}
 				}
 
-				if (src.getEquippedItem (8) == null)
+				if (src.getEquippedItem (Equipment.RING_2) == null)
 				{
 					Ring ring = (Ring) inventory.getFirstRing (true);
 
@@ -3762,37 +3762,37 @@ namespace Rogue.Logic
 					}
 				}
 
-				if (src.getEquippedItem (5) == null && inventory.containsArmours ())
+				if (src.getEquippedItem (Equipment.ARMOUR) == null && inventory.containsArmours ())
 				{
 					return Actions.equipItem (src, inventory.getFirstArmour (), false, target);
 				}
 
-				if (src.getEquippedItem (4) == null && inventory.containsHelmets ())
+				if (src.getEquippedItem (Equipment.HELMET) == null && inventory.containsHelmets ())
 				{
 					return Actions.equipItem (src, inventory.getFirstHelmet (), false, target);
 				}
 
-				if (src.getEquippedItem (9) == null && inventory.containsSpaulders ())
+				if (src.getEquippedItem (Equipment.SPAULDERS) == null && inventory.containsSpaulders ())
 				{
 					return Actions.equipItem (src, inventory.getFirstSpaulders (), false, target);
 				}
 
-				if (src.getEquippedItem (10) == null && inventory.containsVambraces ())
+				if (src.getEquippedItem (Equipment.VAMBRACES) == null && inventory.containsVambraces ())
 				{
 					return Actions.equipItem (src, inventory.getFirstVambraces (), false, target);
 				}
 
-				if (src.getEquippedItem (11) == null && inventory.containsGloves ())
+				if (src.getEquippedItem (Equipment.GLOVES) == null && inventory.containsGloves ())
 				{
 					return Actions.equipItem (src, inventory.getFirstGloves (), false, target);
 				}
 
-				if (src.getEquippedItem (12) == null && inventory.containsBoots ())
+				if (src.getEquippedItem (Equipment.BOOTS) == null && inventory.containsBoots ())
 				{
 					return Actions.equipItem (src, inventory.getFirstBoots (), false, target);
 				}
 
-				if (src.getEquippedItem (6) == null)
+				if (src.getEquippedItem (Equipment.AMULET) == null)
 				{
 					Amulet amulet = (Amulet) inventory.getFirstAmulet (true);
 
@@ -3802,7 +3802,7 @@ namespace Rogue.Logic
 					}
 				}
 
-				if (src.getEquippedItem (7) == null)
+				if (src.getEquippedItem (Equipment.RING_1) == null)
 				{
 					Ring ring = (Ring) inventory.getFirstRing (true);
 
@@ -3812,7 +3812,7 @@ namespace Rogue.Logic
 					}
 				}
 
-				if (src.getEquippedItem (8) == null)
+				if (src.getEquippedItem (Equipment.RING_2) == null)
 				{
 					Ring ring = (Ring) inventory.getFirstRing (true);
 
@@ -3930,42 +3930,42 @@ namespace Rogue.Logic
 							}
 						}
 
-						if (src.getEquippedItem (5) == null && item is Armour && ((Armour) item).isArmour ())
+						if (src.getEquippedItem (Equipment.ARMOUR) == null && item is Armour && ((Armour) item).isArmour ())
 						{
 							return Actions.lootItem (src, item, null, target);
 						}
 
-						if (src.getEquippedItem (4) == null && item is Armour && ((Armour) item).isHelmet ())
+						if (src.getEquippedItem (Equipment.HELMET) == null && item is Armour && ((Armour) item).isHelmet ())
 						{
 							return Actions.lootItem (src, item, null, target);
 						}
 
-						if (src.getEquippedItem (9) == null && item is Addon && ((Addon) item).isSpaulders ())
+						if (src.getEquippedItem (Equipment.SPAULDERS) == null && item is Addon && ((Addon) item).isSpaulders ())
 						{
 							return Actions.lootItem (src, item, null, target);
 						}
 
-						if (src.getEquippedItem (10) == null && item is Addon && ((Addon) item).isVambraces ())
+						if (src.getEquippedItem (Equipment.VAMBRACES) == null && item is Addon && ((Addon) item).isVambraces ())
 						{
 							return Actions.lootItem (src, item, null, target);
 						}
 
-						if (src.getEquippedItem (11) == null && item is Addon && ((Addon) item).isGloves ())
+						if (src.getEquippedItem (Equipment.GLOVES) == null && item is Addon && ((Addon) item).isGloves ())
 						{
 							return Actions.lootItem (src, item, null, target);
 						}
 
-						if (src.getEquippedItem (12) == null && item is Addon && ((Addon) item).isBoots ())
+						if (src.getEquippedItem (Equipment.BOOTS) == null && item is Addon && ((Addon) item).isBoots ())
 						{
 							return Actions.lootItem (src, item, null, target);
 						}
 
-						if (src.getEquippedItem (6) == null && item is Amulet)
+						if (src.getEquippedItem (Equipment.AMULET) == null && item is Amulet)
 						{
 							return Actions.lootItem (src, item, null, target);
 						}
 
-						if (src.getEquippedItem (7) == null || src.getEquippedItem (8) == null)
+						if (src.getEquippedItem (Equipment.RING_1) == null || src.getEquippedItem (Equipment.RING_2) == null)
 						{
 							if (item is Ring)
 							{

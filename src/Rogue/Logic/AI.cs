@@ -702,7 +702,7 @@ namespace Rogue.Logic
 						{
 							long effect = scroll.getEffect ();
 
-							if (effect == 262144L || effect == 131072L || effect == 4194304L)
+							if (effect == Scrolls.TELEPORT || effect == Scrolls.SUMMONING || effect == Scrolls.DISORDER)
 							{
 								return true;
 							}
@@ -710,24 +710,24 @@ namespace Rogue.Logic
 							{
 								if (dst.isDead ())
 								{
-									if (effect == 4L && dst is Human)
+									if (effect == Scrolls.ANIMATION && dst is Human)
 									{
 										return true;
 									}
 								}
 								else if (dst.isEnemy (src))
 								{
-									if ((effect == 8L && !src.isDaemon () && dst.isDaemon ()) || (effect == 128L && dst.getHealth () > src.getHealth ()) || (effect == 256L && Scrolls.isHostileAgainst (256L, dst)) || (effect == 32768L && !dst.isAffectedBy (Effects.POLYMORPHED)) || (effect == 524288L && !src.isUndead () && dst.isUndead ()) || (effect == 8388608L && src.getHealth () < src.getMaxHealth () / 2) || (effect == 16777216L && !dst.isBeast ()) || (effect == 134217728L && dst.isHumanoid () && dst.getMainHandItem () != null))
+									if ((effect == Scrolls.BANISHMENT && !src.isDaemon () && dst.isDaemon ()) || (effect == Scrolls.DISLOCATION && dst.getHealth () > src.getHealth ()) || (effect == Scrolls.DISPEL && Scrolls.isHostileAgainst (Scrolls.DISPEL, dst)) || (effect == Scrolls.POLYMORPH && !dst.isAffectedBy (Effects.POLYMORPHED)) || (effect == Scrolls.TURNING && !src.isUndead () && dst.isUndead ()) || (effect == Scrolls.DISTRACTION && src.getHealth () < src.getMaxHealth () / 2) || (effect == Scrolls.ENTANGLING && !dst.isBeast ()) || (effect == Scrolls.GIMMIEDAT && dst.isHumanoid () && dst.getMainHandItem () != null))
 									{
 										return true;
 									}
 								}
-								else if (effect == 256L && dst.isDebuffed () && !Scrolls.isHostileAgainst (256L, dst) || (effect == 2048L && src == dst) || (effect == 8192L && src == dst) || (effect == 16384L && src == dst) || (effect == 33554432L && src.isBleeding () && src == dst))
+								else if (effect == Scrolls.DISPEL && dst.isDebuffed () && !Scrolls.isHostileAgainst (Scrolls.DISPEL, dst) || (effect == Scrolls.INVISIBILITY && src == dst) || (effect == Scrolls.LEVITATION && src == dst) || (effect == Scrolls.LIGHT && src == dst) || (effect == Scrolls.FIRST_AID && src.isBleeding () && src == dst))
 								{
 									return true;
 								}
 
-								if (effect == 1048576L || effect == 67108864L)
+								if (effect == Scrolls.BOOMSHROOM || effect == Scrolls.FORESTATION)
 								{
 									List <Location> locations = Singletons.area.getLocationsWithinRadius (dst.getX (), dst.getY (), 1, false, false);
 
@@ -4103,7 +4103,7 @@ namespace Rogue.Logic
 				int thatX = src.getX () + dx;
 				int thatY = src.getY () + dy;
 
-				if (scroll.getEffect () == 262144L)
+				if (scroll.getEffect () == Scrolls.TELEPORT)
 				{
 					Location location = Spells.getPlaneShiftLocation (src.getX (), src.getY (), thatX, thatY, 6);
 
@@ -4113,7 +4113,7 @@ namespace Rogue.Logic
 						thatY = location.y;
 					}
 				}
-				else if (scroll.getEffect () == 131072L || scroll.getEffect () == 4194304L)
+				else if (scroll.getEffect () == Scrolls.SUMMONING || scroll.getEffect () == Scrolls.DISORDER)
 				{
 					Location location = Spells.getSummonLocation (src, src.getX () + dx, src.getY () + dy, 2);
 
@@ -4123,12 +4123,12 @@ namespace Rogue.Logic
 						thatY = location.y;
 					}
 				}
-				else if (scroll.getEffect () == 134217728L)
+				else if (scroll.getEffect () == Scrolls.GIMMIEDAT)
 				{
 					Actions.unequipItem (src, src.getMainHandItem (), false, false);
 					Actions.unequipItem (src, src.getOffhandItem (), false, false);
 				}
-				else if (scroll.getEffect() == 1048576L || scroll.getEffect() == 67108864L)
+				else if (scroll.getEffect() == Scrolls.BOOMSHROOM || scroll.getEffect() == Scrolls.FORESTATION)
 				{
 					List<Location> locations = Singletons.area.getLocationsWithinRadius(src.getX () + dx, src.getY () + dy, 1, false, false);
 					

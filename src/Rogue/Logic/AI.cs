@@ -769,28 +769,28 @@ namespace Rogue.Logic
 				{
 					if (src.isPoisoned () || src.isDiseased ())
 					{
-						if (src.getItemArray ().contains (Potions.getName (1L)))
+						if (src.getItemArray ().contains (Potions.getName (Potions.ANTIDOTE)))
 						{
 							return true;
 						}
 					}
 
-					if (src.getHealth () < src.getMaxHealth () && src.getItemArray ().contains (Potions.getName (1024L)))
+					if (src.getHealth () < src.getMaxHealth () && src.getItemArray ().contains (Potions.getName (Potions.HEALING)))
 					{
 						return true;
 					}
 
-					if (src.getEnergy () < src.getMaxEnergy () && src.getItemArray ().contains (Potions.getName (512L)))
+					if (src.getEnergy () < src.getMaxEnergy () && src.getItemArray ().contains (Potions.getName (Potions.ENERGY)))
 					{
 						return true;
 					}
 
-					if (!src.isFast () && src.getItemArray ().contains (Potions.getName (1048576L)))
+					if (!src.isFast () && src.getItemArray ().contains (Potions.getName (Potions.SWIFTNESS)))
 					{
 						return true;
 					}
 
-					if (src.isBleeding () && src.getItemArray ().contains (Potions.getName (268435456L)))
+					if (src.isBleeding () && src.getItemArray ().contains (Potions.getName (Potions.CLOTTING)))
 					{
 						return true;
 					}
@@ -4186,7 +4186,7 @@ namespace Rogue.Logic
 
 				if (src.isPoisoned () || src.isDiseased ())
 				{
-					Item item = src.getItemArray ().getFirstItem (Potions.getName (1L));
+					Item item = src.getItemArray ().getFirstItem (Potions.getName (Potions.ANTIDOTE));
 
 					if (item != null && item is Potion)
 					{
@@ -4198,7 +4198,7 @@ namespace Rogue.Logic
 				{
 					if (src.getHealth () < src.getMaxHealth ())
 					{
-						Item item = src.getItemArray ().getFirstItem (Potions.getName (1024L));
+						Item item = src.getItemArray ().getFirstItem (Potions.getName (Potions.HEALING));
 
 						if (item != null && item is Potion)
 						{
@@ -4211,7 +4211,7 @@ namespace Rogue.Logic
 				{
 					if (src.getEnergy () < src.getMaxEnergy ())
 					{
-						Item item = src.getItemArray ().getFirstItem (Potions.getName (512L));
+						Item item = src.getItemArray ().getFirstItem (Potions.getName (Potions.ENERGY));
 
 						if (item != null && item is Potion)
 						{
@@ -4224,7 +4224,7 @@ namespace Rogue.Logic
 				{
 					if (!src.isFast ())
 					{
-						Item item = src.getItemArray ().getFirstItem (Potions.getName (1048576L));
+						Item item = src.getItemArray ().getFirstItem (Potions.getName (Potions.SWIFTNESS));
 
 						if (item != null && item is Potion)
 						{
@@ -4237,7 +4237,7 @@ namespace Rogue.Logic
 				{
 					if (src.isBleeding ())
 					{
-						Item item = src.getItemArray ().getFirstItem (Potions.getName (268435456L));
+						Item item = src.getItemArray ().getFirstItem (Potions.getName (Potions.CLOTTING));
 
 						if (item != null && item is Potion)
 						{

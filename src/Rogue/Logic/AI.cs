@@ -588,14 +588,14 @@ namespace Rogue.Logic
 				int hungerLevel = src.getHungerLevel ();
 				int thirstLevel = src.getThirstLevel ();
 
-				if (hungerLevel != 7 && thirstLevel != 7)
+				if (hungerLevel != Hunger.DYING && thirstLevel != Thirst.DYING)
 				{
 					if (src.getEnergy () < src.getMaxEnergy ())
 					{
 						return true;
 					}
 
-					if ((hungerLevel == 4 && thirstLevel == 4) || (hungerLevel == 4 && thirstLevel == 3) || (hungerLevel == 3 && thirstLevel == 4))
+					if ((hungerLevel == Hunger.SATIATED && thirstLevel == Thirst.SATIATED) || (hungerLevel == Hunger.SATIATED && thirstLevel == Thirst.NOT_THIRSTY) || (hungerLevel == Hunger.NOT_HUNGRY && thirstLevel == Thirst.SATIATED))
 					{
 						return true;
 					}
@@ -4022,8 +4022,8 @@ namespace Rogue.Logic
 						// The corpse is removed and blood is left on its tile.
 						Singletons.area.addTile (new Blood (), x, y, false);
 
-						src.setHungerLevel (4);
-						src.setThirstLevel (4);
+						src.setHungerLevel (Hunger.SATIATED);
+						src.setThirstLevel (Thirst.SATIATED);
 
 						ParticleEffects.showBloodSplash (x, y);
 						Singletons.gameScreen.showCombatText (Localization.getString (StrCat.CombatTexts, "Nom"), ColorDefines.GREEN, x, y, 1000);
@@ -4039,8 +4039,8 @@ namespace Rogue.Logic
 					{
 						Singletons.area.removeTile (tile);
 
-						src.setHungerLevel (4);
-						src.setThirstLevel (4);
+						src.setHungerLevel (Hunger.SATIATED);
+						src.setThirstLevel (Thirst.SATIATED);
 
 						Singletons.areaAnim.explodeOverlayTile (x, y, tile.getImageIndex ());
 						Singletons.gameScreen.showCombatText (Localization.getString (StrCat.CombatTexts, "Nom"), ColorDefines.GREEN, x, y, 1000);
@@ -4062,8 +4062,8 @@ namespace Rogue.Logic
 							{
 								Singletons.area.removeItem (item);
 
-								src.setHungerLevel (4);
-								src.setThirstLevel (4);
+								src.setHungerLevel (Hunger.SATIATED);
+								src.setThirstLevel (Thirst.SATIATED);
 								Singletons.gameScreen.showCombatText (Localization.getString (StrCat.CombatTexts, "Nom"), ColorDefines.GREEN, x, y, 1000);
 
 								return true;

@@ -1659,9 +1659,9 @@ namespace Rogue.Logic
 						// The self check comes first. Only if the creature cannot heal itself are
 						// its friends searched, and the first friend in range who needs healing
 						// becomes the heal target.
-						for (int index = src.getFriendCount (), loop = 0; loop < index; ++loop)
+						for (int friendCount = src.getFriendCount (), index = 0; index < friendCount; ++index)
 						{
-							Creature friend = Singletons.area.getCreature (src.getFriend (loop));
+							Creature friend = Singletons.area.getCreature (src.getFriend (index));
 
 							if (canCastAt (src, friend))
 							{
@@ -2482,9 +2482,9 @@ namespace Rogue.Logic
 								// Friends are searched only if the creature needs nothing itself.
 								// The first friend in casting range who needs a heal or buff
 								// becomes the spell target.
-								for (int index = src.getFriendCount (), loop = 0; loop < index; ++loop)
+								for (int friendCount = src.getFriendCount (), index = 0; index < friendCount; ++index)
 								{
-									Creature friend = Singletons.area.getCreature (src.getFriend (loop));
+									Creature friend = Singletons.area.getCreature (src.getFriend (index));
 
 									if (canCastAt (src, friend))
 									{
@@ -3689,7 +3689,7 @@ namespace Rogue.Logic
 				int deltaX = System.Math.Abs (src.getX () - Singletons.player.getX ());
 				int deltaY = System.Math.Abs (src.getY () - Singletons.player.getY ());
 				// Equip, loot and rearm are shown only within 8 tiles of the player on both axes.
-				bool target = deltaX <= 8 && deltaY <= 8;
+				bool printLog = deltaX <= 8 && deltaY <= 8;
 				ItemArray inventory = src.getItemArray ();
 				Item mainHandItem = src.getMainHandItem ();
 				Item offhandItem = src.getOffhandItem ();
@@ -3710,47 +3710,47 @@ namespace Rogue.Logic
 				{
 					if (!src.isCaster () && src.isRanged () && src.getEquipment ().isPrimaryWeaponSet () && inventory.containsRangedWeapons ())
 					{
-						return Actions.equipItem (src, inventory.getFirstRangedWeapon (), false, target);
+						return Actions.equipItem (src, inventory.getFirstRangedWeapon (), false, printLog);
 					}
 
 					if (src.isTalentKnown (Talents.SWEEPING_BLOW) && !itemIsTwoHanded && inventory.containsLargeMeleeWeapons ())
 					{
-						return Actions.equipItem (src, inventory.getFirstLargeMeleeWeapon (), false, target);
+						return Actions.equipItem (src, inventory.getFirstLargeMeleeWeapon (), false, printLog);
 					}
 						
 					if ((src.isTalentKnown (Talents.CRUSHING_BLOW) || src.isTalentKnown (Talents.KILLING_BLOW)) && inventory.containsMediumMeleeWeapons ())
 					{
-						return Actions.equipItem (src, inventory.getFirstMediumMeleeWeapon (), false, target);
+						return Actions.equipItem (src, inventory.getFirstMediumMeleeWeapon (), false, printLog);
 					}
 
 					if (inventory.containsMeleeWeapons ())
 					{
-						return Actions.equipItem (src, inventory.getFirstMeleeWeapon (), false, target);
+						return Actions.equipItem (src, inventory.getFirstMeleeWeapon (), false, printLog);
 					}
 				}
 
 				if (src.isTalentKnown (Talents.SWEEPING_BLOW) && !itemIsTwoHanded && offhandItem == null && inventory.containsLargeMeleeWeapons ())
 				{
-					return Actions.equipItem (src, inventory.getFirstLargeMeleeWeapon (), false, target);
+					return Actions.equipItem (src, inventory.getFirstLargeMeleeWeapon (), false, printLog);
 				}
 
 				if ((src.isTalentKnown (Talents.CRUSHING_BLOW) || src.isTalentKnown (Talents.KILLING_BLOW)) && itemIsSmall && inventory.containsMediumMeleeWeapons ())
 				{
-					return Actions.equipItem (src, inventory.getFirstMediumMeleeWeapon (), false, target);
+					return Actions.equipItem (src, inventory.getFirstMediumMeleeWeapon (), false, printLog);
 				}
 
 				if (src.isTalentKnown (Talents.DUAL_WIELD))
 				{
 					if (itemIsTwoHanded && inventory.containsSmallMeleeWeapons ())
 					{
-						return Actions.equipItem (src, inventory.getFirstSmallMeleeWeapon (), false, target);
+						return Actions.equipItem (src, inventory.getFirstSmallMeleeWeapon (), false, printLog);
 					}
 
 					if (itemIsSmall && offhandItem == null && inventory.containsSmallMeleeWeapons ())
 					{
 						// Only this equip passes true, and it puts the small weapon in the second
 						// hand for dual wielding.
-						return Actions.equipItem (src, inventory.getFirstSmallMeleeWeapon (), true, target);
+						return Actions.equipItem (src, inventory.getFirstSmallMeleeWeapon (), true, printLog);
 					}
 				}
 
@@ -3758,38 +3758,38 @@ namespace Rogue.Logic
 				{
 					if (!itemIsTwoHanded && offhandItem == null && inventory.containsShields ())
 					{
-						return Actions.equipItem (src, inventory.getFirstShield (), false, target);
+						return Actions.equipItem (src, inventory.getFirstShield (), false, printLog);
 					}
 				}
 
 				if (src.getEquippedItem (Equipment.ARMOUR) == null && inventory.containsArmours ())
 				{
-					return Actions.equipItem (src, inventory.getFirstArmour (), false, target);
+					return Actions.equipItem (src, inventory.getFirstArmour (), false, printLog);
 				}
 
 				if (src.getEquippedItem (Equipment.HELMET) == null && inventory.containsHelmets ())
 				{
-					return Actions.equipItem (src, inventory.getFirstHelmet (), false, target);
+					return Actions.equipItem (src, inventory.getFirstHelmet (), false, printLog);
 				}
 
 				if (src.getEquippedItem (Equipment.SPAULDERS) == null && inventory.containsSpaulders ())
 				{
-					return Actions.equipItem (src, inventory.getFirstSpaulders (), false, target);
+					return Actions.equipItem (src, inventory.getFirstSpaulders (), false, printLog);
 				}
 
 				if (src.getEquippedItem (Equipment.VAMBRACES) == null && inventory.containsVambraces ())
 				{
-					return Actions.equipItem (src, inventory.getFirstVambraces (), false, target);
+					return Actions.equipItem (src, inventory.getFirstVambraces (), false, printLog);
 				}
 
 				if (src.getEquippedItem (Equipment.GLOVES) == null && inventory.containsGloves ())
 				{
-					return Actions.equipItem (src, inventory.getFirstGloves (), false, target);
+					return Actions.equipItem (src, inventory.getFirstGloves (), false, printLog);
 				}
 
 				if (src.getEquippedItem (Equipment.BOOTS) == null && inventory.containsBoots ())
 				{
-					return Actions.equipItem (src, inventory.getFirstBoots (), false, target);
+					return Actions.equipItem (src, inventory.getFirstBoots (), false, printLog);
 				}
 
 				if (src.getEquippedItem (Equipment.AMULET) == null)
@@ -3798,7 +3798,7 @@ namespace Rogue.Logic
 
 					if (amulet != null && (amulet.getEffect () & 134758466L) == 0)
 					{
-						return Actions.equipItem (src, amulet, false, target);
+						return Actions.equipItem (src, amulet, false, printLog);
 					}
 				}
 
@@ -3808,7 +3808,7 @@ namespace Rogue.Logic
 
 					if (ring != null && (ring.getEffect () & 6301952L) == 0)
 					{
-						return Actions.equipItem (src, ring, false, target);
+						return Actions.equipItem (src, ring, false, printLog);
 					}
 				}
 
@@ -3820,7 +3820,7 @@ namespace Rogue.Logic
 					{
 						// The second ring slot passes true so the ring goes into the other ring
 						// slot.
-						return Actions.equipItem (src, ring, true, target);
+						return Actions.equipItem (src, ring, true, printLog);
 					}
 				}
 			}
@@ -3834,7 +3834,7 @@ namespace Rogue.Logic
 			{
 				int deltaX = System.Math.Abs (src.getX () - Singletons.player.getX ());
 				int deltaY = System.Math.Abs (src.getY () - Singletons.player.getY ());
-				bool target = deltaX <= 8 && deltaY <= 8;
+				bool printLog = deltaX <= 8 && deltaY <= 8;
 				ItemArray inventory = src.getItemArray ();
 				Item mainHandItem = src.getMainHandItem ();
 
@@ -3846,11 +3846,11 @@ namespace Rogue.Logic
 					{
 						if (weapon.usesArrows () && inventory.containsArrows ())
 						{
-							return Actions.equipItem (src, inventory.getFirstArrows (), false, target);
+							return Actions.equipItem (src, inventory.getFirstArrows (), false, printLog);
 						}
 						else if (weapon.usesBolts () && inventory.containsBolts ())
 						{
-							return Actions.equipItem (src, inventory.getFirstBolts (), false, target);
+							return Actions.equipItem (src, inventory.getFirstBolts (), false, printLog);
 						}
 					}
 				}
@@ -3870,7 +3870,7 @@ namespace Rogue.Logic
 			{
 				int deltaX = System.Math.Abs (src.getX () - Singletons.player.getX ());
 				int deltaY = System.Math.Abs (src.getY () - Singletons.player.getY ());
-				bool target = deltaX <= 8 && deltaY <= 8;
+				bool printLog = deltaX <= 8 && deltaY <= 8;
 				int hunger = src.getHunger ();
 				int thirst = src.getThirst ();
 				bool hungry = Hunger.isFamished (hunger) || Hunger.isStarving (hunger) || Hunger.isHungry (hunger);
@@ -3889,12 +3889,12 @@ namespace Rogue.Logic
 							{
 								if (hungry && ((Food) item).getHungerRegen ().getValue () > 0)
 								{
-									return Actions.lootItem (src, item, null, target);
+									return Actions.lootItem (src, item, null, printLog);
 								}
 										
 								if (thirsty && ((Food) item).getThirstRegen ().getValue () > 0)
 								{
-									return Actions.lootItem (src, item, null, target);
+									return Actions.lootItem (src, item, null, printLog);
 								}
 							}
 						}
@@ -3908,7 +3908,7 @@ namespace Rogue.Logic
 
 							if (item is Weapon && ((Weapon) item).isMelee ())
 							{
-								return Actions.lootItem (src, item, null, target);
+								return Actions.lootItem (src, item, null, printLog);
 							}
 						}
 					}
@@ -3919,62 +3919,62 @@ namespace Rogue.Logic
 
 						if (src.getMainHandItem () == null && (item is Weapon))
 						{
-							return Actions.lootItem (src, item, null, target);
+							return Actions.lootItem (src, item, null, printLog);
 						}
 
 						if (src.getOffhandItem () == null)
 						{
 							if ((!src.isRanged () && !src.isCaster () && item is Shield) || (src.isRanged () && item is Arrow))
 							{
-								return Actions.lootItem (src, item, null, target);
+								return Actions.lootItem (src, item, null, printLog);
 							}
 						}
 
 						if (src.getEquippedItem (Equipment.ARMOUR) == null && item is Armour && ((Armour) item).isArmour ())
 						{
-							return Actions.lootItem (src, item, null, target);
+							return Actions.lootItem (src, item, null, printLog);
 						}
 
 						if (src.getEquippedItem (Equipment.HELMET) == null && item is Armour && ((Armour) item).isHelmet ())
 						{
-							return Actions.lootItem (src, item, null, target);
+							return Actions.lootItem (src, item, null, printLog);
 						}
 
 						if (src.getEquippedItem (Equipment.SPAULDERS) == null && item is Addon && ((Addon) item).isSpaulders ())
 						{
-							return Actions.lootItem (src, item, null, target);
+							return Actions.lootItem (src, item, null, printLog);
 						}
 
 						if (src.getEquippedItem (Equipment.VAMBRACES) == null && item is Addon && ((Addon) item).isVambraces ())
 						{
-							return Actions.lootItem (src, item, null, target);
+							return Actions.lootItem (src, item, null, printLog);
 						}
 
 						if (src.getEquippedItem (Equipment.GLOVES) == null && item is Addon && ((Addon) item).isGloves ())
 						{
-							return Actions.lootItem (src, item, null, target);
+							return Actions.lootItem (src, item, null, printLog);
 						}
 
 						if (src.getEquippedItem (Equipment.BOOTS) == null && item is Addon && ((Addon) item).isBoots ())
 						{
-							return Actions.lootItem (src, item, null, target);
+							return Actions.lootItem (src, item, null, printLog);
 						}
 
 						if (src.getEquippedItem (Equipment.AMULET) == null && item is Amulet)
 						{
-							return Actions.lootItem (src, item, null, target);
+							return Actions.lootItem (src, item, null, printLog);
 						}
 
 						if (src.getEquippedItem (Equipment.RING_1) == null || src.getEquippedItem (Equipment.RING_2) == null)
 						{
 							if (item is Ring)
 							{
-								return Actions.lootItem (src, item, null, target);
+								return Actions.lootItem (src, item, null, printLog);
 							}
 						}
 					}
 
-					return Actions.lootItem (src, items [RNG.random (items.Count)], null, target);
+					return Actions.lootItem (src, items [RNG.random (items.Count)], null, printLog);
 				}
 			}
 			

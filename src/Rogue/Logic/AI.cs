@@ -797,7 +797,7 @@ namespace Rogue.Logic
 
 					Item item = src.getItemArray ().getFirstItemByType (ItemType.Potion);
 
-					if (item is Potion && (((Potion) item).getEffect () & 958964L) > 0)
+					if (item is Potion && (((Potion) item).getEffect () & Potions.POISON_MASK) > 0)
 					{
 						return true;
 					}
@@ -1058,7 +1058,7 @@ namespace Rogue.Logic
 
 					// Amulets and rings whose effects share bits with the masks are never equipped
 					// automatically.
-					if (amulet != null && (amulet.getEffect () & 134758466L) == 0)
+					if (amulet != null && (amulet.getEffect () & Amulets.CURSE_MASK) == 0)
 					{
 						return true;
 					}
@@ -3796,7 +3796,7 @@ namespace Rogue.Logic
 				{
 					Amulet amulet = (Amulet) inventory.getFirstAmulet (true);
 
-					if (amulet != null && (amulet.getEffect () & 134758466L) == 0)
+					if (amulet != null && (amulet.getEffect () & Amulets.CURSE_MASK) == 0)
 					{
 						return Actions.equipItem (src, amulet, false, printLog);
 					}
@@ -4268,7 +4268,7 @@ namespace Rogue.Logic
 					{
 						// The Gulp text is shown only when the potion's effect shares no bit with
 						// the mask, the same mask canDrinkPotion uses.
-						if ((potion.getEffect () & 958964L) == 0)
+						if ((potion.getEffect () & Potions.POISON_MASK) == 0)
 						{
 							Singletons.gameScreen.showCombatText (Localization.getString (StrCat.CombatTexts, "Gulp"), ColorDefines.GREEN, src.getX (), src.getY (), 1000);
 						}

@@ -33,14 +33,14 @@ namespace Rogue.Gfx.Anims
             healthLevel = new ImageAnim("HealthLevel", "rogue/images/interface/healthLevel", 87, 19, AnimObject.Align.TopLeft);
             healthLevel.setShader((Shader)Resources.Load("rogue/shaders/HealthShader"));
             addChild(healthLevel);
-            System.Collections.Generic.List<AnimRect> list = new System.Collections.Generic.List<AnimRect>();
+            System.Collections.Generic.List<AnimRect> energyRects = new System.Collections.Generic.List<AnimRect>();
             // One 36-pixel cell per pip laid out left to right, so pip i starts at i * 36;
             // updateValues places the shield text just past the last cell in use.
             for (int i = 0; i < MAX_ENERGY; i++)
             {
-                list.Add(new AnimRect(i * 36, 0, 36, 36, AnimObject.Align.Center));
+                energyRects.Add(new AnimRect(i * 36, 0, 36, 36, AnimObject.Align.Center));
             }
-            energyLevels = new MultiRectAnim("EnergyLevels", "rogue/images/interface/energyLevel", 88, 82, list, 3, 1, AnimObject.Align.TopLeft);
+            energyLevels = new MultiRectAnim("EnergyLevels", "rogue/images/interface/energyLevel", 88, 82, energyRects, 3, 1, AnimObject.Align.TopLeft);
             addChild(energyLevels);
             shieldText = new TextAnim("ShieldText", 0, -5, null, FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Left);
             shieldText.setTintColor(new Color32(95, 159, 255, 255));
@@ -62,8 +62,8 @@ namespace Rogue.Gfx.Anims
         {
             base.setOpacity(opacity);
             AnimObject child = getChild();
-            int num = countChildren();
-            for (int i = 0; i < num; i++)
+            int childCount = countChildren();
+            for (int i = 0; i < childCount; i++)
             {
                 child.setOpacity(opacity);
                 child = child.getNext();
@@ -109,52 +109,52 @@ namespace Rogue.Gfx.Anims
                 healthText.setText(Singletons.player.getHealth() + "/" + Singletons.player.getMaxHealth(), 0);
                 // A maximum health of zero gives NaN or infinity here; negative health is clamped
                 // to an empty bar, e.g. -2/10 gives a cutoff of 0.
-                float num = (float)Singletons.player.getHealth() / (float)Singletons.player.getMaxHealth();
-                healthLevel.getMaterial().SetFloat("_Cutoff", num > 0f ? num : 0f);
+                float healthFraction = (float)Singletons.player.getHealth() / (float)Singletons.player.getMaxHealth();
+                healthLevel.getMaterial().SetFloat("_Cutoff", healthFraction > 0f ? healthFraction : 0f);
                 // Slots past the player's maximum energy stay 0, and slots inside it take index 2
                 // when filled and 1 when spent. For example, energy 3 of max 5 gives
                 // 2,2,2,1,1,0,0,0,0.
-                int[] array = new int[9];
-                int num4 = Singletons.player.getMaxEnergy();
-                if (num4 > 9)
+                int[] energyIndexes = new int[9];
+                int shownEnergy = Singletons.player.getMaxEnergy();
+                if (shownEnergy > 9)
                 {
-                    num4 = 9;
+                    shownEnergy = 9;
                 }
-                for (int i = 0; i < num4; i++)
+                for (int i = 0; i < shownEnergy; i++)
                 {
-                    array[i] = Singletons.player.getEnergy() > i ? 2 : 1;
+                    energyIndexes[i] = Singletons.player.getEnergy() > i ? 2 : 1;
                 }
-                energyLevels.setImageIndexes(array, true);
+                energyLevels.setImageIndexes(energyIndexes, true);
                 // With five pips the shield text sits at 5 * 36 + 6 = 186, six pixels past the
                 // last cell.
-                shieldText.setX(num4 * 36 + 6);
-                string text = "";
+                shieldText.setX(shownEnergy * 36 + 6);
+                string shieldLine = "";
                 if (Singletons.player.getEquipment().getRingOfShieldingModifier() > 0)
                 {
-                    text = Singletons.player.getManaShield() + "/" + Singletons.player.getMaxManaShield();
+                    shieldLine = Singletons.player.getManaShield() + "/" + Singletons.player.getMaxManaShield();
                 }
                 Effect effect = Singletons.player.getEffects().findEffect(4);
                 if (effect != null)
                 {
                     // The duration is divided by ten and rounded up by one, so a duration of 0
                     // still shows 1 and 95 shows 10. The value is capped at 36.
-                    int num2 = effect.getDuration() / 10 + 1;
-                    if (num2 > 36)
+                    int divineShieldLeft = effect.getDuration() / 10 + 1;
+                    if (divineShieldLeft > 36)
                     {
-                        num2 = 36;
+                        divineShieldLeft = 36;
                     }
-                    if (text.Length > 0)
+                    if (shieldLine.Length > 0)
                     {
-                        text = text + " DS: " + num2;
+                        shieldLine = shieldLine + " DS: " + divineShieldLeft;
                     }
                     else
                     {
-                        text = "DS: " + num2;
+                        shieldLine = "DS: " + divineShieldLeft;
                     }
                 }
-                if (text.Length > 0)
+                if (shieldLine.Length > 0)
                 {
-                    shieldText.setText(text, 0);
+                    shieldText.setText(shieldLine, 0);
                     shieldText.setVisible(true);
                 }
                 else
@@ -225,12 +225,12 @@ namespace Rogue.Gfx.Anims
 
         public void handleCreatureEvent(CreatureEvent e)
         {
-            int num = e.getID();
+            int eventId = e.getID();
             // Event 1 refreshes only while effect 4 is active, which keeps its countdown current.
             // Events 2, 3, 17 to 19 and 29 always refresh, and all other events are ignored.
-            if (num <= 3)
+            if (eventId <= 3)
             {
-                if (num == 1)
+                if (eventId == 1)
                 {
                     if (Singletons.player.isAffectedBy(4))
                     {
@@ -238,12 +238,12 @@ namespace Rogue.Gfx.Anims
                     }
                     return;
                 }
-                else if (num != 2 && num != 3)
+                else if (eventId != 2 && eventId != 3)
                 {
                     return;
                 }
             }
-            else if ((num < 17 || num > 19) && num != 29)
+            else if ((eventId < 17 || eventId > 19) && eventId != 29)
             {
                 return;
             }

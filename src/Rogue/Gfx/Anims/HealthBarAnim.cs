@@ -114,11 +114,11 @@ namespace Rogue.Gfx.Anims
                 // Slots past the player's maximum energy stay 0, and slots inside it take index 2
                 // when filled and 1 when spent. For example, energy 3 of max 5 gives
                 // 2,2,2,1,1,0,0,0,0.
-                int[] energyIndexes = new int[9];
+                int[] energyIndexes = new int[MAX_ENERGY];
                 int shownEnergy = Singletons.player.getMaxEnergy();
-                if (shownEnergy > 9)
+                if (shownEnergy > MAX_ENERGY)
                 {
-                    shownEnergy = 9;
+                    shownEnergy = MAX_ENERGY;
                 }
                 for (int i = 0; i < shownEnergy; i++)
                 {
@@ -133,7 +133,7 @@ namespace Rogue.Gfx.Anims
                 {
                     shieldLine = Singletons.player.getManaShield() + "/" + Singletons.player.getMaxManaShield();
                 }
-                Effect effect = Singletons.player.getEffects().findEffect(4);
+                Effect effect = Singletons.player.getEffects().findEffect(Effects.DIVINE_SHIELD);
                 if (effect != null)
                 {
                     // The duration is divided by ten and rounded up by one, so a duration of 0
@@ -192,7 +192,7 @@ namespace Rogue.Gfx.Anims
             {
                 // Besides closing any cursor action, a click on the bar hands focus back to the
                 // game screen when it is showing.
-                case 4:
+                case InputEvent.MOUSE_PRESSED:
                     if (Singletons.cursorAnim.isVisible())
                     {
                         Singletons.cursorAnim.finishCursorAction();
@@ -204,17 +204,17 @@ namespace Rogue.Gfx.Anims
                     }
                     return;
 
-                case 7:
+                case InputEvent.MOUSE_ENTERED:
                     setOpacity(0.1f);
                     return;
 
                 // This case falls through to the setOpacity(1f) after the switch, the only path
                 // that reaches it; case 7 dims the bar to 0.1 instead.
-                case 8:
+                case InputEvent.MOUSE_EXITED:
                     break;
 
-                case 5:
-                case 6:
+                case InputEvent.MOUSE_RELEASED:
+                case InputEvent.MOUSE_HELD_DOWN:
                     return;
 
                 default:
@@ -228,22 +228,22 @@ namespace Rogue.Gfx.Anims
             int eventId = e.getID();
             // Event 1 refreshes only while effect 4 is active, which keeps its countdown current.
             // Events 2, 3, 17 to 19 and 29 always refresh, and all other events are ignored.
-            if (eventId <= 3)
+            if (eventId <= CreatureEvent.ENERGY_MODIFIED)
             {
-                if (eventId == 1)
+                if (eventId == CreatureEvent.TURN_FINISHED)
                 {
-                    if (Singletons.player.isAffectedBy(4))
+                    if (Singletons.player.isAffectedBy(Effects.DIVINE_SHIELD))
                     {
                         updateValues();
                     }
                     return;
                 }
-                else if (eventId != 2 && eventId != 3)
+                else if (eventId != CreatureEvent.HEALTH_MODIFIED && eventId != CreatureEvent.ENERGY_MODIFIED)
                 {
                     return;
                 }
             }
-            else if ((eventId < 17 || eventId > 19) && eventId != 29)
+            else if ((eventId < CreatureEvent.LEVEL_GAINED || eventId > CreatureEvent.EFFECTS_CHANGED) && eventId != CreatureEvent.STATUS_CHANGED)
             {
                 return;
             }

@@ -62,8 +62,8 @@ namespace Rogue.Gfx.Anims
 			// Opacity is pushed to each direct child by walking the sibling list, because the base
 			// call does not dim the texts and icon here.
 			AnimObject child = this.getChild();
-			int num = this.countChildren();
-			for (int i = 0; i < num; i++)
+			int childCount = this.countChildren();
+			for (int i = 0; i < childCount; i++)
 			{
 				child.setOpacity(opacity);
 				child = child.getNext();
@@ -164,55 +164,55 @@ namespace Rogue.Gfx.Anims
 				this.setValue(2, Singletons.player.getModifiedStamina(), Singletons.player.getStamina());
 				this.setValue(3, Singletons.player.getModifiedCharisma(), Singletons.player.getCharisma());
 				this.setValue(4, Singletons.player.getModifiedPhysicalResistance(true), Singletons.player.getModifiedPhysicalResistance(false));
-				int num = Singletons.player.getModifiedFireResistance(true);
-				int num2 = Singletons.player.getModifiedFireResistance(false);
+				int fireCritical = Singletons.player.getModifiedFireResistance(true);
+				int fireNormal = Singletons.player.getModifiedFireResistance(false);
 				// The achievement fires when either the modified or the unmodified value reaches
 				// the threshold, and only once. Values are reread afterwards because completing it
 				// can change the player's resistances before they are shown.
-				if ((num >= 20 || num2 >= 20) && !Achievements.isCompleted(Heritage.FIRE_RESISTANT, false))
+				if ((fireCritical >= 20 || fireNormal >= 20) && !Achievements.isCompleted(Heritage.FIRE_RESISTANT, false))
 				{
 					Achievements.setCompleted(Heritage.FIRE_RESISTANT, true, true);
-					num = Singletons.player.getModifiedFireResistance(true);
-					num2 = Singletons.player.getModifiedFireResistance(false);
+					fireCritical = Singletons.player.getModifiedFireResistance(true);
+					fireNormal = Singletons.player.getModifiedFireResistance(false);
 				}
-				this.setValue(5, num, num2);
-				int num3 = Singletons.player.getModifiedFrostResistance(true);
-				int num4 = Singletons.player.getModifiedFrostResistance(false);
-				if ((num3 >= 20 || num4 >= 20) && !Achievements.isCompleted(Heritage.FROST_RESISTANT, false))
+				this.setValue(5, fireCritical, fireNormal);
+				int frostCritical = Singletons.player.getModifiedFrostResistance(true);
+				int frostNormal = Singletons.player.getModifiedFrostResistance(false);
+				if ((frostCritical >= 20 || frostNormal >= 20) && !Achievements.isCompleted(Heritage.FROST_RESISTANT, false))
 				{
 					Achievements.setCompleted(Heritage.FROST_RESISTANT, true, true);
-					num3 = Singletons.player.getModifiedFrostResistance(true);
-					num4 = Singletons.player.getModifiedFrostResistance(false);
+					frostCritical = Singletons.player.getModifiedFrostResistance(true);
+					frostNormal = Singletons.player.getModifiedFrostResistance(false);
 				}
-				this.setValue(6, num3, num4);
-				int num5 = Singletons.player.getModifiedShockResistance(true);
-				int num6 = Singletons.player.getModifiedShockResistance(false);
-				if ((num5 >= 20 || num6 >= 20) && !Achievements.isCompleted(Heritage.SHOCK_RESISTANT, false))
+				this.setValue(6, frostCritical, frostNormal);
+				int shockCritical = Singletons.player.getModifiedShockResistance(true);
+				int shockNormal = Singletons.player.getModifiedShockResistance(false);
+				if ((shockCritical >= 20 || shockNormal >= 20) && !Achievements.isCompleted(Heritage.SHOCK_RESISTANT, false))
 				{
 					Achievements.setCompleted(Heritage.SHOCK_RESISTANT, true, true);
-					num5 = Singletons.player.getModifiedShockResistance(true);
-					num6 = Singletons.player.getModifiedShockResistance(false);
+					shockCritical = Singletons.player.getModifiedShockResistance(true);
+					shockNormal = Singletons.player.getModifiedShockResistance(false);
 				}
-				this.setValue(7, num5, num6);
-				int num7 = Singletons.player.getModifiedPoisonResistance(true);
-				int num8 = Singletons.player.getModifiedPoisonResistance(false);
+				this.setValue(7, shockCritical, shockNormal);
+				int poisonCritical = Singletons.player.getModifiedPoisonResistance(true);
+				int poisonNormal = Singletons.player.getModifiedPoisonResistance(false);
 				// Poison and disease use a threshold of 15, the elemental resistances 20.
-				if ((num7 >= 15 || num8 >= 15) && !Achievements.isCompleted(Heritage.POISON_RESISTANT, false))
+				if ((poisonCritical >= 15 || poisonNormal >= 15) && !Achievements.isCompleted(Heritage.POISON_RESISTANT, false))
 				{
 					Achievements.setCompleted(Heritage.POISON_RESISTANT, true, true);
-					num7 = Singletons.player.getModifiedPoisonResistance(true);
-					num8 = Singletons.player.getModifiedPoisonResistance(false);
+					poisonCritical = Singletons.player.getModifiedPoisonResistance(true);
+					poisonNormal = Singletons.player.getModifiedPoisonResistance(false);
 				}
-				this.setValue(8, num7, num8);
-				int num9 = Singletons.player.getModifiedDiseaseResistance(true);
-				int num10 = Singletons.player.getModifiedDiseaseResistance(false);
-				if ((num9 >= 15 || num10 >= 15) && !Achievements.isCompleted(Heritage.DISEASE_RESISTANT, false))
+				this.setValue(8, poisonCritical, poisonNormal);
+				int diseaseCritical = Singletons.player.getModifiedDiseaseResistance(true);
+				int diseaseNormal = Singletons.player.getModifiedDiseaseResistance(false);
+				if ((diseaseCritical >= 15 || diseaseNormal >= 15) && !Achievements.isCompleted(Heritage.DISEASE_RESISTANT, false))
 				{
 					Achievements.setCompleted(Heritage.DISEASE_RESISTANT, true, true);
-					num9 = Singletons.player.getModifiedDiseaseResistance(true);
-					num10 = Singletons.player.getModifiedDiseaseResistance(false);
+					diseaseCritical = Singletons.player.getModifiedDiseaseResistance(true);
+					diseaseNormal = Singletons.player.getModifiedDiseaseResistance(false);
 				}
-				this.setValue(9, num9, num10);
+				this.setValue(9, diseaseCritical, diseaseNormal);
 				return;
 			}
 			for (int i = 0; i < this.valueTexts.Length; i++)
@@ -277,73 +277,73 @@ namespace Rogue.Gfx.Anims
 		{
 			// The raw modifier is printed, while damage and duration use a copy clamped at zero so
 			// a negative modifier counts as zero.
-			int num = Actions.getSpellHitModifier(Singletons.player, celestialSpell);
-			int num2 = num;
-			if (num2 < 0)
+			int celestialHit = Actions.getSpellHitModifier(Singletons.player, celestialSpell);
+			int celestialHitClamped = celestialHit;
+			if (celestialHitClamped < 0)
 			{
-				num2 = 0;
+				celestialHitClamped = 0;
 			}
-			int num3 = Actions.getSpellHitModifier(Singletons.player, draconicSpell);
-			int num4 = num3;
-			if (num4 < 0)
+			int draconicHit = Actions.getSpellHitModifier(Singletons.player, draconicSpell);
+			int draconicHitClamped = draconicHit;
+			if (draconicHitClamped < 0)
 			{
-				num4 = 0;
+				draconicHitClamped = 0;
 			}
-			int num5 = Actions.getSpellHitModifier(Singletons.player, infernalSpell);
-			int num6 = num5;
-			if (num6 < 0)
+			int infernalHit = Actions.getSpellHitModifier(Singletons.player, infernalSpell);
+			int infernalHitClamped = infernalHit;
+			if (infernalHitClamped < 0)
 			{
-				num6 = 0;
+				infernalHitClamped = 0;
 			}
 			return string.Concat(new string[]
 			{
 				"- ",
 				Localization.getString(StrCat.StatusBarAnim, "Celestial Spell Hit Modifier: %d (Max: %d)", new object[]
 				{
-					num,
+					celestialHit,
 					Singletons.player.getMaxCelestialCastModifier()
 				}),
 				"\n- ",
 				Localization.getString(StrCat.StatusBarAnim, "Draconic Spell Hit Modifier: %d (Max: %d)", new object[]
 				{
-					num3,
+					draconicHit,
 					Singletons.player.getMaxDraconicCastModifier()
 				}),
 				"\n- ",
 				Localization.getString(StrCat.StatusBarAnim, "Infernal Spell Hit Modifier: %d (Max: %d)", new object[]
 				{
-					num5,
+					infernalHit,
 					Singletons.player.getMaxInfernalCastModifier()
 				}),
 				"\n\n- ",
 				Localization.getString(StrCat.StatusBarAnim, "Celestial Orb Spell Damage:"),
 				" ",
-				Spells.getOrbDamageString(Singletons.player, num2, true),
+				Spells.getOrbDamageString(Singletons.player, celestialHitClamped, true),
 				"\n- ",
 				Localization.getString(StrCat.StatusBarAnim, "Draconic Orb Spell Damage:"),
 				" ",
-				Spells.getOrbDamageString(Singletons.player, num4, true),
+				Spells.getOrbDamageString(Singletons.player, draconicHitClamped, true),
 				"\n- ",
 				Localization.getString(StrCat.StatusBarAnim, "Infernal Orb Spell Damage:"),
 				" ",
-				Spells.getOrbDamageString(Singletons.player, num6, true),
+				Spells.getOrbDamageString(Singletons.player, infernalHitClamped, true),
 				"\n\n- ",
 				Localization.getString(StrCat.StatusBarAnim, "Celestial Buff Duration:"),
 				" ",
-				Spells.getDurationString("D6", num2, 10),
+				Spells.getDurationString("D6", celestialHitClamped, 10),
 				"\n- ",
 				Localization.getString(StrCat.StatusBarAnim, "Draconic Buff Duration:"),
 				" ",
-				Spells.getDurationString("D6", num4, 10),
+				Spells.getDurationString("D6", draconicHitClamped, 10),
 				"\n- ",
 				Localization.getString(StrCat.StatusBarAnim, "Infernal Buff Duration:"),
 				" ",
-				Spells.getDurationString("D6", num6, 10)
+				Spells.getDurationString("D6", infernalHitClamped, 10)
 			});
 		}
 		private string getToolTip(int index)
 		{
-			string text = "";
+			string stats = "";
 			switch (index)
 			{
 			case 0:
@@ -355,18 +355,18 @@ namespace Rogue.Gfx.Anims
 				{
 					// Stamina and charisma each build their figures from their own three spell
 					// masks.
-					text = "\n\n" + Localization.getString(StrCat.StatusBarAnim, "Stamina based hit modifiers, damage and duration:") + "\n" + this.getStats(16L, 1024L, 2097152L);
+					stats = "\n\n" + Localization.getString(StrCat.StatusBarAnim, "Stamina based hit modifiers, damage and duration:") + "\n" + this.getStats(16L, 1024L, 2097152L);
 				}
-				return Localization.getString(StrCat.StatusBarAnim, Localization.STAMINA_MODIFIER_DESC) + text;
+				return Localization.getString(StrCat.StatusBarAnim, Localization.STAMINA_MODIFIER_DESC) + stats;
 			case 3:
 				if (Singletons.player != null)
 				{
 					Actions.getSpellHitModifier(Singletons.player, 1L);
 					Actions.getSpellHitModifier(Singletons.player, 131072L);
 					Actions.getSpellHitModifier(Singletons.player, 1048576L);
-					text = "\n\n" + Localization.getString(StrCat.StatusBarAnim, "Charisma based hit modifiers, damage and duration:") + "\n" + this.getStats(1L, 131072L, 1048576L);
+					stats = "\n\n" + Localization.getString(StrCat.StatusBarAnim, "Charisma based hit modifiers, damage and duration:") + "\n" + this.getStats(1L, 131072L, 1048576L);
 				}
-				return Localization.getString(StrCat.StatusBarAnim, Localization.CHARISMA_MODIFIER_DESC) + text;
+				return Localization.getString(StrCat.StatusBarAnim, Localization.CHARISMA_MODIFIER_DESC) + stats;
 			case 4:
 			case 5:
 			case 6:
@@ -429,12 +429,12 @@ namespace Rogue.Gfx.Anims
 				if (!Singletons.cursorAnim.isVisible() && this.getOpacity() == 1f)
 				{
 					int x = e.getX();
-					bool flag = true;
+					bool outsideAreas = true;
 					for (int i = 0; i < StatusBarAnim.AREA_BOUNDS.GetLength(0); i++)
 					{
 						if (x >= StatusBarAnim.AREA_BOUNDS[i, 0] && x < StatusBarAnim.AREA_BOUNDS[i, 0] + StatusBarAnim.AREA_BOUNDS[i, 1])
 						{
-							flag = false;
+							outsideAreas = false;
 							// Resistance hovers (slots 4..9) are treated as one area: the current
 							// tooltip collapses to 4, so moving between resistance slots 5..9
 							// redraws but moving back onto slot 4 keeps the shared tooltip.
@@ -460,7 +460,7 @@ namespace Rogue.Gfx.Anims
 					}
 					// Moving onto the bar outside every area hides an open tooltip and restores
 					// current/base text.
-					if (this.toolTip != -1 && flag)
+					if (this.toolTip != -1 && outsideAreas)
 					{
 						ToolTipAnim.defaultToolTip.setVisible(false);
 						this.toolTip = -1;

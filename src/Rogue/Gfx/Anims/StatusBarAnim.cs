@@ -355,16 +355,16 @@ namespace Rogue.Gfx.Anims
 				{
 					// Stamina and charisma each build their figures from their own three spell
 					// masks.
-					stats = "\n\n" + Localization.getString(StrCat.StatusBarAnim, "Stamina based hit modifiers, damage and duration:") + "\n" + this.getStats(16L, 1024L, 2097152L);
+					stats = "\n\n" + Localization.getString(StrCat.StatusBarAnim, "Stamina based hit modifiers, damage and duration:") + "\n" + this.getStats(Spells.DIVINE_MIGHT, Spells.AMPLIFY_MAGIC, Spells.BLINK);
 				}
 				return Localization.getString(StrCat.StatusBarAnim, Localization.STAMINA_MODIFIER_DESC) + stats;
 			case 3:
 				if (Singletons.player != null)
 				{
-					Actions.getSpellHitModifier(Singletons.player, 1L);
-					Actions.getSpellHitModifier(Singletons.player, 131072L);
-					Actions.getSpellHitModifier(Singletons.player, 1048576L);
-					stats = "\n\n" + Localization.getString(StrCat.StatusBarAnim, "Charisma based hit modifiers, damage and duration:") + "\n" + this.getStats(1L, 131072L, 1048576L);
+					Actions.getSpellHitModifier(Singletons.player, Spells.CURE_DISEASE);
+					Actions.getSpellHitModifier(Singletons.player, Spells.MIRROR_IMAGE);
+					Actions.getSpellHitModifier(Singletons.player, Spells.BANISH_DAEMON);
+					stats = "\n\n" + Localization.getString(StrCat.StatusBarAnim, "Charisma based hit modifiers, damage and duration:") + "\n" + this.getStats(Spells.CURE_DISEASE, Spells.MIRROR_IMAGE, Spells.BANISH_DAEMON);
 				}
 				return Localization.getString(StrCat.StatusBarAnim, Localization.CHARISMA_MODIFIER_DESC) + stats;
 			case 4:
@@ -384,7 +384,7 @@ namespace Rogue.Gfx.Anims
 			{
 				switch (e.getID())
 				{
-				case 4:
+				case InputEvent.MOUSE_PRESSED:
 					if (Singletons.cursorAnim.isVisible())
 					{
 						Singletons.cursorAnim.finishCursorAction();
@@ -396,13 +396,13 @@ namespace Rogue.Gfx.Anims
 					return;
 				// While a cursor action is active the bar fades to 0.1 opacity under the pointer;
 				// leaving restores full opacity and drops any open tooltip.
-				case 7:
+				case InputEvent.MOUSE_ENTERED:
 					if (Singletons.cursorAnim.isVisible())
 					{
 						this.setOpacity(0.1f);
 					}
 					return;
-				case 8:
+				case InputEvent.MOUSE_EXITED:
 					this.setOpacity(1f);
 					if (this.toolTip != -1)
 					{
@@ -411,9 +411,9 @@ namespace Rogue.Gfx.Anims
 						this.updateValues();
 					}
 					return;
-				case 9:
+				case InputEvent.MOUSE_MOVED:
 					break;
-				case 17:
+				case InputEvent.ACTION_EVENT:
 					// The menu icon only responds at full opacity, so a click during a faded
 					// cursor action does nothing.
 					if (e.getSource() == this.menuIcon && this.getOpacity() == 1f)
@@ -475,26 +475,26 @@ namespace Rogue.Gfx.Anims
 			{
 			// These events change attribute or resistance values; 4, 5 and 16 change hunger,
 			// thirst or experience.
-			case 2:
-			case 6:
-			case 7:
-			case 8:
-			case 9:
-			case 10:
-			case 11:
-			case 12:
-			case 13:
-			case 14:
-			case 15:
-			case 18:
-			case 19:
-			case 29:
-			case 33:
+			case CreatureEvent.HEALTH_MODIFIED:
+			case CreatureEvent.STRENGTH_MODIFIED:
+			case CreatureEvent.AGILITY_MODIFIED:
+			case CreatureEvent.STAMINA_MODIFIED:
+			case CreatureEvent.CHARISMA_MODIFIED:
+			case CreatureEvent.PHYSICAL_MODIFIED:
+			case CreatureEvent.FIRE_MODIFIED:
+			case CreatureEvent.FROST_MODIFIED:
+			case CreatureEvent.SHOCK_MODIFIED:
+			case CreatureEvent.POISON_MODIFIED:
+			case CreatureEvent.DISEASE_MODIFIED:
+			case CreatureEvent.EQUIPMENT_CHANGED:
+			case CreatureEvent.EFFECTS_CHANGED:
+			case CreatureEvent.STATUS_CHANGED:
+			case CreatureEvent.SHAPE_CHANGED:
 				this.updateValues();
 				return;
-			case 4:
-			case 5:
-			case 16:
+			case CreatureEvent.HUNGER_MODIFIED:
+			case CreatureEvent.THIRST_MODIFIED:
+			case CreatureEvent.EXPERIENCE_GAINED:
 				this.updateStatus();
 				return;
 			default:

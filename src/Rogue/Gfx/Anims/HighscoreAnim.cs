@@ -59,17 +59,17 @@ namespace Rogue.Gfx.Anims
             {
                 scrollBar.setFirstLine(0);
             }
-            string text = "";
+            string columnText = "";
             // Ranks are written for all 16 rows even where no entry exists, so they run first+1 to
             // first+16 while the other columns may stop short.
             for (int i = 0; i < 16; i++)
             {
-                text = text + (scrollBar.getFirstLine() + i + 1) + ".\n";
+                columnText = columnText + (scrollBar.getFirstLine() + i + 1) + ".\n";
             }
-            ranks.setText(text, 0);
-            text = "";
-            string text2 = "";
-            string text3 = "";
+            ranks.setText(columnText, 0);
+            columnText = "";
+            string turnsText = "";
+            string scoresText = "";
             for (int j = 0; j < 16; j++)
             {
                 // Rows past the last entry add no line, so the name, turns and score columns end
@@ -77,32 +77,32 @@ namespace Rogue.Gfx.Anims
                 if (j + scrollBar.getFirstLine() < Highscores.getEntries())
                 {
                     Highscore highscore = Highscores.get(j + scrollBar.getFirstLine());
-                    text = text + highscore.name + "\n";
-                    text2 = text2 + highscore.turns + "\n";
+                    columnText = columnText + highscore.name + "\n";
+                    turnsText = turnsText + highscore.turns + "\n";
                     // This exact score value shows a King or Queen label instead of a number.
                     if (highscore.score == 1000000000)
                     {
-                        text3 += (highscore.female ? ("* " + Localization.getString(StrCat.CreatureNames, "Queen") + " *\n") : ("* " + Localization.getString(StrCat.CreatureNames, "King") + " *\n"));
+                        scoresText += (highscore.female ? ("* " + Localization.getString(StrCat.CreatureNames, "Queen") + " *\n") : ("* " + Localization.getString(StrCat.CreatureNames, "King") + " *\n"));
                     }
                     else
                     {
-                        text3 = text3 + highscore.score + "\n";
+                        scoresText = scoresText + highscore.score + "\n";
                     }
                 }
             }
-            names.setText(text, 0);
-            turns.setText(text2, 0);
-            scores.setText(text3, 0);
+            names.setText(columnText, 0);
+            turns.setText(turnsText, 0);
+            scores.setText(scoresText, 0);
         }
 
         public void handleInputEvent(InputEvent e)
         {
-            int num = e.getID();
+            int eventId = e.getID();
             // Event 22 from the scroll bar means its first line moved, so the rows are rebuilt
             // without resetting the scroll position.
-            if (num != 22)
+            if (eventId != 22)
             {
-                switch (num)
+                switch (eventId)
                 {
                     case 1:
                     case 3:

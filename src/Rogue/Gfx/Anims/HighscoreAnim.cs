@@ -34,7 +34,7 @@ namespace Rogue.Gfx.Anims
             scrollBar = new ScrollBarAnim("ScrollBar", null, -60, 7, 536, ScrollBarAnim.Axis.Vertical, AnimObject.Align.Right);
             // The scroll range is fixed at 99 lines, whatever Highscores.getEntries() returns.
             scrollBar.setLineCount(99);
-            scrollBar.setViewRange(16);
+            scrollBar.setViewRange(LINES);
             scrollBar.setEnabled(true);
             scrollBar.addInputListener(this);
             addChild(scrollBar);
@@ -62,7 +62,7 @@ namespace Rogue.Gfx.Anims
             string columnText = "";
             // Ranks are written for all 16 rows even where no entry exists, so they run first+1 to
             // first+16 while the other columns may stop short.
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < LINES; i++)
             {
                 columnText = columnText + (scrollBar.getFirstLine() + i + 1) + ".\n";
             }
@@ -70,7 +70,7 @@ namespace Rogue.Gfx.Anims
             columnText = "";
             string turnsText = "";
             string scoresText = "";
-            for (int j = 0; j < 16; j++)
+            for (int j = 0; j < LINES; j++)
             {
                 // Rows past the last entry add no line, so the name, turns and score columns end
                 // early instead of holding blank lines.
@@ -100,12 +100,12 @@ namespace Rogue.Gfx.Anims
             int eventId = e.getID();
             // Event 22 from the scroll bar means its first line moved, so the rows are rebuilt
             // without resetting the scroll position.
-            if (eventId != 22)
+            if (eventId != InputEvent.BAR_SCROLLED)
             {
                 switch (eventId)
                 {
-                    case 1:
-                    case 3:
+                    case InputEvent.KEY_PRESSED:
+                    case InputEvent.KEY_HELD_DOWN:
                         {
                             // Key events are ignored while disabled. Scroll keys go to the scroll
                             // bar only when it is shown. Escape and Tab, with Shift for backward,
@@ -128,34 +128,34 @@ namespace Rogue.Gfx.Anims
                             {
                                 if (keyCode == KeyCode.Escape)
                                 {
-                                    processInputEvent(17, AnimObject.FOCUS_TRAVERSE_ESCAPE);
+                                    processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_ESCAPE);
                                     return;
                                 }
                                 if (keyCode == KeyCode.Tab)
                                 {
                                     if (AnimObject.gfx.shiftPressed())
                                     {
-                                        processInputEvent(17, AnimObject.FOCUS_TRAVERSE_BACKWARD);
+                                        processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_BACKWARD);
                                         return;
                                     }
-                                    processInputEvent(17, AnimObject.FOCUS_TRAVERSE_FORWARD);
+                                    processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_FORWARD);
                                     return;
                                 }
                                 else if (AnimObject.gfx.getGamepadType() == GamepadType.Custom)
                                 {
-                                    if (keyCode == Gamepad.getKeyCode(19))
+                                    if (keyCode == Gamepad.getKeyCode(Gamepad.B))
                                     {
-                                        processInputEvent(17, AnimObject.FOCUS_TRAVERSE_ESCAPE);
+                                        processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_ESCAPE);
                                         return;
                                     }
-                                    if (keyCode == Gamepad.getKeyCode(2))
+                                    if (keyCode == Gamepad.getKeyCode(Gamepad.LEFT_BUMPER))
                                     {
-                                        processInputEvent(17, AnimObject.FOCUS_TRAVERSE_BACKWARD);
+                                        processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_BACKWARD);
                                         return;
                                     }
-                                    if (keyCode == Gamepad.getKeyCode(3))
+                                    if (keyCode == Gamepad.getKeyCode(Gamepad.RIGHT_BUMPER))
                                     {
-                                        processInputEvent(17, AnimObject.FOCUS_TRAVERSE_FORWARD);
+                                        processInputEvent(InputEvent.ACTION_EVENT, AnimObject.FOCUS_TRAVERSE_FORWARD);
                                         return;
                                     }
                                 }
@@ -163,26 +163,26 @@ namespace Rogue.Gfx.Anims
                             }
                         }
 
-                    case 4:
+                    case InputEvent.MOUSE_PRESSED:
                         // Only buttons 6 and 7 of this event are passed to the scroll bar;
                         // anything else is dropped.
-                        if ((e.getButton() == 7 || e.getButton() == 6) && scrollBar.isVisible())
+                        if ((e.getButton() == InputEvent.WHEEL_UP || e.getButton() == InputEvent.WHEEL_DOWN) && scrollBar.isVisible())
                         {
                             scrollBar.handleInputEvent(e);
                             return;
                         }
                         break;
 
-                    case 10:
-                        if ((e.getButton() == 10 || e.getButton() == 11) && scrollBar.isVisible())
+                    case InputEvent.GAMEPAD_INPUT:
+                        if ((e.getButton() == InputEvent.LEFT_STICK || e.getButton() == InputEvent.RIGHT_STICK) && scrollBar.isVisible())
                         {
                             scrollBar.handleInputEvent(e);
                             return;
                         }
                         break;
 
-                    case 14:
-                    case 16:
+                    case InputEvent.ARROW_PRESSED:
+                    case InputEvent.ARROW_HELD_DOWN:
                         {
                             if (scrollBar.isVisible())
                             {

@@ -136,42 +136,42 @@ namespace Rogue.Gfx.Anims
                 AnimObject.Align align = getAlign();
                 // The frame grid of the sheet: 16 columns for double-wide items and 16 rows for
                 // double-tall ones, otherwise 32, unless overridden below.
-                int num = (item.getWidth() == 2) ? 16 : 32;
-                int num2 = (item.getHeight() == 2) ? 16 : 32;
+                int frameColumns = (item.getWidth() == 2) ? 16 : 32;
+                int frameRows = (item.getHeight() == 2) ? 16 : 32;
                 if (item is Arrow)
                 {
                     if (((Arrow)item).isBolt())
                     {
                         texture = ImageDefines.ITEM_TEXTURES[3];
-                        num = 10;
-                        num2 = 2;
+                        frameColumns = 10;
+                        frameRows = 2;
                     }
                     else
                     {
                         texture = ImageDefines.ITEM_TEXTURES[2];
-                        num = 10;
-                        num2 = 3;
+                        frameColumns = 10;
+                        frameRows = 3;
                     }
                 }
                 else if (item is Coin)
                 {
                     texture = ImageDefines.ITEM_TEXTURES[4];
-                    num = 10;
-                    num2 = 6;
+                    frameColumns = 10;
+                    frameRows = 6;
                 }
                 else if (item.getHeight() == 3)
                 {
                     texture = ImageDefines.ITEM_TEXTURES[1];
-                    num2 = 8;
+                    frameRows = 8;
                 }
                 // Bounds, texture and mesh are swapped only when the sheet or grid changes, so
                 // switching between items of the same kind keeps the current mesh.
-                if (this.texture != texture || hrzImages != num || vrtImages != num2)
+                if (this.texture != texture || hrzImages != frameColumns || vrtImages != frameRows)
                 {
                     this.texture = texture;
-                    hrzImages = num;
-                    vrtImages = num2;
-                    setBounds(x, y, texture.width / num, texture.height / num2, align);
+                    hrzImages = frameColumns;
+                    vrtImages = frameRows;
+                    setBounds(x, y, texture.width / frameColumns, texture.height / frameRows, align);
                     meshRenderer.material.mainTexture = texture;
                     // This destroys the mesh the filter holds unless it is one of the shared
                     // static meshes.
@@ -190,9 +190,9 @@ namespace Rogue.Gfx.Anims
                     // The frame is the item count minus one, capped at the last stack frame. For
                     // example, 7 items with 4 frames gives frame 3; a count of 0 gives -1.
                     int index = (itemCount >= imageCount) ? (imageCount - 1) : (itemCount - 1);
-                    // Each stackable item owns one row of num frames, and coins shown in the world
+                    // Each stackable item owns one row of frameColumns frames, and coins shown in the world
                     // start 50 frames further on.
-                    setImageIndex(spriteOffset + item.getImageIndex() * num + index, 0, 0);
+                    setImageIndex(spriteOffset + item.getImageIndex() * frameColumns + index, 0, 0);
                 }
                 else if (item.isDamagable() && item.isDamaged())
                 {

@@ -170,15 +170,15 @@ namespace Rogue.Gfx.Anims
                 if (creature != null)
                 {
                     // CHECK FOR ILLUSION
-                    Creature tmp = creature;
+                    Creature shown = creature;
                     // An illusion is drawn with its parent's appearance, health and scale. Opacity
                     // still comes from the illusion itself.
-                    if (tmp is Illusion)
+                    if (shown is Illusion)
                     {
-                        Creature parent = ((Illusion)tmp).getParent();
+                        Creature parent = ((Illusion)shown).getParent();
                         if (parent != null)
                         {
-                            tmp = parent;
+                            shown = parent;
                         }
                     }
                     // UPDATE
@@ -187,54 +187,54 @@ namespace Rogue.Gfx.Anims
                     // Clears the sprite before layering, so every redraw starts from empty.
                     clearAll(Color.clear);
                     // IS THE CREATURE SMALL?
-                    offset = (tmp is Beast || tmp.isSmall()) ? BEAST_OFFSET : CREATURE_OFFSET;
-                    float s = (tmp is Beast || tmp.isSmall()) ? BEAST_SCALE : CREATURE_SCALE;
+                    offset = (shown is Beast || shown.isSmall()) ? BEAST_OFFSET : CREATURE_OFFSET;
+                    float s = (shown is Beast || shown.isSmall()) ? BEAST_SCALE : CREATURE_SCALE;
                     // CHECK HEALTH
-                    int health = tmp.getHealth();
-                    int max = tmp.getMaxHealth();
+                    int health = shown.getHealth();
+                    int max = shown.getMaxHealth();
                     // BOSS IMAGE?
-                    if (tmp is Boss)
+                    if (shown is Boss)
                     {
                         // Bosses use five consecutive images from getImageIndex. With max = 100:
                         // health above 75 gives +0, above 50 gives +1, above 25 gives +2, above 0
                         // gives +3, and 0 or less gives +4. The divisions are integer divisions.
                         if (health > 3 * max / 4)
                         {
-                            blit(BOSSES[tmp.getImageIndex()], null);
+                            blit(BOSSES[shown.getImageIndex()], null);
                         }
                         else if (health > max / 2)
                         {
-                            blit(BOSSES[tmp.getImageIndex() + 1], null);
+                            blit(BOSSES[shown.getImageIndex() + 1], null);
                         }
                         else if (health > max / 4)
                         {
-                            blit(BOSSES[tmp.getImageIndex() + 2], null);
+                            blit(BOSSES[shown.getImageIndex() + 2], null);
                         }
                         else if (health > 0)
                         {
-                            blit(BOSSES[tmp.getImageIndex() + 3], null);
+                            blit(BOSSES[shown.getImageIndex() + 3], null);
                         }
                         else
                         {
-                            blit(BOSSES[tmp.getImageIndex() + 4], null);
+                            blit(BOSSES[shown.getImageIndex() + 4], null);
                         }
                         s = BOSS_SCALE;
                         offset = BOSS_OFFSET;
                     }
                     // POLYMORPHED/SHAPESHIFTED?
-                    else if ((tmp.isPolymorphed() || tmp.isShapeshifted()) && health > 0)
+                    else if ((shown.isPolymorphed() || shown.isShapeshifted()) && health > 0)
                     {
-                        if (tmp.isPolymorphed())
+                        if (shown.isPolymorphed())
                         {
                             // A shapeshifted creature in neither wolf nor bear form draws nothing
                             // here.
                             blit(CREATURES[8], null);
                         }
-                        else if (tmp.isWolfForm())
+                        else if (shown.isWolfForm())
                         {
                             blit(CREATURES[2], null);
                         }
-                        else if (tmp.isBearForm())
+                        else if (shown.isBearForm())
                         {
                             blit(MONSTERS[0], null);
                             s = MONSTER_SCALE;
@@ -242,28 +242,28 @@ namespace Rogue.Gfx.Anims
                         }
                     }
                     // IS THE CREATURE HUMANOID?
-                    else if (tmp.isHumanoid())
+                    else if (shown.isHumanoid())
                     {
                         if (health > 0)
                         {
                             // BODY & SHIRT IMAGE
-                            int index = getBodyImageIndex(tmp);
-                            Item mh = tmp.getMainHandItem();
-                            Item oh = tmp.getOffhandItem();
+                            int index = getBodyImageIndex(shown);
+                            Item mh = shown.getMainHandItem();
+                            Item oh = shown.getOffhandItem();
                             // CLOAK IMAGE?
-                            if (tmp.isCloaked())
+                            if (shown.isCloaked())
                             {
-                                colorMaterial.color = getCloakColor(tmp);
+                                colorMaterial.color = getCloakColor(shown);
                                 blit(EXTRAS[0], colorMaterial);
                             }
                             // WINGS IMAGE?
-                            else if (tmp.isWinged())
+                            else if (shown.isWinged())
                             {
-                                if (tmp.isLeftCloak())
+                                if (shown.isLeftCloak())
                                 {
                                     blit(EXTRAS[5], null);
                                 }
-                                else if (tmp.isRightCloak())
+                                else if (shown.isRightCloak())
                                 {
                                     blit(EXTRAS[4], null);
                                 }
@@ -285,41 +285,41 @@ namespace Rogue.Gfx.Anims
                                 {
                                     blit(BODIES[index + 8], null);
                                 }
-                                blit(BODIES[index + (int)tmp.getShirtColor()], null);
+                                blit(BODIES[index + (int)shown.getShirtColor()], null);
                             }
-                            if (tmp.getEquippedItem(Equipment.ARMOUR) != null)
+                            if (shown.getEquippedItem(Equipment.ARMOUR) != null)
                             {
-                                blit(ARMOURS[((Armour)tmp.getEquippedItem(Equipment.ARMOUR)).getEquipImage()], null);
+                                blit(ARMOURS[((Armour)shown.getEquippedItem(Equipment.ARMOUR)).getEquipImage()], null);
                             }
                             // HEAD IMAGE
-                            index = getHeadImageIndex(tmp);
+                            index = getHeadImageIndex(shown);
                             if (index >= 0)
                             {
                                 // Undead and Verman heads are drawn untinted, and only image 32 or
                                 // 33 is used regardless of hair style.
-                                if (tmp is Undead || tmp is Verman)
+                                if (shown is Undead || shown is Verman)
                                 {
                                     blit(HEADS[index], null);
                                 }
                                 else
                                 {
-                                    colorMaterial.color = getHairColor(tmp);
-                                    blit(HEADS[index + (int)tmp.getHairStyle()], colorMaterial);
+                                    colorMaterial.color = getHairColor(shown);
+                                    blit(HEADS[index + (int)shown.getHairStyle()], colorMaterial);
                                 }
                             }
                             // FACE COVER IMAGE?
-                            if (tmp.hasFaceCover())
+                            if (shown.hasFaceCover())
                             {
-                                colorMaterial.color = getCloakColor(tmp);
+                                colorMaterial.color = getCloakColor(shown);
                                 blit(ARMOURS[FACE_COVER_IMAGE], colorMaterial);
                             }
                             // HAT IMAGE?
-                            if (tmp.getEquippedItem(Equipment.HELMET) != null)
+                            if (shown.getEquippedItem(Equipment.HELMET) != null)
                             {
-                                blit(ARMOURS[((Armour)tmp.getEquippedItem(Equipment.HELMET)).getEquipImage()], null);
+                                blit(ARMOURS[((Armour)shown.getEquippedItem(Equipment.HELMET)).getEquipImage()], null);
                             }
                             // EXTRA IMAGES
-                            if (tmp.isRightCloak())
+                            if (shown.isRightCloak())
                             {
                                 if (oh != null)
                                 {
@@ -348,13 +348,13 @@ namespace Rogue.Gfx.Anims
                                         }
                                     }
                                 }
-                                if (tmp.isWinged())
+                                if (shown.isWinged())
                                 {
                                     blit(EXTRAS[7], null);
                                 }
                                 else
                                 {
-                                    colorMaterial.color = getCloakColor(tmp);
+                                    colorMaterial.color = getCloakColor(shown);
                                     blit(EXTRAS[3], colorMaterial);
                                 }
                                 if (mh != null && mh is Weapon)
@@ -370,9 +370,9 @@ namespace Rogue.Gfx.Anims
                                     }
                                     // The main-hand image is drawn again after the shield, and the
                                     // hand layer is drawn twice on this path.
-                                    blit(EXTRAS[getMainHandImageIndex(tmp)], null);
+                                    blit(EXTRAS[getMainHandImageIndex(shown)], null);
                                 }
-                                blit(EXTRAS[getMainHandImageIndex(tmp)], null);
+                                blit(EXTRAS[getMainHandImageIndex(shown)], null);
                             }
                             // LEFT CLOAK?
                             else
@@ -380,7 +380,7 @@ namespace Rogue.Gfx.Anims
                                 if (oh is Arrow)
                                 {
                                     blit(WEAPONS[((Arrow)oh).getOffhandImage()], null);
-                                    blit(EXTRAS[getOffhandImageIndex(tmp)], null);
+                                    blit(EXTRAS[getOffhandImageIndex(shown)], null);
                                 }
                                 else if (oh is Shield)
                                 {
@@ -390,16 +390,16 @@ namespace Rogue.Gfx.Anims
                                 {
                                     blit(WEAPONS[((Weapon)mh).getMainHandImage()], null);
                                 }
-                                blit(EXTRAS[getMainHandImageIndex(tmp)], null);
-                                if (tmp.isLeftCloak())
+                                blit(EXTRAS[getMainHandImageIndex(shown)], null);
+                                if (shown.isLeftCloak())
                                 {
-                                    if (tmp.isWinged())
+                                    if (shown.isWinged())
                                     {
                                         blit(EXTRAS[6], null);
                                     }
                                     else
                                     {
-                                        colorMaterial.color = getCloakColor(tmp);
+                                        colorMaterial.color = getCloakColor(shown);
                                         blit(EXTRAS[2], colorMaterial);
                                     }
                                 }
@@ -408,63 +408,63 @@ namespace Rogue.Gfx.Anims
                                     blit(WEAPONS[((Weapon)oh).getOffhandImage()], null);
                                     if (((Weapon)oh).isOffhand1())
                                     {
-                                        blit(EXTRAS[getOffhand1ImageIndex(tmp)], null);
+                                        blit(EXTRAS[getOffhand1ImageIndex(shown)], null);
                                     }
                                     else
                                     {
-                                        blit(EXTRAS[getOffhandImageIndex(tmp)], null);
+                                        blit(EXTRAS[getOffhandImageIndex(shown)], null);
                                     }
                                 }
                                 else if (oh == null)
                                 {
-                                    blit(EXTRAS[getOffhand1ImageIndex(tmp)], null);
+                                    blit(EXTRAS[getOffhand1ImageIndex(shown)], null);
                                 }
                             }
                         }
                         else
                         {
                             // CORPSE IMAGE
-                            blit(EXTRAS[getCorpseImageIndex(tmp)], null);
+                            blit(EXTRAS[getCorpseImageIndex(shown)], null);
                         }
                     }
                     // SWARM IMAGE?
-                    else if (tmp.isSwarm())
+                    else if (shown.isSwarm())
                     {
                         // Swarm images shrink in thirds. With max = 90: above 60 gives +0, above
                         // 30 gives +1, above 0 gives +2, and 0 or less gives +3.
                         if (health > 2 * max / 3)
                         {
-                            blit(SWARMS[tmp.getImageIndex()], null);
+                            blit(SWARMS[shown.getImageIndex()], null);
                         }
                         else if (health > max / 3)
                         {
-                            blit(SWARMS[tmp.getImageIndex() + 1], null);
+                            blit(SWARMS[shown.getImageIndex() + 1], null);
                         }
                         else if (health > 0)
                         {
-                            blit(SWARMS[tmp.getImageIndex() + 2], null);
+                            blit(SWARMS[shown.getImageIndex() + 2], null);
                         }
                         else
                         {
-                            blit(SWARMS[tmp.getImageIndex() + 3], null);
+                            blit(SWARMS[shown.getImageIndex() + 3], null);
                         }
                         s = SWARM_SCALE;
                         offset = SWARM_OFFSET;
                     }
                     // MONSTER IMAGE?
-                    else if (tmp.isMonster())
+                    else if (shown.isMonster())
                     {
                         if (health > 0)
                         {
-                            blit(MONSTERS[tmp.getImageIndex()], null);
+                            blit(MONSTERS[shown.getImageIndex()], null);
                         }
                         else
                         {
-                            blit(MONSTERS[tmp.getImageIndex() + 1], null);
+                            blit(MONSTERS[shown.getImageIndex() + 1], null);
                         }
                         // This creature kind is drawn at the larger elite scale instead of the
                         // monster scale.
-                        if (tmp.isInstanceOf("skaldir"))
+                        if (shown.isInstanceOf("skaldir"))
                         {
                             s = ELITE_SCALE;
                             offset = ELITE_OFFSET;
@@ -480,34 +480,34 @@ namespace Rogue.Gfx.Anims
                     {
                         if (health > 0)
                         {
-                            blit(CREATURES[tmp.getImageIndex()], null);
+                            blit(CREATURES[shown.getImageIndex()], null);
                         }
                         else
                         {
                             // check again
-                            if (tmp.isPolymorphed())
+                            if (shown.isPolymorphed())
                             {
                                 // remove polymorph effect
-                                tmp.getEffects().removeEffect(tmp.getEffects().findEffect(Effects.POLYMORPHED));
+                                shown.getEffects().removeEffect(shown.getEffects().findEffect(Effects.POLYMORPHED));
                                 update();
                                 return;
                             }
-                            if (tmp.isShapeshifted())
+                            if (shown.isShapeshifted())
                             {
                                 // remove shapeshift effect
-                                tmp.setWolfForm(false);
-                                tmp.setBearForm(false);
+                                shown.setWolfForm(false);
+                                shown.setBearForm(false);
                                 update();
                                 return;
                             }
-                            blit(CREATURES[tmp.getImageIndex() + 1], null);
+                            blit(CREATURES[shown.getImageIndex() + 1], null);
                         }
                     }
                     // HEALTH BAR?
-                    if (animScale == 0f && health > 0 && tmp.isHealthBarShown())
+                    if (animScale == 0f && health > 0 && shown.isHealthBarShown())
                     {
                         double hp = (double)health / (double)max;
-                        if (tmp is Boss)
+                        if (shown is Boss)
                         {
                             blit(BOSSES[5], null);
                             // Maps the health fraction onto the drawable span of the bar image.
@@ -547,13 +547,13 @@ namespace Rogue.Gfx.Anims
                         }
                     }
                     // PLAYER-SPECIFIC OPACITY
-                    if (tmp is Player)
+                    if (shown is Player)
                     {
-                        if (tmp.isInvisible() && tmp.isEthereal())
+                        if (shown.isInvisible() && shown.isEthereal())
                         {
                             setOpacity(0.2f);
                         }
-                        else if (tmp.isInvisible() || tmp.isEthereal())
+                        else if (shown.isInvisible() || shown.isEthereal())
                         {
                             setOpacity(0.5f);
                         }

@@ -362,9 +362,9 @@ namespace Rogue.Gfx.Anims {
 								cost = ("" + item.getEnchantCost());
 							}
 						} else if (item.isIdentified()) {
-							int val = item.getTradeCost();
-							if ((item.isStatic() == false) && (val > 0)) {
-								cost = ("" + val);
+							int tradeCost = item.getTradeCost();
+							if ((item.isStatic() == false) && (tradeCost > 0)) {
+								cost = ("" + tradeCost);
 							}
 						} else {
 							cost = "?";
@@ -655,36 +655,36 @@ namespace Rogue.Gfx.Anims {
 						UnityEngine.Color32 col = ((count >= 6) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
 						// These sets have two tiers. The 6-piece line is listed before the 4-piece
 						// line, and each tier is coloured by its own threshold.
-						UnityEngine.Color32 col2 = ((count >= 4) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
-						return new ItemSetData[] {new ItemSetData(Localization.getString(StrCat.LootTips, "Set Bonus (%d/%d):", new object[] {count, 6}), col), new ItemSetData(("  6: " + Localization.getString(StrCat.ItemSets, "Grants immunity to snares.")), col), new ItemSetData(("  4: " + Localization.getString(StrCat.ItemSets, "Re-roll failed snare checks.")), col2)};
+						UnityEngine.Color32 fourPieceColor = ((count >= 4) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
+						return new ItemSetData[] {new ItemSetData(Localization.getString(StrCat.LootTips, "Set Bonus (%d/%d):", new object[] {count, 6}), col), new ItemSetData(("  6: " + Localization.getString(StrCat.ItemSets, "Grants immunity to snares.")), col), new ItemSetData(("  4: " + Localization.getString(StrCat.ItemSets, "Re-roll failed snare checks.")), fourPieceColor)};
 					}
 				} else if ((item.getName().IndexOf("Dragonhide") >= 0)) {
 					if (Singletons.THE_HOARD) {
 						int count = Singletons.player.getSetItemCount("Dragonhide", false);
 						UnityEngine.Color32 col = ((count >= 6) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
-						UnityEngine.Color32 col2 = ((count >= 4) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
-						return new ItemSetData[] {new ItemSetData(Localization.getString(StrCat.LootTips, "Set Bonus (%d/%d):", new object[] {count, 6}), col), new ItemSetData(("  6: " + Localization.getString(StrCat.ItemSets, "3x stealth damage instead of 2x.")), col), new ItemSetData(("  4: " + Localization.getString(StrCat.ItemSets, "Re-roll failed sneak checks.")), col2)};
+						UnityEngine.Color32 fourPieceColor = ((count >= 4) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
+						return new ItemSetData[] {new ItemSetData(Localization.getString(StrCat.LootTips, "Set Bonus (%d/%d):", new object[] {count, 6}), col), new ItemSetData(("  6: " + Localization.getString(StrCat.ItemSets, "3x stealth damage instead of 2x.")), col), new ItemSetData(("  4: " + Localization.getString(StrCat.ItemSets, "Re-roll failed sneak checks.")), fourPieceColor)};
 					}
 				} else if ((item.getName().IndexOf("Bloodrage") >= 0)) {
 					if (Singletons.THE_HOARD) {
 						int count = Singletons.player.getSetItemCount("Bloodrage", false);
 						UnityEngine.Color32 col = ((count >= 6) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
-						UnityEngine.Color32 col2 = ((count >= 4) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
-						return new ItemSetData[] {new ItemSetData(Localization.getString(StrCat.LootTips, "Set Bonus (%d/%d):", new object[] {count, 6}), col), new ItemSetData(("  6: " + Localization.getString(StrCat.ItemSets, "Low health buffs melee damage.")), col), new ItemSetData(("  4: " + Localization.getString(StrCat.ItemSets, "Re-roll failed persuasion checks.")), col2)};
+						UnityEngine.Color32 fourPieceColor = ((count >= 4) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
+						return new ItemSetData[] {new ItemSetData(Localization.getString(StrCat.LootTips, "Set Bonus (%d/%d):", new object[] {count, 6}), col), new ItemSetData(("  6: " + Localization.getString(StrCat.ItemSets, "Low health buffs melee damage.")), col), new ItemSetData(("  4: " + Localization.getString(StrCat.ItemSets, "Re-roll failed persuasion checks.")), fourPieceColor)};
 					}
 				} else if ((item.getName().IndexOf("Blackthorn") >= 0)) {
 					if (Singletons.THE_HOARD) {
 						int count = Singletons.player.getSetItemCount("Blackthorn", false);
 						UnityEngine.Color32 col = ((count >= 6) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
-						UnityEngine.Color32 col2 = ((count >= 4) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
-						return new ItemSetData[] {new ItemSetData(Localization.getString(StrCat.LootTips, "Set Bonus (%d/%d):", new object[] {count, 6}), col), new ItemSetData(("  6: " + Localization.getString(StrCat.ItemSets, "Large weapons hit twice on 5+.")), col), new ItemSetData(("  4: " + Localization.getString(StrCat.ItemSets, "Grants immunity to disarm.")), col2)};
+						UnityEngine.Color32 fourPieceColor = ((count >= 4) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
+						return new ItemSetData[] {new ItemSetData(Localization.getString(StrCat.LootTips, "Set Bonus (%d/%d):", new object[] {count, 6}), col), new ItemSetData(("  6: " + Localization.getString(StrCat.ItemSets, "Large weapons hit twice on 5+.")), col), new ItemSetData(("  4: " + Localization.getString(StrCat.ItemSets, "Grants immunity to disarm.")), fourPieceColor)};
 					}
 				} else if ((item.getName().IndexOf("Ebonheart") >= 0)) {
 					if (Singletons.THE_HOARD) {
 						int count = Singletons.player.getSetItemCount("Ebonheart", false);
 						UnityEngine.Color32 col = ((count >= 6) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
-						UnityEngine.Color32 col2 = ((count >= 4) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
-						return new ItemSetData[] {new ItemSetData(Localization.getString(StrCat.LootTips, "Set Bonus (%d/%d):", new object[] {count, 6}), col), new ItemSetData(("  6: " + Localization.getString(StrCat.ItemSets, "Free attack before shield bash.")), col), new ItemSetData(("  4: " + Localization.getString(StrCat.ItemSets, "Re-roll failed intimidation checks.")), col2)};
+						UnityEngine.Color32 fourPieceColor = ((count >= 4) ? ColorDefines.SILVER : ColorDefines.GREY_EDGE);
+						return new ItemSetData[] {new ItemSetData(Localization.getString(StrCat.LootTips, "Set Bonus (%d/%d):", new object[] {count, 6}), col), new ItemSetData(("  6: " + Localization.getString(StrCat.ItemSets, "Free attack before shield bash.")), col), new ItemSetData(("  4: " + Localization.getString(StrCat.ItemSets, "Re-roll failed intimidation checks.")), fourPieceColor)};
 					}
 				} else {
 					// Armour or addons not matched by an earlier name reuse some weapon-set

@@ -388,7 +388,7 @@ namespace Rogue.Gfx.Anims {
 					}
 					// The portrait hint needs both a cursed or dispellable item and the talent
 					// checked here.
-					if ((((item.isCursed() || item.isDispellable()) && Singletons.player.isTalentKnown(2097152L))) == false) {
+					if ((((item.isCursed() || item.isDispellable()) && Singletons.player.isTalentKnown(Talents.SIXTH_SENSE))) == false) {
 						this.sixthSense.setVisible(false);
 					} else {
 						this.sixthSense.setVisible(true);
@@ -458,7 +458,7 @@ namespace Rogue.Gfx.Anims {
 		public void  handleAnimEvent(AnimEvent e) {
 			// Event id 4 is acted on only when fully shrunk, so the end of an open animation does
 			// not hide the window.
-			if ((e.getID() == 4) && (this.getScaleX() == 0)) {
+			if ((e.getID() == AnimEvent.ANIM_ENDED) && (this.getScaleX() == 0)) {
 				this.setVisible(false);
 				this.setItem(null);
 			}
@@ -505,7 +505,7 @@ namespace Rogue.Gfx.Anims {
 					return Localization.getString(StrCat.LootTips, "Cannot be enchanted");
 				} else if ((this.item is Tome) && Singletons.player.isSpellKnown(((Tome) (this.item)).getSpell())) {
 					return Localization.getString(StrCat.LootTips, "Already known");
-				} else if ((this.item is Tool) && (((Tool) (this.item)).getSubType() == 11)) {
+				} else if ((this.item is Tool) && (((Tool) (this.item)).getSubType() == Tool.CRAFTING_ITEM)) {
 					return Localization.getString(StrCat.LootTips, "Crafting Item");
 				}
 			}

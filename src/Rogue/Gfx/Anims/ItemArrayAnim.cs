@@ -327,9 +327,9 @@ namespace Rogue.Gfx.Anims
 
     public Item setItem(Item item, int x, int y)
     {
-      Item tmp = itemArray.setItem(item, x, y);
+      Item rejected = itemArray.setItem(item, x, y);
       updateItemAnims(true);
-      return tmp;
+      return rejected;
     }
 
     /// <summary>
@@ -337,13 +337,13 @@ namespace Rogue.Gfx.Anims
     /// </summary>
     public Item removeItem(int item)
     {
-      Item i = itemArray.removeItem(item);
-      if (i != null)
+      Item removed = itemArray.removeItem(item);
+      if (removed != null)
       {
         updateItemAnims(true);
         Singletons.lootTipWindow.setItem(getItem());
       }
-      return i;
+      return removed;
     }
 
     public bool removeItem(Item item)

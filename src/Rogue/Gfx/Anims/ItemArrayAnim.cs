@@ -1390,7 +1390,7 @@ namespace Rogue.Gfx.Anims
 
       if (e.getID() == InputEvent.MOUSE_PRESSED)
       {
-        if (((Singletons.inventoryWindow.isEquippableMode() || (getParent() == Singletons.lootWindow)) && e.getButton() == 1))
+        if (((Singletons.inventoryWindow.isEquippableMode() || (getParent() == Singletons.lootWindow)) && e.getButton() == InputEvent.LEFT_BUTTON))
         {
           ItemAnim itemAnim = findItemAnim(getItem());
           if (itemAnim != null && itemAnim.isVisible())
@@ -1408,7 +1408,7 @@ namespace Rogue.Gfx.Anims
       {
         if (getParent() == Singletons.inventoryWindow)
         {
-          if (e.getButton() == 1)
+          if (e.getButton() == InputEvent.LEFT_BUTTON)
           {
             if (Singletons.inventoryWindow.getMode() == InventoryMode.Select  || Singletons.inventoryWindow.getMode() == InventoryMode.BindRing)
             {
@@ -1416,7 +1416,7 @@ namespace Rogue.Gfx.Anims
             }
           }
           // Right release throws an item outside town, in modes numbered below 5.
-          if (e.getButton() == 2 && !Singletons.townWindow.isShown() && (int)Singletons.inventoryWindow.getMode() < 5)
+          if (e.getButton() == InputEvent.RIGHT_BUTTON && !Singletons.townWindow.isShown() && (int)Singletons.inventoryWindow.getMode() < 5)
           {
             Singletons.inventoryWindow.rightButtonThrow();
           }

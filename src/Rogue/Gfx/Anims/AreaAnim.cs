@@ -239,7 +239,7 @@ namespace Rogue.Gfx.Anims
                                 if (it > 0 && it <= 47)
                                 {
                                     int oit = Singletons.area.getOverlayTile (x, y);
-                                    bool tmp = false;
+                                    bool drawAsOverlay = false;
 
                                     // A hidden wall that sits between two overlay neighbours, left
                                     // and right or above and below, is drawn as an overlay so it
@@ -250,13 +250,13 @@ namespace Rogue.Gfx.Anims
                                                && Singletons.area.isOverlay (x - 1, y)
                                                && Singletons.area.isOverlay (x + 1, y))
                                         {
-                                            tmp = true;
+                                            drawAsOverlay = true;
                                         }
                                         if (y > 0 && y < Singletons.area.getHeight () - 1
                                                && Singletons.area.isOverlay (x, y - 1)
                                                && Singletons.area.isOverlay (x, y + 1))
                                         {
-                                            tmp = true;
+                                            drawAsOverlay = true;
                                         }
                                     }
 
@@ -274,7 +274,7 @@ namespace Rogue.Gfx.Anims
                                         oit += 384 + (x % 2) * 48 + (y % 2) * 96;
                                         setImageIndex (i, oit, false);
                                     }
-                                    else if (Singletons.area.isOverlay (x, y) | tmp)
+                                    else if (Singletons.area.isOverlay (x, y) | drawAsOverlay)
                                     {
                                         // Overlay walls use the variant block that starts at 192,
                                         // with the same parity offsets.
@@ -363,11 +363,11 @@ namespace Rogue.Gfx.Anims
 
                 if (!Singletons.player.isBlinded ())
                 {
-                    List<Location> list = Singletons.area.getItemRepaintList ();
+                    List<Location> itemLocations = Singletons.area.getItemRepaintList ();
                     // At most MAX_ITEM_STACKS stacks are shown; the stacks left over stay hidden.
-                    for (int i = 0; i < list.Count && n < itemStackAnims.Length; i++)
+                    for (int i = 0; i < itemLocations.Count && n < itemStackAnims.Length; i++)
                     {
-                        Location l = list [i];
+                        Location l = itemLocations [i];
                         if (isKnownAndVisibleTile (l.x, l.y))
                         {
                             itemStackAnims [n++].setLocation (l.x, l.y);

@@ -254,17 +254,17 @@ namespace Rogue.Gfx.Anims
 
                     // Only talents 1, 2 and 8 add their name to the prompt. Any other talent gives
                     // plain "shoot".
-                    if (talent == 1L)
+                    if (talent == Talents.AIMED_SHOT)
                     {
-                        attackString += " " + Talents.getLowerCaseName(1L);
+                        attackString += " " + Talents.getLowerCaseName(Talents.AIMED_SHOT);
                     }
-                    else if (talent == 2L)
+                    else if (talent == Talents.MULTI_SHOT)
                     {
-                        attackString += " " + Talents.getLowerCaseName(2L);
+                        attackString += " " + Talents.getLowerCaseName(Talents.MULTI_SHOT);
                     }
-                    else if (talent == 8L)
+                    else if (talent == Talents.STEADY_SHOT)
                     {
-                        attackString += " " + Talents.getLowerCaseName(8L);
+                        attackString += " " + Talents.getLowerCaseName(Talents.STEADY_SHOT);
                     }
 
                     Singletons.combatLog.println(Localization.getString(StrCat.CursorAnim,

@@ -51,91 +51,91 @@ namespace Rogue.Gfx.Anims
             {
                 Localization.getString(StrCat.EffectAnim, "Oogled"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(8)) + " " + Localization.getString(StrCat.EffectAnim, "Divine Grace"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.DIVINE_GRACE)) + " " + Localization.getString(StrCat.EffectAnim, "Divine Grace"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(16)) + " " + Localization.getString(StrCat.EffectAnim, "Divine Might"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.DIVINE_MIGHT)) + " " + Localization.getString(StrCat.EffectAnim, "Divine Might"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(32)) + " " + Localization.getString(StrCat.EffectAnim, "Divine Reach"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.DIVINE_REACH)) + " " + Localization.getString(StrCat.EffectAnim, "Divine Reach"),
                 
                 Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(1u << 30)) + " " + Localization.getString(StrCat.EffectAnim, "Divine Shield"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(256)) + " " + Localization.getString(StrCat.EffectAnim, "Renewing Touch"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.RENEWING_TOUCH)) + " " + Localization.getString(StrCat.EffectAnim, "Renewing Touch"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(1024)) + " " + Localization.getString(StrCat.EffectAnim, "Amplify Magic"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.AMPLIFY_MAGIC)) + " " + Localization.getString(StrCat.EffectAnim, "Amplify Magic"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(4096)) + " " + Localization.getString(StrCat.EffectAnim, "Enlarge Orb"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.ENLARGE_ORB)) + " " + Localization.getString(StrCat.EffectAnim, "Enlarge Orb"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(32768)) + " " + Localization.getString(StrCat.EffectAnim, "Illumination"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.ILLUMINATION)) + " " + Localization.getString(StrCat.EffectAnim, "Illumination"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(65536)) + " " + Localization.getString(StrCat.EffectAnim, "Mage Armour"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.MAGE_ARMOUR)) + " " + Localization.getString(StrCat.EffectAnim, "Mage Armour"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(131072)) + " " + Localization.getString(StrCat.EffectAnim, "Mirror Image"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.MIRROR_IMAGE)) + " " + Localization.getString(StrCat.EffectAnim, "Mirror Image"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(4194304)) + " " + Localization.getString(StrCat.EffectAnim, "Capture Soul"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.CAPTURE_SOUL)) + " " + Localization.getString(StrCat.EffectAnim, "Capture Soul"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(8388608)) + " " + Localization.getString(StrCat.EffectAnim, "Demonic Visage"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.DEMONIC_VISAGE)) + " " + Localization.getString(StrCat.EffectAnim, "Demonic Visage"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(16777216)) + " " + Localization.getString(StrCat.EffectAnim, "Enslave Daemon"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Spells.getLocalizedName(Rogue.Logic.Knowledge.Spells.ENSLAVE_DAEMON)) + " " + Localization.getString(StrCat.EffectAnim, "Enslave Daemon"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(1)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Agony"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(Rogue.Logic.Knowledge.Curses.CURSE_OF_AGONY)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Agony"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(2)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Envy"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(Rogue.Logic.Knowledge.Curses.CURSE_OF_ENVY)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Envy"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(4)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Gluttony"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(Rogue.Logic.Knowledge.Curses.CURSE_OF_GLUTTONY)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Gluttony"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(8)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Greed"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(Rogue.Logic.Knowledge.Curses.CURSE_OF_GREED)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Greed"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(16)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Hunger"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(Rogue.Logic.Knowledge.Curses.CURSE_OF_HUNGER)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Hunger"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(32)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Lust"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(Rogue.Logic.Knowledge.Curses.CURSE_OF_LUST)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Lust"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(64)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Pride"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(Rogue.Logic.Knowledge.Curses.CURSE_OF_PRIDE)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Pride"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(128)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Sloth"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(Rogue.Logic.Knowledge.Curses.CURSE_OF_SLOTH)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Sloth"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(256)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Thirst"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(Rogue.Logic.Knowledge.Curses.CURSE_OF_THIRST)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Thirst"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(512)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Wrath"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Curses.getLocalizedName(Rogue.Logic.Knowledge.Curses.CURSE_OF_WRATH)) + " " + Localization.getString(StrCat.EffectAnim, "Curse of Wrath"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(1)) + " " + Localization.getString(StrCat.EffectAnim, "Blinding Poison"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(Rogue.Logic.Knowledge.Poisons.BLINDING_POISON)) + " " + Localization.getString(StrCat.EffectAnim, "Blinding Poison"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(2)) + " " + Localization.getString(StrCat.EffectAnim, "Charming Poison"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(Rogue.Logic.Knowledge.Poisons.CHARMING_POISON)) + " " + Localization.getString(StrCat.EffectAnim, "Charming Poison"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(4)) + " " + Localization.getString(StrCat.EffectAnim, "Confusing Poison"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(Rogue.Logic.Knowledge.Poisons.CONFUSING_POISON)) + " " + Localization.getString(StrCat.EffectAnim, "Confusing Poison"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(8)) + " " + Localization.getString(StrCat.EffectAnim, "Deadly Poison"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(Rogue.Logic.Knowledge.Poisons.DEADLY_POISON)) + " " + Localization.getString(StrCat.EffectAnim, "Deadly Poison"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(16)) + " " + Localization.getString(StrCat.EffectAnim, "Deafening Poison", Rogue.Logic.Knowledge.Talents.getName(131072)),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(Rogue.Logic.Knowledge.Poisons.DEAFENING_POISON)) + " " + Localization.getString(StrCat.EffectAnim, "Deafening Poison", Rogue.Logic.Knowledge.Talents.getName(Rogue.Logic.Knowledge.Talents.SILENT_CAST)),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(32)) + " " + Localization.getString(StrCat.EffectAnim, "Draining Poison"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(Rogue.Logic.Knowledge.Poisons.DRAINING_POISON)) + " " + Localization.getString(StrCat.EffectAnim, "Draining Poison"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(64)) + " " + Localization.getString(StrCat.EffectAnim, "Leeching Poison"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(Rogue.Logic.Knowledge.Poisons.LEECHING_POISON)) + " " + Localization.getString(StrCat.EffectAnim, "Leeching Poison"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(128)) + " " + Localization.getString(StrCat.EffectAnim, "Paralytic Poison"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(Rogue.Logic.Knowledge.Poisons.PARALYTIC_POISON)) + " " + Localization.getString(StrCat.EffectAnim, "Paralytic Poison"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(256)) + " " + Localization.getString(StrCat.EffectAnim, "Silencing Poison", Rogue.Logic.Knowledge.Talents.getName(131072)),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(Rogue.Logic.Knowledge.Poisons.SILENCING_POISON)) + " " + Localization.getString(StrCat.EffectAnim, "Silencing Poison", Rogue.Logic.Knowledge.Talents.getName(Rogue.Logic.Knowledge.Talents.SILENT_CAST)),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(512)) + " " + Localization.getString(StrCat.EffectAnim, "Sleeping Poison"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(Rogue.Logic.Knowledge.Poisons.SLEEPING_POISON)) + " " + Localization.getString(StrCat.EffectAnim, "Sleeping Poison"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(1024)) + " " + Localization.getString(StrCat.EffectAnim, "Slowing Poison"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Poisons.getLocalizedName(Rogue.Logic.Knowledge.Poisons.SLOWING_POISON)) + " " + Localization.getString(StrCat.EffectAnim, "Slowing Poison"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(1)) + " " + Localization.getString(StrCat.EffectAnim, "Aching Muscle"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(Rogue.Logic.Knowledge.Diseases.ACHING_MUSCLE)) + " " + Localization.getString(StrCat.EffectAnim, "Aching Muscle"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(2)) + " " + Localization.getString(StrCat.EffectAnim, "Bloody Flux"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(Rogue.Logic.Knowledge.Diseases.BLOODY_FLUX)) + " " + Localization.getString(StrCat.EffectAnim, "Bloody Flux"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(4)) + " " + Localization.getString(StrCat.EffectAnim, "Bone Plague"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(Rogue.Logic.Knowledge.Diseases.BONE_PLAGUE)) + " " + Localization.getString(StrCat.EffectAnim, "Bone Plague"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(8)) + " " + Localization.getString(StrCat.EffectAnim, "Burning Lung"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(Rogue.Logic.Knowledge.Diseases.BURNING_LUNG)) + " " + Localization.getString(StrCat.EffectAnim, "Burning Lung"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(16)) + " " + Localization.getString(StrCat.EffectAnim, "Dungeon Fever"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(Rogue.Logic.Knowledge.Diseases.DUNGEON_FEVER)) + " " + Localization.getString(StrCat.EffectAnim, "Dungeon Fever"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(32)) + " " + Localization.getString(StrCat.EffectAnim, "Itching Groin"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(Rogue.Logic.Knowledge.Diseases.ITCHING_GROIN)) + " " + Localization.getString(StrCat.EffectAnim, "Itching Groin"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(64)) + " " + Localization.getString(StrCat.EffectAnim, "Putrid Breath"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(Rogue.Logic.Knowledge.Diseases.PUTRID_BREATH)) + " " + Localization.getString(StrCat.EffectAnim, "Putrid Breath"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(128)) + " " + Localization.getString(StrCat.EffectAnim, "Swollen Joint"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(Rogue.Logic.Knowledge.Diseases.SWOLLEN_JOINT)) + " " + Localization.getString(StrCat.EffectAnim, "Swollen Joint"),
                 
-                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(256)) + " " + Localization.getString(StrCat.EffectAnim, "Rotting Flesh"),
+                Localization.getString(StrCat.SpellLogs, "You are affected by %s.", Rogue.Logic.Knowledge.Diseases.getLocalizedName(Rogue.Logic.Knowledge.Diseases.ROTTING_FLESH)) + " " + Localization.getString(StrCat.EffectAnim, "Rotting Flesh"),
                 
                 Localization.getString(StrCat.EffectAnim, "Afraid"),
                 
@@ -189,13 +189,13 @@ namespace Rogue.Gfx.Anims
                 
                 Localization.getString(StrCat.EffectAnim, "Revitalised"),
                 
-                Localization.getString(StrCat.EffectAnim, "You have temporarily gained knowledge of the %s talent.", Rogue.Logic.Knowledge.Talents.getLocalizedName(4096)),
+                Localization.getString(StrCat.EffectAnim, "You have temporarily gained knowledge of the %s talent.", Rogue.Logic.Knowledge.Talents.getLocalizedName(Rogue.Logic.Knowledge.Talents.LITERACY_COMMON)),
                 
-                Localization.getString(StrCat.EffectAnim, "You have temporarily gained knowledge of the %s talent.", Rogue.Logic.Knowledge.Talents.getLocalizedName(1048576)),
+                Localization.getString(StrCat.EffectAnim, "You have temporarily gained knowledge of the %s talent.", Rogue.Logic.Knowledge.Talents.getLocalizedName(Rogue.Logic.Knowledge.Talents.KEEN_EYE)),
                 
-                Localization.getString(StrCat.EffectAnim, "You have temporarily gained knowledge of the %s talent.", Rogue.Logic.Knowledge.Talents.getLocalizedName(4194304)),
+                Localization.getString(StrCat.EffectAnim, "You have temporarily gained knowledge of the %s talent.", Rogue.Logic.Knowledge.Talents.getLocalizedName(Rogue.Logic.Knowledge.Talents.STRONG_WILL)),
                 
-                Localization.getString(StrCat.EffectAnim, "You have temporarily gained knowledge of the %s talent.", Rogue.Logic.Knowledge.Talents.getLocalizedName(16777216)),
+                Localization.getString(StrCat.EffectAnim, "You have temporarily gained knowledge of the %s talent.", Rogue.Logic.Knowledge.Talents.getLocalizedName(Rogue.Logic.Knowledge.Talents.SHAPESHIFT_WOLF)),
                 
                 Localization.getString(StrCat.EffectAnim, "-1 Strength"),
                 
@@ -373,7 +373,7 @@ namespace Rogue.Gfx.Anims
 
             // Equipment slot 6 is read as the amulet; only an Amulet with a positive cooldown adds
             // a debuff.
-            Item amulet = Singletons.player.getEquippedItem(6);
+            Item amulet = Singletons.player.getEquippedItem(Equipment.AMULET);
             if (amulet != null && amulet is Amulet &&
                 ((Amulet)amulet).getCooldown() > 0)
             {
@@ -452,7 +452,7 @@ namespace Rogue.Gfx.Anims
             {
                 // Clicks go through to the cursor action and the game screen focus rather than
                 // staying on this panel.
-                case 4:
+                case InputEvent.MOUSE_PRESSED:
                 {
                     if (Singletons.cursorAnim.isVisible())
                     {
@@ -466,13 +466,13 @@ namespace Rogue.Gfx.Anims
 
                     break;
                 }
-                case 8:
+                case InputEvent.MOUSE_EXITED:
                 {
                     this.tooltip = -1;
                     ToolTipAnim.defaultToolTip.setVisible(false);
                     break;
                 }
-                case 9:
+                case InputEvent.MOUSE_MOVED:
                 {
                     int index = -1;
                     // Buff columns run right to left from the left edge, mirroring getIconRects.
@@ -490,7 +490,7 @@ namespace Rogue.Gfx.Anims
 
                     // The index can go past 29 when the cursor is below the third row, so it is
                     // range-checked before the arrays are read.
-                    if (index >= 0 && index < 30)
+                    if (index >= 0 && index < EFFECT_ICONS)
                     {
                         string message = null;
                         // An image index of 0 marks an empty slot, and its effect record may be

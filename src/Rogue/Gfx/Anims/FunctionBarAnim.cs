@@ -91,7 +91,7 @@ namespace Rogue.Gfx.Anims
         public void handleInputEvent(InputEvent e)
         {
             // Only action events from a child icon are handled; they are matched by their source.
-            if (e.getID() == 17)
+            if (e.getID() == InputEvent.ACTION_EVENT)
             {
                 for (int i = 0; i < this.icons.Length; i++)
                 {

@@ -83,17 +83,17 @@ namespace Rogue.Gfx.Anims
         {
             switch (e.getID())
             {
-                case 4:
+                case InputEvent.MOUSE_PRESSED:
                 {
                     // Only button 1 inside the bounds while enabled selects it. This only sets the
                     // checked state; unchecking is left to setChecked, for example by the paired
                     // button's owner.
-                    if (e.getButton() == 1 && this.isEnabled()
+                    if (e.getButton() == InputEvent.LEFT_BUTTON && this.isEnabled()
                         && this.bounds.isInside(e.getX(), e.getY()))
                     {
                         this.state = true;
                         // Raises action event 17 with this button's action string.
-                        this.processInputEvent(17, this.action);
+                        this.processInputEvent(InputEvent.ACTION_EVENT, this.action);
                     }
                     break;
                 }

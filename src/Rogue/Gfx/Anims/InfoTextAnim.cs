@@ -56,7 +56,7 @@ namespace Rogue.Gfx.Anims
             showText(Localization.getString(StrCat.GUIPops, "You have reached", Array.Empty<object>()), Localization.getString(StrCat.GUIPops, "Level %d", new object[]
             {
                 level
-            }), (Sound)(level % 3 != 2 ? 170 : 0));
+            }), (level % 3 != 2 ? Sound.LevelUpDing : Sound.Undefined));
         }
 
         public void showText(string title, string info, Sound sound = Sound.Undefined)
@@ -77,7 +77,7 @@ namespace Rogue.Gfx.Anims
         {
             // The hide waits for the fade animation to finish at zero opacity, so events from the
             // mover or a banner restarted at full opacity leave it visible.
-            if (e.getID() == 4 && e.getMutator() == blender && getOpacity() == 0f)
+            if (e.getID() == AnimEvent.ANIM_ENDED && e.getMutator() == blender && getOpacity() == 0f)
             {
                 setVisible(false);
             }

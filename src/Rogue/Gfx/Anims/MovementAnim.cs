@@ -84,17 +84,17 @@ namespace Rogue.Gfx.Anims
 
 					// The player moves in 100 ms and other creatures in 200 ms; faster anims halve
 					// both, e.g. 50 and 100.
-					int anim1 = (source == Rogue.Singletons.player) ? 100 : 200;
+					int stepTime = (source == Rogue.Singletons.player) ? 100 : 200;
 					if (KeyConfig.isFasterAnims())
 					{
-						anim1 /= 2;
+						stepTime /= 2;
 					}
 
 					int sourceX = Rogue.Singletons.areaAnim.getPixelPositionX(path[0].x);
 					int sourceY = Rogue.Singletons.areaAnim.getPixelPositionX(path[0].y);
 					int targetX = Rogue.Singletons.areaAnim.getPixelPositionX(path[1].x);
 					int targetY = Rogue.Singletons.areaAnim.getPixelPositionX(path[1].y);
-					mover.addMutation(new Jaldalin.Gfx.Mutation(anim1, new Jaldalin.Gfx.Position(sourceX, sourceY), new Jaldalin.Gfx.Position(targetX, targetY), Jaldalin.Gfx.Mutation.Movement.Linear));
+					mover.addMutation(new Jaldalin.Gfx.Mutation(stepTime, new Jaldalin.Gfx.Position(sourceX, sourceY), new Jaldalin.Gfx.Position(targetX, targetY), Jaldalin.Gfx.Mutation.Movement.Linear));
 
 					mover.start();
 					setVisible(true);
@@ -135,7 +135,7 @@ namespace Rogue.Gfx.Anims
 
 					mover.clearMutations();
 
-					int anim1 = KeyConfig.isFasterAnims() ? 50 : 100;
+					int stepTime = KeyConfig.isFasterAnims() ? 50 : 100;
 
 					int sourceX = Rogue.Singletons.areaAnim.getPixelPositionX(path[0].x);
 					int sourceY = Rogue.Singletons.areaAnim.getPixelPositionX(path[0].y);
@@ -143,11 +143,11 @@ namespace Rogue.Gfx.Anims
 					// target gives a 32 px move.
 					int targetX = sourceX + (target.getX() - source.getX()) * 64 / 2;
 					int targetY = sourceY + (target.getY() - source.getY()) * 64 / 2;
-					mover.addMutation(new Jaldalin.Gfx.Mutation(anim1, new Jaldalin.Gfx.Position(sourceX, sourceY), new Jaldalin.Gfx.Position(targetX, targetY), Jaldalin.Gfx.Mutation.Movement.Linear));
-					mover.addMutation(new Jaldalin.Gfx.Mutation(anim1, new Jaldalin.Gfx.Position(targetX, targetY), new Jaldalin.Gfx.Position(sourceX, sourceY), Jaldalin.Gfx.Mutation.Movement.Linear));
+					mover.addMutation(new Jaldalin.Gfx.Mutation(stepTime, new Jaldalin.Gfx.Position(sourceX, sourceY), new Jaldalin.Gfx.Position(targetX, targetY), Jaldalin.Gfx.Mutation.Movement.Linear));
+					mover.addMutation(new Jaldalin.Gfx.Mutation(stepTime, new Jaldalin.Gfx.Position(targetX, targetY), new Jaldalin.Gfx.Position(sourceX, sourceY), Jaldalin.Gfx.Mutation.Movement.Linear));
 					// A still hold of six times the lunge time, e.g. 600 ms at normal speed,
 					// before the attack counts as finished.
-					mover.addMutation(new Jaldalin.Gfx.Mutation(anim1 * 6, new Jaldalin.Gfx.Position(sourceX, sourceY), new Jaldalin.Gfx.Position(sourceX, sourceY), Jaldalin.Gfx.Mutation.Movement.Linear));
+					mover.addMutation(new Jaldalin.Gfx.Mutation(stepTime * 6, new Jaldalin.Gfx.Position(sourceX, sourceY), new Jaldalin.Gfx.Position(sourceX, sourceY), Jaldalin.Gfx.Mutation.Movement.Linear));
 
 					mover.start();
 					setVisible(true);
@@ -190,7 +190,7 @@ namespace Rogue.Gfx.Anims
 					Rogue.SoundDefines.playMoveSound(source);
 					mover.clearMutations();
 
-					int anim1 = KeyConfig.isFasterAnims() ? 50 : 100;
+					int stepTime = KeyConfig.isFasterAnims() ? 50 : 100;
 
 					// One linear step per pair of tiles; with fewer than two entries no steps are
 					// added.
@@ -200,7 +200,7 @@ namespace Rogue.Gfx.Anims
 						int sourceY = Rogue.Singletons.areaAnim.getPixelPositionX(path[i].y);
 						int targetX = Rogue.Singletons.areaAnim.getPixelPositionX(path[i + 1].x);
 						int targetY = Rogue.Singletons.areaAnim.getPixelPositionX(path[i + 1].y);
-						mover.addMutation(new Jaldalin.Gfx.Mutation(anim1, new Jaldalin.Gfx.Position(sourceX, sourceY), new Jaldalin.Gfx.Position(targetX, targetY), Jaldalin.Gfx.Mutation.Movement.Linear));
+						mover.addMutation(new Jaldalin.Gfx.Mutation(stepTime, new Jaldalin.Gfx.Position(sourceX, sourceY), new Jaldalin.Gfx.Position(targetX, targetY), Jaldalin.Gfx.Mutation.Movement.Linear));
 					}
 
 					mover.start();
@@ -241,7 +241,7 @@ namespace Rogue.Gfx.Anims
 					Rogue.SoundDefines.playSound(Rogue.Sound.PushBoulder, source, null);
 					mover.clearMutations();
 
-					int anim1 = KeyConfig.isFasterAnims() ? 50 : 100;
+					int stepTime = KeyConfig.isFasterAnims() ? 50 : 100;
 
 					Jaldalin.Gfx.Mutation.Movement move = Jaldalin.Gfx.Mutation.Movement.Elliptic;
 					int sourceX = Rogue.Singletons.areaAnim.getPixelPositionX(path[0].x);
@@ -269,8 +269,8 @@ namespace Rogue.Gfx.Anims
 					{
 						midX -= 12;
 					}
-					mover.addMutation(new Jaldalin.Gfx.Mutation(anim1, new Jaldalin.Gfx.Position(sourceX, sourceY), new Jaldalin.Gfx.Position(midX, midY), move));
-					mover.addMutation(new Jaldalin.Gfx.Mutation(anim1, new Jaldalin.Gfx.Position(midX, midY), new Jaldalin.Gfx.Position(targetX, targetY), move));
+					mover.addMutation(new Jaldalin.Gfx.Mutation(stepTime, new Jaldalin.Gfx.Position(sourceX, sourceY), new Jaldalin.Gfx.Position(midX, midY), move));
+					mover.addMutation(new Jaldalin.Gfx.Mutation(stepTime, new Jaldalin.Gfx.Position(midX, midY), new Jaldalin.Gfx.Position(targetX, targetY), move));
 
 					mover.start();
 					setVisible(true);

@@ -76,7 +76,7 @@ namespace Rogue.Gfx.Anims
         {
             // Only the end of the fade mutator hides the text, so the mover and scaler finishing
             // do not end it early.
-            if (e.getID () == 4 && e.getMutator () == blender)
+            if (e.getID () == AnimEvent.ANIM_ENDED && e.getMutator () == blender)
             {
                 setVisible (false);
             }

@@ -30,14 +30,14 @@ namespace Rogue.Logic.Items
 					return;
 				}
 				// The format matches ToString, so the XML round trip keeps the values.
-				string[] array = regen.Split(new char[1] { ',' });
-				if (array != null)
+				string[] parts = regen.Split(new char[1] { ',' });
+				if (parts != null)
 				{
-					if (array.Length == 3)
+					if (parts.Length == 3)
 					{
-						baseValue = int.Parse(array[0]);
-						diceCount = int.Parse(array[1]);
-						multiplier = int.Parse(array[2]);
+						baseValue = int.Parse(parts[0]);
+						diceCount = int.Parse(parts[1]);
+						multiplier = int.Parse(parts[2]);
 					}
 				}
 			}
@@ -132,12 +132,12 @@ namespace Rogue.Logic.Items
 
 		public override XMLTree toXMLTree()
 		{
-			XMLTree xMLTree = base.toXMLTree();
-			xMLTree.getRoot().addAttribute("hungerregen", hungerRegen.ToString());
-			xMLTree.getRoot().addAttribute("thirstregen", thirstRegen.ToString());
-			xMLTree.getRoot().addAttribute("maxusecount", string.Concat(maxUseCount));
-			xMLTree.getRoot().addAttribute("usecount", string.Concat(useCount));
-			return xMLTree;
+			XMLTree tree = base.toXMLTree();
+			tree.getRoot().addAttribute("hungerregen", hungerRegen.ToString());
+			tree.getRoot().addAttribute("thirstregen", thirstRegen.ToString());
+			tree.getRoot().addAttribute("maxusecount", string.Concat(maxUseCount));
+			tree.getRoot().addAttribute("usecount", string.Concat(useCount));
+			return tree;
 		}
 
 		public override void fromXMLNode(XMLNode node)
@@ -163,22 +163,22 @@ namespace Rogue.Logic.Items
 
 		public override string getLocalizedName()
 		{
-			string @string = Localization.getString(StrCat.FoodNames, getName());
-			string text = "";
+			string localizedName = Localization.getString(StrCat.FoodNames, getName());
+			string prefix = "";
 			// Fresh or Rotten appears only once the item is identified, so its state isn't
 			// revealed early.
 			if (isIdentified())
 			{
 				if (isBlessed())
 				{
-					text = text + Localization.getString(StrCat.LootTips, "Fresh") + " ";
+					prefix = prefix + Localization.getString(StrCat.LootTips, "Fresh") + " ";
 				}
 				else if (isCursed())
 				{
-					text = text + Localization.getString(StrCat.LootTips, "Rotten") + " ";
+					prefix = prefix + Localization.getString(StrCat.LootTips, "Rotten") + " ";
 				}
 			}
-			return text + @string;
+			return prefix + localizedName;
 		}
 
 		public override string getDesc()
@@ -244,39 +244,39 @@ namespace Rogue.Logic.Items
 		/// </summary>
 		public bool isCookable()
 		{
-			string a = getName();
-			if (!(a.CompareTo("Meat") == 0) && !(a.CompareTo("Ribs") == 0) && !(a.CompareTo("Fish") == 0) && !(a.CompareTo("Chicken") == 0) && !(a.CompareTo("Blood Cap") == 0))
+			string name = getName();
+			if (!(name.CompareTo("Meat") == 0) && !(name.CompareTo("Ribs") == 0) && !(name.CompareTo("Fish") == 0) && !(name.CompareTo("Chicken") == 0) && !(name.CompareTo("Blood Cap") == 0))
 			{
-				return a.CompareTo("Egg") == 0;
+				return name.CompareTo("Egg") == 0;
 			}
 			return true;
 		}
 
 		public Item getCookedItem()
 		{
-			string text = getName();
+			string name = getName();
 			Item item = null;
-			if (text.CompareTo("Meat") == 0)
+			if (name.CompareTo("Meat") == 0)
 			{
 				item = Item.createItem("Fried Meat", averageQuality: true);
 			}
-			else if (text.CompareTo("Ribs") == 0)
+			else if (name.CompareTo("Ribs") == 0)
 			{
 				item = Item.createItem("Fried Ribs", averageQuality: true);
 			}
-			else if (text.CompareTo("Fish") == 0)
+			else if (name.CompareTo("Fish") == 0)
 			{
 				item = Item.createItem("Fried Fish", averageQuality: true);
 			}
-			else if (text.CompareTo("Chicken") == 0)
+			else if (name.CompareTo("Chicken") == 0)
 			{
 				item = Item.createItem("Fried Chicken", averageQuality: true);
 			}
-			else if (text.CompareTo("Blood Cap") == 0)
+			else if (name.CompareTo("Blood Cap") == 0)
 			{
 				item = Item.createItem("Fried Cap", averageQuality: true);
 			}
-			else if (text.CompareTo("Egg") == 0)
+			else if (name.CompareTo("Egg") == 0)
 			{
 				item = Item.createItem("Fried Egg", averageQuality: true);
 			}
@@ -364,35 +364,35 @@ namespace Rogue.Logic.Items
 				// creatures go straight to the hunger and thirst effects.
 				if (creature == Singletons.player)
 				{
-					string text = getName();
+					string name = getName();
 					if (isEatable())
 					{
 						SoundDefines.playSound(Sound.Gulp, creature);
 						// Eating or drinking anything other than a Blood Cap marks
 						// STRANGE_TRIP_FAILED on the player.
-						if (text.IndexOf("Blood Cap") == -1)
+						if (name.IndexOf("Blood Cap") == -1)
 						{
 							Singletons.player.setCompleted(Rogue.Logic.Creatures.Player.GameEvent.STRANGE_TRIP_FAILED, state: true);
 						}
-						if (text.CompareTo("Death Cap") == 0)
+						if (name.CompareTo("Death Cap") == 0)
 						{
 							// Death Cap with this ring equipped forces equipment slots 7 and 8
 							// off. An item that can't be unequipped is dropped instead.
 							if (creature.isEquipped(Rogue.Logic.Knowledge.Rings.getName(Food.INSPECTED)))
 							{
-								Item equippedItem = creature.getEquippedItem(7);
-								if (equippedItem != null && !Actions.unequipItem(creature, equippedItem))
+								Item ring1 = creature.getEquippedItem(7);
+								if (ring1 != null && !Actions.unequipItem(creature, ring1))
 								{
-									Actions.dropItem(creature, equippedItem);
+									Actions.dropItem(creature, ring1);
 								}
-								Item equippedItem2 = creature.getEquippedItem(8);
-								if (equippedItem2 != null && !Actions.unequipItem(creature, equippedItem2))
+								Item ring2 = creature.getEquippedItem(8);
+								if (ring2 != null && !Actions.unequipItem(creature, ring2))
 								{
-									Actions.dropItem(creature, equippedItem2);
+									Actions.dropItem(creature, ring2);
 								}
 							}
 						}
-						else if (text.CompareTo("Grass") == 0 && creature.isAffectedBy(82))
+						else if (name.CompareTo("Grass") == 0 && creature.isAffectedBy(82))
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You apply some grass over your wound and stop the bleeding."));
 							creature.getEffects().removeEffect(creature.getEffects().findEffect(82));
@@ -440,11 +440,11 @@ namespace Rogue.Logic.Items
 							}
 							// Raw Meat eaten by a red-shirt player, while HEALTHY_DIET is
 							// incomplete and slot 5 is empty, starts the red shirt encounter.
-							if (text.CompareTo("Meat") == 0 && Singletons.player.isRedShirt() && !Achievements.isCompleted(Heritage.HEALTHY_DIET, print: false) && Singletons.player.getEquippedItem(5) == null)
+							if (name.CompareTo("Meat") == 0 && Singletons.player.isRedShirt() && !Achievements.isCompleted(Heritage.HEALTHY_DIET, print: false) && Singletons.player.getEquippedItem(5) == null)
 							{
 								Actions.handleShirtEncounter(Rogue.Logic.Creatures.ShirtColor.Red);
 							}
-							if (text.CompareTo("Death Cap") == 0)
+							if (name.CompareTo("Death Cap") == 0)
 							{
 								// Death Cap applies poison effects 24 through 34, each with the
 								// same duration and strength.
@@ -465,11 +465,11 @@ namespace Rogue.Logic.Items
 					}
 					else if (isDrinkable())
 					{
-						if (text.IndexOf("Blood Cap") == -1)
+						if (name.IndexOf("Blood Cap") == -1)
 						{
 							Singletons.player.setCompleted(Rogue.Logic.Creatures.Player.GameEvent.STRANGE_TRIP_FAILED, state: true);
 						}
-						if (text.CompareTo("Water Flask") == 0 && creature.isAffectedBy(60))
+						if (name.CompareTo("Water Flask") == 0 && creature.isAffectedBy(60))
 						{
 							SoundDefines.playSound(Sound.DouseTorch);
 							Rogue.Logic.Creatures.Effect effect = creature.getEffects().findEffect(60);
@@ -492,7 +492,7 @@ namespace Rogue.Logic.Items
 							setUseCount(0);
 							return true;
 						}
-						if (text.CompareTo("Milk Jar") == 0 && creature.isAffectedBy(36))
+						if (name.CompareTo("Milk Jar") == 0 && creature.isAffectedBy(36))
 						{
 							creature.getEffects().removeEffect(creature.getEffects().findEffect(36));
 							Singletons.combatLog.println(Rogue.Logic.Creatures.Effects.getRemoveString(creature, 36));
@@ -544,39 +544,39 @@ namespace Rogue.Logic.Items
 				}
 				// Set when eating or drinking has already applied the disease, so the thirst pass
 				// below doesn't add it a second time.
-				bool flag = false;
+				bool diseaseApplied = false;
 				// True when the creature carries effect 16; hunger and thirst are then added
 				// without the 1799 cap and without the level check.
-				bool flag2 = false;
+				bool uncapped = false;
 				if (creature.getEffects().findEffect(16) != null)
 				{
-					flag2 = true;
+					uncapped = true;
 				}
 				if (!hungerRegen.isNull())
 				{
-					int num = hungerRegen.getValue();
+					int hungerGain = hungerRegen.getValue();
 					if (isCursed())
 					{
 						// A cursed item negates the rolled value, so rotten food lowers hunger
 						// instead of raising it.
-						num *= -1;
+						hungerGain *= -1;
 					}
-					if (flag2)
+					if (uncapped)
 					{
-						creature.setHunger(creature.getHunger() + num);
+						creature.setHunger(creature.getHunger() + hungerGain);
 					}
 					else if (creature.getHungerLevel() <= 4)
 					{
 						// Cap for the no-effect-16 path: no meal pushes hunger past 1799, and none
 						// is added once the hunger level is above 4.
-						int num2 = 1799;
-						if (creature.getHunger() + num > num2)
+						int maxHunger = 1799;
+						if (creature.getHunger() + hungerGain > maxHunger)
 						{
-							creature.setHunger(num2);
+							creature.setHunger(maxHunger);
 						}
 						else
 						{
-							creature.setHunger(creature.getHunger() + num);
+							creature.setHunger(creature.getHunger() + hungerGain);
 						}
 					}
 					if (isMushroom())
@@ -612,7 +612,7 @@ namespace Rogue.Logic.Items
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You feel a burning stomach ache and your bowel hurts."));
 						}
-						flag = true;
+						diseaseApplied = true;
 					}
 					else if (isBlessed())
 					{
@@ -631,11 +631,11 @@ namespace Rogue.Logic.Items
 					}
 					// Only a positive amount adds the drink effect, so a cursed alcoholic item
 					// never grants it. The rolled hunger value becomes the effect's duration.
-					if (isAlcoholic() && num > 0)
+					if (isAlcoholic() && hungerGain > 0)
 					{
 						// A false return means the effect was already present, and the player is
 						// told it was refreshed.
-						if (creature.getEffects().addMagicEffect(4, num, 5, creature.getID()))
+						if (creature.getEffects().addMagicEffect(4, hungerGain, 5, creature.getID()))
 						{
 							if (creature == Singletons.player)
 							{
@@ -650,30 +650,30 @@ namespace Rogue.Logic.Items
 				}
 				if (!thirstRegen.isNull())
 				{
-					int num3 = thirstRegen.getValue();
+					int thirstGain = thirstRegen.getValue();
 					if (isCursed())
 					{
-						num3 *= -1;
+						thirstGain *= -1;
 					}
-					if (flag2)
+					if (uncapped)
 					{
-						creature.setThirst(creature.getThirst() + num3);
+						creature.setThirst(creature.getThirst() + thirstGain);
 					}
 					else if (creature.getThirstLevel() <= 4)
 					{
-						int num4 = 1799;
-						if (creature.getThirst() + num3 > num4)
+						int maxThirst = 1799;
+						if (creature.getThirst() + thirstGain > maxThirst)
 						{
-							creature.setThirst(num4);
+							creature.setThirst(maxThirst);
 						}
 						else
 						{
-							creature.setThirst(creature.getThirst() + num3);
+							creature.setThirst(creature.getThirst() + thirstGain);
 						}
 					}
 					// Infected items that only restore thirst get the disease here. Items with
 					// both hunger and thirst get it once, in the hunger pass.
-					if (isInfected() && !flag)
+					if (isInfected() && !diseaseApplied)
 					{
 						creature.getEffects().addDiseaseEffect(36, Dice.roll("6D6"), 0, null);
 						if (creature == Singletons.player)
@@ -711,7 +711,7 @@ namespace Rogue.Logic.Items
 		{
 			// Master definitions. Each entry is serialized as a child node, and entries are told
 			// apart by name, which consume and isCookable compare against.
-			XMLTree xMLTree = new XMLTree("<list name=\"Food list\" probability=\"4\"/>");
+			XMLTree tree = new XMLTree("<list name=\"Food list\" probability=\"4\"/>");
 			Food item = null;
 			item = new Food();
 			item.setName("Meat");
@@ -721,7 +721,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(281476084006912L);
 			item.setBaseCost(5);
 			item.setHungerRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Fried Meat");
 			item.setImageIndex(1);
@@ -730,7 +730,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(1107296256L);
 			item.setBaseCost(8);
 			item.setHungerRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Ribs");
 			item.setImageIndex(2);
@@ -739,7 +739,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(281476084006912L);
 			item.setBaseCost(5);
 			item.setHungerRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Fried Ribs");
 			item.setImageIndex(3);
@@ -748,7 +748,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(1107296256L);
 			item.setBaseCost(8);
 			item.setHungerRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Fish");
 			item.setImageIndex(4);
@@ -757,7 +757,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(281476084006912L);
 			item.setBaseCost(5);
 			item.setHungerRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Fried Fish");
 			item.setImageIndex(5);
@@ -766,7 +766,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(1107296256L);
 			item.setBaseCost(8);
 			item.setHungerRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Chicken");
 			item.setImageIndex(6);
@@ -775,7 +775,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(281476084006912L);
 			item.setBaseCost(5);
 			item.setHungerRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Fried Chicken");
 			item.setImageIndex(7);
@@ -784,7 +784,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(1107296256L);
 			item.setBaseCost(8);
 			item.setHungerRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Blood Cap");
 			item.setImageIndex(8);
@@ -793,7 +793,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(1125901014138880L);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Fried Cap");
 			item.setImageIndex(9);
@@ -802,7 +802,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(1107296256L);
 			item.setBaseCost(1);
 			item.setHungerRegen(new Regen("120,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Death Cap");
 			item.setImageIndex(10);
@@ -811,7 +811,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(1125901014138880L);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Bread");
 			item.setImageIndex(11);
@@ -820,7 +820,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(1107296256L);
 			item.setBaseCost(8);
 			item.setHungerRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Cheese");
 			item.setImageIndex(12);
@@ -829,7 +829,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(1107296256L);
 			item.setBaseCost(10);
 			item.setHungerRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Egg");
 			item.setImageIndex(13);
@@ -839,7 +839,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(2);
 			item.setHungerRegen(new Regen("60,3,10"));
 			item.setThirstRegen(new Regen("60,3,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Fried Egg");
 			item.setImageIndex(14);
@@ -848,7 +848,7 @@ namespace Rogue.Logic.Items
 			item.setProperties(1107296256L);
 			item.setBaseCost(1);
 			item.setHungerRegen(new Regen("120,3,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Apple");
 			item.setImageIndex(15);
@@ -858,7 +858,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Carrot");
 			item.setImageIndex(16);
@@ -868,7 +868,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Pear");
 			item.setImageIndex(17);
@@ -878,7 +878,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Tomato");
 			item.setImageIndex(18);
@@ -888,7 +888,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Plum");
 			item.setImageIndex(19);
@@ -898,7 +898,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Root");
 			item.setImageIndex(20);
@@ -908,7 +908,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Berries");
 			item.setImageIndex(21);
@@ -918,7 +918,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Cherries");
 			item.setImageIndex(22);
@@ -928,7 +928,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Grapes");
 			item.setImageIndex(23);
@@ -938,7 +938,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Cabbage");
 			item.setImageIndex(24);
@@ -948,7 +948,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Potato");
 			item.setImageIndex(25);
@@ -958,7 +958,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Acorn");
 			item.setImageIndex(26);
@@ -968,7 +968,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(0);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Grass");
 			item.setImageIndex(27);
@@ -978,7 +978,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(0);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Garlic");
 			item.setImageIndex(28);
@@ -988,7 +988,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(5);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Onion");
 			item.setImageIndex(29);
@@ -998,7 +998,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(4);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Lemon");
 			item.setImageIndex(30);
@@ -1008,7 +1008,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(5);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Pepper");
 			item.setImageIndex(31);
@@ -1018,7 +1018,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(3);
 			item.setHungerRegen(new Regen("60,1,10"));
 			item.setThirstRegen(new Regen("60,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Food Ration");
 			item.setImageIndex(364);
@@ -1029,7 +1029,7 @@ namespace Rogue.Logic.Items
 			// Four uses. The use count isn't set here, so it stays at the default of 1.
 			item.setMaxUseCount(4);
 			item.setHungerRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Water Flask");
 			item.setImageIndex(380);
@@ -1040,7 +1040,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(20);
 			item.setMaxUseCount(4);
 			item.setThirstRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Beer Tankard");
 			item.setImageIndex(378);
@@ -1051,7 +1051,7 @@ namespace Rogue.Logic.Items
 			item.setMaxUseCount(2);
 			item.setHungerRegen(new Regen("120,1,10"));
 			item.setThirstRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Mead Bottle");
 			item.setImageIndex(379);
@@ -1062,7 +1062,7 @@ namespace Rogue.Logic.Items
 			item.setMaxUseCount(2);
 			item.setHungerRegen(new Regen("120,1,10"));
 			item.setThirstRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Cider Bottle");
 			item.setImageIndex(380);
@@ -1073,7 +1073,7 @@ namespace Rogue.Logic.Items
 			item.setMaxUseCount(2);
 			item.setHungerRegen(new Regen("120,1,10"));
 			item.setThirstRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Wine Bottle");
 			item.setImageIndex(381);
@@ -1084,7 +1084,7 @@ namespace Rogue.Logic.Items
 			item.setMaxUseCount(2);
 			item.setHungerRegen(new Regen("120,1,10"));
 			item.setThirstRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Booze Bottle");
 			item.setImageIndex(382);
@@ -1094,7 +1094,7 @@ namespace Rogue.Logic.Items
 			item.setBaseCost(20);
 			item.setMaxUseCount(4);
 			item.setHungerRegen(new Regen("120,1,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
 			item = new Food();
 			item.setName("Milk Jar");
 			item.setImageIndex(383);
@@ -1105,8 +1105,8 @@ namespace Rogue.Logic.Items
 			item.setMaxUseCount(2);
 			item.setHungerRegen(new Regen("120,1,10"));
 			item.setThirstRegen(new Regen("360,2,10"));
-			xMLTree.getRoot().addChild(item.toXMLTree().getRoot());
-			return xMLTree;
+			tree.getRoot().addChild(item.toXMLTree().getRoot());
+			return tree;
 		}
 	}
 }

@@ -380,23 +380,23 @@ namespace Rogue.Logic.Items
 							// off. An item that can't be unequipped is dropped instead.
 							if (creature.isEquipped(Rogue.Logic.Knowledge.Rings.getName(Food.INSPECTED)))
 							{
-								Item ring1 = creature.getEquippedItem(7);
+								Item ring1 = creature.getEquippedItem(Rogue.Logic.Creatures.Equipment.RING_1);
 								if (ring1 != null && !Actions.unequipItem(creature, ring1))
 								{
 									Actions.dropItem(creature, ring1);
 								}
-								Item ring2 = creature.getEquippedItem(8);
+								Item ring2 = creature.getEquippedItem(Rogue.Logic.Creatures.Equipment.RING_2);
 								if (ring2 != null && !Actions.unequipItem(creature, ring2))
 								{
 									Actions.dropItem(creature, ring2);
 								}
 							}
 						}
-						else if (name.CompareTo("Grass") == 0 && creature.isAffectedBy(82))
+						else if (name.CompareTo("Grass") == 0 && creature.isAffectedBy(Rogue.Logic.Creatures.Effects.WOUNDED))
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You apply some grass over your wound and stop the bleeding."));
-							creature.getEffects().removeEffect(creature.getEffects().findEffect(82));
-							Singletons.combatLog.println(Rogue.Logic.Creatures.Effects.getRemoveString(creature, 82));
+							creature.getEffects().removeEffect(creature.getEffects().findEffect(Rogue.Logic.Creatures.Effects.WOUNDED));
+							Singletons.combatLog.println(Rogue.Logic.Creatures.Effects.getRemoveString(creature, Rogue.Logic.Creatures.Effects.WOUNDED));
 							// Grass used on a bleeding wound returns early, so it gives no
 							// nutrition and spends no use, yet still reports it as used up.
 							return true;
@@ -440,7 +440,7 @@ namespace Rogue.Logic.Items
 							}
 							// Raw Meat eaten by a red-shirt player, while HEALTHY_DIET is
 							// incomplete and slot 5 is empty, starts the red shirt encounter.
-							if (name.CompareTo("Meat") == 0 && Singletons.player.isRedShirt() && !Achievements.isCompleted(Heritage.HEALTHY_DIET, print: false) && Singletons.player.getEquippedItem(5) == null)
+							if (name.CompareTo("Meat") == 0 && Singletons.player.isRedShirt() && !Achievements.isCompleted(Heritage.HEALTHY_DIET, print: false) && Singletons.player.getEquippedItem(Rogue.Logic.Creatures.Equipment.ARMOUR) == null)
 							{
 								Actions.handleShirtEncounter(Rogue.Logic.Creatures.ShirtColor.Red);
 							}
@@ -448,17 +448,17 @@ namespace Rogue.Logic.Items
 							{
 								// Death Cap applies poison effects 24 through 34, each with the
 								// same duration and strength.
-								creature.getEffects().addPoisonEffect(24, 360, 5, null);
-								creature.getEffects().addPoisonEffect(25, 360, 5, null);
-								creature.getEffects().addPoisonEffect(26, 360, 5, null);
-								creature.getEffects().addPoisonEffect(27, 360, 5, null);
-								creature.getEffects().addPoisonEffect(28, 360, 5, null);
-								creature.getEffects().addPoisonEffect(29, 360, 5, null);
-								creature.getEffects().addPoisonEffect(30, 360, 5, null);
-								creature.getEffects().addPoisonEffect(31, 360, 5, null);
-								creature.getEffects().addPoisonEffect(32, 360, 5, null);
-								creature.getEffects().addPoisonEffect(33, 360, 5, null);
-								creature.getEffects().addPoisonEffect(34, 360, 5, null);
+								creature.getEffects().addPoisonEffect(Rogue.Logic.Creatures.Effects.BLINDING_POISON, 360, 5, null);
+								creature.getEffects().addPoisonEffect(Rogue.Logic.Creatures.Effects.CHARMING_POISON, 360, 5, null);
+								creature.getEffects().addPoisonEffect(Rogue.Logic.Creatures.Effects.CONFUSING_POISON, 360, 5, null);
+								creature.getEffects().addPoisonEffect(Rogue.Logic.Creatures.Effects.DEADLY_POISON, 360, 5, null);
+								creature.getEffects().addPoisonEffect(Rogue.Logic.Creatures.Effects.DEAFENING_POISON, 360, 5, null);
+								creature.getEffects().addPoisonEffect(Rogue.Logic.Creatures.Effects.DRAINING_POISON, 360, 5, null);
+								creature.getEffects().addPoisonEffect(Rogue.Logic.Creatures.Effects.LEECHING_POISON, 360, 5, null);
+								creature.getEffects().addPoisonEffect(Rogue.Logic.Creatures.Effects.PARALYTIC_POISON, 360, 5, null);
+								creature.getEffects().addPoisonEffect(Rogue.Logic.Creatures.Effects.SILENCING_POISON, 360, 5, null);
+								creature.getEffects().addPoisonEffect(Rogue.Logic.Creatures.Effects.SLEEPING_POISON, 360, 5, null);
+								creature.getEffects().addPoisonEffect(Rogue.Logic.Creatures.Effects.SLOWING_POISON, 360, 5, null);
 								creature.hasThirdLegEffect(Food.INSPECTED);
 							}
 						}
@@ -469,10 +469,10 @@ namespace Rogue.Logic.Items
 						{
 							Singletons.player.setCompleted(Rogue.Logic.Creatures.Player.GameEvent.STRANGE_TRIP_FAILED, state: true);
 						}
-						if (name.CompareTo("Water Flask") == 0 && creature.isAffectedBy(60))
+						if (name.CompareTo("Water Flask") == 0 && creature.isAffectedBy(Rogue.Logic.Creatures.Effects.ON_FIRE))
 						{
 							SoundDefines.playSound(Sound.DouseTorch);
-							Rogue.Logic.Creatures.Effect effect = creature.getEffects().findEffect(60);
+							Rogue.Logic.Creatures.Effect effect = creature.getEffects().findEffect(Rogue.Logic.Creatures.Effects.ON_FIRE);
 							int powerLevel = effect.getPowerLevel();
 							// The flask spends one more use than the fire's power level. Example:
 							// power 2 with 4 uses puts the fire out and leaves 1 use. With too few
@@ -492,10 +492,10 @@ namespace Rogue.Logic.Items
 							setUseCount(0);
 							return true;
 						}
-						if (name.CompareTo("Milk Jar") == 0 && creature.isAffectedBy(36))
+						if (name.CompareTo("Milk Jar") == 0 && creature.isAffectedBy(Rogue.Logic.Creatures.Effects.BLOODY_FLUX))
 						{
-							creature.getEffects().removeEffect(creature.getEffects().findEffect(36));
-							Singletons.combatLog.println(Rogue.Logic.Creatures.Effects.getRemoveString(creature, 36));
+							creature.getEffects().removeEffect(creature.getEffects().findEffect(Rogue.Logic.Creatures.Effects.BLOODY_FLUX));
+							Singletons.combatLog.println(Rogue.Logic.Creatures.Effects.getRemoveString(creature, Rogue.Logic.Creatures.Effects.BLOODY_FLUX));
 							// Milk cures effect 36, the same disease infected food causes. It
 							// returns early with no thirst gain and spends no use.
 							return true;
@@ -548,7 +548,7 @@ namespace Rogue.Logic.Items
 				// True when the creature carries effect 16; hunger and thirst are then added
 				// without the 1799 cap and without the level check.
 				bool uncapped = false;
-				if (creature.getEffects().findEffect(16) != null)
+				if (creature.getEffects().findEffect(Rogue.Logic.Creatures.Effects.CURSE_OF_GLUTTONY) != null)
 				{
 					uncapped = true;
 				}
@@ -565,7 +565,7 @@ namespace Rogue.Logic.Items
 					{
 						creature.setHunger(creature.getHunger() + hungerGain);
 					}
-					else if (creature.getHungerLevel() <= 4)
+					else if (creature.getHungerLevel() <= Rogue.Logic.Creatures.Hunger.SATIATED)
 					{
 						// Cap for the no-effect-16 path: no meal pushes hunger past 1799, and none
 						// is added once the hunger level is above 4.
@@ -590,24 +590,24 @@ namespace Rogue.Logic.Items
 							switch (Dice.roll("D6"))
 							{
 							case 1:
-								creature.getEffects().addStatusEffect(61, Dice.roll("4D6"), 0, null);
+								creature.getEffects().addStatusEffect(Rogue.Logic.Creatures.Effects.PARALYSED, Dice.roll("4D6"), 0, null);
 								break;
 							case 2:
-								creature.getEffects().addStatusEffect(45, Dice.roll("4D6"), 0, null);
+								creature.getEffects().addStatusEffect(Rogue.Logic.Creatures.Effects.ASLEEP, Dice.roll("4D6"), 0, null);
 								break;
 							case 3:
-								creature.getEffects().addStatusEffect(46, Dice.roll("4D6"), 0, null);
+								creature.getEffects().addStatusEffect(Rogue.Logic.Creatures.Effects.BLINDED, Dice.roll("4D6"), 0, null);
 								break;
 							case 4:
 							case 5:
-								creature.getEffects().addStatusEffect(49, Dice.roll("4D6"), 0, null);
+								creature.getEffects().addStatusEffect(Rogue.Logic.Creatures.Effects.CONFUSED, Dice.roll("4D6"), 0, null);
 								break;
 							}
 						}
 					}
 					else if (isInfected())
 					{
-						creature.getEffects().addDiseaseEffect(36, Dice.roll("6D6"), 0, null);
+						creature.getEffects().addDiseaseEffect(Rogue.Logic.Creatures.Effects.BLOODY_FLUX, Dice.roll("6D6"), 0, null);
 						if (creature == Singletons.player)
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You feel a burning stomach ache and your bowel hurts."));
@@ -617,16 +617,16 @@ namespace Rogue.Logic.Items
 					else if (isBlessed())
 					{
 						int hungerLevel = creature.getHungerLevel();
-						if (hungerLevel != 7)
+						if (hungerLevel != Rogue.Logic.Creatures.Hunger.DYING)
 						{
 							// A blessed meal rounds hunger up to the top of the next level, which
 							// is 360 points wide. Example: level 2 gives (2+1)*360-1 = 1079.
-							creature.setHunger((hungerLevel + 1) * 360 - 1);
+							creature.setHunger((hungerLevel + 1) * Rogue.Logic.Creatures.Hunger.LEVEL_RANGE - 1);
 						}
 						else
 						{
 							// Level 7 doesn't step up; it is set back to 4.
-							creature.setHungerLevel(4);
+							creature.setHungerLevel(Rogue.Logic.Creatures.Hunger.SATIATED);
 						}
 					}
 					// Only a positive amount adds the drink effect, so a cursed alcoholic item
@@ -635,7 +635,7 @@ namespace Rogue.Logic.Items
 					{
 						// A false return means the effect was already present, and the player is
 						// told it was refreshed.
-						if (creature.getEffects().addMagicEffect(4, hungerGain, 5, creature.getID()))
+						if (creature.getEffects().addMagicEffect(Rogue.Logic.Creatures.Effects.DIVINE_SHIELD, hungerGain, 5, creature.getID()))
 						{
 							if (creature == Singletons.player)
 							{
@@ -659,7 +659,7 @@ namespace Rogue.Logic.Items
 					{
 						creature.setThirst(creature.getThirst() + thirstGain);
 					}
-					else if (creature.getThirstLevel() <= 4)
+					else if (creature.getThirstLevel() <= Rogue.Logic.Creatures.Thirst.SATIATED)
 					{
 						int maxThirst = 1799;
 						if (creature.getThirst() + thirstGain > maxThirst)
@@ -675,7 +675,7 @@ namespace Rogue.Logic.Items
 					// both hunger and thirst get it once, in the hunger pass.
 					if (isInfected() && !diseaseApplied)
 					{
-						creature.getEffects().addDiseaseEffect(36, Dice.roll("6D6"), 0, null);
+						creature.getEffects().addDiseaseEffect(Rogue.Logic.Creatures.Effects.BLOODY_FLUX, Dice.roll("6D6"), 0, null);
 						if (creature == Singletons.player)
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.FoodLogs, "You feel a burning stomach ache and your bowel hurts."));
@@ -686,13 +686,13 @@ namespace Rogue.Logic.Items
 						int thirstLevel = creature.getThirstLevel();
 						// Mirrors the hunger rounding: level 3 becomes 4*360-1 = 1439, and level 7
 						// is set back to 4.
-						if (thirstLevel != 7)
+						if (thirstLevel != Rogue.Logic.Creatures.Thirst.DYING)
 						{
-							creature.setThirst((thirstLevel + 1) * 360 - 1);
+							creature.setThirst((thirstLevel + 1) * Rogue.Logic.Creatures.Thirst.LEVEL_RANGE - 1);
 						}
 						else
 						{
-							creature.setThirstLevel(4);
+							creature.setThirstLevel(Rogue.Logic.Creatures.Thirst.SATIATED);
 						}
 					}
 				}

@@ -1568,25 +1568,25 @@ public class ItemArray : Extensible
             
             for(int i = 0; i < items.Count; i++)
             {
-                Item item2 = items[i];
+                Item existing = items[i];
                 // Stacks are matched by equal stack ID through an ordinal-style CompareTo, not by
                 // name.
-                if((item2 is Stackable) && (stackID.CompareTo(item2.getStackID()) == 0))
+                if((existing is Stackable) && (stackID.CompareTo(existing.getStackID()) == 0))
                 {
-                    Stackable stackable2 = (Stackable)item2;
-                    if((stackable.getItemCount() + stackable2.getItemCount()) <= stackable2.getStackSize())
+                    Stackable existingStack = (Stackable)existing;
+                    if((stackable.getItemCount() + existingStack.getItemCount()) <= existingStack.getStackSize())
                     {
-                        stackable2.setItemCount(stackable2.getItemCount() + stackable.getItemCount());
+                        existingStack.setItemCount(existingStack.getItemCount() + stackable.getItemCount());
                         stackable.setItemCount(0);
                 
                         return true;
                     }
                     else
                     {
-                        int spaceLeft = stackable2.getStackSize() - stackable2.getItemCount();
+                        int spaceLeft = existingStack.getStackSize() - existingStack.getItemCount();
                         
                         stackable.setItemCount(stackable.getItemCount()-spaceLeft);
-                        stackable2.setItemCount(stackable2.getStackSize());
+                        existingStack.setItemCount(existingStack.getStackSize());
                     }
                 }
             }

@@ -2616,10 +2616,10 @@ namespace Rogue.Logic.Creatures
 			if (health != health_old) {
 				if (this != Singletons.player) {
 					if (health < health_old) {
-						ParticleEffects.showBloodSpatter((int)this.x, (int)this.y);
-						Singletons.gameScreen.showCombatText(""+(health - health_old), ColorDefines.WHITE, (int)this.x, (int)this.y, 1000);
+						ParticleEffects.showBloodSpatter(this.x, this.y);
+						Singletons.gameScreen.showCombatText(""+(health - health_old), ColorDefines.WHITE, this.x, this.y, 1000);
 					} else if (health > health_old && this.isHealthBarShown()) {
-						Singletons.gameScreen.showCombatText("+"+(health - health_old), ColorDefines.GREEN, (int)this.x, (int)this.y, 1500);
+						Singletons.gameScreen.showCombatText("+"+(health - health_old), ColorDefines.GREEN, this.x, this.y, 1500);
 					}
 				}
 				this.processCreatureEvent(new CreatureEvent(2, this, health_old));
@@ -2677,7 +2677,7 @@ namespace Rogue.Logic.Creatures
 						// with integer division. With modifier 2, 5 damage costs 2 energy.
 						this.adjustEnergy(value / this.equipment.getRingOfShieldingModifier());
 						this.processCreatureEvent(new CreatureEvent(18, this, 0));
-						ParticleEffects.showPrefab((int)this.x, (int)this.y, 0, PrefabColor.Divine, PrefabEffect.Effect1, Variation.Default, false);
+						ParticleEffects.showPrefab(this.x, this.y, 0, PrefabColor.Divine, PrefabEffect.Effect1, Variation.Default, false);
 						return;
 					}
 				}
@@ -2725,7 +2725,7 @@ namespace Rogue.Logic.Creatures
 						}
 						divineShield.setDuration(divineShield.getDuration() - count * 10);
 						this.processCreatureEvent(new CreatureEvent(18, this, 0));
-						ParticleEffects.showPrefab((int)this.x, (int)this.y, 0, PrefabColor.Divine, PrefabEffect.Effect1, Variation.Default, false);
+						ParticleEffects.showPrefab(this.x, this.y, 0, PrefabColor.Divine, PrefabEffect.Effect1, Variation.Default, false);
 						return;
 					}
 				}
@@ -2830,7 +2830,7 @@ namespace Rogue.Logic.Creatures
 		public void killInstantly(string id)
 		{
 			if ((id != null && id.CompareTo(Singletons.player.getID()) == 0) || this == Singletons.player) {
-				ParticleEffects.showBloodSplash((int)this.x, (int)this.y);
+				ParticleEffects.showBloodSplash(this.x, this.y);
 				SoundDefines.playSound(Sound.InstantKill, null, null);
 			}
 			Actions.dropItem(this, this.getEquippedItem(7), false);
@@ -4155,13 +4155,13 @@ namespace Rogue.Logic.Creatures
 				}
 
 				if (flies && !this.isLevitated()) {
-					Tile tile = Singletons.area.getTile((int)this.x, (int)this.y);
+					Tile tile = Singletons.area.getTile(this.x, this.y);
 					if (tile != null) {
 						if (this == Singletons.player) {
 							Singletons.combatLog.println(Localization.getString(StrCat.EffectLogs, "You land on %s.", new object[] { tile.getPrefixedName(false) }), false);
 						}
 					}
-					Actions.handleTileEntry(this, (int)this.x, (int)this.y);
+					Actions.handleTileEntry(this, this.x, this.y);
 				}
 
 				Item item = this.getEquippedItem(7);
@@ -4188,12 +4188,12 @@ namespace Rogue.Logic.Creatures
 
 				if (Singletons.player.hasLegendaryEffect(Weapon.FLASHLIGHT) && !this.isAffectedBy(8) && AI.canSee(this, Singletons.player, false)) {
 					this.effects.addMagicEffect(8, (Dice.roll("D6")+5)*10, 5, null);
-					ParticleEffects.showPrefab((int)this.x, (int)this.y, 0, PrefabColor.Arcane, PrefabEffect.Effect1, Variation.Default, false);
+					ParticleEffects.showPrefab(this.x, this.y, 0, PrefabColor.Arcane, PrefabEffect.Effect1, Variation.Default, false);
 				}
 
 				if (this.hasLegendaryEffect(Weapon.ORBUS_BOMBA) && !this.isAffectedBy(7)) {
 					this.effects.addMagicEffect(7, (Dice.roll("D6")+5)*10, 5, null);
-					ParticleEffects.showPrefab((int)this.x, (int)this.y, 0, PrefabColor.Elemental, PrefabEffect.Effect1, Variation.Default, false);
+					ParticleEffects.showPrefab(this.x, this.y, 0, PrefabColor.Elemental, PrefabEffect.Effect1, Variation.Default, false);
 					Singletons.combatLog.println("$4" + Localization.getString(StrCat.SpellLogs, "You have gained %s.", new object[] { Spells.getLowerCaseName(UNDEAD) }), false);
 				}
 
@@ -4241,7 +4241,7 @@ namespace Rogue.Logic.Creatures
 						break;
 					case HOSTILE:
 						if (Dice.roll("D6") == 1 || (amulet.isCursed() && Dice.roll("D6") == 1)) {
-							Location location = Singletons.area.getRandomAdjacentLocation((int)this.x, (int)this.y, false);
+							Location location = Singletons.area.getRandomAdjacentLocation(this.x, this.y, false);
 							if (location == null) {
 								location = Singletons.area.getRandomLocation(false, false);
 							}
@@ -4288,7 +4288,7 @@ namespace Rogue.Logic.Creatures
 									if (creature.getHealth() + healing > creature.getMaxHealth()) {
 										healing -= creature.getHealth() + healing - creature.getMaxHealth();
 									}
-									Singletons.gameScreen.showCombatText("+"+healing, ColorDefines.GREEN, (int)creature.x, (int)creature.y, 1500);
+									Singletons.gameScreen.showCombatText("+"+healing, ColorDefines.GREEN, creature.x, creature.y, 1500);
 									creature.adjustHealth(healing, this.id);
 								}
 							}
@@ -4329,7 +4329,7 @@ namespace Rogue.Logic.Creatures
 							if (creature.getHealth() + healing > creature.getMaxHealth()) {
 								healing -= creature.getHealth() + healing - creature.getMaxHealth();
 							}
-							Singletons.gameScreen.showCombatText("+"+healing, ColorDefines.GREEN, (int)creature.x, (int)creature.y, 1500);
+							Singletons.gameScreen.showCombatText("+"+healing, ColorDefines.GREEN, creature.x, creature.y, 1500);
 							creature.adjustHealth(healing, this.id);
 						}
 					}

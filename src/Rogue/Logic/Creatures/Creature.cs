@@ -194,8 +194,8 @@ namespace Rogue.Logic.Creatures
 			// at level 4.
 			this.health = this.getMaxHealth();
 			this.energy = this.getMaxEnergy();
-			this.setHungerLevel(4);
-			this.setThirstLevel(4);
+			this.setHungerLevel(Hunger.SATIATED);
+			this.setThirstLevel(Thirst.SATIATED);
 		}
 
 		/// <summary>
@@ -530,120 +530,120 @@ namespace Rogue.Logic.Creatures
 
 		public bool isAfraid()
 		{
-			return this.effects.findEffect(44) != null;
+			return this.effects.findEffect(Effects.AFRAID) != null;
 		}
 
 		public bool isAsleep()
 		{
-			return this.effects.findEffect(45) != null;
+			return this.effects.findEffect(Effects.ASLEEP) != null;
 		}
 
 		public bool isBlinded()
 		{
-			return this.effects.findEffect(46) != null;
+			return this.effects.findEffect(Effects.BLINDED) != null;
 		}
 
 		public bool isCharmed()
 		{
 			// Effect 13 counts as charm as well as effect 47.
-			return this.effects.findEffect(47) != null || this.effects.findEffect(13) != null;
+			return this.effects.findEffect(Effects.CHARMED) != null || this.effects.findEffect(Effects.ENSLAVE_DAEMON) != null;
 		}
 
 		public bool isConfused()
 		{
-			return this.effects.findEffect(49) != null;
+			return this.effects.findEffect(Effects.CONFUSED) != null;
 		}
 
 		public bool isDeafened()
 		{
-			return this.effects.findEffect(50) != null;
+			return this.effects.findEffect(Effects.DEAFENED) != null;
 		}
 
 		public bool isEnergised()
 		{
-			return this.effects.findEffect(51) != null;
+			return this.effects.findEffect(Effects.ENERGISED) != null;
 		}
 
 		public bool isEnvious()
 		{
-			return this.effects.findEffect(52) != null;
+			return this.effects.findEffect(Effects.ENVIOUS) != null;
 		}
 
 		public bool isFrenzied()
 		{
-			return this.effects.findEffect(53) != null;
+			return this.effects.findEffect(Effects.FRENZIED) != null;
 		}
 
 		public bool isGreedy()
 		{
-			return this.effects.findEffect(54) != null;
+			return this.effects.findEffect(Effects.GREEDY) != null;
 		}
 
 		public bool isHastened()
 		{
-			return this.effects.findEffect(55) != null;
+			return this.effects.findEffect(Effects.HASTENED) != null;
 		}
 
 		public bool isInsightful()
 		{
-			return this.effects.findEffect(56) != null || this.itemArray.contains("Manuscript of Knowledge");
+			return this.effects.findEffect(Effects.INSIGHTFUL) != null || this.itemArray.contains("Manuscript of Knowledge");
 		}
 
 		public bool isInvisible()
 		{
-			return this.effects.findEffect(57) != null || this.equipment.isInvisible() || this.isHidden();
+			return this.effects.findEffect(Effects.INVISIBLE) != null || this.equipment.isInvisible() || this.isHidden();
 		}
 
 		public bool isLevitated()
 		{
 			// Wings only give flight to Beast and Monster subclasses. Other winged creatures need
 			// effect 58.
-			return this.effects.findEffect(58) != null || this.isWinged() && (this is Beast || this is Monster);
+			return this.effects.findEffect(Effects.LEVITATED) != null || this.isWinged() && (this is Beast || this is Monster);
 		}
 
 		public bool isLustful()
 		{
-			return this.effects.findEffect(59) != null;
+			return this.effects.findEffect(Effects.LUSTFUL) != null;
 		}
 
 		public bool isParalysed()
 		{
-			return this.effects.findEffect(61) != null;
+			return this.effects.findEffect(Effects.PARALYSED) != null;
 		}
 
 		public bool isPolymorphed()
 		{
-			return this.effects.findEffect(62) != null;
+			return this.effects.findEffect(Effects.POLYMORPHED) != null;
 		}
 
 		public bool isReckless()
 		{
-			return this.effects.findEffect(63) != null;
+			return this.effects.findEffect(Effects.RECKLESS) != null;
 		}
 
 		public bool isSilenced()
 		{
-			return this.effects.findEffect(65) != null;
+			return this.effects.findEffect(Effects.SILENCED) != null;
 		}
 
 		public bool isSlowed()
 		{
-			return this.effects.findEffect(66) != null;
+			return this.effects.findEffect(Effects.SLOWED) != null;
 		}
 
 		public bool isShocked()
 		{
-			return this.effects.findEffect(64) != null;
+			return this.effects.findEffect(Effects.SHOCKED) != null;
 		}
 
 		public bool isStunned()
 		{
-			return this.effects.findEffect(67) != null;
+			return this.effects.findEffect(Effects.STUNNED) != null;
 		}
 
 		public bool isVitalised()
 		{
-			return this.effects.findEffect(68) != null;
+			return this.effects.findEffect(Effects.VITALISED) != null;
 		}
 
 		public virtual bool isImmuneToFire()
@@ -752,7 +752,7 @@ namespace Rogue.Logic.Creatures
 		public virtual bool isImmuneToStun()
 		{
 			// A creature that is already stunned cannot be stunned again.
-			return this.isSwarm() || this.isAffectedBy(67) || this.equipment.isImmuneToStun() || this.itemArray.contains("Fluffy Rabbit's Foot");
+			return this.isSwarm() || this.isAffectedBy(Effects.STUNNED) || this.equipment.isImmuneToStun() || this.itemArray.contains("Fluffy Rabbit's Foot");
 		}
 
 		public virtual bool isImmuneToBleed()
@@ -773,16 +773,16 @@ namespace Rogue.Logic.Creatures
 
 		public bool isBuffed()
 		{
-			return this.effects.findEffect(1) != null || this.effects.findEffect(2) != null ||
-				this.effects.findEffect(3) != null || this.effects.findEffect(4) != null ||
-				this.effects.findEffect(5) != null || this.effects.findEffect(6) != null ||
-				this.effects.findEffect(7) != null || this.effects.findEffect(8) != null ||
-				this.effects.findEffect(9) != null || this.effects.findEffect(12) != null;
+			return this.effects.findEffect(Effects.DIVINE_GRACE) != null || this.effects.findEffect(Effects.DIVINE_MIGHT) != null ||
+				this.effects.findEffect(Effects.DIVINE_REACH) != null || this.effects.findEffect(Effects.DIVINE_SHIELD) != null ||
+				this.effects.findEffect(Effects.RENEWING_TOUCH) != null || this.effects.findEffect(Effects.AMPLIFY_MAGIC) != null ||
+				this.effects.findEffect(Effects.ENLARGE_ORB) != null || this.effects.findEffect(Effects.ILLUMINATION) != null ||
+				this.effects.findEffect(Effects.MAGE_ARMOUR) != null || this.effects.findEffect(Effects.DEMONIC_VISAGE) != null;
 		}
 
 		public bool isDebuffed()
 		{
-			return this.effects.findEffect(11) != null || this.effects.findEffect(13) != null || this.effects.findEffect(62) != null;
+			return this.effects.findEffect(Effects.CAPTURE_SOUL) != null || this.effects.findEffect(Effects.ENSLAVE_DAEMON) != null || this.effects.findEffect(Effects.POLYMORPHED) != null;
 		}
 
 		public bool isCursed()
@@ -802,7 +802,7 @@ namespace Rogue.Logic.Creatures
 
 		public bool isBleeding()
 		{
-			return this.effects.findEffect(82) != null;
+			return this.effects.findEffect(Effects.WOUNDED) != null;
 		}
 
 		public bool isAffectedBy(int effect)
@@ -817,7 +817,7 @@ namespace Rogue.Logic.Creatures
 
 		public bool isVulnerableToFire()
 		{
-			return this.equipment.isVulnerableToFire() || this.effects.findEffect(69) != null;
+			return this.equipment.isVulnerableToFire() || this.effects.findEffect(Effects.REVITALISED) != null;
 		}
 
 		public bool isVulnerableToFrost()
@@ -889,7 +889,7 @@ namespace Rogue.Logic.Creatures
 		/// </summary>
 		public virtual bool isHealthBarShown()
 		{
-			if (this.effects.findEffect(0) == null && !(this is King) && !(this is Boss) && !this.isQuestBoss()) {
+			if (this.effects.findEffect(Effects.OOGLED) == null && !(this is King) && !(this is Boss) && !this.isQuestBoss()) {
 				if (!this.isPlayerDog() || !Achievements.isCompleted(Heritage.FAMILIARIPATHY, false)) {
 					return Singletons.player != null && this != Singletons.player && Singletons.player.getItemArray().getFirstItem("Creepy Stone Face", false) != null;
 				}
@@ -1545,7 +1545,7 @@ namespace Rogue.Logic.Creatures
 		{
 			// Non-player creatures get +1 to all stats and resistances only when Heroic is on and
 			// the hero is level 20.
-			if (this != Singletons.player && Singletons.isHeroic() && Singletons.player.getLevel() == 20) {
+			if (this != Singletons.player && Singletons.isHeroic() && Singletons.player.getLevel() == Experience.MAX_LEVEL) {
 				return 1;
 			}
 			return 0;
@@ -1849,19 +1849,19 @@ namespace Rogue.Logic.Creatures
 
 			// These effects grant a talent for as long as they last, without touching the learned
 			// bits.
-			if (talent == UNDEAD && this.effects.findEffect(70) != null) {
+			if (talent == UNDEAD && this.effects.findEffect(Effects.LITERATE) != null) {
 				return true;
 			}
 
-			if (talent == KNOWN && this.effects.findEffect(71) != null) {
+			if (talent == KNOWN && this.effects.findEffect(Effects.INFORMED) != null) {
 				return true;
 			}
 
-			if (talent == MISS_TURN && this.effects.findEffect(72) != null) {
+			if (talent == MISS_TURN && this.effects.findEffect(Effects.FEARLESS) != null) {
 				return true;
 			}
 
-			if (talent == CAN_DODGE && this.effects.findEffect(73) != null) {
+			if (talent == CAN_DODGE && this.effects.findEffect(Effects.BESTIAL) != null) {
 				return true;
 			}
 
@@ -1905,10 +1905,10 @@ namespace Rogue.Logic.Creatures
 		/// </summary>
 		public int getNumberOfHasteEffects()
 		{
-			int count = this.effects.countEffects(55);
+			int count = this.effects.countEffects(Effects.HASTENED);
 			Item item;
 
-			item = this.equipment.getItem(7);
+			item = this.equipment.getItem(Equipment.RING_1);
 			if (item != null && item is Ring) {
 				Ring ring = (Ring)item;
 				if (((ring.getEffect() & UNDEAD) > 0) && !ring.isBlessed()) {
@@ -1916,7 +1916,7 @@ namespace Rogue.Logic.Creatures
 				}
 			}
 
-			item = this.equipment.getItem(8);
+			item = this.equipment.getItem(Equipment.RING_2);
 			if (item != null && item is Ring) {
 				Ring ring = (Ring)item;
 				if (((ring.getEffect() & UNDEAD) > 0) && !ring.isBlessed()) {
@@ -1924,7 +1924,7 @@ namespace Rogue.Logic.Creatures
 				}
 			}
 
-			item = this.equipment.getItem(6);
+			item = this.equipment.getItem(Equipment.AMULET);
 			if (item != null && item is Amulet) {
 				Amulet amulet = (Amulet)item;
 				if ((amulet.getEffect() & BEAST) > 0) {
@@ -1976,7 +1976,7 @@ namespace Rogue.Logic.Creatures
 		/// </summary>
 		public int getCastRadius()
 		{
-			if (this.isChanneling() || this.isTalentKnown(RANGED) || this.effects.findEffect(3) != null) {
+			if (this.isChanneling() || this.isTalentKnown(RANGED) || this.effects.findEffect(Effects.DIVINE_REACH) != null) {
 				return 8;
 			}
 			return 1;
@@ -1988,7 +1988,7 @@ namespace Rogue.Logic.Creatures
 			// invisible and either alive or Huge, so Huge corpses keep their light.
 			if ((this.health > 0 || this.isHuge()) && !this.isInvisible() || Singletons.player == this)
 			{
-				if (this.isTalentKnown(HIDDEN) || this.isAffectedBy(60)) {
+				if (this.isTalentKnown(HIDDEN) || this.isAffectedBy(Effects.ON_FIRE)) {
 					return this.equipment.getLightRadius() + this.effects.getLightRadius() + this.lightRadius + 1;
 				}
 				return this.equipment.getLightRadius() + this.effects.getLightRadius() + this.lightRadius;
@@ -2089,9 +2089,9 @@ namespace Rogue.Logic.Creatures
 		public Item getEquippedItem(int slot)
 		{
 			if (isShapeshifted()) {
-				if (slot == 0 || slot == 2) {
+				if (slot == Equipment.PRI_MH || slot == Equipment.SEC_MH) {
 					return getMainHandItem();
-				} else if (slot == 1 || slot == 3) {
+				} else if (slot == Equipment.PRI_OH || slot == Equipment.SEC_OH) {
 					return getOffhandItem();
 				}
 			}
@@ -2218,8 +2218,8 @@ namespace Rogue.Logic.Creatures
 		
 		public virtual bool isBlessedGhostForm()
 		{
-			if (this.equipment.getItem(6) != null) {
-				Amulet amulet = (Amulet)this.equipment.getItem(6);
+			if (this.equipment.getItem(Equipment.AMULET) != null) {
+				Amulet amulet = (Amulet)this.equipment.getItem(Equipment.AMULET);
 				if ((amulet.getEffect() & HUMANOID) > 0 && amulet.isBlessed()) {
 					return true;
 				}
@@ -2277,10 +2277,10 @@ namespace Rogue.Logic.Creatures
 		{
 			int hungerLevel = this.getHungerLevel();
 			int thirstLevel = this.getThirstLevel();
-			if (hungerLevel == 0 || hungerLevel == 7 || thirstLevel == 0 || thirstLevel == 7) {
+			if (hungerLevel == Hunger.FAMISHED || hungerLevel == Hunger.DYING || thirstLevel == Thirst.PARCHED || thirstLevel == Thirst.DYING) {
 				return -2;
 			}
-			if (hungerLevel == 1 || hungerLevel == 6 || thirstLevel == 1 || thirstLevel == 6) {
+			if (hungerLevel == Hunger.STARVING || hungerLevel == Hunger.CHOKING || thirstLevel == Thirst.DEHYDRATED || thirstLevel == Thirst.DRENCHED) {
 				return -1;
 			}
 			return 0;
@@ -2484,7 +2484,7 @@ namespace Rogue.Logic.Creatures
 			if (this == Singletons.player && Singletons.areaAnim.isVisible()) {
 				Singletons.areaAnim.setCenterOnCreature(this);
 			}
-			this.processCreatureEvent(new CreatureEvent(20, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.LOCATION_CHANGED, this, 0));
 		}
 
 		public void setY(int y)
@@ -2493,7 +2493,7 @@ namespace Rogue.Logic.Creatures
 			if (this == Singletons.player && Singletons.areaAnim.isVisible()) {
 				Singletons.areaAnim.setCenterOnCreature(this);
 			}
-			this.processCreatureEvent(new CreatureEvent(20, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.LOCATION_CHANGED, this, 0));
 		}
 
 		public void setLocation(int x, int y)
@@ -2503,7 +2503,7 @@ namespace Rogue.Logic.Creatures
 			if (this == Singletons.player && Singletons.areaAnim.isVisible()) {
 				Singletons.areaAnim.setCenterOnCreature(this);
 			}
-			this.processCreatureEvent(new CreatureEvent(20, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.LOCATION_CHANGED, this, 0));
 		}
 
 		/// <summary>
@@ -2527,7 +2527,7 @@ namespace Rogue.Logic.Creatures
 			if (this.health <= 0 && health_old > 0) {
 				// Effect 4 and both forms are cleared on death, so a corpse is not left shielded
 				// or shapeshifted.
-				this.effects.removeEffect(this.effects.findEffect(4));
+				this.effects.removeEffect(this.effects.findEffect(Effects.DIVINE_SHIELD));
 				this.setWolfForm(false);
 				this.setBearForm(false);
 				if (id != null) {
@@ -2536,7 +2536,7 @@ namespace Rogue.Logic.Creatures
 						if (!this.isIllusion()) {
 							// Illusions never grant experience. Daemons under effect 13 grant none
 							// either.
-							if (!this.isDaemon() || !this.isAffectedBy(13)) {
+							if (!this.isDaemon() || !this.isAffectedBy(Effects.ENSLAVE_DAEMON)) {
 								enemy.gainExperience(this.getKillExp());
 							}
 						}
@@ -2570,15 +2570,15 @@ namespace Rogue.Logic.Creatures
 						} else if (enemy.isPlayerDog()) {
 							if (this.isInstanceOf("wolf") && !Achievements.isCompleted(Heritage.RARE_BREED, false)) {
 								Achievements.setCompleted(Heritage.RARE_BREED, true, true);
-								if (this.getEquippedItem(7) == null) {
-									this.setEquippedItem(7, Beast.RARE_BREED_RING);
+								if (this.getEquippedItem(Equipment.RING_1) == null) {
+									this.setEquippedItem(Equipment.RING_1, Beast.RARE_BREED_RING);
 								}
 								this.setTalentKnown(FAST, true);
 							}
 							if (this.isMonster() && !Achievements.isCompleted(Heritage.EPIC_BREED, false)) {
 								Achievements.setCompleted(Heritage.EPIC_BREED, true, true);
-								if (this.getEquippedItem(8) == null) {
-									this.setEquippedItem(8, Beast.EPIC_BREED_RING);
+								if (this.getEquippedItem(Equipment.RING_2) == null) {
+									this.setEquippedItem(Equipment.RING_2, Beast.EPIC_BREED_RING);
 								}
 								this.setTalentKnown(MISS_TURN, true);
 							}
@@ -2622,7 +2622,7 @@ namespace Rogue.Logic.Creatures
 						Singletons.gameScreen.showCombatText("+"+(health - health_old), ColorDefines.GREEN, this.x, this.y, 1500);
 					}
 				}
-				this.processCreatureEvent(new CreatureEvent(2, this, health_old));
+				this.processCreatureEvent(new CreatureEvent(CreatureEvent.HEALTH_MODIFIED, this, health_old));
 			}
 		}
 
@@ -2676,7 +2676,7 @@ namespace Rogue.Logic.Creatures
 						// Full absorb costs energy equal to damage divided by the ring modifier,
 						// with integer division. With modifier 2, 5 damage costs 2 energy.
 						this.adjustEnergy(value / this.equipment.getRingOfShieldingModifier());
-						this.processCreatureEvent(new CreatureEvent(18, this, 0));
+						this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 						ParticleEffects.showPrefab(this.x, this.y, 0, PrefabColor.Divine, PrefabEffect.Effect1, Variation.Default, false);
 						return;
 					}
@@ -2697,7 +2697,7 @@ namespace Rogue.Logic.Creatures
 					Amulets.handleDeathProof(this, this.getMainHandItem());
 					Amulets.handleDeathProof(this, this.getOffhandItem());
 				}
-				Effect divineShield = this.effects.findEffect(4);
+				Effect divineShield = this.effects.findEffect(Effects.DIVINE_SHIELD);
 				if (divineShield != null && value < 0) {
 					// One point is absorbed per 10 turns of shield left, plus 1, capped at 36.
 					// With 50 turns left it absorbs 6. A 4-point hit is fully absorbed and takes
@@ -2724,7 +2724,7 @@ namespace Rogue.Logic.Creatures
 							Singletons.combatLog.println(Localization.getString(StrCat.EffectLogs, "Your attack is fully absorbed by some magical effect."), false);
 						}
 						divineShield.setDuration(divineShield.getDuration() - count * 10);
-						this.processCreatureEvent(new CreatureEvent(18, this, 0));
+						this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 						ParticleEffects.showPrefab(this.x, this.y, 0, PrefabColor.Divine, PrefabEffect.Effect1, Variation.Default, false);
 						return;
 					}
@@ -2742,7 +2742,7 @@ namespace Rogue.Logic.Creatures
 						}
 					}
 					// Damage cuts invisibility down to its power level, with a floor of 1 turn.
-					Effect invisibility = this.effects.findEffect(5);
+					Effect invisibility = this.effects.findEffect(Effects.RENEWING_TOUCH);
 					if (invisibility != null) {
 						int direction = invisibility.getPowerLevel();
 						if (direction <= 0) {
@@ -2752,7 +2752,7 @@ namespace Rogue.Logic.Creatures
 							invisibility.setDuration(direction);
 						}
 					}
-					Effect asleep = this.effects.findEffect(45);
+					Effect asleep = this.effects.findEffect(Effects.ASLEEP);
 					if (asleep != null) {
 						this.effects.removeEffect(asleep);
 					}
@@ -2769,8 +2769,8 @@ namespace Rogue.Logic.Creatures
 
 				if (this.health <= 0 && oldHealth > 0) {
 					Amulet amulet = null;
-					if (this.getEquippedItem(6) != null) {
-						amulet = (Amulet)this.getEquippedItem(6);
+					if (this.getEquippedItem(Equipment.AMULET) != null) {
+						amulet = (Amulet)this.getEquippedItem(Equipment.AMULET);
 					}
 					// The illusion-code amulet can bring the creature back: a 6 on D6 restores
 					// full health and a 5 half. A blessed amulet rolls a second time if the first
@@ -2833,9 +2833,9 @@ namespace Rogue.Logic.Creatures
 				ParticleEffects.showBloodSplash(this.x, this.y);
 				SoundDefines.playSound(Sound.InstantKill, null, null);
 			}
-			Actions.dropItem(this, this.getEquippedItem(7), false);
-			Actions.dropItem(this, this.getEquippedItem(8), false);
-			Effect divineShield = this.effects.findEffect(4);
+			Actions.dropItem(this, this.getEquippedItem(Equipment.RING_1), false);
+			Actions.dropItem(this, this.getEquippedItem(Equipment.RING_2), false);
+			Effect divineShield = this.effects.findEffect(Effects.DIVINE_SHIELD);
 			if (divineShield != null) {
 				this.effects.removeEffect(divineShield);
 			}
@@ -2864,7 +2864,7 @@ namespace Rogue.Logic.Creatures
 			if (value != 0) {
 				int former = this.energy;
 				this.setEnergy(this.energy + value);
-				this.processCreatureEvent(new CreatureEvent(3, this, former));
+				this.processCreatureEvent(new CreatureEvent(CreatureEvent.ENERGY_MODIFIED, this, former));
 			}
 		}
 
@@ -2877,9 +2877,9 @@ namespace Rogue.Logic.Creatures
 			int oldHungerLevel = this.getHungerLevel();
 			int oldHunger = this.hunger;
 			this.hunger = hunger;
-			this.processCreatureEvent(new CreatureEvent(4, this, oldHunger));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.HUNGER_MODIFIED, this, oldHunger));
 			if (this.getHungerLevel() != oldHungerLevel) {
-				this.processCreatureEvent(new CreatureEvent(29, this, 0));
+				this.processCreatureEvent(new CreatureEvent(CreatureEvent.STATUS_CHANGED, this, 0));
 				if (this.health > this.getMaxHealth()) {
 					this.adjustHealth(-(this.health - this.getMaxHealth()), null);
 				}
@@ -2896,9 +2896,9 @@ namespace Rogue.Logic.Creatures
 			if (level >=0 && level <= 6) {
 				int hunger = this.hunger;
 				this.hunger = level * 360 + 180;
-				this.processCreatureEvent(new CreatureEvent(4, this, hunger));
+				this.processCreatureEvent(new CreatureEvent(CreatureEvent.HUNGER_MODIFIED, this, hunger));
 				if (this.getHungerLevel() != oldHunger) {
-					this.processCreatureEvent(new CreatureEvent(29, this, 0));
+					this.processCreatureEvent(new CreatureEvent(CreatureEvent.STATUS_CHANGED, this, 0));
 					if (this.health > this.getMaxHealth()) {
 						this.adjustHealth(-(this.health - this.getMaxHealth()), null);
 					}
@@ -2911,9 +2911,9 @@ namespace Rogue.Logic.Creatures
 			int oldThirstLevel = this.getThirstLevel();
 			int oldThirst = this.thirst;
 			this.thirst = thirst;
-			this.processCreatureEvent(new CreatureEvent(5, this, oldThirst));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.THIRST_MODIFIED, this, oldThirst));
 			if (this.getThirstLevel() != oldThirstLevel) {
-				this.processCreatureEvent(new CreatureEvent(29, this, 1));
+				this.processCreatureEvent(new CreatureEvent(CreatureEvent.STATUS_CHANGED, this, 1));
 				if (this.health > this.getMaxHealth()) {
 					this.adjustHealth(-(this.health - this.getMaxHealth()), null);
 				}
@@ -2926,9 +2926,9 @@ namespace Rogue.Logic.Creatures
 			if (level >= 0 && level <= 6) {
 				int thirst = this.thirst;
 				this.thirst = level * 360 + 180;
-				this.processCreatureEvent(new CreatureEvent(5, this, thirst));
+				this.processCreatureEvent(new CreatureEvent(CreatureEvent.THIRST_MODIFIED, this, thirst));
 				if (this.getThirstLevel() != oldThirst) {
-					this.processCreatureEvent(new CreatureEvent(29, this, 1));
+					this.processCreatureEvent(new CreatureEvent(CreatureEvent.STATUS_CHANGED, this, 1));
 					if (this.health > this.getMaxHealth()) {
 						this.adjustHealth(-(this.health - this.getMaxHealth()), null);
 					}
@@ -2959,25 +2959,25 @@ namespace Rogue.Logic.Creatures
 		public void setShirtColor(ShirtColor shirtColor)
 		{
 			this.shirtColor = shirtColor;
-			this.processCreatureEvent(new CreatureEvent(18, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 		}
 
 		public void setHairStyle(HairStyle hairStyle)
 		{
 			this.hairStyle = hairStyle;
-			this.processCreatureEvent(new CreatureEvent(18, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 		}
 
 		public void setHairColor(HairColor hairColor)
 		{
 			this.hairColor = hairColor;
-			this.processCreatureEvent(new CreatureEvent(18, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 		}
 
 		public void setCloakColor(CloakColor cloakColor)
 		{
 			this.cloakColor = cloakColor;
-			this.processCreatureEvent(new CreatureEvent(18, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 		}
 
 		public void setProperties(long properties)
@@ -3012,7 +3012,7 @@ namespace Rogue.Logic.Creatures
 			} else {
 				this.properties &= ~FEMALE;
 			}
-			this.processCreatureEvent(new CreatureEvent(33, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.SHAPE_CHANGED, this, 0));
 		}
 
 		public void setTiny(bool state)
@@ -3175,7 +3175,7 @@ namespace Rogue.Logic.Creatures
 			} else {
 				this.properties &= ~HIDDEN;
 			}
-			this.processCreatureEvent(new CreatureEvent(21, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.VISIBILITY_CHANGED, this, 0));
 		}
 
 		public void setChatty(bool state)
@@ -3262,7 +3262,7 @@ namespace Rogue.Logic.Creatures
 			} else {
 				this.properties &= ~LEFT_CLOAK;
 			}
-			this.processCreatureEvent(new CreatureEvent(18, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 		}
 
 		public void setRightCloak(bool state)
@@ -3275,7 +3275,7 @@ namespace Rogue.Logic.Creatures
 			} else {
 				this.properties &= ~RIGHT_CLOAK;
 			}
-			this.processCreatureEvent(new CreatureEvent(18, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 		}
 
 		public void setCloaked(bool state)
@@ -3285,7 +3285,7 @@ namespace Rogue.Logic.Creatures
 			} else {
 				this.properties &= ~CLOAKED;
 			}
-			this.processCreatureEvent(new CreatureEvent(18, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 		}
 
 		public void setFaceCover(bool state)
@@ -3295,7 +3295,7 @@ namespace Rogue.Logic.Creatures
 			} else {
 				this.properties &= ~FACE_COVER;
 			}
-			this.processCreatureEvent(new CreatureEvent(18, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 		}
 
 		public void setDeadened(bool state)
@@ -3440,7 +3440,7 @@ namespace Rogue.Logic.Creatures
 			} else {
 				this.properties &= ~WOLF_FORM;
 			}
-			this.processCreatureEvent(new CreatureEvent(33, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.SHAPE_CHANGED, this, 0));
 		}
 
 		public void setBearForm(bool state)
@@ -3450,7 +3450,7 @@ namespace Rogue.Logic.Creatures
 			} else {
 				this.properties &= ~BEAR_FORM;
 			}
-			this.processCreatureEvent(new CreatureEvent(33, this, 0));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.SHAPE_CHANGED, this, 0));
 		}
 
 		public void setQuickMoving(bool state)
@@ -3519,14 +3519,14 @@ namespace Rogue.Logic.Creatures
 		{
 			int oldValue = this.abilities[0].value;
 			this.abilities[0].value = value;
-			this.processCreatureEvent(new CreatureEvent(6, this, oldValue));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.STRENGTH_MODIFIED, this, oldValue));
 		}
 
 		public void setAgility(int value)
 		{
 			int oldValue = this.abilities[1].value;
 			this.abilities[1].value = value;
-			this.processCreatureEvent(new CreatureEvent(7, this, oldValue));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.AGILITY_MODIFIED, this, oldValue));
 		}
 
 		/// <summary>
@@ -3537,15 +3537,15 @@ namespace Rogue.Logic.Creatures
 		{
 			int oldValue = this.abilities[2].value;
 			this.abilities[2].value = value;
-			this.processCreatureEvent(new CreatureEvent(8, this, oldValue));
-			this.processCreatureEvent(new CreatureEvent(2, this, this.health));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.STAMINA_MODIFIED, this, oldValue));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.HEALTH_MODIFIED, this, this.health));
 		}
 
 		public void setCharisma(int value)
 		{
 			int oldValue = this.abilities[3].value;
 			this.abilities[3].value = value;
-			this.processCreatureEvent(new CreatureEvent(9, this, oldValue));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.CHARISMA_MODIFIED, this, oldValue));
 		}
 
 		public void setResistances(int physical, int fire, int frost, int shock, int poison, int disease)
@@ -3562,42 +3562,42 @@ namespace Rogue.Logic.Creatures
 		{
 			int oldValue = this.resistances[0].value;
 			this.resistances[0].value = value;
-			this.processCreatureEvent(new CreatureEvent(10, this, oldValue));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.PHYSICAL_MODIFIED, this, oldValue));
 		}
 
 		public void setFireResistance(int value)
 		{
 			int oldValue = this.resistances[1].value;
 			this.resistances[1].value = value;
-			this.processCreatureEvent(new CreatureEvent(11, this, oldValue));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.FIRE_MODIFIED, this, oldValue));
 		}
 
 		public void setFrostResistance(int value)
 		{
 			int oldValue = this.resistances[2].value;
 			this.resistances[2].value = value;
-			this.processCreatureEvent(new CreatureEvent(12, this, oldValue));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.FROST_MODIFIED, this, oldValue));
 		}
 
 		public void setShockResistance(int value)
 		{
 			int oldValue = this.resistances[3].value;
 			this.resistances[3].value = value;
-			this.processCreatureEvent(new CreatureEvent(13, this, oldValue));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.SHOCK_MODIFIED, this, oldValue));
 		}
 
 		public void setPoisonResistance(int value)
 		{
 			int oldValue = this.resistances[4].value;
 			this.resistances[4].value = value;
-			this.processCreatureEvent(new CreatureEvent(14, this, oldValue));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.POISON_MODIFIED, this, oldValue));
 		}
 
 		public void setDiseaseResistance(int value)
 		{
 			int oldValue = this.resistances[5].value;
 			this.resistances[5].value = value;
-			this.processCreatureEvent(new CreatureEvent(15, this, oldValue));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.DISEASE_MODIFIED, this, oldValue));
 		}
 
 		/// <summary>
@@ -3612,7 +3612,7 @@ namespace Rogue.Logic.Creatures
 				int oldLevel = this.experience.getLevel();
 				int oldValue = this.experience.getValue();
 				this.experience.setValue(oldValue + value);
-				this.processCreatureEvent(new CreatureEvent(16, this, oldValue));
+				this.processCreatureEvent(new CreatureEvent(CreatureEvent.EXPERIENCE_GAINED, this, oldValue));
 				if (this.experience.getLevel() != oldLevel) {
 					if (!(this is Player)) {
 						XMLTree data = this.getCreatureList();
@@ -3627,14 +3627,14 @@ namespace Rogue.Logic.Creatures
 							case 3:
 								if (!Achievements.isCompleted(Heritage.HARDENED_SKIN, false)) {
 									Achievements.setCompleted(Heritage.HARDENED_SKIN, true, true);
-									this.setEquippedItem(5, Beast.HARDENED_SKIN);
+									this.setEquippedItem(Equipment.ARMOUR, Beast.HARDENED_SKIN);
 								}
 								if (Achievements.isCompleted(Heritage.WINTER_FUR_COAT, false)) {
-									this.setEquippedItem(5, Beast.WINTER_FUR_COAT);
+									this.setEquippedItem(Equipment.ARMOUR, Beast.WINTER_FUR_COAT);
 								}
 								if (Achievements.isCompleted(Heritage.RARE_BREED, false)) {
-									if (this.getEquippedItem(7) == null) {
-										this.setEquippedItem(7, Beast.RARE_BREED_RING);
+									if (this.getEquippedItem(Equipment.RING_1) == null) {
+										this.setEquippedItem(Equipment.RING_1, Beast.RARE_BREED_RING);
 									}
 									this.setTalentKnown(FAST, true);
 								}
@@ -3642,14 +3642,14 @@ namespace Rogue.Logic.Creatures
 							case 6:
 								if (!Achievements.isCompleted(Heritage.WINTER_FUR_COAT, false)) {
 									Achievements.setCompleted(Heritage.WINTER_FUR_COAT, true, true);
-									this.setEquippedItem(5, Beast.WINTER_FUR_COAT);
+									this.setEquippedItem(Equipment.ARMOUR, Beast.WINTER_FUR_COAT);
 								}
 								if (Achievements.isCompleted(Heritage.ARCTIC_FUR_COAT, false)) {
-									this.setEquippedItem(5, Beast.ARCTIC_FUR_COAT);
+									this.setEquippedItem(Equipment.ARMOUR, Beast.ARCTIC_FUR_COAT);
 								}
 								if (Achievements.isCompleted(Heritage.EPIC_BREED, false)) {
-									if (this.getEquippedItem(8) == null) {
-										this.setEquippedItem(8, Beast.EPIC_BREED_RING);
+									if (this.getEquippedItem(Equipment.RING_2) == null) {
+										this.setEquippedItem(Equipment.RING_2, Beast.EPIC_BREED_RING);
 									}
 									this.setTalentKnown(MISS_TURN, true);
 								}
@@ -3657,36 +3657,36 @@ namespace Rogue.Logic.Creatures
 							case 9:
 								if (!Achievements.isCompleted(Heritage.ARCTIC_FUR_COAT, false)) {
 									Achievements.setCompleted(Heritage.ARCTIC_FUR_COAT, true, true);
-									this.setEquippedItem(5, Beast.ARCTIC_FUR_COAT);
+									this.setEquippedItem(Equipment.ARMOUR, Beast.ARCTIC_FUR_COAT);
 								}
 								if (Achievements.isCompleted(Heritage.FEROCIOUS_BITE, false)) {
-									this.setEquippedItem(0, Weapon.FEROCIOUS_BITE);
+									this.setEquippedItem(Equipment.PRI_MH, Weapon.FEROCIOUS_BITE);
 								}
 								break;
 							case 12:
 								if (!Achievements.isCompleted(Heritage.FEROCIOUS_BITE, false)) {
 									Achievements.setCompleted(Heritage.FEROCIOUS_BITE, true, true);
-									this.setEquippedItem(0, Weapon.FEROCIOUS_BITE);
+									this.setEquippedItem(Equipment.PRI_MH, Weapon.FEROCIOUS_BITE);
 								}
 								if (Achievements.isCompleted(Heritage.SHARPENED_FANGS, false)) {
-									this.setEquippedItem(0, Beast.SHARPENED_FANGS);
+									this.setEquippedItem(Equipment.PRI_MH, Beast.SHARPENED_FANGS);
 								}
 								break;
 							case 15:
 								if (!Achievements.isCompleted(Heritage.SHARPENED_FANGS, false)) {
 									Achievements.setCompleted(Heritage.SHARPENED_FANGS, true, true);
-									this.setEquippedItem(0, Beast.SHARPENED_FANGS);
+									this.setEquippedItem(Equipment.PRI_MH, Beast.SHARPENED_FANGS);
 								}
 								break;
 							default:
 								break;
 							}
 							if (Achievements.isCompleted(Heritage.FAMILIARIPATHY, false)) {
-								this.processCreatureEvent(new CreatureEvent(18, this, 0));
+								this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 							}
 						}
 					}
-					this.processCreatureEvent(new CreatureEvent(17, this, oldLevel));
+					this.processCreatureEvent(new CreatureEvent(CreatureEvent.LEVEL_GAINED, this, oldLevel));
 				}
 			}
 		}
@@ -3695,7 +3695,7 @@ namespace Rogue.Logic.Creatures
 		{
 			int oldValue = this.experience.getLevel();
 			this.experience.setLevel(level);
-			this.processCreatureEvent(new CreatureEvent(17, this, oldValue));
+			this.processCreatureEvent(new CreatureEvent(CreatureEvent.LEVEL_GAINED, this, oldValue));
 		}
 
 		public void setKnownSpells(long knownSpells)
@@ -3858,7 +3858,7 @@ namespace Rogue.Logic.Creatures
 				}
 				this.friends.Add(id);
 				if (processEvent) {
-					this.processCreatureEvent(new CreatureEvent(27, this, 0));
+					this.processCreatureEvent(new CreatureEvent(CreatureEvent.FRIEND_GAINED, this, 0));
 					if (this == Singletons.player) {
 						Singletons.combatLog.println("$2" + Localization.getString(StrCat.CreatureLogs, "You have gained a friend."), false);
 					}
@@ -3871,7 +3871,7 @@ namespace Rogue.Logic.Creatures
 			int index = this.findFriend(id);
 			if (index >= 0 && index < friends.Count) {
 				this.friends.RemoveAt(index);
-				this.processCreatureEvent(new CreatureEvent(28, this, 0));
+				this.processCreatureEvent(new CreatureEvent(CreatureEvent.FRIEND_LOST, this, 0));
 				if (this == Singletons.player) {
 					Singletons.combatLog.println("$1" + Localization.getString(StrCat.CreatureLogs, "You have lost a friend."), false);
 				}
@@ -4016,7 +4016,7 @@ namespace Rogue.Logic.Creatures
 				if (creature is Familiar) {
 					string owner = ((Familiar)creature).getOwner();
 					if (owner != null && owner.CompareTo(this.id) == 0) {
-						creature.effects.removeEffect(creature.effects.findEffect(4));
+						creature.effects.removeEffect(creature.effects.findEffect(Effects.DIVINE_SHIELD));
 						creature.adjustHealth(-creature.getHealth(), null);
 						return;
 					}
@@ -4092,18 +4092,18 @@ namespace Rogue.Logic.Creatures
 				if (this.effects.canActTwice() || (this.isFast() && Dice.roll("2D6") >= 8)) {
 					this.setFreeTurn(true);
 				} else if (!this.canActTwice()) {
-					if (this.getEquippedItem(6) != null) {
-						Amulet amulet = (Amulet)this.getEquippedItem(6);
+					if (this.getEquippedItem(Equipment.AMULET) != null) {
+						Amulet amulet = (Amulet)this.getEquippedItem(Equipment.AMULET);
 						if ((amulet.getEffect() & BEAST) > 0) {
 							if (amulet.isBlessed() || Dice.roll("2D6") >= 8) {
 								this.setFreeTurn(true);
 							}
 						}
 					}
-					if (this.getEquippedItem(7) != null && (((Ring)this.getEquippedItem(7)).getEffect() & UNDEAD) > 0 && Dice.roll("2D6") >= 8) {
+					if (this.getEquippedItem(Equipment.RING_1) != null && (((Ring)this.getEquippedItem(Equipment.RING_1)).getEffect() & UNDEAD) > 0 && Dice.roll("2D6") >= 8) {
 						this.setFreeTurn(true);
 					}
-					if (this.getEquippedItem(8) != null && (((Ring)this.getEquippedItem(8)).getEffect() & UNDEAD) > 0 && Dice.roll("2D6") >= 8) {
+					if (this.getEquippedItem(Equipment.RING_2) != null && (((Ring)this.getEquippedItem(Equipment.RING_2)).getEffect() & UNDEAD) > 0 && Dice.roll("2D6") >= 8) {
 						this.setFreeTurn(true);
 					}
 					if (this.hasThirdLegEffect(UNDEAD) && Dice.roll("2D6") >= 8) {
@@ -4114,7 +4114,7 @@ namespace Rogue.Logic.Creatures
 				this.checkAndSetDodgeState();
 				this.checkAndSetParryState();
 				if (this.canActTwice() && this == Singletons.player) {
-					Singletons.combatLog.println(Localization.getString(StrCat.EffectFeels, Effects.getName(55)), false);
+					Singletons.combatLog.println(Localization.getString(StrCat.EffectFeels, Effects.getName(Effects.HASTENED)), false);
 				}
 			} else {
 				this.setFreeTurn(false);
@@ -4137,7 +4137,7 @@ namespace Rogue.Logic.Creatures
 				int max_health = this.getMaxHealth();
 				if (this.health > max_health) {
 					this.health = max_health;
-					this.processCreatureEvent(new CreatureEvent(2, this, health_old));
+					this.processCreatureEvent(new CreatureEvent(CreatureEvent.HEALTH_MODIFIED, this, health_old));
 				}
 				if (Actions.isSwimming(this)) {
 					if (Singletons.area.getChasmType() == ChasmType.Lava) {
@@ -4164,7 +4164,7 @@ namespace Rogue.Logic.Creatures
 					Actions.handleTileEntry(this, this.x, this.y);
 				}
 
-				Item item = this.getEquippedItem(7);
+				Item item = this.getEquippedItem(Equipment.RING_1);
 				if (item != null && (((Ring)item).getEffect() & RANGED) > 0 && this.health > 0 && this.health < this.getMaxHealth()) {
 					if (item.isBlessed()) {
 						this.adjustHealth(2 + 2 * this.getRegenerationModifier(), null);
@@ -4173,7 +4173,7 @@ namespace Rogue.Logic.Creatures
 					}
 				}
 
-				item = this.getEquippedItem(8);
+				item = this.getEquippedItem(Equipment.RING_2);
 				if (item != null && (((Ring)item).getEffect() & RANGED) > 0 && this.health > 0 && this.health < this.getMaxHealth()) {
 					if (item.isBlessed()) {
 						this.adjustHealth(2 + 2 * this.getRegenerationModifier(), null);
@@ -4186,13 +4186,13 @@ namespace Rogue.Logic.Creatures
 					this.adjustHealth(2 + 2 * this.getRegenerationModifier(), null);
 				}
 
-				if (Singletons.player.hasLegendaryEffect(Weapon.FLASHLIGHT) && !this.isAffectedBy(8) && AI.canSee(this, Singletons.player, false)) {
-					this.effects.addMagicEffect(8, (Dice.roll("D6")+5)*10, 5, null);
+				if (Singletons.player.hasLegendaryEffect(Weapon.FLASHLIGHT) && !this.isAffectedBy(Effects.ILLUMINATION) && AI.canSee(this, Singletons.player, false)) {
+					this.effects.addMagicEffect(Effects.ILLUMINATION, (Dice.roll("D6")+5)*10, 5, null);
 					ParticleEffects.showPrefab(this.x, this.y, 0, PrefabColor.Arcane, PrefabEffect.Effect1, Variation.Default, false);
 				}
 
-				if (this.hasLegendaryEffect(Weapon.ORBUS_BOMBA) && !this.isAffectedBy(7)) {
-					this.effects.addMagicEffect(7, (Dice.roll("D6")+5)*10, 5, null);
+				if (this.hasLegendaryEffect(Weapon.ORBUS_BOMBA) && !this.isAffectedBy(Effects.ENLARGE_ORB)) {
+					this.effects.addMagicEffect(Effects.ENLARGE_ORB, (Dice.roll("D6")+5)*10, 5, null);
 					ParticleEffects.showPrefab(this.x, this.y, 0, PrefabColor.Elemental, PrefabEffect.Effect1, Variation.Default, false);
 					Singletons.combatLog.println("$4" + Localization.getString(StrCat.SpellLogs, "You have gained %s.", new object[] { Spells.getLowerCaseName(UNDEAD) }), false);
 				}
@@ -4207,7 +4207,7 @@ namespace Rogue.Logic.Creatures
 					}
 				}
 
-				item = this.getEquippedItem(6);
+				item = this.getEquippedItem(Equipment.AMULET);
 				if (item != null) {
 					Amulet amulet = (Amulet)item;
 					if (amulet.getCooldown() > 0) {
@@ -4224,7 +4224,7 @@ namespace Rogue.Logic.Creatures
 							}
 						}
 						amulet.setCooldown(amulet.getCooldown() - count);
-						this.processCreatureEvent(new CreatureEvent(19, this, 0));
+						this.processCreatureEvent(new CreatureEvent(CreatureEvent.EFFECTS_CHANGED, this, 0));
 					}
 					switch (amulet.getEffect()) {
 					case TINY:
@@ -4255,7 +4255,7 @@ namespace Rogue.Logic.Creatures
 								}
 								rat.setSummoned(true);
 								Singletons.area.addCreature(rat, location.x, location.y);
-								rat.getEffects().addStatusEffect(67, 1, 0, null, false);
+								rat.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null, false);
 								if (this == Singletons.player) {
 									ParticleEffects.showPrefab(location.x, location.y, 0, PrefabColor.Disease, PrefabEffect.Swirl, Variation.Default, false);
 									Singletons.combatLog.println(Localization.getString(StrCat.SpellLogs, "%s appears out of thin air.", new object[] { rat.getPrefixedName(true) }), false);
@@ -4272,7 +4272,7 @@ namespace Rogue.Logic.Creatures
 										Singletons.player.setCauseOfDeath(Localization.getString(StrCat.CauseOfDeath, Localization.COD_PETRIFICATION, new object[] { Localization.getPronounString(Pronoun.He) }));
 									}
 								} else if (!this.isImmuneToParalysis()) {
-									this.effects.addStatusEffect(61, Dice.roll("D6"), 5, null, false);
+									this.effects.addStatusEffect(Effects.PARALYSED, Dice.roll("D6"), 5, null, false);
 								}
 							}
 							break;
@@ -4453,7 +4453,7 @@ namespace Rogue.Logic.Creatures
 		{
 			int id = e.getID();
 			if (id >= 1 && id <= 5) {
-				this.processCreatureEvent(new CreatureEvent(18, this, 0));
+				this.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, this, 0));
 			}
 		}
 
@@ -4806,41 +4806,41 @@ namespace Rogue.Logic.Creatures
 				if (node.getAttribute("hunger") != null) {
 					string hunger = node.getAttribute("hunger");
 					if (hunger.CompareTo("Famished") == 0) {
-						this.setHungerLevel(0);
+						this.setHungerLevel(Hunger.FAMISHED);
 					} else if (hunger.CompareTo("Starving") == 0) {
-						this.setHungerLevel(1);
+						this.setHungerLevel(Hunger.STARVING);
 					} else if (hunger.CompareTo("Hungry") == 0) {
-						this.setHungerLevel(2);
+						this.setHungerLevel(Hunger.HUNGRY);
 					} else if (hunger.CompareTo("NotHungry") == 0) {
-						this.setHungerLevel(3);
+						this.setHungerLevel(Hunger.NOT_HUNGRY);
 					} else if (hunger.CompareTo("Satiated") == 0) {
-						this.setHungerLevel(4);
+						this.setHungerLevel(Hunger.SATIATED);
 					} else if (hunger.CompareTo("Bloated") == 0) {
-						this.setHungerLevel(5);
+						this.setHungerLevel(Hunger.BLOATED);
 					} else if (hunger.CompareTo("Choking") == 0) {
-						this.setHungerLevel(6);
+						this.setHungerLevel(Hunger.CHOKING);
 					} else {
-						this.setHungerLevel(4);
+						this.setHungerLevel(Hunger.SATIATED);
 					}
 				}
 				if (node.getAttribute("thirst") != null) {
 					string thirst = node.getAttribute("thirst");
 					if (thirst.CompareTo("Famished") == 0) {
-						this.setThirstLevel(0);
+						this.setThirstLevel(Thirst.PARCHED);
 					} else if (thirst.CompareTo("Starving") == 0) {
-						this.setThirstLevel(1);
+						this.setThirstLevel(Thirst.DEHYDRATED);
 					} else if (thirst.CompareTo("Hungry") == 0) {
-						this.setThirstLevel(2);
+						this.setThirstLevel(Thirst.THIRSTY);
 					} else if (thirst.CompareTo("NotThirsty") == 0) {
-						this.setThirstLevel(3);
+						this.setThirstLevel(Thirst.NOT_THIRSTY);
 					} else if (thirst.CompareTo("Satiated") == 0) {
-						this.setThirstLevel(4);
+						this.setThirstLevel(Thirst.SATIATED);
 					} else if (thirst.CompareTo("Bloated") == 0) {
-						this.setThirstLevel(5);
+						this.setThirstLevel(Thirst.HYDRATED);
 					} else if (thirst.CompareTo("Choking") == 0) {
-						this.setThirstLevel(6);
+						this.setThirstLevel(Thirst.DRENCHED);
 					} else {
-						this.setThirstLevel(4);
+						this.setThirstLevel(Thirst.SATIATED);
 					}
 				}
 				this.initAbilities(data, creatureName);
@@ -4865,10 +4865,10 @@ namespace Rogue.Logic.Creatures
 				if (pri_mh != null) {
 					Weapon statWeapon = Weapon.getStaticWeapon(pri_mh);
 					if (statWeapon != null) {
-						this.equipment.setItem(0, statWeapon);
+						this.equipment.setItem(Equipment.PRI_MH, statWeapon);
 					} else {
 						Item item = Item.createItem(pri_mh, (Dice.roll("D6") >= 3));
-						this.equipment.setItem(0, item);
+						this.equipment.setItem(Equipment.PRI_MH, item);
 						// A ranged primary weapon comes with a full stack of matching ammunition
 						// in the off hand, so the off-hand roll below is skipped.
 						if (item is Weapon && ((Weapon)item).isRanged()) {
@@ -4876,16 +4876,16 @@ namespace Rogue.Logic.Creatures
 							if (weapon.usesArrows()) {
 								Arrow arrow = (Arrow)Item.createItem("Arrow");
 								arrow.setItemCount(arrow.getStackSize());
-								this.equipment.setItem(1, arrow);
+								this.equipment.setItem(Equipment.PRI_OH, arrow);
 							} else if (weapon.usesBolts()) {
 								Arrow bolt = (Arrow)Item.createItem("Bolt");
 								bolt.setItemCount(bolt.getStackSize());
-								this.equipment.setItem(1, bolt);
+								this.equipment.setItem(Equipment.PRI_OH, bolt);
 							}
 						}
 					}
 				}
-				if (this.equipment.getItem(1) == null) {
+				if (this.equipment.getItem(Equipment.PRI_OH) == null) {
 					string pri_oh = null;
 					level = Dice.roll("D6");
 					if (level + this.getLevelModifier() > 6) {
@@ -4900,9 +4900,9 @@ namespace Rogue.Logic.Creatures
 					if (pri_oh != null) {
 						Weapon statWeapon = Weapon.getStaticWeapon(pri_oh);
 						if (statWeapon != null) {
-							this.equipment.setItem(1, statWeapon);
+							this.equipment.setItem(Equipment.PRI_OH, statWeapon);
 						} else  {
-							this.equipment.setItem(1, Item.createItem(pri_oh, (Dice.roll("D6") >= 3)));
+							this.equipment.setItem(Equipment.PRI_OH, Item.createItem(pri_oh, (Dice.roll("D6") >= 3)));
 						}
 					}
 				}
@@ -4920,21 +4920,21 @@ namespace Rogue.Logic.Creatures
 				}
 				if (sec_mh != null) {
 					Item item = Item.createItem(sec_mh, (Dice.roll("D6") >= 3));
-					this.equipment.setItem(2, item);
+					this.equipment.setItem(Equipment.SEC_MH, item);
 					if (item is Weapon && ((Weapon)item).isRanged()) {
 						Weapon weapon = (Weapon)item;
 						if (weapon.usesArrows()) {
 							Arrow arrow = (Arrow)Item.createItem("Arrow");
 							arrow.setItemCount(arrow.getStackSize());
-							this.equipment.setItem(3, arrow);
+							this.equipment.setItem(Equipment.SEC_OH, arrow);
 						} else if (weapon.usesBolts()) {
 							Arrow bolt = (Arrow)Item.createItem("Bolt");
 							bolt.setItemCount(bolt.getStackSize());
-							this.equipment.setItem(3, bolt);
+							this.equipment.setItem(Equipment.SEC_OH, bolt);
 						}
 					}
 				}
-				if (this.equipment.getItem(3) == null) {
+				if (this.equipment.getItem(Equipment.SEC_OH) == null) {
 					string sec_oh = null;
 					level = Dice.roll("D6");
 					if (level + this.getLevelModifier() > 6) {
@@ -4947,7 +4947,7 @@ namespace Rogue.Logic.Creatures
 						sec_oh = node.getAttribute("sec_oh*");
 					}
 					if (sec_oh != null) {
-						this.equipment.setItem(3, Item.createItem(sec_oh, (Dice.roll("D6") >= 3)));
+						this.equipment.setItem(Equipment.SEC_OH, Item.createItem(sec_oh, (Dice.roll("D6") >= 3)));
 					}
 				}
 
@@ -4963,7 +4963,7 @@ namespace Rogue.Logic.Creatures
 					helmet = node.getAttribute("helmet*");
 				}
 				if (helmet != null) {
-					this.equipment.setItem(4, Item.createItem(helmet, (Dice.roll("D6")>=3)));
+					this.equipment.setItem(Equipment.HELMET, Item.createItem(helmet, (Dice.roll("D6")>=3)));
 				}
 
 				string armour = null;
@@ -4978,7 +4978,7 @@ namespace Rogue.Logic.Creatures
 					armour = node.getAttribute("armour*");
 				}
 				if (armour != null) {
-					this.equipment.setItem(5, Item.createItem(armour, (Dice.roll("D6")>=3)));
+					this.equipment.setItem(Equipment.ARMOUR, Item.createItem(armour, (Dice.roll("D6")>=3)));
 				}
 
 				string spldrs = null;
@@ -4999,7 +4999,7 @@ namespace Rogue.Logic.Creatures
 					spldrs = node.getAttribute("spldrs*");
 				}
 				if (spldrs != null) {
-					this.equipment.setItem(9, Item.createItem(spldrs, (Dice.roll("D6")>=3)));
+					this.equipment.setItem(Equipment.SPAULDERS, Item.createItem(spldrs, (Dice.roll("D6")>=3)));
 				}
 
 				string vmbrcs = null;
@@ -5018,7 +5018,7 @@ namespace Rogue.Logic.Creatures
 					vmbrcs = node.getAttribute("vmbrcs*");
 				}
 				if (vmbrcs != null) {
-					this.equipment.setItem(10, Item.createItem(vmbrcs, (Dice.roll("D6")>=3)));
+					this.equipment.setItem(Equipment.VAMBRACES, Item.createItem(vmbrcs, (Dice.roll("D6")>=3)));
 				}
 
 				string gloves = null;
@@ -5037,7 +5037,7 @@ namespace Rogue.Logic.Creatures
 					gloves = node.getAttribute("gloves*");
 				}
 				if (gloves != null) {
-					this.equipment.setItem(11, Item.createItem(gloves, (Dice.roll("D6")>=3)));
+					this.equipment.setItem(Equipment.GLOVES, Item.createItem(gloves, (Dice.roll("D6")>=3)));
 				}
 
 				string boots = null;
@@ -5056,7 +5056,7 @@ namespace Rogue.Logic.Creatures
 					boots = node.getAttribute("boots*");
 				}
 				if (boots != null) {
-					this.equipment.setItem(12, Item.createItem(boots, (Dice.roll("D6")>=3)));
+					this.equipment.setItem(Equipment.BOOTS, Item.createItem(boots, (Dice.roll("D6")>=3)));
 				}
 				if (node.getAttribute("amulet") != null) {
 					// The format is "dice,target": an item is given when the roll reaches the
@@ -5074,7 +5074,7 @@ namespace Rogue.Logic.Creatures
 							// Amulets with these effect codes go to the inventory instead of being
 							// worn.
 							if ((amulet.getEffect() & (TINY | FAST | HOSTILE | CHATTY | RIGHT_CLOAK)) == 0) {
-								this.equipment.setItem(6, amulet);
+								this.equipment.setItem(Equipment.AMULET, amulet);
 							} else {
 								this.itemArray.addItem(amulet);
 							}
@@ -5092,7 +5092,7 @@ namespace Rogue.Logic.Creatures
 						if (chance >= success) {
 							Ring ring = (Ring)Item.createRandomItem(ItemType.Ring);
 							if ((ring.getEffect() & (BEAST | MONSTER | ILLUSION | FREE_TURN | MISS_TURN)) == 0) {
-								this.equipment.setItem(7, ring);
+								this.equipment.setItem(Equipment.RING_1, ring);
 							} else {
 								this.itemArray.addItem(ring);
 							}
@@ -5110,7 +5110,7 @@ namespace Rogue.Logic.Creatures
 						if (chance >= success) {
 							Ring ring = (Ring)Item.createRandomItem(ItemType.Ring);
 							if ((ring.getEffect() & (BEAST | MONSTER | ILLUSION | FREE_TURN | MISS_TURN)) == 0) {
-								this.equipment.setItem(8, ring);
+								this.equipment.setItem(Equipment.RING_2, ring);
 							} else {
 								this.itemArray.addItem(ring);
 							}
@@ -5123,17 +5123,17 @@ namespace Rogue.Logic.Creatures
 						int chance = Dice.roll(roll[0].Trim());
 						int success = int.Parse(roll[1].Trim());
 						if (chance >= success) {
-							Item item = this.equipment.getItem(0);
+							Item item = this.equipment.getItem(Equipment.PRI_MH);
 							if (item != null && item is Weapon && ((Weapon)item).isRanged()) {
 								Weapon weapon = (Weapon)item;
 								if (weapon.usesArrows()) {
 									Arrow arrow = (Arrow)Item.createItem("Arrow");
 									arrow.setItemCount(Dice.roll("2D6"));
-									this.equipment.setItem(1, arrow);
+									this.equipment.setItem(Equipment.PRI_OH, arrow);
 								} else if (weapon.usesBolts()) {
 									Arrow bolt = (Arrow)Item.createItem("Bolt");
 									bolt.setItemCount(Dice.roll("2D6"));
-									this.equipment.setItem(1, bolt);
+									this.equipment.setItem(Equipment.PRI_OH, bolt);
 								}
 							}
 						}

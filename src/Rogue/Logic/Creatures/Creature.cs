@@ -2741,15 +2741,15 @@ namespace Rogue.Logic.Creatures
 							Achievements.setWarrior(id);
 						}
 					}
-					// Damage cuts invisibility down to its power level, with a floor of 1 turn.
-					Effect invisibility = this.effects.findEffect(Effects.RENEWING_TOUCH);
-					if (invisibility != null) {
-						int direction = invisibility.getPowerLevel();
-						if (direction <= 0) {
-							direction = 1;
+					// Damage cuts Renewing Touch down to its power level, with a floor of 1 turn.
+					Effect renewingTouch = this.effects.findEffect(Effects.RENEWING_TOUCH);
+					if (renewingTouch != null) {
+						int cap = renewingTouch.getPowerLevel();
+						if (cap <= 0) {
+							cap = 1;
 						}
-						if (invisibility.getDuration() > direction) {
-							invisibility.setDuration(direction);
+						if (renewingTouch.getDuration() > cap) {
+							renewingTouch.setDuration(cap);
 						}
 					}
 					Effect asleep = this.effects.findEffect(Effects.ASLEEP);

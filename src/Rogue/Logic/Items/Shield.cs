@@ -95,8 +95,8 @@ namespace Rogue.Logic.Items
             // A node without one keeps the damage the shield already had.
             if(node.getChild() != null) {
                 XMLNode subNode = node.getChild();
-                int num = node.countChildren();
-                for(int i = 0; i < num; i++) {
+                int childCount = node.countChildren();
+                for(int i = 0; i < childCount; i++) {
                     if(subNode.getName().CompareTo("damage") == 0) damage = new Damage(subNode);
                     subNode = subNode.getNext();
                 }

@@ -78,8 +78,8 @@ namespace Rogue.Logic.Creatures {
 
 		private static Items.Ring createRareEpicBreedRing() {
 			Items.Ring item = new Items.Ring();
-			item.setEffect(2L);
-			item.setName(Knowledge.Rings.getName(2L));
+			item.setEffect(Knowledge.Rings.ADORNMENT);
+			item.setName(Knowledge.Rings.getName(Knowledge.Rings.ADORNMENT));
 			item.setProperties(268443648L);
 			item.setSize(1, 1);
 			item.setBlessed(true);
@@ -136,7 +136,7 @@ namespace Rogue.Logic.Creatures {
 				if (Achievements.isCompleted(Heritage.RARE_BREED, false)) {
 					this.setEquippedItem(Equipment.RING_1, RARE_BREED_RING);
 					if (this.getLevel() >= 3) {
-						this.setTalentKnown(64L, true);
+						this.setTalentKnown(Knowledge.Talents.HEROIC_CHARGE, true);
 					}
 				}
 				if (Achievements.isCompleted(Heritage.EPIC_BREED, false)) {
@@ -259,7 +259,7 @@ namespace Rogue.Logic.Creatures {
 			cl2.addAttribute("level17", "7,9,10,6,2,0,0,0,0,0");
 			cl2.addAttribute("level20", "7,10,10,6,2,0,0,0,0,0");
 			cl2.addAttribute("talent0", Knowledge.Talents.getName(FREE_TURN));
-			cl2.addAttribute("talent1", Knowledge.Talents.getName(64L));
+			cl2.addAttribute("talent1", Knowledge.Talents.getName(Knowledge.Talents.HEROIC_CHARGE));
 			cl2.addAttribute("pri_mh*", Items.Weapon.VICIOUS_BITE.getName());
 			cl2.addAttribute("rawmeat", "D2-1");
 			tree.getRoot().addChild(new Jaldalin.XML.XMLNode("class"));
@@ -297,8 +297,8 @@ namespace Rogue.Logic.Creatures {
 			cl4.addAttribute("level17", "7,10,11,6,2,0,0,0,2,2");
 			cl4.addAttribute("level20", "7,11,11,6,2,0,0,0,2,2");
 			cl4.addAttribute("talent0", Knowledge.Talents.getName(FREE_TURN));
-			cl4.addAttribute("talent1", Knowledge.Talents.getName(64L));
-			cl4.addAttribute("talent2", Knowledge.Talents.getName(16L));
+			cl4.addAttribute("talent1", Knowledge.Talents.getName(Knowledge.Talents.HEROIC_CHARGE));
+			cl4.addAttribute("talent2", Knowledge.Talents.getName(Knowledge.Talents.BLADE_FLURRY));
 			cl4.addAttribute("pri_mh*", Items.Weapon.FEROCIOUS_BITE.getName());
 			cl4.addAttribute("rawmeat", "D2-1");
 			tree.getRoot().addChild(new Jaldalin.XML.XMLNode("class"));
@@ -375,7 +375,7 @@ namespace Rogue.Logic.Creatures {
 			cl14.addAttribute("level20", "9,7,9,6,2,0,0,0,3,0");
 			// Spider, Fire wurm and Cave crab list their talent under "talent4" rather than
 			// "talent0".
-			cl14.addAttribute("talent4", Knowledge.Talents.getName(64L));
+			cl14.addAttribute("talent4", Knowledge.Talents.getName(Knowledge.Talents.HEROIC_CHARGE));
 			cl14.addAttribute("pri_mh*", Items.Weapon.VENOMOUS_BITE.getName());
 			cl14.addAttribute("flexes", "2D6,10");
 			tree.getRoot().addChild(new Jaldalin.XML.XMLNode("class"));
@@ -495,7 +495,7 @@ namespace Rogue.Logic.Creatures {
 			cl30.addAttribute("level17", "7,9,10,6,2,0,0,0,0,0");
 			cl30.addAttribute("level20", "7,10,10,6,2,0,0,0,0,0");
 			cl30.addAttribute("talent0", Knowledge.Talents.getName(FREE_TURN));
-			cl30.addAttribute("talent1", Knowledge.Talents.getName(64L));
+			cl30.addAttribute("talent1", Knowledge.Talents.getName(Knowledge.Talents.HEROIC_CHARGE));
 			cl30.addAttribute("pri_mh*", Items.Weapon.SPECTRAL_BITE.getName());
 			// Fire wurm and Cave crab are added only when THE_HOARD is set, so without it any
 			// lookup of those two names finds no class.
@@ -516,7 +516,7 @@ namespace Rogue.Logic.Creatures {
 				cl40.addAttribute("level14", "6,9,8,6,2,0,0,0,3,0");
 				cl40.addAttribute("level17", "6,9,9,6,2,0,0,0,3,0");
 				cl40.addAttribute("level20", "7,9,9,6,2,0,0,0,3,0");
-				cl40.addAttribute("talent4", Knowledge.Talents.getName(64L));
+				cl40.addAttribute("talent4", Knowledge.Talents.getName(Knowledge.Talents.HEROIC_CHARGE));
 				cl40.addAttribute("pri_mh*", Items.Weapon.FIRE_BREATH.getName());
 				cl40.addAttribute("roots", "D2-1");
 				tree.getRoot().addChild(new Jaldalin.XML.XMLNode("class"));
@@ -535,7 +535,7 @@ namespace Rogue.Logic.Creatures {
 				cl41.addAttribute("level14", "8,6,9,6,5,3,3,3,3,3");
 				cl41.addAttribute("level17", "9,6,9,6,5,3,3,3,3,3");
 				cl41.addAttribute("level20", "9,7,9,6,5,3,3,3,3,3");
-				cl41.addAttribute("talent4", Knowledge.Talents.getName(128L));
+				cl41.addAttribute("talent4", Knowledge.Talents.getName(Knowledge.Talents.CRUSHING_BLOW));
 				cl41.addAttribute("pri_mh*", Items.Weapon.SERRATED_CLAW.getName());
 				cl41.addAttribute("rawfish", "D2-1");
 			}

@@ -32,17 +32,17 @@ namespace Rogue.Logic.Creatures {
 					amulet.setEnchant (Creature.CAN_DODGE); //Dodge
 					amulet.setBlessed (true);
 					amulet.setStatic (true);
-					getEquipment ().setItem (6, amulet);
+					getEquipment ().setItem (Equipment.AMULET, amulet);
 					Ring ring1 = (Ring) Item.createItem ("Ring of Regeneration", true);
 					ring1.setEnchant (Creature.CAN_DODGE); //Dodge
 					ring1.setBlessed (true);
 					ring1.setStatic (true);
-					getEquipment ().setItem (7, ring1);
+					getEquipment ().setItem (Equipment.RING_1, ring1);
 					Ring ring2 = (Ring) Item.createItem ("Ring of Regeneration", true);
 					ring2.setEnchant (Creature.CAN_DODGE); //Dodge
 					ring2.setBlessed (true);
 					ring2.setStatic (true);
-					getEquipment ().setItem (8, ring2);
+					getEquipment ().setItem (Equipment.RING_2, ring2);
 				}
 				// Health and energy are refilled after the items go on, so that any maximum the
 				// items change is included. This runs for every non-null name, not only Gurmur.
@@ -153,11 +153,11 @@ namespace Rogue.Logic.Creatures {
 		/// </summary>
 		public int getPowerLevel () {
 			if (isInstanceOf ("gurmur")) {
-				if (getEquippedItem (6) != null) //Amulet of protection
+				if (getEquippedItem (Equipment.AMULET) != null) //Amulet of protection
 					return 3;
-				if (getEquippedItem (7) != null) //Ring of regeneration
+				if (getEquippedItem (Equipment.RING_1) != null) //Ring of regeneration
 					return 2;
-				if (getEquippedItem (8) != null) //Ring of regeneration
+				if (getEquippedItem (Equipment.RING_2) != null) //Ring of regeneration
 					return 1;
 			}
 			return 0;
@@ -170,13 +170,13 @@ namespace Rogue.Logic.Creatures {
 		public void removePowerUp () {
 			if (isInstanceOf ("gurmur")) {
 				Item item;
-				if ((item = getEquippedItem (6)) != null) {
+				if ((item = getEquippedItem (Equipment.AMULET)) != null) {
 					getEquipment ().removeItem (item);
 					Singletons.combatLog.println ("$6" + Localization.getString (StrCat.CreatureLogs, "You feel as if there is no hope remaining."), false);
-				} else if ((item = getEquippedItem (7)) != null) {
+				} else if ((item = getEquippedItem (Equipment.RING_1)) != null) {
 					getEquipment ().removeItem (item);
 					Singletons.combatLog.println ("$6" + Localization.getString (StrCat.CreatureLogs, "You feel as if there is still some hope remaining."), false);
-				} else if ((item = getEquippedItem (8)) != null) {
+				} else if ((item = getEquippedItem (Equipment.RING_2)) != null) {
 					getEquipment ().removeItem (item);
 					Singletons.combatLog.println ("$6" + Localization.getString (StrCat.CreatureLogs, "You feel as if a shadow has been lifted from your shoulders."), false);
 				}
@@ -203,7 +203,7 @@ namespace Rogue.Logic.Creatures {
 					// Tile entry runs after the move so the destination tile reacts as if the
 					// player had walked onto it.
 					Actions.handleTileEntry (Singletons.player, x, y);
-					ParticleEffects.showScrollEffect (128L, x, y, 0);
+					ParticleEffects.showScrollEffect (Scrolls.DISLOCATION, x, y, 0);
 					Singletons.combatLog.println (Localization.getString (StrCat.ScrollLogs, "Poof, you have been dislocated."), false);
 					setProperty (POWER_UP_1, true);
 				}
@@ -234,7 +234,7 @@ namespace Rogue.Logic.Creatures {
 			node.addAttribute ("level20", "16,9,16,8,8,16,16,16,16,16");
 			//talents
 			node.addAttribute ("talent0", Talents.getName (Creature.UNDEAD));
-			node.addAttribute ("talent1", Talents.getName (128L));
+			node.addAttribute ("talent1", Talents.getName (Talents.CRUSHING_BLOW));
 			node.addAttribute ("talent2", Talents.getName (Creature.BEAST));
 			node.addAttribute ("talent3", Talents.getName (Creature.MISS_TURN));
 			node.addAttribute ("pri_mh*", Weapon.GIANT_TENTACLE.getName ());

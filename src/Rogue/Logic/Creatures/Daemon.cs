@@ -91,7 +91,7 @@ namespace Rogue.Logic.Creatures
 					amulet.setEnchant( 20973568L );
 					amulet.setBlessed( true );
 					amulet.setStatic( true );
-					getEquipment().setItem( 6, amulet );
+					getEquipment().setItem( Equipment.AMULET, amulet );
 					// magic trade
 					if( name.CompareTo( "Ch'Ri" ) == 0 )
 					{
@@ -254,7 +254,7 @@ namespace Rogue.Logic.Creatures
 										bearling.addEnemy( Singletons.player );
 										Singletons.area.addCreature( bearling, x, y );
 										ParticleEffects.showSpellEffect( RIGHT_CLOAK, x, y );
-										bearling.getEffects().addStatusEffect( 67, 1, 0, null );
+										bearling.getEffects().addStatusEffect( Effects.STUNNED, 1, 0, null );
 									}
 								}
 							}
@@ -270,18 +270,18 @@ namespace Rogue.Logic.Creatures
 				// Ch'Ri steals at most one ring per turn, and only while its dialogue has an
 				// entry. Slot 7 is tried before slot 8. Shroom growing and the power-ups wait
 				// until both slots are empty.
-				if( getDialogue().getEntry() != null && Singletons.player.getEquippedItem( 7 ) != null )
+				if( getDialogue().getEntry() != null && Singletons.player.getEquippedItem( Equipment.RING_1 ) != null )
 				{
-					Item ring = Singletons.player.getEquippedItem( 7 );
+					Item ring = Singletons.player.getEquippedItem( Equipment.RING_1 );
 					if (ring != null && Singletons.player.removeItem(ring) == true)
 					{
 						Singletons.combatLog.println( "$6"+Localization.getString(StrCat.ActionLogs, "%s steals one of your rings.", new Object[]{getLocalizedName()}), false );
 						getItemArray().addItem( ring );
 					}
 				}
-				else if( getDialogue().getEntry() != null && Singletons.player.getEquippedItem( 8 ) != null )
+				else if( getDialogue().getEntry() != null && Singletons.player.getEquippedItem( Equipment.RING_2 ) != null )
 				{
-					Item ring = Singletons.player.getEquippedItem( 8 );
+					Item ring = Singletons.player.getEquippedItem( Equipment.RING_2 );
 					if (ring != null && Singletons.player.removeItem(ring) == true)
 					{
 						Singletons.combatLog.println( "$6"+ Localization.getString( StrCat.ActionLogs, "%s steals one of your rings.", new Object[]{ getLocalizedName() } ), false );
@@ -322,25 +322,25 @@ namespace Rogue.Logic.Creatures
 					{
 						spawnShroomlings();
 						setProperty( POWER_UP_1, true );
-						getEffects().addBonusEffect( 78, 6000, 5, getID() );
+						getEffects().addBonusEffect( Effects.STRENGTH_BONUS, 6000, 5, getID() );
 					}
 					else if( getHealth() < (4*getMaxHealth() / 5) && getProperty( POWER_UP_2 ) == false )
 					{
 						spawnShroomlings();
 						setProperty( POWER_UP_2, true );
-						getEffects().addBonusEffect( 78, 6000, 5, getID() );
+						getEffects().addBonusEffect( Effects.STRENGTH_BONUS, 6000, 5, getID() );
 					}
 					else if( getHealth() < (3*getMaxHealth() / 5) && getProperty( POWER_UP_3 ) == false )
 					{
 						spawnShroomlings();
 						setProperty( POWER_UP_3, true );
-						getEffects().addBonusEffect( 78, 6000, 5, getID() );
+						getEffects().addBonusEffect( Effects.STRENGTH_BONUS, 6000, 5, getID() );
 					}
 					else if( getHealth() < (2*getMaxHealth() / 5) && getProperty( POWER_UP_4 ) == false )
 					{
 						spawnShroomlings();
 						setProperty( POWER_UP_4, true );
-						getEffects().addBonusEffect( 78, 6000, 5, getID() );
+						getEffects().addBonusEffect( Effects.STRENGTH_BONUS, 6000, 5, getID() );
 					}
 					else if( getHealth() < (getMaxHealth() / 5) && getProperty( POWER_UP_5 ) == false )
 					{
@@ -348,8 +348,8 @@ namespace Rogue.Logic.Creatures
 						setProperty( POWER_UP_5, true );
 						// At the last phase, talent 64 is set. The log line below calls this an
 						// adrenaline rush.
-						setTalentKnown( 64L, true );
-						getEffects().addBonusEffect( 78, 6000, 5, getID() );
+						setTalentKnown( Talents.HEROIC_CHARGE, true );
+						getEffects().addBonusEffect( Effects.STRENGTH_BONUS, 6000, 5, getID() );
 						Singletons.combatLog.println( "$6"+Localization.getString(StrCat.ActionLogs, "%s gains adrenaline rush.", new Object[]{getLocalizedName()}), false );
 					}
 				}
@@ -381,7 +381,7 @@ namespace Rogue.Logic.Creatures
 							daemon.addEnemy( Singletons.player );
 							Singletons.area.addCreature( daemon, x, y );
 							ParticleEffects.showSpellEffect( RIGHT_CLOAK, x, y );
-							daemon.getEffects().addStatusEffect( 67, 1, 0, null );
+							daemon.getEffects().addStatusEffect( Effects.STUNNED, 1, 0, null );
 						}
 					}
 				}
@@ -416,7 +416,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute( "level17", ArrayUtils.arrayToString( MELEE_ABILITIES[ 6 ].values, ',' ) );
 			node.addAttribute( "level20", ArrayUtils.arrayToString( MELEE_ABILITIES[ 7 ].values, ',' ) );
 			node.addAttribute( "talent1", Talents.getName( MISS_TURN ) );
-			node.addAttribute( "talent2", Talents.getName( 64L ) );
+			node.addAttribute( "talent2", Talents.getName( Talents.HEROIC_CHARGE ) );
 			node.addAttribute( "talent3", Talents.getName( CHATTY ) );
 			// weaoponry
 			node.addAttribute( "pri_mh1", "Axe" );
@@ -454,8 +454,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute( "level17", ArrayUtils.arrayToString( WINGED_ABILITIES[ 6 ].values, ',' ) );
 			node.addAttribute( "level20", ArrayUtils.arrayToString( WINGED_ABILITIES[ 7 ].values, ',' ) );
 			node.addAttribute( "talent1", Talents.getName( MISS_TURN ) );
-			node.addAttribute( "talent2", Talents.getName( 64L ) );
-			node.addAttribute( "talent3", Talents.getName( 128L ) );
+			node.addAttribute( "talent2", Talents.getName( Talents.HEROIC_CHARGE ) );
+			node.addAttribute( "talent3", Talents.getName( Talents.CRUSHING_BLOW ) );
 			// weaoponry
 			node.addAttribute( "pri_mh*", "Spear" );
 			// dropped loot
@@ -593,11 +593,11 @@ namespace Rogue.Logic.Creatures
 				// static talents
 				node.addAttribute( "talent0", Talents.getName( FREE_TURN ) );
 				node.addAttribute( "talent1", Talents.getName( MISS_TURN ) );
-				node.addAttribute( "talent2", Talents.getName( 128L ) );
+				node.addAttribute( "talent2", Talents.getName( Talents.CRUSHING_BLOW ) );
 				node.addAttribute( "talent3", Talents.getName( DAEMON ) );
-				node.addAttribute( "effect0", Effects.getName( 1 ) + "," + 6000 + ",5" );
-				node.addAttribute( "effect1", Effects.getName( 2 ) + "," + 6000 + ",5"  );
-				node.addAttribute( "effect2", Effects.getName( 9 ) + "," + 6000 + ",5"  );
+				node.addAttribute( "effect0", Effects.getName( Effects.DIVINE_GRACE ) + "," + 6000 + ",5" );
+				node.addAttribute( "effect1", Effects.getName( Effects.DIVINE_MIGHT ) + "," + 6000 + ",5"  );
+				node.addAttribute( "effect2", Effects.getName( Effects.MAGE_ARMOUR ) + "," + 6000 + ",5"  );
 				// weaponry
 				node.addAttribute( "pri_mh*", Weapon.FROST_BREATH.getName() );
 				node.addAttribute( "charms", "D2" );
@@ -624,9 +624,9 @@ namespace Rogue.Logic.Creatures
 				// static talents
 				node.addAttribute( "talent0", Talents.getName( FREE_TURN ) );
 				node.addAttribute( "talent3", Talents.getName( MISS_TURN ) );
-				node.addAttribute( "effect0", Effects.getName( 1 ) + "," + 6000 + ",5" );
-				node.addAttribute( "effect1", Effects.getName( 2 ) + "," + 6000 + ",5"  );
-				node.addAttribute( "effect2", Effects.getName( 9 ) + "," + 6000 + ",5"  );
+				node.addAttribute( "effect0", Effects.getName( Effects.DIVINE_GRACE ) + "," + 6000 + ",5" );
+				node.addAttribute( "effect1", Effects.getName( Effects.DIVINE_MIGHT ) + "," + 6000 + ",5"  );
+				node.addAttribute( "effect2", Effects.getName( Effects.MAGE_ARMOUR ) + "," + 6000 + ",5"  );
 				// weaoponry
 				node.addAttribute( "pri_mh*", Weapon.VAMPIRIC_BITE.getName() );
 				// dropped loot

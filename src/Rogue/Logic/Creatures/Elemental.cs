@@ -146,7 +146,7 @@ namespace Rogue.Logic.Creatures
             node.addAttribute("level17", "10,7,11,6,3,3,3,3,3,3");
             node.addAttribute("level20", "11,7,11,6,3,3,3,3,3,3");
             node.addAttribute("talent0", Talents.getName(FREE_TURN));
-            node.addAttribute("talent2", Talents.getName(128L));
+            node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
             node.addAttribute("pri_mh*", Weapon.ELECTRIC_FIST.getName());
             node.addAttribute("jaldalin", "2D6,11");
             tree.getRoot().addChild(new XMLNode("class"));
@@ -169,7 +169,7 @@ namespace Rogue.Logic.Creatures
             // stay at 3.
             node1.addAttribute("level20", "11,7,11,6,4,4,4,4,4,4");
             node1.addAttribute("talent0", Talents.getName(FREE_TURN));
-            node1.addAttribute("talent2", Talents.getName(128L));
+            node1.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
             node1.addAttribute("pri_mh*", Weapon.VIRULENT_FIST.getName());
             node1.addAttribute("jaldalin", "2D6,11");
             tree.getRoot().addChild(new XMLNode("class"));
@@ -190,7 +190,7 @@ namespace Rogue.Logic.Creatures
             node2.addAttribute("level17", "10,7,11,6,3,3,3,3,3,3");
             node2.addAttribute("level20", "11,7,11,6,3,3,3,3,3,3");
             node2.addAttribute("talent0", Talents.getName(FREE_TURN));
-            node2.addAttribute("talent2", Talents.getName(128L));
+            node2.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
             node2.addAttribute("pri_mh*", Weapon.FLAMING_FIST.getName());
             node2.addAttribute("jaldalin", "2D6,11");
             tree.getRoot().addChild(new XMLNode("class"));
@@ -211,7 +211,7 @@ namespace Rogue.Logic.Creatures
             node3.addAttribute("level17", "10,7,11,6,3,3,3,3,3,3");
             node3.addAttribute("level20", "11,7,11,6,3,3,3,3,3,3");
             node3.addAttribute("talent0", Talents.getName(FREE_TURN));
-            node3.addAttribute("talent2", Talents.getName(128L));
+            node3.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
             node3.addAttribute("pri_mh*", Weapon.FROZEN_FIST.getName());
             node3.addAttribute("jaldalin", "2D6,11");
             // The shroomling is added only when THE_HOARD is set, so the list holds four or five
@@ -234,7 +234,7 @@ namespace Rogue.Logic.Creatures
                 node8.addAttribute("level14", "10,7,10,6,3,3,3,3,3,3");
                 node8.addAttribute("level17", "10,7,11,6,3,3,3,3,3,3");
                 node8.addAttribute("level20", "11,7,11,6,4,4,4,4,4,4");
-                node8.addAttribute("talent0", Talents.getName(128L));
+                node8.addAttribute("talent0", Talents.getName(Talents.CRUSHING_BLOW));
                 node8.addAttribute("pri_mh*", Weapon.VENOMOUS_BRANCH.getName());
                 node8.addAttribute("jaldalin", "2D6,11");
             }

@@ -121,7 +121,7 @@ namespace Rogue.Logic.Creatures
 					ringOfSustenance.setStatic(true);
 
 					// setItem replaces whatever initEverything may have put in ring slot 7.
-					getEquipment().setItem(7, ringOfSustenance);
+					getEquipment().setItem(Equipment.RING_1, ringOfSustenance);
 
 
 					// All four items are read once here, before any roll. Later changes act on
@@ -131,8 +131,8 @@ namespace Rogue.Logic.Creatures
 
 					// Slot 5 is read as body armour and slot 4 as the helmet throughout this
 					// constructor.
-					Item body = getEquippedItem(5);
-					Item head = getEquippedItem(4);
+					Item body = getEquippedItem(Equipment.ARMOUR);
+					Item head = getEquippedItem(Equipment.HELMET);
 
 					/// A one in three chance at an undamaged enchanted weapon.
 					if (mainHand != null && Dice.roll("D6") >= 5)
@@ -182,8 +182,8 @@ namespace Rogue.Logic.Creatures
 				{
 		  			// The prince's armour is uncursed, blessed and repaired, then given a fixed
 		  			// enchant value instead of a random one.
-		  			Item body = getEquippedItem(5);
-					Item head = getEquippedItem(4);
+		  			Item body = getEquippedItem(Equipment.ARMOUR);
+					Item head = getEquippedItem(Equipment.HELMET);
 		  
 					if (head != null)
 					{
@@ -211,13 +211,13 @@ namespace Rogue.Logic.Creatures
 				    
 					// Slot 7 gets Accuracy and slot 8 gets Fortitude. Both replace what the class
 					// lists may have rolled.
-					getEquipment().setItem(7, ring);
+					getEquipment().setItem(Equipment.RING_1, ring);
 				    
 				    ring = (Ring) Item.createItem("Ring of Fortitude", true);
 				    ring.setStatic(true);
 				    ring.setBlessed(true);
 		  
-		  			getEquipment().setItem(8, ring);
+		  			getEquipment().setItem(Equipment.RING_2, ring);
 				    
 					Potion potion = (Potion) Item.createItem("Potion of Healing", true);
 					// Potency 5 is set on every named character's healing potion in this
@@ -234,8 +234,8 @@ namespace Rogue.Logic.Creatures
 				{
 					Item mainHand = getMainHandItem();
 					Item offHand = getOffhandItem();
-		  		    Item body = getEquippedItem(5);
-					Item head = getEquippedItem(4);
+		  		    Item body = getEquippedItem(Equipment.ARMOUR);
+					Item head = getEquippedItem(Equipment.HELMET);
 		  
 					// This call casts to Weapon with no type check. It relies on the class list
 					// giving "Gifin's Claw" in both hands.
@@ -264,7 +264,7 @@ namespace Rogue.Logic.Creatures
 				    ring.setStatic(true);
 				    ring.setBlessed(true);
 		  
-		  			getEquipment().setItem(8, ring);
+		  			getEquipment().setItem(Equipment.RING_2, ring);
 				    
 					Potion potion = (Potion) Item.createItem("Potion of Healing", true);
 					potion.setPotency(5);
@@ -340,8 +340,8 @@ namespace Rogue.Logic.Creatures
 				}
 				else if (name.CompareTo("Beartamer Gareth") == 0)
 				{
-		  			Item body = getEquippedItem(5);
-					Item head = getEquippedItem(4);
+		  			Item body = getEquippedItem(Equipment.ARMOUR);
+					Item head = getEquippedItem(Equipment.HELMET);
 		  
 					
 					// Gareth's armour is only cleaned and blessed; it gets no enchant.
@@ -363,13 +363,13 @@ namespace Rogue.Logic.Creatures
 				    Ring ring = (Ring) Item.createItem("Ring of Regeneration", true);
 				    ring.setBlessed(true);
 				    
-					getEquipment().setItem(7, ring);
+					getEquipment().setItem(Equipment.RING_1, ring);
 				    
 				    ring = (Ring) Item.createItem("Ring of Fortitude", true);
 				    ring.setStatic(true);
 				    ring.setBlessed(true);
 		  
-		  			getEquipment().setItem(8, ring);
+		  			getEquipment().setItem(Equipment.RING_2, ring);
 				    
 					Potion potion = (Potion) Item.createItem("Potion of Healing", true);
 					potion.setPotency(5);
@@ -390,13 +390,13 @@ namespace Rogue.Logic.Creatures
 		  			Amulet amulet = (Amulet) Item.createItem("Amulet of Protection", true);
 				    amulet.setBlessed(true);
 				    
-					getEquipment().setItem(6, amulet);
+					getEquipment().setItem(Equipment.AMULET, amulet);
 					
 				    Ring ring = (Ring) Item.createItem("Ring of Fortitude", true);
 				    ring.setStatic(true);
 				    ring.setBlessed(true);
 		  
-		  			getEquipment().setItem(8, ring);
+		  			getEquipment().setItem(Equipment.RING_2, ring);
 					
 					Potion potion = (Potion) Item.createItem("Potion of Healing", true);
 					potion.setPotency(5);
@@ -416,12 +416,12 @@ namespace Rogue.Logic.Creatures
 	  				Amulet amulet = (Amulet) Item.createItem("Amulet of Abjuration", true);
 				    amulet.setBlessed(true);
 				    
-					getEquipment().setItem(6, amulet);
+					getEquipment().setItem(Equipment.AMULET, amulet);
 					
 				    Ring ring = (Ring) Item.createItem("Ring of Fortitude", true);
 				    ring.setStatic(true);
 				    ring.setBlessed(true);
-	  				getEquipment().setItem(8, ring);
+	  				getEquipment().setItem(Equipment.RING_2, ring);
 					
 					Potion potion = (Potion) Item.createItem("Potion of Healing", true);
 					potion.setPotency(5);
@@ -441,7 +441,7 @@ namespace Rogue.Logic.Creatures
 				    // This amulet is deliberately cursed, so it is not blessed or set static.
 				    amulet.setCursed(true);
 				    
-					getEquipment().setItem(6, amulet);
+					getEquipment().setItem(Equipment.AMULET, amulet);
 				    
 					// The loop always runs three times, so exactly three Polymorph scrolls are
 					// added.
@@ -457,7 +457,7 @@ namespace Rogue.Logic.Creatures
 				    ring.setStatic(true);
 				    ring.setBlessed(true);
 		  
-		  			getEquipment().setItem(8, ring);
+		  			getEquipment().setItem(Equipment.RING_2, ring);
 					
 					Potion potion = (Potion) Item.createItem("Potion of Healing", true);
 					potion.setPotency(5);
@@ -469,8 +469,8 @@ namespace Rogue.Logic.Creatures
 				}
 				else if (name.CompareTo("Swordmaster Logar") == 0)
 				{
-		  			Item body = getEquippedItem(5);
-					Item head = getEquippedItem(4);
+		  			Item body = getEquippedItem(Equipment.ARMOUR);
+					Item head = getEquippedItem(Equipment.HELMET);
 		  
 					if (head != null)
 					{
@@ -491,12 +491,12 @@ namespace Rogue.Logic.Creatures
 				    ring.setBlessed(true);
 				    ring.setStatic(true);
 				    
-					getEquipment().setItem(7, ring);
+					getEquipment().setItem(Equipment.RING_1, ring);
 				    
 				    ring = (Ring) Item.createItem("Ring of Fortitude", true);
 				    ring.setBlessed(true);
 		  
-		  			getEquipment().setItem(8, ring);
+		  			getEquipment().setItem(Equipment.RING_2, ring);
 				    
 					Potion potion = (Potion) Item.createItem("Potion of Healing", true);
 					potion.setPotency(5);
@@ -508,8 +508,8 @@ namespace Rogue.Logic.Creatures
 				}
 				else if (name.CompareTo("Ranger Satyr'Dae") == 0)
 				{
-					Item body = getEquippedItem(5);
-					Item head = getEquippedItem(4);
+					Item body = getEquippedItem(Equipment.ARMOUR);
+					Item head = getEquippedItem(Equipment.HELMET);
 		  
 					if (head != null)
 					{
@@ -529,13 +529,13 @@ namespace Rogue.Logic.Creatures
 				    // This Accuracy ring is neither blessed nor static.
 				    Ring ring = (Ring) Item.createItem("Ring of Accuracy", true);
 				    
-					getEquipment().setItem(7, ring);
+					getEquipment().setItem(Equipment.RING_1, ring);
 				    
 				    ring = (Ring) Item.createItem("Ring of Fortitude", true);
 				    ring.setStatic(true);
 				    ring.setBlessed(true);
 		  
-		  			getEquipment().setItem(8, ring);
+		  			getEquipment().setItem(Equipment.RING_2, ring);
 				    
 					Potion potion = (Potion) Item.createItem("Potion of Healing", true);
 					potion.setPotency(5);
@@ -547,8 +547,8 @@ namespace Rogue.Logic.Creatures
 				}
 				else if (name.CompareTo("Dawid the Paladin") == 0)
 				{
-		  			Item body = getEquippedItem(5);
-					Item head = getEquippedItem(4);
+		  			Item body = getEquippedItem(Equipment.ARMOUR);
+					Item head = getEquippedItem(Equipment.HELMET);
 		  
 					if (head != null)
 					{
@@ -567,7 +567,7 @@ namespace Rogue.Logic.Creatures
 				    ring.setStatic(true);
 				    ring.setBlessed(true);
 		  
-		  			getEquipment().setItem(8, ring);
+		  			getEquipment().setItem(Equipment.RING_2, ring);
 				    
 					Potion potion = (Potion) Item.createItem("Potion of Healing", true);
 					potion.setPotency(5);
@@ -590,7 +590,7 @@ namespace Rogue.Logic.Creatures
 				    ring.setBlessed(true);
 				    ring.setStatic(true);
 				    
-					getEquipment().setItem(7, ring);
+					getEquipment().setItem(Equipment.RING_1, ring);
 				}
 				else if (name.CompareTo("Boarstone") == 0)
 				{
@@ -600,13 +600,13 @@ namespace Rogue.Logic.Creatures
 				    ring.setStatic(true);
 				    ring.setBlessed(true);
 				    
-					getEquipment().setItem(7, ring);
+					getEquipment().setItem(Equipment.RING_1, ring);
 				    
 				    ring = (Ring) Item.createItem("Ring of Fortitude", true);
 				    ring.setStatic(true);
 				    ring.setBlessed(true);
 		  
-		  			getEquipment().setItem(8, ring);
+		  			getEquipment().setItem(Equipment.RING_2, ring);
 				    
 					Potion potion = (Potion) Item.createItem("Potion of Healing", true);
 					potion.setPotency(5);
@@ -1316,8 +1316,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell3", Spells.getName(BEAST));
 			// Each effect is written as "name,6000,2": the effect name, the number 6000 and the
 			// number 2, joined by commas.
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",2");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",2");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",2");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",2");
 			node.addAttribute("pri_mh*", "Mace");
 			node.addAttribute("helmet3", "Leather Cap");
 			node.addAttribute("helmet4", "Leather Cap");
@@ -1369,8 +1369,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell1", Spells.getName(1));
 			node.addAttribute("spell2", Spells.getName(16));
 			node.addAttribute("spell3", Spells.getName(64));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",2");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",2");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",2");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",2");
 			node.addAttribute("pri_mh*", "Mace");
 			node.addAttribute("helmet3", "Leather Cap");
 			node.addAttribute("helmet4", "Leather Cap");
@@ -1421,7 +1421,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell0", Spells.getName(ILLUSION));
 			node.addAttribute("spell1", Spells.getName(CASTER));
 			node.addAttribute("spell2", Spells.getName(HUMANOID));
-			node.addAttribute("effect0", Effects.getName(9) + "," + 6000 + ",2");
+			node.addAttribute("effect0", Effects.getName(Effects.MAGE_ARMOUR) + "," + 6000 + ",2");
 			node.addAttribute("pri_mh*", "Staff");
 			node.addAttribute("helmet3", "Leather Cap");
 			node.addAttribute("helmet4", "Leather Cap");
@@ -1472,7 +1472,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell0", Spells.getName(FACE_COVER));
 			node.addAttribute("spell1", Spells.getName(RIGHT_CLOAK));
 			node.addAttribute("spell2", Spells.getName(CAN_DODGE));
-			node.addAttribute("effect0", Effects.getName(12) + "," + 6000 + ",2");
+			node.addAttribute("effect0", Effects.getName(Effects.DEMONIC_VISAGE) + "," + 6000 + ",2");
 			node.addAttribute("pri_mh*", "Staff");
 			node.addAttribute("helmet3", "Leather Cap");
 			node.addAttribute("helmet4", "Leather Cap");
@@ -1697,8 +1697,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent2", Talents.getName(HUMANOID));
 			node.addAttribute("talent3", Talents.getName(64));
 			node.addAttribute("talent4", Talents.getName(128));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",4");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",4");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh1", "Axe");
 			node.addAttribute("pri_mh2", "Axe");
 			node.addAttribute("pri_mh3", "Mace");
@@ -1735,8 +1735,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent1", Talents.getName(HIDDEN));
 			node.addAttribute("talent2", Talents.getName(8));
 			node.addAttribute("talent3", Talents.getName(1));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",4");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",4");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh1", "Crossbow");
 			node.addAttribute("pri_mh2", "Crossbow");
 			node.addAttribute("pri_mh3", "Recurve");
@@ -1776,8 +1776,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell0", Spells.getName(ILLUSION));
 			node.addAttribute("spell1", Spells.getName(HOSTILE));
 			node.addAttribute("spell2", Spells.getName(MONSTER));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",4");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",4");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh*", "Staff");
 			node.addAttribute("helmet*", "Draconic Cowl");
 			node.addAttribute("armour*", "Draconic Robe");
@@ -1812,8 +1812,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell0", Spells.getName(ILLUSION));
 			node.addAttribute("spell1", Spells.getName(HOSTILE));
 			node.addAttribute("spell2", Spells.getName(MONSTER));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",4");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",4");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh*", "Staff");
 			node.addAttribute("helmet*", "Draconic Cowl");
 			node.addAttribute("armour*", "Draconic Robe");
@@ -1853,9 +1853,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent3", Talents.getName(128));
 			node.addAttribute("talent4", Talents.getName(BEAST));
 			node.addAttribute("talent5", Talents.getName(MISS_TURN));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",4");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",4");
-			node.addAttribute("effect2", Effects.getName(9) + "," + 6000 + ",4");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
+			node.addAttribute("effect2", Effects.getName(Effects.MAGE_ARMOUR) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh*", "Hammer");
 			node.addAttribute("pri_oh*", "Shield");
 			node.addAttribute("helmet*", "Plate Helm");
@@ -1896,9 +1896,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell3", Spells.getName(CLOAKED));
 			node.addAttribute("spell4", Spells.getName(FACE_COVER));
 			node.addAttribute("spell5", Spells.getName(CAN_PARRY));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",4");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",4");
-			node.addAttribute("effect2", Effects.getName(9) + "," + 6000 + ",4");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
+			node.addAttribute("effect2", Effects.getName(Effects.MAGE_ARMOUR) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh*", "Staff");
 			node.addAttribute("helmet*", "Arcane Cowl");
 			node.addAttribute("armour*", "Arcane Robe");
@@ -1938,9 +1938,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent3", Talents.getName(4));
 			node.addAttribute("talent4", Talents.getName(FREE_TURN));
 			node.addAttribute("talent5", Talents.getName(MISS_TURN));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",4");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",4");
-			node.addAttribute("effect2", Effects.getName(9) + "," + 6000 + ",4");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
+			node.addAttribute("effect2", Effects.getName(Effects.MAGE_ARMOUR) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh*", "Altren's Kiss");
 			node.addAttribute("sec_mh*", "Sword");
 			node.addAttribute("helmet*", "Plate Helm");
@@ -1974,9 +1974,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent3", Talents.getName(16));
 			node.addAttribute("talent4", Talents.getName(FREE_TURN));
 			node.addAttribute("talent5", Talents.getName(MISS_TURN));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",4");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",4");
-			node.addAttribute("effect2", Effects.getName(9) + "," + 6000 + ",4");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
+			node.addAttribute("effect2", Effects.getName(Effects.MAGE_ARMOUR) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh*", "Gifin's Claw");
 			node.addAttribute("pri_oh*", "Gifin's Claw");
 			node.addAttribute("helmet*", "Studded Helm");
@@ -2013,8 +2013,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent2", Talents.getName(MONSTER));
 			node.addAttribute("talent3", Talents.getName(32));
 			node.addAttribute("talent4", Talents.getName(16));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",2");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",2");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",2");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",2");
 			node.addAttribute("pri_mh*", "Talon");
 			node.addAttribute("pri_oh*", "Talon");
 			node.addAttribute("helmet*", "Studded Helm");
@@ -2051,8 +2051,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent2", Talents.getName(BEAST));
 			node.addAttribute("talent3", Talents.getName(MISS_TURN));
 			node.addAttribute("talent4", Talents.getName(FREE_TURN));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",2");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",2");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",2");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",2");
 			node.addAttribute("pri_mh*", "Gareth's Axe");
 			node.addAttribute("helmet*", "Chain Helm");
 			node.addAttribute("armour*", "Chain Armour");
@@ -2085,9 +2085,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell0", Spells.getName(HOSTILE));
 			node.addAttribute("spell1", Spells.getName(RANGED));
 			node.addAttribute("spell2", Spells.getName(CAN_PARRY));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",4");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",4");
-			node.addAttribute("effect2", Effects.getName(9) + "," + 6000 + ",4");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
+			node.addAttribute("effect2", Effects.getName(Effects.MAGE_ARMOUR) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh*", "Staff of the Ice Queen");
 			node.addAttribute("helmet*", "Draconic Cowl");
 			node.addAttribute("armour*", "Draconic Robe");
@@ -2125,10 +2125,10 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell5", Spells.getName(CAN_PARRY));
 			// Here the effect number is added as an integer instead of as part of the text. It
 			// still produces the same "name,value,count" text, for example "name,300,5".
-			node.addAttribute("effect0", Effects.getName(4) + "," + 300 + "," + 5);
-			node.addAttribute("effect1", Effects.getName(1) + "," + 6000 + "," + 5);
-			node.addAttribute("effect2", Effects.getName(2) + "," + 6000 + "," + 5);
-			node.addAttribute("effect3", Effects.getName(9) + "," + 6000 + "," + 5);
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_SHIELD) + "," + 300 + "," + 5);
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + "," + 5);
+			node.addAttribute("effect2", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + "," + 5);
+			node.addAttribute("effect3", Effects.getName(Effects.MAGE_ARMOUR) + "," + 6000 + "," + 5);
 			node.addAttribute("pri_mh*", "Staff of the Archmage");
 			node.addAttribute("helmet*", "Arcane Cowl");
 			node.addAttribute("armour*", "Arcane Robe");
@@ -2163,8 +2163,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell3", Spells.getName(RANGED));
 			node.addAttribute("spell4", Spells.getName(CAN_PARRY));
 			node.addAttribute("spell5", Spells.getName(BEAST));
-			node.addAttribute("effect0", Effects.getName(9) + "," + 6000 + ",4");
-			node.addAttribute("effect1", Effects.getName(12) + "," + 6000 + ",4");
+			node.addAttribute("effect0", Effects.getName(Effects.MAGE_ARMOUR) + "," + 6000 + ",4");
+			node.addAttribute("effect1", Effects.getName(Effects.DEMONIC_VISAGE) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh*", "Staff of the Trickster");
 			node.addAttribute("helmet*", "Bestial Cowl");
 			node.addAttribute("armour*", "Bestial Robe");
@@ -2195,8 +2195,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent2", Talents.getName(DAEMON));
 			node.addAttribute("talent3", Talents.getName(MISS_TURN));
 			node.addAttribute("talent4", Talents.getName(FREE_TURN));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",2");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",2");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",2");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",2");
 			node.addAttribute("pri_mh*", "Logar's Blade");
 			node.addAttribute("helmet*", "Plate Helm");
 			node.addAttribute("armour*", "Plate Armour");
@@ -2227,8 +2227,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent2", Talents.getName(1));
 			node.addAttribute("talent3", Talents.getName(4));
 			node.addAttribute("talent4", Talents.getName(FREE_TURN));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",2");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",2");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",2");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",2");
 			node.addAttribute("pri_mh*", "Satyr's Sting");
 			node.addAttribute("sec_mh*", "Sword");
 			node.addAttribute("helmet*", "Leather Helm");
@@ -2265,9 +2265,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell0", Spells.getName(DAEMON));
 			node.addAttribute("spell1", Spells.getName(BEAST));
 			node.addAttribute("spell2", Spells.getName(64));
-			node.addAttribute("effect0", Effects.getName(4) + "," + 300 + "," + 5);
-			node.addAttribute("effect1", Effects.getName(1) + "," + 6000 + "," + 4);
-			node.addAttribute("effect2", Effects.getName(2) + "," + 6000 + "," + 4);
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_SHIELD) + "," + 300 + "," + 5);
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + "," + 4);
+			node.addAttribute("effect2", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + "," + 4);
 			node.addAttribute("pri_mh*", "Dawid's Hammer");
 			node.addAttribute("pri_oh*", "Dawid's Shield");
 			node.addAttribute("helmet*", "Plate Helm");
@@ -2447,9 +2447,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent3", Talents.getName(MONSTER));
 			node.addAttribute("talent4", Talents.getName(FREE_TURN));
 			node.addAttribute("talent5", Talents.getName(MISS_TURN));
-			node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",4");
-			node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",4");
-			node.addAttribute("effect2", Effects.getName(9) + "," + 6000 + ",4");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
+			node.addAttribute("effect2", Effects.getName(Effects.MAGE_ARMOUR) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh*", "Crossbow");
 			node.addAttribute("sec_mh*", "Sword");
 			node.addAttribute("helmet*", "Dragonhide Helm");

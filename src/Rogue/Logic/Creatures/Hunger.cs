@@ -89,15 +89,15 @@ namespace Rogue.Logic.Creatures
 				Equipment equipment = creature.getEquipment();
 				if (equipment != null)
 				{
-					Ring ring = (Ring)equipment.getItem(7);
+					Ring ring = (Ring)equipment.getItem(Equipment.RING_1);
 					consumption = getConsumption(consumption, ring, false);
 				
-					ring = (Ring)equipment.getItem(8);
+					ring = (Ring)equipment.getItem(Equipment.RING_2);
 					consumption = getConsumption(consumption, ring, true);
 				}
 				
 				// Third leg
-				if (creature.hasThirdLegEffect(1048576L))
+				if (creature.hasThirdLegEffect(Knowledge.Rings.SUSTENANCE))
 				{
 					consumption = 0;
 				}
@@ -151,15 +151,15 @@ namespace Rogue.Logic.Creatures
 			{
 				long effect = ring.getEffect();
 				// The doubling is skipped when the ring is blessed.
-				if ((effect & 4096L) > 0 && !ring.isBlessed())
+				if ((effect & Knowledge.Rings.HASTE) > 0 && !ring.isBlessed())
 				{
 					consumption *= 2;
 				}
-				if ((effect & 8192L) > 0)
+				if ((effect & Knowledge.Rings.HUNGER) > 0)
 				{
 					consumption *= 3;
 				}
-				if ((effect & 1048576L) > 0)
+				if ((effect & Knowledge.Rings.SUSTENANCE) > 0)
 				{
 					bool evenTurn = Statistics.isEvenTurn();
 					// A blessed ring always zeroes consumption. Otherwise the main-hand ring

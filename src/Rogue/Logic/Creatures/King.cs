@@ -66,17 +66,17 @@ namespace Rogue.Logic.Creatures
 			amulet.setDesc(Localization.getString(StrCat.AmuletDescs, "UniqueYendor"));
 			amulet.setBlessed(true);
 			((Enchantable)amulet).setEnchant(65535L);
-			getEquipment().setItem(6, amulet);
+			getEquipment().setItem(Equipment.AMULET, amulet);
 			
 			Ring ring = (Ring)Item.createItem("Ring of Elements", true);
 			ring.setBlessed(true);
 			ring.setEnchant(3670016L);
-			getEquipment().setItem(7, ring);
+			getEquipment().setItem(Equipment.RING_1, ring);
 			
 			ring = (Ring)Item.createItem("Ring of Immunity", true);
 			ring.setBlessed(true);
 			ring.setEnchant(17170432L);
-			getEquipment().setItem(8, ring);
+			getEquipment().setItem(Equipment.RING_2, ring);
 			
 			Potion potion = (Potion)Item.createItem("Potion of Healing", true);
 			potion.setPotency(5);
@@ -244,8 +244,8 @@ namespace Rogue.Logic.Creatures
 					// enemies and is added as the king's friend.
 					if (undead != null && undead.getHealth() > 0)
 					{
-						ParticleEffects.showScrollEffect(4L, loc.x, loc.y, 0);
-						undead.getEffects().addStatusEffect(67, 1, 0, null, false);
+						ParticleEffects.showScrollEffect(Scrolls.ANIMATION, loc.x, loc.y, 0);
+						undead.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null, false);
 						Singletons.area.addCreature(undead, loc.x, loc.y);
 						copyFriendsToFriend(undead);
 						copyEnemiesToFriend(undead);
@@ -297,9 +297,9 @@ namespace Rogue.Logic.Creatures
 			}
 			
 			{ // Effects
-				node.addAttribute("effect0", Effects.getName(1) + "," + 6000 + ",5");
-				node.addAttribute("effect1", Effects.getName(2) + "," + 6000 + ",5");
-				node.addAttribute("effect2", Effects.getName(9) + "," + 6000 + ",5");
+				node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",5");
+				node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",5");
+				node.addAttribute("effect2", Effects.getName(Effects.MAGE_ARMOUR) + "," + 6000 + ",5");
 			}
 			
 			node.addAttribute("pri_mh*", "Royal Mace");

@@ -46,17 +46,17 @@ namespace Rogue.Logic.Creatures
                     amulet.setBlessed(true);
                     amulet.setStatic(true);
                     amulet.setEnchant(4196352L);
-                    this.getEquipment().setItem(6, amulet);
+                    this.getEquipment().setItem(Equipment.AMULET, amulet);
 
                     var ring = (Ring)Item.createItem("Ring of Elements", true);
                     ring.setBlessed(true);
                     ring.setStatic(true);
-                    this.getEquipment().setItem(7, ring);
+                    this.getEquipment().setItem(Equipment.RING_1, ring);
 
                     var ring2 = (Ring)Item.createItem("Ring of Immunity", true);
                     ring2.setBlessed(true);
                     ring2.setStatic(true);
-                    this.getEquipment().setItem(8, ring2);
+                    this.getEquipment().setItem(Equipment.RING_2, ring2);
                 }
                 else if (name.CompareTo("Triggered Demonrat") == 0)
                 {
@@ -64,17 +64,17 @@ namespace Rogue.Logic.Creatures
                     amulet.setBlessed(true);
                     amulet.setStatic(true);
                     amulet.setEnchant(4196352L);
-                    this.getEquipment().setItem(6, amulet);
+                    this.getEquipment().setItem(Equipment.AMULET, amulet);
 
                     var ring = (Ring)Item.createItem("Ring of Elements", true);
                     ring.setBlessed(true);
                     ring.setStatic(true);
-                    this.getEquipment().setItem(7, ring);
+                    this.getEquipment().setItem(Equipment.RING_1, ring);
 
                     var ring2 = (Ring)Item.createItem("Ring of Immunity", true);
                     ring2.setBlessed(true);
                     ring2.setStatic(true);
-                    this.getEquipment().setItem(8, ring2);
+                    this.getEquipment().setItem(Equipment.RING_2, ring2);
                 }
                 else if (name.CompareTo("Dancing weapon") == 0)
                 {
@@ -102,19 +102,19 @@ namespace Rogue.Logic.Creatures
                     amulet.setBlessed(true);
                     amulet.setStatic(true);
                     amulet.setEnchant(20973568L);
-                    this.getEquipment().setItem(6, amulet);
+                    this.getEquipment().setItem(Equipment.AMULET, amulet);
 
                     var ring = (Ring)Item.createItem("Ring of Bloodlust", true);
                     ring.setBlessed(true);
                     ring.setStatic(true);
                     ring.setEnchant(CAN_DODGE);
-                    this.getEquipment().setItem(7, ring);
+                    this.getEquipment().setItem(Equipment.RING_1, ring);
 
                     var ring2 = (Ring)Item.createItem("Ring of Underdog", true);
                     ring2.setBlessed(true);
                     ring2.setStatic(true);
                     ring2.setEnchant(CAN_DODGE);
-                    this.getEquipment().setItem(8, ring2);
+                    this.getEquipment().setItem(Equipment.RING_2, ring2);
                 }
             }
         }
@@ -525,7 +525,7 @@ namespace Rogue.Logic.Creatures
 							// The summoned rat gets the same status effect as the other spawn
 							// routines before it is placed. It is made a friend of the demonrat,
 							// but it is not marked as summoned.
-							rat.getEffects ().addStatusEffect (67, 1, 0, null);
+							rat.getEffects ().addStatusEffect (Effects.STUNNED, 1, 0, null);
 							ParticleEffects.showSpellEffect(Spells.SUMMON_DAEMON, location.x, location.y);
 							this.addFriend(rat);
 							Singletons.area.addCreature(rat, location.x, location.y);
@@ -554,10 +554,10 @@ namespace Rogue.Logic.Creatures
 								// triggered form is placed on the same coordinates, so the two
 								// never share a tile.
 								Singletons.area.removeCreature (this);
-								this.getEffects ().addStatusEffect (67, 1, 0, null);	
+								this.getEffects ().addStatusEffect (Effects.STUNNED, 1, 0, null);	
 								Singletons.gameScreen.showCombatText (Localization.getString(StrCat.CombatTexts, "Triggered"), ColorDefines.RED, this.getX (), this.getY ());
 								Singletons.combatLog.println(Localization.getString(StrCat.CreatureLogs, "%s seems somewhat triggered by your deplorable presence.", new string[]{this.getLocalizedName()}));
-								triggered.getEffects ().addStatusEffect (67, 1, 0, null);
+								triggered.getEffects ().addStatusEffect (Effects.STUNNED, 1, 0, null);
 								ParticleEffects.showSpellEffect(Spells.SUMMON_DAEMON, this.getX (), this.getY ());
 								Singletons.area.addCreature (triggered, this.getX (), this.getY ());
 								SoundDefines.playSound (Sound.TriggerDemonrat);
@@ -600,7 +600,7 @@ namespace Rogue.Logic.Creatures
 									dwarf.addEnemy(Singletons.player);
 									Singletons.area.addCreature(dwarf, x, y);
 									ParticleEffects.showSpellEffect(Spells.SUMMON_DAEMON, x, y);
-									dwarf.getEffects().addStatusEffect(67, 1, 0, null);
+									dwarf.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null);
 									decalsFound = true;
 								}
 							}
@@ -645,7 +645,7 @@ namespace Rogue.Logic.Creatures
 			if (creature != null) {
 				creature.setSummoned (true);
 				Singletons.area.addCreature (creature, x, y);
-				creature.getEffects ().addStatusEffect (67, 1, 0, null);
+				creature.getEffects ().addStatusEffect (Effects.STUNNED, 1, 0, null);
 
 				// The message and move sound appear only when the player can see the spawn tile.
 				// The spawn and any push or kill still happen when it is out of view.
@@ -711,7 +711,7 @@ namespace Rogue.Logic.Creatures
 
 			if (creature != null) {
 				Singletons.area.addCreature (creature, x, y);
-				creature.getEffects().addStatusEffect (67, 1, 0, null);
+				creature.getEffects().addStatusEffect (Effects.STUNNED, 1, 0, null);
 
 				if (Singletons.area.canBeSeen (Singletons.player.getX (), Singletons.player.getY (), x, y)) {					
 					SoundDefines.playMoveSound (creature);
@@ -775,8 +775,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent1", Talents.getName(Talents.SIXTH_SENSE));
 			// Talent slots are not contiguous; slot 2 is skipped here, and several classes leave
 			// gaps.
-			node.addAttribute("talent3", Talents.getName(64L));			
-			node.addAttribute("talent4", Talents.getName(128L));			
+			node.addAttribute("talent3", Talents.getName(Talents.HEROIC_CHARGE));			
+			node.addAttribute("talent4", Talents.getName(Talents.CRUSHING_BLOW));			
 			// Keys ending in an asterisk name the primary main-hand and offhand weapons.
 			node.addAttribute("pri_mh*", Weapon.MASSIVE_CLAW.getName());
 			node.addAttribute("pri_oh*", Weapon.FEROCIOUS_BITE.getName());
@@ -895,7 +895,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent1", Talents.getName(Talents.STRONG_WILL));
 			node.addAttribute("talent3", Talents.getName(Talents.KEEN_EYE));
-			node.addAttribute("talent4", Talents.getName(128L));			
+			node.addAttribute("talent4", Talents.getName(Talents.CRUSHING_BLOW));			
 			node.addAttribute("pri_mh*", Weapon.CORROSIVE_BITE.getName());
 			node.addAttribute("jaldalin", "D2");
 			node.addAttribute("charms", "D6,6");
@@ -922,8 +922,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent1", Talents.getName(Talents.SILENT_MOVE));
 			node.addAttribute("talent2", Talents.getName(Talents.KEEN_EYE));
-			node.addAttribute("talent3", Talents.getName(64L));			
-			node.addAttribute("talent4", Talents.getName(128L));			
+			node.addAttribute("talent3", Talents.getName(Talents.HEROIC_CHARGE));			
+			node.addAttribute("talent4", Talents.getName(Talents.CRUSHING_BLOW));			
 			node.addAttribute("pri_mh*", Weapon.VENOMOUS_BITE.getName());
 			node.addAttribute("jaldalin", "D2");
 			node.addAttribute("flexes", "D3");
@@ -949,8 +949,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", 	 "12,8,13,6,5,3,3,3,8,3");
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent1", Talents.getName(Talents.SIXTH_SENSE));
-			node.addAttribute("talent2", Talents.getName(128L));
-			node.addAttribute("talent3", Talents.getName(64L));
+			node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
+			node.addAttribute("talent3", Talents.getName(Talents.HEROIC_CHARGE));
 			node.addAttribute("talent4", Talents.getName(Talents.KILLING_BLOW));
 			node.addAttribute("pri_mh*", Weapon.VENOMOUS_BITE.getName());
 			node.addAttribute("jaldalin", "D3");
@@ -978,8 +978,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", 	 "12,9,12,6,4,8,3,3,8,8");
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent1", Talents.getName(Talents.STRONG_WILL));
-			node.addAttribute("talent3", Talents.getName(64L));
-			node.addAttribute("talent4", Talents.getName(128L));			
+			node.addAttribute("talent3", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent4", Talents.getName(Talents.CRUSHING_BLOW));			
 			node.addAttribute("talent5", Talents.getName(Talents.KILLING_BLOW));			
 			node.addAttribute("pri_mh*", Weapon.MASSIVE_CLAW.getName());
 			node.addAttribute("pri_oh*", Weapon.MASSIVE_CLAW.getName());
@@ -1011,8 +1011,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent1", Talents.getName(Talents.STRONG_WILL));
 			node.addAttribute("talent2", Talents.getName(Talents.SIXTH_SENSE));
-			node.addAttribute("talent3", Talents.getName(64L));			
-			node.addAttribute("talent4", Talents.getName(128L));
+			node.addAttribute("talent3", Talents.getName(Talents.HEROIC_CHARGE));			
+			node.addAttribute("talent4", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("talent5", Talents.getName(Talents.KILLING_BLOW));			
 			node.addAttribute("pri_mh*", Weapon.MASSIVE_CLAW.getName());
 			node.addAttribute("pri_oh*", Weapon.MASSIVE_CLAW.getName());
@@ -1039,11 +1039,11 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", 	 "12,8,12,6,5,0,8,8,8,8");
 			node.addAttribute("level20", 	 "12,9,12,6,5,0,8,8,8,8");
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
-			node.addAttribute("talent1", Talents.getName(32L));
-			node.addAttribute("talent3", Talents.getName(128L));
+			node.addAttribute("talent1", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent3", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("talent5", Talents.getName(Talents.KILLING_BLOW));
 			// Effect entries are a name followed by two numbers separated by commas.
-			node.addAttribute("effect0", Effects.getName(69) + ",6000,5");
+			node.addAttribute("effect0", Effects.getName(Effects.REVITALISED) + ",6000,5");
 			node.addAttribute("pri_mh*", Weapon.STONE.getName());
 			node.addAttribute("pri_oh*", Weapon.STONE.getName());
 			node.addAttribute("rocks", "D3");
@@ -1072,7 +1072,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
-			node.addAttribute("talent2", Talents.getName(128L));			
+			node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));			
 			node.addAttribute("pri_mh*", Weapon.VENOMOUS_BRANCH.getName());
 			node.addAttribute("pri_oh*", Weapon.VENOMOUS_BRANCH.getName());
 			node.addAttribute("jaldalin", "1");
@@ -1101,7 +1101,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent0", Talents.getName(Talents.FOCUSED_CAST));		
 			node.addAttribute("talent1", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent2", Talents.getName(Talents.SILENT_CAST));
-			node.addAttribute("talent3", Talents.getName(64L));
+			node.addAttribute("talent3", Talents.getName(Talents.HEROIC_CHARGE));
 			node.addAttribute("spell0", Spells.getName(Spells.PLANE_SHIFT));
 			node.addAttribute("pri_mh*", Weapon.GHOSTLY_TOUCH.getName());
 			node.addAttribute("jaldalin", "D3");
@@ -1130,7 +1130,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent0", Talents.getName(Talents.FOCUSED_CAST));
 			node.addAttribute("talent1", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent2", Talents.getName(Talents.SILENT_CAST));
-			node.addAttribute("talent3", Talents.getName(64L));
+			node.addAttribute("talent3", Talents.getName(Talents.HEROIC_CHARGE));
 			node.addAttribute("spell0", Spells.getName(Spells.PLANE_SHIFT));
 			node.addAttribute("pri_mh*", Weapon.GHOSTLY_TOUCH.getName());
 			node.addAttribute("jaldalin", "D3");
@@ -1155,8 +1155,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,10,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "11,8,11,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "11,9,11,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(32L));
-			node.addAttribute("talent1", Talents.getName(128L));
+			node.addAttribute("talent0", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent1", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh*", Weapon.BARBED_WHIP.getName());			
 			
 			// Slicer
@@ -1178,8 +1178,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,10,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "11,8,11,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "11,9,11,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(32L));
-			node.addAttribute("talent1", Talents.getName(128L));
+			node.addAttribute("talent0", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent1", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh*", Weapon.BARBED_WHIP.getName());
 
 			// Dweller
@@ -1201,8 +1201,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,10,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "11,8,11,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "11,9,11,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(32L));
-			node.addAttribute("talent1", Talents.getName(128L));
+			node.addAttribute("talent0", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent1", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh*", Weapon.BARBED_WHIP.getName());
 
 			// Lurker
@@ -1224,8 +1224,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,10,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "11,8,11,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "11,9,11,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(32L));
-			node.addAttribute("talent1", Talents.getName(128L));
+			node.addAttribute("talent0", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent1", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh*", Weapon.BARBED_WHIP.getName());
 			
 			// Air elemental
@@ -1249,7 +1249,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
-			node.addAttribute("talent2", Talents.getName(128L));
+			node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh*", Weapon.ELECTRIC_FIST.getName());
 			node.addAttribute("pri_oh*", Weapon.ELECTRIC_FIST.getName());
 			node.addAttribute("jaldalin", "D3");
@@ -1276,7 +1276,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
-			node.addAttribute("talent2", Talents.getName(128L));
+			node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh*", Weapon.VIRULENT_FIST.getName());
 			node.addAttribute("pri_oh*", Weapon.VIRULENT_FIST.getName());
 			node.addAttribute("jaldalin", "D3");
@@ -1303,7 +1303,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
-			node.addAttribute("talent2", Talents.getName(128L));
+			node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh*", Weapon.FLAMING_FIST.getName());
 			node.addAttribute("pri_oh*", Weapon.FLAMING_FIST.getName());
 			node.addAttribute("jaldalin", "D3");
@@ -1330,7 +1330,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", 	 "12,8,12,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "12,9,12,6,3,3,3,3,3,3");
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
-			node.addAttribute("talent2", Talents.getName(128L));
+			node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh*", Weapon.FROZEN_FIST.getName());
 			node.addAttribute("pri_oh*", Weapon.FROZEN_FIST.getName());
 			node.addAttribute("jaldalin", "D3");
@@ -1358,8 +1358,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", 	 "12,9,12,6,4,3,3,3,8,8");
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
 			node.addAttribute("talent1", Talents.getName(Talents.STRONG_WILL));
-			node.addAttribute("talent3", Talents.getName(64L));
-			node.addAttribute("talent4", Talents.getName(128L));
+			node.addAttribute("talent3", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent4", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("talent5", Talents.getName(Talents.KILLING_BLOW));						
 			node.addAttribute("pri_mh*", Weapon.MASSIVE_CLAW.getName());
 			node.addAttribute("pri_oh*", Weapon.MASSIVE_CLAW.getName());
@@ -1401,9 +1401,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("spell2", Spells.getName(Spells.FROZEN_ORB));
 			node.addAttribute("spell3", Spells.getName(Spells.RELEASE_SOUL));
 			node.addAttribute("spell4", Spells.getName(Spells.BLINK));
-			node.addAttribute("effect0", Effects.getName(1) + ",6000,5");
-			node.addAttribute("effect1", Effects.getName(2) + ",6000,5");
-			node.addAttribute("effect2", Effects.getName(9) + ",6000,5");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + ",6000,5");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + ",6000,5");
+			node.addAttribute("effect2", Effects.getName(Effects.MAGE_ARMOUR) + ",6000,5");
 			node.addAttribute("pri_mh*", Weapon.GHOSTLY_TOUCH.getName());
 			node.addAttribute("pri_oh*", Weapon.GHOSTLY_TOUCH.getName());
 			node.addAttribute("souls", "2D3");
@@ -1434,8 +1434,8 @@ namespace Rogue.Logic.Creatures
             node.addAttribute("level20",    "12,9,12,6,5,5,5,5,8,8");
             node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));           
             node.addAttribute("talent1", Talents.getName(Talents.STRONG_WILL));
-            node.addAttribute("talent3", Talents.getName(64L));
-            node.addAttribute("talent4", Talents.getName(128L));
+            node.addAttribute("talent3", Talents.getName(Talents.HEROIC_CHARGE));
+            node.addAttribute("talent4", Talents.getName(Talents.CRUSHING_BLOW));
             node.addAttribute("talent5", Talents.getName(Talents.KILLING_BLOW));
             node.addAttribute("pri_mh*", Weapon.MASSIVE_CLAW.getName());
             node.addAttribute("pri_oh*", Weapon.MASSIVE_CLAW.getName());
@@ -1461,7 +1461,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", 	 "11,8,10,6,3,3,3,3,3,3");
 			node.addAttribute("level17", 	 "11,8,11,6,3,3,3,3,3,3");
 			node.addAttribute("level20", 	 "11,9,11,6,3,3,3,3,3,3");
-			node.addAttribute("talent0", Talents.getName(128L));
+			node.addAttribute("talent0", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("talent1", Talents.getName(Talents.FOCUSED_CAST));
 			node.addAttribute("talent2", Talents.getName(Talents.SILENT_CAST));
 			node.addAttribute("talent3", Talents.getName(Talents.STRONG_WILL));
@@ -1491,8 +1491,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", 	 "12,12,8,6,5,8,8,8,8,8");
 			node.addAttribute("level20", 	 "12,12,9,6,5,8,8,8,8,8");
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
-			node.addAttribute("talent1", Talents.getName(64L));
-			node.addAttribute("talent2", Talents.getName(128L));
+			node.addAttribute("talent1", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("talent3", Talents.getName(Talents.SWEEPING_BLOW));
 			node.addAttribute("talent4", Talents.getName(Talents.KILLING_BLOW));
 			// Weapon names are given as plain strings here instead of Weapon constants.
@@ -1524,12 +1524,12 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", 	 "12,8,12,8,8,8,8,8,8,8");
 			node.addAttribute("level20", 	 "12,9,12,8,8,8,8,8,8,8");
 			node.addAttribute("talent0", Talents.getName(Talents.DUAL_WIELD));
-			node.addAttribute("talent1", Talents.getName(64L));
-			node.addAttribute("talent2", Talents.getName(128L));
+			node.addAttribute("talent1", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("talent3", Talents.getName(Talents.KILLING_BLOW));
-			node.addAttribute("effect0", Effects.getName(1) + ",6000,5");
-			node.addAttribute("effect1", Effects.getName(2) + ",6000,5");
-			node.addAttribute("effect2", Effects.getName(9) + ",6000,5");
+			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + ",6000,5");
+			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + ",6000,5");
+			node.addAttribute("effect2", Effects.getName(Effects.MAGE_ARMOUR) + ",6000,5");
 			node.addAttribute("pri_mh*", Weapon.SERRATED_ARM.getName());
 			node.addAttribute("pri_oh*", Weapon.SERRATED_ARM.getName());
 			node.addAttribute("coins", "9D6");

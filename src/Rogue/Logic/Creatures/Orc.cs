@@ -165,9 +165,9 @@ namespace Rogue.Logic.Creatures{
             node.addAttribute("level14", ArrayUtils.arrayToString(Orc.MELEE_ABILITIES[5].values, ','));
             node.addAttribute("level17", ArrayUtils.arrayToString(Orc.MELEE_ABILITIES[6].values, ','));
             node.addAttribute("level20", ArrayUtils.arrayToString(Orc.MELEE_ABILITIES[7].values, ','));
-            node.addAttribute("talent1", Talents.getName(32L));
-            node.addAttribute("talent2", Talents.getName(64L));
-            node.addAttribute("talent3", Talents.getName(128L));
+            node.addAttribute("talent1", Talents.getName(Talents.DEADLY_THROW));
+            node.addAttribute("talent2", Talents.getName(Talents.HEROIC_CHARGE));
+            node.addAttribute("talent3", Talents.getName(Talents.CRUSHING_BLOW));
             // The numbered weapon and armour keys give one choice per slot number. The "*" and "+"
             // keys are written without a number, and their meaning comes from the reader.
             node.addAttribute("pri_mh1", "Club");
@@ -215,8 +215,8 @@ namespace Rogue.Logic.Creatures{
             node.addAttribute("level17", ArrayUtils.arrayToString(Orc.RANGED_ABILITIES[6].values, ','));
             node.addAttribute("level20", ArrayUtils.arrayToString(Orc.RANGED_ABILITIES[7].values, ','));
             node.addAttribute("talent1", Talents.getName(HIDDEN));
-            node.addAttribute("talent2", Talents.getName(8L));
-            node.addAttribute("talent3", Talents.getName(1L));
+            node.addAttribute("talent2", Talents.getName(Talents.STEADY_SHOT));
+            node.addAttribute("talent3", Talents.getName(Talents.AIMED_SHOT));
             node.addAttribute("pri_mh1", "Branch");
             node.addAttribute("pri_mh2", "Branch");
             node.addAttribute("pri_mh3", "Branch");
@@ -309,8 +309,8 @@ namespace Rogue.Logic.Creatures{
             node.addAttribute("level17", ArrayUtils.arrayToString(Orc.MELEE_ABILITIES[6].values, ','));
             node.addAttribute("level20", ArrayUtils.arrayToString(Orc.MELEE_ABILITIES[7].values, ','));
             node.addAttribute("talent0", Talents.getName(CHATTY));
-            node.addAttribute("talent1", Talents.getName(64L));
-            node.addAttribute("talent2", Talents.getName(128L));
+            node.addAttribute("talent1", Talents.getName(Talents.HEROIC_CHARGE));
+            node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
             node.addAttribute("talent3", Talents.getName(BEAST));
             node.addAttribute("talent4", Talents.getName(MISS_TURN));
             // Both hands get an axe, so the boss upgrade in the constructor always has two items

@@ -233,7 +233,7 @@ namespace Rogue.Logic.Creatures {
             switch (heroType) {
                 case HeroType.HeroicRogue:
                     item = Item.createItem("Dagger", true);
-                    getEquipment().setItem(0, item);
+                    getEquipment().setItem(Equipment.PRI_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Food Ration", true);
                     ((Food)item).setUseCount(((Food)item).getMaxUseCount());
@@ -248,10 +248,10 @@ namespace Rogue.Logic.Creatures {
                 case HeroType.NormalRogue:
                     if (itemRewards.Contains(Heritage.SWORD_AND_BUCKLER)) {
                         item = Item.createItem("Sword", true);
-                        getEquipment().setItem(0, item);
+                        getEquipment().setItem(Equipment.PRI_MH, item);
                         item.setIdentified(true);
                         item = Item.createItem("Buckler", true);
-                        getEquipment().setItem(1, item);
+                        getEquipment().setItem(Equipment.PRI_OH, item);
                         item.setIdentified(true);
                     } if (itemRewards.Contains(Heritage.WIZARD_STAFF)) {
                         // One of five staff variants is picked at random, which gives a random
@@ -262,17 +262,17 @@ namespace Rogue.Logic.Creatures {
                         // the main hand. Only a wielded staff gets its spell bound to the first
                         // hotkey.
                         if (getMainHandItem() == null) {
-                            getEquipment().setItem(0, item);
+                            getEquipment().setItem(Equipment.PRI_MH, item);
                             KeyConfig.setHotkey(0, 0, item.getImbuedSpell(), true);
                         } else {
                             getItemArray().addItem(item);
                         }
                     } if (itemRewards.Contains(Heritage.BOW_AND_ARROWS)) {
                         item = Item.createItem("Bow", true);
-                        getEquipment().setItem(2, item);
+                        getEquipment().setItem(Equipment.SEC_MH, item);
                         item.setIdentified(true);
                         item = Item.createItem("Arrow");
-                        getEquipment().setItem(3, item);
+                        getEquipment().setItem(Equipment.SEC_OH, item);
                         ((Arrow)item).setItemCount(((Arrow)item).getStackSize());
                     } if (itemRewards.Contains(Heritage.THROWING_KNIVES)) {
                         for (int i = 0; i < 3; i++) {
@@ -282,7 +282,7 @@ namespace Rogue.Logic.Creatures {
                         }
                     } if (getMainHandItem() == null) {
                         item = Item.createItem("Dagger", true);
-                        getEquipment().setItem(0, item);
+                        getEquipment().setItem(Equipment.PRI_MH, item);
                         item.setIdentified(true);
                     } else {
                         item = Item.createItem("Dagger", true);
@@ -290,28 +290,28 @@ namespace Rogue.Logic.Creatures {
                         item.setIdentified(true);
                     } if (itemRewards.Contains(Heritage.LEATHER_ARMOUR_SET)) {
                         item = Item.createItem("Leather Helm", true);
-                        getEquipment().setItem(4, item);
+                        getEquipment().setItem(Equipment.HELMET, item);
                         item.setIdentified(true);
                         item = Item.createItem("Leather Armour", true);
-                        getEquipment().setItem(5, item);
+                        getEquipment().setItem(Equipment.ARMOUR, item);
                         item.setIdentified(true);
                         // Each collector achievement adds one more leather piece, but only when
                         // the leather set heritage was granted.
                         if (Achievements.isCompleted(Heritage.SPAULDER_COLLECTOR)) {
                             item = Item.createItem("Leather Spaulders", true);
-                            getEquipment().setItem(9, item);
+                            getEquipment().setItem(Equipment.SPAULDERS, item);
                             item.setIdentified(true);
                         } if (Achievements.isCompleted(Heritage.VAMBRACE_COLLECTOR)) {
                             item = Item.createItem("Leather Vambraces", true);
-                            getEquipment().setItem(10, item);
+                            getEquipment().setItem(Equipment.VAMBRACES, item);
                             item.setIdentified(true);
                         } if (Achievements.isCompleted(Heritage.GLOVE_COLLECTOR)) {
                             item = Item.createItem("Leather Gloves", true);
-                            getEquipment().setItem(11, item);
+                            getEquipment().setItem(Equipment.GLOVES, item);
                             item.setIdentified(true);
                         } if (Achievements.isCompleted(Heritage.BOOT_COLLECTOR)) {
                             item = Item.createItem("Leather Boots", true);
-                            getEquipment().setItem(12, item);
+                            getEquipment().setItem(Equipment.BOOTS, item);
                             item.setIdentified(true);
                         }
                     } if (Achievements.isCompleted(Heritage.AMULET_COLLECTOR)) {
@@ -329,7 +329,7 @@ namespace Rogue.Logic.Creatures {
                             if ((amulet.getEffect() & 134758466L) > 0) {
                                 getItemArray().addItem(amulet);                                
                             } else {
-                                getEquipment().setItem(6, amulet);
+                                getEquipment().setItem(Equipment.AMULET, amulet);
                             }
                         }
                     } if (Achievements.isCompleted(Heritage.RING_COLLECTOR)) {
@@ -344,7 +344,7 @@ namespace Rogue.Logic.Creatures {
                             if ((ring.getEffect() & 6301696L) > 0) {
                                 getItemArray().addItem(ring);
                             } else {
-                                getEquipment().setItem(7, ring);
+                                getEquipment().setItem(Equipment.RING_1, ring);
                             }
                         }
                     } if (Achievements.isCompleted(Heritage.CHARM_COLLECTOR)) {
@@ -361,29 +361,29 @@ namespace Rogue.Logic.Creatures {
                 case HeroType.CasualWarrior:
                     // Casual types start with fixed talents, hotkeys, known ring/amulet types and
                     // a set kit, plus 50 gold.
-                    setTalentKnown(64L, true);
-                    setTalentKnown(128L, true);
+                    setTalentKnown(Talents.HEROIC_CHARGE, true);
+                    setTalentKnown(Talents.CRUSHING_BLOW, true);
                     setTalentKnown(UNDEAD, true);
-                    KeyConfig.setHotkey(0, 64L, 0, true);
-                    KeyConfig.setHotkey(1, 128L, 0, true);
-                    setRingKnown(4L, true);
+                    KeyConfig.setHotkey(0, Talents.HEROIC_CHARGE, 0, true);
+                    KeyConfig.setHotkey(1, Talents.CRUSHING_BLOW, 0, true);
+                    setRingKnown(Rings.BRUTALITY, true);
                     item = Item.createItem("Ring of Brutality", true);
-                    getEquipment().setItem(7, item);
+                    getEquipment().setItem(Equipment.RING_1, item);
                     item.setIdentified(true);
                     item = Item.createItem("Chain Helm", true);
-                    getEquipment().setItem(4, item);
+                    getEquipment().setItem(Equipment.HELMET, item);
                     item.setIdentified(true);
                     item = Item.createItem("Chain Armour", true);
-                    getEquipment().setItem(5, item);
+                    getEquipment().setItem(Equipment.ARMOUR, item);
                     item.setIdentified(true);
                     item = Item.createItem("Mangler", true);
-                    getEquipment().setItem(0, item);
+                    getEquipment().setItem(Equipment.PRI_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Mace", true);
-                    getEquipment().setItem(2, item);
+                    getEquipment().setItem(Equipment.SEC_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Target", true);
-                    getEquipment().setItem(3, item);
+                    getEquipment().setItem(Equipment.SEC_OH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Gold Coin");
                     ((Coin)item).setItemCount(50);
@@ -391,28 +391,28 @@ namespace Rogue.Logic.Creatures {
                 break;
 
                 case HeroType.CasualArcher:
-                    setTalentKnown(1L, true);
+                    setTalentKnown(Talents.AIMED_SHOT, true);
                     setTalentKnown(HIDDEN, true);
                     setTalentKnown(UNDEAD, true);
-                    KeyConfig.setHotkey(0, 1L, 0, true);
-                    setRingKnown(1L, true);
+                    KeyConfig.setHotkey(0, Talents.AIMED_SHOT, 0, true);
+                    setRingKnown(Rings.ACCURACY, true);
                     item = Item.createItem("Ring of Accuracy", true);
-                    getEquipment().setItem(7, item);
+                    getEquipment().setItem(Equipment.RING_1, item);
                     item.setIdentified(true);
                     item = Item.createItem("Studded Helm", true);
-                    getEquipment().setItem(4, item);
+                    getEquipment().setItem(Equipment.HELMET, item);
                     item.setIdentified(true);
                     item = Item.createItem("Studded Armour", true);
-                    getEquipment().setItem(5, item);
+                    getEquipment().setItem(Equipment.ARMOUR, item);
                     item.setIdentified(true);
                     item = Item.createItem("Recurve", true);
-                    getEquipment().setItem(0, item);
+                    getEquipment().setItem(Equipment.PRI_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Knabstick");
-                    getEquipment().setItem(1, item);
+                    getEquipment().setItem(Equipment.PRI_OH, item);
                     ((Arrow)item).setItemCount(((Arrow)item).getStackSize());
                     item = Item.createItem("Axe", true);
-                    getEquipment().setItem(2, item);
+                    getEquipment().setItem(Equipment.SEC_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Gold Coin");
                     ((Coin)item).setItemCount(50);
@@ -420,29 +420,29 @@ namespace Rogue.Logic.Creatures {
                 break;
 
                 case HeroType.CasualAssassin:
-                    setTalentKnown(16L, true);
+                    setTalentKnown(Talents.BLADE_FLURRY, true);
                     setTalentKnown(MONSTER, true);
                     setTalentKnown(UNDEAD, true);
                     KeyConfig.setHotkey(0, MONSTER, 0, true);
-                    KeyConfig.setHotkey(1, 16L, 0, true);
+                    KeyConfig.setHotkey(1, Talents.BLADE_FLURRY, 0, true);
                     setAmuletKnown(CASTER, true);
                     item = Item.createItem("Amulet of Seven Keys", true);
-                    getEquipment().setItem(6, item);
+                    getEquipment().setItem(Equipment.AMULET, item);
                     item.setIdentified(true);
                     item = Item.createItem("Leather Helm", true);
-                    getEquipment().setItem(4, item);
+                    getEquipment().setItem(Equipment.HELMET, item);
                     item.setIdentified(true);
                     item = Item.createItem("Leather Armour", true);
-                    getEquipment().setItem(5, item);
+                    getEquipment().setItem(Equipment.ARMOUR, item);
                     item.setIdentified(true);
                     item = Item.createItem("Claw", true);
-                    getEquipment().setItem(0, item);
+                    getEquipment().setItem(Equipment.PRI_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Talon", true);
-                    getEquipment().setItem(1, item);
+                    getEquipment().setItem(Equipment.PRI_OH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Sword", true);
-                    getEquipment().setItem(2, item);
+                    getEquipment().setItem(Equipment.SEC_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Gold Coin");
                     ((Coin)item).setItemCount(50);
@@ -453,31 +453,31 @@ namespace Rogue.Logic.Creatures {
                     setTalentKnown(MISS_TURN, true);
                     setTalentKnown(UNDEAD, true);
                     setTalentKnown(ILLUSION, true);
-                    setSpellKnown(16L, true);
-                    setTomeKnown(16L, true);
-                    setSpellKnown(64L, true);
-                    setTomeKnown(64L, true);
-                    setAmuletKnown(1L, true);
+                    setSpellKnown(Spells.DIVINE_MIGHT, true);
+                    setTomeKnown(Spells.DIVINE_MIGHT, true);
+                    setSpellKnown(Spells.HEALING_TOUCH, true);
+                    setTomeKnown(Spells.HEALING_TOUCH, true);
+                    setAmuletKnown(Amulets.ABJURATION, true);
                     item = Item.createItem("Amulet of Abjuration", true);
-                    getEquipment().setItem(6, item);
+                    getEquipment().setItem(Equipment.AMULET, item);
                     item.setIdentified(true);
-                    KeyConfig.setHotkey(0, 0, 16L, true);
-                    KeyConfig.setHotkey(1, 0, 64L, true);
+                    KeyConfig.setHotkey(0, 0, Spells.DIVINE_MIGHT, true);
+                    KeyConfig.setHotkey(1, 0, Spells.HEALING_TOUCH, true);
                     KeyConfig.setHotkey(6, 0, QUEST_BOSS, true);
                     item = Item.createItem("Chain Helm", true);
-                    getEquipment().setItem(4, item);
+                    getEquipment().setItem(Equipment.HELMET, item);
                     item.setIdentified(true);
                     item = Item.createItem("Chain Armour", true);
-                    getEquipment().setItem(5, item);
+                    getEquipment().setItem(Equipment.ARMOUR, item);
                     item.setIdentified(true);
                     item = Item.createItem("Hammer", true);
-                    getEquipment().setItem(0, item);
+                    getEquipment().setItem(Equipment.PRI_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Shield", true);
-                    getEquipment().setItem(1, item);
+                    getEquipment().setItem(Equipment.PRI_OH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Crusher", true);
-                    getEquipment().setItem(2, item);
+                    getEquipment().setItem(Equipment.SEC_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Gold Coin");
                     ((Coin)item).setItemCount(50);
@@ -496,19 +496,19 @@ namespace Rogue.Logic.Creatures {
                     KeyConfig.setHotkey(1, 0, ILLUSION, true);
                     setRingKnown(HIDDEN, true);
                     item = Item.createItem("Ring of Scholars", true);
-                    getEquipment().setItem(7, item);
+                    getEquipment().setItem(Equipment.RING_1, item);
                     item.setIdentified(true);
                     item = Item.createItem("Studded Cap", true);
-                    getEquipment().setItem(4, item);
+                    getEquipment().setItem(Equipment.HELMET, item);
                     item.setIdentified(true);
                     item = Item.createItem("Leather Armour", true);
-                    getEquipment().setItem(5, item);
+                    getEquipment().setItem(Equipment.ARMOUR, item);
                     item.setIdentified(true);
                     item = Item.createItem("Staff", true);
-                    getEquipment().setItem(0, item);
+                    getEquipment().setItem(Equipment.PRI_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Dagger", true);
-                    getEquipment().setItem(2, item);
+                    getEquipment().setItem(Equipment.SEC_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Gold Coin");
                     ((Coin)item).setItemCount(50);
@@ -523,25 +523,25 @@ namespace Rogue.Logic.Creatures {
                     setTomeKnown(CAN_BLOCK, true);
                     setSpellKnown(CLOAKED, true);
                     setTomeKnown(CLOAKED, true);
-                    setAmuletKnown(4L, true);
+                    setAmuletKnown(Amulets.CONJURATION, true);
                     // Cast to Amulet so a wrong item name fails here during creation.
                     item = (Amulet)Item.createItem("Amulet of Conjuration", true);
-                    getEquipment().setItem(6, item);
+                    getEquipment().setItem(Equipment.AMULET, item);
                     item.setIdentified(true);
                     KeyConfig.setHotkey(0, 0, CAN_BLOCK, true);
                     KeyConfig.setHotkey(1, 0, CLOAKED, true);
                     KeyConfig.setHotkey(6, 0, QUEST_BOSS, true);
                     item = Item.createItem("Studded Cap", true);
-                    getEquipment().setItem(4, item);
+                    getEquipment().setItem(Equipment.HELMET, item);
                     item.setIdentified(true);
                     item = Item.createItem("Leather Armour", true);
-                    getEquipment().setItem(5, item);
+                    getEquipment().setItem(Equipment.ARMOUR, item);
                     item.setIdentified(true);
                     item = Item.createItem("Staff", true);
-                    getEquipment().setItem(0, item);
+                    getEquipment().setItem(Equipment.PRI_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Dagger", true);
-                    getEquipment().setItem(2, item);
+                    getEquipment().setItem(Equipment.SEC_MH, item);
                     item.setIdentified(true);
                     item = Item.createItem("Gold Coin");
                     ((Coin)item).setItemCount(50);
@@ -572,7 +572,7 @@ namespace Rogue.Logic.Creatures {
                 // Heritage potions start with potency 3 and their type already known.
                 potion.setPotency(3);
                 potion.setIdentified(true);
-                setPotionKnown(1L, true);
+                setPotionKnown(Potions.ANTIDOTE, true);
             } if (itemRewards.Contains(Heritage.POTION_OF_HEALING)) {
                 Potion potion = (Potion)Item.createItem("Potion of Healing", true);
                 getItemArray().addItem(potion);
@@ -1772,7 +1772,7 @@ namespace Rogue.Logic.Creatures {
             int thrDamageBonus = baseStrength;
             // This talent lets the better of the two stats drive throwing: strength for accuracy,
             // agility for damage.
-            if (isTalentKnown(32L)) {
+            if (isTalentKnown(Talents.DEADLY_THROW)) {
                 if (baseStrength > baseAgility) {
                     thrAccuracyBonus = baseStrength + getRangedHitModifier();
                 } if (baseAgility > baseStrength) {

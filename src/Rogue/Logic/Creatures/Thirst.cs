@@ -105,15 +105,15 @@ namespace Rogue.Logic.Creatures {
 
                     // Slots 7 and 8 are cast to Ring; the second is passed as offhand so its
                     // alternating effect acts on the opposite turn.
-                    Ring rightRing = (Ring)rings.getItem( 7 );
+                    Ring rightRing = (Ring)rings.getItem( Equipment.RING_1 );
                     decrease = getConsumption( decrease, rightRing, false );
 
-                    rightRing = (Ring)rings.getItem( 8 );
+                    rightRing = (Ring)rings.getItem( Equipment.RING_2 );
                     decrease = getConsumption( decrease, rightRing, true );
                 }
 
                 // This effect cancels all consumption, after ring multipliers have been applied.
-                if ( creature.hasThirdLegEffect( 1048576L ) ) {
+                if ( creature.hasThirdLegEffect( Knowledge.Rings.SUSTENANCE ) ) {
                     decrease = 0;
                 }
 
@@ -159,17 +159,17 @@ namespace Rogue.Logic.Creatures {
                 long effects = ring.getEffect();
 
                 // Doubles consumption unless the ring is blessed.
-                if ( ( effects & 4096L ) > 0 && !ring.isBlessed() ) {
+                if ( ( effects & Knowledge.Rings.HASTE ) > 0 && !ring.isBlessed() ) {
                     consumption *= 2;
                 }
 
-                if ( ( effects & 2097152L ) > 0 ) {
+                if ( ( effects & Knowledge.Rings.THIRST ) > 0 ) {
                     consumption *= 3;
                 }
 
                 // A blessed ring always stops consumption; otherwise the main ring stops it on
                 // even turns and the offhand ring on odd turns.
-                if ( ( effects & 1048576L ) > 0 ) {
+                if ( ( effects & Knowledge.Rings.SUSTENANCE ) > 0 ) {
 
                     bool everyOtherTurn = Statistics.isEvenTurn();
 

@@ -37,7 +37,7 @@ namespace Rogue.Logic.Creatures
 			{
 				if ( name.StartsWith ( "Ghost of" ) )
 				{
-					getEffects ().addMagicEffect ( 9, 6000, 4, null );
+					getEffects ().addMagicEffect ( Effects.MAGE_ARMOUR, 6000, 4, null );
                 }
 				else if ( name.CompareTo ( "Immortal" ) == 0 )
 				{
@@ -70,7 +70,7 @@ namespace Rogue.Logic.Creatures
 					}
 					
 					Ring immortal = ( Ring )Item.createItem ( "Ring of Brutality", true );
-					getEquipment ().setItem ( 7, immortal );
+					getEquipment ().setItem ( Equipment.RING_1, immortal );
 					
 					setAllItemsStatic ();
 				}
@@ -284,8 +284,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute ( "level17", ArrayUtils.arrayToString ( MELEE_ABILITIES[6].values, ',' ) );
 			node.addAttribute ( "level20", ArrayUtils.arrayToString ( MELEE_ABILITIES[7].values, ',' ) );
 			node.addAttribute ( "talent1", Talents.getName ( Talents.STRONG_WILL ) );
-			node.addAttribute ( "talent2", Talents.getName ( 32L ) );
-			node.addAttribute ( "talent3", Talents.getName ( 128L ) );
+			node.addAttribute ( "talent2", Talents.getName ( Talents.DEADLY_THROW ) );
+			node.addAttribute ( "talent3", Talents.getName ( Talents.CRUSHING_BLOW ) );
 			node.addAttribute ( "pri_mh1", "Axe" );
 			node.addAttribute ( "pri_mh2", "Axe" );
 			node.addAttribute ( "pri_mh3", "Mace" );
@@ -336,8 +336,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute ( "level17", ArrayUtils.arrayToString ( RANGED_ABILITIES[6].values, ',' ) );
 			node.addAttribute ( "level20", ArrayUtils.arrayToString ( RANGED_ABILITIES[7].values, ',' ) );
 			node.addAttribute ( "talent1", Talents.getName ( Talents.STRONG_WILL ) );
-			node.addAttribute ( "talent2", Talents.getName ( 8L ) );
-			node.addAttribute ( "talent3", Talents.getName ( 1L ) );
+			node.addAttribute ( "talent2", Talents.getName ( Talents.STEADY_SHOT ) );
+			node.addAttribute ( "talent3", Talents.getName ( Talents.AIMED_SHOT ) );
 			node.addAttribute ( "pri_mh1", "Crossbow" );
 			node.addAttribute ( "pri_mh2", "Crossbow" );
 			node.addAttribute ( "pri_mh3", "Bow" );
@@ -434,7 +434,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute ( "talent1", Talents.getName ( Talents.STRONG_WILL ) );
 			node.addAttribute ( "talent2", Talents.getName ( Talents.DUAL_WIELD ) );
 			node.addAttribute ( "talent3", Talents.getName ( Talents.SHIELD_BASH ) );
-			node.addAttribute ( "talent4", Talents.getName ( 128L ) );
+			node.addAttribute ( "talent4", Talents.getName ( Talents.CRUSHING_BLOW ) );
 			node.addAttribute ( "talent5", Talents.getName ( Talents.KILLING_BLOW ) );
 			node.addAttribute ( "pri_mh1", "Axe" );
 			node.addAttribute ( "pri_mh2", "Axe" );
@@ -776,12 +776,12 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute ( "level20", ArrayUtils.arrayToString ( MELEE_ABILITIES[7].values, ',' ) );
 			node.addAttribute ( "talent1", Talents.getName ( Talents.STRONG_WILL ) );
 			node.addAttribute ( "talent2", Talents.getName ( Talents.DUAL_WIELD ) );
-			node.addAttribute ( "talent3", Talents.getName ( 64L ) );
-			node.addAttribute ( "talent4", Talents.getName ( 128L ) );
+			node.addAttribute ( "talent3", Talents.getName ( Talents.HEROIC_CHARGE ) );
+			node.addAttribute ( "talent4", Talents.getName ( Talents.CRUSHING_BLOW ) );
 			node.addAttribute ( "talent5", Talents.getName ( Talents.KILLING_BLOW ) );
-			node.addAttribute ( "effect0", Effects.getName ( 1 ) + "," + 6000 + ",4" );
-			node.addAttribute ( "effect1", Effects.getName ( 2 ) + "," + 6000 + ",4" );
-			node.addAttribute ( "effect2", Effects.getName ( 9 ) + "," + 6000 + ",4" );
+			node.addAttribute ( "effect0", Effects.getName ( Effects.DIVINE_GRACE ) + "," + 6000 + ",4" );
+			node.addAttribute ( "effect1", Effects.getName ( Effects.DIVINE_MIGHT ) + "," + 6000 + ",4" );
+			node.addAttribute ( "effect2", Effects.getName ( Effects.MAGE_ARMOUR ) + "," + 6000 + ",4" );
 			node.addAttribute ( "tileset", "creatures/undeads" );
 			node.addAttribute ( "pri_mh*", "Fine Sword" );
 			node.addAttribute ( "pri_oh*", "Fine Sword" );

@@ -211,9 +211,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", Jaldalin.Utils.ArrayUtils.arrayToString(MELEE_ABILITIES[6].values, ','));
 			node.addAttribute("level20", Jaldalin.Utils.ArrayUtils.arrayToString(MELEE_ABILITIES[7].values, ','));
 
-			node.addAttribute("talent1", Knowledge.Talents.getName(32L));
-			node.addAttribute("talent2", Knowledge.Talents.getName(64L));
-			node.addAttribute("talent3", Knowledge.Talents.getName(128L));
+			node.addAttribute("talent1", Knowledge.Talents.getName(Knowledge.Talents.DEADLY_THROW));
+			node.addAttribute("talent2", Knowledge.Talents.getName(Knowledge.Talents.HEROIC_CHARGE));
+			node.addAttribute("talent3", Knowledge.Talents.getName(Knowledge.Talents.CRUSHING_BLOW));
 			
 			node.addAttribute("pri_mh*", "Spear");
 			
@@ -262,9 +262,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", Jaldalin.Utils.ArrayUtils.arrayToString(RANGED_ABILITIES[7].values, ','));
 
 			node.addAttribute("talent1", Knowledge.Talents.getName(Knowledge.Talents.DUAL_WIELD));
-			node.addAttribute("talent2", Knowledge.Talents.getName(32L));
+			node.addAttribute("talent2", Knowledge.Talents.getName(Knowledge.Talents.DEADLY_THROW));
 			node.addAttribute("talent3", Knowledge.Talents.getName(Knowledge.Talents.SILENT_MOVE));
-			node.addAttribute("talent4", Knowledge.Talents.getName(16L));
+			node.addAttribute("talent4", Knowledge.Talents.getName(Knowledge.Talents.BLADE_FLURRY));
 			
 			node.addAttribute("pri_mh*", "Dagger");
 			node.addAttribute("pri_oh*", "Dagger");

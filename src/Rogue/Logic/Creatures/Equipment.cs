@@ -164,8 +164,8 @@ namespace Rogue.Logic.Creatures
 					// Counts only the active weapon set: slots 0-1 when primary, 2-3 when
 					// secondary, plus all non-hand slots. The same filter appears in every bonus
 					// loop below.
-					if ( ( secondary && i != 0 && i != 1 ) ||
-						( !secondary && i != 2 && i != 3 ) )
+					if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+						( !secondary && i != SEC_MH && i != SEC_OH ) )
 					{
 						if ( equipment[ i ] != null &&
 							equipment[ i ].getName(  ) != null &&
@@ -438,8 +438,8 @@ namespace Rogue.Logic.Creatures
 	
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -460,7 +460,7 @@ namespace Rogue.Logic.Creatures
 				bonus += Singletons.player.getHood(  ).getStrength(  );
 			}
 			
-			if ( creature.hasThirdLegEffect( 4L ) )
+			if ( creature.hasThirdLegEffect( Rings.BRUTALITY ) )
 			{
 				bonus += 1;
 			}
@@ -474,8 +474,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -494,7 +494,7 @@ namespace Rogue.Logic.Creatures
 				bonus += Singletons.player.getHood(  ).getAgility(  );
 			}
 
-			if ( creature.hasThirdLegEffect( 1L ) )
+			if ( creature.hasThirdLegEffect( Rings.ACCURACY ) )
 			{
 				bonus += 1;
 			}
@@ -508,8 +508,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -542,8 +542,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -576,8 +576,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -613,8 +613,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -660,8 +660,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -707,8 +707,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -754,8 +754,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -801,8 +801,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -848,8 +848,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -884,8 +884,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -913,8 +913,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -942,8 +942,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -963,7 +963,7 @@ namespace Rogue.Logic.Creatures
 			}
 
 			//THIRD LEG ARTIFACT v
-			if ( creature.hasThirdLegEffect( 524288L ) )
+			if ( creature.hasThirdLegEffect( Rings.SEARCHING ) )
 			{
 				bonus += 1;
 			}
@@ -977,8 +977,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment[ i ] != null && equipment[ i ] is Enchantable )
 					{
@@ -998,7 +998,7 @@ namespace Rogue.Logic.Creatures
 			}
 
 			//THIRD LEG ARTIFACT v
-			if ( creature.hasThirdLegEffect( 524288L ) )
+			if ( creature.hasThirdLegEffect( Rings.SEARCHING ) )
 			{
 				bonus += 1;
 			}
@@ -1023,21 +1023,21 @@ namespace Rogue.Logic.Creatures
 		{
 			return isEquipped( Rings.getName( Rings.IMMUNITY ) ) ||
 				creature.hasThirdLegEffect( Rings.IMMUNITY ) ||
-				isEquipped( Amulets.getName( 128L ) );
+				isEquipped( Amulets.getName( Amulets.FIRE_WARD ) );
 		}
 		
 		public bool isImmuneToFrost(  )
 		{
 			return isEquipped( Rings.getName( Rings.IMMUNITY ) ) ||
 				creature.hasThirdLegEffect( Rings.IMMUNITY ) ||
-				isEquipped( Amulets.getName( 512L ) );
+				isEquipped( Amulets.getName( Amulets.FROST_WARD ) );
 		}
 	
 		public bool isImmuneToShock(  )
 		{
 			return isEquipped( Rings.getName( Rings.IMMUNITY ) ) ||
 				creature.hasThirdLegEffect( Rings.IMMUNITY ) ||
-				isEquipped( Amulets.getName( 262144L ) );
+				isEquipped( Amulets.getName( Amulets.SHOCK_WARD ) );
 		}
 	
 		public bool isImmuneToCurse(  )
@@ -2160,8 +2160,8 @@ namespace Rogue.Logic.Creatures
 			
 			for ( int i = 0; i < SLOTS; i++ )
 			{
-				if ( ( secondary && i != 0 && i != 1 ) ||
-					( !secondary && i != 2 && i != 3 ) )
+				if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+					( !secondary && i != SEC_MH && i != SEC_OH ) )
 				{
 					if ( equipment [ i ] != null && equipment [ i ].isCursed(  ) )
 					{
@@ -2219,8 +2219,8 @@ namespace Rogue.Logic.Creatures
 				// Weapon count covers only the active set's two hand slots.
 				for ( int i = 0; i < 4; i++ )
 				{
-					if ( ( secondary && i != 0 && i != 1 ) ||
-						( !secondary && i != 2 && i != 3 ) )
+					if ( ( secondary && i != PRI_MH && i != PRI_OH ) ||
+						( !secondary && i != SEC_MH && i != SEC_OH ) )
 					{
 						if ( equipment[ i ] != null &&
 							equipment[ i ] is Enchantable &&

@@ -106,12 +106,12 @@ namespace Rogue.Logic.Creatures {
         public const int CHARISMA_BONUS          = 81;
         public const int WOUNDED                 = 82;
 
-        private const int TRANCE                 = 19;
-        private const int GAIN_TALENT            = 24;
+        private const int EFFECTS_CHANGED_EVENT                 = 19;
+        private const int TALENT_FORGOTTEN_EVENT            = 24;
         private const int MAX_TALENTS            = 10;
         private const int PERMANENT_EFFECT       = 6000;
-        private const long HEARING_POWER         = 131072L;
-        private const long METABOLIC_COMBAT      = 4194304L;
+        private const long SILENT_CAST_TALENT         = 131072L;
+        private const long STRONG_WILL_TALENT      = 4194304L;
 
         public static int ENTRIES;
 
@@ -746,11 +746,11 @@ namespace Rogue.Logic.Creatures {
             effect = findEffect(DEAFENING_POISON);
             // Knowing this talent cancels the spell penalty from deafening and silencing poison
             // only.
-            if (effect != null && !creature.isTalentKnown(HEARING_POWER)) {
+            if (effect != null && !creature.isTalentKnown(SILENT_CAST_TALENT)) {
                 bonus -= effect.getPowerLevel();
             }
             effect = findEffect(SILENCING_POISON);
-            if (effect != null && !creature.isTalentKnown(HEARING_POWER)) {
+            if (effect != null && !creature.isTalentKnown(SILENT_CAST_TALENT)) {
                 bonus -= effect.getPowerLevel();
             }
             return bonus;
@@ -835,7 +835,7 @@ namespace Rogue.Logic.Creatures {
                         existingEffect.setPowerLevel(powerLevel);
                     }
                     // Process trance effects
-                    creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                    creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                 }
                 else {
                     // Add new effect
@@ -847,7 +847,7 @@ namespace Rogue.Logic.Creatures {
                         creature.adjustHealth(1, null);
                     }
                     // Process trance effects
-                    creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                    creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                     // Check challenges
                     checkChallenges();
                     // Report success
@@ -882,14 +882,14 @@ namespace Rogue.Logic.Creatures {
                             existingEffect.setPowerLevel(powerLevel);
                         }
                         // Process trance effects
-                        creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                        creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                     } else {
                         // Sound
                         SoundDefines.playSound(Sound.GainCurse, creature, null);
                         // Add new effect
                         effects.Add(new Effect(effect, duration, powerLevel, creature, source));
                         // Process trance effects
-                        creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                        creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                         // Check challenges
                         checkChallenges();
                         // Report success
@@ -928,14 +928,14 @@ namespace Rogue.Logic.Creatures {
                             existingEffect.setPowerLevel(powerLevel);
                         }
                         // Process trance effects
-                        creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                        creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                     } else {
                         // Sound
                         SoundDefines.playSound(Sound.Groan, creature, null);
                         // Add new effect
                         effects.Add(new Effect(effect, duration, powerLevel, creature, source));
                         // Process trance effects
-                        creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                        creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                         // Check challenges
                         checkChallenges();
                         // Report success
@@ -969,14 +969,14 @@ namespace Rogue.Logic.Creatures {
                             existingEffect.setPowerLevel(powerLevel);
                         }
                         // Process trance effects
-                        creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                        creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                     } else {
                         // Sound
                         SoundDefines.playSound(Sound.Sneeze, creature, null);
                         // Add new effect
                         effects.Add(new Effect(effect, duration, powerLevel, creature, source));
                         // Process trance effects
-                        creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                        creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                         // Check challenges
                         checkChallenges();
                         // Report success
@@ -992,7 +992,7 @@ namespace Rogue.Logic.Creatures {
                 // Mental effects on a creature with this talent last half as long, rounded down. A
                 // duration of 1 halves to 0 and the effect is refused outright. Permanent or
                 // negative durations are not halved because of the duration > 0 guard.
-                if (creature.isTalentKnown(METABOLIC_COMBAT) && isMentalEffect(effect) && duration > 0) {
+                if (creature.isTalentKnown(STRONG_WILL_TALENT) && isMentalEffect(effect) && duration > 0) {
                     duration /= 2;
                     if (duration == 0) {
                         return false;
@@ -1103,7 +1103,7 @@ namespace Rogue.Logic.Creatures {
                                 existingEffect.setPowerLevel(powerLevel);
                             }
                             // Process trance effects
-                            creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                            creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                         }
                         else {
                             // Sound
@@ -1162,7 +1162,7 @@ namespace Rogue.Logic.Creatures {
                             
                             effects.Add(new Effect(effect, duration, powerLevel, creature, source));
                             // Process trance effects
-                            creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                            creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                             // Check challenges
                             checkChallenges();
                             // Report success
@@ -1191,7 +1191,7 @@ namespace Rogue.Logic.Creatures {
                 // Add new effect
                 effects.Add(new Effect(effect, duration, powerLevel, creature, source));
                 // Process trance effects
-                creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
 
                 switch (effect) {
                     case STRENGTH_DAMAGE: {
@@ -1245,7 +1245,7 @@ namespace Rogue.Logic.Creatures {
             if (effect != null && effects.Contains(effect) && isDamageEffect(effect.getType())) {
                 effects.Remove(effect);
                 // Process trance effects
-                creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
 
                 string source = effect.getSource();
                 switch (effect.getType()) {
@@ -1303,7 +1303,7 @@ namespace Rogue.Logic.Creatures {
                 // Add new effect
                 effects.Add(new Effect(effect, duration, powerLevel, creature, source));
                 // Process trance effects
-                creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
 
                 switch (effect) {
                     case STRENGTH_BONUS: {
@@ -1371,13 +1371,13 @@ namespace Rogue.Logic.Creatures {
                         existingEffect.setPowerLevel(powerLevel);
                     }
                     // Process trance effects
-                    creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                    creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                 }
                 else {
                     // Add new effect
                     effects.Add(new Effect(effect, duration, powerLevel, creature, source));
                     // Process trance effects
-                    creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                    creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
                     // Report success
                     return true;
                 }
@@ -1402,7 +1402,7 @@ namespace Rogue.Logic.Creatures {
                 removeEffect(effect);
                 // Update talents
                 if (creature == Singletons.player && isTalentEffect(effect)) {
-                    Singletons.player.processCreatureEvent(new CreatureEvent(GAIN_TALENT, Singletons.player, 0L));
+                    Singletons.player.processCreatureEvent(new CreatureEvent(TALENT_FORGOTTEN_EVENT, Singletons.player, 0L));
                 }
                 // Report success
                 return effect;
@@ -1430,7 +1430,7 @@ namespace Rogue.Logic.Creatures {
                 
                 effects.Remove(effect);
                 // Process trance effects
-                creature.processCreatureEvent(new CreatureEvent(TRANCE, creature, 0L));
+                creature.processCreatureEvent(new CreatureEvent(EFFECTS_CHANGED_EVENT, creature, 0L));
 
                 if (creature == Singletons.player) {
                     switch (effect.getType()) {

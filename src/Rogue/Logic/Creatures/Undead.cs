@@ -44,15 +44,15 @@ namespace Rogue.Logic.Creatures
 					Item mainHand = getMainHandItem ();
 					Item offHand = getOffhandItem ();
 					
-					long offset = 8;
+					long poison = Poisons.DEADLY_POISON;
 					switch ( Dice.roll ( "D6" ) )
 					{
-					case 1: { offset += 1; break; }
-					case 2: { offset += 4; break; }
-					case 3: { offset += 128; break; }
-					case 4: { offset += Poisons.SILENCING_POISON; break; }
-					case 5: { offset += Poisons.SLEEPING_POISON; break; }
-					case 6: { offset += Poisons.SLOWING_POISON; break; }
+					case 1: { poison += Poisons.BLINDING_POISON; break; }
+					case 2: { poison += Poisons.CONFUSING_POISON; break; }
+					case 3: { poison += Poisons.PARALYTIC_POISON; break; }
+					case 4: { poison += Poisons.SILENCING_POISON; break; }
+					case 5: { poison += Poisons.SLEEPING_POISON; break; }
+					case 6: { poison += Poisons.SLOWING_POISON; break; }
 					default: break;
 					}
 					
@@ -60,13 +60,13 @@ namespace Rogue.Logic.Creatures
 					{
 						mainHand.setDamaged ( false );
 						if ( Dice.roll ( "D6" ) >= 4 ) Enchants.applyRandomEnchant ( ( Enchantable )mainHand, false );
-						( ( Weapon )mainHand ).setPoison ( offset, 1 );
+						( ( Weapon )mainHand ).setPoison ( poison, 1 );
 					}
 					if ( offHand != null )
 					{
 						offHand.setDamaged ( false );
 						if ( Dice.roll ( "D6" ) >= 4 ) Enchants.applyRandomEnchant ( ( Enchantable )offHand, false );
-						( ( Weapon )offHand ).setPoison ( offset, 1 );
+						( ( Weapon )offHand ).setPoison ( poison, 1 );
 					}
 					
 					Ring immortal = ( Ring )Item.createItem ( "Ring of Brutality", true );

@@ -231,7 +231,7 @@ namespace Rogue.Logic.Creatures
 						Tile tile = Singletons.area.getTile( i );
 						// Storage of sub-type 3 and storage that is already broken are skipped.
 						// The loop runs backwards over the tiles.
-						if (tile is Storage && (tile.getSubType() != 3) && tile.isBroken() == false)
+						if (tile is Storage && (tile.getSubType() != Storage.CHEST) && tile.isBroken() == false)
 						{
 							// break the storage
 							tile.setBroken( true );

@@ -498,14 +498,14 @@ namespace Rogue.Logic.Items
                             {
                                 Singletons.combatLog.println(Localization.getString(StrCat.TomeLogs, "You finish reading the tome and you forget something."), false);
 
-                                creature.processCreatureEvent(new CreatureEvent(26,
+                                creature.processCreatureEvent(new CreatureEvent(CreatureEvent.SPELL_FORGOTTEN,
                                     creature, 0));
                             }
                             else
                             {
                                 Singletons.combatLog.println(Localization.getString(StrCat.TomeLogs, "You finish reading the tome and you forget how to walk straight."), false);
 
-                                creature.getEffects().addStatusEffect(49,
+                                creature.getEffects().addStatusEffect(Effects.CONFUSED,
                                     Dice.roll("5D6") * 10, 5, creature.getID());
                             }
                         }
@@ -522,13 +522,13 @@ namespace Rogue.Logic.Items
                             // checked by tomeMatchesAmulet, once the spell is learned.
                             if (isArcane())
                             {
-                                Item amulet = creature.getEquippedItem(6);
+                                Item amulet = creature.getEquippedItem(Equipment.AMULET);
                                 
                                 // The shatter message appears only if removeItem succeeds, which
                                 // includes a master reading with no matching amulet.
                                 if (creature.removeItem(amulet))
                                 {
-                                    showSpellEffect(4L, creature.getX(), creature.getY());
+                                    showSpellEffect(Spells.DISPEL_MAGIC, creature.getX(), creature.getY());
                                     Singletons.combatLog.println(Localization.getString(StrCat.TomeLogs, "Your %s shimmers brightly before shattering to pieces.", amulet.getLowerCaseName()), false);
                                 }
                             }
@@ -585,14 +585,14 @@ namespace Rogue.Logic.Items
         /// </summary>
         private bool tomeMatchesAmulet(Creature creature)
         {
-            if (creature.getEquippedItem(6) != null)
+            if (creature.getEquippedItem(Equipment.AMULET) != null)
             {
                 if (creature == Singletons.player && isCompleted(ARCANE_MASTERY, false))
                 {
                     return true;
                 }
 
-                return Knowledge.Amulets.getImbuedSpell(((Amulet)creature.getEquippedItem(6)).getEffect()) == spell;
+                return Knowledge.Amulets.getImbuedSpell(((Amulet)creature.getEquippedItem(Equipment.AMULET)).getEffect()) == spell;
             }
             return false;
         }

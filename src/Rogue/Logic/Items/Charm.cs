@@ -77,7 +77,7 @@ namespace Rogue.Logic.Items
 			// same value.
 			if (isIdentified() && effect > 0)
 			{
-				if (effect == 128L)
+				if (effect == Rings.EVASION)
 				{
 					return Localization.getString(StrCat.RingDescs, "BlessedEvasion");
 				}
@@ -186,31 +186,31 @@ namespace Rogue.Logic.Items
 				// such as 1 for Agility or 8 for Stamina.
 				if (getName().CompareTo("Third Leg of the Imp") == 0)
 				{
-					if (effect == 1L)
+					if (effect == Rings.ACCURACY)
 					{
 						return Localization.getString(StrCat.LootTips, "+%d Agility", 1);
 					}
-					if (effect == 4L)
+					if (effect == Rings.BRUTALITY)
 					{
 						return Localization.getString(StrCat.LootTips, "+%d Strength", 1);
 					}
-					if (effect == 8L)
+					if (effect == Rings.CLARITY)
 					{
 						return Localization.getString(StrCat.LootTips, "+%d Stamina", 1);
 					}
-					if (effect == 16L)
+					if (effect == Rings.CONTROL)
 					{
 						return Localization.getString(StrCat.LootTips, "+%d Charisma", 1);
 					}
-					if (effect == 32L)
+					if (effect == Rings.DEFLECTION)
 					{
 						return Localization.getString(StrCat.LootTips, "Max Parry Modifier: +%d", 2);
 					}
-					if (effect == 64L)
+					if (effect == Rings.ELEMENTS)
 					{
 						return Localization.getString(StrCat.LootTips, "Fire Resistance: %d", 2) + "\n" + Localization.getString(StrCat.LootTips, "Frost Resistance: %d", 2) + "\n" + Localization.getString(StrCat.LootTips, "Shock Resistance: %d", 2);
 					}
-					if (effect == 128L)
+					if (effect == Rings.EVASION)
 					{
 						return Localization.getString(StrCat.LootTips, "Max Block Modifier: +%d", 2) + "\n" + Localization.getString(StrCat.LootTips, "Max Dodge Modifier: +%d", 2) + "\n" + Localization.getString(StrCat.LootTips, "Max Parry Modifier: +%d", 2);
 					}

@@ -270,7 +270,7 @@ namespace Rogue.Logic.Items
         /// </summary>
         public int getStrength()
         {
-            if ((this.enchant & 8L) > 0)
+            if ((this.enchant & Enchants.MARK_OF_STRENGTH) > 0)
             {
                 return 1;
             }
@@ -280,7 +280,7 @@ namespace Rogue.Logic.Items
 
         public int getAgility()
         {
-            if ((this.enchant & 1L) > 0)
+            if ((this.enchant & Enchants.MARK_OF_AGILITY) > 0)
             {
                 return 1;
             }
@@ -290,7 +290,7 @@ namespace Rogue.Logic.Items
 
         public int getStamina()
         {
-            if ((this.enchant & 4L) > 0)
+            if ((this.enchant & Enchants.MARK_OF_STAMINA) > 0)
             {
                 return 1;
             }
@@ -300,7 +300,7 @@ namespace Rogue.Logic.Items
 
         public int getCharisma()
         {
-            if ((this.enchant & 2L) > 0)
+            if ((this.enchant & Enchants.MARK_OF_CHARISMA) > 0)
             {
                 return 1;
             }

@@ -215,7 +215,7 @@ namespace Rogue.Logic.Items {
         public int getStrength() {
             // Each stat getter tests one enchant bit and gives at most 1; bits of the same enchant
             // value are read as flags, so several stats can be active at once.
-            if((enchant & 8L) > 0) {
+            if((enchant & Enchants.MARK_OF_STRENGTH) > 0) {
                 return 1;
             }
             return 0;
@@ -224,21 +224,21 @@ namespace Rogue.Logic.Items {
         /// Gets the agility modifier of the amulet.
         /// </summary>
         public int getAgility() {
-            if((enchant & 1L) > 0) {
+            if((enchant & Enchants.MARK_OF_AGILITY) > 0) {
                 return 1;
             }
             return 0;
         }
 
         public int getStamina() {
-            if((enchant & 4L) > 0) {
+            if((enchant & Enchants.MARK_OF_STAMINA) > 0) {
                 return 1;
             }
             return 0;
         }
 
         public int getCharisma() {
-            if((enchant & 2L) > 0) {
+            if((enchant & Enchants.MARK_OF_CHARISMA) > 0) {
                 return 1;
             }
             return 0;
@@ -318,7 +318,7 @@ namespace Rogue.Logic.Items {
             }
             // This effect bit replaces the base bonus rather than adding to it, so an amulet with
             // both bits gets 8 or 5, not 10 or 6; the enchantment then adds 1, giving at most 9.
-            if((effect & 128L) > 0) {
+            if((effect & Amulets.FIRE_WARD) > 0) {
                 if(isBlessed()) {
                     bonus = 8;
                 }

@@ -316,28 +316,28 @@ namespace Rogue.Logic.Items {
         /// mask.
         /// </summary>
         public int getStrength() {
-            if((enchant & 8L) > 0)
+            if((enchant & Enchants.MARK_OF_STRENGTH) > 0)
                 return 1;
             else
                 return 0;
         }
 
         public int getAgility() {
-            if((enchant & 1L) > 0)
+            if((enchant & Enchants.MARK_OF_AGILITY) > 0)
                 return 1;
             else
                 return 0;
         }
 
         public int getStamina() {
-            if((enchant & 4L) > 0)
+            if((enchant & Enchants.MARK_OF_STAMINA) > 0)
                 return 1;
             else
                 return 0;
         }
 
         public int getCharisma() {
-            if((enchant & 2L) > 0)
+            if((enchant & Enchants.MARK_OF_CHARISMA) > 0)
                 return 1;
             else
                 return 0;

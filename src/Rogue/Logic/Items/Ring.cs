@@ -227,12 +227,12 @@ namespace Rogue.Logic.Items
 
 			// Every stat getter works the same way: +1 from the matching enchant bit, and +1 more
 			// when the ring is blessed and has the matching effect bit. The result is 0 to 2.
-			if ((this.enchant & 8L) > 0)
+			if ((this.enchant & Enchants.MARK_OF_STRENGTH) > 0)
 			{
 				++modifier;
 			}
 
-			if (this.isBlessed() && (this.effect & 4L) > 0)
+			if (this.isBlessed() && (this.effect & Rings.BRUTALITY) > 0)
 			{
 				++modifier;
 			}
@@ -245,12 +245,12 @@ namespace Rogue.Logic.Items
 		{
 			int modifier = 0;
 
-			if ((this.enchant & 1L) > 0)
+			if ((this.enchant & Enchants.MARK_OF_AGILITY) > 0)
 			{
 				++modifier;
 			}
 
-			if (this.isBlessed() && (this.effect & 1L) > 0)
+			if (this.isBlessed() && (this.effect & Rings.ACCURACY) > 0)
 			{
 				++modifier;
 			}
@@ -263,12 +263,12 @@ namespace Rogue.Logic.Items
 		{
 			int modifier = 0;
 
-			if ((this.enchant & 4L) > 0)
+			if ((this.enchant & Enchants.MARK_OF_STAMINA) > 0)
 			{
 				++modifier;
 			}
 
-			if (this.isBlessed() && (this.effect & 8L) > 0)
+			if (this.isBlessed() && (this.effect & Rings.CLARITY) > 0)
 			{
 				++modifier;
 			}
@@ -281,12 +281,12 @@ namespace Rogue.Logic.Items
 		{
 			int modifier = 0;
 
-			if ((this.enchant & 2L) > 0)
+			if ((this.enchant & Enchants.MARK_OF_CHARISMA) > 0)
 			{
 				++modifier;
 			}
 
-			if (this.isBlessed() && (this.effect & 16L) > 0)
+			if (this.isBlessed() && (this.effect & Rings.CONTROL) > 0)
 			{
 				++modifier;
 			}
@@ -370,7 +370,7 @@ namespace Rogue.Logic.Items
 		{
 			int level = 0;
 
-			if ((this.effect & 64L) > 0)
+			if ((this.effect & Rings.ELEMENTS) > 0)
 			{
 				level = this.isBlessed() ? 2 : 1;
 			}
@@ -395,7 +395,7 @@ namespace Rogue.Logic.Items
 		{
 			int level = 0;
 
-			if ((this.effect & 64L) > 0)
+			if ((this.effect & Rings.ELEMENTS) > 0)
 			{
 				level = this.isBlessed() ? 2 : 1;
 			}
@@ -420,7 +420,7 @@ namespace Rogue.Logic.Items
 		{
 			int level = 0;
 
-			if ((this.effect & 64L) > 0)
+			if ((this.effect & Rings.ELEMENTS) > 0)
 			{
 				level = this.isBlessed() ? 2 : 1;
 			}
@@ -540,11 +540,11 @@ namespace Rogue.Logic.Items
 				// when blessed. The second covers effects that only give a bonus when blessed.
 				switch (this.effect)
 				{
-					case 32L: return Localization.getString(StrCat.LootTips, "Max Parry Modifier: +%d", new object[] { (this.isBlessed() ? 2 : 1) });
-					case 64L: return Localization.getString(StrCat.LootTips, "Fire Resistance: %d", new object[] { (this.isBlessed() ? 2 : 1) }) +
+					case Rings.DEFLECTION: return Localization.getString(StrCat.LootTips, "Max Parry Modifier: +%d", new object[] { (this.isBlessed() ? 2 : 1) });
+					case Rings.ELEMENTS: return Localization.getString(StrCat.LootTips, "Fire Resistance: %d", new object[] { (this.isBlessed() ? 2 : 1) }) +
 						"\n" + Localization.getString(StrCat.LootTips, "Frost Resistance: %d", new object[] { (this.isBlessed() ? 2 : 1) }) +
 						"\n" + Localization.getString(StrCat.LootTips, "Shock Resistance: %d", new object[] { (this.isBlessed() ? 2 : 1) });
-					case 128L: return Localization.getString(StrCat.LootTips, "Max Block Modifier: +%d", new object[] { (this.isBlessed() ? 2 : 1) }) +
+					case Rings.EVASION: return Localization.getString(StrCat.LootTips, "Max Block Modifier: +%d", new object[] { (this.isBlessed() ? 2 : 1) }) +
 						"\n" + Localization.getString(StrCat.LootTips, "Max Dodge Modifier: +%d", new object[] { (this.isBlessed() ? 2 : 1) }) +
 						"\n" + Localization.getString(StrCat.LootTips, "Max Parry Modifier: +%d", new object[] { (this.isBlessed() ? 2 : 1) });
 					// The health and regeneration tips scale with the player's current modifiers,
@@ -562,10 +562,10 @@ namespace Rogue.Logic.Items
 				{
 					switch (this.effect)
 					{
-						case 1L: return Localization.getString(StrCat.LootTips, "+%d Agility", new object[] { 1 });
-						case 4L: return Localization.getString(StrCat.LootTips, "+%d Strength", new object[] { 1 });
-						case 8L: return Localization.getString(StrCat.LootTips, "+%d Stamina", new object[] { 1 });
-						case 16L: return Localization.getString(StrCat.LootTips, "+%d Charisma", new object[] { 1 });
+						case Rings.ACCURACY: return Localization.getString(StrCat.LootTips, "+%d Agility", new object[] { 1 });
+						case Rings.BRUTALITY: return Localization.getString(StrCat.LootTips, "+%d Strength", new object[] { 1 });
+						case Rings.CLARITY: return Localization.getString(StrCat.LootTips, "+%d Stamina", new object[] { 1 });
+						case Rings.CONTROL: return Localization.getString(StrCat.LootTips, "+%d Charisma", new object[] { 1 });
 						case DAMAGED: return Localization.getString(StrCat.LootTips, "Fire Resistance: %d", new object[] { 1 }) +
 							"\n" + Localization.getString(StrCat.LootTips, "Frost Resistance: %d", new object[] { 1 }) +
 							"\n" + Localization.getString(StrCat.LootTips, "Shock Resistance: %d", new object[] { 1 });

@@ -160,22 +160,22 @@ namespace Rogue.Logic.Items
         public int getStrength() {
             // The stat getters below test the enchant field against masks named for item
             // properties. Each one returns 1 when any bit of its mask is set and 0 otherwise.
-            if((enchant & 8L) <= 0) return 0;
+            if((enchant & Enchants.MARK_OF_STRENGTH) <= 0) return 0;
             return 1;
         }
 
         public int getAgility() {
-            if((enchant & 1L) <= 0) return 0;
+            if((enchant & Enchants.MARK_OF_AGILITY) <= 0) return 0;
             return 1;
         }
 
         public int getStamina() {
-            if((enchant & 4L) <= 0) return 0;
+            if((enchant & Enchants.MARK_OF_STAMINA) <= 0) return 0;
             return 1;
         }
 
         public int getCharisma() {
-            if((enchant & 2L) <= 0) return 0;
+            if((enchant & Enchants.MARK_OF_CHARISMA) <= 0) return 0;
             return 1;
         }
 

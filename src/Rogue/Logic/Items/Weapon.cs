@@ -898,19 +898,19 @@ namespace Rogue.Logic.Items
 		}
 		public int getStrength()
 		{
-			return (this.enchant & 8L) > 0L ? 1 : 0;
+			return (this.enchant & Enchants.MARK_OF_STRENGTH) > 0L ? 1 : 0;
 		}
 		public int getAgility()
 		{
-			return (this.enchant & 1L) > 0L ? 1 : 0;
+			return (this.enchant & Enchants.MARK_OF_AGILITY) > 0L ? 1 : 0;
 		}
 		public int getStamina()
 		{
-			return (this.enchant & 4L) > 0L ? 1 : 0;
+			return (this.enchant & Enchants.MARK_OF_STAMINA) > 0L ? 1 : 0;
 		}
 		public int getCharisma()
 		{
-			return (this.enchant & 2L) > 0L ? 1 : 0;
+			return (this.enchant & Enchants.MARK_OF_CHARISMA) > 0L ? 1 : 0;
 		}
 
 		/// <summary>
@@ -943,7 +943,7 @@ namespace Rogue.Logic.Items
 
 		public int getHealthMultiplier()
 		{
-			return (this.enchant & 16777216L) > 0L ? 1 : 0;
+			return (this.enchant & Enchants.SYMBOL_OF_LIFE) > 0L ? 1 : 0;
 		}
 		public int getEnergyModifier()
 		{
@@ -951,11 +951,11 @@ namespace Rogue.Logic.Items
 		}
 		public int getLuckModifier()
 		{
-			return (this.enchant & 67108864L) > 0L ? 1 : 0;
+			return (this.enchant & Enchants.SYMBOL_OF_LUCK) > 0L ? 1 : 0;
 		}
 		public int getLightRadius()
 		{
-			return (this.enchant & 33554432L) > 0L ? 1 : 0;
+			return (this.enchant & Enchants.SYMBOL_OF_LIGHT) > 0L ? 1 : 0;
 		}
 		public int getSearchRadius()
 		{

@@ -477,7 +477,7 @@ namespace Rogue.Logic.Items {
             if(isIdentified()) {
                 // These checks compare the whole effect for equality, so an amulet whose effect
                 // has extra bits besides one of these gets no tooltip here.
-                if(effect == 128L) {
+                if(effect == Amulets.FIRE_WARD) {
                     if(isBlessed()) {
                         return Localization.getString(StrCat.LootTips, "Fire Resistance: %d", 8);
                     }
@@ -505,15 +505,15 @@ namespace Rogue.Logic.Items {
                 // gives no tooltip.
                 if(effect == THROWABLE) { // For AURAS!
                     switch(getSubType()) {
-                        case 0:
+                        case Amulets.FIRE_AURA:
                             return Localization.getString(StrCat.LootTips, "Fire Aura");
-                        case 1:
+                        case Amulets.FROST_AURA:
                             return Localization.getString(StrCat.LootTips, "Frost Aura");
-                        case 2:
+                        case Amulets.SHOCK_AURA:
                             return Localization.getString(StrCat.LootTips, "Shock Aura");
-                        case 3:
+                        case Amulets.POISON_AURA:
                             return Localization.getString(StrCat.LootTips, "Poison Aura");
-                        case 4:
+                        case Amulets.DISEASE_AURA:
                             return Localization.getString(StrCat.LootTips, "Disease Aura");
                     }
                 }

@@ -142,11 +142,11 @@ namespace Rogue.Logic.Items
 
         public override void setCursed(bool state) {
             // For these three effects the cursed state cannot be changed in either direction.
-            if(effect != 16L && effect != CURSED && effect != DAMAGED) base.setCursed(state);
+            if(effect != Scrolls.BLESSING && effect != CURSED && effect != DAMAGED) base.setCursed(state);
         }
 
         public override void setBlessed(bool state) {
-            if(effect != 16L && effect != CURSED && effect != DAMAGED) base.setBlessed(state);
+            if(effect != Scrolls.BLESSING && effect != CURSED && effect != DAMAGED) base.setBlessed(state);
         }
 
         public override String getLootTipString() {

@@ -222,7 +222,7 @@ namespace Rogue.Logic.Items
         {
             switch (effect)
             {
-                case 4L:
+                case Wands.CHANNELING:
                 case CURSED:
                 case DAMAGABLE:
                     return 6;

@@ -969,15 +969,15 @@ namespace Rogue.Logic.Items
 		{
 			if((this.attributes & Weapon.FLAMING_ORB) > 0L)
 			{
-				return 8192L;
+				return Spells.FLAMING_ORB;
 			}
 			else if((this.attributes & Weapon.FROZEN_ORB) > 0L)
 			{
-				return 16384L;
+				return Spells.FROZEN_ORB;
 			}
 			else if((this.attributes & Weapon.ELECTRIC_ORB) > 0L)
 			{
-				return 2048L;
+				return Spells.ELECTRIC_ORB;
 			}
 			else if((this.attributes & Weapon.VENOMOUS_ORB) > 0L)
 			{

@@ -204,13 +204,13 @@ namespace Rogue.Logic.Items
 		{
 			// Clamp to 0..5 so that the price switch and the prefix checks always see a value in
 			// range.
-			if (potency < 0)
+			if (potency < MIN_POTENCY)
 			{
-				this.potency = 0;
+				this.potency = MIN_POTENCY;
 			}
-			else if (potency > 5)
+			else if (potency > MAX_POTENCY)
 			{
-				this.potency = 5;
+				this.potency = MAX_POTENCY;
 			}
 			else
 			{

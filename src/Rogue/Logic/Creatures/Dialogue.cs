@@ -69,8 +69,7 @@ namespace Rogue.Logic.Creatures
 		{
 			// A null value is written as it stands. The setters below turn the text "null" back
 			// into a null field.
-			XMLTree tree = new XMLTree( "<dialogue" + XMLAttribute.toString( "file", file ) + XMLAttribute.toString( "entry", entry )+ XMLAttribute.toString( "alias", alias ) + "/>\n" );
-			return tree;
+			return new XMLTree( "<dialogue" + XMLAttribute.toString( "file", file ) + XMLAttribute.toString( "entry", entry )+ XMLAttribute.toString( "alias", alias ) + "/>\n" );
 		}
 
 		//******************************************************************************

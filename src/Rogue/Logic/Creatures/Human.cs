@@ -848,8 +848,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", ArrayUtils.arrayToString(RANGED_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(CHATTY));
 			node.addAttribute("talent2", Talents.getName(MONSTER));
-			node.addAttribute("talent3", Talents.getName(32));
-			node.addAttribute("talent4", Talents.getName(16));
+			node.addAttribute("talent3", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent4", Talents.getName(Talents.BLADE_FLURRY));
 			node.addAttribute("pri_mh*", "Claw");
 			node.addAttribute("pri_oh*", "Talon");
 			node.addAttribute("helmet3", "Leather Cap");
@@ -895,8 +895,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", ArrayUtils.arrayToString(RANGED_ABILITIES[6].values, ','));
 			node.addAttribute("level20", ArrayUtils.arrayToString(RANGED_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(CHATTY));
-			node.addAttribute("talent2", Talents.getName(32));
-			node.addAttribute("talent3", Talents.getName(16));
+			node.addAttribute("talent2", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent3", Talents.getName(Talents.BLADE_FLURRY));
 			node.addAttribute("talent4", Talents.getName(MISS_TURN));
 			node.addAttribute("pri_mh*", "Dagger");
 			node.addAttribute("pri_mh+", "Talon");
@@ -945,8 +945,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", ArrayUtils.arrayToString(MELEE_ABILITIES[6].values, ','));
 			node.addAttribute("level20", ArrayUtils.arrayToString(MELEE_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(MISS_TURN));
-			node.addAttribute("talent2", Talents.getName(64));
-			node.addAttribute("talent3", Talents.getName(128));
+			node.addAttribute("talent2", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent3", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh1", "Chopper");
 			node.addAttribute("pri_mh2", "Chopper");
 			node.addAttribute("pri_mh3", "Chopper");
@@ -996,8 +996,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", ArrayUtils.arrayToString(MELEE_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(CHATTY));
 			node.addAttribute("talent2", Talents.getName(HUMANOID));
-			node.addAttribute("talent3", Talents.getName(32));
-			node.addAttribute("talent4", Talents.getName(128));
+			node.addAttribute("talent3", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent4", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh1", "Axe");
 			node.addAttribute("pri_mh2", "Axe");
 			node.addAttribute("pri_mh3", "Flail");
@@ -1052,8 +1052,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", "9,7,10,9,0,0,0,0,0,0");
 			node.addAttribute("level20", "9,7,10,10,0,0,0,0,0,0");
 			node.addAttribute("talent0", Talents.getName(RANGED));
-			node.addAttribute("talent1", Talents.getName(64));
-			node.addAttribute("talent2", Talents.getName(128));
+			node.addAttribute("talent1", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("talent3", Talents.getName(HUMANOID));
 			node.addAttribute("spell0", Spells.getName(DAEMON));
 			node.addAttribute("spell1", Spells.getName(BEAST));
@@ -1106,8 +1106,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", ArrayUtils.arrayToString(RANGED_ABILITIES[6].values, ','));
 			node.addAttribute("level20", ArrayUtils.arrayToString(RANGED_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(HIDDEN));
-			node.addAttribute("talent2", Talents.getName(8));
-			node.addAttribute("talent3", Talents.getName(1));
+			node.addAttribute("talent2", Talents.getName(Talents.STEADY_SHOT));
+			node.addAttribute("talent3", Talents.getName(Talents.AIMED_SHOT));
 			node.addAttribute("pri_mh1", "Crossbow");
 			node.addAttribute("pri_mh2", "Crossbow");
 			node.addAttribute("pri_mh3", "Bow");
@@ -1158,8 +1158,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", ArrayUtils.arrayToString(RANGED_ABILITIES[6].values, ','));
 			node.addAttribute("level20", ArrayUtils.arrayToString(RANGED_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(HIDDEN));
-			node.addAttribute("talent2", Talents.getName(8));
-			node.addAttribute("talent3", Talents.getName(4));
+			node.addAttribute("talent2", Talents.getName(Talents.STEADY_SHOT));
+			node.addAttribute("talent3", Talents.getName(Talents.QUICK_SHOT));
 			node.addAttribute("pri_mh1", "Bow");
 			node.addAttribute("pri_mh2", "Bow");
 			node.addAttribute("pri_mh3", "Bow");
@@ -1256,8 +1256,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", ArrayUtils.arrayToString(RANGED_ABILITIES[6].values, ','));
 			node.addAttribute("level20", ArrayUtils.arrayToString(RANGED_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(HIDDEN));
-			node.addAttribute("talent2", Talents.getName(8));
-			node.addAttribute("talent3", Talents.getName(4));
+			node.addAttribute("talent2", Talents.getName(Talents.STEADY_SHOT));
+			node.addAttribute("talent3", Talents.getName(Talents.QUICK_SHOT));
 			node.addAttribute("pri_mh1", "Bow");
 			node.addAttribute("pri_mh2", "Bow");
 			node.addAttribute("pri_mh3", "Bow");
@@ -1311,8 +1311,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent1", Talents.getName(RANGED));
 			node.addAttribute("talent2", Talents.getName(FREE_TURN));
 			node.addAttribute("spell0", Spells.getName(DAEMON));
-			node.addAttribute("spell1", Spells.getName(2));
-			node.addAttribute("spell2", Spells.getName(8));
+			node.addAttribute("spell1", Spells.getName(Spells.CURE_POISON));
+			node.addAttribute("spell2", Spells.getName(Spells.DIVINE_GRACE));
 			node.addAttribute("spell3", Spells.getName(BEAST));
 			// Each effect is written as "name,6000,2": the effect name, the number 6000 and the
 			// number 2, joined by commas.
@@ -1366,9 +1366,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("talent1", Talents.getName(RANGED));
 			node.addAttribute("talent2", Talents.getName(FREE_TURN));
 			node.addAttribute("spell0", Spells.getName(DAEMON));
-			node.addAttribute("spell1", Spells.getName(1));
-			node.addAttribute("spell2", Spells.getName(16));
-			node.addAttribute("spell3", Spells.getName(64));
+			node.addAttribute("spell1", Spells.getName(Spells.CURE_DISEASE));
+			node.addAttribute("spell2", Spells.getName(Spells.DIVINE_MIGHT));
+			node.addAttribute("spell3", Spells.getName(Spells.HEALING_TOUCH));
 			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",2");
 			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",2");
 			node.addAttribute("pri_mh*", "Mace");
@@ -1519,8 +1519,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", ArrayUtils.arrayToString(MELEE_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(CHATTY));
 			node.addAttribute("talent2", Talents.getName(HUMANOID));
-			node.addAttribute("talent3", Talents.getName(32));
-			node.addAttribute("talent4", Talents.getName(128));
+			node.addAttribute("talent3", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent4", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh1", "Axe");
 			node.addAttribute("pri_mh2", "Axe");
 			node.addAttribute("pri_mh3", "Flail");
@@ -1563,8 +1563,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", ArrayUtils.arrayToString(MELEE_ABILITIES[6].values, ','));
 			node.addAttribute("level20", ArrayUtils.arrayToString(MELEE_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(MISS_TURN));
-			node.addAttribute("talent2", Talents.getName(32));
-			node.addAttribute("talent3", Talents.getName(128));
+			node.addAttribute("talent2", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent3", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh1", "Axe");
 			node.addAttribute("pri_mh2", "Axe");
 			node.addAttribute("pri_mh3", "Axe");
@@ -1621,8 +1621,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", ArrayUtils.arrayToString(RANGED_ABILITIES[6].values, ','));
 			node.addAttribute("level20", ArrayUtils.arrayToString(RANGED_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(HIDDEN));
-			node.addAttribute("talent2", Talents.getName(8));
-			node.addAttribute("talent3", Talents.getName(1));
+			node.addAttribute("talent2", Talents.getName(Talents.STEADY_SHOT));
+			node.addAttribute("talent3", Talents.getName(Talents.AIMED_SHOT));
 			node.addAttribute("pri_mh1", "Crossbow");
 			node.addAttribute("pri_mh2", "Crossbow");
 			node.addAttribute("pri_mh3", "Bow");
@@ -1666,7 +1666,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", ArrayUtils.arrayToString(MELEE_ABILITIES[6].values, ','));
 			node.addAttribute("level20", ArrayUtils.arrayToString(MELEE_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(UNDEAD));
-			node.addAttribute("talent2", Talents.getName(64));
+			node.addAttribute("talent2", Talents.getName(Talents.HEROIC_CHARGE));
 			node.addAttribute("talent3", Talents.getName(MISS_TURN));
 			node.addAttribute("pri_mh*", "Dagger");
 			node.addAttribute("helmet*", "Infernal Cowl");
@@ -1695,8 +1695,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", ArrayUtils.arrayToString(MELEE_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(CHATTY));
 			node.addAttribute("talent2", Talents.getName(HUMANOID));
-			node.addAttribute("talent3", Talents.getName(64));
-			node.addAttribute("talent4", Talents.getName(128));
+			node.addAttribute("talent3", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent4", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
 			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh1", "Axe");
@@ -1733,8 +1733,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", ArrayUtils.arrayToString(RANGED_ABILITIES[6].values, ','));
 			node.addAttribute("level20", ArrayUtils.arrayToString(RANGED_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(HIDDEN));
-			node.addAttribute("talent2", Talents.getName(8));
-			node.addAttribute("talent3", Talents.getName(1));
+			node.addAttribute("talent2", Talents.getName(Talents.STEADY_SHOT));
+			node.addAttribute("talent3", Talents.getName(Talents.AIMED_SHOT));
 			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
 			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",4");
 			node.addAttribute("pri_mh1", "Crossbow");
@@ -1849,8 +1849,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", ArrayUtils.arrayToString(MELEE_ABILITIES[7].values, ','));
 			node.addAttribute("talent0", Talents.getName(CHATTY));
 			node.addAttribute("talent1", Talents.getName(HUMANOID));
-			node.addAttribute("talent2", Talents.getName(64));
-			node.addAttribute("talent3", Talents.getName(128));
+			node.addAttribute("talent2", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent3", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("talent4", Talents.getName(BEAST));
 			node.addAttribute("talent5", Talents.getName(MISS_TURN));
 			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
@@ -1933,9 +1933,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", "7,10,10,7,1,1,1,1,1,1");
 			node.addAttribute("level20", "7,10,11,7,1,1,1,1,1,1");
 			node.addAttribute("talent0", Talents.getName(HIDDEN));
-			node.addAttribute("talent1", Talents.getName(8));
-			node.addAttribute("talent2", Talents.getName(1));
-			node.addAttribute("talent3", Talents.getName(4));
+			node.addAttribute("talent1", Talents.getName(Talents.STEADY_SHOT));
+			node.addAttribute("talent2", Talents.getName(Talents.AIMED_SHOT));
+			node.addAttribute("talent3", Talents.getName(Talents.QUICK_SHOT));
 			node.addAttribute("talent4", Talents.getName(FREE_TURN));
 			node.addAttribute("talent5", Talents.getName(MISS_TURN));
 			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
@@ -1970,8 +1970,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", "7,10,11,7,1,1,1,1,1,1");
 			node.addAttribute("talent0", Talents.getName(CHATTY));
 			node.addAttribute("talent1", Talents.getName(MONSTER));
-			node.addAttribute("talent2", Talents.getName(32));
-			node.addAttribute("talent3", Talents.getName(16));
+			node.addAttribute("talent2", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent3", Talents.getName(Talents.BLADE_FLURRY));
 			node.addAttribute("talent4", Talents.getName(FREE_TURN));
 			node.addAttribute("talent5", Talents.getName(MISS_TURN));
 			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",4");
@@ -2011,8 +2011,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level20", "7,10,11,7,0,0,0,0,0,0");
 			node.addAttribute("talent1", Talents.getName(CHATTY));
 			node.addAttribute("talent2", Talents.getName(MONSTER));
-			node.addAttribute("talent3", Talents.getName(32));
-			node.addAttribute("talent4", Talents.getName(16));
+			node.addAttribute("talent3", Talents.getName(Talents.DEADLY_THROW));
+			node.addAttribute("talent4", Talents.getName(Talents.BLADE_FLURRY));
 			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",2");
 			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",2");
 			node.addAttribute("pri_mh*", "Talon");
@@ -2046,8 +2046,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", "9,7,10,7,0,0,0,0,0,0");
 			node.addAttribute("level17", "10,7,10,7,1,1,1,1,1,1");
 			node.addAttribute("level20", "10,7,11,7,1,1,1,1,1,1");
-			node.addAttribute("talent0", Talents.getName(64));
-			node.addAttribute("talent1", Talents.getName(128));
+			node.addAttribute("talent0", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent1", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("talent2", Talents.getName(BEAST));
 			node.addAttribute("talent3", Talents.getName(MISS_TURN));
 			node.addAttribute("talent4", Talents.getName(FREE_TURN));
@@ -2190,8 +2190,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level14", "9,7,10,7,0,0,0,0,0,0");
 			node.addAttribute("level17", "10,7,10,7,1,1,1,1,1,1");
 			node.addAttribute("level20", "10,7,11,7,1,1,1,1,1,1");
-			node.addAttribute("talent0", Talents.getName(64));
-			node.addAttribute("talent1", Talents.getName(128));
+			node.addAttribute("talent0", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent1", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("talent2", Talents.getName(DAEMON));
 			node.addAttribute("talent3", Talents.getName(MISS_TURN));
 			node.addAttribute("talent4", Talents.getName(FREE_TURN));
@@ -2223,9 +2223,9 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", "7,10,10,7,1,1,1,1,1,1");
 			node.addAttribute("level20", "7,10,11,7,1,1,1,1,1,1");
 			node.addAttribute("talent0", Talents.getName(HIDDEN));
-			node.addAttribute("talent1", Talents.getName(8));
-			node.addAttribute("talent2", Talents.getName(1));
-			node.addAttribute("talent3", Talents.getName(4));
+			node.addAttribute("talent1", Talents.getName(Talents.STEADY_SHOT));
+			node.addAttribute("talent2", Talents.getName(Talents.AIMED_SHOT));
+			node.addAttribute("talent3", Talents.getName(Talents.QUICK_SHOT));
 			node.addAttribute("talent4", Talents.getName(FREE_TURN));
 			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + ",2");
 			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + ",2");
@@ -2257,14 +2257,14 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", "9,7,10,9,1,1,1,1,1,1");
 			node.addAttribute("level20", "9,7,10,10,1,1,1,1,1,1");
 			node.addAttribute("talent0", Talents.getName(RANGED));
-			node.addAttribute("talent1", Talents.getName(64));
-			node.addAttribute("talent2", Talents.getName(128));
+			node.addAttribute("talent1", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent2", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("talent3", Talents.getName(HUMANOID));
 			node.addAttribute("talent4", Talents.getName(CHATTY));
 			node.addAttribute("talent5", Talents.getName(MISS_TURN));
 			node.addAttribute("spell0", Spells.getName(DAEMON));
 			node.addAttribute("spell1", Spells.getName(BEAST));
-			node.addAttribute("spell2", Spells.getName(64));
+			node.addAttribute("spell2", Spells.getName(Spells.HEALING_TOUCH));
 			node.addAttribute("effect0", Effects.getName(Effects.DIVINE_SHIELD) + "," + 300 + "," + 5);
 			node.addAttribute("effect1", Effects.getName(Effects.DIVINE_GRACE) + "," + 6000 + "," + 4);
 			node.addAttribute("effect2", Effects.getName(Effects.DIVINE_MIGHT) + "," + 6000 + "," + 4);
@@ -2326,8 +2326,8 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", ArrayUtils.arrayToString(MELEE_ABILITIES[6].values, ','));
 			node.addAttribute("level20", ArrayUtils.arrayToString(MELEE_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(MISS_TURN));
-			node.addAttribute("talent2", Talents.getName(64));
-			node.addAttribute("talent3", Talents.getName(128));
+			node.addAttribute("talent2", Talents.getName(Talents.HEROIC_CHARGE));
+			node.addAttribute("talent3", Talents.getName(Talents.CRUSHING_BLOW));
 			node.addAttribute("pri_mh*", "Sword");
 			
 			tree.getRoot().addChild(new XMLNode("class"));
@@ -2396,7 +2396,7 @@ namespace Rogue.Logic.Creatures
 			node.addAttribute("level17", ArrayUtils.arrayToString(MELEE_ABILITIES[6].values, ','));
 			node.addAttribute("level20", ArrayUtils.arrayToString(MELEE_ABILITIES[7].values, ','));
 			node.addAttribute("talent1", Talents.getName(UNDEAD));
-			node.addAttribute("talent2", Talents.getName(64));
+			node.addAttribute("talent2", Talents.getName(Talents.HEROIC_CHARGE));
 			node.addAttribute("talent3", Talents.getName(MISS_TURN));
 			node.addAttribute("pri_mh*", "Mace");
 			node.addAttribute("armour*", "Abyssal Robe");

@@ -45,8 +45,8 @@ namespace Rogue.Logic
 					if (offhandItem != null && offhandItem.isStackable() && item.getStackID().CompareTo(offhandItem.getStackID()) == 0)
 					{
 						Stackable stackable = (Stackable)item;
-						Stackable stackable2 = (Stackable)offhandItem;
-						if (stackable.getItemCount() + stackable2.getItemCount() <= stackable2.getStackSize())
+						Stackable offhandStack = (Stackable)offhandItem;
+						if (stackable.getItemCount() + offhandStack.getItemCount() <= offhandStack.getStackSize())
 						{
 							if (creature == Singletons.player)
 							{
@@ -57,7 +57,7 @@ namespace Rogue.Logic
 							{
 								Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "%s picks up and equips %s.", new object[2] { creature.getLocalizedName(), item.getPrefixedName(false) }), false);
 							}
-							stackable2.setItemCount(stackable2.getItemCount() + stackable.getItemCount());
+							offhandStack.setItemCount(offhandStack.getItemCount() + stackable.getItemCount());
 							stackable.setItemCount(0);
 							creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0L));
 							if (source != null)
@@ -79,16 +79,16 @@ namespace Rogue.Logic
 						{
 							// Room left in the equipped off-hand stack, e.g. stack size 20 holding
 							// 15 gives 5; a full stack gives 0 and nothing is moved here.
-							int num = stackable2.getStackSize() - stackable2.getItemCount();
-							if (num > 0)
+							int room = offhandStack.getStackSize() - offhandStack.getItemCount();
+							if (room > 0)
 							{
 								// Remainder stays on the ground: picking up 8 with 5 of room
 								// leaves 3 behind.
-								int itemCount = stackable.getItemCount() - num;
+								int itemCount = stackable.getItemCount() - room;
 								// The count is shrunk to the amount actually taken only while the
 								// log line is printed, so the message names 5 rather than 8, then
 								// restored to the remainder.
-								stackable.setItemCount(num);
+								stackable.setItemCount(room);
 								if (creature == Singletons.player)
 								{
 									Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "You pick up and equip %s.", new object[1] { item.getPrefixedName(false) }), false);
@@ -102,34 +102,34 @@ namespace Rogue.Logic
 								// The off-hand stack is topped up to exactly its stack size; the
 								// looted item itself is not removed from the area because part of
 								// it remains.
-								stackable2.setItemCount(stackable2.getStackSize());
+								offhandStack.setItemCount(offhandStack.getStackSize());
 								creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0L));
 							}
 						}
 					}
 					// Reached both when no off-hand merge applied and after a partial merge, so a
 					// leftover from the off-hand top-up can still go into the backpack.
-					Stackable stackable3 = (Stackable)item;
+					Stackable itemStack = (Stackable)item;
 					// Count before stacking; stackItem appears to reduce the item's count as it
 					// merges, so this is needed to restore the message count and to measure how
 					// much was taken.
-					int itemCount2 = stackable3.getItemCount();
+					int savedCount = itemStack.getItemCount();
 					if (creature.getItemArray().stackItem(item))
 					{
-						bool flag = false;
+						bool removedFromTile = false;
 						if (source != null)
 						{
-							Tile visibleTile2 = Singletons.area.getVisibleTile(source.x, source.y);
-							if (visibleTile2 != null && visibleTile2 is Browsable && ((Browsable)visibleTile2).getItemCount() > 0 && ((Browsable)visibleTile2).removeItem(item))
+							Tile visibleTile = Singletons.area.getVisibleTile(source.x, source.y);
+							if (visibleTile != null && visibleTile is Browsable && ((Browsable)visibleTile).getItemCount() > 0 && ((Browsable)visibleTile).removeItem(item))
 							{
-								flag = true;
+								removedFromTile = true;
 							}
 						}
-						if (flag || Singletons.area.removeItem(item))
+						if (removedFromTile || Singletons.area.removeItem(item))
 						{
 							// Restores the count stackItem consumed so the log names the full
 							// amount; the item object is already off the ground at this point.
-							stackable3.setItemCount(itemCount2);
+							itemStack.setItemCount(savedCount);
 							if (creature == Singletons.player)
 							{
 								Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "You pick up %s.", new object[1] { item.getPrefixedName(false) }), false);
@@ -151,13 +151,13 @@ namespace Rogue.Logic
 					{
 						// Partial stacking: the difference between the old and new count is what
 						// went into the backpack, e.g. 12 before and 4 after means 8 taken.
-						int num2 = itemCount2 - stackable3.getItemCount();
-						if (num2 > 0)
+						int taken = savedCount - itemStack.getItemCount();
+						if (taken > 0)
 						{
-							itemCount2 = stackable3.getItemCount();
+							savedCount = itemStack.getItemCount();
 							// Same trick as the off-hand case: temporarily show the taken amount
 							// in the log, then put back what is still on the ground.
-							stackable3.setItemCount(num2);
+							itemStack.setItemCount(taken);
 							if (creature == Singletons.player)
 							{
 								Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "You pick up %s.", new object[1] { item.getPrefixedName(false) }), false);
@@ -167,40 +167,40 @@ namespace Rogue.Logic
 							{
 								Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "%s picks up %s.", new object[2] { creature.getLocalizedName(), item.getPrefixedName(false) }), false);
 							}
-							stackable3.setItemCount(itemCount2);
+							itemStack.setItemCount(savedCount);
 						}
 					}
 				}
 				// Non-stackables, and stackables that did not fully merge, fall through to take a
 				// free backpack cell of their own.
-				ItemArray itemArray2 = creature.getItemArray();
-				Location vacantLocation = itemArray2.getVacantLocation(item);
+				ItemArray itemArray = creature.getItemArray();
+				Location vacantLocation = itemArray.getVacantLocation(item);
 				if (vacantLocation != null)
 				{
-					bool flag2 = false;
+					bool removedFromTile = false;
 					if (source != null)
 					{
-						Tile visibleTile4 = Singletons.area.getVisibleTile(source.x, source.y);
+						Tile visibleTile = Singletons.area.getVisibleTile(source.x, source.y);
 						// Items from a browsable tile such as a container come off that tile
 						// first; otherwise they are removed from the area floor. Either removal
 						// must succeed before the item is placed, so it is never in two places.
-						if (visibleTile4 != null && visibleTile4 is Browsable && ((Browsable)visibleTile4).getItemCount() > 0 && ((Browsable)visibleTile4).removeItem(item))
+						if (visibleTile != null && visibleTile is Browsable && ((Browsable)visibleTile).getItemCount() > 0 && ((Browsable)visibleTile).removeItem(item))
 						{
-							flag2 = true;
+							removedFromTile = true;
 						}
 					}
-					if ((flag2 || Singletons.area.removeItem(item)))
+					if ((removedFromTile || Singletons.area.removeItem(item)))
 					{
 						// Slots 7 and 8 are the two ring slots, and the casts assume only rings
 						// sit there. A ring with effect bit 262144 identifies scrolls and tomes
 						// always, and potions and wands only when blessed.
-						Item equippedItem = creature.getEquippedItem(7);
-						if (equippedItem != null && (((Ring)equippedItem).getEffect() & 262144) > 0 && ((equippedItem.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
+						Item ring1 = creature.getEquippedItem(7);
+						if (ring1 != null && (((Ring)ring1).getEffect() & 262144) > 0 && ((ring1.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
 						{
 							identifyItem(creature, item);
 						}
-						Item equippedItem2 = creature.getEquippedItem(8);
-						if (equippedItem2 != null && (((Ring)equippedItem2).getEffect() & 262144) > 0 && ((equippedItem2.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
+						Item ring2 = creature.getEquippedItem(8);
+						if (ring2 != null && (((Ring)ring2).getEffect() & 262144) > 0 && ((ring2.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
 						{
 							identifyItem(creature, item);
 						}
@@ -216,10 +216,10 @@ namespace Rogue.Logic
 						}
 						// Placed only after identification so achievement checks and log text see
 						// the identified name.
-						itemArray2.setItem(item, vacantLocation.x, vacantLocation.y);
+						itemArray.setItem(item, vacantLocation.x, vacantLocation.y);
 						if (creature == Singletons.player)
 						{
-							checkLootAchievements(itemArray2, item);
+							checkLootAchievements(itemArray, item);
 						}
 						else if (printLog)
 						{
@@ -267,24 +267,24 @@ namespace Rogue.Logic
 				// out-of-range drops are refused with no side effects.
 				if (x >= 0 && x < itemArray.getWidth() && y >= 0 && y < itemArray.getHeight() && itemArray.isVacantLocation(x, y, item.getWidth(), item.getHeight()))
 				{
-					bool flag = false;
+					bool removedFromTile = false;
 					if (source != null)
 					{
 						Tile visibleTile = Singletons.area.getVisibleTile(source.x, source.y);
 						if (visibleTile != null && visibleTile is Browsable && ((Browsable)visibleTile).getItemCount() > 0 && ((Browsable)visibleTile).removeItem(item))
 						{
-							flag = true;
+							removedFromTile = true;
 						}
 					}
-					if ((flag || Singletons.area.removeItem(item)))
+					if ((removedFromTile || Singletons.area.removeItem(item)))
 					{
-						Item equippedItem = creature.getEquippedItem(7);
-						if (equippedItem != null && (((Ring)equippedItem).getEffect() & 262144) > 0 && ((equippedItem.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
+						Item ring1 = creature.getEquippedItem(7);
+						if (ring1 != null && (((Ring)ring1).getEffect() & 262144) > 0 && ((ring1.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
 						{
 							identifyItem(creature, item);
 						}
-						Item equippedItem2 = creature.getEquippedItem(8);
-						if (equippedItem2 != null && (((Ring)equippedItem2).getEffect() & 262144) > 0 && ((equippedItem2.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
+						Item ring2 = creature.getEquippedItem(8);
+						if (ring2 != null && (((Ring)ring2).getEffect() & 262144) > 0 && ((ring2.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
 						{
 							identifyItem(creature, item);
 						}
@@ -387,7 +387,7 @@ namespace Rogue.Logic
 			{
 				Equipment equipment = creature.getEquipment();
 				ItemArray itemArray = creature.getItemArray();
-				int num = -1;
+				int slot = -1;
 				if (item is Arrow)
 				{
 					Item offhandItem = creature.getOffhandItem();
@@ -396,9 +396,9 @@ namespace Rogue.Logic
 					if (offhandItem != null && offhandItem is Arrow && item.getStackID().CompareTo(offhandItem.getStackID()) == 0)
 					{
 						Stackable stackable = (Stackable)item;
-						Stackable stackable2 = (Stackable)offhandItem;
+						Stackable offhandStack = (Stackable)offhandItem;
 						// A full quiver refuses more, so equipping never exceeds stack size.
-						if (stackable2.getItemCount() == stackable2.getStackSize())
+						if (offhandStack.getItemCount() == offhandStack.getStackSize())
 						{
 							if (creature == Singletons.player)
 							{
@@ -407,10 +407,10 @@ namespace Rogue.Logic
 							}
 							return false;
 						}
-						if (stackable.getItemCount() + stackable2.getItemCount() <= stackable2.getStackSize())
+						if (stackable.getItemCount() + offhandStack.getItemCount() <= offhandStack.getStackSize())
 						{
 							printEquipItem(creature, item, printLog);
-							stackable2.setItemCount(stackable2.getItemCount() + stackable.getItemCount());
+							offhandStack.setItemCount(offhandStack.getItemCount() + stackable.getItemCount());
 							itemArray.removeItem(item);
 						}
 						else
@@ -418,12 +418,12 @@ namespace Rogue.Logic
 							// Partial merge: room 3 with 10 arrows leaves 7 in the backpack and
 							// fills the quiver; the count is briefly set to 3 so the log names
 							// what was equipped.
-							int num2 = stackable2.getStackSize() - stackable2.getItemCount();
-							int num3 = stackable.getItemCount() - num2;
-							stackable.setItemCount(num2);
+							int room = offhandStack.getStackSize() - offhandStack.getItemCount();
+							int remainder = stackable.getItemCount() - room;
+							stackable.setItemCount(room);
 							printEquipItem(creature, item, printLog);
-							stackable.setItemCount(num3);
-							stackable2.setItemCount(stackable2.getStackSize());
+							stackable.setItemCount(remainder);
+							offhandStack.setItemCount(offhandStack.getStackSize());
 						}
 						creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0L));
 						return true;
@@ -435,30 +435,30 @@ namespace Rogue.Logic
 					{
 						if (((Armour)item).isHelmet())
 						{
-							num = 4;
+							slot = 4;
 						}
 						else
 						{
-							num = 5;
+							slot = 5;
 						}
 					}
 					else if (item is Addon)
 					{
 						if (((Addon)item).isSpaulders())
 						{
-							num = 9;
+							slot = 9;
 						}
 						else if (((Addon)item).isVambraces())
 						{
-							num = 10;
+							slot = 10;
 						}
 						else if (((Addon)item).isGloves())
 						{
-							num = 11;
+							slot = 11;
 						}
 						else if (((Addon)item).isBoots())
 						{
-							num = 12;
+							slot = 12;
 						}
 					}
 					else if (item is Weapon)
@@ -467,54 +467,54 @@ namespace Rogue.Logic
 						{
 							if (secondary)
 							{
-								num = 1;
+								slot = 1;
 							}
 							else
 							{
-								num = 0;
+								slot = 0;
 							}
 						}
 						else if (secondary)
 						{
-							num = 3;
+							slot = 3;
 						}
 						else
 						{
-							num = 2;
+							slot = 2;
 						}
 					}
 					else if (item is Shield || item is Arrow)
 					{
 						if (equipment.isPrimaryWeaponSet())
 						{
-							num = 1;
+							slot = 1;
 						}
 						else
 						{
-							num = 3;
+							slot = 3;
 						}
 					}
 					else if (item is Amulet)
 					{
-						num = 6;
+						slot = 6;
 					}
 					else if (item is Ring)
 					{
 						if (secondary)
 						{
-							num = 8;
+							slot = 8;
 						}
 						else
 						{
-							num = 7;
+							slot = 7;
 						}
 					}
 				}
-				if (num >= 0)
+				if (slot >= 0)
 				{
-					Item item2 = equipment.getItem(num);
+					Item oldItem = equipment.getItem(slot);
 					// A bound item in the target slot blocks the swap before anything is changed.
-					if (item2 != null && item2.isDispellable())
+					if (oldItem != null && oldItem.isDispellable())
 					{
 						Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "You can't seem to equip that at the moment."), false);
 						SoundDefines.playSound(Sound.CantUse);
@@ -522,45 +522,45 @@ namespace Rogue.Logic
 					}
 					// setItem returns the previous occupant, which must go back into the backpack
 					// or the swap is undone.
-					item2 = equipment.setItem(num, item);
-					if (item2 != null && item2 != item)
+					oldItem = equipment.setItem(slot, item);
+					if (oldItem != null && oldItem != item)
 					{
 						// If the old item fits inside the new item's footprint it takes the new
 						// item's former cell.
-						if (item2.getWidth() <= item.getWidth() && item2.getHeight() <= item.getHeight())
+						if (oldItem.getWidth() <= item.getWidth() && oldItem.getHeight() <= item.getHeight())
 						{
 							itemArray.removeItem(item);
-							itemArray.setItem(item2, item.getTempX(), item.getTempY());
+							itemArray.setItem(oldItem, item.getTempX(), item.getTempY());
 							printEquipItem(creature, item, printLog);
-							checkItemEffects(creature, item2, item);
+							checkItemEffects(creature, oldItem, item);
 							return true;
 						}
-						if (itemArray.isVacantLocationIgnoringItem(item.getTempX(), item.getTempY(), item2.getWidth(), item2.getHeight(), item))
+						if (itemArray.isVacantLocationIgnoringItem(item.getTempX(), item.getTempY(), oldItem.getWidth(), oldItem.getHeight(), item))
 						{
 							itemArray.removeItem(item);
-							itemArray.setItem(item2, item.getTempX(), item.getTempY());
+							itemArray.setItem(oldItem, item.getTempX(), item.getTempY());
 							printEquipItem(creature, item, printLog);
-							checkItemEffects(creature, item2, item);
+							checkItemEffects(creature, oldItem, item);
 							return true;
 						}
-						Location vacantLocationIgnoringItem = itemArray.getVacantLocationIgnoringItem(item2, item);
+						Location vacantLocationIgnoringItem = itemArray.getVacantLocationIgnoringItem(oldItem, item);
 						if (vacantLocationIgnoringItem != null)
 						{
 							itemArray.removeItem(item);
-							itemArray.setItem(item2, vacantLocationIgnoringItem.x, vacantLocationIgnoringItem.y);
+							itemArray.setItem(oldItem, vacantLocationIgnoringItem.x, vacantLocationIgnoringItem.y);
 							printEquipItem(creature, item, printLog);
-							checkItemEffects(creature, item2, item);
+							checkItemEffects(creature, oldItem, item);
 							return true;
 						}
 						// A two-handed weapon displaced from an off-hand slot belongs in the
 						// main-hand slot just below it, so the index is lowered before restoring.
-						if ((num == 1 || num == 3) && item2 is Weapon && ((Weapon)item2).isTwoHanded())
+						if ((slot == 1 || slot == 3) && oldItem is Weapon && ((Weapon)oldItem).isTwoHanded())
 						{
-							num--;
+							slot--;
 						}
 						// Rolls back the swap when the displaced item fits nowhere, leaving
 						// equipment and backpack as they were.
-						equipment.setItem(num, item2);
+						equipment.setItem(slot, oldItem);
 						if (creature == Singletons.player)
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "Not enough free space to unequip your equipped item."), false);
@@ -570,7 +570,7 @@ namespace Rogue.Logic
 					}
 					// With an empty slot the item only needs to leave the backpack; re-equipping
 					// the same item is a no-op that returns false.
-					if (item2 != item && itemArray.removeItem(item))
+					if (oldItem != item && itemArray.removeItem(item))
 					{
 						printEquipItem(creature, item, printLog);
 						checkItemEffects(creature, null, item);
@@ -684,7 +684,7 @@ namespace Rogue.Logic
 			{
 				// Captured before removal, since afterwards the item is no longer equipped and its
 				// effects could not be cleared.
-				bool flag = creature.isEquipped(item);
+				bool wasEquipped = creature.isEquipped(item);
 				if (item.isDispellable() && creature.isEquipped(item))
 				{
 					if (creature == Singletons.player)
@@ -703,7 +703,7 @@ namespace Rogue.Logic
 					{
 						Singletons.combatLog.println(Localization.getString(StrCat.UseLogs, "You discard %s.", new object[1] { item.getPrefixedName(false) }), false);
 						SoundDefines.playSound(Sound.DropItem, creature);
-						if (flag)
+						if (wasEquipped)
 						{
 							checkItemEffects(creature, item, null);
 						}
@@ -720,7 +720,7 @@ namespace Rogue.Logic
 								handleShirtEncounter(ShirtColor.Blue);
 							}
 						}
-						if (flag)
+						if (wasEquipped)
 						{
 							checkItemEffects(creature, item, null);
 						}
@@ -738,7 +738,7 @@ namespace Rogue.Logic
 				Item item = (offhand ? dst.getOffhandItem() : dst.getMainHandItem());
 				if (item != null && dst.getEquipment().removeItem(item))
 				{
-					bool flag = false;
+					bool stowed = false;
 					// Slot 11 is gloves; with gloves on, the disarmed item goes to the backpack if
 					// it fits, otherwise it falls to the ground.
 					if (dst.getEquippedItem(11) != null && dst.getItemArray().addItem(item))
@@ -752,9 +752,9 @@ namespace Rogue.Logic
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "%s's %s slips and is unequipped.", new object[2] { dst.getLocalizedName(), item.getLowerCaseName() }), false);
 						}
-						flag = true;
+						stowed = true;
 					}
-					if (!flag)
+					if (!stowed)
 					{
 						if (dst == Singletons.player)
 						{

@@ -194,12 +194,12 @@ namespace Rogue.Logic
 						// Slots 7 and 8 are the two ring slots, and the casts assume only rings
 						// sit there. A ring with effect bit 262144 identifies scrolls and tomes
 						// always, and potions and wands only when blessed.
-						Item ring1 = creature.getEquippedItem(7);
+						Item ring1 = creature.getEquippedItem(Equipment.RING_1);
 						if (ring1 != null && (((Ring)ring1).getEffect() & 262144) > 0 && ((ring1.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
 						{
 							identifyItem(creature, item);
 						}
-						Item ring2 = creature.getEquippedItem(8);
+						Item ring2 = creature.getEquippedItem(Equipment.RING_2);
 						if (ring2 != null && (((Ring)ring2).getEffect() & 262144) > 0 && ((ring2.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
 						{
 							identifyItem(creature, item);
@@ -278,12 +278,12 @@ namespace Rogue.Logic
 					}
 					if ((removedFromTile || Singletons.area.removeItem(item)))
 					{
-						Item ring1 = creature.getEquippedItem(7);
+						Item ring1 = creature.getEquippedItem(Equipment.RING_1);
 						if (ring1 != null && (((Ring)ring1).getEffect() & 262144) > 0 && ((ring1.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
 						{
 							identifyItem(creature, item);
 						}
-						Item ring2 = creature.getEquippedItem(8);
+						Item ring2 = creature.getEquippedItem(Equipment.RING_2);
 						if (ring2 != null && (((Ring)ring2).getEffect() & 262144) > 0 && ((ring2.isBlessed() && (item is Potion || item is Wand)) || item is Scroll || item is Tome))
 						{
 							identifyItem(creature, item);
@@ -435,30 +435,30 @@ namespace Rogue.Logic
 					{
 						if (((Armour)item).isHelmet())
 						{
-							slot = 4;
+							slot = Equipment.HELMET;
 						}
 						else
 						{
-							slot = 5;
+							slot = Equipment.ARMOUR;
 						}
 					}
 					else if (item is Addon)
 					{
 						if (((Addon)item).isSpaulders())
 						{
-							slot = 9;
+							slot = Equipment.SPAULDERS;
 						}
 						else if (((Addon)item).isVambraces())
 						{
-							slot = 10;
+							slot = Equipment.VAMBRACES;
 						}
 						else if (((Addon)item).isGloves())
 						{
-							slot = 11;
+							slot = Equipment.GLOVES;
 						}
 						else if (((Addon)item).isBoots())
 						{
-							slot = 12;
+							slot = Equipment.BOOTS;
 						}
 					}
 					else if (item is Weapon)
@@ -467,46 +467,46 @@ namespace Rogue.Logic
 						{
 							if (secondary)
 							{
-								slot = 1;
+								slot = Equipment.PRI_OH;
 							}
 							else
 							{
-								slot = 0;
+								slot = Equipment.PRI_MH;
 							}
 						}
 						else if (secondary)
 						{
-							slot = 3;
+							slot = Equipment.SEC_OH;
 						}
 						else
 						{
-							slot = 2;
+							slot = Equipment.SEC_MH;
 						}
 					}
 					else if (item is Shield || item is Arrow)
 					{
 						if (equipment.isPrimaryWeaponSet())
 						{
-							slot = 1;
+							slot = Equipment.PRI_OH;
 						}
 						else
 						{
-							slot = 3;
+							slot = Equipment.SEC_OH;
 						}
 					}
 					else if (item is Amulet)
 					{
-						slot = 6;
+						slot = Equipment.AMULET;
 					}
 					else if (item is Ring)
 					{
 						if (secondary)
 						{
-							slot = 8;
+							slot = Equipment.RING_2;
 						}
 						else
 						{
-							slot = 7;
+							slot = Equipment.RING_1;
 						}
 					}
 				}
@@ -554,7 +554,7 @@ namespace Rogue.Logic
 						}
 						// A two-handed weapon displaced from an off-hand slot belongs in the
 						// main-hand slot just below it, so the index is lowered before restoring.
-						if ((slot == 1 || slot == 3) && oldItem is Weapon && ((Weapon)oldItem).isTwoHanded())
+						if ((slot == Equipment.PRI_OH || slot == Equipment.SEC_OH) && oldItem is Weapon && ((Weapon)oldItem).isTwoHanded())
 						{
 							slot--;
 						}
@@ -626,7 +626,7 @@ namespace Rogue.Logic
 				if (removed)
 				{
 					// 13 covers every equipment slot, 0 to 12.
-					for (int i = 0; i < 13; i++)
+					for (int i = 0; i < Equipment.SLOTS; i++)
 					{
 						if (equipment.getItem(i) == item)
 						{
@@ -640,7 +640,7 @@ namespace Rogue.Logic
 				}
 				else
 				{
-					for (int j = 0; j < 13; j++)
+					for (int j = 0; j < Equipment.SLOTS; j++)
 					{
 						if (equipment.getItem(j) == item)
 						{
@@ -712,10 +712,10 @@ namespace Rogue.Logic
 					{
 						printDropItem(creature, item, printLog);
 						checkWaterAndAddItem(item, creature.getX(), creature.getY(), creature);
-						if (creature == Singletons.player && !Achievements.isCompleted(Heritage.LOOSE_WEIGHT, false) && Singletons.player.isBlueShirt() && Singletons.gameScreen.isVisible() && Singletons.player.getEquippedItem(5) == null)
+						if (creature == Singletons.player && !Achievements.isCompleted(Heritage.LOOSE_WEIGHT, false) && Singletons.player.isBlueShirt() && Singletons.gameScreen.isVisible() && Singletons.player.getEquippedItem(Equipment.ARMOUR) == null)
 						{
 							Tile tile = Singletons.area.getTile(creature.getX(), creature.getY());
-							if (tile != null && tile is Trap && tile.getSubType() == 4 && !creature.isImmuneToSnare())
+							if (tile != null && tile is Trap && tile.getSubType() == Trap.WATER_PIT && !creature.isImmuneToSnare())
 							{
 								handleShirtEncounter(ShirtColor.Blue);
 							}
@@ -741,7 +741,7 @@ namespace Rogue.Logic
 					bool stowed = false;
 					// Slot 11 is gloves; with gloves on, the disarmed item goes to the backpack if
 					// it fits, otherwise it falls to the ground.
-					if (dst.getEquippedItem(11) != null && dst.getItemArray().addItem(item))
+					if (dst.getEquippedItem(Equipment.GLOVES) != null && dst.getItemArray().addItem(item))
 					{
 						if (dst == Singletons.player)
 						{

@@ -413,12 +413,12 @@ namespace Rogue.Logic
                                     if (friend != null)
                                     {
                                         //break relationship
-                                        int numFriends2 = friend.getFriendCount();
+                                        int friendCount = friend.getFriendCount();
                                         // Before the attack order, each friend drops its other
                                         // friendships so it can turn on a former ally; the player
                                         // is always kept as a friend. Backwards, as each removal
                                         // shifts the list.
-                                        for (int j = numFriends2 - 1; j >= 0; j--)
+                                        for (int j = friendCount - 1; j >= 0; j--)
                                         {
                                             Creature victim = Singletons.area.getCreature(friend.getFriend(j));
                                             if (victim != null && victim != Singletons.player)
@@ -437,7 +437,7 @@ namespace Rogue.Logic
                         {
                             // Starts the search at 100, so a friend whose Chebyshev distance to
                             // the spot is 100 or more is never picked.
-                            int value = 100;
+                            int nearestDistance = 100;
                             Creature targetFriend = null;
                             for (int i = 0; i < numFriends; i++)
                             {
@@ -450,13 +450,13 @@ namespace Rogue.Logic
                                 // 4.
                                 int dx = Math.Abs(x - friend.getX());
                                 int dy = Math.Abs(y - friend.getY());
-                                int temp = dx;
-                                if (dy > dx) temp = dy;
+                                int distance = dx;
+                                if (dy > dx) distance = dy;
 
                                 // The strict comparison keeps the earliest friend on a tie.
-                                if (temp < value)
+                                if (distance < nearestDistance)
                                 {
-                                    value = temp;
+                                    nearestDistance = distance;
                                     targetFriend = friend;
                                 }
                             }

@@ -21,10 +21,10 @@ namespace Rogue.Logic
 				{
 					int x = spawnLocation.x;
 					int y = spawnLocation.y;
-					Creature creature = Creature.createNamedCreature("Master Gifin-Gif");
-					if (creature != null)
+					Creature boss = Creature.createNamedCreature("Master Gifin-Gif");
+					if (boss != null)
 					{
-						Singletons.area.addCreature(creature, spawnLocation.x, spawnLocation.y);
+						Singletons.area.addCreature(boss, spawnLocation.x, spawnLocation.y);
 						// Marked only after the boss is actually created and placed; if the spawn
 						// point or the creature is missing, nothing happens and the event stays
 						// open.
@@ -49,18 +49,18 @@ namespace Rogue.Logic
 						{
 							// For i = 0..3 these give offsets (-1,-1), (1,-1), (-1,1), (1,1): one
 							// escort aimed at each diagonal corner around the boss.
-							int num = -1 + i % 2 * 2;
-							int num2 = -1 + i / 2 * 2;
+							int dx = -1 + i % 2 * 2;
+							int dy = -1 + i / 2 * 2;
 							// Reassigning spawnLocation is fine here because x and y were copied
 							// out before the loop, so later corners still use the boss's position.
-							spawnLocation = Singletons.area.getRandomAdjacentLocation(x + num, y + num2, false);
+							spawnLocation = Singletons.area.getRandomAdjacentLocation(x + dx, y + dy, false);
 							// A corner with no free adjacent tile is skipped, so fewer than four
 							// escorts can appear.
 							if (spawnLocation != null)
 							{
-								Creature creature2 = Creature.createNamedCreature("Blackhand");
-								Singletons.area.addCreature(creature2, spawnLocation.x, spawnLocation.y);
-								creature.addFriend(creature2);
+								Creature escort = Creature.createNamedCreature("Blackhand");
+								Singletons.area.addCreature(escort, spawnLocation.x, spawnLocation.y);
+								boss.addFriend(escort);
 							}
 						}
 					}
@@ -68,15 +68,15 @@ namespace Rogue.Logic
 			}
 			else if (encounter == Encounter.PrinceAltren)
 			{
-				Location spawnLocation2 = Singletons.area.getSpawnLocation(SpawnType.Second);
-				if (spawnLocation2 != null)
+				Location spawnLocation = Singletons.area.getSpawnLocation(SpawnType.Second);
+				if (spawnLocation != null)
 				{
-					int x2 = spawnLocation2.x;
-					int y2 = spawnLocation2.y;
-					Creature creature3 = Creature.createNamedCreature("Prince Altren");
-					if (creature3 != null)
+					int x = spawnLocation.x;
+					int y = spawnLocation.y;
+					Creature prince = Creature.createNamedCreature("Prince Altren");
+					if (prince != null)
 					{
-						Singletons.area.addCreature(creature3, spawnLocation2.x, spawnLocation2.y);
+						Singletons.area.addCreature(prince, spawnLocation.x, spawnLocation.y);
 						Singletons.player.setCompleted(GameEvent.PRINCE_SPAWNED, true);
 						if (Singletons.king.isFemale() == true)
 						{
@@ -88,26 +88,26 @@ namespace Rogue.Logic
 						}
 						for (int j = 0; j < 4; j++)
 						{
-							int num3 = -1 + j % 2 * 2;
-							int num4 = -1 + j / 2 * 2;
-							spawnLocation2 = Singletons.area.getRandomAdjacentLocation(x2 + num3, y2 + num4, false);
-							if (spawnLocation2 != null)
+							int dx = -1 + j % 2 * 2;
+							int dy = -1 + j / 2 * 2;
+							spawnLocation = Singletons.area.getRandomAdjacentLocation(x + dx, y + dy, false);
+							if (spawnLocation != null)
 							{
-								Creature creature4 = null;
+								Creature escort = null;
 								// Even j (corners -1,-1 and -1,1, the left side) get Guards; odd j
 								// (the right side) get Sentries.
 								if (j % 2 == 0)
 								{
-									creature4 = Creature.createNamedCreature("Guard");
+									escort = Creature.createNamedCreature("Guard");
 								}
 								else
 								{
-									creature4 = Creature.createNamedCreature("Sentry");
+									escort = Creature.createNamedCreature("Sentry");
 								}
-								Singletons.area.addCreature(creature4, spawnLocation2.x, spawnLocation2.y);
+								Singletons.area.addCreature(escort, spawnLocation.x, spawnLocation.y);
 								// Escorts are made friends of the prince so they count as his
 								// allies.
-								creature3.addFriend(creature4);
+								prince.addFriend(escort);
 							}
 						}
 					}

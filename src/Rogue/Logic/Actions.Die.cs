@@ -30,8 +30,8 @@ namespace Rogue.Logic
 				revealHiddenCreature(creature);
 
 				// Destroy summoner's ring
-				Rings.checkRingOfFamiliar(creature, creature.getEquippedItem(7), null);
-				Rings.checkRingOfFamiliar(creature, creature.getEquippedItem(8), null);
+				Rings.checkRingOfFamiliar(creature, creature.getEquippedItem(Equipment.RING_1), null);
+				Rings.checkRingOfFamiliar(creature, creature.getEquippedItem(Equipment.RING_2), null);
 
 				// Destroy master's ring if this creature is a familiar
 				if (creature is Familiar)
@@ -40,12 +40,12 @@ namespace Rogue.Logic
 					Creature owner = Singletons.area.getCreature(ownerId);
 					if (owner != null)
 					{
-						if (owner.getEquippedItem(7) != null)
+						if (owner.getEquippedItem(Equipment.RING_1) != null)
 						{
-							Ring ring = (Ring)owner.getEquippedItem(7);
+							Ring ring = (Ring)owner.getEquippedItem(Equipment.RING_1);
 							// Bit 256 of the ring's effect mask is tested here alongside a
 							// non-null owner; rings without both are left on the owner.
-							if (ring != null && (ring.getEffect() & 256L) > 0 && ring.getOwner() != null)
+							if (ring != null && (ring.getEffect() & Rings.FAMILIAR) > 0 && ring.getOwner() != null)
 							{
 								// A familiar ring records its bound familiar's ID as owner; only
 								// the ring bound to this familiar is destroyed, so rings bound to
@@ -55,7 +55,7 @@ namespace Rogue.Logic
 									owner.removeItem(ring);
 
 									// Show particle effect and info text
-									ParticleEffects.showSpellEffect(4L, owner.getX(), owner.getY(), false);
+									ParticleEffects.showSpellEffect(Spells.DISPEL_MAGIC, owner.getX(), owner.getY(), false);
 									if (owner == Singletons.player)
 									{
 										Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "%s worn on your main hand is destroyed.",
@@ -67,16 +67,16 @@ namespace Rogue.Logic
 
 						// Same check for the offhand slot, so an owner wearing two familiar rings
 						// loses each one that is bound to this creature.
-						if (owner.getEquippedItem(8) != null)
+						if (owner.getEquippedItem(Equipment.RING_2) != null)
 						{
-							Ring ring = (Ring)owner.getEquippedItem(8);
-							if (ring != null && (ring.getEffect() & 256L) > 0 && ring.getOwner() != null)
+							Ring ring = (Ring)owner.getEquippedItem(Equipment.RING_2);
+							if (ring != null && (ring.getEffect() & Rings.FAMILIAR) > 0 && ring.getOwner() != null)
 							{
 								if (creature.getID().CompareTo(ring.getOwner()) == 0)
 								{
 									owner.removeItem(ring);
 
-									ParticleEffects.showSpellEffect(4L, owner.getX(), owner.getY(), false);
+									ParticleEffects.showSpellEffect(Spells.DISPEL_MAGIC, owner.getX(), owner.getY(), false);
 									if (owner == Singletons.player)
 									{
 										Singletons.combatLog.println(Localization.getString(StrCat.ItemLogs, "%s worn on your offhand is destroyed.",
@@ -133,7 +133,7 @@ namespace Rogue.Logic
 
 					if (creature.isDaemon())
 					{
-						ParticleEffects.showSpellEffect(1048576L, creatureWasX, creatureWasY, false);
+						ParticleEffects.showSpellEffect(Spells.BANISH_DAEMON, creatureWasX, creatureWasY, false);
 					}
 					else
 					{
@@ -155,7 +155,7 @@ namespace Rogue.Logic
 					{
 						// This reads the creature's position after removeCreature, while other
 						// effects in this branch use the saved coordinates.
-						ParticleEffects.showSpellEffect(256L, creature.getX(), creature.getY(), false);
+						ParticleEffects.showSpellEffect(Spells.RENEWING_TOUCH, creature.getX(), creature.getY(), false);
 
 						Singletons.combatLog.println(Localization.getString(StrCat.ActionLogs, "%s vanishes.",
 							creature.getLocalizedName()), false);
@@ -171,8 +171,8 @@ namespace Rogue.Logic
 						ghost.setSummoned(true);
 						ghost.addEnemy(Singletons.player);
 						Singletons.area.addCreature(ghost, creatureWasX, creatureWasY);
-						ParticleEffects.showSpellEffect(512L, creatureWasX, creatureWasY, false);
-						ghost.getEffects().addStatusEffect(67, 1, 0, null);
+						ParticleEffects.showSpellEffect(Spells.TURN_UNDEAD, creatureWasX, creatureWasY, false);
+						ghost.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null);
 					}
 
 					// Find the nearest grave to respawn the immortal
@@ -187,7 +187,7 @@ namespace Rogue.Logic
 							{
 								immortal.addEnemy(Singletons.player);
 								Singletons.area.addCreature(immortal, location.x, location.y);
-								ParticleEffects.showSpellEffect(512L, location.x, location.y, false);
+								ParticleEffects.showSpellEffect(Spells.TURN_UNDEAD, location.x, location.y, false);
 								SoundDefines.playSound(Sound.SpawnUndead);
 							}
 						}
@@ -213,8 +213,8 @@ namespace Rogue.Logic
 
 						// These effects are added after the creature has been removed from the
 						// area.
-						creature.getEffects().addMagicEffect(6, 1, 5, null);
-						creature.getEffects().addMagicEffect(7, 1, 5, null);
+						creature.getEffects().addMagicEffect(Effects.AMPLIFY_MAGIC, 1, 5, null);
+						creature.getEffects().addMagicEffect(Effects.ENLARGE_ORB, 1, 5, null);
 
 						ParticleEffects.showBloodSplash(creatureWasX, creatureWasY);
 						ParticleEffects.showBloodSpatter(creatureWasX, creatureWasY);
@@ -223,11 +223,11 @@ namespace Rogue.Logic
 						// math, e.g. level 10 gives 2 and level 3 gives 0.
 						if (creature.getMainHandItem() == Weapon.VENOMOUS_BRANCH)
 						{
-							Spells.handleSpellHit(creature, 268435456L, 1, creature.getLevel() / 4, creatureWasX, creatureWasY, true);
+							Spells.handleSpellHit(creature, Spells.VENOMOUS_ORB, 1, creature.getLevel() / 4, creatureWasX, creatureWasY, true);
 						}
 						else
 						{
-							Spells.handleSpellHit(creature, 8192L, 1, creature.getLevel() / 4, creatureWasX, creatureWasY, true);
+							Spells.handleSpellHit(creature, Spells.FLAMING_ORB, 1, creature.getLevel() / 4, creatureWasX, creatureWasY, true);
 						}
 					}
 
@@ -292,7 +292,7 @@ namespace Rogue.Logic
 						// DIE AND DROP ITEMS / SPAWN THINGS / SPAWN MORE
 
 						// Affected creature may drop a soul gem
-						if (creature.isAffectedBy(11))
+						if (creature.isAffectedBy(Effects.CAPTURE_SOUL))
 						{
 							// A D6 roll of 5 or 6 gives a Black Soul Gem, so odds are 2 in 6 for
 							// black and 4 in 6 for a normal gem.
@@ -307,7 +307,7 @@ namespace Rogue.Logic
 						}
 
 						// Stop the toll bell when collector dies
-						Effect bell = creature.getEffects().findEffect(62);
+						Effect bell = creature.getEffects().findEffect(Effects.POLYMORPHED);
 						if (bell != null)
 						{
 							creature.getEffects().removeEffect(bell);
@@ -328,7 +328,7 @@ namespace Rogue.Logic
 
 						Equipment equipment = creature.getEquipment();
 						// Goes through equipment slots 0 to 12.
-						for (int i = 0; i < 13; i++)
+						for (int i = 0; i < Equipment.SLOTS; i++)
 						{
 							if (equipment.getItem(i) != null && !equipment.getItem(i).isStatic())
 							{
@@ -540,7 +540,7 @@ namespace Rogue.Logic
 								creature.getDialogue().setEntry("set_enemy");
 								Singletons.dialogueWindow.showDialogue(creature);
 
-								ParticleEffects.showSpellEffect(256L, creature.getX(), creature.getY(), false);
+								ParticleEffects.showSpellEffect(Spells.RENEWING_TOUCH, creature.getX(), creature.getY(), false);
 							}
 							else
 							{
@@ -627,7 +627,7 @@ namespace Rogue.Logic
 							SoundDefines.playVictorySound();
 
 							// Update game state plus track which one went down
-							if (creature.getProperty(18014398509481984L))
+							if (creature.getProperty(Creature.POWER_UP_5))
 							{
 								Singletons.player.setCompleted(Player.GameEvent.SKALDIR_2_KILLED, true);
 								if (!Singletons.player.isCompleted(Player.GameEvent.SKALDIR_1_SPAWNED) ||

@@ -131,17 +131,17 @@ namespace Rogue.Logic
                                     // that many entries.
                                     for (int i = 0; i < count; ++i)
                                     {
-                                        Dungeons.Location loc2 = Singletons.area.getRandomLocationWithin(ex, ey, 6, true, false);
-                                        if (loc2 != null)
+                                        Dungeons.Location spawnLocation = Singletons.area.getRandomLocationWithin(ex, ey, 6, true, false);
+                                        if (spawnLocation != null)
                                         {
                                             // Defenders are created in array order, so a roll of 4
                                             // gives two miners, a grunt and an archer, and only
                                             // rolls of 5 or 6 add dire wolves.
-                                            Creatures.Creature creature2 = Creatures.Creature.createNamedCreature(defenders[i]);
-                                            if (creature2 != null)
+                                            Creatures.Creature defender = Creatures.Creature.createNamedCreature(defenders[i]);
+                                            if (defender != null)
                                             {
-                                                Singletons.area.addCreature(creature2, loc2.x, loc2.y);
-                                                ParticleEffects.showSpellEffect(134217728L, loc2.x, loc2.y);
+                                                Singletons.area.addCreature(defender, spawnLocation.x, spawnLocation.y);
+                                                ParticleEffects.showSpellEffect(134217728L, spawnLocation.x, spawnLocation.y);
                                             }
                                         }
                                     }

@@ -141,7 +141,7 @@ namespace Rogue.Logic
                                             if (defender != null)
                                             {
                                                 Singletons.area.addCreature(defender, spawnLocation.x, spawnLocation.y);
-                                                ParticleEffects.showSpellEffect(134217728L, spawnLocation.x, spawnLocation.y);
+                                                ParticleEffects.showSpellEffect(Knowledge.Spells.SUMMON_DAEMON, spawnLocation.x, spawnLocation.y);
                                             }
                                         }
                                     }
@@ -207,7 +207,7 @@ namespace Rogue.Logic
                             red.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                             Singletons.area.addCreature(red, target.x, target.y);
                             Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Cave bear roars: Rrraaarrgghhrr!!!"), false);
-                            ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.SUMMON_DAEMON, target.x, target.y);
                         }
                         break;
                     case Creatures.ShirtColor.Green:
@@ -220,7 +220,7 @@ namespace Rogue.Logic
                                 green.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                                 Singletons.area.addCreature(green, target.x, target.y);
                                 Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Orc boss yells: Wraaagh kek Hulk!"), false);
-                                ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
+                                ParticleEffects.showSpellEffect(Knowledge.Spells.SUMMON_DAEMON, target.x, target.y);
 
                                 // Each of the four escorts looks for its own spot within 3 tiles
                                 // of the leader. The target variable is reused, so later
@@ -239,7 +239,7 @@ namespace Rogue.Logic
                                             // Escorts are registered as the leader's friends so
                                             // the group fights together.
                                             green.addFriend(orc);
-                                            ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
+                                            ParticleEffects.showSpellEffect(Knowledge.Spells.SUMMON_DAEMON, target.x, target.y);
                                         }
                                     }
                                 }
@@ -267,7 +267,7 @@ namespace Rogue.Logic
                                 orange.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                                 Singletons.area.addCreature(orange, target.x, target.y);
                                 Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Knight yells: Kill the Wanderer!!!"), false);
-                                ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
+                                ParticleEffects.showSpellEffect(Knowledge.Spells.SUMMON_DAEMON, target.x, target.y);
 
                                 for (int i = 0; i < 4; ++i)
                                 {
@@ -280,7 +280,7 @@ namespace Rogue.Logic
                                             guard.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                                             Singletons.area.addCreature(guard, target.x, target.y);
                                             orange.addFriend(guard);
-                                            ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
+                                            ParticleEffects.showSpellEffect(Knowledge.Spells.SUMMON_DAEMON, target.x, target.y);
                                         }
                                     }
                                 }
@@ -295,7 +295,7 @@ namespace Rogue.Logic
                             yellow.getEffects().addStatusEffect(Creatures.Effects.STUNNED, 1, 0, null);
                             Singletons.area.addCreature(yellow, target.x, target.y);
                             Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Drake roars: Rrraaarrgghhrr nom nom!!!"), false);
-                            ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.SUMMON_DAEMON, target.x, target.y);
                         }
                         break;
                     case Creatures.ShirtColor.Pink:
@@ -318,7 +318,7 @@ namespace Rogue.Logic
                                 pink.setTalentKnown(Knowledge.Talents.FOCUSED_CAST, true);
                                 Singletons.area.addCreature(pink, target.x, target.y);
                                 Singletons.combatLog.println("$0" + Localization.getString(StrCat.Encounters, "Wizard yells: Who dares to insult the Sacred Order of the Pink?!?"), false);
-                                ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
+                                ParticleEffects.showSpellEffect(Knowledge.Spells.SUMMON_DAEMON, target.x, target.y);
                                 for (int i = 0; i < 4; ++i)
                                 {
                                     target = Singletons.area.getRandomLocationWithin(pink.getX(), pink.getY(), 3, true, false);
@@ -337,7 +337,7 @@ namespace Rogue.Logic
                                             wiz.setTalentKnown(Knowledge.Talents.FOCUSED_CAST, true);
                                             Singletons.area.addCreature(wiz, target.x, target.y);
                                             pink.addFriend(wiz);
-                                            ParticleEffects.showSpellEffect(134217728L, target.x, target.y);
+                                            ParticleEffects.showSpellEffect(Knowledge.Spells.SUMMON_DAEMON, target.x, target.y);
                                         }
                                     }
                                 }

@@ -347,25 +347,25 @@ namespace Rogue.Logic
 
 				// Parry/block/dodge modifiers
 
-				Equipment ocheck = dst.getEquipment();
+				Equipment targetEquipment = dst.getEquipment();
 				int blockModifier = dst.getBlockModifier();
 				int dodgeModifier = dst.getDodgeModifier();
 				int parryModifier = dst.getParryModifier();
 
-				int deflection = ocheck.getRingOfDeflectionModifier();
-				int evasion = ocheck.getRingOfEvasionModifier();
+				int deflection = targetEquipment.getRingOfDeflectionModifier();
+				int evasion = targetEquipment.getRingOfEvasionModifier();
 
 				// Evasion goes to only one defence, the first that stays within its cap, in the
 				// order block, dodge, parry. Deflection is used in place of evasion only when both
 				// block and dodge would overflow.
 				if (evasion > 0) {
-					if (blockModifier + evasion <= ocheck.getMaxBlockModifier()) {
+					if (blockModifier + evasion <= targetEquipment.getMaxBlockModifier()) {
 						blockModifier += evasion;
-					} else if (dodgeModifier + evasion <= ocheck.getMaxDodgeModifier()) {
+					} else if (dodgeModifier + evasion <= targetEquipment.getMaxDodgeModifier()) {
 						dodgeModifier += evasion;
-					} else if (deflection > 0 && (parryModifier + deflection <= ocheck.getMaxParryModifier())) {
+					} else if (deflection > 0 && (parryModifier + deflection <= targetEquipment.getMaxParryModifier())) {
 						parryModifier += deflection;
-					} else if (parryModifier + evasion <= ocheck.getMaxParryModifier()) {
+					} else if (parryModifier + evasion <= targetEquipment.getMaxParryModifier()) {
 						parryModifier += evasion;
 					}
 				}
@@ -463,11 +463,11 @@ namespace Rogue.Logic
 					}
 				} else if (hitRoll + hitModifier >= result || hitRollEffect) {
 					SoundDefines.playSound(Sound.MeleeHit, dst, null);
-					Damage.Result result01 = Damage.getWeaponDamage(src, dst, weapon, null, talent, damageModifier, false, false, hitRoll1 == hitRoll2);
+					Damage.Result hitDamage = Damage.getWeaponDamage(src, dst, weapon, null, talent, damageModifier, false, false, hitRoll1 == hitRoll2);
 
-					if (result01 != null) {
-						printMeleeHit(src, dst, weapon, result01);
-						Damage.applyDamageEffects(src, dst, result01);
+					if (hitDamage != null) {
+						printMeleeHit(src, dst, weapon, hitDamage);
+						Damage.applyDamageEffects(src, dst, hitDamage);
 					}
 				} else if (hitRoll + hitModifier >= result - blockModifier) { // Target blocked the attack.
 					SoundDefines.playSound(Sound.MeleeBlock, dst, null);
@@ -595,18 +595,18 @@ namespace Rogue.Logic
 					// logged even when it is zero or less, but it is only applied when positive.
 					int damage = shield.getDamage().getDamage() + damageModifier;
 					int resistance = dst.getModifiedPhysicalResistance(true);
-					int value = damage - resistance;
+					int netDamage = damage - resistance;
 
 					SoundDefines.playSound(Sound.MeleeBlock, dst, null);
-					printShieldBashHits(src, dst, value, true);
+					printShieldBashHits(src, dst, netDamage, true);
 
-					if (value > 0) {
-						Damage.Result result01 = new Damage.Result(true);
+					if (netDamage > 0) {
+						Damage.Result bashDamage = new Damage.Result(true);
 
-						result01.setPhysicalDamage(value);
-						result01.setKnockBackDamage(1);
+						bashDamage.setPhysicalDamage(netDamage);
+						bashDamage.setKnockBackDamage(1);
 
-						Damage.applyDamageEffects(src, dst, result01);
+						Damage.applyDamageEffects(src, dst, bashDamage);
 
 						if (dst.getHealth() > 0) {
 							if (!dst.isImmuneToStun()) {
@@ -637,18 +637,18 @@ namespace Rogue.Logic
 				} else if (hitRoll + hitModifier >= result) {
 					int damage = shield.getDamage().getDamage() + damageModifier;
 					int resistance = dst.getModifiedPhysicalResistance(false);
-					int value = damage - resistance;
+					int netDamage = damage - resistance;
 
 					SoundDefines.playSound(Sound.MeleeBlock, dst, null);
-					printShieldBashHits(src, dst, value, false);
+					printShieldBashHits(src, dst, netDamage, false);
 
-					if (value > 0) {
-						Damage.Result result01 = new Damage.Result(false);
+					if (netDamage > 0) {
+						Damage.Result bashDamage = new Damage.Result(false);
 
-						result01.setPhysicalDamage(value);
-						result01.setKnockBackDamage(1);
+						bashDamage.setPhysicalDamage(netDamage);
+						bashDamage.setKnockBackDamage(1);
 
-						Damage.applyDamageEffects(src, dst, result01);
+						Damage.applyDamageEffects(src, dst, bashDamage);
 
 						if (dst.getHealth() > 0) {
 							if (!dst.isImmuneToStun()) {
@@ -718,8 +718,8 @@ namespace Rogue.Logic
 						return ActionState.FinishAction;
 					}
 
-					bool z = creature.isLevitated() || creature.isStrider();
-					List<Location> path = Singletons.area.getShortestPath(creature.getX(), creature.getY(), x, y, 8, false, false, false, z);
+					bool ignoreHazard = creature.isLevitated() || creature.isStrider();
+					List<Location> path = Singletons.area.getShortestPath(creature.getX(), creature.getY(), x, y, 8, false, false, false, ignoreHazard);
 
 					if (path != null) {
 						// Only paths of 3 or 4 locations are allowed, so the charge covers a short
@@ -860,7 +860,7 @@ namespace Rogue.Logic
 		// Returns true if the arrow hit a wall.
 		public static bool handleRangedHit(Creature src, Arrow arrow, int result, int x, int y, long talent, bool printLog)
 		{
-			bool bResult = false;
+			bool hitWall = false;
 
 			if (src != null && arrow != null && arrow.isShot()) {
 				Creature dst = Singletons.area.getCreature(x, y);
@@ -913,11 +913,11 @@ namespace Rogue.Logic
 						printArrowBreaks(src, arrow, result, x, y);
 					}
 
-					bResult = true;
+					hitWall = true;
 				}
 			}
 
-			return bResult;
+			return hitWall;
 		}
 
 		public static int thrownToHitCheck(Creature src, int rangeModifier)

@@ -69,7 +69,7 @@ namespace Rogue.Logic
 							// An unspecified attack from a hidden creature with energy left and
 							// the matching amulet becomes a stab. The energy is spent here, so the
 							// stab case below takes none.
-							if (talent == 0 && creature.getEnergy() > 0 && creature.isHidden() && creature.getEquipment().isEquipped(Amulets.getName(131072L))) {
+							if (talent == 0 && creature.getEnergy() > 0 && creature.isHidden() && creature.getEquipment().isEquipped(Amulets.getName(Amulets.SEVEN_KEYS))) {
 								talent = Talents.SILENT_MOVE;
 
 								creature.adjustEnergy(-1);
@@ -854,7 +854,7 @@ namespace Rogue.Logic
 			}
 
 			// With no shooter or weapon, 16 is returned as the result.
-			return 16;
+			return Dice.IMPOSSIBLE;
 		}
 
 		// Returns true if the arrow hit a wall.
@@ -953,7 +953,7 @@ namespace Rogue.Logic
 				return result;
 			}
 
-			return 16;
+			return Dice.IMPOSSIBLE;
 		}
 
 		private static void tameCreature(Creature src, Creature dst, Item item)

@@ -288,14 +288,14 @@ namespace Rogue.Logic
                     int y_abs = Math.Abs(y_dist);
 
                     int max_dist = x_abs > y_abs ? x_abs : y_abs;
-                    Tile t = Singletons.area.getTile(x, y);
+                    Tile tile = Singletons.area.getTile(x, y);
                     // Cooking needs an adjacent, untriggered smithing trainer tile, a successful
                     // roll, and an item that is cookable right now. The cooked result goes
                     // straight into the thrower's inventory and the thrown item is used up.
-                    if (max_dist == 1 && Dice.isSuccess(result) && t != null && t is Trainer && t.getSubType() == Trainer.CAMP_FIRE && !t.isTriggered() && item is Cookable && ((Cookable) item).isCookable())
+                    if (max_dist == 1 && Dice.isSuccess(result) && tile != null && tile is Trainer && tile.getSubType() == Trainer.CAMP_FIRE && !tile.isTriggered() && item is Cookable && ((Cookable) item).isCookable())
                     {
-                        Item i = ((Cookable) item).getCookedItem();
-                        src.getItemArray().addItem(i);
+                        Item cookedItem = ((Cookable) item).getCookedItem();
+                        src.getItemArray().addItem(cookedItem);
                         printThrownCooked(src, item, x, y);
                         SoundDefines.playSound(Sound.OnFire, src);
                         item_used_up = true;

@@ -118,7 +118,7 @@ namespace Rogue.Logic
                     // as the target's amulet. The amulet it was wearing goes into the target's
                     // inventory, and this happens before the new one is equipped so the old
                     // reference is not lost.
-                    if (dst.isHumanoid() && item is Amulet && ((Amulet) item).isDispellable() && result == (int) Dice.CRITICAL_SUCCESS) // reattach dispellable amulet onto target
+                    if (dst.isHumanoid() && item is Amulet && ((Amulet) item).isDispellable() && result == Dice.CRITICAL_SUCCESS) // reattach dispellable amulet onto target
                     {
                         dst.getItemArray().addItem(dst.getEquippedItem(Equipment.AMULET));
                         dst.setEquippedItem(Equipment.AMULET, item);
@@ -184,7 +184,7 @@ namespace Rogue.Logic
                         }
                     }
 
-                    bool critical_hit = result == (int) Dice.CRITICAL_SUCCESS;
+                    bool critical_hit = result == Dice.CRITICAL_SUCCESS;
                     // The base is the strength modifier. With the DEXTERITY talent, the higher of
                     // strength and agility is used. Example: strength 3 and agility 5 give 5,
                     // while strength 4 and agility 2 keep 4.
@@ -261,7 +261,7 @@ namespace Rogue.Logic
                         Damage.applyDamageEffects(src, dst, damage);
                     }
 
-                    if (result == (int) Dice.CRITICAL_FAILURE && item is Weapon)
+                    if (result == Dice.CRITICAL_FAILURE && item is Weapon)
                     {
                         handleDamageToWeapon(src, (Weapon) item, true);
                     }
@@ -309,7 +309,7 @@ namespace Rogue.Logic
                             printThrownLands(src, item, result, x, y);
                             // A fumbled weapon that misses every creature can still be damaged on
                             // landing.
-                            if (result == (int) Dice.CRITICAL_FAILURE && item is Weapon)
+                            if (result == Dice.CRITICAL_FAILURE && item is Weapon)
                             {
                                 handleDamageToWeapon(src, (Weapon) item, true);
                             }

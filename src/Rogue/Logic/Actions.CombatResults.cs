@@ -139,8 +139,8 @@ namespace Rogue.Logic
                         }
                         dst.removeAllEnemies(Singletons.area);
                         dst.setHostile(false);
-                        dst.setHungerLevel(4);
-                        dst.setThirstLevel(4);
+                        dst.setHungerLevel(Hunger.SATIATED);
+                        dst.setThirstLevel(Thirst.SATIATED);
                         // Friends and enemies are copied to the new ally before it is added as a
                         // friend, so it immediately shares the thrower's allegiances.
                         src.copyFriendsToFriend(dst);

@@ -26,7 +26,7 @@ namespace Rogue.Logic {
                 if (Spells.getTargetType(spell) == TargetType.Select || Spells.getTargetType(spell) == TargetType.Item) {
                     // A result of 12 from spellToHitCheck takes the miscast path. No cast message
                     // is printed and the item is untouched, but the caster is still revealed.
-                    if (result == 12) {
+                    if (result == Dice.CRITICAL_FAILURE) {
                         Spells.handleMiscast(creature, spell);
                         Actions.revealHiddenCreature(creature);
                         return false;
@@ -61,7 +61,7 @@ namespace Rogue.Logic {
             if (creature != null && amulet != null) {
                 // Shadow tile 47 blocks only the player; monsters may target any tile regardless
                 // of the player's view.
-                if (Singletons.area.getShadowTile(x, y) != 47 || (creature != Singletons.player)) {
+                if (Singletons.area.getShadowTile(x, y) != SHADOW_FOG || (creature != Singletons.player)) {
                     long eff = amulet.getEffect();
                     long spell = Amulets.getImbuedSpell(eff);
                     if (Spells.getTargetType(spell) == TargetType.Cursor || Spells.getTargetType(spell) == TargetType.Select) {
@@ -72,7 +72,7 @@ namespace Rogue.Logic {
                             // halves its remaining duration using integer division. For example, 9
                             // turns become 4, then 2, then 1. At 1 it is left alone, so this never
                             // ends the effect by itself.
-                            Effect effect = creature.getEffects().findEffect(57);
+                            Effect effect = creature.getEffects().findEffect(Effects.INVISIBLE);
                             if (effect != null && effect.getDuration() > 1) {
                                 effect.setDuration(effect.getDuration() / 2);
                             }
@@ -172,11 +172,11 @@ namespace Rogue.Logic {
         /// </summary>
         public static ActionState castScrollAt(Creature creature, Scroll scroll, int x, int y, bool printLog = true) {
             if (creature != null && scroll != null) {
-                if (Singletons.area.getShadowTile(x, y) != 47 || (creature != Singletons.player)) {
+                if (Singletons.area.getShadowTile(x, y) != SHADOW_FOG || (creature != Singletons.player)) {
                     long eff = scroll.getEffect();
                     if (Scrolls.getTargetType(eff) == TargetType.Cursor || Scrolls.getTargetType(eff) == TargetType.Select) {
                         if (Singletons.area.canBeSeen(creature.getX(), creature.getY(), x, y) || Singletons.area.wallCanBeSeen(creature, x, y)) {
-                            Effect effect = creature.getEffects().findEffect(57);
+                            Effect effect = creature.getEffects().findEffect(Effects.INVISIBLE);
                             if (effect != null && effect.getDuration() > 1) {
                                 effect.setDuration(effect.getDuration() / 2);
                             }
@@ -281,11 +281,11 @@ namespace Rogue.Logic {
                 }
                 // The visibility checks run against the redirected coordinates, so a cursed
                 // self-zap always targets the user's own visible tile.
-                if (Singletons.area.getShadowTile(x, y) != 47 || (creature != Singletons.player)) {
+                if (Singletons.area.getShadowTile(x, y) != SHADOW_FOG || (creature != Singletons.player)) {
                     long eff = wand.getEffect();
                     if (Wands.getTargetType(eff) == TargetType.Cursor || Wands.getTargetType(eff) == TargetType.Select) {
                         if (Singletons.area.canBeSeen(creature.getX(), creature.getY(), x, y) || Singletons.area.wallCanBeSeen(creature, x, y)) {
-                            Effect effect = creature.getEffects().findEffect(57);
+                            Effect effect = creature.getEffects().findEffect(Effects.INVISIBLE);
                             if (effect != null && effect.getDuration() > 1) {
                                 effect.setDuration(effect.getDuration() / 2);
                             }
@@ -502,10 +502,10 @@ namespace Rogue.Logic {
                         // Losing a talent or a spell fires a creature event (24 or 26
                         // respectively), so dependent state can update.
                         if (pouch is Talents) {
-                            src.processCreatureEvent(new CreatureEvent(24, src, 0L));
+                            src.processCreatureEvent(new CreatureEvent(CreatureEvent.TALENT_FORGOTTEN, src, 0L));
                         }
                         else if (pouch is Spells) {
-                            src.processCreatureEvent(new CreatureEvent(26, src, 0L));
+                            src.processCreatureEvent(new CreatureEvent(CreatureEvent.SPELL_FORGOTTEN, src, 0L));
                         }
                     }
                 }
@@ -527,13 +527,13 @@ namespace Rogue.Logic {
                     // A creature with talent 8388608 cannot find subtype-0 traps. If it is the
                     // player and the ARCANE_GIMMICKRY heritage is completed, subtype-5 traps are
                     // also unfindable.
-                    if (creature.isTalentKnown(8388608L)) {
+                    if (creature.isTalentKnown(Talents.TRAP_MASTER)) {
                         if (creature == Singletons.player) {
-                            if (Achievements.isCompleted(Heritage.ARCANE_GIMMICKRY, false) && trap.getSubType() == 5) {
+                            if (Achievements.isCompleted(Heritage.ARCANE_GIMMICKRY, false) && trap.getSubType() == Trap.MAGIC_TRAP) {
                                 return false;
                             }
                         }
-                        if (trap.getSubType() == 0) {
+                        if (trap.getSubType() == Trap.BEAR_TRAP) {
                             return false;
                         }
                     }
@@ -594,7 +594,7 @@ namespace Rogue.Logic {
                                                 Singletons.combatLog.println(Localization.getString(StrCat.SearchLogs, "You search your surroundings and find %s.", new object[]{ tile.getPrefixedName(false) }), false);
                                                 // Only subtype-5 traps found by a manual search are
                                                 // counted in the statistic.
-                                                if (tile is Trap && ((Trap)tile).getSubType() == 5) {
+                                                if (tile is Trap && ((Trap)tile).getSubType() == Trap.MAGIC_TRAP) {
                                                     Statistics.inc(Statistic.TRAPS_FOUND, 1);
                                                 }
                                             }

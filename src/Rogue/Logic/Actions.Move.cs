@@ -197,7 +197,7 @@ namespace Rogue.Logic
 				{
 					// Talent 2048 is the sneaking move. Being seen by any listed enemy stops it
 					// before any energy is spent.
-					if (talent == 2048L)
+					if (talent == Talents.SILENT_MOVE)
 					{
 						bool watched = false;
 						if (!creature.isHidden() && !creature.isInvisible())
@@ -272,7 +272,7 @@ namespace Rogue.Logic
 					{
 						// Moving while hidden ends the hiding, unless the target square is
 						// passable and amulet 131072 is worn.
-						if (!Singletons.area.isPassable(newX, newY, false, false) || !creature.getEquipment().isEquipped(Amulets.getName(131072L)))
+						if (!Singletons.area.isPassable(newX, newY, false, false) || !creature.getEquipment().isEquipped(Amulets.getName(Amulets.SEVEN_KEYS)))
 						{
 							if (creature == Singletons.player)
 								Singletons.combatLog.println(Localization.getString(StrCat.MoveLogs, "You are no longer hidden."));
@@ -312,7 +312,7 @@ namespace Rogue.Logic
 												Tile otherTile = Singletons.area.getTile(other.getX(), other.getY());
 												if (otherTile != null && otherTile is Trap)
 												{
-													if (otherTile.getSubType() == 3 || otherTile.getSubType() == 4)
+													if (otherTile.getSubType() == Trap.SPIKED_PIT || otherTile.getSubType() == Trap.WATER_PIT)
 														Achievements.setCompleted(Heritage.TRAPS_ARE_BAD, true);
 												}
 											}
@@ -321,7 +321,7 @@ namespace Rogue.Logic
 											// Status effect 67 is removed from the swapped ally.
 											// Freshly spawned creatures also receive 67 further
 											// down.
-											Effect e = other.getEffects().findEffect(67);
+											Effect e = other.getEffects().findEffect(Effects.STUNNED);
 											if ( e != null )
 												other.getEffects().removeEffect(e);
 											creature.adjustEnergy(-1);
@@ -417,10 +417,10 @@ namespace Rogue.Logic
 									// With talent 8388608 known, subtype 0 traps are stepped on
 									// without a warning. Subtype 5 traps are too, once
 									// ARCANE_GIMMICKRY is completed.
-									if (tile is Trap && creature.isTalentKnown(8388608L))
+									if (tile is Trap && creature.isTalentKnown(Talents.TRAP_MASTER))
 									{
-										if (tile.getSubType() != 0
-											&& !(tile.getSubType() == 5 && Achievements.isCompleted(Heritage.ARCANE_GIMMICKRY, false)))
+										if (tile.getSubType() != Trap.BEAR_TRAP
+											&& !(tile.getSubType() == Trap.MAGIC_TRAP && Achievements.isCompleted(Heritage.ARCANE_GIMMICKRY, false)))
 											trapWarningShown = true; // Don't warm if it's safe to step on it
 									}
 									else
@@ -460,7 +460,7 @@ namespace Rogue.Logic
 							silent = true;
 						}
 
-						if (talent == 4L)
+						if (talent == Talents.QUICK_SHOT)
 							silent = true;
 
 						// The push follow-up flag is consumed here, so it affects only this single
@@ -512,7 +512,7 @@ namespace Rogue.Logic
 												Creature spawn = s.getSpawn();
 												if (spawn != null)
 												{
-													spawn.getEffects().addStatusEffect(67, 1, 0, null);
+													spawn.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null);
 													Singletons.area.addCreature(spawn, newX, newY);
 													spawn.addEnemy(creature);
 												}
@@ -587,7 +587,7 @@ namespace Rogue.Logic
 											// Bits 32768 and 262144 drop a boulder on the breaker
 											// or raise the alarm, but only if the tile has not
 											// been triggered yet.
-											if ( (action & 4096) > 0 )
+											if ( (action & Trigger.REMOVE_ON_BREAK) > 0 )
 											{
 												if ( tile.isTriggerable() && !tile.isTriggered() )
 													creature.gainExperience(tile.getBreakExperience());
@@ -597,14 +597,14 @@ namespace Rogue.Logic
 
 											if ( !tile.isTriggerable() || !tile.isTriggered() )
 											{
-												if ( (action & 32768) > 0 )
+												if ( (action & Trigger.CRUSH_ON_BREAK) > 0 )
 												{
 													Boulder.dropBoulder(creature.getX(), creature.getY());
 													Singletons.area.removeTile(tile);
 													Singletons.areaAnim.explodeOverlayTile(newX, newY, tile.getImageIndex());
 												}
 
-												if ( (action & 262144) > 0 )
+												if ( (action & Trigger.ALARM_ON_BREAK) > 0 )
 												{
 													Trigger.handleAlarmTrigger(creature);
 													Singletons.area.removeTile(tile);
@@ -718,7 +718,7 @@ namespace Rogue.Logic
 																// The boulder filled a water pit marked by decal
 																// subtype 9 at its corner. That clears the 3x3
 																// decals around it and removes the boss's power-up.
-																if (tl != null && tl is Decal && tl.getSubType() == 9)
+																if (tl != null && tl is Decal && tl.getSubType() == Decal.GURMUR_NW)
 																{
 																	for (int i = pushY - 1; i <= pushY + 1; i++)
 																	{

@@ -222,14 +222,14 @@ namespace Rogue.Logic
                 }
                 else
                 {
-                    // result2 starts at 16 and keeps that value when health is already full, so
+                    // healthResult starts at 16 and keeps that value when health is already full, so
                     // the idle branch below runs only at full energy and full health, or when the
                     // health roll itself returns 16.
-                    int result2 = 16;
+                    int healthResult = 16;
                     if (creature.getHealth() < creature.getMaxHealth())
                     {
-                        result2 = Dice.healthRegenCheck(creature);
-                        if (Dice.isSuccess(result2))
+                        healthResult = Dice.healthRegenCheck(creature);
+                        if (Dice.isSuccess(healthResult))
                         {
                             creature.adjustHealth(1, null);
                             if (creature == Singletons.player)
@@ -238,7 +238,7 @@ namespace Rogue.Logic
                                 Singletons.combatLog.println(Localization.getString(StrCat.RestLogs, "You rest and feel a bit more healthy."), false);
                             }
                         }
-                        else if (result2 != 16 && creature == Singletons.player)
+                        else if (healthResult != 16 && creature == Singletons.player)
                         {
                             SoundDefines.playSound(Sound.RestFailure, creature);
                             Singletons.combatLog.println(Localization.getString(StrCat.RestLogs, "You rest but don't feel any better."), false);
@@ -246,7 +246,7 @@ namespace Rogue.Logic
                     }
                     // Idle flavour text is for the player only. A carried memory book replaces the
                     // random rest line.
-                    if (result2 == 16 && creature == Singletons.player)
+                    if (healthResult == 16 && creature == Singletons.player)
                     {
                         SoundDefines.playSound(Sound.SniffSnort, creature);
                         if (creature.getItemArray().contains("Book of Fading Memories") ||
@@ -433,21 +433,21 @@ namespace Rogue.Logic
                         }
                     }
                     // If there's a Creature instead, talk to it.
-                    Creature target2 = Singletons.area.getCreature(x, y);
+                    Creature occupant = Singletons.area.getCreature(x, y);
                     // With no such tile, a visible creature on the square is talked to instead.
                     // Talking never uses up the turn.
-                    if (!usableTile && target2 != null && !target2.isInvisible())
+                    if (!usableTile && occupant != null && !occupant.isInvisible())
                     {
-                        if (creature == Singletons.player && target2.getDialogue() != null && !target2.isEnemy(creature) && !target2.isHostileTowards(creature))
+                        if (creature == Singletons.player && occupant.getDialogue() != null && !occupant.isEnemy(creature) && !occupant.isHostileTowards(creature))
                         {
-                            Singletons.dialogueWindow.showDialogue(target2);
+                            Singletons.dialogueWindow.showDialogue(occupant);
                             revealHiddenCreature(creature);
-                            target2.setTarget(null);
+                            occupant.setTarget(null);
                         }
                         else
                         {
                             Singletons.combatLog.println(Localization.getString(
-                                StrCat.UseLogs, "%s is not interested in what you have to say.", target2.getTheName(true)), false);
+                                StrCat.UseLogs, "%s is not interested in what you have to say.", occupant.getTheName(true)), false);
                         }
                         return ActionState.CancelAction;
                     }
@@ -669,8 +669,8 @@ namespace Rogue.Logic
                                 if (creature.getStrengthModifier() >= 0 && creature.getEnergy() > 0)
                                 {
                                     creature.adjustEnergy(-1);
-                                    int result4 = Dice.strengthCheck(creature, 12);
-                                    if (Dice.isSuccess(result4))
+                                    int digResult = Dice.strengthCheck(creature, 12);
+                                    if (Dice.isSuccess(digResult))
                                     {
                                         Singletons.area.removeTile(tile);
                                         Singletons.areaAnim.explodeOverlayTile(x, y, tile.getImageIndex());
@@ -678,7 +678,7 @@ namespace Rogue.Logic
                                         {
                                             Singletons.combatLog.println(Localization.getString(
                                                 StrCat.UseLogs, "You dig %s until it breaks apart.", tile.getPrefixedName(false)), false);
-                                            if (Achievements.isCompleted(Heritage.CRAFTALICIOUS, false) && Dice.isCriticalSuccess(result4))
+                                            if (Achievements.isCompleted(Heritage.CRAFTALICIOUS, false) && Dice.isCriticalSuccess(digResult))
                                             {
                                                 checkWaterAndAddItem(Item.createItem("Tithril Ore", true), x, y);
                                             }
@@ -724,22 +724,22 @@ namespace Rogue.Logic
                     else if (x >= 1 && y >= 1 && x < Singletons.area.getWidth() - 1 && y < Singletons.area.getHeight() - 1 && 
                         Singletons.area.isWall(x, y) && !Singletons.area.isGranite(x, y))
                     {
-                        Item weapon2 = creature.getMainHandItem();
-                        if (weapon2 != null && weapon2 is Weapon && ((Weapon)weapon2).isDigger())
+                        Item weapon = creature.getMainHandItem();
+                        if (weapon != null && weapon is Weapon && ((Weapon)weapon).isDigger())
                         {
                             // Half the strength modifier, capped at 3, raises the dig difficulty.
                             // A modifier of 7 gives 3, so the check is against 15. A negative
                             // modifier blocks digging entirely.
-                            int result5 = creature.getStrengthModifier() / 2;
-                            if (result5 > 3)
+                            int extraDifficulty = creature.getStrengthModifier() / 2;
+                            if (extraDifficulty > 3)
                             {
-                                result5 = 3;
+                                extraDifficulty = 3;
                             }
-                            if (result5 >= 0 && creature.getEnergy() > 0)
+                            if (extraDifficulty >= 0 && creature.getEnergy() > 0)
                             {
                                 creature.adjustEnergy(-1);
-                                int result6 = Dice.strengthCheck(creature, 12 + result5);
-                                if (Dice.isSuccess(result6))
+                                int digResult = Dice.strengthCheck(creature, 12 + extraDifficulty);
+                                if (Dice.isSuccess(digResult))
                                 {
                                     // The wall image index adds 64 for odd x and 128 for odd y, so
                                     // each parity pair picks its own variant. For example, x=5 and
@@ -755,7 +755,7 @@ namespace Rogue.Logic
                                     {
                                         Singletons.combatLog.println(Localization.getString(
                                             StrCat.UseLogs, "You dig a wall until it breaks into a boulder."), false);
-                                        if (Achievements.isCompleted(Heritage.CRAFTALICIOUS, false) && Dice.isCriticalSuccess(result6))
+                                        if (Achievements.isCompleted(Heritage.CRAFTALICIOUS, false) && Dice.isCriticalSuccess(digResult))
                                         {
                                             checkWaterAndAddItem(Item.createItem("Tithril Ore", true), x, y);
                                         }
@@ -766,7 +766,7 @@ namespace Rogue.Logic
                                     Singletons.combatLog.println(Localization.getString(
                                         StrCat.UseLogs, "You dig a wall for a while but it stays intact."), false);
                                 }
-                                handleDamageToWeapon(creature, (Weapon)weapon2, false);
+                                handleDamageToWeapon(creature, (Weapon)weapon, false);
                                 SoundDefines.playSound(Sound.DigWall, creature);
                             }
                             else if (creature == Singletons.player)
@@ -791,11 +791,11 @@ namespace Rogue.Logic
                     }
                     else if (Singletons.area.isHidden(x, y) && creature == Singletons.player)
                     {
-                        Item weapon3 = creature.getMainHandItem();
-                        if (weapon3 != null && weapon3 is Weapon && ((Weapon)weapon3).isDigger())
+                        Item weapon = creature.getMainHandItem();
+                        if (weapon != null && weapon is Weapon && ((Weapon)weapon).isDigger())
                         {
-                            int wallImage2 = Singletons.area.getWallTile(x, y) + x % 2 * 64 + y % 2 * 128;
-                            Singletons.areaAnim.explodeTerrainTile(x, y, wallImage2);
+                            int wallImage = Singletons.area.getWallTile(x, y) + x % 2 * 64 + y % 2 * 128;
+                            Singletons.areaAnim.explodeTerrainTile(x, y, wallImage);
                             Singletons.area.revealHiddenRoom(x, y);
                             Singletons.area.rebuild();
                             // The tile is re-read after the rebuild to tell a hidden door from a
@@ -811,7 +811,7 @@ namespace Rogue.Logic
                                 Singletons.combatLog.println(Localization.getString(
                                     StrCat.UseLogs, "You dig a wall until it crumbles and reveals a hidden passage."), false);
                             }
-                            handleDamageToWeapon(creature, (Weapon)weapon3, false);
+                            handleDamageToWeapon(creature, (Weapon)weapon, false);
                             SoundDefines.playSound(Sound.Identify, creature);
                             SoundDefines.playSound(Sound.DigWall, creature);
                         }

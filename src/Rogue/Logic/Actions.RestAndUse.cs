@@ -134,7 +134,7 @@ namespace Rogue.Logic
                         }
                     }
                     ((Weapon)weapon).setSlowed(false);
-                    creature.processCreatureEvent(new CreatureEvent(18, creature, 0L));
+                    creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0L));
                     return ActionState.FinishAction;
                 }
                 Tile tile = Singletons.area.getTile(creature.getX(), creature.getY());
@@ -145,11 +145,11 @@ namespace Rogue.Logic
                     if (snare.requiresSwimCheck())
                     {
                         Effects effects = creature.getEffects();
-                        Effect holdBreath = effects.findEffect(60);
+                        Effect holdBreath = effects.findEffect(Effects.ON_FIRE);
                         if (holdBreath != null)
                         {
                             if (creature == Singletons.player)
-                                Singletons.combatLog.println(Effects.getRemoveString(creature, 60), false);
+                                Singletons.combatLog.println(Effects.getRemoveString(creature, Effects.ON_FIRE), false);
                             effects.removeEffect(holdBreath);
                         }
                     }
@@ -225,7 +225,7 @@ namespace Rogue.Logic
                     // healthResult starts at 16 and keeps that value when health is already full, so
                     // the idle branch below runs only at full energy and full health, or when the
                     // health roll itself returns 16.
-                    int healthResult = 16;
+                    int healthResult = Dice.IMPOSSIBLE;
                     if (creature.getHealth() < creature.getMaxHealth())
                     {
                         healthResult = Dice.healthRegenCheck(creature);
@@ -238,7 +238,7 @@ namespace Rogue.Logic
                                 Singletons.combatLog.println(Localization.getString(StrCat.RestLogs, "You rest and feel a bit more healthy."), false);
                             }
                         }
-                        else if (healthResult != 16 && creature == Singletons.player)
+                        else if (healthResult != Dice.IMPOSSIBLE && creature == Singletons.player)
                         {
                             SoundDefines.playSound(Sound.RestFailure, creature);
                             Singletons.combatLog.println(Localization.getString(StrCat.RestLogs, "You rest but don't feel any better."), false);
@@ -246,7 +246,7 @@ namespace Rogue.Logic
                     }
                     // Idle flavour text is for the player only. A carried memory book replaces the
                     // random rest line.
-                    if (healthResult == 16 && creature == Singletons.player)
+                    if (healthResult == Dice.IMPOSSIBLE && creature == Singletons.player)
                     {
                         SoundDefines.playSound(Sound.SniffSnort, creature);
                         if (creature.getItemArray().contains("Book of Fading Memories") ||
@@ -307,8 +307,8 @@ namespace Rogue.Logic
                                     Singletons.combatLog.println(Localization.getString(
                                         StrCat.UseLogs, "You eat a patch of mushrooms."), false);
                                     Singletons.areaAnim.explodeOverlayTile(x, y, tile.getImageIndex());
-                                    creature.setHungerLevel(4);
-                                    creature.setThirstLevel(4);
+                                    creature.setHungerLevel(Hunger.SATIATED);
+                                    creature.setThirstLevel(Thirst.SATIATED);
                                     SoundDefines.playMoveSound(creature);
                                     SoundDefines.playSound(Sound.Gulp, creature);
                                     return ActionState.FinishAction;
@@ -337,23 +337,23 @@ namespace Rogue.Logic
                                         Localization.getString(StrCat.CombatTexts, "Nom"), ColorDefines.GREEN, x, y);
                                     Singletons.combatLog.println(Localization.getString(
                                         StrCat.UseLogs, "You eat %s.", target.getTheName(false)), false);
-                                    creature.setHungerLevel(4);
-                                    creature.setThirstLevel(4);
+                                    creature.setHungerLevel(Hunger.SATIATED);
+                                    creature.setThirstLevel(Thirst.SATIATED);
                                     SoundDefines.playMoveSound(creature);
                                     SoundDefines.playSound(Sound.Gulp, creature);
                                     // Kenni
                                     if (target.getName() != null && target.getName().CompareTo("Ken'nih") == 0)
                                     {
-                                        creature.getEffects().addCurseEffect(14, 180, 1, null);
-                                        creature.getEffects().addCurseEffect(15, 180, 1, null);
-                                        creature.getEffects().addCurseEffect(16, 180, 1, null);
-                                        creature.getEffects().addCurseEffect(17, 180, 1, null);
-                                        creature.getEffects().addCurseEffect(18, 180, 1, null);
-                                        creature.getEffects().addCurseEffect(19, 180, 1, null);
-                                        creature.getEffects().addCurseEffect(20, 180, 1, null);
-                                        creature.getEffects().addCurseEffect(21, 180, 1, null);
-                                        creature.getEffects().addCurseEffect(22, 180, 1, null);
-                                        creature.getEffects().addCurseEffect(23, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(Effects.CURSE_OF_AGONY, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(Effects.CURSE_OF_ENVY, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(Effects.CURSE_OF_GLUTTONY, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(Effects.CURSE_OF_GREED, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(Effects.CURSE_OF_HUNGER, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(Effects.CURSE_OF_LUST, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(Effects.CURSE_OF_PRIDE, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(Effects.CURSE_OF_SLOTH, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(Effects.CURSE_OF_THIRST, 180, 1, null);
+                                        creature.getEffects().addCurseEffect(Effects.CURSE_OF_WRATH, 180, 1, null);
                                     }
                                     if (target is Monster)
                                     {
@@ -480,15 +480,15 @@ namespace Rogue.Logic
                             // the agility roll. A cursed amulet forces result 12 and an uncursed
                             // one forces result 3. Difficulty 16 is left alone.
                             if (difficulty != 16 && tile.isLockable() && tile.isLocked() &&
-                                creature.getEquipment().isEquipped(Knowledge.Amulets.getName(131072L)))
+                                creature.getEquipment().isEquipped(Knowledge.Amulets.getName(Knowledge.Amulets.SEVEN_KEYS)))
                             {
-                                if (((Amulet)creature.getEquippedItem(6)).isCursed())
+                                if (((Amulet)creature.getEquippedItem(Equipment.AMULET)).isCursed())
                                 {
-                                    result = 12;
+                                    result = Dice.CRITICAL_FAILURE;
                                 }
                                 else
                                 {
-                                    result = 3;
+                                    result = Dice.CRITICAL_SUCCESS;
                                 }
                             }
                             if (Dice.isCriticalFailure(result))
@@ -526,7 +526,7 @@ namespace Rogue.Logic
                                             Singletons.combatLog.println(Localization.getString(StrCat.UseLogs,
                                                 "You seem to have awoken a slumbering treeman."), false);
                                             Creature monster = new Monster("Treeman");
-                                            monster.getEffects().addStatusEffect(67, 1, 0, null);
+                                            monster.getEffects().addStatusEffect(Effects.STUNNED, 1, 0, null);
                                             SoundDefines.playSound(Sound.SpawnTreeman);
                                             Singletons.area.addCreature(monster, x, y);
                                             monster.addEnemy(creature);
@@ -593,7 +593,7 @@ namespace Rogue.Logic
                                             // Trigger action flags are tested bit by bit. This bit
                                             // removes the tile, and experience is granted only if
                                             // it was still armed.
-                                            if ((triggerAction & 16384) > 0)
+                                            if ((triggerAction & Trigger.REMOVE_ON_USE) > 0)
                                             {
                                                 if (tile.isTriggerable() && !tile.isTriggered())
                                                 {
@@ -606,16 +606,16 @@ namespace Rogue.Logic
                                             // setTriggered stops them from repeating.
                                             if (!tile.isTriggerable() || !tile.isTriggered())
                                             {
-                                                if ((triggerAction & 131072) > 0)
+                                                if ((triggerAction & Trigger.CRUSH_ON_USE) > 0)
                                                 {
                                                     Boulder.dropBoulder(tile.getX(), tile.getY());
                                                 }
-                                                if ((triggerAction & 1048576) > 0)
+                                                if ((triggerAction & Trigger.ALARM_ON_USE) > 0)
                                                 {
                                                     Trigger.handleAlarmTrigger(creature);
                                                 }
                                                 // This bit suppresses the generic trigger actions.
-                                                if ((triggerAction & 4096) == 0)
+                                                if ((triggerAction & Trigger.REMOVE_ON_BREAK) == 0)
                                                 {
                                                     handleTriggerActions(creature, triggerable);
                                                 }
@@ -633,7 +633,7 @@ namespace Rogue.Logic
                                     {
                                         // A storage tile of subtype 3 gets an extra enchanted item
                                         // when unlocked by a holder of the named key.
-                                        if (tile is Storage && tile.getSubType() == 3 && creature.getItemArray().contains("Golden Chastity Key"))
+                                        if (tile is Storage && tile.getSubType() == Storage.CHEST && creature.getItemArray().contains("Golden Chastity Key"))
                                         {
                                             ((Storage)tile).addItem(Item.createEnchantedItem(true));
                                         }

@@ -472,19 +472,19 @@ namespace Rogue.Logic
 										{
 											Actions.handleDamageToWeapon(creature, weapon, false);
 										}
-										int d1 = 0;
-										int d2 = 0;
+										int dx = 0;
+										int dy = 0;
 										// Each offset is drawn from -1, 0 or 1 on each axis, and
 										// the pair (0,0) is redrawn. A missed shot therefore
 										// always lands on one of the 8 neighbouring tiles, never
 										// on the aimed one.
 										do
 										{
-											d1 = RNG.random(3) - 1;
-											d2 = RNG.random(3) - 1;
-										} while (d1 == 0 && d2 == 0);
-										x += d1;
-										y += d2;
+											dx = RNG.random(3) - 1;
+											dy = RNG.random(3) - 1;
+										} while (dx == 0 && dy == 0);
+										x += dx;
+										y += dy;
 									}
 									// The sound depends on whether a creature stands on the final,
 									// possibly scattered, tile, not on the aimed target.
@@ -527,22 +527,22 @@ namespace Rogue.Logic
 						}
 						// The arrow is taken from the stack before scattering and logging. It may
 						// be a clone that leaves the stack untouched; see removeArrow.
-						Arrow arrows2 = Actions.removeArrow(creature, arrow);
+						Arrow shotArrow = Actions.removeArrow(creature, arrow);
 						if (Dice.isFailure(result))
 						{
 							if (result == 12)
 							{
 								Actions.handleDamageToWeapon(creature, weapon, false);
 							}
-							int d1 = 0;
-							int d2 = 0;
+							int dx = 0;
+							int dy = 0;
 							do
 							{
-								d1 = RNG.random(3) - 1;
-								d2 = RNG.random(3) - 1;
-							} while (d1 == 0 && d2 == 0);
-							x += d1;
-							y += d2;
+								dx = RNG.random(3) - 1;
+								dy = RNG.random(3) - 1;
+							} while (dx == 0 && dy == 0);
+							x += dx;
+							y += dy;
 						}
 						// A hidden shooter can turn the talent into a different one. An aimed
 						// talent value of 8 is replaced. With no talent, a slow weapon and the
@@ -571,7 +571,7 @@ namespace Rogue.Logic
 						{
 							Singletons.combatLog.println(Localization.getString(StrCat.AttackLogs, "You shoot %s at %s.", new object[]
 							{
-								arrows2.getPrefixedName(false),
+								shotArrow.getPrefixedName(false),
 								target_name
 							}), false);
 						}
@@ -580,7 +580,7 @@ namespace Rogue.Logic
 							Singletons.combatLog.println(Localization.getString(StrCat.AttackLogs, "%s shoots %s at %s.", new object[]
 							{
 								creature.getLocalizedName(),
-								arrows2.getPrefixedName(false),
+								shotArrow.getPrefixedName(false),
 								target_name
 							}), false);
 						}
@@ -598,7 +598,7 @@ namespace Rogue.Logic
 						// Event 18 is raised only after energy, slowing and reveal have been
 						// applied.
 						creature.processCreatureEvent(new CreatureEvent(18, creature, 0L));
-						return Singletons.areaAnim.getProjectileAnim().shootArrowAt(creature, arrows2, x, y, result, talent);
+						return Singletons.areaAnim.getProjectileAnim().shootArrowAt(creature, shotArrow, x, y, result, talent);
 					}
 					if (creature == Singletons.player)
 					{
@@ -633,10 +633,10 @@ namespace Rogue.Logic
 			}
 			if (creature != null && arrow != null && arrow.getItemCount() > 0)
 			{
-				Arrow clone2 = (Arrow)arrow.duplicate();
-				clone2.setStatic(false);
-				clone2.setItemCount(1);
-				clone2.setShot(true);
+				Arrow clone = (Arrow)arrow.duplicate();
+				clone.setStatic(false);
+				clone.setItemCount(1);
+				clone.setShot(true);
 				arrow.removeArrow();
 				// An emptied stack is removed here, so callers must not reuse it afterwards except
 				// through getItemCount.
@@ -644,7 +644,7 @@ namespace Rogue.Logic
 				{
 					creature.removeItem(arrow);
 				}
-				return clone2;
+				return clone;
 			}
 			return null;
 		}
@@ -718,15 +718,15 @@ namespace Rogue.Logic
 						}
 						if (Dice.isFailure(result))
 						{
-							int d1 = 0;
-							int d2 = 0;
+							int dx = 0;
+							int dy = 0;
 							do
 							{
-								d1 = RNG.random(3) - 1;
-								d2 = RNG.random(3) - 1;
-							} while (d1 == 0 && d2 == 0);
-							x += d1;
-							y += d2;
+								dx = RNG.random(3) - 1;
+								dy = RNG.random(3) - 1;
+							} while (dx == 0 && dy == 0);
+							x += dx;
+							y += dy;
 						}
 						// Potions never play the hit sound, even when a creature is on the tile.
 						// Fragile items play the break sound whenever the hit sound is not played.
@@ -850,15 +850,15 @@ namespace Rogue.Logic
 									Actions.revealHiddenCreature(creature);
 									return ActionState.FinishAction;
 								}
-								int d1 = 0;
-								int d2 = 0;
+								int dx = 0;
+								int dy = 0;
 								do
 								{
-									d1 = RNG.random(3) - 1;
-									d2 = RNG.random(3) - 1;
-								} while (d1 == 0 && d2 == 0);
-								x += d1;
-								y += d2;
+									dx = RNG.random(3) - 1;
+									dy = RNG.random(3) - 1;
+								} while (dx == 0 && dy == 0);
+								x += dx;
+								y += dy;
 							}
 							if (creature == Singletons.player)
 							{

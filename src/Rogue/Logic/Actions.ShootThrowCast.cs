@@ -346,7 +346,7 @@ namespace Rogue.Logic
 		{
 			if (creature != null)
 			{
-				if (Singletons.area.getShadowTile(x, y) != 47 || creature != Singletons.player)
+				if (Singletons.area.getShadowTile(x, y) != SHADOW_FOG || creature != Singletons.player)
 				{
 					Item weaponItem = creature.getMainHandItem();
 					Item arrowItem = creature.getOffhandItem();
@@ -372,7 +372,7 @@ namespace Rogue.Logic
 						// The to-hit roll happens once, before any arrows are taken, and the same
 						// result drives every arrow of a multi shot.
 						int result = rangedToHitCheck(creature, weapon, dist, talent);
-						Effect effect = creature.getEffects().findEffect(57);
+						Effect effect = creature.getEffects().findEffect(Effects.INVISIBLE);
 						// Only a duration above 1 is halved, so a duration of 1 stays at 1 rather
 						// than dropping to 0. For example, 7 becomes 3.
 						if (effect != null && effect.getDuration() > 1)
@@ -410,7 +410,7 @@ namespace Rogue.Logic
 							// description.
 							target_name = target.getPrefixedName(false);
 						}
-						if (talent == 2L)
+						if (talent == Talents.MULTI_SHOT)
 						{
 							// The number of multi-shot targets comes from the shooter's agility
 							// modifier. Each location gets one arrow slot.
@@ -468,7 +468,7 @@ namespace Rogue.Logic
 									{
 										// Only a failure result of 12 damages the weapon, and with
 										// a volley this check runs once for every arrow fired.
-										if (result == 12)
+										if (result == Dice.CRITICAL_FAILURE)
 										{
 											Actions.handleDamageToWeapon(creature, weapon, false);
 										}
@@ -496,7 +496,7 @@ namespace Rogue.Logic
 									{
 										SoundDefines.playSound(Sound.RangedMiss, creature, new Location(x, y));
 									}
-									if (Singletons.areaAnim.getProjectileAnim().shootArrowAt(creature, arrows[i], x, y, result, 2305843009213693952L) == ActionState.WaitForAnim)
+									if (Singletons.areaAnim.getProjectileAnim().shootArrowAt(creature, arrows[i], x, y, result, Talents.EXTRA_MULTI_SHOT) == ActionState.WaitForAnim)
 									{
 										state = ActionState.WaitForAnim;
 									}
@@ -515,7 +515,7 @@ namespace Rogue.Logic
 								}
 								creature.adjustEnergy(-1);
 								Actions.revealHiddenCreature(creature);
-								creature.processCreatureEvent(new CreatureEvent(18, creature, 0L));
+								creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0L));
 								return state;
 							}
 							if (creature == Singletons.player)
@@ -530,7 +530,7 @@ namespace Rogue.Logic
 						Arrow shotArrow = Actions.removeArrow(creature, arrow);
 						if (Dice.isFailure(result))
 						{
-							if (result == 12)
+							if (result == Dice.CRITICAL_FAILURE)
 							{
 								Actions.handleDamageToWeapon(creature, weapon, false);
 							}
@@ -550,13 +550,13 @@ namespace Rogue.Logic
 						// is passed to the animation below.
 						if (creature.isHidden())
 						{
-							if (talent == 8L)
+							if (talent == Talents.STEADY_SHOT)
 							{
-								talent = 2048L;
+								talent = Talents.SILENT_MOVE;
 							}
-							else if (talent == 0L && creature.isTalentKnown(134217728L) && weapon.isSlow())
+							else if (talent == 0L && creature.isTalentKnown(Talents.SLOW_AND_STEADY) && weapon.isSlow())
 							{
-								talent = 134217728L;
+								talent = Talents.SLOW_AND_STEADY;
 							}
 						}
 						if (Singletons.area.getCreature(x, y) != null)
@@ -597,7 +597,7 @@ namespace Rogue.Logic
 						Actions.revealHiddenCreature(creature);
 						// Event 18 is raised only after energy, slowing and reveal have been
 						// applied.
-						creature.processCreatureEvent(new CreatureEvent(18, creature, 0L));
+						creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0L));
 						return Singletons.areaAnim.getProjectileAnim().shootArrowAt(creature, shotArrow, x, y, result, talent);
 					}
 					if (creature == Singletons.player)
@@ -658,7 +658,7 @@ namespace Rogue.Logic
 		{
 			if (creature != null && item != null)
 			{
-				if (Singletons.area.getShadowTile(x, y) != 47 || creature != Singletons.player)
+				if (Singletons.area.getShadowTile(x, y) != SHADOW_FOG || creature != Singletons.player)
 				{
 					// Equipped state is read before removeItem, because the item-effect update
 					// after the throw depends on it.
@@ -676,7 +676,7 @@ namespace Rogue.Logic
 							return ActionState.CancelAction;
 						}
 						checkCharmEffects(creature, item);
-						Effect effect = creature.getEffects().findEffect(57);
+						Effect effect = creature.getEffects().findEffect(Effects.INVISIBLE);
 						if (effect != null && effect.getDuration() > 1)
 						{
 							effect.setDuration(effect.getDuration() / 2);
@@ -793,7 +793,7 @@ namespace Rogue.Logic
 		{
 			if (creature != null && spell > 0L)
 			{
-				if (Singletons.area.getShadowTile(x, y) != 47 || creature != Singletons.player)
+				if (Singletons.area.getShadowTile(x, y) != SHADOW_FOG || creature != Singletons.player)
 				{
 					if (Spells.getTargetType(spell) == TargetType.Cursor || Spells.getTargetType(spell) == TargetType.Select)
 					{
@@ -810,7 +810,7 @@ namespace Rogue.Logic
 							{
 								toHit = 0;
 							}
-							Effect effect = creature.getEffects().findEffect(57);
+							Effect effect = creature.getEffects().findEffect(Effects.INVISIBLE);
 							if (effect != null && effect.getDuration() > 1)
 							{
 								effect.setDuration(effect.getDuration() / 2);
@@ -844,7 +844,7 @@ namespace Rogue.Logic
 								// A failure result of 12 is a miscast. It ends the turn without
 								// scatter, log or animation. Other failures scatter like arrows
 								// do.
-								if (result == 12)
+								if (result == Dice.CRITICAL_FAILURE)
 								{
 									Spells.handleMiscast(creature, spell);
 									Actions.revealHiddenCreature(creature);
@@ -893,7 +893,7 @@ namespace Rogue.Logic
 							Actions.revealHiddenCreature(creature);
 							// The last argument tells the animation whether the caster is affected
 							// by effect 7.
-							return Singletons.areaAnim.getProjectileAnim().castSpellAt(creature, spell, x, y, result, toHit, creature.isAffectedBy(7));
+							return Singletons.areaAnim.getProjectileAnim().castSpellAt(creature, spell, x, y, result, toHit, creature.isAffectedBy(Effects.ENLARGE_ORB));
 						}
 						if (creature == Singletons.player)
 						{
@@ -951,7 +951,7 @@ namespace Rogue.Logic
 				}
 				if (Spells.getTargetType(spell) != TargetType.Item)
 				{
-					if (result == 12)
+					if (result == Dice.CRITICAL_FAILURE)
 					{
 						Spells.handleMiscast(creature, spell);
 						Actions.revealHiddenCreature(creature);

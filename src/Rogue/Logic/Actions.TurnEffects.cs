@@ -17,13 +17,13 @@ namespace Rogue.Logic
             if (creature != null)
             {
                 int count = 0;
-                if (creature.isTalentKnown(1048576L))
+                if (creature.isTalentKnown(Knowledge.Talents.KEEN_EYE))
                 {
                     count++;
                 }
                 // The ring and the third-leg effect share one flag and are joined by "or", so
                 // having both still adds only one search.
-                if (creature.getEquipment().isEquipped(Knowledge.Rings.getName(524288L)) || creature.hasThirdLegEffect(524288L))
+                if (creature.getEquipment().isEquipped(Knowledge.Rings.getName(Knowledge.Rings.SEARCHING)) || creature.hasThirdLegEffect(524288L))
                 {
                     count++;
                 }
@@ -71,12 +71,12 @@ namespace Rogue.Logic
                         if (chasm.requiresSwimCheck())
                         {
                             Creatures.Effects creatureEffects = creature.getEffects();
-                            Creatures.Effect chasmEffect = creatureEffects.findEffect(60);
+                            Creatures.Effect chasmEffect = creatureEffects.findEffect(Creatures.Effects.ON_FIRE);
                             if (chasmEffect != null)
                             {
                                 if (creature == Singletons.player)
                                 {
-                                    Singletons.combatLog.println(Creatures.Effects.getRemoveString(creature, 60));
+                                    Singletons.combatLog.println(Creatures.Effects.getRemoveString(creature, Creatures.Effects.ON_FIRE));
                                 }
                                 creatureEffects.removeEffect(chasmEffect);
                             }
@@ -129,7 +129,7 @@ namespace Rogue.Logic
                     // base failure number is 1 (1 in 36), otherwise 2 (3 in 36). For example, over
                     // water with a modifier of 1 the bridge fails on a roll of 3 or less, which is
                     // 4 in 36.
-                    if ((triggerAction & 8192) > 0)
+                    if ((triggerAction & Dungeons.Trigger.REMOVE_ON_ENTRY) > 0)
                     {
                         int failure = Singletons.area.getChasmType() == Dungeons.ChasmType.Lava ? 1 : 2;
                         if (Dice.roll("2D6") <= failure + creature.getCriticalFailureModifier())
@@ -187,11 +187,11 @@ namespace Rogue.Logic
                         // Flag 65536 drops a boulder and flag 524288 raises an alarm. Both are
                         // checked separately, so one tile can do both before its generic trigger
                         // actions.
-                        if ((triggerAction & 65536) > 0)
+                        if ((triggerAction & Dungeons.Trigger.CRUSH_ON_ENTRY) > 0)
                         {
                             Dungeons.Boulder.dropBoulder(x, y);
                         }
-                        if ((triggerAction & 524288) > 0)
+                        if ((triggerAction & Dungeons.Trigger.ALARM_ON_ENTRY) > 0)
                         {
                             Dungeons.Trigger.handleAlarmTrigger(creature);
                         }
@@ -270,7 +270,7 @@ namespace Rogue.Logic
                     {
                         // Burning lasts 3 + D3 turns (4 to 6) with a strength of 5. It is skipped
                         // for dead creatures and for those immune to fire.
-                        creature.getEffects().addStatusEffect(60, 3 + Dice.roll("D3"), 5, null, false);
+                        creature.getEffects().addStatusEffect(Creatures.Effects.ON_FIRE, 3 + Dice.roll("D3"), 5, null, false);
                     }
                 }
             }
@@ -285,12 +285,12 @@ namespace Rogue.Logic
         public static void applyWaterEffects(Creatures.Creature creature)
         {
             Creatures.Effects creatureEffects = creature.getEffects();
-            Creatures.Effect chasmEffect = creatureEffects.findEffect(60);
+            Creatures.Effect chasmEffect = creatureEffects.findEffect(Creatures.Effects.ON_FIRE);
             if (chasmEffect != null)
             {
                 if (creature == Singletons.player)
                 {
-                    Singletons.combatLog.println(Creatures.Effects.getRemoveString(creature, 60));
+                    Singletons.combatLog.println(Creatures.Effects.getRemoveString(creature, Creatures.Effects.ON_FIRE));
                 }
                 creatureEffects.removeEffect(chasmEffect);
             }
@@ -440,7 +440,7 @@ namespace Rogue.Logic
                                                 // Burning lasts D6 + radius - 1 turns with a
                                                 // strength of radius - 1. For example, radius 2
                                                 // gives 2 to 7 turns at strength 1.
-                                                target.getEffects().addStatusEffect(60, Dice.roll("D6") + damageAuraRadius - 1, damageAuraRadius - 1, creature.getID(), false);
+                                                target.getEffects().addStatusEffect(Creatures.Effects.ON_FIRE, Dice.roll("D6") + damageAuraRadius - 1, damageAuraRadius - 1, creature.getID(), false);
                                             }
                                         }
                                         else if (target == Singletons.player)
@@ -452,7 +452,7 @@ namespace Rogue.Logic
                                     // owner, not the target.
                                     if (canSee)
                                     {
-                                        ParticleEffects.showSpellEffect(8192L, target.getX(), target.getY(), false);
+                                        ParticleEffects.showSpellEffect(Knowledge.Spells.FLAMING_ORB, target.getX(), target.getY(), false);
                                     }
                                 }
                                 if (creature.hasFrostAura())
@@ -488,7 +488,7 @@ namespace Rogue.Logic
                                             {
                                                 // Frost applies status 48 with the same duration and
                                                 // strength rule as burning.
-                                                target.getEffects().addStatusEffect(48, Dice.roll("D6") + damageAuraRadius - 1, damageAuraRadius - 1, creature.getID(), false);
+                                                target.getEffects().addStatusEffect(Creatures.Effects.CHILLED, Dice.roll("D6") + damageAuraRadius - 1, damageAuraRadius - 1, creature.getID(), false);
                                             }
                                         }
                                         else if (target == Singletons.player)
@@ -498,7 +498,7 @@ namespace Rogue.Logic
                                     }
                                     if (canSee)
                                     {
-                                        ParticleEffects.showSpellEffect(16384L, target.getX(), target.getY(), false);
+                                        ParticleEffects.showSpellEffect(Knowledge.Spells.FROZEN_ORB, target.getX(), target.getY(), false);
                                     }
                                 }
                                 if (creature.hasShockAura())
@@ -535,7 +535,7 @@ namespace Rogue.Logic
                                                 // Shock applies status 64 for as many turns as the
                                                 // radius, with a strength of radius / 2. For
                                                 // example, radius 3 gives 3 turns at strength 1.
-                                                target.getEffects().addStatusEffect(64, damageAuraRadius, damageAuraRadius / 2, creature.getID(), false);
+                                                target.getEffects().addStatusEffect(Creatures.Effects.SHOCKED, damageAuraRadius, damageAuraRadius / 2, creature.getID(), false);
                                             }
                                         }
                                         else if (target == Singletons.player)
@@ -545,7 +545,7 @@ namespace Rogue.Logic
                                     }
                                     if (canSee)
                                     {
-                                        ParticleEffects.showSpellEffect(2048L, target.getX(), target.getY(), false);
+                                        ParticleEffects.showSpellEffect(Knowledge.Spells.ELECTRIC_ORB, target.getX(), target.getY(), false);
                                     }
                                 }
                                 if (creature.hasPoisonAura())
@@ -591,7 +591,7 @@ namespace Rogue.Logic
                                             if (!target.isDead() && target.isVulnerableToPoison() && !target.isImmuneToPoison())
                                             {
                                                 // Picks a random poison. Poison ids start at 24.
-                                                int poison = 24 + RNG.random(Knowledge.Poisons.ENTRIES);
+                                                int poison = Creatures.Effects.FIRST_POISON + RNG.random(Knowledge.Poisons.ENTRIES);
                                                 // Poison time is ten times the usual aura duration.
                                                 // For example, D6 of 4 at radius 2 gives 50.
                                                 target.getEffects().addPoisonEffect(poison, (Dice.roll("D6") + damageAuraRadius - 1) * 10, damageAuraRadius - 1, creature.getID(), false);
@@ -604,7 +604,7 @@ namespace Rogue.Logic
                                     }
                                     if (canSee)
                                     {
-                                        ParticleEffects.showSpellEffect(268435456L, target.getX(), target.getY(), false);
+                                        ParticleEffects.showSpellEffect(Knowledge.Spells.VENOMOUS_ORB, target.getX(), target.getY(), false);
                                     }
                                 }
                                 if (creature.hasDiseaseAura())
@@ -639,7 +639,7 @@ namespace Rogue.Logic
                                             if (!target.isDead() && target.isVulnerableToDisease() && !target.isImmuneToDisease())
                                             {
                                                 // Picks a random disease. Disease ids start at 35.
-                                                int disease = 35 + RNG.random(Knowledge.Diseases.ENTRIES);
+                                                int disease = Creatures.Effects.FIRST_DISEASE + RNG.random(Knowledge.Diseases.ENTRIES);
                                                 target.getEffects().addDiseaseEffect(disease, (Dice.roll("D6") + damageAuraRadius - 1) * 10, damageAuraRadius - 1, creature.getID(), false);
                                             }
                                         }
@@ -650,7 +650,7 @@ namespace Rogue.Logic
                                     }
                                     if (canSee)
                                     {
-                                        ParticleEffects.showSpellEffect(536870912L, target.getX(), target.getY(), false);
+                                        ParticleEffects.showSpellEffect(Knowledge.Spells.VIRULENT_ORB, target.getX(), target.getY(), false);
                                     }
                                 }
                             }
@@ -701,7 +701,7 @@ namespace Rogue.Logic
                                 }
                                 if (AI.canSee(Singletons.player, target, false))
                                 {
-                                    ParticleEffects.showSpellEffect(549755813888L, target.getX(), target.getY(), false);
+                                    ParticleEffects.showSpellEffect(Knowledge.Spells.WIZARDRY, target.getX(), target.getY(), false);
                                 }
                             }
                         }
@@ -750,7 +750,7 @@ namespace Rogue.Logic
                             saint.setAllItemsStatic();
                             saint.addEnemy(Singletons.player);
                             Singletons.area.addCreature(saint, location.x, location.y);
-                            ParticleEffects.showSpellEffect(134217728L, location.x, location.y, false);
+                            ParticleEffects.showSpellEffect(Knowledge.Spells.SUMMON_DAEMON, location.x, location.y, false);
                             Singletons.combatLog.println("$1" + Localization.getString(StrCat.Encounters, "%s yells: I'm only level 17 and I can prove it!", saint.getLocalizedName()));
                             Statistics.inc(Statistic.SAINTS_SPAWNED, 1);
                             Singletons.areaAnim.repaint();
@@ -774,7 +774,7 @@ namespace Rogue.Logic
                         troll.setAllItemsStatic();
                         troll.addEnemy(Singletons.player);
                         Singletons.area.addCreature(troll, location.x, location.y);
-                        ParticleEffects.showSpellEffect(134217728L, location.x, location.y, false);
+                        ParticleEffects.showSpellEffect(Knowledge.Spells.SUMMON_DAEMON, location.x, location.y, false);
                         Singletons.combatLog.println(Localization.getString(StrCat.Encounters, "The remains of the third leg wiggle all over and inside you."));
                         // The same 1 or 2 turn length is used for all of this spawn's effects.
                         int time = Dice.roll("D2");
@@ -783,47 +783,47 @@ namespace Rogue.Logic
                         // as well.
                         if (!Singletons.player.isImmuneToBlind())
                         {
-                            Singletons.player.getEffects().addStatusEffect(46, time, 5, null, false);
+                            Singletons.player.getEffects().addStatusEffect(Creatures.Effects.BLINDED, time, 5, null, false);
                         }
                         else if (!Singletons.player.isImmuneToConfusion())
                         {
-                            Singletons.player.getEffects().addStatusEffect(49, time, 5, null, false);
+                            Singletons.player.getEffects().addStatusEffect(Creatures.Effects.CONFUSED, time, 5, null, false);
                         }
                         else if (!Singletons.player.isImmuneToPolymorph())
                         {
-                            Singletons.player.getEffects().addStatusEffect(62, time, 5, null, false);
+                            Singletons.player.getEffects().addStatusEffect(Creatures.Effects.POLYMORPHED, time, 5, null, false);
                         }
                         else if (!Singletons.player.isImmuneToFear())
                         {
-                            Singletons.player.getEffects().addStatusEffect(44, time, 5, null, false);
+                            Singletons.player.getEffects().addStatusEffect(Creatures.Effects.AFRAID, time, 5, null, false);
                         }
                         else if (!Singletons.player.isImmuneToCharm())
                         {
-                            Singletons.player.getEffects().addStatusEffect(47, time, 5, null, false);
+                            Singletons.player.getEffects().addStatusEffect(Creatures.Effects.CHARMED, time, 5, null, false);
                         }
                         else if (!Singletons.player.isImmuneToFrost())
                         {
-                            Singletons.player.getEffects().addStatusEffect(48, time, 5, null, false);
+                            Singletons.player.getEffects().addStatusEffect(Creatures.Effects.CHILLED, time, 5, null, false);
                         }
                         else if (!Singletons.player.isImmuneToShock())
                         {
-                            Singletons.player.getEffects().addStatusEffect(64, time, 5, null, false);
+                            Singletons.player.getEffects().addStatusEffect(Creatures.Effects.SHOCKED, time, 5, null, false);
                         }
                         else if (!Singletons.player.isImmuneToParalysis())
                         {
-                            Singletons.player.getEffects().addStatusEffect(61, time, 5, null, false);
+                            Singletons.player.getEffects().addStatusEffect(Creatures.Effects.PARALYSED, time, 5, null, false);
                         }
                         else if (!Singletons.player.isImmuneToStun())
                         {
-                            Singletons.player.getEffects().addStatusEffect(67, time, 5, null, false);
+                            Singletons.player.getEffects().addStatusEffect(Creatures.Effects.STUNNED, time, 5, null, false);
                         }
                         if (!Singletons.player.isImmuneToDeafen())
                         {
-                            Singletons.player.getEffects().addStatusEffect(50, time, 5, null, false);
+                            Singletons.player.getEffects().addStatusEffect(Creatures.Effects.DEAFENED, time, 5, null, false);
                         }
                         if (!Singletons.player.isImmuneToSilence())
                         {
-                            Singletons.player.getEffects().addStatusEffect(65, time, 5, null, false);
+                            Singletons.player.getEffects().addStatusEffect(Creatures.Effects.SILENCED, time, 5, null, false);
                         }
                         Statistics.inc(Statistic.TROLLS_SPAWNED, 1);
                         Singletons.areaAnim.repaint();
@@ -928,7 +928,7 @@ namespace Rogue.Logic
                 if (item.getName().CompareTo("Third Leg of the Imp") == 0)
                 {
                     // Event 18 is sent to the creature that has the Third Leg charm.
-                    creature.processCreatureEvent(new CreatureEvent(18, creature, 0));
+                    creature.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, creature, 0));
                 }
                 else if (item.getName().CompareTo("Creepy Stone Face") == 0)
                 {

@@ -288,9 +288,9 @@ namespace Rogue.Logic {
                             SoundDefines.playDefaultClickSound ();
                             if (Singletons.area.playerDogExists ()) {
                                 if (Singletons.area.storePlayerDog ())
-                                    t.setCooldown (60);
+                                    t.setCooldown (Tool.COLLAR_COOLDOWN);
                             } else if (Singletons.area.spawnPlayerDog ())
-                                t.setCooldown (60);
+                                t.setCooldown (Tool.COLLAR_COOLDOWN);
                         } else {
                             // The collar is never consumed, so every path returns false.
                             Singletons.combatLog.println (Localization.getString (StrCat.UseLogs, "The dog collar is on cooldown with %d turns remaining.", new object[] { t.getCooldown () }));
@@ -347,7 +347,7 @@ namespace Rogue.Logic {
                                     break;
                                 }
                         }
-                    } else if (((Tool) item).getSubType () == 11 && creature == Singletons.player) {
+                    } else if (((Tool) item).getSubType () == Tool.CRAFTING_ITEM && creature == Singletons.player) {
                         Singletons.combatLog.println (Localization.getString (StrCat.UseLogs, "You closely examine %s and conclude that it is of more use to a skilled craftsman.", new object[] { item.getTheName (false) }));
                     }
                 }
@@ -383,7 +383,7 @@ namespace Rogue.Logic {
                             // knows that talent bit and has the bestial vigour heritage. Its
                             // strength is the charisma modifier clamped to zero or more, so a
                             // modifier of -2 gives 0.
-                            if (creature.isTalentKnown (67108864L) && Achievements.isCompleted (Heritage.BESTIAL_VIGOUR, false)) {
+                            if (creature.isTalentKnown (Talents.BESTIAL_WRATH) && Achievements.isCompleted (Heritage.BESTIAL_VIGOUR, false)) {
                                 int modifier = creature.getCharismaModifier ();
                                 if (modifier < 0)
                                     modifier = 0;
@@ -411,7 +411,7 @@ namespace Rogue.Logic {
                         creature.setBearForm (true);
                         if (creature == Singletons.player) {
                             // Same iron skin rule as the wolf branch.
-                            if (creature.isTalentKnown (67108864L) && Achievements.isCompleted (Heritage.BESTIAL_VIGOUR, false)) {
+                            if (creature.isTalentKnown (Talents.BESTIAL_WRATH) && Achievements.isCompleted (Heritage.BESTIAL_VIGOUR, false)) {
                                 int modifier = creature.getCharismaModifier ();
                                 if (modifier < 0)
                                     modifier = 0;

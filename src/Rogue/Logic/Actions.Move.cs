@@ -66,7 +66,7 @@ namespace Rogue.Logic
 							if ((level % 7) / 4 > 0)
 								bonusStr = "+1";
 
-							Damage damage = new Damage(diceStr + "D3" + bonusStr, 64);
+							Damage damage = new Damage(diceStr + "D3" + bonusStr, Damage.MAGICAL);
 							Damage.applyDamageEffects(null, creature, Damage.getRandomDamage(creature, damage, false));
 
 							if (creature == Singletons.player)
@@ -123,7 +123,7 @@ namespace Rogue.Logic
 							if ((level % 7) / 4 > 0)
 								bonusStr = "+1";
 
-							Damage damage = new Damage(diceStr + "D3" + bonusStr, 64);
+							Damage damage = new Damage(diceStr + "D3" + bonusStr, Damage.MAGICAL);
 							Damage.applyDamageEffects(null, creature, Damage.getRandomDamage(creature, damage, false));
 
 							if (creature == Singletons.player)

@@ -223,11 +223,11 @@ namespace Rogue.Logic
 						// math, e.g. level 10 gives 2 and level 3 gives 0.
 						if (creature.getMainHandItem() == Weapon.VENOMOUS_BRANCH)
 						{
-							Spells.handleSpellHit(creature, Spells.VENOMOUS_ORB, 1, creature.getLevel() / 4, creatureWasX, creatureWasY, true);
+							Spells.handleSpellHit(creature, Spells.VENOMOUS_ORB, Dice.SUCCESS, creature.getLevel() / 4, creatureWasX, creatureWasY, true);
 						}
 						else
 						{
-							Spells.handleSpellHit(creature, Spells.FLAMING_ORB, 1, creature.getLevel() / 4, creatureWasX, creatureWasY, true);
+							Spells.handleSpellHit(creature, Spells.FLAMING_ORB, Dice.SUCCESS, creature.getLevel() / 4, creatureWasX, creatureWasY, true);
 						}
 					}
 
@@ -618,7 +618,7 @@ namespace Rogue.Logic
 								if (weapon.getImageIndex() == 6)
 								{
 									Enchants.imbueLegendaryEffect(Challenge.BLOODY_CLUB, Weapon.BLOODY_CLUB);
-									weapon.setDamage(new Damage("D6", 64));
+									weapon.setDamage(new Damage("D6", Damage.MAGICAL));
 								}
 							}
 						}

@@ -445,7 +445,7 @@ namespace Rogue.Logic
 									tmpCharismaMod = 0;
 								}
 
-								Spells.handleSpellHit(src, Spells.BLINK, 1, tmpCharismaMod, src.getX(), src.getY(), true);
+								Spells.handleSpellHit(src, Spells.BLINK, Dice.SUCCESS, tmpCharismaMod, src.getX(), src.getY(), true);
 							} else if (dst is Human && ((Human) dst).isUniqueCharacter()) {
 								Achievements.setCompleted(Heritage.BLOOD_FRENZY);
 							}
@@ -458,7 +458,7 @@ namespace Rogue.Logic
 								tmpCharismaMod = 0;
 							}
 
-							Spells.handleSpellHit(src, Spells.BLINK, 1, tmpCharismaMod, src.getX(), src.getY(), true);
+							Spells.handleSpellHit(src, Spells.BLINK, Dice.SUCCESS, tmpCharismaMod, src.getX(), src.getY(), true);
 						}
 					}
 				} else if (hitRoll + hitModifier >= result || hitRollEffect) {
@@ -531,7 +531,7 @@ namespace Rogue.Logic
 						Singletons.combatLog.println(Localization.getString(StrCat.AttackLogs, "%s performs a counter attack and shoots a bolt at you with a wristbow.", src.getTheName(true)), false);
 					}
 
-					printArrowHits(src, dst, arrow, result, 1);
+					printArrowHits(src, dst, arrow, result, Dice.SUCCESS);
 					Damage.applyDamageEffects(src, dst, result);
 					SoundDefines.playSound(Sound.RearmWeapon, null, null);
 				}

@@ -109,7 +109,7 @@ namespace Rogue.Logic {
                                 }
                             }
                             Actions.revealHiddenCreature(creature);
-                            return Singletons.areaAnim.getProjectileAnim().castSpellAt(creature, amulet, x, y, 1);
+                            return Singletons.areaAnim.getProjectileAnim().castSpellAt(creature, amulet, x, y, Dice.SUCCESS);
                         }
                         else if (creature == Singletons.player) {
                             Singletons.combatLog.println(Localization.getString(StrCat.CastLogs, "You can't cast %s there.", new object[]{ Spells.getLowerCaseName(spell) }), false);
@@ -208,7 +208,7 @@ namespace Rogue.Logic {
                             // castSpellAt receives an item the caster no longer holds.
                             creature.getItemArray().removeItem(scroll);
                             Actions.revealHiddenCreature(creature);
-                            return Singletons.areaAnim.getProjectileAnim().castSpellAt(creature, scroll, x, y, 1);
+                            return Singletons.areaAnim.getProjectileAnim().castSpellAt(creature, scroll, x, y, Dice.SUCCESS);
                         }
                         else if (creature == Singletons.player) {
                             Singletons.combatLog.println(Localization.getString(StrCat.CastLogs, "You can't cast %s there.", new object[]{ scroll.getTheName(false) }), false);
@@ -312,7 +312,7 @@ namespace Rogue.Logic {
                                 Singletons.combatLog.println(Localization.getString(StrCat.CastLogs, "%s zaps %s at %s.", new object[]{ creature.getLocalizedName(), wand.getPrefixedName(false), targetName }), false);
                             }
                             Actions.revealHiddenCreature(creature);
-                            return Singletons.areaAnim.getProjectileAnim().castSpellAt(creature, wand, x, y, 1);
+                            return Singletons.areaAnim.getProjectileAnim().castSpellAt(creature, wand, x, y, Dice.SUCCESS);
                         }
                         else if (creature == Singletons.player) {
                             Singletons.combatLog.println(Localization.getString(StrCat.CastLogs, "You can't zap %s there.", new object[]{ wand.getTheName(false) }), false);

@@ -207,7 +207,7 @@ namespace Rogue.Logic {
                                         if (creature == Singletons.player) {
                                             Singletons.combatLog.println (Localization.getString (StrCat.UseLogs, "The soul gem starts to vibrate and suddenly explodes in your hand."));
                                         }
-                                        Spells.handleSpellHit (creature, Spells.CAPTURE_SOUL, 1, 5, creature.getX (), creature.getY (), true);
+                                        Spells.handleSpellHit (creature, Spells.CAPTURE_SOUL, Dice.SUCCESS, 5, creature.getX (), creature.getY (), true);
                                         revealHiddenCreature (creature);
                                         return creature.getItemArray ().removeItem (item);
                                     }
@@ -387,7 +387,7 @@ namespace Rogue.Logic {
                                 int modifier = creature.getCharismaModifier ();
                                 if (modifier < 0)
                                     modifier = 0;
-                                Spells.handleSpellHit (creature, Spells.IRON_SKIN, 1, modifier, creature.getX (), creature.getY (), true);
+                                Spells.handleSpellHit (creature, Spells.IRON_SKIN, Dice.SUCCESS, modifier, creature.getX (), creature.getY (), true);
                             }
                             Singletons.combatLog.println (Localization.getString (StrCat.ActionLogs, "You shapeshift into a wolf."));
                             SoundDefines.playSound (Sound.WolfMove);
@@ -415,7 +415,7 @@ namespace Rogue.Logic {
                                 int modifier = creature.getCharismaModifier ();
                                 if (modifier < 0)
                                     modifier = 0;
-                                Spells.handleSpellHit (creature, Spells.IRON_SKIN, 1, modifier, creature.getX (), creature.getY (), true);
+                                Spells.handleSpellHit (creature, Spells.IRON_SKIN, Dice.SUCCESS, modifier, creature.getX (), creature.getY (), true);
                             }
                             Singletons.combatLog.println (Localization.getString (StrCat.ActionLogs, "You shapeshift into a bear."));
                             SoundDefines.playSound (Sound.BearMove);

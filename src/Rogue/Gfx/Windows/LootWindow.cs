@@ -195,23 +195,23 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
     /// 0, so that it lands on an item if any remain.
     /// </summary>
     private void nudgeCursorLeftOrUp() {
-        Item obj = this.itemArrayAnim.getItem();
-        if (obj == null && this.itemArrayAnim.getItemCount() > 0) {
+        Item item = this.itemArrayAnim.getItem();
+        if (item == null && this.itemArrayAnim.getItemCount() > 0) {
             int cursorX = this.itemArrayAnim.getCursorX();
             int cursorY = this.itemArrayAnim.getCursorY();
             if (cursorX > 0) {
                 this.itemArrayAnim.moveCursor(-1, 0);
-                obj = this.itemArrayAnim.getItem();
+                item = this.itemArrayAnim.getItem();
             }
-            if (obj == null && cursorY > 0) {
+            if (item == null && cursorY > 0) {
                 this.itemArrayAnim.moveCursor(0, -1);
-                obj = this.itemArrayAnim.getItem();
+                item = this.itemArrayAnim.getItem();
             }
-            if (obj == null)
-                obj = this.itemArrayAnim.getItem(0);
-            if (obj == null)
+            if (item == null)
+                item = this.itemArrayAnim.getItem(0);
+            if (item == null)
                 return;
-            this.itemArrayAnim.setCursorLocation(obj.getTempX(), obj.getTempY());
+            this.itemArrayAnim.setCursorLocation(item.getTempX(), item.getTempY());
         }
     }
 
@@ -232,21 +232,21 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         // is still growing or shrinking.
         if (this.scaler.isRunning())
             return;
-        Item obj = this.getItem();
-        if (obj == null)
+        Item item = this.getItem();
+        if (item == null)
             return;
         switch (Singletons.inventoryWindow.getMode()) {
             case InventoryMode.Buy:
-                this.buyItem(obj);
+                this.buyItem(item);
                 break;
             case InventoryMode.Craft:
-                this.craftItem(obj);
+                this.craftItem(item);
                 break;
             case InventoryMode.Fetch:
-                this.fetchItem(obj);
+                this.fetchItem(item);
                 break;
             default:
-                this.lootItem(obj, mouseClick);
+                this.lootItem(item, mouseClick);
                 break;
         }
     }
@@ -315,7 +315,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
     private void buyItem(Item item) {
         if (item == null)
             return;
-        ItemArray itemArray1 = this.itemArrayAnim.getItemArray();
+        ItemArray itemArray = this.itemArrayAnim.getItemArray();
         ItemArray playerInventory = Singletons.player.getItemArray();
         int tradeCost = item.getTradeCost();
         // A free slot is checked before any gold is taken, so a full inventory never costs coins.
@@ -324,7 +324,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
             if (playerInventory.removeGoldCoins(tradeCost)) {
                 Statistics.inc(Statistic.GOLD_SPENT, tradeCost);
                 SoundDefines.playSound(Sound.UseCoins, (Creature) null, (Location) null);
-                itemArray1.removeItem(item);
+                itemArray.removeItem(item);
                 // A bought item loses its tradable flag and is identified before it goes into the
                 // inventory.
                 item.setTradable(false);
@@ -351,10 +351,10 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         if (vacantLocation != null) {
             // Achievements.craftItem returns the crafted item. A null result adds nothing and
             // prints nothing.
-            Item obj = Achievements.craftItem(item);
-            if (obj != null) {
+            Item craftedItem = Achievements.craftItem(item);
+            if (craftedItem != null) {
                 Singletons.combatLog.println(Localization.getString(StrCat.LootWindow, "You ask the artisans to craft you %s.", (object) item.getPrefixedName(false)), false);
-                playerInventory.setItem(obj, vacantLocation.x, vacantLocation.y);
+                playerInventory.setItem(craftedItem, vacantLocation.x, vacantLocation.y);
                 Singletons.townWindow.updateStatusTexts();
                 Singletons.townWindow.getTradeWindow().updateStoredItems();
                 this.updateItemAnims();

@@ -222,7 +222,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
     public void handleAnimEvent(AnimEvent e) {
         // Anim event 4 with scale exactly 0 marks the end of the hide animation. Only then is the
         // window made invisible.
-        if (e.getID() != 4 || (double) this.getScaleX() != 0.0)
+        if (e.getID() != AnimEvent.ANIM_ENDED || (double) this.getScaleX() != 0.0)
             return;
         this.setVisible(false);
     }
@@ -260,13 +260,13 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         // y from 56 to 255, matching the grid's offset of 25, 56.
         if (x >= 25 && x < 819 && y >= 56 && y < 256)
             this.itemArrayAnim.handleInputEvent(e);
-        if (e.getID() == 5) {
+        if (e.getID() == InputEvent.MOUSE_RELEASED) {
             if (!Singletons.gameScreen.isVisible())
                 return;
             AnimObject.gfx.requestFocus(Singletons.gameScreen.getFocusTarget(false));
         }
         else {
-            if (e.getID() != 7)
+            if (e.getID() != InputEvent.MOUSE_ENTERED)
                 return;
             // Event 7 sets the "sell-side" modes back to their "take-side" counterparts: Sell
             // becomes Buy, Store becomes Craft, and Stash becomes Fetch.

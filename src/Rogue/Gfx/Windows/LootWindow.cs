@@ -29,14 +29,14 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         this.setZOffset(1.2f);
         // Starts collapsed at scale 0, so the first show() always runs the grow animation.
         this.setScale(0.0f);
-        this.titleText = new TextAnim("TitleText", 24, 10, (string) null, FontDefines.DEFAULT_FONT, 32, AnimObject.Align.TopLeft);
+        this.titleText = new TextAnim("TitleText", 24, 10, null, FontDefines.DEFAULT_FONT, 32, AnimObject.Align.TopLeft);
         this.titleText.setTintColor((Color) ColorDefines.ORANGE);
-        this.addChild((AnimObject) this.titleText);
+        this.addChild(this.titleText);
         this.itemArrayAnim = new ItemArrayAnim("LootWindow", 25, 56, 12, 3, AnimObject.Align.TopLeft);
-        this.addChild((AnimObject) this.itemArrayAnim);
-        this.scaler = new Jaldalin.Gfx.Mutator((AnimObject) this);
-        this.addInputListener((InputListener) this);
-        this.addAnimListener((AnimListener) this);
+        this.addChild(this.itemArrayAnim);
+        this.scaler = new Jaldalin.Gfx.Mutator(this);
+        this.addInputListener(this);
+        this.addAnimListener(this);
     }
 
     public bool isShown() => this.shown;
@@ -56,7 +56,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
     public override void setOpacity(float opacity) {
         base.setOpacity(opacity);
         List<AnimObject> animObjectList = this.listChildren(true);
-        for (int index = 0; index < ((ICollection<AnimObject>) animObjectList).Count; ++index)
+        for (int index = 0; index < animObjectList.Count; ++index)
             animObjectList[index].setOpacity(opacity);
     }
 
@@ -93,7 +93,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         this.lootLocation = lootLocation;
         // Grows only when the window is not already at full size. Calling show() again while it is
         // fully open just refreshes the contents.
-        if ((double) this.getScaleX() < 1.0) {
+        if (this.getScaleX() < 1.0) {
             this.scaler.stop();
             this.scaler.clearMutations();
             this.scaler.addMutation(new Mutation(150L, new Scale(this.getScaleX(), this.getScaleY()), new Scale(1f, 1f)));
@@ -103,7 +103,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         this.updateItemAnims();
         this.setVisible(true);
         this.itemArrayAnim.setCursorLocation(0, 0);
-        SoundDefines.playSound(Sound.ShowWindow, (Creature) null, (Location) null);
+        SoundDefines.playSound(Sound.ShowWindow, null, null);
         // A tip window that is already showing is left alone rather than shown again.
         if (Singletons.lootTipWindow.isShown())
             return;
@@ -121,7 +121,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         // Stays visible during the shrink. handleAnimEvent hides the window once its scale reaches
         // 0.
         this.setVisible(true);
-        SoundDefines.playSound(Sound.HideWindow, (Creature) null, (Location) null);
+        SoundDefines.playSound(Sound.HideWindow, null, null);
         // While the inventory is still open, the tip window switches to the inventory's selected
         // item instead of closing.
         if (Singletons.inventoryWindow.isShown())
@@ -137,7 +137,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
             this.itemArrayAnim.updateItemAnims(true);
         }
         else {
-            ItemArray itemArray = (ItemArray) null;
+            ItemArray itemArray = null;
             if (this.lootLocation != null) {
                 Creature creature = Singletons.area.getCreature(this.lootLocation.x, this.lootLocation.y);
                 // A creature with merchandise on the loot location turns this into a shop view.
@@ -155,7 +155,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
                         // The list is walked backwards. After the first six items are placed, the
                         // array is sorted after every addition. For example, with 10 items the
                         // sorting starts at index 3.
-                        for (int index = ((ICollection<Item>) items).Count - 1; index >= 0; --index) {
+                        for (int index = items.Count - 1; index >= 0; --index) {
                             itemArray.addItem(items[index]);
                             if (index < items.Count - 6)
                                 itemArray.sortItems();
@@ -163,7 +163,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
                     }
                     else {
                         List<Item> items = Singletons.area.getItems(this.lootLocation.x, this.lootLocation.y);
-                        for (int index = ((ICollection<Item>) items).Count - 1; index >= 0; --index) {
+                        for (int index = items.Count - 1; index >= 0; --index) {
                             itemArray.addItem(items[index]);
                             if (index < items.Count - 6)
                                 itemArray.sortItems();
@@ -177,7 +177,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
                 if (Singletons.player != null) {
                     itemArray = new ItemArray(12, 3);
                     List<Item> items = Singletons.area.getItems(Singletons.player.getX(), Singletons.player.getY());
-                    for (int index = 0; index < ((ICollection<Item>) items).Count; ++index) {
+                    for (int index = 0; index < items.Count; ++index) {
                         itemArray.addItem(items[index]);
                         if (index > 5)
                             itemArray.sortItems();
@@ -222,7 +222,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
     public void handleAnimEvent(AnimEvent e) {
         // Anim event 4 with scale exactly 0 marks the end of the hide animation. Only then is the
         // window made invisible.
-        if (e.getID() != AnimEvent.ANIM_ENDED || (double) this.getScaleX() != 0.0)
+        if (e.getID() != AnimEvent.ANIM_ENDED || this.getScaleX() != 0.0)
             return;
         this.setVisible(false);
     }
@@ -323,7 +323,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         if (vacantLocation != null) {
             if (playerInventory.removeGoldCoins(tradeCost)) {
                 Statistics.inc(Statistic.GOLD_SPENT, tradeCost);
-                SoundDefines.playSound(Sound.UseCoins, (Creature) null, (Location) null);
+                SoundDefines.playSound(Sound.UseCoins, null, null);
                 itemArray.removeItem(item);
                 // A bought item loses its tradable flag and is identified before it goes into the
                 // inventory.
@@ -353,7 +353,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
             // prints nothing.
             Item craftedItem = Achievements.craftItem(item);
             if (craftedItem != null) {
-                Singletons.combatLog.println(Localization.getString(StrCat.LootWindow, "You ask the artisans to craft you %s.", (object) item.getPrefixedName(false)), false);
+                Singletons.combatLog.println(Localization.getString(StrCat.LootWindow, "You ask the artisans to craft you %s.", item.getPrefixedName(false)), false);
                 playerInventory.setItem(craftedItem, vacantLocation.x, vacantLocation.y);
                 Singletons.townWindow.updateStatusTexts();
                 Singletons.townWindow.getTradeWindow().updateStoredItems();
@@ -374,7 +374,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         if (vacantLocation != null) {
             itemArray.removeItem(item);
             playerInventory.setItem(item, vacantLocation.x, vacantLocation.y);
-            Singletons.combatLog.println(Localization.getString(StrCat.InventoryWindow, "You fetch %s.", (object) item.getPrefixedName(false)), false);
+            Singletons.combatLog.println(Localization.getString(StrCat.InventoryWindow, "You fetch %s.", item.getPrefixedName(false)), false);
             Singletons.townWindow.updateStatusTexts();
             SoundDefines.playLootSound(item);
         }

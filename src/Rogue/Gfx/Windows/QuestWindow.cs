@@ -170,11 +170,11 @@ public class QuestWindow : WindowAnim, InputListener {
                     this.acceptButton.setEnabled(this.confirmBox.isChecked());
                     if (!this.prevButton.isVisible())
                         return;
-                    float num = this.confirmBox.isChecked() ? 0.2f : 1f;
+                    float pagingOpacity = this.confirmBox.isChecked() ? 0.2f : 1f;
                     this.prevButton.setEnabled(!this.confirmBox.isChecked());
-                    this.prevButton.setOpacity(num);
+                    this.prevButton.setOpacity(pagingOpacity);
                     this.nextButton.setEnabled(!this.confirmBox.isChecked());
-                    this.nextButton.setOpacity(num);
+                    this.nextButton.setOpacity(pagingOpacity);
                 }
             }
             else {

@@ -117,7 +117,7 @@ public class QuestWindow : WindowAnim, InputListener {
     public override void handleInputEvent(InputEvent e) {
         // Event 17 carries focus traversal commands as text. A null text means the control was
         // activated.
-        if (e.getID() == 17) {
+        if (e.getID() == InputEvent.ACTION_EVENT) {
             string text = e.getText();
             if (text != null) {
                 if (text.CompareTo(AnimObject.FOCUS_TRAVERSE_FORWARD) == 0) {
@@ -194,7 +194,7 @@ public class QuestWindow : WindowAnim, InputListener {
                         }
                     }
                     // Escape is sent first, so the window closes before the quest starts.
-                    this.handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_ESCAPE));
+                    this.handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_ESCAPE));
                     Singletons.combatLog.println(this.quests[this.quest].acceptLog, false);
                     Singletons.startQuest(this.quests[this.quest]);
                 }
@@ -209,12 +209,12 @@ public class QuestWindow : WindowAnim, InputListener {
             }
         }
         else {
-            if (e.getID() == 1 || e.getID() == 3) {
+            if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_HELD_DOWN) {
                 if (Singletons.player == null)
                     return;
                 switch (KeyConfig.getKey(e.getKey().keyCode)) {
                     case KeyConfig.Key.Move_N:
-                        this.handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
+                        this.handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
                         return;
                     case KeyConfig.Key.Move_E:
                         if (!this.nextButton.isEnabled())
@@ -222,7 +222,7 @@ public class QuestWindow : WindowAnim, InputListener {
                         this.showQuest(this.quest + 1);
                         return;
                     case KeyConfig.Key.Move_S:
-                        this.handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
+                        this.handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
                         return;
                     case KeyConfig.Key.Move_W:
                         if (!this.prevButton.isEnabled())
@@ -233,7 +233,7 @@ public class QuestWindow : WindowAnim, InputListener {
                         return;
                 }
             }
-            else if (e.getID() == 4 && e.getButton() == 1) {
+            else if (e.getID() == InputEvent.MOUSE_PRESSED && e.getButton() == InputEvent.LEFT_BUTTON) {
                 // A press is ignored when its x is below a limit that depends on the control: 475
                 // for prev, 85 for next, and 400 otherwise. Presses at or past the limit close the
                 // current town window.
@@ -243,7 +243,7 @@ public class QuestWindow : WindowAnim, InputListener {
                 AnimObject.gfx.requestFocus(Singletons.townWindow.getFocusTarget());
             }
             else {
-                if (e.getID() != 20)
+                if (e.getID() != InputEvent.FOCUS_LOST)
                     return;
                 // Event 20 cancels a pending focus request, but only one with no requester or one
                 // that came from the game screen's focus target.

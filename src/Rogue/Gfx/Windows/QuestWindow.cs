@@ -23,35 +23,35 @@ public class QuestWindow : WindowAnim, InputListener {
     private AnimObject focusBackward;
 
     public QuestWindow()
-      : base("QuestWindow", (string) null, 772, 0, 480, 620, AnimObject.Align.TopLeft) {
+      : base("QuestWindow", null, 772, 0, 480, 620, AnimObject.Align.TopLeft) {
         this.setVisible(false);
-        this.description = new TextAnim("Description", 24, 20, (string) null, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.TopLeft);
-        this.addChild((AnimObject) this.description);
+        this.description = new TextAnim("Description", 24, 20, null, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.TopLeft);
+        this.addChild(this.description);
         this.questIcon = new ImageAnim("QuestIcon", "rogue/images/interface/questIcons", 0, 100, 8, 4, AnimObject.Align.Bottom);
         this.questIcon.setScale(0.75f);
-        this.addChild((AnimObject) this.questIcon);
-        this.confirmBox = new CheckBoxAnim("ConfirmBox", (string) null, 0, 66, 300, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.Bottom, false);
+        this.addChild(this.questIcon);
+        this.confirmBox = new CheckBoxAnim("ConfirmBox", null, 0, 66, 300, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.Bottom, false);
         this.confirmBox.setTintColor((Color) ColorDefines.ORANGE);
-        this.confirmBox.addInputListener((InputListener) this);
+        this.confirmBox.addInputListener(this);
         this.confirmBox.setEnabled(true);
-        this.addChild((AnimObject) this.confirmBox);
-        this.acceptButton = new ButtonAnim("AcceptButton", (string) null, 0, 16, 300, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.Bottom);
-        this.acceptButton.addInputListener((InputListener) this);
+        this.addChild(this.confirmBox);
+        this.acceptButton = new ButtonAnim("AcceptButton", null, 0, 16, 300, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.Bottom);
+        this.acceptButton.addInputListener(this);
         this.acceptButton.setEnabled(false);
-        this.addChild((AnimObject) this.acceptButton);
+        this.addChild(this.acceptButton);
         this.prevButton = new ButtonAnim("PrevButton", "rogue/images/interface/prevButton", 16, 16, 60, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.BottomLeft);
-        this.prevButton.addInputListener((InputListener) this);
+        this.prevButton.addInputListener(this);
         this.prevButton.setEnabled(false);
         this.prevButton.setVisible(false);
-        this.addChild((AnimObject) this.prevButton);
+        this.addChild(this.prevButton);
         this.nextButton = new ButtonAnim("NextButton", "rogue/images/interface/nextButton", 16, 16, 60, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.BottomRight);
-        this.nextButton.addInputListener((InputListener) this);
+        this.nextButton.addInputListener(this);
         this.nextButton.setEnabled(false);
         this.nextButton.setVisible(false);
-        this.addChild((AnimObject) this.nextButton);
+        this.addChild(this.nextButton);
     }
 
-    public AnimObject getForwardFocusTarget() => (AnimObject) this.confirmBox;
+    public AnimObject getForwardFocusTarget() => this.confirmBox;
 
     /// <summary>
     /// Backward focus enters at the last control that is enabled: next, then accept, then the
@@ -59,14 +59,14 @@ public class QuestWindow : WindowAnim, InputListener {
     /// </summary>
     public AnimObject getBackwardFocusTarget() {
         if (this.nextButton.isVisible() && this.nextButton.isEnabled())
-            return (AnimObject) this.nextButton;
+            return this.nextButton;
         return this.acceptButton.isEnabled() ? (AnimObject) this.acceptButton : (AnimObject) this.confirmBox;
     }
 
     public void show(List<QuestData> quests, AnimObject focusForward, AnimObject focusBackward, bool wideParent) {
         // A null or empty list is ignored, so quests always holds at least one entry once the
         // window is shown.
-        if (quests == null || ((ICollection<QuestData>) quests).Count <= 0)
+        if (quests == null || quests.Count <= 0)
             return;
         this.quests = quests;
         this.quest = 0;
@@ -81,7 +81,7 @@ public class QuestWindow : WindowAnim, InputListener {
         this.confirmBox.setChecked(false);
         this.acceptButton.setEnabled(false);
         // The paging buttons are only shown when there is more than one quest.
-        if (((ICollection<QuestData>) quests).Count > 1) {
+        if (quests.Count > 1) {
             this.prevButton.setEnabled(true);
             this.prevButton.setVisible(true);
             this.prevButton.setOpacity(1f);
@@ -104,8 +104,8 @@ public class QuestWindow : WindowAnim, InputListener {
     /// </summary>
     private void showQuest(int quest) {
         if (quest < 0)
-            quest = ((ICollection<QuestData>) this.quests).Count - 1;
-        if (quest >= ((ICollection<QuestData>) this.quests).Count)
+            quest = this.quests.Count - 1;
+        if (quest >= this.quests.Count)
             quest = 0;
         this.quest = quest;
         this.description.setText(this.quests[this.quest].desc, this.getWidth() - 56);
@@ -123,9 +123,9 @@ public class QuestWindow : WindowAnim, InputListener {
                 if (text.CompareTo(AnimObject.FOCUS_TRAVERSE_FORWARD) == 0) {
                     if (e.getSource() == this.confirmBox) {
                         if (this.prevButton.isEnabled())
-                            AnimObject.gfx.requestFocus((AnimObject) this.prevButton);
+                            AnimObject.gfx.requestFocus(this.prevButton);
                         else if (this.acceptButton.isEnabled())
-                            AnimObject.gfx.requestFocus((AnimObject) this.acceptButton);
+                            AnimObject.gfx.requestFocus(this.acceptButton);
                         else
                             AnimObject.gfx.requestFocus(this.focusForward);
                     }
@@ -134,7 +134,7 @@ public class QuestWindow : WindowAnim, InputListener {
                     }
                     else {
                         if (e.getSource() == this.prevButton) {
-                            AnimObject.gfx.requestFocus((AnimObject) this.nextButton);
+                            AnimObject.gfx.requestFocus(this.nextButton);
                             return;
                         }
                         if (e.getSource() != this.nextButton)
@@ -147,15 +147,15 @@ public class QuestWindow : WindowAnim, InputListener {
                         AnimObject.gfx.requestFocus(this.focusBackward);
                     }
                     else if (e.getSource() == this.acceptButton) {
-                        AnimObject.gfx.requestFocus((AnimObject) this.confirmBox);
+                        AnimObject.gfx.requestFocus(this.confirmBox);
                     }
                     else if (e.getSource() == this.prevButton) {
-                        AnimObject.gfx.requestFocus((AnimObject) this.confirmBox);
+                        AnimObject.gfx.requestFocus(this.confirmBox);
                     }
                     else {
                         if (e.getSource() != this.nextButton)
                             return;
-                        AnimObject.gfx.requestFocus((AnimObject) this.prevButton);
+                        AnimObject.gfx.requestFocus(this.prevButton);
                     }
                 }
                 else if (text.CompareTo(AnimObject.FOCUS_TRAVERSE_ESCAPE) == 0) {
@@ -185,11 +185,11 @@ public class QuestWindow : WindowAnim, InputListener {
                         if (Singletons.player.getItemArray().removeGoldCoins(this.quests[this.quest].acceptCost)) {
                             Statistics.inc(Statistic.GOLD_SPENT, this.quests[this.quest].acceptCost);
                             ((TownWindow) this.getParent()).updateStatusTexts();
-                            SoundDefines.playSound(Sound.UseCoins, (Rogue.Logic.Creatures.Creature) null, (Location) null);
+                            SoundDefines.playSound(Sound.UseCoins, null, null);
                         }
                         else {
                             Singletons.combatLog.println(Localization.getString(StrCat.GUILogs, Localization.CANT_AFFORD_FEE), false);
-                            SoundDefines.playSound(Sound.CantUse, (Rogue.Logic.Creatures.Creature) null, (Location) null);
+                            SoundDefines.playSound(Sound.CantUse, null, null);
                             return;
                         }
                     }

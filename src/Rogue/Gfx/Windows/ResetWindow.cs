@@ -63,7 +63,7 @@ namespace Rogue.Gfx.Windows
 		
 		public override void handleInputEvent(InputEvent e)
 		{
-			if (e.getID() == 17) // InputEvent.ACTION_EVENT
+			if (e.getID() == InputEvent.ACTION_EVENT)
 			{
 				string actionCommand = e.getText();
 				
@@ -168,7 +168,7 @@ namespace Rogue.Gfx.Windows
 					}
 				}
 			}
-			else if (e.getID() == 1 || e.getID() == 3) // KeyEvent.KEY_PRESSED || KeyEvent.KEY_RELEASED
+			else if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_HELD_DOWN)
 			{
 				if (Singletons.player != null)
 				{
@@ -179,22 +179,22 @@ namespace Rogue.Gfx.Windows
 					{
 						case KeyConfig.Key.Move_N:
 						{
-							handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
+							handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
 							break;
 						}
 						case KeyConfig.Key.Move_S:
 						{
-							handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
+							handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
 							break;
 						}
 					}
 				}
 			}
-			else if (e.getID() == 4) // MouseEvent.MOUSE_CLICKED
+			else if (e.getID() == InputEvent.MOUSE_PRESSED)
 			{
-				if (e.getButton() == 1) // Mouse Right Button
+				if (e.getButton() == InputEvent.LEFT_BUTTON)
 				{
-					// A right click is ignored when x is below 890 and either the quest window is
+					// A left click is ignored when x is below 890 and either the quest window is
 					// visible or x is below 400. For example, x = 500 closes the panel while the
 					// quest window is hidden but is ignored while it is visible.
 					if (e.getX() < 890 && (Singletons.questWindow.isVisible() || e.getX() < 400))
@@ -206,7 +206,7 @@ namespace Rogue.Gfx.Windows
 					gfx.requestFocus(Singletons.townWindow.getFocusTarget());
 				}
 			}
-			else if (e.getID() == 20) // TOGGLE FOCUS
+			else if (e.getID() == InputEvent.FOCUS_LOST)
 			{
 				// A focus request is cancelled only when there is none or it belongs to the game
 				// screen. Requests from other controls are left alone.

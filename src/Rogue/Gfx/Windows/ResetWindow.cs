@@ -304,7 +304,7 @@ namespace Rogue.Gfx.Windows
 		{
 			// Equalizer, Spider Cave and Worshippers share this exact prerequisite and differ only
 			// in their start and finish events. A change to one probably belongs in all three.
-			if (Achievements.isCompleted(Heritage.CRAFTALICIOUS) && Singletons.player.isTalentKnown(4096L) && (Singletons.player.isTalentKnown(8192L) || Singletons.player.isTalentKnown(16384L) || Singletons.player.isTalentKnown(32768L)) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.EQUALIZER_STARTED) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.EQUALIZER_FINISHED))
+			if (Achievements.isCompleted(Heritage.CRAFTALICIOUS) && Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_COMMON) && (Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_CELESTIAL) || Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_DRACONIC) || Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_INFERNAL)) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.EQUALIZER_STARTED) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.EQUALIZER_FINISHED))
 			{
 				return true;
 			}
@@ -314,7 +314,7 @@ namespace Rogue.Gfx.Windows
 		
 		private bool isSpiderCaveQuestAvailable()
 		{
-			if (Achievements.isCompleted(Heritage.CRAFTALICIOUS) && Singletons.player.isTalentKnown(4096L) && (Singletons.player.isTalentKnown(8192L) || Singletons.player.isTalentKnown(16384L) || Singletons.player.isTalentKnown(32768L)) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.SPIDER_CAVE_STARTED) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.SPIDER_CAVE_FINISHED))
+			if (Achievements.isCompleted(Heritage.CRAFTALICIOUS) && Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_COMMON) && (Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_CELESTIAL) || Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_DRACONIC) || Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_INFERNAL)) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.SPIDER_CAVE_STARTED) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.SPIDER_CAVE_FINISHED))
 			{
 				return true;
 			}
@@ -324,7 +324,7 @@ namespace Rogue.Gfx.Windows
 		
 		private bool isWorshippersQuestAvailable()
 		{
-			if (Achievements.isCompleted(Heritage.CRAFTALICIOUS) && Singletons.player.isTalentKnown(4096L) && (Singletons.player.isTalentKnown(8192L) || Singletons.player.isTalentKnown(16384L) || Singletons.player.isTalentKnown(32768L)) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.WORSHIPPERS_STARTED) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.WORSHIPPERS_FINISHED))
+			if (Achievements.isCompleted(Heritage.CRAFTALICIOUS) && Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_COMMON) && (Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_CELESTIAL) || Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_DRACONIC) || Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_INFERNAL)) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.WORSHIPPERS_STARTED) && !Singletons.player.isCompleted(Rogue.Logic.Creatures.Player.GameEvent.WORSHIPPERS_FINISHED))
 			{
 				return true;
 			}

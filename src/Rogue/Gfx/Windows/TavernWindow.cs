@@ -69,7 +69,7 @@ namespace Rogue.Gfx.Windows
 		
 		public override void handleInputEvent(InputEvent e)
 		{
-			if (e.getID() == 17) // InputEvent.ACTION_EVENT
+			if (e.getID() == InputEvent.ACTION_EVENT)
 			{
 				string actionCommand = e.getText();
 				
@@ -119,7 +119,7 @@ namespace Rogue.Gfx.Windows
 					}
 				}
 			}
-			else if (e.getID() == 1 || e.getID() == 3) // KeyEvent.KEY_PRESSED || KeyEvent.KEY_RELEASED
+			else if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_HELD_DOWN)
 			{
 				if (Singletons.player != null)
 				{
@@ -127,24 +127,24 @@ namespace Rogue.Gfx.Windows
 					{
 						case KeyConfig.Key.Move_N:
 						{
-							handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
+							handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
 							break;
 						}
 						case KeyConfig.Key.Move_S:
 						{
-							handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
+							handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
 							break;
 						}
 					}
 				}
 			}
-			else if (e.getID() == 4) // MouseEvent.MOUSE_CLICKED
+			else if (e.getID() == InputEvent.MOUSE_PRESSED)
 			{
-				if (e.getButton() == 1) // Mouse Right Button
+				if (e.getButton() == InputEvent.LEFT_BUTTON)
 				{
-					// A right click is ignored when it falls in the left region (x below 930, and
+					// A left click is ignored when it falls in the left region (x below 930, and
 					// x below 440 unless the quest window is visible) or outside the vertical
-					// band. Any other right click closes the panel.
+					// band. Any other left click closes the panel.
 					if (((Singletons.questWindow.isVisible() || e.getX() < 440) && e.getX() < 930) || e.getY() < -620 || e.getY() >= 60)
 					{
 						return;
@@ -154,7 +154,7 @@ namespace Rogue.Gfx.Windows
 					gfx.requestFocus(Singletons.townWindow.getFocusTarget());
 				}
 			}
-			else if (e.getID() == 20) // TOGGLE FOCUS
+			else if (e.getID() == InputEvent.FOCUS_LOST)
 			{
 				if (gfx.getFocusRequester() == null || gfx.getFocusRequester() == Singletons.gameScreen.getFocusTarget(true))
 				{

@@ -117,7 +117,7 @@ namespace Rogue.Gfx.Windows
 
                     // Slots 6, 7 and 8 are cast directly to Amulet and Ring, so whatever is
                     // equipped there has to be of that type or the cast throws.
-                    Amulet amulet = (Amulet)Singletons.player.getEquippedItem(6);
+                    Amulet amulet = (Amulet)Singletons.player.getEquippedItem(Equipment.AMULET);
 
                     /* Only bound amulets can be removed here. */
                     if (amulet != null && (amulet.getEffect() & 134758466L) > 0) {
@@ -133,7 +133,7 @@ namespace Rogue.Gfx.Windows
                         j++;
                     }
 
-                    Ring leftRing = (Ring)Singletons.player.getEquippedItem(7);
+                    Ring leftRing = (Ring)Singletons.player.getEquippedItem(Equipment.RING_1);
 
                     /* Only bound rings can be removed here. */
                     if (leftRing != null && (leftRing.getEffect() & 6301696L) > 0) {
@@ -146,7 +146,7 @@ namespace Rogue.Gfx.Windows
                         j++;
                     }
 
-                    Ring rightRing = (Ring)Singletons.player.getEquippedItem(8);
+                    Ring rightRing = (Ring)Singletons.player.getEquippedItem(Equipment.RING_2);
 
                     /* Only bound rings can be removed here. */
                     if (rightRing != null && (rightRing.getEffect() & 6301696L) > 0) {

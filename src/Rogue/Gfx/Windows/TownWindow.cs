@@ -449,7 +449,7 @@ namespace Rogue.Gfx.Windows
 
         public void handleAnimEvent(AnimEvent e)
         {
-            if (e.getID() == 4)
+            if (e.getID() == AnimEvent.ANIM_ENDED)
             {
                 if (e.getMutator() == blender && getOpacity() == 0f)
                 {
@@ -462,7 +462,7 @@ namespace Rogue.Gfx.Windows
         {
             // Event 17 carries either a focus-traversal key text or, with null text, a click or
             // activation of the source.
-            if (e.getID() == 17)
+            if (e.getID() == InputEvent.ACTION_EVENT)
             {
                 string key = e.getText();
 
@@ -595,7 +595,7 @@ namespace Rogue.Gfx.Windows
                     }
                 }
             }
-            else if (e.getID() == 1 || e.getID() == 3)
+            else if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_HELD_DOWN)
             {
                 UnityEngine.KeyCode keyCode = e.getKey().keyCode;
                 KeyConfig.Key key = KeyConfig.getKey(keyCode);
@@ -666,11 +666,11 @@ namespace Rogue.Gfx.Windows
                                 // into this handler. The other keys in this group do nothing here.
                                 if (key == KeyConfig.Key.Move_N)
                                 {
-                                    handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
+                                    handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
                                 }
                                 else if (key == KeyConfig.Key.Move_S)
                                 {
-                                    handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
+                                    handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
                                 }
                             }
 
@@ -710,7 +710,7 @@ namespace Rogue.Gfx.Windows
                         }
                 }
             }
-            else if (e.getID() == 2)
+            else if (e.getID() == InputEvent.KEY_RELEASED)
             {
                 UnityEngine.KeyCode keyCode = e.getKey().keyCode;
                 KeyConfig.Key key = KeyConfig.getKey(keyCode);
@@ -731,7 +731,7 @@ namespace Rogue.Gfx.Windows
                     }
                 }
             }
-            else if (e.getID() == 4)
+            else if (e.getID() == InputEvent.MOUSE_PRESSED)
             {
                 if (e.getSource() is ButtonAnim)
                 {
@@ -742,7 +742,7 @@ namespace Rogue.Gfx.Windows
 
                     if (currentWindow == null)
                     {
-                        if (e.getButton() == 1)
+                        if (e.getButton() == InputEvent.LEFT_BUTTON)
                         {
                             if (Singletons.highscoreWindow.isVisible())
                             {
@@ -761,7 +761,7 @@ namespace Rogue.Gfx.Windows
                                 Singletons.inventoryWindow.hide();
                             }
                         }
-                        else if ((e.getButton() == 7 || e.getButton() == 6) && x >= (screenWidth - screenHeight) / 2)
+                        else if ((e.getButton() == InputEvent.WHEEL_UP || e.getButton() == InputEvent.WHEEL_DOWN) && x >= (screenWidth - screenHeight) / 2)
                         {
                             if (Singletons.inventoryWindow.isShown())
                             {
@@ -773,18 +773,18 @@ namespace Rogue.Gfx.Windows
                             }
                         }
                     }
-                    else if (currentWindow == guildWindow && e.getButton() == 1 && e.getX() >= 755 && e.getX() < 1245 && (Singletons.inventoryWindow.getMode() == InventoryMode.Repair && e.getY() >= -170 && e.getY() < 500 || (Singletons.inventoryWindow.getMode() == InventoryMode.Identify && e.getY() >= -220 && e.getY() < 450 || (Singletons.inventoryWindow.getMode() == InventoryMode.Enchant && e.getY() >= -270 && e.getY() < 400 || Singletons.inventoryWindow.getMode() == InventoryMode.SelectEnch && e.getY() >= -270 && e.getY() < 265))))
+                    else if (currentWindow == guildWindow && e.getButton() == InputEvent.LEFT_BUTTON && e.getX() >= 755 && e.getX() < 1245 && (Singletons.inventoryWindow.getMode() == InventoryMode.Repair && e.getY() >= -170 && e.getY() < 500 || (Singletons.inventoryWindow.getMode() == InventoryMode.Identify && e.getY() >= -220 && e.getY() < 450 || (Singletons.inventoryWindow.getMode() == InventoryMode.Enchant && e.getY() >= -270 && e.getY() < 400 || Singletons.inventoryWindow.getMode() == InventoryMode.SelectEnch && e.getY() >= -270 && e.getY() < 265))))
                     {
                         hideCurrentWindow();
                         gfx.requestFocus(getFocusTarget());
                     }
                 }
             }
-            else if (e.getID() == 5)
+            else if (e.getID() == InputEvent.MOUSE_RELEASED)
             {
                 // A left release inside the 240 by 40 bounds of a button opens that service, but
                 // only while the inventory is in a mode between None and Sell.
-                if (e.getButton() == 1 && e.getSource() is ButtonAnim && Singletons.inventoryWindow.getMode() > InventoryMode.Undefined && Singletons.inventoryWindow.getMode() < InventoryMode.Sell)
+                if (e.getButton() == InputEvent.LEFT_BUTTON && e.getSource() is ButtonAnim && Singletons.inventoryWindow.getMode() > InventoryMode.Undefined && Singletons.inventoryWindow.getMode() < InventoryMode.Sell)
                 {
                     if (e.getX() >= 0 && e.getX() < 240 && e.getY() >= 0 && e.getY() < 40)
                     {
@@ -799,36 +799,36 @@ namespace Rogue.Gfx.Windows
                     }
                 }
             }
-            else if (e.getID() == 10)
+            else if (e.getID() == InputEvent.GAMEPAD_INPUT)
             {
                 if (Singletons.inventoryWindow.isShown())
                 {
-                    if (e.getButton() == 10 || e.getButton() == 11)
+                    if (e.getButton() == InputEvent.LEFT_STICK || e.getButton() == InputEvent.RIGHT_STICK)
                     {
                         Singletons.gameScreen.handleInputEvent(e);
                     }
                 }
             }
-            else if (e.getID() == 11 || e.getID() == 13 || e.getID() == 12)
+            else if (e.getID() == InputEvent.TRIGGER_PRESSED || e.getID() == InputEvent.TRIGGER_HELD_DOWN || e.getID() == InputEvent.TRIGGER_RELEASED)
             {
                 // Event 12 is always forwarded. Events 11 and 13 are forwarded only while the
                 // inventory is shown.
-                if (Singletons.inventoryWindow.isShown() || e.getID() == 12)
+                if (Singletons.inventoryWindow.isShown() || e.getID() == InputEvent.TRIGGER_RELEASED)
                 {
                     Singletons.gameScreen.handleInputEvent(e);
                 }
             }
-            else if (e.getID() == 14 || e.getID() == 16)
+            else if (e.getID() == InputEvent.ARROW_PRESSED || e.getID() == InputEvent.ARROW_HELD_DOWN)
             {
                 if (currentWindow == null)
                 {
-                    if (e.getButton() == 15)
+                    if (e.getButton() == InputEvent.ARROW_RIGHT)
                     {
                         Singletons.gameScreen.handleInputEvent(e);
                     }
                 }
             }
-            else if (e.getID() == 20)
+            else if (e.getID() == InputEvent.FOCUS_LOST)
             {
                 // A pending focus request is cancelled when nothing requested focus and the mouse
                 // is over neither the enchant nor the inventory window, or when the town is shown

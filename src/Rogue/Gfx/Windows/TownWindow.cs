@@ -614,14 +614,14 @@ namespace Rogue.Gfx.Windows
                 // icon.
                 if (gfx.getGamepadType() == GamepadType.Custom)
                 {
-                    if (keyCode == Gamepad.getKeyCode(21) || keyCode == Gamepad.getKeyCode(20) || keyCode == Gamepad.getKeyCode(1) || keyCode == Gamepad.getKeyCode(12) || keyCode == Gamepad.getKeyCode(17))
+                    if (keyCode == Gamepad.getKeyCode(Gamepad.X) || keyCode == Gamepad.getKeyCode(Gamepad.A) || keyCode == Gamepad.getKeyCode(1) || keyCode == Gamepad.getKeyCode(Gamepad.LEFT_STICK) || keyCode == Gamepad.getKeyCode(Gamepad.RIGHT_STICK))
                     {
                         if (Singletons.inventoryWindow.isShown())
                         {
                             Singletons.gameScreen.handleInputEvent(e);
                         }
                     }
-                    else if (keyCode == Gamepad.getKeyCode(23) || keyCode == Gamepad.getKeyCode(22))
+                    else if (keyCode == Gamepad.getKeyCode(Gamepad.START) || keyCode == Gamepad.getKeyCode(Gamepad.SELECT))
                     {
                         Singletons.gameScreen.handleInputEvent(e);
                     }

@@ -11,7 +11,7 @@ public class GuildWindow : ServiceWindow {
       : base("GuildWindow", 280, 0, 480, 620) {
     }
 
-    public override AnimObject getFocusTarget() => (AnimObject) null;
+    public override AnimObject getFocusTarget() => null;
 
     public override void show(ServiceType type) {
         // The loot window is closed first, because the inventory is about to switch to a service

@@ -50,13 +50,13 @@ namespace Rogue.Gfx.Windows
             // Seven slots, matching the seven rows of ICON_COORDS; a larger array would index past
             // the table.
             hotkeyIcons = new IconAnim[7];
-            for (int a = 0; a < hotkeyIcons.Length; a++)
+            for (int slot = 0; slot < hotkeyIcons.Length; slot++)
             {
-                hotkeyIcons[a] = new IconAnim("HotkeyIcon" + a, "rogue/images/interface/spellIcons", ICON_COORDS[a, 0], ICON_COORDS[a, 1], 8, 12, AnimObject.Align.TopLeft);
-                hotkeyIcons[a].setImageIndex(1, 0, 0);
-                hotkeyIcons[a].addInputListener(this);
-                hotkeyIcons[a].setEnabled(true);
-                addChild(hotkeyIcons[a]);
+                hotkeyIcons[slot] = new IconAnim("HotkeyIcon" + slot, "rogue/images/interface/spellIcons", ICON_COORDS[slot, 0], ICON_COORDS[slot, 1], 8, 12, AnimObject.Align.TopLeft);
+                hotkeyIcons[slot].setImageIndex(1, 0, 0);
+                hotkeyIcons[slot].addInputListener(this);
+                hotkeyIcons[slot].setEnabled(true);
+                addChild(hotkeyIcons[slot]);
             }
             mutator = new Mutator(this);
         }
@@ -73,9 +73,9 @@ namespace Rogue.Gfx.Windows
                 Singletons.player.removeCreatureListener(this);
             }
             spellName.setText(null, 0);
-            for (int a = 0; a < hotkeyIcons.Length; a++)
+            for (int slot = 0; slot < hotkeyIcons.Length; slot++)
             {
-                hotkeyIcons[a].setImageIndex(0, 0, 0);
+                hotkeyIcons[slot].setImageIndex(0, 0, 0);
             }
             iconHilite.setVisible(false);
             rightTrigger = false;
@@ -130,13 +130,13 @@ namespace Rogue.Gfx.Windows
             if (!shown)
             {
                 this.rightTrigger = rightTrigger;
-                int a = (rightTrigger ? 1 : 0);
+                int hotkeyGroup = (rightTrigger ? 1 : 0);
                 // Changing the group is expected to raise creature event 32, whose handler
                 // refreshes the icons; updateEntries is called directly only when the group is
                 // already correct.
-                if (KeyConfig.getHotkeyGroup() != a)
+                if (KeyConfig.getHotkeyGroup() != hotkeyGroup)
                 {
-                    KeyConfig.setHotkeyGroup(a);
+                    KeyConfig.setHotkeyGroup(hotkeyGroup);
                 }
                 else
                 {
@@ -176,24 +176,24 @@ namespace Rogue.Gfx.Windows
         /// </summary>
         private void updateEntries()
         {
-            for (int a = 0; a < hotkeyIcons.Length; a++)
+            for (int slot = 0; slot < hotkeyIcons.Length; slot++)
             {
-                long b = KeyConfig.getHotkeyTalent(a);
-                long c = KeyConfig.getHotkeySpell(a);
-                if (b > 0L)
+                long talent = KeyConfig.getHotkeyTalent(slot);
+                long spell = KeyConfig.getHotkeySpell(slot);
+                if (talent > 0L)
                 {
                     // Talent icons start at image index 1, placed by the bit position of the
                     // talent flag; index 0 is the empty slot.
-                    hotkeyIcons[a].setImageIndex(Jaldalin.Utils.BitDefines.getBit(b) + 1, 0, 0);
+                    hotkeyIcons[slot].setImageIndex(Jaldalin.Utils.BitDefines.getBit(talent) + 1, 0, 0);
                 }
-                else if (c > 0L)
+                else if (spell > 0L)
                 {
                     // Spell icons start at index 32, so a spell with bit 0 shows image 32.
-                    hotkeyIcons[a].setImageIndex(Jaldalin.Utils.BitDefines.getBit(c) + 32, 0, 0);
+                    hotkeyIcons[slot].setImageIndex(Jaldalin.Utils.BitDefines.getBit(spell) + 32, 0, 0);
                 }
                 else
                 {
-                    hotkeyIcons[a].setImageIndex(0, 0, 0);
+                    hotkeyIcons[slot].setImageIndex(0, 0, 0);
                 }
             }
             selectHotkey(rightTrigger ? rightHotkey : leftHotkey);
@@ -215,15 +215,15 @@ namespace Rogue.Gfx.Windows
             }
             if (index >= 0 && index < hotkeyIcons.Length)
             {
-                long a = KeyConfig.getHotkeyTalent(index);
-                long b = KeyConfig.getHotkeySpell(index);
-                if (a > 0L)
+                long talent = KeyConfig.getHotkeyTalent(index);
+                long spell = KeyConfig.getHotkeySpell(index);
+                if (talent > 0L)
                 {
-                    spellName.setText(Rogue.Logic.Knowledge.Talents.getLocalizedName(a), 0);
+                    spellName.setText(Rogue.Logic.Knowledge.Talents.getLocalizedName(talent), 0);
                 }
-                else if (b > 0L)
+                else if (spell > 0L)
                 {
-                    spellName.setText(Rogue.Logic.Knowledge.Spells.getLocalizedName(b), 0);
+                    spellName.setText(Rogue.Logic.Knowledge.Spells.getLocalizedName(spell), 0);
                 }
                 else
                 {
@@ -241,18 +241,18 @@ namespace Rogue.Gfx.Windows
 
         public void handleInputEvent(InputEvent e)
         {
-            int a = e.getID();
+            int id = e.getID();
             // Event 17 is the activation event raised by the hotkey icons this object listens to.
-            if (a == 17)
+            if (id == 17)
             {
-                for (int b = 0; b < hotkeyIcons.Length; b++)
+                for (int slot = 0; slot < hotkeyIcons.Length; slot++)
                 {
-                    if (e.getSource() == hotkeyIcons[b])
+                    if (e.getSource() == hotkeyIcons[slot])
                     {
-                        selectHotkey(b);
+                        selectHotkey(slot);
                         // Also forwards the pick to the spellbook window, then returns focus to
                         // the game screen.
-                        Singletons.spellbookWindow.handleHotkeyButton(b, false);
+                        Singletons.spellbookWindow.handleHotkeyButton(slot, false);
                         AnimObject.gfx.requestFocus(Singletons.gameScreen.getFocusTarget(false));
                         break;
                     }
@@ -262,10 +262,10 @@ namespace Rogue.Gfx.Windows
 
         public void handleCreatureEvent(CreatureEvent e)
         {
-            int a = e.getID();
+            int id = e.getID();
             // Event 32 follows a hotkey group change; the trigger side is re-derived from the
             // group so getHotkey/getSpell match what is shown.
-            if (a == 32)
+            if (id == 32)
             {
                 rightTrigger = (KeyConfig.getHotkeyGroup() == 1);
                 updateEntries();

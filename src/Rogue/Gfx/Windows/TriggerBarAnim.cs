@@ -243,7 +243,7 @@ namespace Rogue.Gfx.Windows
         {
             int id = e.getID();
             // Event 17 is the activation event raised by the hotkey icons this object listens to.
-            if (id == 17)
+            if (id == InputEvent.ACTION_EVENT)
             {
                 for (int slot = 0; slot < hotkeyIcons.Length; slot++)
                 {
@@ -265,7 +265,7 @@ namespace Rogue.Gfx.Windows
             int id = e.getID();
             // Event 32 follows a hotkey group change; the trigger side is re-derived from the
             // group so getHotkey/getSpell match what is shown.
-            if (id == 32)
+            if (id == CreatureEvent.HOTKEY_CHANGED)
             {
                 rightTrigger = (KeyConfig.getHotkeyGroup() == 1);
                 updateEntries();

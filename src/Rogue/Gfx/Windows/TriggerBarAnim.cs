@@ -41,7 +41,7 @@ namespace Rogue.Gfx.Windows
             setZOffset(1f);
             // Starts collapsed at scale 0 so the bar is invisible until show() grows it.
             setScale(0f);
-            spellName = new TextAnim("SpellName", 0, 0, (string)null, FontDefines.DEFAULT_FONT, 42, AnimObject.Align.Center);
+            spellName = new TextAnim("SpellName", 0, 0, null, FontDefines.DEFAULT_FONT, 42, AnimObject.Align.Center);
             spellName.setTintColor(ColorDefines.INFOTEXT);
             spellName.setText("Dispel Magic", 0);
             addChild(spellName);

@@ -135,7 +135,7 @@ namespace Rogue.Gfx.Windows {
 		public void handleAnimEvent(AnimEvent e) {
 			// Hides only when the finished animation left the scale at zero, so the end of a show
 			// animation leaves the window visible.
-			if (e.getID() == 4 && getScaleX() == 0.0f) {
+			if (e.getID() == AnimEvent.ANIM_ENDED && getScaleX() == 0.0f) {
 				setVisible(false);
 			}
 		}
@@ -166,7 +166,7 @@ namespace Rogue.Gfx.Windows {
 			} else {
 				Singletons.combatLog.println(Localization.getString(StrCat.EnchantWindow, "You make your choice and %s is enchanted.", item.getTheName(false)), false);
 			}
-			Singletons.player.processCreatureEvent(new CreatureEvent(18, Singletons.player, 0L));
+			Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.EQUIPMENT_CHANGED, Singletons.player, 0L));
 		}
 		
 		// Handles the given input event.
@@ -187,8 +187,8 @@ namespace Rogue.Gfx.Windows {
 
 			// Any button-1 event of this kind returns focus to the town window, even when it
 			// landed outside every choice.
-			if (e.getID() == 5 && e.getButton() == 1) {
-				if (index >= 0 && e.getID() == 5) {
+			if (e.getID() == InputEvent.MOUSE_RELEASED && e.getButton() == InputEvent.LEFT_BUTTON) {
+				if (index >= 0 && e.getID() == InputEvent.MOUSE_RELEASED) {
 					handleEnterButton();
 				}
 				gfx.requestFocus(Singletons.townWindow.getFocusTarget());

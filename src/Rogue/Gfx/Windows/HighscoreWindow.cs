@@ -103,7 +103,7 @@ namespace Rogue.Gfx.Windows {
 		public void handleAnimEvent(AnimEvent e) {
 			// Checks the mutator and opacity so the slide-in's end event, or a fade cut short by
 			// show, leaves the window visible.
-			if (e.getID() == 4 && e.getMutator() == blender && getOpacity() == 0.0f) {
+			if (e.getID() == AnimEvent.ANIM_ENDED && e.getMutator() == blender && getOpacity() == 0.0f) {
 				setVisible(false);
 			}
 		}
@@ -112,8 +112,8 @@ namespace Rogue.Gfx.Windows {
 		//
 		public override void handleInputEvent(InputEvent e) {
 			switch (e.getID()) {
-			case 1:
-			case 3:
+			case InputEvent.KEY_PRESSED:
+			case InputEvent.KEY_HELD_DOWN:
 				KeyCode key = e.getKey().keyCode;
 				if (ScrollBarAnim.isScrollKey(key)) {
 					highscores.handleInputEvent(e);
@@ -125,21 +125,21 @@ namespace Rogue.Gfx.Windows {
 					hide();
 				}
 				break;
-			case 4:
-				if (e.getButton() == 7 || e.getButton() == 6) {
+			case InputEvent.MOUSE_PRESSED:
+				if (e.getButton() == InputEvent.WHEEL_UP || e.getButton() == InputEvent.WHEEL_DOWN) {
 					highscores.handleInputEvent(e);
 				}
 				break;
-			case 10:
-				if (e.getButton() == 10 || e.getButton() == 11) {
+			case InputEvent.GAMEPAD_INPUT:
+				if (e.getButton() == InputEvent.LEFT_STICK || e.getButton() == InputEvent.RIGHT_STICK) {
 				 highscores.handleInputEvent(e);
 				}
 				break;
-			case 14:
-			case 16:
+			case InputEvent.ARROW_PRESSED:
+			case InputEvent.ARROW_HELD_DOWN:
 				highscores.handleInputEvent(e);
 				break;
-			case 19:
+			case InputEvent.FOCUS_GAINED:
 				// Focus returns to the window when it sits on the inner score list.
 				if (e.getSource() == highscores) {
 					gfx.requestFocus(this);

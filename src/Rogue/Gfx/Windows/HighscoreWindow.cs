@@ -120,7 +120,7 @@ namespace Rogue.Gfx.Windows {
 				} else if (key == KeyCode.Escape) {
 					gfx.requestFocus(Singletons.gameScreen.getFocusTarget(false));
 					hide();
-				} else if (gfx.getGamepadType() == GamepadType.Custom && key == Gamepad.getKeyCode(19)) {
+				} else if (gfx.getGamepadType() == GamepadType.Custom && key == Gamepad.getKeyCode(Gamepad.B)) {
 					gfx.requestFocus(Singletons.gameScreen.getFocusTarget(false));
 					hide();
 				}

@@ -25,36 +25,36 @@ namespace Rogue.Gfx.Windows
         {
             setFocusable(true);
             setZOffset(0.7f);
-            TextAnim item = new TextAnim("TitleText", 0, 35, Localization.getString(StrCat.AbilityGainWindow, "Select ability to increase:"), FontDefines.DEFAULT_FONT, 32, AnimObject.Align.Top);
-            addChild(item);
+            TextAnim titleText = new TextAnim("TitleText", 0, 35, Localization.getString(StrCat.AbilityGainWindow, "Select ability to increase:"), FontDefines.DEFAULT_FONT, 32, AnimObject.Align.Top);
+            addChild(titleText);
             strengthRange = new RangeAnim("StrengthField", null, 40, 120, 200, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.TopLeft);
             strengthRange.addInputListener(this);
             strengthRange.setEnabled(enabled: true);
             addChild(strengthRange);
-            TextAnim child = new TextAnim("StrengthLabel", 0, -30, Localization.getString(StrCat.Abilities, "Strength"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
-            child.setTintColor(ColorDefines.ORANGE);
-            strengthRange.addChild(child);
+            TextAnim strengthLabel = new TextAnim("StrengthLabel", 0, -30, Localization.getString(StrCat.Abilities, "Strength"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
+            strengthLabel.setTintColor(ColorDefines.ORANGE);
+            strengthRange.addChild(strengthLabel);
             agilityRange = new RangeAnim("AgilityField", null, 40, 120, 200, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.TopRight);
             agilityRange.addInputListener(this);
             agilityRange.setEnabled(enabled: true);
             addChild(agilityRange);
-            TextAnim child2 = new TextAnim("AgilityLabel", 0, -30, Localization.getString(StrCat.Abilities, "Agility"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
-            child2.setTintColor(ColorDefines.ORANGE);
-            agilityRange.addChild(child2);
+            TextAnim agilityLabel = new TextAnim("AgilityLabel", 0, -30, Localization.getString(StrCat.Abilities, "Agility"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
+            agilityLabel.setTintColor(ColorDefines.ORANGE);
+            agilityRange.addChild(agilityLabel);
             staminaRange = new RangeAnim("StaminaField", null, 40, 230, 200, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.TopLeft);
             staminaRange.addInputListener(this);
             staminaRange.setEnabled(enabled: true);
             addChild(staminaRange);
-            TextAnim child3 = new TextAnim("StaminaLabel", 0, -30, Localization.getString(StrCat.Abilities, "Stamina"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
-            child3.setTintColor(ColorDefines.ORANGE);
-            staminaRange.addChild(child3);
+            TextAnim staminaLabel = new TextAnim("StaminaLabel", 0, -30, Localization.getString(StrCat.Abilities, "Stamina"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
+            staminaLabel.setTintColor(ColorDefines.ORANGE);
+            staminaRange.addChild(staminaLabel);
             charismaRange = new RangeAnim("CharismaField", null, 40, 230, 200, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.TopRight);
             charismaRange.addInputListener(this);
             charismaRange.setEnabled(enabled: true);
             addChild(charismaRange);
-            TextAnim child4 = new TextAnim("CharismaLabel", 0, -30, Localization.getString(StrCat.Abilities, "Charisma"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
-            child4.setTintColor(ColorDefines.ORANGE);
-            charismaRange.addChild(child4);
+            TextAnim charismaLabel = new TextAnim("CharismaLabel", 0, -30, Localization.getString(StrCat.Abilities, "Charisma"), FontDefines.DEFAULT_FONT, 24, AnimObject.Align.Top);
+            charismaLabel.setTintColor(ColorDefines.ORANGE);
+            charismaRange.addChild(charismaLabel);
             // The accept button starts disabled in show() and is enabled only once all available
             // points are spent.
             acceptButton = new ButtonAnim("AcceptButton", null, 0, 35, 300, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.Bottom);
@@ -301,8 +301,8 @@ namespace Rogue.Gfx.Windows
                 // button only when no other field can take focus.
                 if (e.getText() != null)
                 {
-                    string a = e.getText();
-                    if (a.CompareTo(AnimObject.FOCUS_TRAVERSE_FORWARD) == 0)
+                    string actionCommand = e.getText();
+                    if (actionCommand.CompareTo(AnimObject.FOCUS_TRAVERSE_FORWARD) == 0)
                     {
                         if (e.getSource() == strengthRange)
                         {
@@ -400,7 +400,7 @@ namespace Rogue.Gfx.Windows
                             }
                         }
                     }
-                    else if(a.CompareTo(AnimObject.FOCUS_TRAVERSE_BACKWARD) == 0)
+                    else if(actionCommand.CompareTo(AnimObject.FOCUS_TRAVERSE_BACKWARD) == 0)
                     {
                         if (e.getSource() == strengthRange)
                         {
@@ -546,20 +546,20 @@ namespace Rogue.Gfx.Windows
                         acceptButton.setEnabled(enabled: false);
                         // Lowest score is taken from the minimums, which hold the scores before
                         // this level-up.
-                        int a = strengthRange.getMinValue();
-                        if (agilityRange.getMinValue() < a)
+                        int lowest = strengthRange.getMinValue();
+                        if (agilityRange.getMinValue() < lowest)
                         {
-                            a = agilityRange.getMinValue();
+                            lowest = agilityRange.getMinValue();
                         }
-                        if (staminaRange.getMinValue() < a)
+                        if (staminaRange.getMinValue() < lowest)
                         {
-                            a = staminaRange.getMinValue();
+                            lowest = staminaRange.getMinValue();
                         }
-                        if (charismaRange.getMinValue() < a)
+                        if (charismaRange.getMinValue() < lowest)
                         {
-                            a = charismaRange.getMinValue();
+                            lowest = charismaRange.getMinValue();
                         }
-                        if ((Singletons.player.getLevel() == 20 && strengthRange.getMinValue() - a <= 3) || strengthRange.getMinValue() - a <= 2)
+                        if ((Singletons.player.getLevel() == 20 && strengthRange.getMinValue() - lowest <= 3) || strengthRange.getMinValue() - lowest <= 2)
                         {
                             strengthRange.setRange(strengthRange.getMinValue(), strengthRange.getMinValue() + 1);
                         }
@@ -567,7 +567,7 @@ namespace Rogue.Gfx.Windows
                         {
                             strengthRange.setRange(strengthRange.getMinValue(), strengthRange.getMinValue());
                         }
-                        if ((Singletons.player.getLevel() == 20 && agilityRange.getMinValue() - a <= 3) || agilityRange.getMinValue() - a <= 2)
+                        if ((Singletons.player.getLevel() == 20 && agilityRange.getMinValue() - lowest <= 3) || agilityRange.getMinValue() - lowest <= 2)
                         {
                             agilityRange.setRange(agilityRange.getMinValue(), agilityRange.getMinValue() + 1);
                         }
@@ -575,7 +575,7 @@ namespace Rogue.Gfx.Windows
                         {
                             agilityRange.setRange(agilityRange.getMinValue(), agilityRange.getMinValue());
                         }
-                        if ((Singletons.player.getLevel() == 20 && staminaRange.getMinValue() - a <= 3) || staminaRange.getMinValue() - a <= 2)
+                        if ((Singletons.player.getLevel() == 20 && staminaRange.getMinValue() - lowest <= 3) || staminaRange.getMinValue() - lowest <= 2)
                         {
                             staminaRange.setRange(staminaRange.getMinValue(), staminaRange.getMinValue() + 1);
                         }
@@ -584,7 +584,7 @@ namespace Rogue.Gfx.Windows
                             staminaRange.setRange(staminaRange.getMinValue(), staminaRange.getMinValue());
                         }
                         // Same charisma exception as in show(), applied to the minimums.
-                        if ((Singletons.player.getLevel() == 20 && charismaRange.getMinValue() - a <= 3) || charismaRange.getMinValue() - a <= 2 || (Singletons.player.isFemale() && charismaRange.getMinValue() - a <= 3 && strengthRange.getMinValue() == a && agilityRange.getMinValue() > a && staminaRange.getMinValue() > a))
+                        if ((Singletons.player.getLevel() == 20 && charismaRange.getMinValue() - lowest <= 3) || charismaRange.getMinValue() - lowest <= 2 || (Singletons.player.isFemale() && charismaRange.getMinValue() - lowest <= 3 && strengthRange.getMinValue() == lowest && agilityRange.getMinValue() > lowest && staminaRange.getMinValue() > lowest))
                         {
                             charismaRange.setRange(charismaRange.getMinValue(), charismaRange.getMinValue() + 1);
                         }

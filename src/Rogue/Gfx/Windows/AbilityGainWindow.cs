@@ -245,7 +245,7 @@ namespace Rogue.Gfx.Windows
                         Singletons.player.setCharisma(charismaRange.getValue());
                     }
                     // Event 22 tells listeners the player's abilities changed after the save.
-                    Singletons.player.processCreatureEvent(new CreatureEvent(22, Singletons.player, 0L));
+                    Singletons.player.processCreatureEvent(new CreatureEvent(CreatureEvent.ABILITY_GAINED, Singletons.player, 0L));
                 }
                 // Runs on every close, saved or not: a total above the cap or scores breaking the
                 // spacing rule are reported as a cheat.
@@ -279,7 +279,7 @@ namespace Rogue.Gfx.Windows
         {
             // Event 4 marks a mutator finishing; the window becomes invisible only after the fade
             // has reached zero.
-            if (e.getID() == 4)
+            if (e.getID() == AnimEvent.ANIM_ENDED)
             {
                 if (e.getMutator() == mover)
                 {
@@ -294,7 +294,7 @@ namespace Rogue.Gfx.Windows
 
         public override void handleInputEvent(InputEvent e)
         {
-            if (e.getID() == 17)
+            if (e.getID() == InputEvent.ACTION_EVENT)
             {
                 // Events with text are focus-traversal requests; they cycle through the adjustable
                 // fields in the order strength, agility, stamina, charisma, and reach the accept
@@ -595,15 +595,15 @@ namespace Rogue.Gfx.Windows
                     }
                 }
             }
-            else if (e.getID() == 1 || e.getID() == 3)
+            else if (e.getID() == InputEvent.KEY_PRESSED || e.getID() == InputEvent.KEY_HELD_DOWN)
             {
                 switch (KeyConfig.getKey(e.getKey().keyCode))
                 {
                     case KeyConfig.Key.Move_N:
-                        handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
+                        handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_BACKWARD));
                         break;
                     case KeyConfig.Key.Move_S:
-                        handleInputEvent(new InputEvent(17, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
+                        handleInputEvent(new InputEvent(InputEvent.ACTION_EVENT, e.getSource(), AnimObject.FOCUS_TRAVERSE_FORWARD));
                         break;
                 }
             }

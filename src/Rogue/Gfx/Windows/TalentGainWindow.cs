@@ -432,15 +432,15 @@ namespace Rogue.Gfx.Windows
 						} else {
 							// Finds the source row; forward from the last row or from a non-row
 							// source goes to Cancel.
-							int b = -1;
+							int row = -1;
 							for (int a = 0; a < checkBoxes.Length; ++a) {
 								if (checkBoxes[a] == e.getSource()) {
-									b = a;
+									row = a;
 									break;
 								}
 							}
-							if (b >= 0 && b < checkBoxes.Length - 1) {
-								for (int a = b + 1; a < checkBoxes.Length; ++a) {
+							if (row >= 0 && row < checkBoxes.Length - 1) {
+								for (int a = row + 1; a < checkBoxes.Length; ++a) {
 									if (checkBoxes[a].isEnabled()) {
 										gfx.requestFocus(checkBoxes[a]);
 										return;
@@ -461,17 +461,17 @@ namespace Rogue.Gfx.Windows
 						} else if (e.getSource() == acceptButton) {
 							gfx.requestFocus(cancelButton);
 						} else {
-							int b = -1;
+							int row = -1;
 							for (int a = checkBoxes.Length - 1; a >= 0; --a) {
 								if (checkBoxes[a] == e.getSource()) {
-									b = a;
+									row = a;
 									break;
 								}
 							}
 							// Backward from the first row goes to Accept if enabled, otherwise
 							// Cancel.
-							if (b > 0 && b < checkBoxes.Length) {
-								for (int a = b - 1; a >= 0; --a) {
+							if (row > 0 && row < checkBoxes.Length) {
+								for (int a = row - 1; a >= 0; --a) {
 									if (checkBoxes[a].isEnabled()) {
 										gfx.requestFocus(checkBoxes[a]);
 										return;

@@ -270,51 +270,51 @@ namespace Rogue.Gfx.Windows
 			if (trainer != null) {
 				switch (trainer.getSubType()) {
 					case 0: {
-						initCheckBox(0, 16L, 0);
-						initCheckBox(1, 128L, 0);
-						initCheckBox(2, 256L, -1, 128L);
-						initCheckBox(3, 512L, -2, 128L);
-						initCheckBox(4, 1024L, 0);
+						initCheckBox(0, Talents.BLADE_FLURRY, 0);
+						initCheckBox(1, Talents.CRUSHING_BLOW, 0);
+						initCheckBox(2, Talents.KILLING_BLOW, -1, Talents.CRUSHING_BLOW);
+						initCheckBox(3, Talents.SWEEPING_BLOW, -2, Talents.CRUSHING_BLOW);
+						initCheckBox(4, Talents.SHIELD_BASH, 0);
 						description.setY(DESCRIPTION_Y);
 					} break;
 					case 1: {
-						initCheckBox(0, 1L, 0);
-						initCheckBox(1, 2L, -1, 1L);
-						initCheckBox(2, 4L, -2, 1L);
-						initCheckBox(3, 8L, 0);
-						initCheckBox(4, 32L, 0);
+						initCheckBox(0, Talents.AIMED_SHOT, 0);
+						initCheckBox(1, Talents.MULTI_SHOT, -1, Talents.AIMED_SHOT);
+						initCheckBox(2, Talents.QUICK_SHOT, -2, Talents.AIMED_SHOT);
+						initCheckBox(3, Talents.STEADY_SHOT, 0);
+						initCheckBox(4, Talents.DEADLY_THROW, 0);
 						description.setY(DESCRIPTION_Y);
 					} break;
 					case 2: {
-						initCheckBox(0, 262144L, 0);
-						initCheckBox(1, 1048576L, 0);
-						initCheckBox(2, 131072L, 0);
-						initCheckBox(3, 2097152L, 0);
-						initCheckBox(4, 4194304L, 0);
+						initCheckBox(0, Talents.DARK_VISION, 0);
+						initCheckBox(1, Talents.KEEN_EYE, 0);
+						initCheckBox(2, Talents.SILENT_CAST, 0);
+						initCheckBox(3, Talents.SIXTH_SENSE, 0);
+						initCheckBox(4, Talents.STRONG_WILL, 0);
 						description.setY(DESCRIPTION_Y);
 					} break;
 					case 3: {
-						initCheckBox(0, 4096L, 0);
-						initCheckBox(1, 8192L, -1, 4096L);
-						initCheckBox(2, 16384L, -2, 4096L);
-						initCheckBox(3, 32768L, -2, 4096L);
-						initCheckBox(4, 65536L, 0);
+						initCheckBox(0, Talents.LITERACY_COMMON, 0);
+						initCheckBox(1, Talents.LITERACY_CELESTIAL, -1, Talents.LITERACY_COMMON);
+						initCheckBox(2, Talents.LITERACY_DRACONIC, -2, Talents.LITERACY_COMMON);
+						initCheckBox(3, Talents.LITERACY_INFERNAL, -2, Talents.LITERACY_COMMON);
+						initCheckBox(4, Talents.FOCUSED_CAST, 0);
 						description.setY(DESCRIPTION_Y);
 					} break;
 					case 4: {
-						initCheckBox(0, 524288L, 0);
-						initCheckBox(1, 64L, 0);
-						initCheckBox(2, 2048L, 0);
-						initCheckBox(3, 8388608L, 0);
+						initCheckBox(0, Talents.DUAL_WIELD, 0);
+						initCheckBox(1, Talents.HEROIC_CHARGE, 0);
+						initCheckBox(2, Talents.SILENT_MOVE, 0);
+						initCheckBox(3, Talents.TRAP_MASTER, 0);
 						// A talent value of 0 hides the row and its connector; the description
 						// then moves up to fill the freed space.
 						initCheckBox(4, 0, -1);
 						description.setY(279);
 					} break;
 					case 5:	{
-						initCheckBox(0, 16777216L, 0);
-						initCheckBox(1, 33554432L, -1, 16777216L);
-						initCheckBox(2, 67108864L, -2, 16777216L);
+						initCheckBox(0, Talents.SHAPESHIFT_WOLF, 0);
+						initCheckBox(1, Talents.SHAPESHIFT_BEAR, -1, Talents.SHAPESHIFT_WOLF);
+						initCheckBox(2, Talents.BESTIAL_WRATH, -2, Talents.SHAPESHIFT_WOLF);
 						initCheckBox(3, 0, -1);
 						initCheckBox(4, 0, -1);
 						description.setY(234);

@@ -269,7 +269,7 @@ namespace Rogue.Gfx.Windows
 			
 			if (trainer != null) {
 				switch (trainer.getSubType()) {
-					case 0: {
+					case Trainer.TRAINING_DUMMY: {
 						initCheckBox(0, Talents.BLADE_FLURRY, 0);
 						initCheckBox(1, Talents.CRUSHING_BLOW, 0);
 						initCheckBox(2, Talents.KILLING_BLOW, -1, Talents.CRUSHING_BLOW);
@@ -277,7 +277,7 @@ namespace Rogue.Gfx.Windows
 						initCheckBox(4, Talents.SHIELD_BASH, 0);
 						description.setY(DESCRIPTION_Y);
 					} break;
-					case 1: {
+					case Trainer.ARCHERY_TARGET: {
 						initCheckBox(0, Talents.AIMED_SHOT, 0);
 						initCheckBox(1, Talents.MULTI_SHOT, -1, Talents.AIMED_SHOT);
 						initCheckBox(2, Talents.QUICK_SHOT, -2, Talents.AIMED_SHOT);
@@ -285,7 +285,7 @@ namespace Rogue.Gfx.Windows
 						initCheckBox(4, Talents.DEADLY_THROW, 0);
 						description.setY(DESCRIPTION_Y);
 					} break;
-					case 2: {
+					case Trainer.DARK_WELL: {
 						initCheckBox(0, Talents.DARK_VISION, 0);
 						initCheckBox(1, Talents.KEEN_EYE, 0);
 						initCheckBox(2, Talents.SILENT_CAST, 0);
@@ -293,7 +293,7 @@ namespace Rogue.Gfx.Windows
 						initCheckBox(4, Talents.STRONG_WILL, 0);
 						description.setY(DESCRIPTION_Y);
 					} break;
-					case 3: {
+					case Trainer.MAGICAL_ALTAR: {
 						initCheckBox(0, Talents.LITERACY_COMMON, 0);
 						initCheckBox(1, Talents.LITERACY_CELESTIAL, -1, Talents.LITERACY_COMMON);
 						initCheckBox(2, Talents.LITERACY_DRACONIC, -2, Talents.LITERACY_COMMON);
@@ -301,7 +301,7 @@ namespace Rogue.Gfx.Windows
 						initCheckBox(4, Talents.FOCUSED_CAST, 0);
 						description.setY(DESCRIPTION_Y);
 					} break;
-					case 4: {
+					case Trainer.CAMP_FIRE: {
 						initCheckBox(0, Talents.DUAL_WIELD, 0);
 						initCheckBox(1, Talents.HEROIC_CHARGE, 0);
 						initCheckBox(2, Talents.SILENT_MOVE, 0);
@@ -311,7 +311,7 @@ namespace Rogue.Gfx.Windows
 						initCheckBox(4, 0, -1);
 						description.setY(279);
 					} break;
-					case 5:	{
+					case Trainer.SPIRIT_TOTEM:	{
 						initCheckBox(0, Talents.SHAPESHIFT_WOLF, 0);
 						initCheckBox(1, Talents.SHAPESHIFT_BEAR, -1, Talents.SHAPESHIFT_WOLF);
 						initCheckBox(2, Talents.BESTIAL_WRATH, -2, Talents.SHAPESHIFT_WOLF);
@@ -539,7 +539,7 @@ namespace Rogue.Gfx.Windows
 										null, null);
 									// Trainers of subtype 2 are not marked triggered and stay
 									// usable after a talent is learned.
-									if (trainer.getSubType() != 2) { 
+									if (trainer.getSubType() != Trainer.DARK_WELL) { 
 										trainer.setTriggered(true);
 									}
 									Singletons.areaAnim.repaint();

@@ -58,7 +58,7 @@ namespace Rogue.Gfx.Windows
 		{
 			setClickable(true);
 			setZOffset(1);
-			titleText = new TextAnim("TitleText", 24, ENTRIES, Localization.getString(StrCat.SpellbookWindow, "Spellbook"), FontDefines.DEFAULT_FONT, 32, Align.TopLeft);
+			titleText = new TextAnim("TitleText", 24, 10, Localization.getString(StrCat.SpellbookWindow, "Spellbook"), FontDefines.DEFAULT_FONT, 32, Align.TopLeft);
 			titleText.setTintColor(ColorDefines.ORANGE);
 			addChild(titleText);
 			description = new TextAnim("Description", 40, 65, null, FontDefines.DEFAULT_FONT, 23, Align.TopLeft);

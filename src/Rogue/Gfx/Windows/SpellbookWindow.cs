@@ -674,12 +674,12 @@ namespace Rogue.Gfx.Windows
 				}
 				else if (player.getEnergy() > 0)
 				{
-					int r = Talents.getUseRadius(player, talent);
+					int radius = Talents.getUseRadius(player, talent);
 					bool success = false;
 					// The use radius picks the input mode. Above 1 the player picks a target with
 					// the cursor, 1 asks for a direction, and 0 is handled by the talent-specific
 					// cases below.
-					if (r > 1)
+					if (radius > 1)
 					{
 						SoundDefines.playDefaultClickSound();
 						if (talent == Talents.DEADLY_THROW)
@@ -713,7 +713,7 @@ namespace Rogue.Gfx.Windows
 							else
 							{
 								Singletons.combatLog.println(Localization.getString(StrCat.SpellbookWindow, "Select a target to charge at and press %s:", "$7[Enter]$0"));
-								Singletons.cursorAnim.setData(CursorType.Charge, 0, 0, r, 0, 0, null);
+								Singletons.cursorAnim.setData(CursorType.Charge, 0, 0, radius, 0, 0, null);
 								success = true;
 							}
 						}
@@ -723,7 +723,7 @@ namespace Rogue.Gfx.Windows
 							success = true;
 						}
 					}
-					else if (r == 1)
+					else if (radius == 1)
 					{
 						SoundDefines.playDefaultClickSound();
 						Singletons.combatLog.println(Localization.getString(StrCat.SpellbookWindow, "Select a direction to use %s at:", Talents.getLowerCaseName(talent)));

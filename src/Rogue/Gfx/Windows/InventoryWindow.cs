@@ -94,15 +94,15 @@ namespace Rogue.Gfx.Windows
 				{
 					// Equipment indices 4..12 here must stay in step with the same indices used in
 					// getItem, canBeSold and equipItem.
-					itemAnims[(int) Rogue.Logic.EquipmentSlot.Helmet].setItem(Singletons.player.getEquippedItem(4));
-					itemAnims[(int) Rogue.Logic.EquipmentSlot.Armour].setItem(Singletons.player.getEquippedItem(5));
-					itemAnims[(int) Rogue.Logic.EquipmentSlot.Amulet].setItem(Singletons.player.getEquippedItem(6));
-					itemAnims[(int) Rogue.Logic.EquipmentSlot.Ring_1].setItem(Singletons.player.getEquippedItem(7));
-					itemAnims[(int) Rogue.Logic.EquipmentSlot.Ring_2].setItem(Singletons.player.getEquippedItem(8));
-					itemAnims[(int) Rogue.Logic.EquipmentSlot.Spaulders].setItem(Singletons.player.getEquippedItem(9));
-					itemAnims[(int) Rogue.Logic.EquipmentSlot.Vambraces].setItem(Singletons.player.getEquippedItem(10));
-					itemAnims[(int) Rogue.Logic.EquipmentSlot.Gloves].setItem(Singletons.player.getEquippedItem(11));
-					itemAnims[(int) Rogue.Logic.EquipmentSlot.Boots].setItem(Singletons.player.getEquippedItem(12));
+					itemAnims[(int) Rogue.Logic.EquipmentSlot.Helmet].setItem(Singletons.player.getEquippedItem(Creatures.Equipment.HELMET));
+					itemAnims[(int) Rogue.Logic.EquipmentSlot.Armour].setItem(Singletons.player.getEquippedItem(Creatures.Equipment.ARMOUR));
+					itemAnims[(int) Rogue.Logic.EquipmentSlot.Amulet].setItem(Singletons.player.getEquippedItem(Creatures.Equipment.AMULET));
+					itemAnims[(int) Rogue.Logic.EquipmentSlot.Ring_1].setItem(Singletons.player.getEquippedItem(Creatures.Equipment.RING_1));
+					itemAnims[(int) Rogue.Logic.EquipmentSlot.Ring_2].setItem(Singletons.player.getEquippedItem(Creatures.Equipment.RING_2));
+					itemAnims[(int) Rogue.Logic.EquipmentSlot.Spaulders].setItem(Singletons.player.getEquippedItem(Creatures.Equipment.SPAULDERS));
+					itemAnims[(int) Rogue.Logic.EquipmentSlot.Vambraces].setItem(Singletons.player.getEquippedItem(Creatures.Equipment.VAMBRACES));
+					itemAnims[(int) Rogue.Logic.EquipmentSlot.Gloves].setItem(Singletons.player.getEquippedItem(Creatures.Equipment.GLOVES));
+					itemAnims[(int) Rogue.Logic.EquipmentSlot.Boots].setItem(Singletons.player.getEquippedItem(Creatures.Equipment.BOOTS));
 					// The backpack grid is refreshed together with armour, so a weapons-only
 					// refresh leaves it untouched.
 					itemArrayAnim.setItemArray(Singletons.player.getItemArray());
@@ -144,23 +144,23 @@ namespace Rogue.Gfx.Windows
 			case Rogue.Logic.EquipmentSlot.Offhand:
 				return Singletons.player.getOffhandItem();
 			case Rogue.Logic.EquipmentSlot.Helmet:
-				return Singletons.player.getEquippedItem(4) == null ? Singletons.player.getHood() : Singletons.player.getEquippedItem(4);
+				return Singletons.player.getEquippedItem(Creatures.Equipment.HELMET) == null ? Singletons.player.getHood() : Singletons.player.getEquippedItem(Creatures.Equipment.HELMET);
 			case Rogue.Logic.EquipmentSlot.Armour:
-				return Singletons.player.getEquippedItem(5) == null ? Singletons.player.getShirt() : Singletons.player.getEquippedItem(5);
+				return Singletons.player.getEquippedItem(Creatures.Equipment.ARMOUR) == null ? Singletons.player.getShirt() : Singletons.player.getEquippedItem(Creatures.Equipment.ARMOUR);
 			case Rogue.Logic.EquipmentSlot.Amulet:
-				return Singletons.player.getEquippedItem(6);
+				return Singletons.player.getEquippedItem(Creatures.Equipment.AMULET);
 			case Rogue.Logic.EquipmentSlot.Ring_1:
-				return Singletons.player.getEquippedItem(7);
+				return Singletons.player.getEquippedItem(Creatures.Equipment.RING_1);
 			case Rogue.Logic.EquipmentSlot.Ring_2:
-				return Singletons.player.getEquippedItem(8);
+				return Singletons.player.getEquippedItem(Creatures.Equipment.RING_2);
 			case Rogue.Logic.EquipmentSlot.Spaulders:
-				return Singletons.player.getEquippedItem(9);
+				return Singletons.player.getEquippedItem(Creatures.Equipment.SPAULDERS);
 			case Rogue.Logic.EquipmentSlot.Vambraces:
-				return Singletons.player.getEquippedItem(10);
+				return Singletons.player.getEquippedItem(Creatures.Equipment.VAMBRACES);
 			case Rogue.Logic.EquipmentSlot.Gloves:
-				return Singletons.player.getEquippedItem(11);
+				return Singletons.player.getEquippedItem(Creatures.Equipment.GLOVES);
 			case Rogue.Logic.EquipmentSlot.Boots:
-				return Singletons.player.getEquippedItem(12);
+				return Singletons.player.getEquippedItem(Creatures.Equipment.BOOTS);
 			default:
 				return itemArrayAnim.getItem();
 			}
@@ -957,7 +957,7 @@ namespace Rogue.Gfx.Windows
 							{
 								if (slot == Rogue.Logic.EquipmentSlot.Ring_1)
 								{
-									if (Singletons.player.getEquippedItem(8) == item)
+									if (Singletons.player.getEquippedItem(Creatures.Equipment.RING_2) == item)
 									{
 										// A false result from swapRings is reported as the ring
 										// being bound.
@@ -972,7 +972,7 @@ namespace Rogue.Gfx.Windows
 										return false;
 									}
 								}
-								else if (slot == Rogue.Logic.EquipmentSlot.Ring_2 && Singletons.player.getEquippedItem(7) == item)
+								else if (slot == Rogue.Logic.EquipmentSlot.Ring_2 && Singletons.player.getEquippedItem(Creatures.Equipment.RING_1) == item)
 								{
 									if (Singletons.player.getEquipment().swapRings())
 									{
@@ -1320,13 +1320,13 @@ namespace Rogue.Gfx.Windows
 		{
 			if (item is Amulet && (((Amulet) item).getEffect() & 4096L) > 0L)
 			{
-				if (Singletons.player.getEquippedItem(6) == item)
+				if (Singletons.player.getEquippedItem(Creatures.Equipment.AMULET) == item)
 				{
 					return false;
 				}
                 else if (item is Ring && (((Ring)item).getEffect() & 256L) > 0L)
                 {
-					if (Singletons.player.getEquippedItem(7) == item || Singletons.player.getEquippedItem(8) == item)
+					if (Singletons.player.getEquippedItem(Creatures.Equipment.RING_1) == item || Singletons.player.getEquippedItem(Creatures.Equipment.RING_2) == item)
 					{
 						return false;
 					}
@@ -1360,7 +1360,7 @@ namespace Rogue.Gfx.Windows
 		/// </summary>
 		public void equipItem(Item item, bool offhand)
 		{
-			if (item is Amulet && !canBeEquippedInTown(Singletons.player.getEquippedItem(6)))
+			if (item is Amulet && !canBeEquippedInTown(Singletons.player.getEquippedItem(Creatures.Equipment.AMULET)))
 			{
 				return;
 			}
@@ -1368,12 +1368,12 @@ namespace Rogue.Gfx.Windows
 			{
 				if (offhand)
 				{
-					if (!canBeEquippedInTown(Singletons.player.getEquippedItem(8)))
+					if (!canBeEquippedInTown(Singletons.player.getEquippedItem(Creatures.Equipment.RING_2)))
 					{
 						return;
 					}
 				}
-				else if (!canBeEquippedInTown(Singletons.player.getEquippedItem(7)))
+				else if (!canBeEquippedInTown(Singletons.player.getEquippedItem(Creatures.Equipment.RING_1)))
 				{
 					return;
 				}

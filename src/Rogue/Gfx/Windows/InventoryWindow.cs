@@ -1177,9 +1177,9 @@ namespace Rogue.Gfx.Windows
 				if (x >= 50 && x < 178 && y >= 82 && y < 146)
 				{
 					//Switch between primary and secondary weapon sets when clicking the weapon swap button
-					if (e.getID() == 4)
+					if (e.getID() == Jaldalin.Gfx.InputEvent.MOUSE_PRESSED)
 					{
-						if (e.getButton() == 1)
+						if (e.getButton() == Jaldalin.Gfx.InputEvent.LEFT_BUTTON)
 						{
 							toggleWeaponSet();
 						}
@@ -1205,7 +1205,7 @@ namespace Rogue.Gfx.Windows
 							itemArrayAnim.hideCursor();
 							setSlot(slot);
 						}
-						if (e.getButton() == 1 && isEquippableMode(mode) && e.getID() == 4)
+						if (e.getButton() == Jaldalin.Gfx.InputEvent.LEFT_BUTTON && isEquippableMode(mode) && e.getID() == Jaldalin.Gfx.InputEvent.MOUSE_PRESSED)
 						{
 							//Start dragging item, but only if there is an item to drag
 							ItemAnim itemAnim = itemAnims[(int) slot];
@@ -1228,16 +1228,16 @@ namespace Rogue.Gfx.Windows
 					}
 				}
 				//When the mouse button is released, perform the associated action
-				if (e.getID() == 5)
+				if (e.getID() == Jaldalin.Gfx.InputEvent.MOUSE_RELEASED)
 				{
-					if (e.getButton() == 1)
+					if (e.getButton() == Jaldalin.Gfx.InputEvent.LEFT_BUTTON)
 					{
 						if (mode == InventoryMode.Select || mode == InventoryMode.DeadlyThrow || mode == InventoryMode.BindRing)
 						{
 							handleEnterButton();
 						}
 					}
-					else if (e.getButton() == 2)
+					else if (e.getButton() == Jaldalin.Gfx.InputEvent.RIGHT_BUTTON)
 					{
 						if (mode == InventoryMode.Unequip)
 						{
@@ -1253,7 +1253,7 @@ namespace Rogue.Gfx.Windows
 						AnimObject.gfx.requestFocus(Singletons.gameScreen.getFocusTarget(false));
 					}
 				}
-				else if (e.getID() == 7)
+				else if (e.getID() == Jaldalin.Gfx.InputEvent.MOUSE_ENTERED)
 				{
 					if (mode == InventoryMode.Buy)
 					{

@@ -1816,7 +1816,7 @@ namespace Rogue.Gfx.Windows
 					updateItemAnims();
 					updateGoldSpent(goldCoins);
 					Singletons.lootTipWindow.refresh();
-					Singletons.player.processCreatureEvent(new Rogue.Logic.CreatureEvent(18, Singletons.player, 0L));
+					Singletons.player.processCreatureEvent(new Rogue.Logic.CreatureEvent(Rogue.Logic.CreatureEvent.EQUIPMENT_CHANGED, Singletons.player, 0L));
 				}
 				else
 				{
@@ -1854,7 +1854,7 @@ namespace Rogue.Gfx.Windows
 					Singletons.combatLog.println(Localization.getString(StrCat.InventoryWindow, "You pay %d gold coins and your %s is identified as %s.", goldCoins, name, item.getPrefixedName(false)));
 					updateGoldSpent(goldCoins);
 					Singletons.lootTipWindow.refresh();
-					Singletons.player.processCreatureEvent(new Rogue.Logic.CreatureEvent(18, Singletons.player, 0L));
+					Singletons.player.processCreatureEvent(new Rogue.Logic.CreatureEvent(Rogue.Logic.CreatureEvent.EQUIPMENT_CHANGED, Singletons.player, 0L));
 				}
 				else
 				{
@@ -1938,7 +1938,7 @@ namespace Rogue.Gfx.Windows
 							Singletons.combatLog.println(Localization.getString(StrCat.InventoryWindow, "%s is enchanted for %d gold coins.", item.getTheName(true), goldCoins));
 						}
 						Singletons.lootTipWindow.refresh();
-						Singletons.player.processCreatureEvent(new Rogue.Logic.CreatureEvent(18, Singletons.player, 0L));
+						Singletons.player.processCreatureEvent(new Rogue.Logic.CreatureEvent(Rogue.Logic.CreatureEvent.EQUIPMENT_CHANGED, Singletons.player, 0L));
 					}
 				}
 				else
@@ -2185,7 +2185,7 @@ namespace Rogue.Gfx.Windows
 				ParticleEffects.showSpellEffect(67108864L, Singletons.player.getX(), Singletons.player.getY(), false);
 				Singletons.player.removeItem(item);
 				updateItemAnims();
-				Singletons.player.processCreatureEvent(new Rogue.Logic.CreatureEvent(18, Singletons.player, 0L));
+				Singletons.player.processCreatureEvent(new Rogue.Logic.CreatureEvent(Rogue.Logic.CreatureEvent.EQUIPMENT_CHANGED, Singletons.player, 0L));
 				GameLogic.skipTurn();
 				return true;
 			}

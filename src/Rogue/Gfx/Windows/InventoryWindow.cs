@@ -1471,7 +1471,7 @@ namespace Rogue.Gfx.Windows
 		{
 			if (item is Scroll)
 			{
-				if (Singletons.player.isTalentKnown(4096L))
+				if (Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_COMMON))
 				{
 					Scroll scroll = (Scroll) item;
 					long effect = scroll.getEffect();
@@ -1515,7 +1515,7 @@ namespace Rogue.Gfx.Windows
 			}
 			else if (item is Wand)
 			{
-				if (Singletons.player.isTalentKnown(4096L) || Achievements.isCompleted(Heritage.BLISSFUL_IGNORANCE, false))
+				if (Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_COMMON) || Achievements.isCompleted(Heritage.BLISSFUL_IGNORANCE, false))
 				{
 					Wand wand = (Wand) item;
 					if (wand.getCharges() > 0)
@@ -1621,7 +1621,7 @@ namespace Rogue.Gfx.Windows
 			}
 			else if (item is Rune)
 			{
-				if (Singletons.player.isTalentKnown(4096L))
+				if (Singletons.player.isTalentKnown(Rogue.Logic.Knowledge.Talents.LITERACY_COMMON))
 				{
 					Rune rune = (Rune) item;
 					SoundDefines.playDefaultClickSound();

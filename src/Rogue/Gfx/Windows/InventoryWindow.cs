@@ -2182,7 +2182,7 @@ namespace Rogue.Gfx.Windows
 				Ring ringItem = (Ring) item;
 				((Charm) thirdLeg).setEffect(ringItem.getEffect());
 				Singletons.combatLog.println(Localization.getString(StrCat.InventoryWindow, "You bind %s on %s.", ringItem.getTheName(false), thirdLeg.getTheName(false)));
-				ParticleEffects.showSpellEffect(67108864L, Singletons.player.getX(), Singletons.player.getY(), false);
+				ParticleEffects.showSpellEffect(Rogue.Logic.Knowledge.Spells.RELEASE_SOUL, Singletons.player.getX(), Singletons.player.getY(), false);
 				Singletons.player.removeItem(item);
 				updateItemAnims();
 				Singletons.player.processCreatureEvent(new Rogue.Logic.CreatureEvent(Rogue.Logic.CreatureEvent.EQUIPMENT_CHANGED, Singletons.player, 0L));

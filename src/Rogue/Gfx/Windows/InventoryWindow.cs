@@ -1449,8 +1449,8 @@ namespace Rogue.Gfx.Windows
 		{
 			if (item is Weapon && item.isThrowable() && ((Weapon) item).isThrown())
 			{
-				// Same as an ordinary throw, but with flag value 32 passed to the cursor.
-				Singletons.cursorAnim.setData(CursorType.Throw, 0, 0, getMaxThrowRadius(item), 32L, 0L, item);
+				// Same as an ordinary throw, but with the DEADLY_THROW talent passed to the cursor.
+				Singletons.cursorAnim.setData(CursorType.Throw, 0, 0, getMaxThrowRadius(item), Rogue.Logic.Knowledge.Talents.DEADLY_THROW, 0L, item);
 				SoundDefines.playDefaultClickSound();
 				Singletons.combatLog.println(Localization.getString(StrCat.InventoryWindow, "Select a target to throw %s at and press %s:", item.getPrefixedName(false), "$7[Enter]$0"));
 				hide();

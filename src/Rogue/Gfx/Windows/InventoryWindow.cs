@@ -439,7 +439,7 @@ namespace Rogue.Gfx.Windows
 		{
 			// Mode ordering is used here. Modes declared after BaseModes count as service or
 			// selection modes, and the ones before it as ordinary ones.
-			if (Singletons.gameScreen.isVisible() && (int) this.mode > (int) InventoryMode.BaseModes && (int) mode < (int) InventoryMode.BaseModes)
+			if (Singletons.gameScreen.isVisible() && this.mode > InventoryMode.BaseModes && mode < InventoryMode.BaseModes)
 			{
 				hide();
 			}
@@ -1305,7 +1305,7 @@ namespace Rogue.Gfx.Windows
 				Singletons.combatLog.println(Localization.getString(StrCat.InventoryWindow, "Secondary weapons equipped."));
 				swapButton.setImageIndex(1, 0, 0);
 			}
-			if ((int) mode < (int) InventoryMode.BaseModes)
+			if (mode < InventoryMode.BaseModes)
 			{
 				GameLogic.skipTurn();
 			}

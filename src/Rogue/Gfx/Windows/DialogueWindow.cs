@@ -1172,7 +1172,7 @@ namespace Rogue.Gfx.Windows
 													if(rat != null)
 													{
 														Singletons.area.addCreature(rat, random.x, random.y);
-														ParticleEffects.showSpellEffect(134217728L, random.x, random.y, false);
+														ParticleEffects.showSpellEffect(Spells.SUMMON_DAEMON, random.x, random.y, false);
 													}
 												}
 											}
@@ -1287,7 +1287,7 @@ namespace Rogue.Gfx.Windows
                                         if(foeOrThief != null)
                                         {
                                             Singletons.area.addCreature(foeOrThief, random.x, random.y);
-                                            ParticleEffects.showSpellEffect(134217728L, random.x, random.y, false);
+                                            ParticleEffects.showSpellEffect(Spells.SUMMON_DAEMON, random.x, random.y, false);
                                         }
                                     }
                                     
@@ -1859,7 +1859,7 @@ namespace Rogue.Gfx.Windows
 						Singletons.player.copyEnemiesToFriend(Singletons.area, friend);
 						
 						Singletons.player.addFriend(friend);
-						ParticleEffects.showSpellEffect(134217728L, random.x, random.y, false);
+						ParticleEffects.showSpellEffect(Spells.SUMMON_DAEMON, random.x, random.y, false);
 						friend.setAllItemsStatic();
 						return true;
 					}

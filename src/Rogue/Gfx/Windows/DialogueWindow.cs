@@ -1373,7 +1373,7 @@ namespace Rogue.Gfx.Windows
 							{
 								if(Singletons.player.isCompleted(Player.GameEvent.FINAL_PHASE_2) && !Singletons.player.isCompleted(Player.GameEvent.FINAL_PHASE_3))
 								{
-									Effect effect = Singletons.player.getEffects().findEffect(57);
+									Effect effect = Singletons.player.getEffects().findEffect(Effects.INVISIBLE);
 									if(effect != null)
 									{
 										Singletons.combatLog.println(Effects.getRemoveString(Singletons.player, effect.getType()), false);
@@ -1454,7 +1454,7 @@ namespace Rogue.Gfx.Windows
 												{
 													if(localizedName.CompareTo("Knight") == 0 || localizedName.CompareTo("Archmage") == 0)
 													{
-														c.getEffects().addStatusEffect(47, 6000, 5, Singletons.player.getID(), false);
+														c.getEffects().addStatusEffect(Effects.CHARMED, 6000, 5, Singletons.player.getID(), false);
 													}
 												}
 											}

@@ -1492,7 +1492,7 @@ namespace Rogue.Gfx.Windows
 							{
 								// Equipment slots 7 and 8 are read as given; the item moves to the
 								// creature only if removal succeeded.
-								Item item = Singletons.player.getEquippedItem(7);
+								Item item = Singletons.player.getEquippedItem(Equipment.RING_1);
 								if(item != null && Singletons.player.removeItem(item))
 								{
 									this.creature.getItemArray().addItem(item);
@@ -1500,7 +1500,7 @@ namespace Rogue.Gfx.Windows
 							}
 							else if(result.CompareTo("STEAL_RING_2") == 0)
 							{
-								Item item = Singletons.player.getEquippedItem(8);
+								Item item = Singletons.player.getEquippedItem(Equipment.RING_2);
 								if(item != null && Singletons.player.removeItem(item))
 								{
 									this.creature.getItemArray().addItem(item);

@@ -234,7 +234,7 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
             break;
 
         case InputEvent.MOUSE_RELEASED:
-            if( (e.getSource() is CheckBoxAnim) && (e.getButton() == 1) )
+            if( (e.getSource() is CheckBoxAnim) && (e.getButton() == InputEvent.LEFT_BUTTON) )
             {
                 // Toggling by click is allowed only in the editor or for a player with this exact
                 // name.
@@ -246,7 +246,7 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
                 description.setText( Localization.getString(StrCat.Tooltips, "Hover mouse over the checkboxes to find out how to unlock them."), WRAP_WIDTH );
 
             // Releases of buttons 6 and 7 always go to the scroll bar, whatever the source.
-            if( (e.getButton() == 7) || (e.getButton() == 6) )
+            if( (e.getButton() == InputEvent.WHEEL_UP) || (e.getButton() == InputEvent.WHEEL_DOWN) )
             {
                 scrollBar.handleInputEvent( e );
             }
@@ -341,7 +341,7 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
         case InputEvent.GAMEPAD_INPUT:
             // D-pad input counts only near full stick deflection (±95), and vertical wins over
             // horizontal.
-            if( (e.getButton() == 10) || (e.getButton() == 11) )
+            if( (e.getButton() == InputEvent.LEFT_STICK) || (e.getButton() == InputEvent.RIGHT_STICK) )
             {
                 // dpad
                 if( e.getStickForceY() <= -95 )
@@ -358,13 +358,13 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
         case InputEvent.ARROW_PRESSED:
         case InputEvent.ARROW_HELD_DOWN:
             // plus
-            if( e.getButton() == 12 )
+            if( e.getButton() == InputEvent.ARROW_UP )
                 handleArrowKey( e, KeyCode.UpArrow );
-            else if( e.getButton() == 13 )
+            else if( e.getButton() == InputEvent.ARROW_DOWN )
                 handleArrowKey( e, KeyCode.DownArrow );
-            else if( e.getButton() == 14 )
+            else if( e.getButton() == InputEvent.ARROW_LEFT )
                 handleArrowKey( e, KeyCode.LeftArrow );
-            else if( e.getButton() == 15 )
+            else if( e.getButton() == InputEvent.ARROW_RIGHT )
                 handleArrowKey( e, KeyCode.RightArrow );
             break;
         }

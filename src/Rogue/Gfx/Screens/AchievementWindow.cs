@@ -331,7 +331,7 @@ public class AchievementWindow: WindowAnim, AnimListener, InputListener
             {
                 gfx.requestFocus( isChallengeWindow() ? challenge : heritage );
             }
-            else if( (gfx.getGamepadType() == GamepadType.Custom) && (keyCode == Gamepad.getKeyCode(19)) )
+            else if( (gfx.getGamepadType() == GamepadType.Custom) && (keyCode == Gamepad.getKeyCode(Gamepad.B)) )
             {
                 gfx.requestFocus( Singletons.gameScreen.getFocusTarget(false) );
                 hide();

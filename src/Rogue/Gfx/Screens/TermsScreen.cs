@@ -91,7 +91,7 @@ public void handleInputEvent( InputEvent e )
     case InputEvent.MOUSE_RELEASED:
         // Releases of buttons 6 and 7 are handed to the text area's scroll bar only while a button
         // has focus; otherwise the text area receives them directly.
-        if( ((e.getButton() == 7) || (e.getButton() == 6)) &&
+        if( ((e.getButton() == InputEvent.WHEEL_UP) || (e.getButton() == InputEvent.WHEEL_DOWN)) &&
             (gfx.getFocusOwner() is ButtonAnim) )
         {
             textArea.handleInputEvent( e ); // for scroll bar

@@ -128,7 +128,7 @@ public class ManualWindow: WindowAnim, AnimListener, InputListener
                     gfx.requestFocus( Singletons.gameScreen.getFocusTarget(false) );
                     hide();
                 }
-                else if( (gfx.getGamepadType() == GamepadType.Custom) && (keyCode == Gamepad.getKeyCode(19)) )
+                else if( (gfx.getGamepadType() == GamepadType.Custom) && (keyCode == Gamepad.getKeyCode(Gamepad.B)) )
                 {
                     gfx.requestFocus( Singletons.gameScreen.getFocusTarget(false) );
                     hide();

@@ -303,11 +303,10 @@ private string createStoryString() {
   if(Singletons.player != null && Singletons.king != null) {
     string kingTitle = (Singletons.king.isFemale()) ? "Queen" : "King";
     string heroTitle = (Singletons.player.isFemale()) ? "Queen" : "King";
-    string str = Localization.getString(StrCat.DeathScreen,
+    return Localization.getString(StrCat.DeathScreen,
                                      Localization.KING_SCREEN_STORY,
                                      kingTitle, heroTitle,
                                      Singletons.king.getLocalizedName());
-    return str;
   }
   return null;
 }

@@ -323,7 +323,7 @@ private string createSummaryString() {
     int goldCoins  = Singletons.player.getCombinedGoldCoins()
                    + Statistics.get(Statistic.GOLD_SPENT);
     int turnsToKey = Statistics.get(Statistic.TURNS_PLAYED);
-    string str = Localization.getString(StrCat.DeathScreen,
+    string summary = Localization.getString(StrCat.DeathScreen,
                                      Localization.KING_SCREEN_SUMMARY,
                                      heroTitle + " " + Singletons.player.getName(),
                                      Singletons.player.getVerdictTitle(),
@@ -332,7 +332,7 @@ private string createSummaryString() {
                                      turnsToKey,
                                      Localization.getPronounString(Pronoun.his));
     // Final formatting is left to DeathScreen, which uses the same summary layout.
-    return DeathScreen.createSummaryString(str);
+    return DeathScreen.createSummaryString(summary);
   }
   return null;
 }

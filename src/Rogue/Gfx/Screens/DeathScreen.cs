@@ -330,7 +330,7 @@ namespace Rogue.Gfx.Screens
 				// EQUIPPED ITEMS
 				summary = summary + "\n" + Localization.getString( StrCat.DeathScreen, "EQUIPMENT:" ) + "\n";
 				// Equipment slots are scanned from 0 to 12, and empty slots are skipped.
-				for( int index = 0; index < 13; index++ ) {
+				for( int index = 0; index < Logic.Creatures.Equipment.SLOTS; index++ ) {
 					Logic.Items.Item item = Singletons.player.getEquippedItem( index );
 					if( item != null ) {
 						// Items are marked identified before their names are read, so the true

@@ -383,12 +383,12 @@ namespace Rogue.Gfx.Screens
 
 			if(cloakStyles != null)
 			{
-				int index1 = cloakStyleField.getIndex();
+				int cloakStyleIndex = cloakStyleField.getIndex();
 				// Index 0 of cloakStyles is None, so it is skipped and no cloak flags are set; the
 				// upper bound guards against a field index past the list.
-				if(index1 > 0 && index1 < cloakStyles.Count)
+				if(cloakStyleIndex > 0 && cloakStyleIndex < cloakStyles.Count)
 				{
-					switch(cloakStyles[index1])
+					switch(cloakStyles[cloakStyleIndex])
 					{
 					case CloakStyle.Back:
 						player.setCloaked(true);
@@ -412,17 +412,17 @@ namespace Rogue.Gfx.Screens
 			}
 			if(cloakColors != null)
 			{
-				int index2 = cloakColorField.getIndex();
+				int cloakColorIndex = cloakColorField.getIndex();
 				// Unlike style and title, index 0 is a real choice here, Brown, so it is included.
-				if(index2 >= 0 && index2 < cloakColors.Count)
-					player.setCloakColor(cloakColors[index2]);
+				if(cloakColorIndex >= 0 && cloakColorIndex < cloakColors.Count)
+					player.setCloakColor(cloakColors[cloakColorIndex]);
 			}
 			if(titleRewards != null)
 			{
-				int index3 = heroTitleField.getIndex();
+				int heroTitleIndex = heroTitleField.getIndex();
 				// Index 0 of titleRewards is treated as no title and is not applied or saved.
-				if(index3 > 0 && index3 < titleRewards.Count)
-					player.setTitle(titleRewards[index3]);
+				if(heroTitleIndex > 0 && heroTitleIndex < titleRewards.Count)
+					player.setTitle(titleRewards[heroTitleIndex]);
 			}
 			
 			// In casual mode the ability sliders are hidden and disabled, so their values are
@@ -631,23 +631,23 @@ namespace Rogue.Gfx.Screens
 
 			if(cloakStyles != null)
 			{
-				int index1 = cloakStyleField.getIndex();
-				if(index1 > 0 && index1 < cloakStyles.Count)
-					xml.getRoot().addAttribute("cloakstyle", "" + (int)cloakStyles[index1]);
+				int cloakStyleIndex = cloakStyleField.getIndex();
+				if(cloakStyleIndex > 0 && cloakStyleIndex < cloakStyles.Count)
+					xml.getRoot().addAttribute("cloakstyle", "" + (int)cloakStyles[cloakStyleIndex]);
 			}
 			
 			if(cloakColors != null)
 			{
-				int index2 = cloakColorField.getIndex();
-				if(index2 >= 0 && index2 < cloakColors.Count)
-					xml.getRoot().addAttribute("cloakcolor", "" + (int)cloakColors[index2]);
+				int cloakColorIndex = cloakColorField.getIndex();
+				if(cloakColorIndex >= 0 && cloakColorIndex < cloakColors.Count)
+					xml.getRoot().addAttribute("cloakcolor", "" + (int)cloakColors[cloakColorIndex]);
 			}
 			
 			if(titleRewards != null)
 			{
-				int index3 = heroTitleField.getIndex();
-				if(index3 > 0 && index3 < titleRewards.Count)
-					xml.getRoot().addAttribute("title", titleRewards[index3]);
+				int heroTitleIndex = heroTitleField.getIndex();
+				if(heroTitleIndex > 0 && heroTitleIndex < titleRewards.Count)
+					xml.getRoot().addAttribute("title", titleRewards[heroTitleIndex]);
 			}
 
 			xml.getRoot().addAttribute("strength", "" + strengthRange.getValue());

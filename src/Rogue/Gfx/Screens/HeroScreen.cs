@@ -101,7 +101,7 @@ namespace Rogue.Gfx.Screens
 			// This creature is only a preview for the viewer; the real Player is built afresh in
 			// getPlayer from the field values.
 			creature = new Player(null, new List<Heritage>(), Player.HeroType.NormalRogue);
-			creature.setEquippedItem(0, null);
+			creature.setEquippedItem(Equipment.PRI_MH, null);
 			creatureAnim = new CreatureAnim("HeroViewer", -500, -260, Align.Center);
 			creatureAnim.setCreature(creature);
 			creatureAnim.setAnimScale(1.0f);

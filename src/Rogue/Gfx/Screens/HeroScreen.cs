@@ -1614,7 +1614,7 @@ namespace Rogue.Gfx.Screens
 				KeyCode keyCode = e.getKey().keyCode;
 				KeyConfig.Key key = KeyConfig.getKey(keyCode);
 				// On a custom gamepad this button jumps to the first enabled heritage box.
-				if(gfx.getGamepadType() == GamepadType.Custom && keyCode == Gamepad.getKeyCode(23))
+				if(gfx.getGamepadType() == GamepadType.Custom && keyCode == Gamepad.getKeyCode(Gamepad.START))
 				{
 					if(casualCheckBox.isChecked() == false)
 					{

@@ -1159,7 +1159,7 @@ namespace Rogue.Gfx.Screens
 				{
 					// Focus and look cursors start at the player with the value 8 and no talent,
 					// spell or item.
-					Singletons.cursorAnim.setData(CursorType.Focus, 0, 0, 8, 0, 0, (Item)null);
+					Singletons.cursorAnim.setData(CursorType.Focus, 0, 0, 8, 0, 0, null);
 					
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "Select a target to send your friends at and press %s:", "$7[Enter]$0"));
 					SoundDefines.playDefaultClickSound();
@@ -1223,7 +1223,7 @@ namespace Rogue.Gfx.Screens
 				}
 				else
 				{
-					Singletons.cursorAnim.setData(CursorType.Look, 0, 0, 8, 0, 0, (Item)null);
+					Singletons.cursorAnim.setData(CursorType.Look, 0, 0, 8, 0, 0, null);
 					
 					Singletons.combatLog.println(Localization.getString(StrCat.GameScreen, "Select a target to look at and press %s:", "$7[Enter]$0"));
 					SoundDefines.playDefaultClickSound();

@@ -135,8 +135,8 @@ namespace Rogue.Gfx.Screens
 			
 			// The gamepad help image is chosen by language at construction, so a language change
 			// needs a new screen.
-			string ginfo_img = Localization.isChinese() ? "rogue/images/interface/"+"gamepadInfo1" : "rogue/images/interface/"+"gamepadInfo0";
-			Singletons.gamepadInfo = new ImageAnim("GamepadInfo", ginfo_img, 0, 0, Align.Center);
+			string gamepadInfoFile = Localization.isChinese() ? "rogue/images/interface/"+"gamepadInfo1" : "rogue/images/interface/"+"gamepadInfo0";
+			Singletons.gamepadInfo = new ImageAnim("GamepadInfo", gamepadInfoFile, 0, 0, Align.Center);
 			Singletons.gamepadInfo.setVisible(false);
 			Singletons.gamepadInfo.setZOffset(1.5f);
 			addChild(Singletons.gamepadInfo);

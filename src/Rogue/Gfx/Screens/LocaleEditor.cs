@@ -657,8 +657,8 @@ namespace Rogue.Gfx.Screens
     {
       if ( e.getID() == 17 )
       {
-        String a = e.getText();
-        if ( a == null )
+        String actionCommand = e.getText();
+        if ( actionCommand == null )
         {
           if ( e.getSource() is InputAnim )
           {
@@ -693,7 +693,7 @@ namespace Rogue.Gfx.Screens
             return;
           }
         }
-        else if ( a.CompareTo(AnimObject.FOCUS_TRAVERSE_FORWARD) == 0 )
+        else if ( actionCommand.CompareTo(AnimObject.FOCUS_TRAVERSE_FORWARD) == 0 )
         {
           if ( e.getSource() == treeAnim )
           {
@@ -766,7 +766,7 @@ namespace Rogue.Gfx.Screens
             return;
           }
         }
-        else if ( a.CompareTo(AnimObject.FOCUS_TRAVERSE_BACKWARD) == 0 )
+        else if ( actionCommand.CompareTo(AnimObject.FOCUS_TRAVERSE_BACKWARD) == 0 )
         {
           if ( e.getSource() == treeAnim )
           {
@@ -855,7 +855,7 @@ namespace Rogue.Gfx.Screens
             return;
           }
         }
-        else if ( a.CompareTo(AnimObject.FOCUS_TRAVERSE_ESCAPE) == 0 )
+        else if ( actionCommand.CompareTo(AnimObject.FOCUS_TRAVERSE_ESCAPE) == 0 )
         {
           // Escape cancels the file-name prompt first, before it steps back out of the editor.
           if ( inputAnim.isVisible() )
@@ -887,17 +887,17 @@ namespace Rogue.Gfx.Screens
           }
           return;
         }
-        else if ( a.CompareTo("FileTreeCreateNew") == 0 )
+        else if ( actionCommand.CompareTo("FileTreeCreateNew") == 0 )
         {
           showFileInput(EditorMode.Create);
           return;
         }
-        else if ( a.CompareTo("FileTreeRefresh") == 0 )
+        else if ( actionCommand.CompareTo("FileTreeRefresh") == 0 )
         {
           updateFileTree();
           return;
         }
-        else if ( a.CompareTo("FileTreeResetLocale") == 0 )
+        else if ( actionCommand.CompareTo("FileTreeResetLocale") == 0 )
         {
           // The screen is hidden before the locale changes, so it is not rebuilt while strings are
           // being swapped.
@@ -905,7 +905,7 @@ namespace Rogue.Gfx.Screens
           Localization.setLocale(null);
           return;
         }
-        else if ( a.CompareTo("FileTreeEdit") == 0 )
+        else if ( actionCommand.CompareTo("FileTreeEdit") == 0 )
         {
           XMLNode node = treeAnim.getSelectedNode();
           if ( node != null && node.getAttribute("name") != null )
@@ -914,7 +914,7 @@ namespace Rogue.Gfx.Screens
             return;
           }
         }
-        else if ( a.CompareTo("FileTreeUpdate") == 0 )
+        else if ( actionCommand.CompareTo("FileTreeUpdate") == 0 )
         {
           XMLNode node = treeAnim.getSelectedNode();
           if ( node != null && node.getAttribute("name") != null )
@@ -923,17 +923,17 @@ namespace Rogue.Gfx.Screens
             return;
           }
         }
-        else if ( a.CompareTo("FileTreeRename") == 0 )
+        else if ( actionCommand.CompareTo("FileTreeRename") == 0 )
         {
           showFileInput(EditorMode.Rename);
           return;
         }
-        else if ( a.CompareTo("FileTreeCopyAs") == 0 )
+        else if ( actionCommand.CompareTo("FileTreeCopyAs") == 0 )
         {
           showFileInput(EditorMode.Copy);
           return;
         }
-        else if ( a.CompareTo("FileTreeDelete") == 0 )
+        else if ( actionCommand.CompareTo("FileTreeDelete") == 0 )
         {
           XMLNode node = treeAnim.getSelectedNode();
           if ( node != null && node.getAttribute("name") != null )
@@ -945,7 +945,7 @@ namespace Rogue.Gfx.Screens
             }
           }
         }
-        else if ( a.CompareTo("FileTreeSetLocale") == 0 )
+        else if ( actionCommand.CompareTo("FileTreeSetLocale") == 0 )
         {
           XMLNode node = treeAnim.getSelectedNode();
           if ( node != null && node.getAttribute("name") != null )
@@ -955,7 +955,7 @@ namespace Rogue.Gfx.Screens
             return;
           }
         }
-        else if ( a.CompareTo("FileTreeVerify") == 0 )
+        else if ( actionCommand.CompareTo("FileTreeVerify") == 0 )
         {
           XMLNode node = treeAnim.getSelectedNode();
           if ( node != null && node.getAttribute("name") != null )
@@ -968,12 +968,12 @@ namespace Rogue.Gfx.Screens
           gfx.requestFocus(treeAnim);
           return;
         }
-        else if ( a.CompareTo("EditorCabinetSave") == 0 )
+        else if ( actionCommand.CompareTo("EditorCabinetSave") == 0 )
         {
           saveLocale();
           return;
         }
-        else if ( a.CompareTo("EditorDocumentSelect") == 0 )
+        else if ( actionCommand.CompareTo("EditorDocumentSelect") == 0 )
         {
           XMLNode node = treeAnim.getSelectedNode();
           if ( node != null && node.getAttribute("name") != null )

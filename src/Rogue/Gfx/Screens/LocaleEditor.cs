@@ -655,7 +655,7 @@ namespace Rogue.Gfx.Screens
     /// </summary>
     public void handleInputEvent(InputEvent e)
     {
-      if ( e.getID() == 17 )
+      if ( e.getID() == InputEvent.ACTION_EVENT )
       {
         String actionCommand = e.getText();
         if ( actionCommand == null )
@@ -991,7 +991,7 @@ namespace Rogue.Gfx.Screens
           }
         }
       }
-      else if ( e.getID() == 1 )
+      else if ( e.getID() == InputEvent.KEY_PRESSED )
       {
         // Ctrl+S saves only while a file is loaded. In the editor, shift+S also triggers
         // saveLocale, which does nothing when no file is loaded.
@@ -1001,7 +1001,7 @@ namespace Rogue.Gfx.Screens
           return;
         }
       }
-      else if ( e.getID() == 23 )
+      else if ( e.getID() == InputEvent.TREE_ACCESSED )
       {
         XMLNode innerNode = treeAnim.getEventNode();
         if ( innerNode != null && innerNode.getName() != null && innerNode.getName().CompareTo("document") == 0 )
@@ -1023,7 +1023,7 @@ namespace Rogue.Gfx.Screens
           }
         }
       }
-      else if ( e.getID() == 25 )
+      else if ( e.getID() == InputEvent.MENU_TRIGGERED )
       {
         XMLNode innerNode = treeAnim.getEventNode();
         if ( innerNode != null && innerNode.getName() != null )
@@ -1061,7 +1061,7 @@ namespace Rogue.Gfx.Screens
           return;
         }
       }
-      else if ( e.getID() == 20 )
+      else if ( e.getID() == InputEvent.FOCUS_LOST )
       {
         // When the name prompt loses focus, the pending file action is dropped. It is reset to
         // Undefined so a later submit does nothing.

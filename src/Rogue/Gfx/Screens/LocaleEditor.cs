@@ -1036,12 +1036,12 @@ namespace Rogue.Gfx.Screens
               // read a single selected node.
               if ( treeAnim.getSelectedNodes(false).Count == 1 )
               {
-                showPopupMenu(editorCabinetMenu, (int)e.getX(), (int)e.getY());
+                showPopupMenu(editorCabinetMenu, e.getX(), e.getY());
               }
             }
             else
             {
-              showPopupMenu(fileTreeCabinetMenu, (int)e.getX(), (int)e.getY());
+              showPopupMenu(fileTreeCabinetMenu, e.getX(), e.getY());
             }
           }
           else if ( innerNode.getName().CompareTo("document") == 0 )
@@ -1050,12 +1050,12 @@ namespace Rogue.Gfx.Screens
             {
               if ( treeAnim.getSelectedNodes(false).Count == 1 )
               {
-                showPopupMenu(editorDocumentMenu, (int)e.getX(), (int)e.getY());
+                showPopupMenu(editorDocumentMenu, e.getX(), e.getY());
               }
             }
             else if ( treeAnim.getSelectedNodes(false).Count == 1 )
             {
-              showPopupMenu(fileTreeDocumentMenu, (int)e.getX(), (int)e.getY());
+              showPopupMenu(fileTreeDocumentMenu, e.getX(), e.getY());
             }
           }
           return;

@@ -1401,7 +1401,7 @@ namespace Rogue.Gfx.Screens
             else if (e.getID() == InputEvent.MOUSE_RELEASED)
             {
                 // Selection confirmed
-                if (e.getSource() == this.selectAnim && e.getButton() == 2)
+                if (e.getSource() == this.selectAnim && e.getButton() == InputEvent.RIGHT_BUTTON)
                 {
                     handleSelectInput();
                 }

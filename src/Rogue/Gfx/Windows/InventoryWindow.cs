@@ -1491,8 +1491,8 @@ namespace Rogue.Gfx.Windows
 					}
 					else if (Scrolls.getTargetType(effect) == TargetType.Self)
 					{
-						// A self-cast scroll with effect 536870912 does not pass the turn.
-						if (Logic.Actions.selfCastScroll(Singletons.player, scroll) == ActionState.FinishAction && scroll.getEffect() != 536870912L)
+						// A self-cast scroll with the TIME_WARP effect does not pass the turn.
+						if (Logic.Actions.selfCastScroll(Singletons.player, scroll) == ActionState.FinishAction && scroll.getEffect() != Scrolls.TIME_WARP)
 						{
 							GameLogic.skipTurn();
 						}

@@ -1537,10 +1537,10 @@ namespace Rogue.Gfx.Windows
 						}
 						else if (Wands.getTargetType(effect) == TargetType.Self)
 						{
-							// Wand effect 4 sends a spell through the wand and needs at least one
-							// known spell. Effect 524288 opens the genie dialogue instead of
+							// CHANNELING sends a spell through the wand and needs at least one
+							// known spell. WISHING opens the genie dialogue instead of
 							// firing.
-							if (wand.getEffect() == 4L)
+							if (wand.getEffect() == Wands.CHANNELING)
 							{
 								if (Singletons.player.getKnownSpells().getValue() > 0L)
 								{
@@ -1555,7 +1555,7 @@ namespace Rogue.Gfx.Windows
 									SoundDefines.playSound(Sound.CantUse);
 								}
 							}
-							else if (wand.getEffect() == 524288L)
+							else if (wand.getEffect() == Wands.WISHING)
 							{
 								Singletons.combatLog.println(Localization.getString(StrCat.InventoryWindow, "As you begin to handle %s you are interrupted.", item.getTheName(false)));
 								Singletons.player.setWandKnown(wand.getEffect(), true);

@@ -1962,13 +1962,13 @@ namespace Rogue.Gfx.Windows
 		}
  
 		/// <summary>
-		/// Only coins and tools of sub-type 11 can be stored. A schematic unlocks an unknown
+		/// Only coins and tools of the CRAFTING_ITEM sub-type can be stored. A schematic unlocks an unknown
 		/// schematic. Once all are known, it adds 9D6 gold to the ledger instead, which is 9 to 54
 		/// gold.
 		/// </summary>
 		public bool storeItem(Item item)
 		{
-			if (item is Coin || (item is Rogue.Logic.Items.Tool && ((Rogue.Logic.Items.Tool) item).getSubType() == 11))
+			if (item is Coin || (item is Rogue.Logic.Items.Tool && ((Rogue.Logic.Items.Tool) item).getSubType() == Rogue.Logic.Items.Tool.CRAFTING_ITEM))
 			{
 				if (Singletons.player.removeItem(item))
 				{

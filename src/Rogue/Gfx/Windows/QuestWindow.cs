@@ -31,7 +31,7 @@ public class QuestWindow : WindowAnim, InputListener {
         this.questIcon.setScale(0.75f);
         this.addChild(this.questIcon);
         this.confirmBox = new CheckBoxAnim("ConfirmBox", null, 0, 66, 300, FontDefines.DEFAULT_FONT, 26, AnimObject.Align.Bottom, false);
-        this.confirmBox.setTintColor((Color) ColorDefines.ORANGE);
+        this.confirmBox.setTintColor(ColorDefines.ORANGE);
         this.confirmBox.addInputListener(this);
         this.confirmBox.setEnabled(true);
         this.addChild(this.confirmBox);

@@ -30,7 +30,7 @@ public class LootWindow : ImageAnim, AnimListener, InputListener {
         // Starts collapsed at scale 0, so the first show() always runs the grow animation.
         this.setScale(0.0f);
         this.titleText = new TextAnim("TitleText", 24, 10, null, FontDefines.DEFAULT_FONT, 32, AnimObject.Align.TopLeft);
-        this.titleText.setTintColor((Color) ColorDefines.ORANGE);
+        this.titleText.setTintColor(ColorDefines.ORANGE);
         this.addChild(this.titleText);
         this.itemArrayAnim = new ItemArrayAnim("LootWindow", 25, 56, 12, 3, AnimObject.Align.TopLeft);
         this.addChild(this.itemArrayAnim);

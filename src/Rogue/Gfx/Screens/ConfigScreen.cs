@@ -404,30 +404,30 @@ namespace Rogue.Gfx.Screens
                     }
                     else
                     {
-                        int a = getKeyButton(e.getSource());
-                        if (a >= 0 && a < KEYS.Length)
+                        int keyIndex = getKeyButton(e.getSource());
+                        if (keyIndex >= 0 && keyIndex < KEYS.Length)
                         {
                             // Clicking a binding resets it. The four cardinal moves go back to the
                             // arrow keys, and every other key becomes unbound.
-                            if (a == 24)
+                            if (keyIndex == 24)
                             {
-                                KeyConfig.setKey(KEYS[a].key, KeyCode.UpArrow);
+                                KeyConfig.setKey(KEYS[keyIndex].key, KeyCode.UpArrow);
                             }
-                            else if (a == 25)
+                            else if (keyIndex == 25)
                             {
-                                KeyConfig.setKey(KEYS[a].key, KeyCode.DownArrow);
+                                KeyConfig.setKey(KEYS[keyIndex].key, KeyCode.DownArrow);
                             }
-                            else if (a == 26)
+                            else if (keyIndex == 26)
                             {
-                                KeyConfig.setKey(KEYS[a].key, KeyCode.RightArrow);
+                                KeyConfig.setKey(KEYS[keyIndex].key, KeyCode.RightArrow);
                             }
-                            else if (a == 27)
+                            else if (keyIndex == 27)
                             {
-                                KeyConfig.setKey(KEYS[a].key, KeyCode.LeftArrow);
+                                KeyConfig.setKey(KEYS[keyIndex].key, KeyCode.LeftArrow);
                             }
                             else
                             {
-                                KeyConfig.setKey(KEYS[a].key, KeyCode.None);
+                                KeyConfig.setKey(KEYS[keyIndex].key, KeyCode.None);
                             }
 
                             updateAndShowKeyStrokes();
@@ -471,12 +471,12 @@ namespace Rogue.Gfx.Screens
                         }
                         else
                         {
-                            int a = getKeyButton(e.getSource());
+                            int keyIndex = getKeyButton(e.getSource());
                             // The last key button, or a source that is not a key button, wraps to
                             // the return button.
-                            if (a >= 0 && a < KEYS.Length - 1)
+                            if (keyIndex >= 0 && keyIndex < KEYS.Length - 1)
                             {
-                                gfx.requestFocus(keyButtons[a + 1]);
+                                gfx.requestFocus(keyButtons[keyIndex + 1]);
                             }
                             else
                             {
@@ -515,10 +515,10 @@ namespace Rogue.Gfx.Screens
                         }
                         else
                         {
-                            int a = getKeyButton(e.getSource());
-                            if (a > 0 && a < KEYS.Length)
+                            int keyIndex = getKeyButton(e.getSource());
+                            if (keyIndex > 0 && keyIndex < KEYS.Length)
                             {
-                                gfx.requestFocus(keyButtons[a - 1]);
+                                gfx.requestFocus(keyButtons[keyIndex - 1]);
                             }
                             else
                             {
@@ -559,28 +559,28 @@ namespace Rogue.Gfx.Screens
                         }
                         else
                         {
-                            int a = getKeyButton(e.getSource());
-                            if (a >= 0 && a < KEYS.Length)
+                            int keyIndex = getKeyButton(e.getSource());
+                            if (keyIndex >= 0 && keyIndex < KEYS.Length)
                             {
-                                if (a == 24)
+                                if (keyIndex == 24)
                                 {
-                                    KeyConfig.setKey(KEYS[a].key, KeyCode.UpArrow);
+                                    KeyConfig.setKey(KEYS[keyIndex].key, KeyCode.UpArrow);
                                 }
-                                else if (a == 25)
+                                else if (keyIndex == 25)
                                 {
-                                    KeyConfig.setKey(KEYS[a].key, KeyCode.DownArrow);
+                                    KeyConfig.setKey(KEYS[keyIndex].key, KeyCode.DownArrow);
                                 }
-                                else if (a == 26)
+                                else if (keyIndex == 26)
                                 {
-                                    KeyConfig.setKey(KEYS[a].key, KeyCode.RightArrow);
+                                    KeyConfig.setKey(KEYS[keyIndex].key, KeyCode.RightArrow);
                                 }
-                                else if (a == 27)
+                                else if (keyIndex == 27)
                                 {
-                                    KeyConfig.setKey(KEYS[a].key, KeyCode.LeftArrow);
+                                    KeyConfig.setKey(KEYS[keyIndex].key, KeyCode.LeftArrow);
                                 }
                                 else
                                 {
-                                    KeyConfig.setKey(KEYS[a].key, KeyCode.None);
+                                    KeyConfig.setKey(KEYS[keyIndex].key, KeyCode.None);
                                 }
 
                                 updateAndShowKeyStrokes();
@@ -598,24 +598,24 @@ namespace Rogue.Gfx.Screens
                 if (gfx.getGamepadType() == GamepadType.Undefined &&
                     Sequencer.getCurrentTime() > showTime + 500)
                 {
-                    int a = getKeyButton(e.getSource());
-                    if (a >= 0 && a < KEYS.Length)
+                    int keyIndex = getKeyButton(e.getSource());
+                    if (keyIndex >= 0 && keyIndex < KEYS.Length)
                     {
-                        gfx.requestFocus(keyButtons[a]);
+                        gfx.requestFocus(keyButtons[keyIndex]);
 
-                        ToolTipAnim.defaultToolTip.setText(Localization.getString(StrCat.KeyDescs, KEYS[a].desc));
+                        ToolTipAnim.defaultToolTip.setText(Localization.getString(StrCat.KeyDescs, KEYS[keyIndex].desc));
                         ToolTipAnim.defaultToolTip.setVisible(true);
                         // The tooltip is placed just above the button and shifted 27 px left of
                         // the button's screen x.
-                        ToolTipAnim.defaultToolTip.setPosition(keyButtons[a].getScreenX() - 27,
-                                                               keyButtons[a].getScreenY() - ToolTipAnim.defaultToolTip.getHeight());
+                        ToolTipAnim.defaultToolTip.setPosition(keyButtons[keyIndex].getScreenX() - 27,
+                                                               keyButtons[keyIndex].getScreenY() - ToolTipAnim.defaultToolTip.getHeight());
                     }
                 }
             }
             else if (e.getID() == InputEvent.MOUSE_EXITED)
             {
-                int a = getKeyButton(e.getSource());
-                if (a >= 0 && a < KEYS.Length)
+                int keyIndex = getKeyButton(e.getSource());
+                if (keyIndex >= 0 && keyIndex < KEYS.Length)
                 {
                     ToolTipAnim.defaultToolTip.setVisible(false);
                 }
@@ -669,10 +669,10 @@ namespace Rogue.Gfx.Screens
                             e.getSource() != returnButton &&
                             kc != KeyCode.None)
                         {
-                            int a = getKeyButton(e.getSource());
-                            if (a >= 0 && a < KEYS.Length)
+                            int keyIndex = getKeyButton(e.getSource());
+                            if (keyIndex >= 0 && keyIndex < KEYS.Length)
                             {
-                                KeyConfig.setKey(KEYS[a].key, kc);
+                                KeyConfig.setKey(KEYS[keyIndex].key, kc);
                                 updateAndShowKeyStrokes();
                                 configChanged = true;
                             }

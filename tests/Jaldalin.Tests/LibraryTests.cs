@@ -20,6 +20,7 @@ namespace Jaldalin.Tests {
       XMLTree again = new XMLTree(written);
       Assert.Equal(tree.getRoot().getAttribute("text"), again.getRoot().getAttribute("text"));
       Assert.Equal("k = v", again.getRoot().getChild().getAttribute("key"));
+      Assert.Equal("a = b", again.getRoot().getChild().getData());
     }
 
     [Fact]

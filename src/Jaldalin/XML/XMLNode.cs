@@ -109,10 +109,6 @@ namespace Jaldalin.XML
             if (data != null && child == null)
             {
                 buf.Append(">" + XMLTree.addEntities(data));
-                // The indent is written between the text and the closing tag, so text of a node at
-                // depth > 0 is followed by spaces.
-                for (int j = 0; j < depth; j++)
-                    buf.Append("  ");
                 buf.Append("</" + name + ">");
             }
             else

@@ -338,15 +338,15 @@ namespace Jaldalin.Gfx {
     }
 
     /// <summary>
-    /// Reparents the transform before the position update, so the new parent's size is used for
-    /// alignment.
+    /// Sets the parent and reparents the transform before the position update, so the new parent's
+    /// size is used for alignment.
     /// </summary>
     public void setParent(AnimObject parent) {
+      this.parent = parent;
       if (parent != null && gameObject != null) {
         gameObject.transform.parent = parent.gameObject.transform;
         updateLocalPosition();
       }
-      this.parent = parent;
     }
 
     public virtual void setX(int x) {

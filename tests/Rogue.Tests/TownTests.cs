@@ -91,6 +91,18 @@ namespace Rogue.Tests {
         }
 
         [Fact]
+        public void AWornRingOfFamiliarIsNotSold() {
+            using (Game game = new Game()) {
+                toTown(game);
+                Item ring = Item.createItem("Ring of Familiar", true);
+                Singletons.player.setEquippedItem(Equipment.RING_1, ring);
+
+                Assert.False(Singletons.inventoryWindow.sellItem(ring));
+                Assert.Same(ring, Singletons.player.getEquippedItem(Equipment.RING_1));
+            }
+        }
+
+        [Fact]
         public void ARepairRestoresAnItemsDurabilityForItsPrice() {
             using (Game game = new Game()) {
                 toTown(game);

@@ -1313,8 +1313,8 @@ namespace Rogue.Gfx.Windows
 		}
  
 		/// <summary>
-		/// Flag checks use the item's effect bits: Amulet bit 4096 and Ring bit 256. An amulet with
-		/// that bit cannot be sold while it is worn.
+		/// Flag checks use the item's effect bits: Amulet bit 4096 and Ring bit 256. An amulet or ring
+		/// with that bit cannot be sold while it is worn.
 		/// </summary>
 		public bool canBeSold(Item item)
 		{
@@ -1324,6 +1324,7 @@ namespace Rogue.Gfx.Windows
 				{
 					return false;
 				}
+			}
                 else if (item is Ring && (((Ring)item).getEffect() & 256L) > 0L)
                 {
 					if (Singletons.player.getEquippedItem(Creatures.Equipment.RING_1) == item || Singletons.player.getEquippedItem(Creatures.Equipment.RING_2) == item)
@@ -1331,7 +1332,6 @@ namespace Rogue.Gfx.Windows
 						return false;
 					}
                 }
-			}
 			return true;
 		}
  

@@ -278,6 +278,26 @@ namespace Rogue.Tests
         }
 
         [Fact]
+        public void AMoveOrderPassesOverAFriendLostOnTheWayToAnotherArea()
+        {
+            Player player = Singletons.player;
+            player.addFriend(addCreature("Giant rat", 3, 3));
+            // The next area's only free cell is taken when the hero arrives, and freed after.
+            Area next = new Area(MapSize.Small);
+            next.setFloor(1, 1, true);
+            next.setFloor(2, 1, true);
+            next.rebuild();
+            Creature blocker = Creature.createNamedCreature("Giant rat");
+            next.addCreature(blocker, 2, 1);
+            Singletons.setArea(next, new Location(1, 1), false);
+            Assert.Contains("Some of your friends may have gotten lost in the process.", log());
+            next.removeCreature(blocker);
+
+            Assert.Equal(ActionState.FinishAction, Actions.focusAt(player, 2, 1));
+            Assert.Contains("You order your friends to", log());
+        }
+
+        [Fact]
         public void AHungryCreatureWhoseTargetStandsOnItsOwnCellRestsAndDropsIt()
         {
             // A hungry creature at its food target with nothing left there to eat has no step to take

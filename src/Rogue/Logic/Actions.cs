@@ -441,9 +441,10 @@ namespace Rogue.Logic
                             Creature targetFriend = null;
                             for (int i = 0; i < numFriends; i++)
                             {
-                                // Unlike the other loops, the friend is not checked for null here,
-                                // so every friend ID must resolve to a creature in the area.
+                                // A friend ID that resolves to no creature in the area, such as
+                                // a friend lost on the way from another area, is passed over.
                                 Creature friend = Singletons.area.getCreature(creature.getFriend(i));
+                                if (friend == null) continue;
 
                                 // Uses Chebyshev distance, the larger of dx and dy. For a friend
                                 // at (3,4) and a spot at (7,5), dx=4 and dy=1, so the distance is

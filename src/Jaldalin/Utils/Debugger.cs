@@ -11,7 +11,7 @@ namespace Jaldalin.Utils {
 public static class Debugger {
 
     /// <summary>
-    /// Messages print only when this is above OFF and not above the message's own level.
+    /// Messages print only when this is above SILENT and not above the message's own level.
     /// </summary>
     public static DebugLevel debugLevel;
 
@@ -34,7 +34,7 @@ public static class Debugger {
     /// throws an InvalidCastException from the unboxing cast.
     /// </summary>
     private static void print(DebugLevel debugLevel, string format, params System.Object[] args) {
-        // OFF disables all output; a higher level filters out the lower, chattier calls.
+        // SILENT disables all output; a higher level filters out the lower, chattier calls.
         if(Debugger.debugLevel > DebugLevel.SILENT && Debugger.debugLevel <= debugLevel) {
             StringBuilder sb = new StringBuilder();
             bool foundFormat = false;
